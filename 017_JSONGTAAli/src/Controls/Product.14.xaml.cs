@@ -1,0 +1,82 @@
+using JSON.GTA.BasicLibrary;
+using JSON.GTA.BasicLibrary.MessageBox;
+using JSON.GTA.BasicLibrary.Properties;
+using JSON.GTA.Ali.BLL;
+using JSON.GTA.Ali.Entity;
+using JSON.GTA.API.Contract;
+using JSON.GTA.BLL;
+using JSON.GTA.Controls.Forms;
+using JSON.GTA.Entity;
+using JSON.Libraries.ExcelTemplate;
+using JSON.Libraries.ExcelTemplate.Entity;
+using Microsoft.Win32;
+using Newtonsoft.Json;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using GTA.Collect.Model.Order;
+using JSON.GTA.API.Common.Repository;
+using JSON.GTA.Ali.Controls;
+
+namespace JSON.GTA.Ali.Controls
+{
+    /// <summary>
+    /// Product.xaml 的交互逻辑
+    /// </summary>
+    public partial class Product
+    {
+        private bool SaveNewTemplate(string templateName, NationalQuoteConfiguration configuration)
+        {
+            // The configuration is stored as a JSON string; the name, list and choices are only
+            // refreshed when the save reports success.
+            var flag = ApiClient.GetGtaTemplateInfoClient().Save(new GtaTemplateInfo()
+            {
+                Name = templateName,
+                TemContext = configuration.ToJsonString(),
+                TemType = TemplateType.国家模板
+            });
+            if (flag)
+            {
+                SelectDate();
+                // The stored compare list is rebuilt from the refreshed template data plus the new
+                // name, so it assumes SelectDate has already reloaded OldNationalTempsData; a null
+                // list yields just the new name.
+                var names = _viewModel.productBasis.OldNationalTempsData?.Select(m => m.Name).ToList() ?? new List<string>();
+                names.Add(templateName);
+                SettingBLL.CreateInstance()
+                    .SaveSetting(SettingKeys.NationalComparedTemplateList,
+                        Newtonsoft.Json.JsonConvert.SerializeObject(names));
+                // Template choices are reloaded last so they reflect the saved compare list.
+                InitTemplateItems();
+            }
+            return flag;
+        }
+
+        /// <summary>
+        /// Depth-first, lazy walk of the visual tree: a match is yielded before its own
+        /// descendants, and matching elements are still searched below.
+        /// </summary>
+        private IEnumerable<T> FindChildren<T>(DependencyObject parent) where T : class
+        {
+            int count = VisualTreeHelper.GetChildrenCount(parent);
+            if (count > 0)
+            {
+                for (int i = 0; i < count; i++)
+                {
+                    DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+                    if (child is T t)
+                    {
+                        yield return t;
+                    }
+                    foreach (var c in FindChildren<T>(child))
+                    {
+                        yield return c;
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace JSON.GTA.Ali.Entity
+{
+    /// <summary>
+    /// Auto's label means lowest freight, which differs from its summary of automatic matching.
+    /// </summary>
+    public enum MappingType : int
+    {
+        /// <summary>
+        /// 买家所选
+        /// </summary>
+        [Display(Name = "买家所选")]
+        Manual = 0,
+        /// <summary>
+        /// 自动匹配
+        /// </summary>
+        [Display(Name = "运费最低")]
+        Auto = 1,
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+
+namespace JSON.GTA.BLL
+{
+    /// <summary>
+    /// 淘宝/天猫 处理模式
+    /// </summary>
+    public enum AliShopModelType
+    {
+        /// <summary>
+        /// The stored values are 0, 1 and 2; Muilt takes 2 implicitly from following Single, so
+        /// keep the order if values are persisted.
+        /// </summary>
+        [System.ComponentModel.DataAnnotations.Display(Name = "单店铺(旧)")]
+        OldOrder=0,
+        /// <summary>
+        /// 1
+        /// </summary>
+        [System.ComponentModel.DataAnnotations.Display(Name = "单店铺模式")]
+        Single=1,
+        /// <summary>
+        /// 2
+        /// </summary>
+        [System.ComponentModel.DataAnnotations.Display(Name = "多店铺模式")]
+        Muilt ,
+    }
+}

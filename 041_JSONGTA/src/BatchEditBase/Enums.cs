@@ -1,0 +1,37 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace JSON.GTA.BatchEditBase
+{
+    /// <summary>
+    /// Whether the kept part comes before or after.
+    /// </summary>
+    public enum ReserveWay : byte
+    {
+        Before,
+        Later
+    }
+
+    /// <summary>
+    /// Each value is the power of ten to keep, so DecimalTwo (-2) keeps 0.01 and Hundred (2) keeps
+    /// 100.
+    /// </summary>
+    public enum Digit
+    {
+        DecimalFour = -4,
+        DecimalThree = -3,
+        DecimalTwo = -2,
+        DecimalOne = -1,
+        One = 0,
+        Ten = 1,
+        Hundred = 2,
+        Thousand = 3,
+        TenThousand = 4,
+    }
+
+    public enum KeepDigitMode
+    {
+        RoundingOffMethod = 0,
+        Ceil = 1,
+        RoundingDown = 2,
+    }
+}

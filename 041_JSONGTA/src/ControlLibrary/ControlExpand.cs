@@ -1,0 +1,92 @@
+using System.Windows;
+using System.Windows.Media;
+using System.Windows.Media.Media3D;
+
+namespace JSON.GTA.ControlLibrary
+{
+    /// <summary>
+    /// 控件扩展
+    /// </summary>
+    public static class ControlExpand
+    {
+        public static bool IsExistChildNode(this DependencyObject d, DependencyObject child)
+        {
+            for (DependencyObject obj2 = child; obj2 != null; obj2 = GetParent(obj2))
+            {
+                if (obj2 == d)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// 获取父节点
+        /// </summary>
+        /// <param name="parent"></param>
+        /// <returns></returns>
+        public static DependencyObject GetParent(this DependencyObject parent)
+        {
+            if ((parent is Visual) || (parent is Visual3D))
+            {
+                DependencyObject visualParent = VisualTreeHelper.GetParent(parent);
+                if (visualParent == null)
+                {
+                    return LogicalTreeHelper.GetParent(parent);
+                }
+                return visualParent;
+            }
+            return LogicalTreeHelper.GetParent(parent);
+        }
+
+        /// <summary>
+        /// 查找指定的元素
+        /// </summary>
+        /// <typeparam name="T"></typeparam>
+        /// <param name="control"></param>
+        /// <param name="value"></param>
+        /// <returns></returns>
+        public static bool TryFindElement<T>(this DependencyObject control, out T value) where T : class
+        {
+            DependencyObject obj = control;
+            do
+            {
+                obj = obj.GetParent();
+                if (obj is T)
+                {
+                    value = (T)(obj as T);
+                }
+                else
+                {
+                    value = default(T);
+                }
+            }
+            while (obj != null && value == null);
+            return value != null;
+        }
+
+        /// <summary>
+        /// 尝试搜索控件
+        /// </summary>
+        /// <typeparam name="T"></typeparam>
+        /// <param name="control"></param>
+        /// <returns></returns>
+        public static bool TryFindElement<T>(this DependencyObject control) where T : class
+        {
+            DependencyObject obj = control;
+            do
+            {
+                obj = obj.GetParent();
+                if (obj is T)
+                {
+                    return true;
+                }
+            }
+            while (obj != null);
+
+            return false;
+
+        }
+    }
+}

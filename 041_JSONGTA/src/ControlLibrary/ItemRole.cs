@@ -1,0 +1,8 @@
+namespace JSON.GTA.ControlLibrary
+{
+    public enum ItemRole
+    {
+        TopLevelItem,
+        SubmenuItem,
+    }
+}

@@ -1,0 +1,61 @@
+using JSON.GTA.API.Contract.Enums;
+using JSON.GTA.BasicLibrary.Goods;
+using JSON.GTA.BLL;
+using JSON.GTA.Caching;
+using JSON.GTA.Common;
+using JSON.GTA.Controls;
+using JSON.GTA.DetailsTemplate;
+using JSON.GTA.Helpers;
+using JSON.GTA.Trackers.Core.Extensions;
+using JSON.Trackers;
+using JSON.GTA.Utilities;
+using JSON.GTA.Spider;
+using System;
+using System.Globalization;
+using System.Linq.Expressions;
+using System.Resources;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+
+namespace JSON.GTA.Converter
+{
+    /// <summary>
+    /// Maps a detail-template alignment to TextAlignment.
+    /// </summary>
+    public class DetailStyleAlignConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (value != null)
+            {
+                // A boxed enum unboxes to the nullable; any other type gives null and falls to
+                // Left.
+                var status = value as AlignType?;
+                if (status != null)
+                {
+                    switch (status)
+                    {
+                        // Automatic alignment is shown left-aligned.
+                        case AlignType.自动:
+                            return System.Windows.TextAlignment.Left;
+                        case AlignType.左:
+                            return System.Windows.TextAlignment.Left;
+                        case AlignType.中:
+                            return System.Windows.TextAlignment.Center;
+                        case AlignType.右:
+                            return System.Windows.TextAlignment.Right;
+                    }
+                }
+            }
+            // Null, other types and unlisted members are left-aligned.
+            return System.Windows.TextAlignment.Left;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using JSON.GTA.API.Contract;
+using JSON.GTA.BasicLibrary.OOP;
+using System.ComponentModel.DataAnnotations;
+
+namespace JSON.GTA.DHGate.Entity
+{
+    /// <summary>
+    /// Plain product record with no change notification; Category is null unless assigned.
+    /// </summary>
+    public class DHProduct
+    {
+        public long ProductId { get; set; }
+        public DHProductCategory Category { get; set; }
+        public double Weight { get; set; }
+    }
+
+}

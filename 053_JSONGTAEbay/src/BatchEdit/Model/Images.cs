@@ -1,0 +1,51 @@
+using System;
+using JSON.GTA.BatchEdit.Model;
+using JSON.GTA.Ebay.BatchEdit.Processor;
+using JSON.GTA.Ebay.Entity;
+using JSON.GTA.Entity;
+
+namespace JSON.GTA.Ebay.BatchEdit.Model
+{
+    /// <summary>
+    /// Edits pictures on the whole product, because the processors need the full picture details
+    /// and not just a single field.
+    /// </summary>
+    class Images : SimpleModelBase<EbayItemBusinessProduct>
+    {
+        private readonly Func<OnlineShop, SelectImageType, Uri> _selectImageUrl;
+        public Images(OnlineShop currentShop, Func<OnlineShop, SelectImageType, Uri> selectImageUrl)
+        {
+            CurrentShop = currentShop;
+            _selectImageUrl = selectImageUrl;
+        }
+
+        public OnlineShop CurrentShop { get; private set; }
+
+        public override string Title
+        {
+            get { return lang.Images; }
+        }
+
+        protected override JSON.GTA.BatchEditBase.IProcessor[] GenProcessors()
+        {
+            return new JSON.GTA.BatchEditBase.IProcessor[]
+            {
+                new AddImageProcessor(CurrentShop,_selectImageUrl),
+                new RemoveImagesProcessor()
+            };
+        }
+
+        protected override EbayItemBusinessProduct GetValue(EbayItemBusinessProduct product)
+        {
+            return product;
+        }
+
+        /// <summary>
+        /// The product reference is replaced, which is why SetValue takes it by ref.
+        /// </summary>
+        protected override void SetValue(ref EbayItemBusinessProduct product, EbayItemBusinessProduct value)
+        {
+            product = value;
+        }
+    }
+}

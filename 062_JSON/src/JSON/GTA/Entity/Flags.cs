@@ -1,0 +1,198 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace JSON.GTA.Entity
+{
+    /// <summary>
+    /// Backed by byte, so a stored value must stay within 0 to 255.
+    /// </summary>
+    public enum MarkType : byte
+    {
+        /// <summary>
+        /// 订单
+        /// </summary>
+        Order = 1,
+    }
+
+    /// <summary>
+    /// Values start at 1, so a default of 0 matches no member and can mark an unset item type.
+    /// </summary>
+    public enum MarkItemType : byte
+    {
+        /// <summary>
+        /// 数值
+        /// </summary>
+        Value = 1,
+        /// <summary>
+        /// 标记
+        /// </summary>
+        Mark = 2,
+        /// <summary>
+        /// 取消
+        /// </summary>
+        Cancel = 3,
+        /// <summary>
+        /// 编辑
+        /// </summary>
+        Edit = 4,
+        /// <summary>
+        /// 清除所有标记
+        /// </summary>
+        CancelAll = 5
+
+    }
+
+    /// <summary>
+    /// 表示发送状态
+    /// </summary>
+    public enum SendStatus
+    {
+        /// <summary>
+        /// 等待发送
+        /// </summary>
+        Wait = 0,
+        /// <summary>
+        /// 正在发送
+        /// </summary>
+        Sending = 1,
+        /// <summary>
+        /// 发送完成
+        /// </summary>
+        Complete = 2,
+        /// <summary>
+        /// 发送异常
+        /// </summary>
+        Error = 3,
+    }
+
+
+    /// <summary>
+    /// 店铺类型
+    /// </summary>
+    public enum ShopType : byte
+    {
+        /// <summary>
+        /// 速卖通
+        /// </summary>
+        [Display(Name = "速卖通")]
+        Ali = 1,
+        /// <summary>
+        /// eBay
+        /// </summary>
+        [Display(Name = "eBay")]
+        Ebay = 2,
+
+        /// <summary>
+        /// 淘宝
+        /// </summary>
+        [Display(Name = "淘宝")]
+        TaoBao = 3,
+
+        /// <summary>
+        /// 敦煌网
+        /// </summary>
+        [Display(Name = "敦煌网")]
+        DhGate = 4,
+
+        /// <summary>
+        /// 阿里巴巴中国站
+        /// </summary>
+        [Display(Name = "阿里巴巴中国站")]
+        CNAlibaba = 5,
+
+        /// <summary>
+        /// Magento
+        /// </summary>
+        [Display(Name = "Magento")]
+        Magento = 6,
+
+
+        /// <summary>
+        /// Wish
+        /// </summary>
+        [Display(Name = "Wish")]
+        Wish =7,
+    }
+
+    /// <summary>
+    /// 覆盖操作
+    /// </summary>
+    public enum OverrideOperation
+    {
+        /// <summary>
+        /// 有则覆盖
+        /// </summary>
+        Override = 0,
+        /// <summary>
+        /// 有则跳过
+        /// </summary>
+        Skip = 1,
+    }
+
+
+    /// <summary>
+    /// Members take implicit values from 0, so inserting one in the middle changes the numbers of
+    /// those after it.
+    /// </summary>
+    public enum SelectImageType
+    {
+        Local,
+        Online,
+        OnlineBank,
+        OnlineBankNoPoroductImage
+    }
+
+
+    /// <summary>
+    /// Implicit values start at 0, so a default-initialised field means CPAMUnfill.
+    /// </summary>
+    public enum LogisticsNumberFillType
+    {
+        [Display(Name = "仅填写选择未填写中邮小包的订单")]
+        CPAMUnfill,
+        [Display(Name = "填写所有选择未填写的订单")]
+        Unfill,
+        [Display(Name = "重新填写所有选中的中邮订单")]
+        CPAMAll, // 中邮,重新填写
+        [Display(Name = "重新填写所有选中的订单")]
+        All,
+    }
+
+    public enum LogisticsTrackingStatus
+    {
+        [Display(Name = "运输中")]
+        Transport,
+        [Display(Name = "已到达")]
+        Delivery
+    }
+
+    /// <summary>
+    /// Each member is a distinct bit, so values can be combined with | and tested with HasFlag. A
+    /// new state needs the next power of two (256) and must also be added to All.
+    /// </summary>
+    [Flags]
+    public enum LogisticsQueryStatus
+    {
+        [Display(Name = "没有查到")]
+        NotQuery=1,
+        [Display(Name = "运输途中")]
+        Transit=2,
+        [Display(Name = "到达待取")]
+        ArrivalWaiting=4,
+        [Display(Name = "已签收")]
+        Delivered=8,
+
+        [Display(Name = "等待查询")]
+        WaitQuery=16,
+        [Display(Name = "查询中")]
+        Querying=32,
+        [Display(Name = "查询出错")]
+        Error = 64,
+        [Display(Name = "可能异常")]
+        Returned=128,
+
+
+        [Display(Name = "全部")]
+        All = NotQuery | Transit | ArrivalWaiting | Delivered |WaitQuery | Querying | Error|Returned
+    }
+}

@@ -1,0 +1,11 @@
+using JSON.GTA.Logistics;
+
+namespace JSON.GTA.Logistics
+{
+    /// <summary>
+    /// Uses the Kuaixitong logic unchanged.
+    /// </summary>
+    public class Etg56LogisticsBLL : KuaixitongLogisticsBLL
+    {
+    }
+}

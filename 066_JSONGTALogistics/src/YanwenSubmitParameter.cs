@@ -1,0 +1,9 @@
+namespace JSON.GTA.Logistics
+{
+    /// <summary>
+    /// Carries no fields of its own beyond change notification.
+    /// </summary>
+    public class YanwenSubmitParameter : SubmitParameterBase
+    {
+    }
+}

@@ -1,0 +1,21 @@
+using JSON.GTA.BLL;
+using JSON.GTA.API.Contract;
+using JSON.GTA.API.Contract.LogisticsServices.HuaLei;
+using JSON.GTA.API.Contract.ExtendLogistics.HuaLei;
+
+namespace JSON.GTA.Logistics
+{
+    /// <summary>
+    /// Keeps all HuaLei request handling and changes only the service address.
+    /// </summary>
+    public class ZHOUDAOLogisticsBLL : HuaLeiLogisticsBLL
+    {
+        public override string ServiceUri
+        {
+            get
+            {
+                return "http://203.0.113.47:8082/";
+            }
+        }
+    }
+}

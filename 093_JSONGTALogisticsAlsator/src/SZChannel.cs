@@ -1,0 +1,11 @@
+namespace JSON.GTA.Logistics.Alsator
+{
+    public class SZChannel
+    {
+        public string Id { get; set; }
+
+        public string Name { get; set; }
+
+        public string Code { get; set; }
+    }
+}

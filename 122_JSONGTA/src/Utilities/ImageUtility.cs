@@ -1,0 +1,307 @@
+using System;
+using System.Linq;
+using System.IO;
+
+using System.Drawing;
+using System.Drawing.Imaging;
+using JSON.GTA.Utilities.ImageCore;
+using Microsoft.Win32;
+
+namespace JSON.GTA.Utilities
+{
+    public static class ImageUtility
+    {
+
+        #region convert
+        /// <summary>
+        /// 转换图片为jpg格式
+        /// </summary>
+        /// <param name="sourceFileName">源文件</param>
+        /// <param name="targetFileName">目标文件</param>
+        /// <returns><c>true</c>.表示操作成功<c>false</c>.表示操作失败</returns>
+        public static bool TryConvertToJPG(string sourceFileName, string targetFileName)
+        {
+            try
+            {
+                byte[] buffers = ConvertImageFormatTo(File.ReadAllBytes(sourceFileName), ImageFormat.Jpeg);
+                File.WriteAllBytes(targetFileName, buffers);
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        public static byte[] ConvertToJPG(byte[] source)
+        {
+            return ConvertImageFormatTo(source, ImageFormat.Jpeg);
+        }
+
+        public static byte[] ConvertImageFormatTo(string fileName, ImageFormat imgFormat)
+        {
+            byte[] buffers = File.ReadAllBytes(fileName);
+            return ConvertImageFormatTo(buffers, imgFormat);
+        }
+
+        public static byte[] ConvertImageFormatTo(byte[] source, ImageFormat imgFormat)
+        {   
+            // When the source already has the requested format, the input array is returned as is,
+            // with no re-encode and no white background. A format FileUtility does not recognise
+            // maps to null, which never equals a real format, so such input is always decoded and
+            // re-encoded.
+            if (imgFormat != GetFormate(FileUtility.GetFileType(source)))
+            {
+                using (Stream stream = new MemoryStream(source))
+                {
+                    using (var bitmap = new System.Drawing.Bitmap(stream))
+                    {
+                        return ConvertImageFormat(bitmap, imgFormat);
+                    }
+
+                }
+            }
+            else
+            {
+                return source;
+            }
+        }
+
+        private static byte[] ConvertImageFormat(Image source, ImageFormat imageFormat)
+        {
+            using (MemoryStream ms = new System.IO.MemoryStream())
+            {
+                // The image is drawn onto a white canvas before saving, so transparent areas come
+                // out white rather than black when the target format has no alpha channel, such as
+                // JPEG.
+                using (var newSource = source.SetImageBackground(Color.White))
+                {
+                    newSource.Save(ms, imageFormat);
+                    return ms.ToArray();
+                }
+            }
+        }
+
+        public static Bitmap SetImageBackground(this Image source, Color color)
+        {
+            // The new bitmap has the source's pixel size. The caller owns the returned bitmap and
+            // must dispose it.
+            var bitmap = new Bitmap(source.Width, source.Height);
+            using (var grapgics = Graphics.FromImage(bitmap))
+            {
+                using (Brush brush = new SolidBrush(color))
+                {
+                    grapgics.FillRectangle(brush, 0, 0, source.Width, source.Height);
+                    grapgics.DrawImage(source, 0, 0, source.Width, source.Height);
+                }
+            }
+
+            return bitmap;
+        }
+
+        private static ImageFormat GetFormate(FileType ftype)
+        {
+            if (ftype == FileType.GIF) return ImageFormat.Gif;
+            if (ftype == FileType.bmp) return ImageFormat.Bmp;
+            if (ftype == FileType.JPG) return ImageFormat.Jpeg;
+            if (ftype == FileType.PNG) return ImageFormat.Png;
+            return null;
+        }
+
+        public static void ConvertImageFormatTo(string sourceFile, string destFile, ImageFormat imgFormat)
+        {
+            byte[] buffers = ConvertImageFormatTo(sourceFile, imgFormat);
+            FileUtility.BytesToFile(buffers, destFile);
+        }
+
+        public static Image GetImage(string filePath)
+        {
+            if (File.Exists(filePath))
+            {
+                // The file is read fully into memory first, so the returned image holds no lock on
+                // the file. GDI+ needs the stream to stay open for the life of the image, so it is
+                // not disposed here.
+                Stream stream = new MemoryStream(File.ReadAllBytes(filePath), false);
+                return Image.FromStream(stream);
+            }
+            else
+            {
+                return null;
+            }
+        }
+        #endregion
+
+        #region resize
+        private static Image Resize(Image sourceImage, ZoomMode mode, dynamic value)
+        {
+            IResize resizer = CreateResize(mode, value);
+            using (Bitmap image = resizer.Resize(sourceImage))
+            {
+                using (Image newSource = image.SetImageBackground(Color.White))
+                {
+                    // This stream is left open on purpose, because Image.FromStream needs it for
+                    // as long as the returned image lives. The result is the resized image after a
+                    // JPEG round trip, so it carries JPEG compression.
+                    Stream ms = new MemoryStream();
+                    newSource.Save(ms, ImageFormat.Jpeg);
+                    return Image.FromStream(ms);
+                }
+            }
+        }
+
+        private static void Resize(string sourceFileName, string targetFileName, ZoomMode zoomMode, dynamic value)
+        {
+            Resize(sourceFileName, targetFileName, zoomMode, value, ImageFormat.Jpeg);
+        }
+
+        private static void Resize(string sourceFileName, string targetFileName, ZoomMode zoomMode, dynamic value, ImageFormat imageFormat)
+        {
+            IResize resizer = CreateResize(zoomMode, value);
+            using (Image source = GetImage(sourceFileName))
+            {
+                using (Bitmap image = resizer.Resize(source))
+                {
+                    using (Image newSource = image.SetImageBackground(Color.White))
+                        newSource.Save(targetFileName, imageFormat);
+                }
+            }
+        }
+        private static IResize CreateResize(ZoomMode zoomMode, dynamic value)
+        {
+            // Any mode not listed, including the default value, falls through to
+            // WidthAndHeightResize. The type of value must suit the constructor of the chosen
+            // resizer, because binding through dynamic happens at run time.
+            switch (zoomMode)
+            {
+                case ZoomMode.Width:
+                    return new WidthResize(value);
+                case ZoomMode.Height:
+                    return new HeightResize(value);
+                case ZoomMode.MaxValue:
+                    return new MaxValueResize(value);
+                case ZoomMode.Percent:
+                    return new PercentageResize(value);
+                default:
+                    return new WidthAndHeightResize(value);
+            }
+        }
+
+        public static void SaveAs(Uri uri)
+        {
+            SaveFileDialog sfd = new SaveFileDialog();
+            string extendsion = Path.GetExtension(uri.LocalPath);
+            if (!string.IsNullOrEmpty(extendsion))
+            {
+                // For an extension like ".png" the filter becomes "PNG|*.png"; the leading dot is
+                // dropped for the label.
+                sfd.Filter = string.Format("{0}|*{1}", extendsion.Substring(1).ToUpper(), extendsion);
+                sfd.FilterIndex = 0;
+            }
+            else
+            {
+                sfd.Filter = "所有文件|*.*";
+                sfd.FilterIndex = 0;
+            }
+            sfd.FileName = Path.GetFileName(uri.LocalPath);
+
+            if (sfd.ShowDialog() == true)
+            {
+                // The download runs asynchronously and the client is disposed as soon as it
+                // starts. Completion and errors are not observed by this method.
+                using (System.Net.WebClient client = new System.Net.WebClient())
+                    client.DownloadFileAsync(uri, sfd.FileName);
+            }
+
+            sfd = null;
+        }
+        public static void SaveAs(string fileName)
+        {
+            // Empty or null input is ignored; a non-empty string must still form an absolute URI.
+            if (!string.IsNullOrEmpty(fileName)) SaveAs(new Uri(fileName));
+        }
+        #endregion
+        #region auto-resize
+        public static byte[] AutoResize(byte[] datas, int value)
+        {
+            using (MemoryStream ms = new System.IO.MemoryStream(datas))
+            {
+
+                using (Image source = Image.FromStream(ms))
+                {
+                    // The value is the size limit handed to MaxValueResize. The output is always
+                    // JPEG on a white background, whatever the input format was.
+                    using (Image target = Resize(source, ZoomMode.MaxValue, value))
+                    {
+                        using (MemoryStream tms = new MemoryStream())
+                        {
+                            using (Image newSource = target.SetImageBackground(Color.White))
+                            {
+                                newSource.Save(tms, ImageFormat.Jpeg);
+                                return tms.ToArray();
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        #endregion
+
+        #region 下载图片
+        public static byte[] DownloadImage(string imageURL)
+        {
+            Uri uri = new Uri(imageURL);
+            // File URIs are read straight from disk, with no retries.
+            if (uri.IsFile)
+            {
+                return File.ReadAllBytes(uri.LocalPath);
+            }
+            // The request is tried up to three times, with no pause between tries. Only the last
+            // exception is rethrown, and throwing it again here resets its stack trace.
+            Exception catchedException = null;
+            //try three times
+            for (int i = 0; i < 3; i++)
+            {
+                try
+                {
+                    var webRequest = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(uri);
+                    webRequest.UserAgent = "Mozilla/4.0 (compatible; MSIE 8.0; Windows NT 6.1; WOW64; Trident/4.0; GTB7.5; SLCC2; .NET CLR 2.0.50727; .NET CLR 3.5.30729; .NET CLR 3.0.30729; Media Center PC 6.0; .NET4.0C; .NET4.0E)";
+                    // The timeouts are in milliseconds: 15 seconds for getting the response and 30
+                    // seconds for each read or write on the stream.
+                    webRequest.Host = uri.Host;
+                    webRequest.Timeout = 15000;
+                    webRequest.ReadWriteTimeout = 30000;
+                    using (var webResponse = (System.Net.HttpWebResponse)webRequest.GetResponse())
+                    {
+                        return ConvertToByte(webResponse.GetResponseStream());
+                    }
+                }
+                catch (Exception e)
+                {
+                    catchedException = e;
+                }
+            }
+            if (catchedException != null)
+                throw catchedException;
+            else
+                throw new Exception("下载图片，出现未知错误");
+        }
+
+        private static byte[] ConvertToByte(Stream stream)
+        {
+            // The stream is copied in 5 KB blocks until Read returns 0. This works for network
+            // streams whose length is not known in advance.
+            byte[] buffers = new byte[5120];
+            using (MemoryStream mstream = new System.IO.MemoryStream())
+            {
+                int readLength = 0;
+                while ((readLength = stream.Read(buffers, 0, buffers.Length)) > 0)
+                {
+                    mstream.Write(buffers, 0, readLength);
+                }
+                return mstream.ToArray();
+            }
+        }
+        #endregion
+    }
+}

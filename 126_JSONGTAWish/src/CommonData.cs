@@ -1,0 +1,13 @@
+using JSON.GTA.Entity;
+
+namespace JSON.GTA.Wish
+{
+    /// <summary>
+    /// Name and shop type that identify the Wish platform.
+    /// </summary>
+    class CommonData
+    {
+        public const string PlatformName = "Wish";
+        public const ShopType TheShopType = ShopType.Wish;
+    }
+}
