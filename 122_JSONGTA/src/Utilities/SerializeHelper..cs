@@ -19,7 +19,7 @@ namespace JSON.GTA.Utilities
         /// <param name="value">要序列化的实例</param>
         /// <param name="type">序列方式</param>
         /// <returns>返回序列化后的字符串</returns>
-        public static string Serialize<T>(T value, SerializeType type)
+        public static string Serialize<T>(this T value, SerializeType type)
         {
             using (var stream = new MemoryStream())
             {
@@ -35,7 +35,7 @@ namespace JSON.GTA.Utilities
         /// <param name="value">要序列化的实例</param>
         /// <param name="fileName">序列化文件</param>
         /// <param name="type">序列方式</param>
-        public static void Serialize<T>(T value, string fileName, SerializeType type)
+        public static void Serialize<T>(this T value, string fileName, SerializeType type)
         {
             using (var stream = new FileStream(fileName, FileMode.Create))
                 Serialize(value, stream, type);
@@ -48,7 +48,7 @@ namespace JSON.GTA.Utilities
         /// <param name="value">要序列化的实例</param>
         /// <param name="stream">要序列化的流</param>
         /// <param name="type">序列方式</param>
-        public static void Serialize<T>(T value, Stream stream, SerializeType type)
+        public static void Serialize<T>(this T value, Stream stream, SerializeType type)
         {
             if (value == null)
                 throw new ArgumentNullException("value");
@@ -63,6 +63,11 @@ namespace JSON.GTA.Utilities
                     break;
                 case SerializeType.Json:
                     SerializeForJson(value, stream);
+                    break;
+                case SerializeType.JsonString:
+                case SerializeType.ForSetting:
+                    var bytes = Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(value));
+                    stream.Write(bytes, 0, bytes.Length);
                     break;
                 default:
                     break;
@@ -125,7 +130,7 @@ namespace JSON.GTA.Utilities
         /// <param name="fileName">要序列化的文件</param>
         /// <param name="type">反序列化的类型</param>
         /// <returns>如果反序列化成功，返回反序列化后的实例，否则返回空</returns>
-        public static T Deserialize<T>(string fileName, SerializeType type)
+        public static T Deserialize<T>(this string fileName, SerializeType type)
         {
             using (var stream = new FileStream(fileName, FileMode.Open))
                 return Deserialize<T>(stream, type);
@@ -138,7 +143,7 @@ namespace JSON.GTA.Utilities
         /// <param name="stream">要序列化的流</param>
         /// <param name="type">序列化的方式</param>
         /// <returns>如果反序列化成功，返回反序列化后的实例，否则返回空</returns>
-        public static T Deserialize<T>(Stream stream, SerializeType type)
+        public static T Deserialize<T>(this Stream stream, SerializeType type)
         {
             switch (type)
             {
@@ -148,6 +153,10 @@ namespace JSON.GTA.Utilities
                     return DeserializeForBinary<T>(stream);
                 case SerializeType.Json:
                     return DeserializeForJson<T>(stream);
+                case SerializeType.JsonString:
+                case SerializeType.ForSetting:
+                    using (var reader = new StreamReader(stream, Encoding.UTF8))
+                        return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(reader.ReadToEnd());
                 default:
                     return default(T);
             }
