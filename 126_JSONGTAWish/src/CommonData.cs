@@ -1,4 +1,5 @@
 using JSON.GTA.Entity;
+using JSON.GTA.API.Contract;
 
 namespace JSON.GTA.Wish
 {

@@ -66,11 +66,23 @@ namespace JSON.GTA.Entity
     }
 
 
+}
+
+// The one ShopType of the program: the newer callers name it in JSON.GTA.API.Contract, and
+// OnlineShop (JSON.GTA.Entity, below the API contract) needs it, so it stands here.
+namespace JSON.GTA.API.Contract
+{
+    using System.ComponentModel.DataAnnotations;
+
     /// <summary>
     /// 店铺类型
     /// </summary>
     public enum ShopType : byte
     {
+        /// <summary>
+        /// 未选择
+        /// </summary>
+        None = 0,
         /// <summary>
         /// 速卖通
         /// </summary>
@@ -112,7 +124,53 @@ namespace JSON.GTA.Entity
         /// </summary>
         [Display(Name = "Wish")]
         Wish =7,
+
+        [Display(Name = "Shopee")]
+        Shopee = 8,
+        [Display(Name = "Shopify")]
+        Shopify = 9,
+        [Display(Name = "Lazada")]
+        Lazada = 10,
+        [Display(Name = "Jumia")]
+        Jumia = 11,
+        [Display(Name = "Arise")]
+        Arise = 12,
+        [Display(Name = "Choice")]
+        Choice = 13,
+        [Display(Name = "TikTok")]
+        TikTok = 14,
+        [Display(Name = "Shopyy")]
+        Shopyy = 15,
+        [Display(Name = "Temu")]
+        Temu = 16,
+        [Display(Name = "亚马逊")]
+        Amazon = 17,
+        [Display(Name = "阿里国际站")]
+        AliInternational = 18,
+        [Display(Name = "HaiRen")]
+        HaiRen = 19,
+        [Display(Name = "LubanEbay")]
+        LubanEbay = 20,
+        [Display(Name = "PersonalShopify")]
+        PersonalShopify = 21,
+        [Display(Name = "DgateShop")]
+        DgateShop = 22,
+        [Display(Name = "AliExpressHosting")]
+        AliExpressHosting = 23,
+        GTA = 24,
+        Paipai = 25,
+        Jindong = 26,
+        Dangdang = 27,
+        CNXP = 28,
+        AmazonIndia = 29,
+        AmazonSingapore = 30,
+        AmazonCN = 31,
+        AmazonCA = 32,
     }
+}
+
+namespace JSON.GTA.Entity
+{
 
     /// <summary>
     /// 覆盖操作
