@@ -4,7 +4,7 @@ using System.IO;
 using System.Text;
 namespace JSON.GTA.DAL.DB
 {
-	public class AliCommon : DAL.DBMaintain
+	public class AliCommon : DBMaintain
 	{
 		/// <summary>
 		/// The current schema version is 10. Raising it needs a matching UpgradeN case, or files at

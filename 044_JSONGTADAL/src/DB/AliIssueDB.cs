@@ -6,7 +6,7 @@ using System.IO;
 using System.Text;
 namespace JSON.GTA.DAL.DB
 {
-	public class AliIssueDB : DAL.DBMaintain
+	public class AliIssueDB : DBMaintain
 	{
 		/// <summary>
 		/// The current version is 8. A new file is built from IssueDB.Sql, so that script must

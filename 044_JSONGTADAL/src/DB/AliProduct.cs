@@ -2,7 +2,6 @@ using System;
 using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
 using JSON.GTA.DAL;
-using JSON.GTA.DAL.Contract;
 using System.Data.SQLite;
 using System.Text;
 using System.Data.Common;
