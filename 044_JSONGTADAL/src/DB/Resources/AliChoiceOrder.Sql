@@ -1,0 +1,4 @@
+CREATE TABLE [OrderProduct] (
+  [Id] INTEGER NOT NULL PRIMARY KEY AUTOINCREMENT, ChoiceSkuProducts text);
+CREATE TABLE [PickupOrder] (
+  [Id] INTEGER NOT NULL PRIMARY KEY AUTOINCREMENT, PickupData Text);

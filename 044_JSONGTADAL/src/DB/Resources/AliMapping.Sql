@@ -1,0 +1,10 @@
+CREATE TABLE [AliCategoryMapping] (
+  [SourceCateName] VARCHAR(500) NOT NULL PRIMARY KEY,
+  [TargetCateId] INTEGER);
+CREATE TABLE [AliAttributeMapping] (
+  [CateId] INTEGER NOT NULL,
+  [SourceAttrName] VARCHAR(500) NOT NULL,
+  [SourceAttrValue] VARCHAR(500) NOT NULL,
+  [TargetAttrId] INTEGER,
+  [TargetAttrValue] VARCHAR(500), [UpdateTime] datetime,
+  PRIMARY KEY ([CateId], [SourceAttrName], [SourceAttrValue]));

@@ -1,0 +1,2 @@
+CREATE TABLE [ProductImgRecords] (
+  [Id] INTEGER NOT NULL PRIMARY KEY AUTOINCREMENT, SmtImgKey varchar(256));

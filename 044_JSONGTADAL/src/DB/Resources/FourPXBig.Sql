@@ -1,0 +1,14 @@
+CREATE TABLE [FourPXBigInfo] (
+  [ID] INTEGER NOT NULL PRIMARY KEY AUTOINCREMENT,
+  [BagCollectNo] VARCHAR(100),
+  [LogisticsProviders] VARCHAR(100),
+  [CreateTime] DATETIME,
+  [MemberID] INTEGER);
+CREATE TABLE [FourPXPackage] (
+  [ID] INTEGER NOT NULL PRIMARY KEY AUTOINCREMENT,
+  [InfoId] INTEGER,
+  [PackagerID] INTEGER,
+  [OrderNumber] VARCHAR(100),
+  [LPLNumber] VARCHAR(100),
+  [Weight] DOUBLE,
+  [ShopID] INTEGER);

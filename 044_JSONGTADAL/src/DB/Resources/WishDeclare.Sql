@@ -1,0 +1,8 @@
+CREATE TABLE "WishSDeclare"(
+[SKU] varchar(225) not null PRIMARY KEY,
+[DECLAREPRICE] double,
+[DECLAREWEIGHT] double,
+[DECLARECOST] double,
+[DECLARETRADENAME] varchar(225),
+[DECLARETRADENAMECN] varchar(225),
+[DECLAREREMARK] varchar(500) );

@@ -1,0 +1,5 @@
+CREATE TABLE ProductAttrTemplate(
+[SeqID] integer not null primary key autoincrement,
+[TemplateName] varchar(128),
+[AttrContext] text
+);
