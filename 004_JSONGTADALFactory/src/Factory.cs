@@ -197,6 +197,16 @@ namespace JSON.GTA.DALFactory
       return CurrentDal;
     }
 
+    public ILogisticsDAL CreateLogisticsDAL()
+    {
+      return (ILogisticsDAL)dalAssembly.CreateInstance(dalList.LogisticsDALClass);
+    }
+
+    public IMarkDAL CreateMarkDAL()
+    {
+      return (IMarkDAL)dalAssembly.CreateInstance(dalList.MarkDALClass);
+    }
+
     #endregion
   }
 }

@@ -7,7 +7,7 @@ namespace JSON.GTA.DAL
     /// Contract for sender-address storage; implementations decide how a failed write is reported
     /// through the bool results.
     /// </summary>
-    public interface IAddresserDAL
+    public interface IAddresserDAL : JSON.GTA.IDAL.IAddresserDAL
     {
         bool Add(Addresser addresser);
 

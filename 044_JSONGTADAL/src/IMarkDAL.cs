@@ -3,7 +3,7 @@ namespace JSON.GTA.DAL
     using JSON.GTA.Entity;
     using System.Collections.Generic;
 
-    public interface IMarkDAL
+    public interface IMarkDAL : JSON.GTA.IDAL.IMarkDAL
     {
         Mark[] LoadItems();
         bool Save(Mark item);

@@ -7,7 +7,6 @@ using static JSON.GTA.EntityExt.LinqExtension;
 using JSON.GTA.DAL.IDAL;
 using JSON.GTA.Entity;
 using JSON.GTA.BasicLibrary;
-using JSON.GTA.Entity.DatabaseInfo;
 
 namespace JSON.GTA.DAL
 {

@@ -1,5 +1,4 @@
 using JSON.GTA.API.Contract;
-using JSON.GTA.InterfaceDAL;
 using JSON.GTA.Entity;
 using System;
 using System.Collections.Generic;
@@ -10,7 +9,7 @@ using System.Data;
 
 namespace JSON.GTA.DAL
 {
-    public class SettingDAL : JSON.GTA.InterfaceDAL.ISettingDAL
+    public class SettingDAL : ISettingDAL
     {
         public DeclareSetterInfo[] GetDeclareInfo()
         {

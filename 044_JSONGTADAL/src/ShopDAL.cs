@@ -5,7 +5,6 @@ using System.Text;
 using System.Data.SQLite;
 using System.Data;
 using JSON.GTA.DAL.IDAL;
-using JSON.GTA.Entity.DatabaseInfo;
 using JSON.GTA.Entity;
 using JSON.GTA.BasicLibrary;
 

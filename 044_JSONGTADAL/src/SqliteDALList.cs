@@ -37,6 +37,16 @@ namespace JSON.GTA.DAL
         {
             get { return "JSON.GTA.DAL.ShopSettingDAL"; }
         }
+
+        public string LogisticsDALClass
+        {
+            get { return "JSON.GTA.DAL.LogisticsDAL"; }
+        }
+
+        public string MarkDALClass
+        {
+            get { return "JSON.GTA.DAL.MarkDAL"; }
+        }
         #endregion
     }
 }

@@ -11,7 +11,7 @@ namespace JSON.GTA.DAL.DB
     internal class DHGateOrder : ShopDBMaintain
     {
         public DHGateOrder()
-            : base(7, "DHGateOrder.Sql", ShopType.DHGate, DatabaseType.Shop)
+            : base(7, "DHGateOrder.Sql", ShopType.DhGate, DatabaseType.Shop)
         {
         }
 
