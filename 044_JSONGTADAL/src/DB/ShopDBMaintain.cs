@@ -37,7 +37,7 @@ namespace JSON.GTA.DAL.DB
         /// </summary>
         public void CreateOrUpgrade(OnlineShop shop)
         {
-            Title = string.Format(lang.ShopDBMaintainTitle, shop.ShopName);
+            Title = string.Format(lang.ShopDBMaintainTitle, shop.Nickname);
 
             DatabaseInfo info;
             if (shop.Databases.TryGetValue(this.DatabaseType, out info) && File.Exists(info.FullFilePath))
