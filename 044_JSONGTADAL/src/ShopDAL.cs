@@ -17,9 +17,7 @@ namespace JSON.GTA.DAL
         /// The password is part of the connection string, so User.db can only be opened with that
         /// same password.
         /// </summary>
-        public readonly string _connectionString = string.Format(
-                "Data Source={0};Version=3;Password=YOUR_DB_PASSWORD;",
-                System.IO.Path.Combine(AppContextClearSpace.RootPath, "Data\\User.db"));
+        public readonly string _connectionString = DatabaseInfo.UserDB.ConnectionString;
         #endregion
 
 

@@ -156,10 +156,7 @@ namespace JSON.GTA.DAL
             {
                 // The values are inserted without escaping, so a path or password containing ';'
                 // would split into extra connection string keywords.
-                return string.Format(
-                    "Data Source={0};Version=3;Password={1};",
-                    this.DBFile,
-                    this.DBPassword);
+                return JSON.GTA.Entity.DatabaseInfo.GenConnectionString(this.DBFile, this.DBPassword, false);
             }
         }
     }
