@@ -75,7 +75,7 @@ CREATE TABLE [LocalAccounts](
 	[AccountName] varchar(50),
 	[AccountPassword] varchar(50),
 	[LastShopId] varchar(50),
-	[LastLoginTime] datetime, [MemberId] integer);
+	[LastLoginTime] datetime, [MemberId] integer, [AutomaticLogin] BOOLEAN);
 CREATE TABLE [LocalShops](
 	[LocalId] integer not null,
 	[ShopId] integer not null,
@@ -375,13 +375,3 @@ insert into [MARK] ([ID],[TITLE],[SHORT_TITLE],[ISSYSTEM],[ISEXCEPTION],[FORECOL
 insert into [MARK] ([ID],[TITLE],[SHORT_TITLE],[ISSYSTEM],[ISEXCEPTION],[FORECOLOR],[BACKGROUND],[SORT],[MARKTYPE]) values (101,'已核对','核',1,0,'#FFFFFF','#388CC7',110,1);
 insert into [MARK] ([ID],[TITLE],[SHORT_TITLE],[ISSYSTEM],[ISEXCEPTION],[FORECOLOR],[BACKGROUND],[SORT],[MARKTYPE]) values (102,'已打印地址标签','标',1,0,'#FFFFFF','#388CC7',120,1);
 insert into [MARK] ([ID],[TITLE],[SHORT_TITLE],[ISSYSTEM],[ISEXCEPTION],[FORECOLOR],[BACKGROUND],[SORT],[MARKTYPE]) values (103,'已打印拣货单','拣',1,0,'#FFFFFF','#388CC7',130,1);
-insert into [LookNoticeRecord] ([NoticeId],[LookTime]) values (4,'2026-12-13 10:37:31.23164');
-insert into [LookNoticeRecord] ([NoticeId],[LookTime]) values (5,'2026-12-13 10:37:31.23164');
-insert into [LookNoticeRecord] ([NoticeId],[LookTime]) values (6,'2026-12-13 10:37:31.23164');
-insert into [LookNoticeRecord] ([NoticeId],[LookTime]) values (7,'2026-12-13 10:37:31.23164');
-insert into [LookNoticeRecord] ([NoticeId],[LookTime]) values (8,'2026-12-13 10:37:31.23164');
-insert into [LookNoticeRecord] ([NoticeId],[LookTime]) values (9,'2026-12-13 10:37:31.23164');
-insert into [LookNoticeRecord] ([NoticeId],[LookTime]) values (10,'2026-12-13 10:37:31.23164');
-insert into [LookNoticeRecord] ([NoticeId],[LookTime]) values (11,'2026-12-13 10:37:31.23164');
-insert into [LookNoticeRecord] ([NoticeId],[LookTime]) values (12,'2026-12-13 10:37:31.23164');
-insert into [LookNoticeRecord] ([NoticeId],[LookTime]) values (13,'2026-12-13 10:37:31.23164');
