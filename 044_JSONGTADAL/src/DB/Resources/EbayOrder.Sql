@@ -129,7 +129,7 @@ CREATE TABLE "EbayProduct"(
 [Weight] decimal,
 [WeightUnit] varchar(10),
 [Specification] varchar(500),
-[SellingManagerSalesRecordNumber] INTEGER, Site integer, LotSize integer, [CategoryName] varchar(50) null, [CategoryNameCN] varchar(50) null, [DeclaredJson] text,
+[SellingManagerSalesRecordNumber] INTEGER, Site integer, LotSize integer, [CategoryName] varchar(50) null, [CategoryNameCN] varchar(50) null, [DeclaredJson] text, [ViewItemURL] VARCHAR(255),
 constraint [PK_PRODUCT] PRIMARY KEY ([OrderLineItemID],[OrderID])
 );
 CREATE TABLE [EbayShipping](
