@@ -95,6 +95,51 @@ namespace JSON.GTA.Utilities
         /// <summary>
         /// 是否为模块内容
         /// </summary>
-        IsModule
+        IsModule,
+
+        /// <summary>
+        /// 网址（http 或 https）
+        /// </summary>
+        Uri,
+
+        /// <summary>
+        /// 网店的链接
+        /// </summary>
+        ShopUri,
+
+        /// <summary>
+        /// 带域名的链接
+        /// </summary>
+        HaveANameRegex,
+
+        /// <summary>
+        /// 运单号（字母、数字或连字符，5 到 40 个）
+        /// </summary>
+        WaybilledNumber,
+
+        /// <summary>
+        /// 菜鸟物流订单号（LP 开头），不是运单号
+        /// </summary>
+        StationNumber,
+
+        /// <summary>
+        /// 非菜鸟物流订单号的运单号
+        /// </summary>
+        Noline,
+
+        /// <summary>
+        /// 不含脚本字符的单个名称
+        /// </summary>
+        ScriptWithoutCharForSingle,
+
+        /// <summary>
+        /// 不含脚本字符的值
+        /// </summary>
+        ScriptWithoutCharForValue,
+
+        /// <summary>
+        /// 请求付款的留言（不能含中文）
+        /// </summary>
+        RequestPavment
     }
 }
