@@ -463,7 +463,11 @@ namespace JSON.GTA.Update.Core
         /// <summary>
         /// 禁止更新。
         /// </summary>
-        prohibitUpdate = 3
+        prohibitUpdate = 3,
+        /// <summary>
+        /// 下载并安装（同 performUpdateUnattended）
+        /// </summary>
+        nuaDownloadAndInstallUpdate = performUpdateUnattended
     }
 
     public enum UpdateType
@@ -474,6 +478,10 @@ namespace JSON.GTA.Update.Core
         MainVersion,
         Revision,
         Data,
-        None
+        None,
+        /// <summary>
+        /// 数据更新（同 Data）
+        /// </summary>
+        M = Data
     }
 }

@@ -11,6 +11,13 @@ namespace JSON.GTA.Update.Core
         Execute,
         ExternalExecute,
         GACExcute,
-        Open
+        Open,
+        // 安装程序（063）用的名称
+        K = Extract,
+        P = ExternalExtract,
+        Q = Execute,
+        R = ExternalExecute,
+        S = GACExcute,
+        T = Open
     }
 }
