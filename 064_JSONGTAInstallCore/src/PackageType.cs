@@ -7,6 +7,15 @@ namespace JSON.GTA.Install.Core
     public enum PackageType
     {
         Programe,
-        Plugin
+        Plugin,
+        /// <summary>
+        /// 服务器推送的更新包（文件必须已下载）
+        /// </summary>
+        ServerUpdatePackage,
+        /// <summary>
+        /// 安装包（文件不在时跳过）
+        /// </summary>
+        InstallPackage,
+        Program = Programe
     }
 }
