@@ -3,11 +3,11 @@ namespace JSON.GTA.Utilities
     /// <summary>
     /// 本程序集的文字资源（lang.resx）
     /// </summary>
-    internal class lang
+    public class lang
     {
         private static global::System.Resources.ResourceManager resourceMan;
 
-        internal static global::System.Resources.ResourceManager ResourceManager
+        public static global::System.Resources.ResourceManager ResourceManager
         {
             get
             {
@@ -17,12 +17,20 @@ namespace JSON.GTA.Utilities
             }
         }
 
-        internal static global::System.Globalization.CultureInfo Culture { get; set; }
+        public static global::System.Globalization.CultureInfo Culture { get; set; }
+
+        /// <summary>
+        /// 正在导出Excel，请稍候……
+        /// </summary>
+        public static string ExportExcelLoad
+        {
+            get { return ResourceManager.GetString("ExportExcelLoad", Culture); }
+        }
 
         /// <summary>
         /// 找不到资源：类型 {0} 中没有名为 {1} 的资源
         /// </summary>
-        internal static string ResourceNotFoundMessageFormat
+        public static string ResourceNotFoundMessageFormat
         {
             get { return ResourceManager.GetString("ResourceNotFoundMessageFormat", Culture); }
         }
