@@ -1,6 +1,4 @@
 using System;
-using System.Windows.Controls;
-using JSON.GTA.Entity;
 
 namespace JSON.GTA.Infrastructure
 {
@@ -23,19 +21,6 @@ namespace JSON.GTA.Infrastructure
     /// </summary>
     public interface IMenus
     {
-    }
-
-    /// <summary>
-    /// A page that a menu shows in WorkspaceRegion; the container sets its shop.
-    /// </summary>
-    public interface IPage
-    {
-        ONLINE_SHOP CurrentShop { get; set; }
-    }
-
-    public class PageBase : Page, IPage
-    {
-        public ONLINE_SHOP CurrentShop { get; set; }
     }
 
     /// <summary>
