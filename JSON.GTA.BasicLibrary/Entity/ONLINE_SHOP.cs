@@ -117,7 +117,7 @@ namespace JSON.GTA.Entity
 
         public string GetShopDBPath(bool absolute)
         {
-            return OnlineShop.GetShopDBPath(this.ShopType, this.SHOP_ID, absolute);
+            return OnlineShop.GetShopDBPath(this.SHOP_ID, absolute);
         }
 
         public string SettingPath

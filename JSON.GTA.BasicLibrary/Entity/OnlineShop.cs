@@ -8,7 +8,7 @@ namespace JSON.GTA.Entity
 {
     /// <summary>
     /// 当前账号关联的一个在线店铺（User.db 的 LocalShops 表）。
-    /// 平台目录为 程序目录\Platforms\{ShopType}，店铺数据库目录为 程序目录\Data\{ShopType}\{ShopId}。
+    /// 平台目录为 程序目录\Platforms\{ShopType}，店铺数据库目录为 程序目录\Data\{ShopId}。
     /// </summary>
     public partial class OnlineShop : INotifyPropertyChanged
     {
@@ -228,12 +228,12 @@ namespace JSON.GTA.Entity
         /// </summary>
         public string GetShopDBPath(bool absolute)
         {
-            return GetShopDBPath(this.ShopType, this.ShopId, absolute);
+            return GetShopDBPath((long)this.ShopId, absolute);
         }
 
-        internal static string GetShopDBPath(ShopType shopType, long shopId, bool absolute)
+        internal static string GetShopDBPath(long shopId, bool absolute)
         {
-            string relative = Path.Combine("Data", shopType.ToString(), shopId.ToString());
+            string relative = Path.Combine("Data", shopId.ToString());
             EnsureDirectory(Path.Combine(AppContext.ExecPath, relative));
             return absolute ? Path.Combine(AppContext.ExecPath, relative) : relative;
         }
