@@ -1,0 +1,26 @@
+using System.Windows;
+
+namespace JSON.GTA.ControlLibrary
+{
+    /// <summary>
+    /// 工具栏按键：ToolButtonList 中的一项，可带下拉子项（Items/ItemsSource），点击子项时 Click 的 OriginalSource 为该子项
+    /// </summary>
+    public class ToolButton : ShortcutKeyMenuItem
+    {
+        /// <summary>
+        /// 按键文字；与 Header 相同，设置 Content 即设置 Header
+        /// </summary>
+        public static readonly DependencyProperty ContentProperty = DependencyProperty.Register("Content", typeof(object), typeof(ToolButton), new PropertyMetadata(null, OnContentChanged));
+
+        public object Content
+        {
+            get { return GetValue(ContentProperty); }
+            set { SetValue(ContentProperty, value); }
+        }
+
+        private static void OnContentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((ToolButton)d).Header = e.NewValue;
+        }
+    }
+}

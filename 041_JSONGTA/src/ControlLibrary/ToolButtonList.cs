@@ -1,0 +1,38 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace JSON.GTA.ControlLibrary
+{
+    /// <summary>
+    /// 工具栏：一行 ToolButton
+    /// </summary>
+    public class ToolButtonList : Menu
+    {
+        public static readonly DependencyProperty WindowTabProperty = DependencyProperty.Register("WindowTab", typeof(GTAWindowTab), typeof(ToolButtonList), new PropertyMetadata(GTAWindowTab.None));
+
+        /// <summary>
+        /// 快捷键所属的窗口标签
+        /// </summary>
+        public GTAWindowTab WindowTab
+        {
+            get { return (GTAWindowTab)GetValue(WindowTabProperty); }
+            set { SetValue(WindowTabProperty, value); }
+        }
+
+        /// <summary>
+        /// 工具按键
+        /// </summary>
+        public ItemCollection Tools
+        {
+            get { return Items; }
+        }
+
+        /// <summary>
+        /// 将带 KeyName 的按键（含子项）加入快捷键集合
+        /// </summary>
+        public void AddKeyList()
+        {
+            KeyHookBLL.Current.AddKeyList(WindowTab, Tools);
+        }
+    }
+}
