@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+
+namespace JSON.GTA.API.Contract.Entity.SkuPairing
+{
+    /// <summary>
+    /// 服务的应答（带数据）
+    /// </summary>
+    public class PlusResponse<T>
+    {
+        public bool Success { get; set; }
+
+        public string Message { get; set; }
+
+        public T Data { get; set; }
+    }
+
+    /// <summary>
+    /// 产品 SKU 与海外仓 SKU 的一条配对
+    /// </summary>
+    public class SkuPairingSave
+    {
+        public string ProductSku { get; set; }
+
+        public string WareHouseSku { get; set; }
+    }
+
+    public class SaveResult : SkuPairingSave
+    {
+        public int Index { get; set; }
+
+        public bool IsSave { get; set; }
+
+        public string Error { get; set; }
+    }
+
+    public class AddNewRequest
+    {
+        public string OverseasWarehouseCode { get; set; }
+
+        public bool IsCover { get; set; }
+
+        public List<SkuPairingSave> Data { get; set; }
+    }
+
+    public class SkuPairingModel : SkuPairingSave
+    {
+        public bool Selected { get; set; }
+    }
+
+    public class ExportAnyAllRequest
+    {
+        public string OverseasWarehouseCode { get; set; }
+    }
+}

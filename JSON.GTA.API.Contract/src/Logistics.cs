@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using JSON.GTA.Entity;
+
+namespace JSON.GTA.API.Contract
+{
+    /// <summary>
+    /// 会员在物流商的客户账号
+    /// </summary>
+    public class LogisticsClientAccount
+    {
+        public int SeqId { get; set; }
+
+        /// <summary>
+        /// 物流公司
+        /// </summary>
+        public int LogisticsCompany { get; set; }
+
+        public string AccountId { get; set; }
+
+        public string AccountName { get; set; }
+
+        public string AccountPassword { get; set; }
+
+        public string AccountSecretKey { get; set; }
+
+        public string Remark { get; set; }
+    }
+
+    /// <summary>
+    /// 发件人地址
+    /// </summary>
+    public class LogisticsAddress
+    {
+        public int SeqId { get; set; }
+
+        public long AddressId { get; set; }
+
+        public string Name { get; set; }
+
+        public string Country { get; set; }
+
+        public string Province { get; set; }
+
+        public string City { get; set; }
+
+        public string County { get; set; }
+
+        public string Street { get; set; }
+
+        public string Postcode { get; set; }
+
+        public string Tel { get; set; }
+
+        public string Mobile { get; set; }
+
+        public string Email { get; set; }
+
+        public string AliIM { get; set; }
+    }
+
+    /// <summary>
+    /// 平台线上发货的物流服务
+    /// </summary>
+    public class LogisticsChannelInfo
+    {
+        public string LogisticsServiceId { get; set; }
+
+        public string LogisticsServiceName { get; set; }
+
+        public string TrialResult { get; set; }
+
+        public string LogisticsTimeliness { get; set; }
+
+        public string DeliveryAddress { get; set; }
+
+        public string Warehouse { get; set; }
+
+        public bool IsExpressLogisticsService { get; set; }
+    }
+
+    /// <summary>
+    /// 物流规则：满足条件（OrderFilterRule，JSON）的订单按规则提交到物流商并回填平台物流
+    /// </summary>
+    public class LogisticsRule
+    {
+        public int SeqId { get; set; }
+
+        public string Name { get; set; }
+
+        public ShopType ShopType { get; set; }
+
+        public bool IsEnabled { get; set; }
+
+        /// <summary>
+        /// 优先级，小的先用
+        /// </summary>
+        public int PriorityLevel { get; set; }
+
+        public int LogisticsCompany { get; set; }
+
+        public string OrderFilterRule { get; set; }
+
+        /// <summary>
+        /// 由 OrderFilterRule 解析出的条件（不传到服务）
+        /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public object LogisticsRuleFilter { get; set; }
+
+        public string LogisticsSubmitParameter { get; set; }
+
+        public string LogisticsPrintParameter { get; set; }
+
+        public string PlatformLogisticsWay { get; set; }
+
+        public string PlatformLogisticsRemark { get; set; }
+
+        public string PlatformTrackingWebsite { get; set; }
+
+        public DateTime CreateTime { get; set; }
+
+        public DateTime UpdateTime { get; set; }
+    }
+
+    /// <summary>
+    /// 物流运费模板
+    /// </summary>
+    public class LogisticsFreightInfo
+    {
+        public int SeqId { get; set; }
+
+        public int MemberId { get; set; }
+
+        public string Name { get; set; }
+
+        public List<LogisticsFreightItem> FreightItems { get; set; }
+    }
+
+    public class LogisticsFreightItem
+    {
+        public string Countries { get; set; }
+
+        public decimal FirstWeight { get; set; }
+
+        public decimal FirstPrice { get; set; }
+
+        public decimal ContinueWeight { get; set; }
+
+        public decimal ContinuePrice { get; set; }
+
+        public decimal RegistrationFee { get; set; }
+    }
+}

@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+
+namespace JSON.GTA.API.Contract
+{
+    /// <summary>
+    /// 关联产品模块（新版）：样式内容为 JSON
+    /// </summary>
+    public class MarketingModuleNew
+    {
+        public long MarketingID { get; set; }
+
+        public int ShopId { get; set; }
+
+        public string ModuleName { get; set; }
+
+        public string Content { get; set; }
+
+        public string FirstContent { get; set; }
+
+        public string FirstDescribeContent { get; set; }
+
+        public string TitleImage { get; set; }
+
+        public string DescriptionTitleImage { get; set; }
+
+        public string ProductBackgroundImage { get; set; }
+
+        public string MarketingBannerImg { get; set; }
+
+        public int Quantity { get; set; }
+
+        public MarketingProductNew[] MarketingProduct { get; set; }
+
+        public List<MarketingModuleProductRelation> ProductRelation { get; set; }
+
+        public DateTime UpdateTime { get; set; }
+    }
+
+    public class MarketingModuleStyle
+    {
+        public int Id { get; set; }
+
+        public string DataTemplateKey { get; set; }
+
+        public string Content { get; set; }
+
+        public string FirstContent { get; set; }
+
+        public string FirstDescribeJsonContent { get; set; }
+
+        public int UseCount { get; set; }
+    }
+
+    public class MarketingProductNew
+    {
+        public long ProductID { get; set; }
+
+        public string Title { get; set; }
+
+        public string CategoryName { get; set; }
+
+        public string ImageUrl { get; set; }
+
+        public string PreviewImage { get; set; }
+
+        public string DescriptionPreviewImage { get; set; }
+
+        public decimal? Price { get; set; }
+
+        public decimal? DiscountPrice { get; set; }
+
+        public decimal? Discount { get; set; }
+
+        public bool IsSelected { get; set; }
+    }
+
+    public enum ProductRelationStatus
+    {
+        NotUpdated = 0,
+        Updating = 1,
+        Approveing = 2,
+        Approved = 3,
+    }
+
+    /// <summary>
+    /// 模块与产品的关联
+    /// </summary>
+    public class MarketingModuleProductRelation
+    {
+        public long MarketingID { get; set; }
+
+        public long ProductID { get; set; }
+
+        public string Title { get; set; }
+
+        public ProductRelationStatus UpdateStatus { get; set; }
+    }
+
+    /// <summary>
+    /// 关联产品模块（旧版）的概要
+    /// </summary>
+    public class MarketingModuleBaseInfo
+    {
+        public long MarketingID { get; set; }
+
+        public string ModuleNmae { get; set; }
+
+        public int RelationCount { get; set; }
+
+        public DateTime UpdateTime { get; set; }
+    }
+
+    /// <summary>
+    /// 关联产品模块（旧版）
+    /// </summary>
+    public class MarketingModuleDetail : MarketingModuleBaseInfo
+    {
+        public int ShopId { get; set; }
+
+        public string TitleName { get; set; }
+
+        public string TitleColor { get; set; }
+
+        public string TitleBackgroundColor { get; set; }
+
+        public string ContentBackgroundColor { get; set; }
+
+        public bool IsShowTitle { get; set; }
+
+        public int? RowShowNumber { get; set; }
+
+        public int MarketingProductStyleId { get; set; }
+
+        public MarketingProduct[] Products { get; set; }
+    }
+
+    public class MarketingProduct
+    {
+        public long ProductID { get; set; }
+
+        public string Title { get; set; }
+
+        public string ImageUrl { get; set; }
+
+        public decimal? Price { get; set; }
+    }
+}

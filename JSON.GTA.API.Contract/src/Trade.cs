@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+
+namespace JSON.GTA.API.Contract
+{
+    /// <summary>
+    /// 速卖通买家
+    /// </summary>
+    public class SmtBuyer2
+    {
+        public string BuyerLoginId { get; set; }
+
+        public string BuyerName { get; set; }
+
+        public string BuyerCountry { get; set; }
+
+        public string BuyerEmail { get; set; }
+
+        public int Score { get; set; }
+
+        public int[] GroupIds { get; set; }
+
+        /// <summary>
+        /// 分组名称（本地由 GroupIds 填写）
+        /// </summary>
+        public string GroupNames { get; set; }
+    }
+
+    public class SmtBuyerGroup
+    {
+        public int GroupId { get; set; }
+
+        public string GroupName { get; set; }
+    }
+
+    /// <summary>
+    /// 买家的一笔交易
+    /// </summary>
+    public class TradeOrder
+    {
+        public long OrderId { get; set; }
+
+        public DateTime CreateTime { get; set; }
+
+        public decimal PayAmount { get; set; }
+
+        public string Currency { get; set; }
+    }
+
+    public enum SortFieldForBuyer
+    {
+        NONE = 0,
+        Score = 1,
+        OrderCount = 2,
+        LastOrderTime = 3,
+    }
+
+    public enum SmtOrderAnalyzeKinds
+    {
+        [Display(Name = "按日")]
+        ByDay = 0,
+        [Display(Name = "按月")]
+        ByMonth = 1,
+        [Display(Name = "按年")]
+        ByYear = 2,
+    }
+
+    /// <summary>
+    /// 按时间段统计的订单数与金额
+    /// </summary>
+    public class SmtOrderAnalyze
+    {
+        public DateTime[] Dates { get; set; }
+
+        public int[] TotalCounts { get; set; }
+
+        public decimal[] TotalAmounts { get; set; }
+    }
+}
