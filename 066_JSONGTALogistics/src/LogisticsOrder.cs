@@ -461,7 +461,7 @@ namespace JSON.GTA.Logistics
         /// Receiver, Receiver.Country, OldLogistics and Products must be non-null, or this
         /// constructor throws. CurrentShop, Sender, Pickup and SubmitParameters are left null.
         /// </summary>
-        public LogisticsOrder(API.Contract.LogisticsOrder2 logisticsOrder2, LogisticsCompany company)
+        public LogisticsOrder(LogisticsOrder2 logisticsOrder2, LogisticsCompany company)
         {
             // ProductList is created first because the product loop below adds to it.
             ProductList = new ObservableCollection<LogisticsOrderProduct>();

@@ -21,5 +21,21 @@ namespace JSON.GTA.Logistics
         SubmitLading,
         PrintLading,
         GetLabels,
+        CreateOnlineTrack,
+
+        // 各平台订单界面对同一操作使用的名称
+        Nothing = None,
+        CreateOrders = Submit,
+        CreateOrderByLogisticsInfo = Submit,
+        SubmitLogistics = Submit,
+        GetLogisticsInfo = Query,
+        SyncLogisticsResource = Query,
+        GetPrintLabels = Print,
+        PrintLabels = Print,
+        GetLablesEntity = Print,
+        GetLablesHaveSendStatus = Print,
+        GetPrintLabels2 = GetLabels,
+        DownloadLabels = GetLabels,
+        GetLablesHaveSendStatus44 = GetLabels,
     }
 }
