@@ -5,7 +5,6 @@ using System.Text;
 using System.Data.SQLite;
 using System.Data;
 using JSON.GTA.DAL.IDAL;
-using JSON.GTA.Entity.DatabaseInfo;
 using JSON.GTA.Entity;
 using JSON.GTA.BasicLibrary;
 
@@ -18,9 +17,7 @@ namespace JSON.GTA.DAL
         /// The password is part of the connection string, so User.db can only be opened with that
         /// same password.
         /// </summary>
-        public readonly string _connectionString = string.Format(
-                "Data Source={0};Version=3;Password=YOUR_DB_PASSWORD;",
-                System.IO.Path.Combine(AppContextClearSpace.RootPath, "Data\\User.db"));
+        public readonly string _connectionString = DatabaseInfo.UserDB.ConnectionString;
         #endregion
 
 
