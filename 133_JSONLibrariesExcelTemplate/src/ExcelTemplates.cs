@@ -660,7 +660,7 @@ namespace JSON.Libraries.ExcelTemplate
                     }
 
                     ExcelColumn column = new ExcelColumn(title, dataTemplate, cellType);
-                    column.Width = sheet.GetColumnWidth(i);
+                    column.Width = (int)sheet.GetColumnWidth(i);
                     column.Hyperlink = hyperlink;
                     column.CellStyle = ddStyle;
                     column.TitleStyle = titleS;

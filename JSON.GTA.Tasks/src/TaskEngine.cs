@@ -43,11 +43,11 @@ namespace JSON.GTA.Tasks
         public static GTATaskCollection Tasks { get; private set; }
 
         /// <summary>
-        /// 同时执行的任务数的设置文件
+        /// 同时执行的任务数的设置文件（程序目录的 Settings 中）
         /// </summary>
         public static string TaskConfig
         {
-            get { return Path.Combine(AppUtility.SettingsPath, "TaskConfig.txt"); }
+            get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings", "TaskConfig.txt"); }
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace JSON.GTA.Tasks
         /// </summary>
         public static string StatusConfig
         {
-            get { return Path.Combine(AppUtility.SettingsPath, "TaskStatusConfig.txt"); }
+            get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings", "TaskStatusConfig.txt"); }
         }
 
         /// <summary>
