@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+
+namespace JSON.GTA.Entity
+{
+    /// <summary>
+    /// 类目映射中一个平台的类目（树）。
+    /// </summary>
+    public class CategoryMapClass
+    {
+        public string CategoryID { get; set; }
+
+        public string CategoryName { get; set; }
+
+        public string CategoryDisplayName { get; set; }
+
+        /// <summary>
+        /// 子类目；叶子类目为空
+        /// </summary>
+        public List<CategoryMapClass> Categorys { get; set; }
+    }
+
+    /// <summary>
+    /// 类目映射中一个类目的属性。
+    /// </summary>
+    public class Attributes
+    {
+        public string AttributesyName { get; set; }
+
+        public Values[] AttributesValue { get; set; }
+
+        /// <summary>
+        /// SKU 属性
+        /// </summary>
+        public bool IsSku { get; set; }
+    }
+
+    /// <summary>
+    /// 属性的一个取值。
+    /// </summary>
+    public class Values
+    {
+        public Values(string value)
+        {
+            this.Value = value;
+        }
+
+        public string Value { get; set; }
+    }
+
+    /// <summary>
+    /// 可在平台之间映射类目与属性的商品。
+    /// </summary>
+    public interface IPlatformProduct
+    {
+    }
+}
