@@ -27,7 +27,7 @@ namespace JSON.Trackers
                     // The bytes are decoded as UTF-8 explicitly instead of with WebClient's own
                     // encoding. The tracking number is URL-encoded so reserved characters stay
                     // inside the query value.
-                    string page = Encoding.UTF8.GetString(webClient.DownloadData("https://global.cainiao.com/detail.htm?mailNoList=" + HttpUtility.UrlEncode(trackingNumber)));
+                    string page = Encoding.UTF8.GetString(webClient.DownloadData(Tracker.CaiNiaoTrackUri + "?mailNoList=" + HttpUtility.UrlEncode(trackingNumber)));
                     HtmlDocument htmlDoc = new HtmlDocument();
                     htmlDoc.LoadHtml(page);
                     // The element's inner text holds the shipment JSON in HTML-escaped form, so it

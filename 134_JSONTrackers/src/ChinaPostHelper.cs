@@ -37,7 +37,7 @@ namespace JSON.Trackers
                 requestBuilder.AppendLine("    </queryMailCodeInfoByService>");
                 requestBuilder.AppendLine("  </s:Body>");
                 requestBuilder.AppendLine("</s:Envelope>");
-                string response = wClient.UploadString("http://4pl.routdata.com/mqrysrv/webservice/MailInfoService", requestBuilder.ToString());
+                string response = wClient.UploadString(Tracker.ChinaPostTrackUri, requestBuilder.ToString());
 
                 XmlDocument xmlDoc = new XmlDocument();
                 // With no resolver, external entities and DTDs in the response are not fetched
@@ -84,12 +84,12 @@ namespace JSON.Trackers
                                         result.LatestEvent = new JSON.Trackers.Entity.EventInfo(time, description);
                                         // Status becomes Succeed only when a parseable "newData"
                                         // node exists; otherwise it keeps its default value.
-                                        result.Status = Entity.QueryStatus.Succeed;
+                                        result.Success = true;
                                         result.To = XmlHelper.GetXmlNodeInnerText(node, "sendCountry", "placeOri");
                                         // description is non-null here only if GetXmlNodeInnerText
                                         // never returns null, because GetLogisticsStatus calls
                                         // IndexOf on it.
-                                        result.LogisticsStatus = this.GetLogisticsStatus(XmlHelper.GetXmlNodeInnerText(node, "paraName"), description);
+                                        result.Status = result.LogisticsStatus = this.GetLogisticsStatus(XmlHelper.GetXmlNodeInnerText(node, "paraName"), description);
                                         break;
                                 }
                             }

@@ -32,7 +32,9 @@ namespace JSON.Trackers.Entity
         public String From { get; set; }
         public String To { get; set; }
         public String Message { get; set; }
-        public QueryStatus Status { get; set; }
+        public LogisticsStatus Status { get; set; }
+        public bool Success { get; set; }
+        public String StatusDesc { get; set; }
         public LogisticsStatus LogisticsStatus { get; set; }
 
         /// <summary>
