@@ -24,7 +24,7 @@ namespace JSON.GTA.BatchEditBase
 
         public override string Title
         {
-            get { return ReserveWayHandle == ReserveWay.Front ? "保留前几位" : "保留后几位"; }
+            get { return ReserveWayHandle == ReserveWay.Before ? "保留前几位" : "保留后几位"; }
         }
         /// <summary>
         /// 处理文本
@@ -39,7 +39,7 @@ namespace JSON.GTA.BatchEditBase
             // returns an empty tail.
             int keepRength = 0;
             int.TryParse(argument, out keepRength);
-            if (ReserveWayHandle == ReserveWay.Front)
+            if (ReserveWayHandle == ReserveWay.Before)
             {
                 if (!string.IsNullOrWhiteSpace(value))
                 {
