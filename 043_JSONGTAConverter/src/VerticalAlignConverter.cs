@@ -4,7 +4,6 @@ using System.Windows;
 
 namespace JSON.GTA.Converter
 {
-    public enum CalcWay { Add = 0, Subtract, Multiply, Divide }
 
     /// <summary>
     /// Two-way mapping between VerticalAlignment and fixed Chinese labels. The label strings in

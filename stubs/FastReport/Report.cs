@@ -53,9 +53,6 @@ namespace FastReport
 
         public List<PreparedPage> PreparedPages { get; private set; }
 
-        /// <summary>Where ShowPrepared shows the pages; with none, a window of its own.</summary>
-        public PreviewControl Preview { get; set; }
-
         public void Load(string fileName)
         {
             LoadFromString(File.ReadAllText(fileName));
@@ -287,13 +284,9 @@ namespace FastReport
         /// <summary>Report objects are measured in pixels at 96 per inch.</summary>
         internal const float MillimeterToPixel = 96f / 25.4f;
 
+        /// <summary>Shows the prepared pages in a window of their own.</summary>
         public void ShowPrepared()
         {
-            if (Preview != null)
-            {
-                Preview.Report = this;
-                return;
-            }
             var window = new System.Windows.Window
             {
                 Title = ReportInfo.Name,

@@ -1,4 +1,3 @@
-using JSON.GTA.Common;
 using System;
 using System.Windows.Data;
 namespace JSON.GTA.Converter
