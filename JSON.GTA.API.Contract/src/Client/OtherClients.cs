@@ -345,9 +345,9 @@ namespace JSON.GTA.API.Contract.Client
             : base("SkuPairing", member)
         { }
 
-        public PlusResponse<SaveResult> AddResponse(AddNewRequest request)
+        public PlusResponse<List<SaveResult>> AddResponse(AddNewRequest request)
         {
-            return Invoke<PlusResponse<SaveResult>>("Add", new { request });
+            return Invoke<PlusResponse<List<SaveResult>>>("Add", new { request });
         }
 
         public PlusResponse<List<SkuPairingModel>> ExportAnyAll(ExportAnyAllRequest request)
