@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
 
 namespace JSON.GTA.API.Contract
 {
@@ -200,7 +201,31 @@ namespace JSON.GTA.API.Contract
 
         public decimal EscrowFee { get; set; }
 
-        public OrderProduct[] OrderProducts { get; set; }
+        public decimal Rate { get; set; }
+
+        public string CountryCode { get; set; }
+
+        public Customer Customer { get; set; }
+
+        public OrderProduct[] Products { get; set; }
+    }
+
+    /// <summary>
+    /// 订单的买家
+    /// </summary>
+    public class Customer
+    {
+        public string EShopType { get; set; }
+
+        public string CustomerOnlineId { get; set; }
+
+        public string CustomerName { get; set; }
+
+        public string Phone { get; set; }
+
+        public string Email { get; set; }
+
+        public string CountryCode { get; set; }
     }
 
     public class OrderProduct
@@ -219,7 +244,7 @@ namespace JSON.GTA.API.Contract
 
         public decimal EscrowFee { get; set; }
 
-        public decimal LogisticsCost { get; set; }
+        public decimal SellerLogisticsCost { get; set; }
     }
 
     /// <summary>
@@ -242,6 +267,11 @@ namespace JSON.GTA.API.Contract
         public decimal? LogisticsCosts { get; set; }
 
         public decimal? Weight { get; set; }
+
+        /// <summary>
+        /// 订单币种对人民币的汇率
+        /// </summary>
+        public decimal Rate { get; set; }
 
         /// <summary>
         /// 是否预出库
@@ -337,6 +367,10 @@ namespace JSON.GTA.API.Contract
         API = 4,
         CaptureProductImport = 5,
         Csv = 6,
+        /// <summary>
+        /// 手工修改库存
+        /// </summary>
+        MANUAL = ManInventory,
     }
 
     /// <summary>
@@ -413,6 +447,8 @@ namespace JSON.GTA.API.Contract
         public int ConversionRatio { get; set; }
 
         public bool IsPrimarySku { get; set; }
+
+        public string ImageUrl { get; set; }
 
         public string Remark { get; set; }
     }
@@ -492,12 +528,21 @@ namespace JSON.GTA.API.Contract
         public FilterInfo Filter { get; set; }
     }
 
+    /// <summary>
+    /// 盘点任务的状态（显示名称各不相同：界面按显示名称取回状态）
+    /// </summary>
     public enum TaskStatusType
     {
-        等待盘点 = 0,
-        正在盘点 = 1,
-        盘点完成 = 2,
-        订单已取消 = 3,
+        [Display(Name = "等待盘点")]
+        Waiting = 0,
+        [Display(Name = "正在盘点")]
+        Liquidating = 1,
+        [Display(Name = "盘点完成")]
+        Liquidated = 2,
+        [Display(Name = "订单已取消")]
+        Canceled = 3,
+        [Display(Name = "已驳回")]
+        Rejected = 4,
     }
 
     /// <summary>
@@ -636,6 +681,13 @@ namespace JSON.GTA.API.Contract
         NONE = 0,
         ASC = 1,
         DESC = 2,
+        Asc = ASC,
+        Desc = DESC,
+        Descending = DESC,
+        /// <summary>
+        /// 按创建时间倒序
+        /// </summary>
+        CreateDate_DESC = DESC,
     }
 
     /// <summary>
@@ -665,6 +717,9 @@ namespace JSON.GTA.API.Contract
         IsBackup = 19,
         VirtualSku = 20,
         PurchaseNumber = 21,
+        SKU = Sku,
+        UpdateTime = UpdatedTime,
+        UpdatedTimeUtc = UpdatedTime,
     }
 
     /// <summary>

@@ -136,18 +136,29 @@ namespace JSON.GTA.API.Contract
         public List<LogisticsFreightItem> FreightItems { get; set; }
     }
 
+    /// <summary>
+    /// 运费模板中一个国家、一段重量的运费
+    /// </summary>
     public class LogisticsFreightItem
     {
-        public string Countries { get; set; }
+        public string CountryCode { get; set; }
 
-        public decimal FirstWeight { get; set; }
+        public decimal StartWeight { get; set; }
 
-        public decimal FirstPrice { get; set; }
+        public decimal EndWeight { get; set; }
 
-        public decimal ContinueWeight { get; set; }
+        /// <summary>
+        /// 首重
+        /// </summary>
+        public decimal OneWeight { get; set; }
 
-        public decimal ContinuePrice { get; set; }
+        public decimal OneWeightFreight { get; set; }
 
-        public decimal RegistrationFee { get; set; }
+        public decimal ContinueWeightFreight { get; set; }
+
+        /// <summary>
+        /// 挂号费
+        /// </summary>
+        public decimal RegisteredFreight { get; set; }
     }
 }

@@ -144,5 +144,12 @@ namespace JSON.GTA.API.Contract
         public string ImageUrl { get; set; }
 
         public decimal? Price { get; set; }
+
+        public decimal? MinPrice { get; set; }
+
+        /// <summary>
+        /// 使用自定义价格（否则显示最低价）
+        /// </summary>
+        public bool IsCustomPrice { get; set; }
     }
 }

@@ -16,6 +16,32 @@ namespace JSON.GTA.API.Contract
         产品区域定价 = 2,
         [Display(Name = "国家模板")]
         国家模板 = 3,
+        [Display(Name = "系统模板")]
+        SystemTemplate = 4,
+        [Display(Name = "自定义模板")]
+        CustomTemplate = 5,
+        [Display(Name = "系统属性模板")]
+        SysPropertyTemplate = 6,
+        [Display(Name = "自定义属性")]
+        CustomAttr = 7,
+        [Display(Name = "属性")]
+        Attribute = 8,
+        [Display(Name = "自定义模块")]
+        CustomModule = 9,
+        [Display(Name = "关联营销")]
+        Marketing = 10,
+        [Display(Name = "尺码表")]
+        SizeSimil = 11,
+        [Display(Name = "文字介绍")]
+        TextIntroduction = 12,
+        [Display(Name = "图片集")]
+        ImagesCollection = 13,
+        [Display(Name = "图文平铺")]
+        ImageTextPlane = 14,
+        [Display(Name = "产品图片")]
+        ProductImage = 15,
+        [Display(Name = "产品详情")]
+        ProductDetails = 16,
     }
 
     /// <summary>
@@ -152,15 +178,18 @@ namespace JSON.GTA.API.Contract
         public OrderCustomMark()
         { }
 
-        public OrderCustomMark(string shortTitle, DateTime? markDateTime)
+        public OrderCustomMark(string shortName, DateTime? markTime)
         {
-            ShortTitle = shortTitle;
-            MarkDateTime = markDateTime;
+            ShortName = shortName;
+            MarkTime = markTime;
         }
 
-        public string ShortTitle { get; set; }
+        /// <summary>
+        /// 标签的简称
+        /// </summary>
+        public string ShortName { get; set; }
 
-        public DateTime? MarkDateTime { get; set; }
+        public DateTime? MarkTime { get; set; }
     }
 
     /// <summary>
@@ -184,14 +213,14 @@ namespace JSON.GTA.API.Contract
 
         public string TargetCategoryID { get; set; }
 
-        public CategoryAttrMap[] Attrs { get; set; }
+        public AttrMap[] Attrs { get; set; }
     }
 
-    public class CategoryAttrMap
+    public class AttrMap
     {
-        public string SourceAttr { get; set; }
+        public string SourceAttrName { get; set; }
 
-        public string TargetAttr { get; set; }
+        public string TargetAttrName { get; set; }
     }
 
     /// <summary>

@@ -186,6 +186,10 @@ namespace JSON.GTA.API.Contract
         批量修改标记 = 1 << 23,
         商品搬家 = 1 << 24,
         批量修改分类 = 1 << 25,
+        ICrossProduct = 1 << 26,
+        WishProductManage = 1 << 27,
+        WishOrderManage = 1 << 28,
+        WishFinance = 1 << 29,
         FirstPage = Start,
         All = ~None,
     }

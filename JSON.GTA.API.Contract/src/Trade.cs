@@ -19,6 +19,8 @@ namespace JSON.GTA.API.Contract
 
         public int Score { get; set; }
 
+        public string BuyerLevel { get; set; }
+
         public int[] GroupIds { get; set; }
 
         /// <summary>
@@ -64,6 +66,9 @@ namespace JSON.GTA.API.Contract
         ByMonth = 1,
         [Display(Name = "按年")]
         ByYear = 2,
+        Day = ByDay,
+        Month = ByMonth,
+        Year = ByYear,
     }
 
     /// <summary>

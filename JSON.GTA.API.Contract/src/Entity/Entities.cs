@@ -140,6 +140,7 @@ namespace JSON.GTA.API.Contract.Entity
         Announcement = 1,
         [Display(Name = "知识交流")]
         KnowledgeExchange = 2,
+        首页通知 = 3,
     }
 
     /// <summary>

@@ -30,6 +30,8 @@ namespace JSON.GTA.API.Contract.Entity.Filter
     /// </summary>
     public class OrderFilterItem
     {
+        public int FilterId { get; set; }
+
         public int FieldId { get; set; }
 
         public string Value { get; set; }
@@ -45,6 +47,7 @@ namespace JSON.GTA.API.Contract.Entity.Filter
         /// </summary>
         Notes = 1,
         MarkRemark = Notes,
+        Mark = Notes,
         /// <summary>
         /// 绑定库存产品，Value 为 "skuId|数量" 以逗号分隔
         /// </summary>
@@ -56,6 +59,7 @@ namespace JSON.GTA.API.Contract.Entity.Filter
         /// </summary>
         Tag = 3,
         MarkTag = Tag,
+        Tags = Tag,
         /// <summary>
         /// 已付款
         /// </summary>

@@ -45,6 +45,8 @@ namespace JSON.GTA.API.Contract.Entity.SkuPairing
 
     public class SkuPairingModel : SkuPairingSave
     {
+        public long Id { get; set; }
+
         public bool Selected { get; set; }
     }
 
