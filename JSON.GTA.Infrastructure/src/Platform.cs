@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Input;
+using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
 using JSON.GTA.Security;
 
