@@ -4,6 +4,8 @@ using System;
 using System.Text;
 using System.Globalization;
 using JSON.GTA.Ali.Entity;
+using JSON.GTA.Shopee.Entity;
+using JSON.GTA.Shopify.Entity;
 
 namespace JSON.GTA.Converter
 {
