@@ -118,6 +118,22 @@ namespace Controls.Tests
             Assert.False(new TableColumnOption("列", "NoColumn", Unit.Pixel, true, 10).Process(report));
             Assert.False(new FixedOption("固定", "Title", false, "x").Process(report));
             Assert.Null(PrintConfig.Load(_file, report));
+            // Without a file name there is nowhere to save.
+            Assert.False(((PrintConfig)Activator.CreateInstance(typeof(PrintConfig), true)).Save());
+        }
+
+        [Fact]
+        public void WiderLeftAreaNarrowsAndMovesTheRight()
+        {
+            var report = LoadTemplate();
+            var page = new HorizontalPageOption("页面", "Page1", new string[0], null, 1,
+                new[] { "Title" }, new[] { "Sender" }, 6) { LeftWidth = 7 };
+            Assert.True(page.Process(report));
+            var oneCentimeter = Option.CentimeterToPixel(1);
+            Assert.Equal(37.8f, oneCentimeter, 1);
+            Assert.Equal(300 + oneCentimeter, ((TextObject)report.FindObject("Title")).Width, 3);
+            Assert.Equal(300 - oneCentimeter, ((TextObject)report.FindObject("Sender")).Width, 3);
+            Assert.Equal(oneCentimeter, ((TextObject)report.FindObject("Sender")).Left, 3);
         }
 
         [Fact]
