@@ -1,5 +1,6 @@
 namespace JSON.GTA.Converter
 {
+    using JSON.GTA.API.Contract;
     using JSON.GTA.Entity;
     using System;
     using System.Windows.Data;

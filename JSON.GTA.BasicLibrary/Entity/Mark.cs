@@ -1,3 +1,5 @@
+using JSON.GTA.API.Contract;
+
 namespace JSON.GTA.Entity
 {
     /// <summary>

@@ -4,6 +4,39 @@ using System.ComponentModel.DataAnnotations;
 namespace JSON.GTA.Entity
 {
     /// <summary>
+    /// 表示发送状态
+    /// </summary>
+    public enum SendStatus
+    {
+        /// <summary>
+        /// 等待发送
+        /// </summary>
+        Wait = 0,
+        /// <summary>
+        /// 正在发送
+        /// </summary>
+        Sending = 1,
+        /// <summary>
+        /// 发送完成
+        /// </summary>
+        Complete = 2,
+        /// <summary>
+        /// 发送异常
+        /// </summary>
+        Error = 3,
+    }
+
+
+}
+
+// The one ShopType, MarkType and MarkItemType of the program: the newer callers and the API
+// contract name them in JSON.GTA.API.Contract, and OnlineShop and Mark (JSON.GTA.Entity) need
+// them too, so they stand here, in the lowest of those assemblies.
+namespace JSON.GTA.API.Contract
+{
+    using System.ComponentModel.DataAnnotations;
+
+    /// <summary>
     /// Backed by byte, so a stored value must stay within 0 to 255.
     /// </summary>
     public enum MarkType : byte
@@ -12,6 +45,30 @@ namespace JSON.GTA.Entity
         /// 订单
         /// </summary>
         Order = 1,
+        /// <summary>
+        /// 未设置
+        /// </summary>
+        None = 0,
+        /// <summary>
+        /// 订单普通标记
+        /// </summary>
+        Normal = 2,
+        /// <summary>
+        /// 订单异常标记
+        /// </summary>
+        Exception = 3,
+        /// <summary>
+        /// 产品标记
+        /// </summary>
+        ProductMark = 4,
+        /// <summary>
+        /// 系统标记
+        /// </summary>
+        System = 5,
+        /// <summary>
+        /// IOSS 标记（不可手动选择）
+        /// </summary>
+        IOSS = 6,
     }
 
     /// <summary>
@@ -41,38 +98,6 @@ namespace JSON.GTA.Entity
         CancelAll = 5
 
     }
-
-    /// <summary>
-    /// 表示发送状态
-    /// </summary>
-    public enum SendStatus
-    {
-        /// <summary>
-        /// 等待发送
-        /// </summary>
-        Wait = 0,
-        /// <summary>
-        /// 正在发送
-        /// </summary>
-        Sending = 1,
-        /// <summary>
-        /// 发送完成
-        /// </summary>
-        Complete = 2,
-        /// <summary>
-        /// 发送异常
-        /// </summary>
-        Error = 3,
-    }
-
-
-}
-
-// The one ShopType of the program: the newer callers name it in JSON.GTA.API.Contract, and
-// OnlineShop (JSON.GTA.Entity, below the API contract) needs it, so it stands here.
-namespace JSON.GTA.API.Contract
-{
-    using System.ComponentModel.DataAnnotations;
 
     /// <summary>
     /// 店铺类型
