@@ -154,6 +154,11 @@ namespace JSON.GTA.API.Contract
 
         public decimal OneWeightFreight { get; set; }
 
+        /// <summary>
+        /// 续重
+        /// </summary>
+        public decimal ContinueWeight { get; set; }
+
         public decimal ContinueWeightFreight { get; set; }
 
         /// <summary>

@@ -8,6 +8,18 @@ namespace JSON.GTA.API.Contract
     /// </summary>
     public class MarketingModuleNew
     {
+        /// <summary>
+        /// 样式（由 Content 等解析，不传到服务）
+        /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public MarketingModuleData JsonContent { get; set; }
+
+        [Newtonsoft.Json.JsonIgnore]
+        public MarketingModuleData FirstRowJsonContent { get; set; }
+
+        [Newtonsoft.Json.JsonIgnore]
+        public MarketingModuleData FirstRowDescribeJsonContent { get; set; }
+
         public long MarketingID { get; set; }
 
         public int ShopId { get; set; }
@@ -34,11 +46,47 @@ namespace JSON.GTA.API.Contract
 
         public List<MarketingModuleProductRelation> ProductRelation { get; set; }
 
+        /// <summary>
+        /// 产品价格的币种
+        /// </summary>
+        public string Currency { get; set; }
+
         public DateTime UpdateTime { get; set; }
+
+        [Newtonsoft.Json.JsonIgnore]
+        public string Error
+        {
+            get { return string.IsNullOrWhiteSpace(ModuleName) ? "请输入模块名称" : null; }
+        }
+
+        /// <summary>
+        /// 复制一份（样式与产品各自独立），并改用指定的币种
+        /// </summary>
+        public MarketingModuleNew Clone(string Currency)
+        {
+            var copy = Newtonsoft.Json.JsonConvert.DeserializeObject<MarketingModuleNew>(Newtonsoft.Json.JsonConvert.SerializeObject(this));
+            copy.JsonContent = MarketingModuleData.ToDeserializeObject(JsonContent == null ? null : JsonContent.ToSerializeObject());
+            copy.FirstRowJsonContent = MarketingModuleData.ToDeserializeObject(FirstRowJsonContent == null ? null : FirstRowJsonContent.ToSerializeObject());
+            copy.FirstRowDescribeJsonContent = MarketingModuleData.ToDeserializeObject(FirstRowDescribeJsonContent == null ? null : FirstRowDescribeJsonContent.ToSerializeObject());
+            copy.Currency = Currency;
+            return copy;
+        }
     }
 
     public class MarketingModuleStyle
     {
+        /// <summary>
+        /// 样式（由 Content 等解析，不传到服务）
+        /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public MarketingModuleData JsonContent { get; set; }
+
+        [Newtonsoft.Json.JsonIgnore]
+        public MarketingModuleData FirstRowJsonContent { get; set; }
+
+        [Newtonsoft.Json.JsonIgnore]
+        public MarketingModuleData FirstRowDescribeJsonContent { get; set; }
+
         public int Id { get; set; }
 
         public string DataTemplateKey { get; set; }

@@ -338,7 +338,7 @@ namespace JSON.GTA.API.Contract
 
         public bool IsSystem { get; set; }
 
-        public int LogisticsShowType { get; set; }
+        public LogisticsShowType LogisticsShowType { get; set; }
 
         private bool _isDefault;
 

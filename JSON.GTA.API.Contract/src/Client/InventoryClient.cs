@@ -7,7 +7,7 @@ namespace JSON.GTA.API.Contract
     /// <summary>
     /// 会员的库存：产品、分类、包裹（出库）、入库记录、组合 SKU、采购单、盘点与报表
     /// </summary>
-    public class InventoryClient : ApiClientBase
+    public class InventoryClient : ApiClientBase, IInventory
     {
         public InventoryClient(MemberInfo member)
             : base("Inventory", member)
@@ -298,7 +298,7 @@ namespace JSON.GTA.API.Contract
             return Invoke<bool>("SwitchIsCountingInventory", new { isCounting });
         }
 
-        public bool AddLiquidationTask(LiquidationTask task)
+        public bool AddLiquidationTask(LiquidationProducts task)
         {
             return Invoke<bool>("AddLiquidationTask", new { task });
         }
@@ -329,5 +329,41 @@ namespace JSON.GTA.API.Contract
         }
 
         #endregion
+    }
+
+    /// <summary>
+    /// 盘点、组合 SKU、采购单界面用到的库存服务
+    /// </summary>
+    public interface IInventory
+    {
+        ListResult<Product> GetProductList(int pageIndex, int pageSize);
+
+        VirtualSku[] FindMixSkus(long id);
+
+        VirtualSku[] FindMixSkusBySku(string sku);
+
+        ListResult<VirtualSku> GetPrimarySkus(int pageIndex, int pageSize);
+
+        ListResult<InvertoryPurchaseOrder> GetInvertoryPurchaseOrder(int pageIndex, int pageSize, InvertoryPurchaseOrderCondition condition);
+
+        bool InsertInvertoryPurchaseOrder(InvertoryPurchaseOrder order);
+
+        bool UpdateInvertoryPurchaseOrder(InvertoryPurchaseOrder order, bool isCoverUnitCost);
+
+        bool ImportInvertoryPurchaseOrder(InvertoryPurchaseOrder order, bool isCoverUnitCost);
+
+        bool ContinueInvertoryPurchaseOrder(InvertoryPurchaseOrder order);
+
+        bool AgainInvertoryPurchaseOrder(long seqId);
+
+        bool SwitchIsCountingInventory(bool isCounting);
+
+        bool AddLiquidationTask(LiquidationProducts task);
+
+        ListResult<LiquidationProducts> GetLiquidationProducts(int pageIndex, int pageSize);
+
+        ListResult<LiquidationProducts> GetLiquidationProducts(int pageIndex, int pageSize, DateTime? time, string searchValue, bool isTask);
+
+        List<LiquidationProducts> GetLiquidationProductsById(long seqId);
     }
 }
