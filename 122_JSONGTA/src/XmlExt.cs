@@ -15,5 +15,14 @@ namespace JSON.GTA
             XmlAttribute attribute = node.Attributes[name];
             return attribute == null ? null : attribute.Value;
         }
+
+        /// <summary>
+        /// 节点（或文档）中第一个名为 name 的元素的文本；没有时返回空字符串
+        /// </summary>
+        public static String GetElementInnerText(this XmlNode node, String name)
+        {
+            XmlNodeList nodes = node is XmlDocument ? ((XmlDocument)node).GetElementsByTagName(name) : node is XmlElement ? ((XmlElement)node).GetElementsByTagName(name) : null;
+            return nodes != null && nodes.Count > 0 ? nodes[0].InnerText : String.Empty;
+        }
     }
 }

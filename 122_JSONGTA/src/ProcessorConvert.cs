@@ -1,0 +1,14 @@
+using System;
+
+namespace JSON.GTA
+{
+    /// <summary>
+    /// 批量编辑处理器的参数：能把自身保存为文本并由文本还原
+    /// </summary>
+    public abstract class ProcessorConvert
+    {
+        public abstract String SerializeObject();
+
+        public abstract void DeserializeObject(String Data);
+    }
+}
