@@ -69,6 +69,8 @@ namespace JSON.GTA.Controls
             // it. Anywhere else the minus is ignored.
             if (inputText == "-")
             {
+                if (IsPositive)
+                    return;
                 if (prefix == "")
                 {
                     if (subfix == "")
@@ -186,6 +188,47 @@ namespace JSON.GTA.Controls
                 SetValue(NumberTypeProperty, value);
             }
         }
+
+        /// <summary>
+        /// With IsPositive a minus is never taken.
+        /// </summary>
+        public static readonly DependencyProperty IsPositiveProperty = DependencyProperty.Register("IsPositive", typeof(bool), typeof(NumberTextBox), new UIPropertyMetadata(false));
+
+        public bool IsPositive
+        {
+            get { return (bool)GetValue(IsPositiveProperty); }
+            set { SetValue(IsPositiveProperty, value); }
+        }
+
+        /// <summary>
+        /// While on, an amount of 10,000 or more shows itself with thousands separators as the tip,
+        /// so its size can be read at a glance.
+        /// </summary>
+        public static readonly DependencyProperty BigAmountTipEnableProperty = DependencyProperty.Register("BigAmountTipEnable", typeof(bool), typeof(NumberTextBox), new UIPropertyMetadata(true));
+
+        public bool BigAmountTipEnable
+        {
+            get { return (bool)GetValue(BigAmountTipEnableProperty); }
+            set { SetValue(BigAmountTipEnableProperty, value); }
+        }
+
+        protected override void OnTextChanged(TextChangedEventArgs e)
+        {
+            base.OnTextChanged(e);
+            decimal amount;
+            if (BigAmountTipEnable && decimal.TryParse(Text, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out amount) && Math.Abs(amount) >= 10000)
+            {
+                _bigAmountTip = amount.ToString("#,0.##########", System.Globalization.CultureInfo.InvariantCulture);
+                ToolTip = _bigAmountTip;
+            }
+            else if (_bigAmountTip != null && Equals(ToolTip, _bigAmountTip))
+            {
+                _bigAmountTip = null;
+                ClearValue(ToolTipProperty);
+            }
+        }
+
+        private string _bigAmountTip;
 
         /// <summary>
         /// Deleting keys bypass text input, so a lone "-" or a trailing point can remain. They are
