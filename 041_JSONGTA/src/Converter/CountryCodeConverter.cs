@@ -1,15 +1,8 @@
-using JSON.GTA.API.Contract.Enums;
-using JSON.GTA.BasicLibrary.Goods;
 using JSON.GTA.BLL;
 using JSON.GTA.Caching;
-using JSON.GTA.Common;
 using JSON.GTA.Controls;
-using JSON.GTA.GridTemplate;
-using JSON.GTA.Helpers;
-using JSON.GTA.Trackers.Core.Extensions;
 using JSON.Trackers;
 using JSON.GTA.Utilities;
-using JSON.GTA.Spider;
 using System;
 using System.Globalization;
 using System.Linq;
