@@ -1,5 +1,4 @@
 using JSON.GTA.API.Contract;
-using JSON.GTA.Serialization;
 using JSON.GTA.Utilities;
 using System;
 namespace JSON.GTA.Logistics

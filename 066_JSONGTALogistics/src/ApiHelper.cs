@@ -248,7 +248,7 @@ namespace JSON.GTA.Logistics
                         else
                         {
                             HandleException(result);
-                            throw new AliApiException(string.Empty, result, ShopType.Smt);
+                            throw new AliApiException(string.Empty, result, ShopType.Ali);
                         }
                     }
                 }
@@ -306,7 +306,7 @@ namespace JSON.GTA.Logistics
             }
             else
             {
-                throw new AliApiException(string.Empty, string.Empty, ShopType.Smt);
+                throw new AliApiException(string.Empty, string.Empty, ShopType.Ali);
             }
         }
         #endregion

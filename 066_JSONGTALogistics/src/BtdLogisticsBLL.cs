@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Text;
-using JSON.GTA.Serialization;
 using JSON.GTA.Utilities;
 
 namespace JSON.GTA.Logistics

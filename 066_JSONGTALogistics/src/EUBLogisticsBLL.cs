@@ -1,6 +1,5 @@
 using JSON.GTA.API.Contract;
 using JSON.GTA.Logistics.Properties;
-using JSON.GTA.Logistics.UI;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

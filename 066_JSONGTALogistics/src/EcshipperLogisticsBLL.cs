@@ -1,6 +1,5 @@
 using JSON.GTA.API.Contract;
 using JSON.GTA.BasicLibrary;
-using JSON.GTA.Serialization;
 using JSON.GTA.Utilities;
 using Newtonsoft.Json;
 using System;

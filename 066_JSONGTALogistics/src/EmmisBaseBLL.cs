@@ -1,7 +1,4 @@
-using JSON.GTA.API.Administration;
 using JSON.GTA.API.Contract;
-using JSON.GTA.BasicData;
-using JSON.GTA.BLL.LogisticsSetting;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.IO;
 using System.Xml;
 using System.Net;
-using Common;
 using System.Text;
 using JSON.GTA.API.Contract;
 

@@ -1,4 +1,3 @@
-using JSON.GTA.Logistics.Willv.Kuaixitong;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Web;

@@ -244,9 +244,6 @@ namespace JSON.GTA.Logistics
                 case LogisticsCompany.Mxe56:
                     bll = new Mxe56LogisticsBLL();//华磊
                     break;
-                case LogisticsCompany.ShuiHu:
-                    bll = new ShuiHuLogisticsBLL();
-                    break;
                 case LogisticsCompany.Whtexpress:
                     bll = new WhtexpressLogisticsBLL();
                     break;
@@ -313,9 +310,6 @@ namespace JSON.GTA.Logistics
                 case LogisticsCompany.Alsator:
                     bll = new AlsatorLogisticsBLL();
                     break;
-                case LogisticsCompany.Sunyou:
-                    bll = new SunyouLogisticsBLL();
-                    break;
                 case LogisticsCompany.Flytexpress:
                     bll = new FlytexLogisticsBLL();
                     break;
@@ -358,17 +352,8 @@ namespace JSON.GTA.Logistics
                 case LogisticsCompany.ChuKou1:
                     bll = new ChuKou1LogisticsBLL();
                     break;
-                case LogisticsCompany.JH852ex:
-                    bll = new JH852exLogisticsBLL();
-                    break;
-                case LogisticsCompany.Szyys:
-                    bll = new SzyysLogisticsBLL();
-                    break;
                 case LogisticsCompany.HYExpress:
                     bll = new HYExpressLogisticsBLL();
-                    break;
-                case LogisticsCompany.SFC:
-                    bll = new SFCLogisticsBLL();
                     break;
                 case LogisticsCompany.GardeVia:
                     bll = new GardeViaLogisticsBLL();

@@ -10,6 +10,7 @@ using JSON.GTA.BLL;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
 using LogisticsAccount = JSON.GTA.API.Contract.Entity.LogisticsAccount;
+using WebUtility = JSON.GTA.Utilities.WebUtility;
 
 namespace JSON.GTA.Logistics
 {

@@ -1,9 +1,9 @@
+using JSON.GTA.BasicLibrary;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using JSON.GTA.API.Contract;
-using JSON.GTA.Factory.Order;
 using JSON.GTA.Utilities;
 
 namespace JSON.GTA.Logistics
@@ -108,15 +108,11 @@ namespace JSON.GTA.Logistics
         {
             switch (type)
             {
-                case ShopType.淘宝:
+                case ShopType.TaoBao:
                     return "S" + number;
-                case ShopType.eBay:
+                case ShopType.Ebay:
                     return "E" + number;
-                case ShopType.天猫:
-                    return "T" + number;
-                case ShopType.shopDEAL:
-                    return "D" + number;
-                case ShopType.速卖通:
+                case ShopType.Ali:
                     return "C" + number;
                 case ShopType.Wish:
                     return "M" + number;

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using JSON.GTA.BLL;
-using Willv.Logistics.Sdk.Common;
 using System.IO;
-using Helper.Models;
 using JSON.GTA.Caching;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BasicLibrary;
@@ -116,7 +114,7 @@ namespace JSON.GTA.Logistics
                                 var node = nodeList[0];
                                 // Both branches read the same attributes, and only mailNo is
                                 // passed to the result.
-                                if (((SFexpressSubmitParameter)order.SubmitParameters).SFOrderType == SFOrderType.普通订单)
+                                if (((SFexpressSubmitParameter)order.SubmitParameters).SFOrderType == SFNumberType.SFexpress)
                                 {
                                     sentCode = node.GetAttributeValue("mailno");
                                     agentCode = node.GetAttributeValue("agent_mailno");

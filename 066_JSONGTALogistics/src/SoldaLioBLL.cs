@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using JSON.GTA.BLL;
 using JSON.GTA.API.Contract;
 using Newtonsoft.Json;
-using JSON.GTA.API.Contract.LogisticsServices.MyGta;
-using JSON.GTA.API.Contract.ExtendLogistics.Gta;
 namespace JSON.GTA.Logistics
 {
     /// <summary>

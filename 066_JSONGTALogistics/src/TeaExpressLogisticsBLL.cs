@@ -5,14 +5,8 @@ using System.Web;
 
 using JSON.GTA.BLL;
 using JSON.GTA.API.Contract;
-using JSON.GTA.Basic;
-using JSON.GTA.API.Contract.LogisticsServices;
-using JSON.GTA.API.Contract.ExtendLogistics;
 using Newtonsoft.Json;
-using JSON.GTA.Caching.Entity;
 using JSON.GTA.Caching;
-using JSON.GTA.API.Contract.ExtendLogistics.TeaPost;
-using JSON.GTA.Basic.Json;
 
 namespace JSON.GTA.Logistics
 {

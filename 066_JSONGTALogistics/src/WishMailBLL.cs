@@ -5,7 +5,6 @@ using System.Net;
 using System.IO;
 using System.Xml;
 using JSON.GTA.API.Contract;
-using JSON.GTA.API.Contract.Models;
 using JSON.GTA.Logistics;
 
 namespace JSON.GTA.Logistics

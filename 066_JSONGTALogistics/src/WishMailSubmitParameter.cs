@@ -1,7 +1,4 @@
 using System.Runtime.Serialization;
-using JSON.GTA.Logistics.Wish;
-using JSON.GTA.Logistics.Wish.WishProductType;
-using JSON.GTA.Logistics.Wish.WarehouseType;
 
 namespace JSON.GTA.Logistics
 {

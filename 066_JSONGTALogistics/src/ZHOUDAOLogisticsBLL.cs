@@ -1,7 +1,5 @@
 using JSON.GTA.BLL;
 using JSON.GTA.API.Contract;
-using JSON.GTA.API.Contract.LogisticsServices.HuaLei;
-using JSON.GTA.API.Contract.ExtendLogistics.HuaLei;
 
 namespace JSON.GTA.Logistics
 {

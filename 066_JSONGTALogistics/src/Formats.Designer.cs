@@ -1,0 +1,38 @@
+namespace JSON.GTA.Logistics
+{
+    /// <summary>
+    /// 本程序集的格式字符串（Formats.resx）
+    /// </summary>
+    internal class Formats
+    {
+        private static global::System.Resources.ResourceManager resourceMan;
+
+        internal static global::System.Resources.ResourceManager ResourceManager
+        {
+            get
+            {
+                if (resourceMan == null)
+                    resourceMan = new global::System.Resources.ResourceManager("JSON.GTA.Logistics.Formats", typeof(Formats).Assembly);
+                return resourceMan;
+            }
+        }
+
+        internal static global::System.Globalization.CultureInfo Culture { get; set; }
+
+        /// <summary>
+        /// {0}物流方式对应{1}物流方式
+        /// </summary>
+        internal static string LogisticsWayMappingTitle
+        {
+            get { return ResourceManager.GetString("LogisticsWayMappingTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 找不到国家({0})
+        /// </summary>
+        internal static string NotFoundCountry
+        {
+            get { return ResourceManager.GetString("NotFoundCountry", Culture); }
+        }
+    }
+}

@@ -1,0 +1,270 @@
+namespace JSON.GTA.Logistics
+{
+    /// <summary>
+    /// 本程序集的文字资源（Lang.resx）
+    /// </summary>
+    internal class Lang
+    {
+        private static global::System.Resources.ResourceManager resourceMan;
+
+        internal static global::System.Resources.ResourceManager ResourceManager
+        {
+            get
+            {
+                if (resourceMan == null)
+                    resourceMan = new global::System.Resources.ResourceManager("JSON.GTA.Logistics.Lang", typeof(Lang).Assembly);
+                return resourceMan;
+            }
+        }
+
+        internal static global::System.Globalization.CultureInfo Culture { get; set; }
+
+        /// <summary>
+        /// 城市不能超过60个字符
+        /// </summary>
+        internal static string CityLength
+        {
+            get { return ResourceManager.GetString("CityLength", Culture); }
+        }
+
+        /// <summary>
+        /// 城市不能为空
+        /// </summary>
+        internal static string CityRequried
+        {
+            get { return ResourceManager.GetString("CityRequried", Culture); }
+        }
+
+        /// <summary>
+        /// 收件人公司名称不能超过60个字符
+        /// </summary>
+        internal static string ConsigneeCompanyNameLength
+        {
+            get { return ResourceManager.GetString("ConsigneeCompanyNameLength", Culture); }
+        }
+
+        /// <summary>
+        /// 收件人邮箱不能超过50个字符
+        /// </summary>
+        internal static string ConsigneeEmailLength
+        {
+            get { return ResourceManager.GetString("ConsigneeEmailLength", Culture); }
+        }
+
+        /// <summary>
+        /// 收件人传真不能超过30个字符
+        /// </summary>
+        internal static string ConsigneeFaxLength
+        {
+            get { return ResourceManager.GetString("ConsigneeFaxLength", Culture); }
+        }
+
+        /// <summary>
+        /// 收件人姓名不能超过60个字符
+        /// </summary>
+        internal static string ConsigneeNameLength
+        {
+            get { return ResourceManager.GetString("ConsigneeNameLength", Culture); }
+        }
+
+        /// <summary>
+        /// 收件人姓名不能为空
+        /// </summary>
+        internal static string ConsigneeNameRequired
+        {
+            get { return ResourceManager.GetString("ConsigneeNameRequired", Culture); }
+        }
+
+        /// <summary>
+        /// 收件人邮编不能超过10个字符
+        /// </summary>
+        internal static string ConsigneePostCodeLength
+        {
+            get { return ResourceManager.GetString("ConsigneePostCodeLength", Culture); }
+        }
+
+        /// <summary>
+        /// 收件人电话不能超过30个字符
+        /// </summary>
+        internal static string ConsigneeTelephoneLength
+        {
+            get { return ResourceManager.GetString("ConsigneeTelephoneLength", Culture); }
+        }
+
+        /// <summary>
+        /// 配货备注不能超过256个字符
+        /// </summary>
+        internal static string DeclareNoteLength
+        {
+            get { return ResourceManager.GetString("DeclareNoteLength", Culture); }
+        }
+
+        /// <summary>
+        /// 申报件数必须在1到999之间
+        /// </summary>
+        internal static string DeclarePiecesMaxMin
+        {
+            get { return ResourceManager.GetString("DeclarePiecesMaxMin", Culture); }
+        }
+
+        /// <summary>
+        /// 目的国家代码必须是2个字符
+        /// </summary>
+        internal static string DestinationCountryCodeLength
+        {
+            get { return ResourceManager.GetString("DestinationCountryCodeLength", Culture); }
+        }
+
+        /// <summary>
+        /// 目的国家不能为空
+        /// </summary>
+        internal static string DestinationCountryCodeRequired
+        {
+            get { return ResourceManager.GetString("DestinationCountryCodeRequired", Culture); }
+        }
+
+        /// <summary>
+        /// 选择了保险类型时，保险金额必须大于0
+        /// </summary>
+        internal static string InsurValueRules
+        {
+            get { return ResourceManager.GetString("InsurValueRules", Culture); }
+        }
+
+        /// <summary>
+        /// 申报单位代码不能超过3个字符
+        /// </summary>
+        internal static string InvoiceDeclareUnitCodeLength
+        {
+            get { return ResourceManager.GetString("InvoiceDeclareUnitCodeLength", Culture); }
+        }
+
+        /// <summary>
+        /// 英文申报品名不能超过200个字符
+        /// </summary>
+        internal static string InvoiceEnNameLength
+        {
+            get { return ResourceManager.GetString("InvoiceEnNameLength", Culture); }
+        }
+
+        /// <summary>
+        /// 无法连接到物流服务，请稍后重试
+        /// </summary>
+        internal static string NotFoundService
+        {
+            get { return ResourceManager.GetString("NotFoundService", Culture); }
+        }
+
+        /// <summary>
+        /// 订单号不能超过20个字符
+        /// </summary>
+        internal static string OrderNoLength
+        {
+            get { return ResourceManager.GetString("OrderNoLength", Culture); }
+        }
+
+        /// <summary>
+        /// 订单号不能为空
+        /// </summary>
+        internal static string OrderNoRequired
+        {
+            get { return ResourceManager.GetString("OrderNoRequired", Culture); }
+        }
+
+        /// <summary>
+        /// 订单备注不能超过256个字符
+        /// </summary>
+        internal static string OrderNoteLength
+        {
+            get { return ResourceManager.GetString("OrderNoteLength", Culture); }
+        }
+
+        /// <summary>
+        /// 运输方式代码必须是2个字符
+        /// </summary>
+        internal static string ProductCodeLength
+        {
+            get { return ResourceManager.GetString("ProductCodeLength", Culture); }
+        }
+
+        /// <summary>
+        /// 运输方式不能为空
+        /// </summary>
+        internal static string ProductCodeRequired
+        {
+            get { return ResourceManager.GetString("ProductCodeRequired", Culture); }
+        }
+
+        /// <summary>
+        /// 发件人地址不能超过180个字符
+        /// </summary>
+        internal static string ShipperAddressLength
+        {
+            get { return ResourceManager.GetString("ShipperAddressLength", Culture); }
+        }
+
+        /// <summary>
+        /// 发件人公司名称不能超过60个字符
+        /// </summary>
+        internal static string ShipperCompanyNameLength
+        {
+            get { return ResourceManager.GetString("ShipperCompanyNameLength", Culture); }
+        }
+
+        /// <summary>
+        /// 发件人传真不能超过30个字符
+        /// </summary>
+        internal static string ShipperFaxLength
+        {
+            get { return ResourceManager.GetString("ShipperFaxLength", Culture); }
+        }
+
+        /// <summary>
+        /// 发件人姓名不能超过60个字符
+        /// </summary>
+        internal static string ShipperNameLength
+        {
+            get { return ResourceManager.GetString("ShipperNameLength", Culture); }
+        }
+
+        /// <summary>
+        /// 发件人邮编不能超过10个字符
+        /// </summary>
+        internal static string ShipperPostCodeLength
+        {
+            get { return ResourceManager.GetString("ShipperPostCodeLength", Culture); }
+        }
+
+        /// <summary>
+        /// 发件人电话不能超过30个字符
+        /// </summary>
+        internal static string ShipperTelephoneLength
+        {
+            get { return ResourceManager.GetString("ShipperTelephoneLength", Culture); }
+        }
+
+        /// <summary>
+        /// 州/省不能为空
+        /// </summary>
+        internal static string StateOrProvinceRequired
+        {
+            get { return ResourceManager.GetString("StateOrProvinceRequired", Culture); }
+        }
+
+        /// <summary>
+        /// 街道地址不能为空
+        /// </summary>
+        internal static string StreetRequired
+        {
+            get { return ResourceManager.GetString("StreetRequired", Culture); }
+        }
+
+        /// <summary>
+        /// 未知错误
+        /// </summary>
+        internal static string UnknownExceptionMessage
+        {
+            get { return ResourceManager.GetString("UnknownExceptionMessage", Culture); }
+        }
+    }
+}
