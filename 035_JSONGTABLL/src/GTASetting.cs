@@ -46,6 +46,14 @@ namespace JSON.GTA.BLL
         }
 
         /// <summary>
+        /// 插件（109 的翻译）读取设置的入口，与 Current 是同一份设置
+        /// </summary>
+        public static GTASetting Default
+        {
+            get { return Current; }
+        }
+
+        /// <summary>
         /// 商品详情翻译接口类型
         /// </summary>
         private TranslatorType _selectedTranslator = JSON.Translators.TranslatorType.Default;
@@ -56,6 +64,8 @@ namespace JSON.GTA.BLL
         private AliShopModelType _aliShopModel = AliShopModelType.Muilt;
 
         private LoginSetter _loginModel;
+
+        private string _useTranslateProvider;
 
         #region 构造、保存和读取
 
@@ -156,6 +166,22 @@ namespace JSON.GTA.BLL
                 {
                     _loginModel = value;
                     OnPropertyChanged("LoginModel");
+                }
+            }
+        }
+
+        /// <summary>
+        /// 使用的翻译插件（按插件标题）
+        /// </summary>
+        public string USETranslateProvider
+        {
+            get { return _useTranslateProvider; }
+            set
+            {
+                if (_useTranslateProvider != value)
+                {
+                    _useTranslateProvider = value;
+                    OnPropertyChanged("USETranslateProvider");
                 }
             }
         }
