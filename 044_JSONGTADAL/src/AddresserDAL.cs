@@ -1,4 +1,3 @@
-using JSON.GTA.API.Contract.DAL;
 using System;
 using System.Data;
 using System.Data.SQLite;

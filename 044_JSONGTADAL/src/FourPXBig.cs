@@ -9,7 +9,7 @@ using JSON.GTA.EntityExt;
 using JSON.GTA.Entity;
 using JSON.GTA.DAL.IDAL;
 using JSON.GTA.Entity.DJ;
-using JSON.GTA.Entity.DatabaseInfo;
+using static JSON.GTA.Entity.DatabaseInfo;
 
 namespace JSON.GTA.DAL
 {

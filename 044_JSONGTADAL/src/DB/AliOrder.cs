@@ -4,7 +4,6 @@ using System.Text;
 using JSON.GTA.Entity;
 using System.Data;
 using System.Data.SQLite;
-using JSON.GTA.Contract;
 using JSON.GTA.API.Contract;
 
 namespace JSON.GTA.DAL.DB
