@@ -103,7 +103,12 @@ namespace JSON.GTA.API.Contract
         /// <summary>
         /// 最低库存（库存预警）
         /// </summary>
-        public int? ShortageWarning { get; set; }
+        public int? MinQuantity { get; set; }
+
+        /// <summary>
+        /// 库存预警的处理方式
+        /// </summary>
+        public ShortageWarningEnum ShortageWarning { get; set; }
 
         /// <summary>
         /// 建议采购数量
@@ -517,13 +522,19 @@ namespace JSON.GTA.API.Contract
 
     public class InvertoryPurchaseOrderCondition
     {
-        public InvertoryPurchaseOrderStatus Status { get; set; }
+        /// <summary>
+        /// 空为全部状态
+        /// </summary>
+        public InvertoryPurchaseOrderStatus? Status { get; set; }
 
         public string FilterName { get; set; }
 
         public string OrderByName { get; set; }
 
-        public OrderBy OrderByType { get; set; }
+        /// <summary>
+        /// asc 或 desc
+        /// </summary>
+        public string OrderByType { get; set; }
 
         public FilterInfo Filter { get; set; }
     }

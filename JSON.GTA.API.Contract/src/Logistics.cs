@@ -16,7 +16,10 @@ namespace JSON.GTA.API.Contract
         /// </summary>
         public int LogisticsCompany { get; set; }
 
-        public string AccountId { get; set; }
+        /// <summary>
+        /// 物流商分配的客户编号
+        /// </summary>
+        public long? AccountId { get; set; }
 
         public string AccountName { get; set; }
 
@@ -32,7 +35,7 @@ namespace JSON.GTA.API.Contract
     /// </summary>
     public class LogisticsAddress
     {
-        public int SeqId { get; set; }
+        public long SeqId { get; set; }
 
         public long AddressId { get; set; }
 

@@ -236,7 +236,7 @@ namespace JSON.GTA.API.Contract
 
         public string CategoryDisplayName { get; set; }
 
-        public ShopSite[] ShopSites { get; set; }
+        public ShopSite ShopSites { get; set; }
 
         public List<CategoryMapClass> Categorys { get; set; }
     }
@@ -324,7 +324,7 @@ namespace JSON.GTA.API.Contract
 
         public BorderProperties ProductBackground { get; set; }
 
-        public BorderProperties ProductImage { get; set; }
+        public ImageProperties ProductImage { get; set; }
 
         public TextBlockProperties ProductTitle { get; set; }
 
@@ -334,7 +334,11 @@ namespace JSON.GTA.API.Contract
 
         public TextBlockProperties ProducDiscount { get; set; }
 
-        public List<MarketingProductNew> ProductDatas { get; set; }
+        /// <summary>
+        /// 产品区域中画出的各个元素（文字、图片、背景），按 Type 区分
+        /// </summary>
+        [JsonProperty(ItemConverterType = typeof(ComponentPropertiesConverter))]
+        public List<ComponentBasicProperties> ProductDatas { get; set; }
 
         /// <summary>
         /// 由 JSON 得到样式，空内容得到空
@@ -350,46 +354,80 @@ namespace JSON.GTA.API.Contract
         }
     }
 
-    public class TitleProperties
+    public enum PropertiesType
     {
-        public BorderProperties Properties { get; set; }
+        TextBlock = 0,
+        Image = 1,
+        Backgroud = 2,
+    }
 
-        public TextBlockProperties TextBlock { get; set; }
+    public enum BackgroundType
+    {
+        Color = 0,
+        Image = 1,
     }
 
     /// <summary>
-    /// 一块区域的尺寸、边距和背景（尺寸以字符串保存）
+    /// 样式中的一个元素：位置与显示条件
     /// </summary>
-    public class BorderProperties
+    public class ComponentBasicProperties
     {
+        public PropertiesType Type { get; set; }
+
+        public System.Windows.Thickness Margin { get; set; }
+
+        public bool IsDisplayPrice { get; set; }
+
+        public bool IsDisplayDiscount { get; set; }
+
+        public bool IsDisplayDiscountPrice { get; set; }
+    }
+
+    /// <summary>
+    /// 一块区域：尺寸（以字符串保存）、内边距、背景和边框
+    /// </summary>
+    public class BorderProperties : ComponentBasicProperties
+    {
+        public BorderProperties()
+        {
+            Type = PropertiesType.Backgroud;
+        }
+
         public string Width { get; set; }
 
         public string Height { get; set; }
 
-        public Thickness Margin { get; set; }
-
-        public Thickness Padding { get; set; }
+        public System.Windows.Thickness Padding { get; set; }
 
         public string Background { get; set; }
 
-        public int BackgroundType { get; set; }
+        public BackgroundType BackgroundType { get; set; }
+
+        public string BorderBrush { get; set; }
+
+        public System.Windows.Thickness BorderThickness { get; set; }
+
+        public System.Windows.CornerRadius CornerRadius { get; set; }
     }
 
-    public class Thickness
+    public class ImageProperties : ComponentBasicProperties
     {
-        public double Left { get; set; }
+        public ImageProperties()
+        {
+            Type = PropertiesType.Image;
+        }
 
-        public double Top { get; set; }
+        public string Source { get; set; }
 
-        public double Right { get; set; }
+        public double Width { get; set; }
 
-        public double Bottom { get; set; }
+        public double Height { get; set; }
     }
 
     /// <summary>
-    /// 一段文字的内容和字体
+    /// 一段文字的内容和字体；价格可分左右两段
     /// </summary>
-    public class TextBlockProperties
+    public class TextBlockProperties : ComponentBasicProperties
     {
         public string Text { get; set; }
 
@@ -409,13 +447,48 @@ namespace JSON.GTA.API.Contract
 
         public string HorizontalAlignment { get; set; }
 
-        public Thickness Margin { get; set; }
-
-        public bool IsDisplayPrice { get; set; }
-
         public TextBlockProperties LeftText { get; set; }
 
         public TextBlockProperties RightText { get; set; }
+    }
+
+    public class TitleProperties
+    {
+        public BorderProperties Properties { get; set; }
+
+        public TextBlockProperties TextBlock { get; set; }
+    }
+
+    /// <summary>
+    /// 按元素的 Type 读出对应的子类
+    /// </summary>
+    public class ComponentPropertiesConverter : JsonConverter
+    {
+        public override bool CanConvert(Type objectType)
+        {
+            return typeof(ComponentBasicProperties).IsAssignableFrom(objectType);
+        }
+
+        public override bool CanWrite
+        {
+            get { return false; }
+        }
+
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+        {
+            if (reader.TokenType == JsonToken.Null)
+                return null;
+            var item = Newtonsoft.Json.Linq.JObject.Load(reader);
+            var type = (PropertiesType?)(int?)item["Type"] ?? PropertiesType.TextBlock;
+            var target = type == PropertiesType.Image ? new ImageProperties() : type == PropertiesType.Backgroud ? new BorderProperties() : (ComponentBasicProperties)new TextBlockProperties();
+            serializer.Populate(item.CreateReader(), target);
+            return target;
+        }
+
+        public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+        {
+            throw new NotSupportedException();
+        }
     }
 
     #endregion

@@ -58,7 +58,7 @@ namespace GtaApiServer
             Route("Inventory/ImportInvertoryPurchaseOrder", (s, a) => Insert(s.Table("purchaseOrders"), Stamp(a["order"], s), "SeqId") != null && Receive(s, (JObject)a["order"]));
             Route("Inventory/ContinueInvertoryPurchaseOrder", (s, a) => Update(s.Table("purchaseOrders"), a["order"], "SeqId") && Receive(s, (JObject)a["order"]));
             Route("Inventory/AgainInvertoryPurchaseOrder", (s, a) => Set(s.Table("purchaseOrders"), "SeqId", a["seqId"], "Status", 1));
-            Route("Inventory/GetPurchaseQuantity", (s, a) => Page(Products(s, (string)a["searchValue"]).Where(p => (int?)p["ShortageWarning"] > (int?)p["Quantity"]), a));
+            Route("Inventory/GetPurchaseQuantity", (s, a) => Page(Products(s, (string)a["searchValue"]).Where(p => (int?)p["ShortageWarning"] != 1 && (int?)p["MinQuantity"] > ((int?)p["Quantity"] ?? 0)), a));
             Route("Inventory/SetPurchaseQuantity", (s, a) => Set(s.Table("products"), "Id", a["productId"], "ShortageWarning", a["shortageWarning"]));
 
             Route("Inventory/IsCountingInventory", (s, a) => s.Table("counting").Count > 0);

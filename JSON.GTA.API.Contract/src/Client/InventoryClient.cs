@@ -283,7 +283,7 @@ namespace JSON.GTA.API.Contract
             return Invoke<ListResult<Product>>("GetPurchaseQuantity", new { pageIndex, pageSize, avgDay, procurementDay, searchValue, category, filter });
         }
 
-        public bool SetPurchaseQuantity(long productId, int shortageWarning)
+        public bool SetPurchaseQuantity(long productId, ShortageWarningEnum shortageWarning)
         {
             return Invoke<bool>("SetPurchaseQuantity", new { productId, shortageWarning });
         }

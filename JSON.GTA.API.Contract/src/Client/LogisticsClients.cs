@@ -41,7 +41,7 @@ namespace JSON.GTA.API.Contract.Client
             return Invoke<bool>("UpdateAddress", new { address });
         }
 
-        public bool DeleteAddress(int seqId)
+        public bool DeleteAddress(long seqId)
         {
             return Invoke<bool>("DeleteAddress", new { seqId });
         }

@@ -390,9 +390,9 @@ namespace JSON.GTA.API.Contract.Client
             : base("LanShouPeople", member)
         { }
 
-        public List<LanShouPeople> GetLanShouPeoples()
+        public LanShouPeople[] GetLanShouPeoples()
         {
-            return Invoke<List<LanShouPeople>>("GetList");
+            return Invoke<LanShouPeople[]>("GetList");
         }
 
         public bool Save(LanShouPeople people)

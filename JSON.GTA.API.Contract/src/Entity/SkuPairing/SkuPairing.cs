@@ -40,7 +40,7 @@ namespace JSON.GTA.API.Contract.Entity.SkuPairing
 
         public bool IsCover { get; set; }
 
-        public List<SkuPairingSave> Data { get; set; }
+        public SkuPairingSave[] Data { get; set; }
     }
 
     public class SkuPairingModel : SkuPairingSave
