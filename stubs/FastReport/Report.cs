@@ -66,6 +66,7 @@ namespace FastReport
             ChildObjects.Clear();
             Attributes.Clear();
             Dictionary.Connections.Clear();
+            _dictionaryXml = null;
             var root = doc.DocumentElement;
             foreach (XmlAttribute a in root.Attributes)
             {
@@ -81,8 +82,12 @@ namespace FastReport
             }
         }
 
+        private string _dictionaryXml;
+
+        /// <summary>The dictionary is kept as written, so saving gives back its data sources and parameters.</summary>
         private void ReadDictionary(XmlElement e)
         {
+            _dictionaryXml = e.OuterXml;
             foreach (XmlNode n in e.ChildNodes)
             {
                 var c = n as XmlElement;
@@ -139,14 +144,10 @@ namespace FastReport
                 w.WriteStartElement("Report");
                 WriteAttributes(w);
                 if (ReportInfo.Name != null) w.WriteAttributeString("ReportInfo.Name", ReportInfo.Name);
-                w.WriteStartElement("Dictionary");
-                foreach (var c in Dictionary.Connections)
+                if (_dictionaryXml != null)
                 {
-                    w.WriteStartElement("DataConnection");
-                    w.WriteAttributeString("Name", c.Name ?? "");
-                    w.WriteEndElement();
+                    w.WriteRaw(_dictionaryXml);
                 }
-                w.WriteEndElement();
                 foreach (var c in ChildObjects) WriteObject(w, c);
                 w.WriteEndElement();
             }
