@@ -13,6 +13,7 @@ namespace JSON.GTA.BasicLibrary
         internal const string AssemblyFile = "JSON.GTA.UserInterface.dll";
 
         private static IMessage _message;
+        private static ICommon _common;
 
         public static IMessage Message
         {
@@ -21,6 +22,16 @@ namespace JSON.GTA.BasicLibrary
                 if (_message == null)
                     _message = AssemblyUtility.CreateInstance<IMessage>(Path.Combine(AppContext.ExecPath, AssemblyFile), "JSON.GTA.UserInterface.Message");
                 return _message;
+            }
+        }
+
+        public static ICommon Common
+        {
+            get
+            {
+                if (_common == null)
+                    _common = AssemblyUtility.CreateInstance<ICommon>(Path.Combine(AppContext.ExecPath, AssemblyFile), "JSON.GTA.UserInterface.Common");
+                return _common;
             }
         }
     }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using JSON.GTA.IUserInterface;
 using System.Web;
 using System.Windows;
 using JSON.GTA.API.Contract;

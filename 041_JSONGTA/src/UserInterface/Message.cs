@@ -1,4 +1,5 @@
 using System;
+using JSON.GTA.IUserInterface;
 using System.Windows;
 using JSON.GTA.API.Contract;
 using JSON.GTA.ControlLibrary;
