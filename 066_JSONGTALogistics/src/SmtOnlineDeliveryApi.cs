@@ -6,7 +6,7 @@ using JSON.GTA.Entity.Warehouse;
 using JSON.GTA.Exceptions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using ApiHelper = JSON.GTA.API.Contract.ApiHelper;
+using ApiHelper = JSON.GTA.Logistics.ApiHelper;
 
 namespace JSON.GTA.Logistics
 {
