@@ -352,6 +352,9 @@ namespace JSON.GTA.Logistics
                 case LogisticsCompany.ChuKou1:
                     bll = new ChuKou1LogisticsBLL();
                     break;
+                case LogisticsCompany.JH852ex:
+                    bll = new JH852exLogisticsBLL();
+                    break;
                 case LogisticsCompany.HYExpress:
                     bll = new HYExpressLogisticsBLL();
                     break;

@@ -1,0 +1,31 @@
+using System;
+using System.IO;
+
+namespace Logistics.Tests
+{
+    /// <summary>
+    /// Runs test code as the program runs: in an application domain whose entry assembly is this
+    /// test assembly, so AppUtility.ExecPath is the test output folder (the program folder).
+    /// </summary>
+    public static class ProgramHost
+    {
+        public static void Main(string[] args)
+        {
+        }
+
+        public static void Run(CrossAppDomainDelegate action)
+        {
+            var assembly = typeof(ProgramHost).Assembly.Location;
+            var domain = AppDomain.CreateDomain("program", null, new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(assembly) });
+            try
+            {
+                domain.ExecuteAssembly(assembly);
+                domain.DoCallBack(action);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+    }
+}
