@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Reflection;
 using System.Xml;
 
@@ -151,6 +152,18 @@ namespace JSON.GTA
         public static string GetSettingFileName(string key)
         {
             return Path.Combine(AppUtility.SettingsPath, key + ".settings");
+        }
+
+        /// <summary>
+        /// 请求被劫持（返回的是跳转，不是所请求的内容）时抛出 HijackedException
+        /// </summary>
+        public static void CheckIsHijacked(this WebResponse response)
+        {
+            var http = response as HttpWebResponse;
+            if (http != null && ((int)http.StatusCode >= 300 && (int)http.StatusCode < 400 || !string.IsNullOrEmpty(http.Headers[HttpResponseHeader.Location])))
+            {
+                throw new JSON.GTA.Exceptions.HijackedException();
+            }
         }
     }
 }

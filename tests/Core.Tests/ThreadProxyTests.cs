@@ -73,5 +73,28 @@ namespace Core.Tests
                 Assert.Null(task.Error);
             }
         }
+    
+        [Fact]
+        public void MultitaskRunsEveryItemAndKeepsTheFailedOnesApart()
+        {
+            int statusChanges = 0, running = 0, maxRunning = 0;
+            using (var tasks = new JSON.GTA.Multitask<int, int>(2, new[] { 1, 2, 3, 4, 5 }, n =>
+            {
+                lock (this) maxRunning = Math.Max(maxRunning, ++running);
+                Thread.Sleep(20);
+                lock (this) running--;
+                if (n == 3) throw new InvalidOperationException("three");
+                return n * 10;
+            }))
+            {
+                tasks.StatusChanged += (s, e) => Interlocked.Increment(ref statusChanges);
+                tasks.WaitAll();
+                Assert.Equal(5, tasks.FinishCount);
+                Assert.Equal(5, statusChanges);
+                Assert.True(maxRunning <= 2);
+                Assert.Equal(new[] { 10, 20, 40, 50 }, Array.ConvertAll(tasks.FinishDatas, d => d.Reulst));
+                Assert.Equal(3, Assert.Single(tasks.ErrorDatas).Param);
+            }
+        }
     }
 }

@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using JSON.GTA.Utilities;
+
+namespace JSON.GTA
+{
+    public static class LinqExtension
+    {
+        /// <summary>
+        /// 集合不为空且至少有一项
+        /// </summary>
+        public static Boolean IsEmptyAndGreaterThanZero<T>(this IEnumerable<T> items)
+        {
+            return items != null && items.Any();
+        }
+
+        /// <summary>
+        /// 文本（UTF-8）的 MD5
+        /// </summary>
+        public static String GetMD5Hash(this String value)
+        {
+            return StringUtility.StringToMD5Hash(value);
+        }
+    }
+}
