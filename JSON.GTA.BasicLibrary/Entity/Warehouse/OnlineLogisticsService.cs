@@ -1,0 +1,66 @@
+namespace JSON.GTA.Entity.Warehouse
+{
+    /// <summary>
+    /// 平台线上发货的一个物流服务（渠道），值在创建时确定
+    /// </summary>
+    public class OnlineLogisticsService
+    {
+        public OnlineLogisticsService(string logisticsServiceId, string logisticsServiceName, string trialResult, string logisticsTimeliness,
+            string deliveryAddress, string warehouse, bool isExpressLogisticsService)
+        {
+            LogisticsServiceId = logisticsServiceId;
+            LogisticsServiceName = logisticsServiceName;
+            TrialResult = trialResult;
+            LogisticsTimeliness = logisticsTimeliness;
+            DeliveryAddress = deliveryAddress;
+            Warehouse = warehouse;
+            IsExpressLogisticsService = isExpressLogisticsService;
+        }
+
+        public string LogisticsServiceId { get; private set; }
+
+        public string LogisticsServiceName { get; private set; }
+
+        public string TrialResult { get; private set; }
+
+        public string LogisticsTimeliness { get; private set; }
+
+        public string DeliveryAddress { get; private set; }
+
+        /// <summary>
+        /// 所属仓库
+        /// </summary>
+        public string Warehouse { get; private set; }
+
+        public bool IsExpressLogisticsService { get; private set; }
+
+        public override string ToString()
+        {
+            return string.Format("{0}({1})", LogisticsServiceName, DeliveryAddress);
+        }
+    }
+
+    /// <summary>
+    /// 国内段物流公司（编号 -10000 为“其他”）
+    /// </summary>
+    public class WlbDomesticLogistics
+    {
+        public WlbDomesticLogistics(long id, string name, string code)
+        {
+            Id = id;
+            Name = name;
+            Code = code;
+        }
+
+        public long Id { get; private set; }
+
+        public string Name { get; private set; }
+
+        public string Code { get; private set; }
+
+        public override string ToString()
+        {
+            return Name;
+        }
+    }
+}
