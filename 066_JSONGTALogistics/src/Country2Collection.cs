@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using System.Xml;
-using JSON.GTA.BLL;
 
 namespace JSON.GTA.Logistics
 {
@@ -20,7 +20,7 @@ namespace JSON.GTA.Logistics
         }
 
         /// <summary>
-        /// 国家代码表中的所有国家
+        /// 所有国家：程序目录下Logistics/Setting/Country.xml
         /// </summary>
         public static Country2Collection Current
         {
@@ -28,14 +28,14 @@ namespace JSON.GTA.Logistics
             {
                 if (_current == null)
                 {
-                    _current = new Country2Collection(CountryCodeBll.EnsureInstance().CountryCodes.Select(c => new Country2(c.Code, c.EnName, c.CnName)).ToList());
+                    _current = Create(Path.Combine(LogisticsHelper.SettingPath, "Country.xml"));
                 }
                 return _current;
             }
         }
 
         /// <summary>
-        /// 从物流公司自己的国家列表文件创建：Countries/Country元素，属性Code、NameEN、NameCN
+        /// 从国家列表文件创建：Countries/Country元素，属性Code、NameEN、NameCN
         /// </summary>
         public static Country2Collection Create(string file)
         {

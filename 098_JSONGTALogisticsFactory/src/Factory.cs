@@ -5,6 +5,7 @@ using System.Windows;
 using System.Collections.Generic;
 
 using JSON.GTA.API.Contract;
+using JSON.GTA.BasicLibrary;
 using JSON.GTA.Caching;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Logistics;
