@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel.DataAnnotations;
 using JSON.GTA.Entity;
 using Newtonsoft.Json;
@@ -120,6 +121,128 @@ namespace JSON.GTA.API.Contract
         public ExecuteStatus ExecuteStatus { get; set; }
 
         public DateTime? ExecuteTime { get; set; }
+    }
+
+    /// <summary>
+    /// 订单上的标签
+    /// </summary>
+    public class MarkCollection : System.Collections.ObjectModel.ReadOnlyCollection<MemberMark>
+    {
+        public MarkCollection(params MemberMark[] marks)
+            : base(marks ?? new MemberMark[0])
+        { }
+
+        public MarkCollection(IEnumerable<MemberMark> marks)
+            : base(marks == null ? new List<MemberMark>() : new List<MemberMark>(marks))
+        { }
+
+        /// <summary>
+        /// 加上标签（带当前时间）；已有该标签时不变，返回 false
+        /// </summary>
+        public static bool TryAddMark(ref MarkCollection marks, MemberMark mark)
+        {
+            if (mark == null || (marks != null && marks.Any(m => m.SeqId == mark.SeqId)))
+                return false;
+            var list = marks == null ? new List<MemberMark>() : marks.ToList();
+            var copy = mark.Clone(false);
+            copy.MarkDateTime = DateTime.Now;
+            list.Add(copy);
+            marks = new MarkCollection(list);
+            return true;
+        }
+
+        /// <summary>
+        /// 取消标签；没有该标签时不变，返回 false
+        /// </summary>
+        public static bool TryCancelMark(ref MarkCollection marks, MemberMark mark)
+        {
+            if (mark == null || marks == null || !marks.Any(m => m.SeqId == mark.SeqId))
+                return false;
+            marks = new MarkCollection(marks.Where(m => m.SeqId != mark.SeqId));
+            return true;
+        }
+
+        /// <summary>
+        /// 执行标签菜单的一项：加上、取消该标签，或取消 markType 类的全部标签；有变化时返回 true
+        /// </summary>
+        public static bool TrySetMark(ref MarkCollection marks, MarkItem item, MarkType markType)
+        {
+            if (item == null)
+                return false;
+            switch (item.Type)
+            {
+                case MarkItemType.Mark:
+                    return TryAddMark(ref marks, item.Value);
+                case MarkItemType.Cancel:
+                    return TryCancelMark(ref marks, item.Value);
+                case MarkItemType.CancelAll:
+                    if (marks == null || !marks.Any(m => m.MType == markType))
+                        return false;
+                    marks = new MarkCollection(marks.Where(m => m.MType != markType));
+                    return true;
+            }
+            return false;
+        }
+    }
+
+    /// <summary>
+    /// 筛选条件中“包含”类条件的方式
+    /// </summary>
+    public enum FilterConditionKinds
+    {
+        [Display(Name = "包含")]
+        Contains = 0,
+        [Display(Name = "不包含")]
+        DoesNotContain = 1,
+        NotIncluded = DoesNotContain,
+    }
+
+    /// <summary>
+    /// 速卖通接口的版本
+    /// </summary>
+    public enum ApiVersion
+    {
+        Old = 0,
+        New = 1,
+        Agent = 2,
+        Ding = 3,
+        Ali = 4,
+    }
+
+    /// <summary>
+    /// 币种对人民币的汇率
+    /// </summary>
+    public class ExchangeRate
+    {
+        /// <summary>
+        /// 币种代码，如 USD
+        /// </summary>
+        public string EnName { get; set; }
+
+        public string CnName { get; set; }
+
+        public decimal? Rate { get; set; }
+    }
+
+    public class PMSProductImportShopInfo
+    {
+    }
+
+    /// <summary>
+    /// 批量编辑模板
+    /// </summary>
+    public class BatchEditTemplateInfo
+    {
+        public int Id { get; set; }
+
+        public string Name { get; set; }
+
+        public ShopType ShopType { get; set; }
+
+        /// <summary>
+        /// 界面上是否在改名
+        /// </summary>
+        public bool IsEdit { get; set; }
     }
 
     public enum ReportReasonsType
