@@ -5,10 +5,8 @@ using System.Text;
 using JSON.GTA.Entity.FourPXBig;
 using System.Data;
 using System.Data.SQLite;
-using JSON.GTA.EntityExt;
 using JSON.GTA.Entity;
 using JSON.GTA.DAL.IDAL;
-using JSON.GTA.Entity.DJ;
 using static JSON.GTA.Entity.DatabaseInfo;
 
 namespace JSON.GTA.DAL

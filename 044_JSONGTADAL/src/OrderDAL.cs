@@ -1,9 +1,6 @@
 using System;
 using System.Linq;
-using static JSON.GTA.EntityExt.StaticConfiguration;
-using JSON.GTA.Entity.TopDALModel;
 using System.Data.SQLite;
-using static JSON.GTA.EntityExt.LinqExtension;
 using JSON.GTA.DAL.IDAL;
 using JSON.GTA.Entity;
 using JSON.GTA.BasicLibrary;
