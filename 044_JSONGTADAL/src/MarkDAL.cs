@@ -98,7 +98,7 @@ namespace JSON.GTA.DAL
             {
                 // The stored integer is narrowed to byte before the enum cast, so values above 255
                 // wrap rather than fail.
-                item.Type = (GTA.Entity.MarkType)(byte)int.Parse(dr["MARKTYPE"].ToString());
+                item.Type = (GTA.API.Contract.MarkType)(byte)int.Parse(dr["MARKTYPE"].ToString());
             }
             return item;
         }

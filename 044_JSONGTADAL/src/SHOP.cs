@@ -9,6 +9,7 @@ using JSON.GTA.IDAL;
 using JSON.GTA.Security;
 using JSON.GTA.Utilities;
 using JSON.GTA.Exceptions;
+using JSON.GTA.API.Contract;
 namespace JSON.GTA.DAL
 {
     public partial class Shop : IShop
@@ -461,7 +462,7 @@ namespace JSON.GTA.DAL
             {
                 // The link is looked up for the current local account, not a user passed in. The
                 // result is false when that account has no link to the shop.
-                USER_SHOP userShop = userShops.FirstOrDefault(s => s.USER_ID == AppContext.LocalAccount.USER_ID && s.SHOP_ID == shop.SHOP_ID);//更新关联店铺关系对象
+                USER_SHOP userShop = userShops.FirstOrDefault(s => s.USER_ID == AppContext.LocalAccount.LocalId && s.SHOP_ID == shop.SHOP_ID);//更新关联店铺关系对象
                 if (userShop != null)
                 {
                     userShop.SHOP_AccessToken = shop.SHOP_AccessToken;
