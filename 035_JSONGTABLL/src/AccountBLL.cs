@@ -24,7 +24,7 @@ namespace JSON.GTA.BLL
         /// </summary>
         public AccountBLL()
         {
-            _accountDAL = DALFactory.EnsureInstance().CreateAccountDAL();
+            _accountDAL = JSON.GTA.DAL.DALFactory.EnsureInstance().CreateAccountDAL();
         }
 
         /// <summary>

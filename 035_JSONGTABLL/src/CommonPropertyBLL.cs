@@ -72,7 +72,7 @@ namespace JSON.GTA.BLL
     /// </summary>
     private CommonPropertyBLL()
     {
-      this._dal = DALFactory.EnsureInstance().CreateCommonPropertyDAL();
+      this._dal = JSON.GTA.DAL.DALFactory.EnsureInstance().CreateCommonPropertyDAL();
       CommonSkuProperty[] propertys = this._dal.SelectCommonProperty();
       if (propertys != null && propertys.Any())
       {

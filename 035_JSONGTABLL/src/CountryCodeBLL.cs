@@ -16,7 +16,7 @@ namespace JSON.GTA.BLL
     public IList<CountryCode> CountryCodes { get; private set; }
     private CountryCodeBll()
     {
-      ccDAL = DALFactory.EnsureInstance().CreateCountryCodeDAL();
+      ccDAL = JSON.GTA.DAL.DALFactory.EnsureInstance().CreateCountryCodeDAL();
       this.CountryCodes = ccDAL.GetCountryCodes();
     }
 

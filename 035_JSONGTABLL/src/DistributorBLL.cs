@@ -10,7 +10,7 @@ namespace JSON.GTA.BLL
     readonly IDistributorDAL _dal;
     public DistributorBLL()
     {
-      this._dal = DALFactory.EnsureInstance().CreateDistributorDAL();
+      this._dal = JSON.GTA.DAL.DALFactory.EnsureInstance().CreateDistributorDAL();
     }
     public Entity.Distributor GetToken(int localId)
     {

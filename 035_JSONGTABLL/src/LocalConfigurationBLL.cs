@@ -14,7 +14,7 @@ namespace JSON.GTA.BLL
         public void CheckSystem()
         {
             // Sends the upper-cased id string of this machine.
-            DALFactory.EnsureInstance().CreateAccountDAL().ChcekSystem(GetSystemId().ToString().ToUpper());
+            JSON.GTA.DAL.DALFactory.EnsureInstance().CreateAccountDAL().ChcekSystem(GetSystemId().ToString().ToUpper());
         }
 
       

@@ -20,7 +20,7 @@ namespace JSON.GTA.BLL
 
         private MarkBLL()
         {
-            dal = DALFactory.EnsureInstance().CreateMarkDAL();
+            dal = JSON.GTA.DAL.DALFactory.EnsureInstance().CreateMarkDAL();
             Types = Enum.GetValues(typeof(MarkType)).OfType<MarkType>().ToArray();
             NormalOrderMarks = new ObservableCollection<MarkItem>();
             ExceptionOrderMarks = new ObservableCollection<MarkItem>();

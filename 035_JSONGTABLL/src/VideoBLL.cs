@@ -22,7 +22,7 @@ public  class VideoBLL : INotifyPropertyChanged
 
         public VideoBLL(OnlineShop currentShop)
         {
-            this._videoDAL = DALFactory.EnsureInstance().CreateVideoDAL();
+            this._videoDAL = JSON.GTA.DAL.DALFactory.EnsureInstance().CreateVideoDAL();
             CurrentShop = currentShop;
             CurrentPageIndex = 1;
             // Only shops of the same platform type that are displayed are offered. Each OrderBy
