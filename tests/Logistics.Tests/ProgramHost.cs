@@ -20,11 +20,27 @@ namespace Logistics.Tests
             try
             {
                 domain.ExecuteAssembly(assembly);
-                domain.DoCallBack(action);
+                domain.SetData("action", action);
+                domain.DoCallBack(RunAction);
             }
             finally
             {
                 AppDomain.Unload(domain);
+            }
+        }
+
+        /// <summary>
+        /// Assertion failures are not serializable: they come back as their text.
+        /// </summary>
+        static void RunAction()
+        {
+            try
+            {
+                ((CrossAppDomainDelegate)AppDomain.CurrentDomain.GetData("action"))();
+            }
+            catch (Exception exception)
+            {
+                throw new Exception(exception.ToString());
             }
         }
     }
