@@ -246,9 +246,48 @@ namespace JSON.GTA.API.Contract
 
         public string BuyerId { get; set; }
 
-        public object _blackAddressInfo { get; set; }
+        public BlackAddressInfo _blackAddressInfo { get; set; }
 
-        public object _blackListRelate { get; set; }
+        public BlackListRelate _blackListRelate { get; set; }
+    }
+
+    /// <summary>
+    /// 黑名单买家的收货地址
+    /// </summary>
+    public class BlackAddressInfo
+    {
+        public string Contact { get; set; }
+
+        public string BuyerName { get; set; }
+
+        public string StreetAddress { get; set; }
+
+        public string City { get; set; }
+
+        public string Province { get; set; }
+
+        public string Country { get; set; }
+
+        public string Tel { get; set; }
+
+        public string Phone { get; set; }
+
+        public string Postcode { get; set; }
+    }
+
+    /// <summary>
+    /// 加入黑名单的原因
+    /// </summary>
+    public class BlackListRelate
+    {
+        public ReportReasonsType ReportReasons { get; set; }
+
+        public string OtherReasons { get; set; }
+
+        /// <summary>
+        /// 是否计入统计
+        /// </summary>
+        public bool IsStatistics { get; set; }
     }
 
     /// <summary>

@@ -478,7 +478,7 @@ namespace JSON.GTA.API.Contract.Client
             : base("BlackList", member)
         { }
 
-        public bool AddBuyerToBlackList(List<BlackList> list)
+        public bool AddBuyerToBlackList(BlackList list)
         {
             return Invoke<bool>("AddBuyerToBlackList", new { list });
         }
