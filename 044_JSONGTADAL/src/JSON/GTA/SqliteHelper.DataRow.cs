@@ -42,14 +42,19 @@ namespace JSON.GTA
             return val == null ? null : val.ToString();
         }
 
-        public static T GetValue<T>(this DataRow row, string name, T defaultValue = default(T)) where T : struct
+        public static T? GetValue<T>(this DataRow row, string name) where T : struct
         {
             var val = Value(row, name);
             if (val == null)
-                return defaultValue;
+                return null;
             if (val is T)
                 return (T)val;
             return (T)Convert.ChangeType(val, typeof(T));
+        }
+
+        public static T GetValue<T>(this DataRow row, string name, T defaultValue) where T : struct
+        {
+            return row.GetValue<T>(name) ?? defaultValue;
         }
 
         public static int ToInt32(this DataRow row, string name, int defaultValue = 0)
