@@ -1,5 +1,4 @@
 using JSON.GTA.API.Contract;
-using JSON.GTA.Constant;
 using JSON.GTA.Entity;
 using System.Collections.Generic;
 using System.Linq;

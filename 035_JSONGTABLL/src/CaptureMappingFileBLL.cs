@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using System.IO;
 using JSON.GTA.Entity;
-using JSON.GTA.DAL.DALTableAdapters;
 
 namespace JSON.GTA.BLL
 {

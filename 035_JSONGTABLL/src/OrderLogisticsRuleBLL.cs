@@ -6,15 +6,11 @@ using JSON.GTA.API.Contract;
 using JSON.GTA.API.Contract.Entity;
 using JSON.GTA.API.Contract.Entity.Filter;
 using JSON.GTA.DAL;
-using JSON.GTA.DAL.OrderRulesDal;
-using JSON.GTA.DAL.Services;
 using JSON.GTA.Entity;
 using JSON.GTA.Entity.Filter;
 using JSON.GTA.Entity.FilterType;
 using JSON.GTA.Entity.LogisticsRule;
-using JSON.GTA.Entity.Notification;
 using JSON.GTA.Utilities;
-using JSON.GTA.Utilities.String;
 using System.ComponentModel;
 
 namespace JSON.GTA.BLL

@@ -3,7 +3,6 @@ using JSON.GTA.BasicLibrary;
 using JSON.GTA.DAL;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
-using JSON.GTA.Utilities.JsonGTAServiceClient;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
