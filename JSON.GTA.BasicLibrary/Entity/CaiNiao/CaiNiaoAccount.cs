@@ -16,7 +16,7 @@ namespace JSON.GTA.Entity.CaiNiao
 
         public string ApiId { get; set; }
 
-        public DateTime ExpireDate { get; set; }
+        public DateTime? ExpireDate { get; set; }
 
         public string AccessToken { get; set; }
     }
