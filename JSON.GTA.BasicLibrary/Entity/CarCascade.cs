@@ -188,7 +188,7 @@ namespace JSON.GTA.Entity
             Content = content;
         }
 
-        public long ID { get; set; }
+        public long? ID { get; set; }
 
         public string Title { get; set; }
 
@@ -196,7 +196,7 @@ namespace JSON.GTA.Entity
 
         public bool IsMotorbike { get; private set; }
 
-        public DateTime ModifyTime { get; set; }
+        public DateTime? ModifyTime { get; set; }
 
         /// <summary>
         /// 模版从第一级（国家）起逐级选择，中间不能有空的级别；摩托车只有 5 级

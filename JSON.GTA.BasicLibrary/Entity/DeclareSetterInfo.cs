@@ -25,7 +25,7 @@ namespace JSON.GTA.Entity
         public enum DecalreReadType
         {
             [Display(Name = "商品")]
-            PlatformRead = 0,
+            OfInvoice = 0,
             [Display(Name = "库存")]
             Inventory = 1,
             [Display(Name = "在线接口")]

@@ -109,6 +109,9 @@ namespace JSON.GTA.Entity.Filter
         AmazonSingapore = 1L << 30,
         AmazonCN = 1L << 31,
         AmazonCA = 1L << 32,
+        MicroStore = 1L << 33,
+        OberloXX = 1L << 34,
+        BigcartXX = 1L << 35,
     }
 
     [AttributeUsage(AttributeTargets.Field)]

@@ -191,6 +191,12 @@ namespace JSON.GTA.API.Contract
         AmazonSingapore = 30,
         AmazonCN = 31,
         AmazonCA = 32,
+        [Display(Name = "微店")]
+        MicroStore = 33,
+        [Display(Name = "Oberlo")]
+        OberloXX = 34,
+        [Display(Name = "Bigcartel")]
+        BigcartXX = 35,
     }
 }
 

@@ -1,24 +1,5 @@
-using System.Collections.Generic;
-
 namespace JSON.GTA.Entity
 {
-    /// <summary>
-    /// 类目映射中一个平台的类目（树）。
-    /// </summary>
-    public class CategoryMapClass
-    {
-        public string CategoryID { get; set; }
-
-        public string CategoryName { get; set; }
-
-        public string CategoryDisplayName { get; set; }
-
-        /// <summary>
-        /// 子类目；叶子类目为空
-        /// </summary>
-        public List<CategoryMapClass> Categorys { get; set; }
-    }
-
     /// <summary>
     /// 类目映射中一个类目的属性。
     /// </summary>
