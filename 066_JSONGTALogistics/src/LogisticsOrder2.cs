@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
+using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
 
 namespace JSON.GTA.Logistics
@@ -125,6 +126,11 @@ namespace JSON.GTA.Logistics
         /// 收件人税号
         /// </summary>
         public string DutyCpf { get; set; }
+
+        /// <summary>
+        /// 订单的标记
+        /// </summary>
+        public MarkCollection Marks { get; set; }
 
         /// <summary>
         /// IOSS号
