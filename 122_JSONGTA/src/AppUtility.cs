@@ -1,5 +1,11 @@
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Net.NetworkInformation;
+using System.Runtime.CompilerServices;
+using System.Text;
 using System.Net;
 using System.Reflection;
 using System.Xml;
@@ -152,6 +158,127 @@ namespace JSON.GTA
         public static string GetSettingFileName(string key)
         {
             return Path.Combine(AppUtility.SettingsPath, key + ".settings");
+        }
+
+        /// <summary>
+        /// 临时图片目录（_temp\Images）
+        /// </summary>
+        public static string Temp_Images
+        {
+            get { return EnsureDirectory(Path.Combine(ExecPath, "_temp", "Images")); }
+        }
+
+        /// <summary>
+        /// 等待上传到 OSS 的图片目录（_temp\UploadOss）
+        /// </summary>
+        public static string UploadOssLoadPath
+        {
+            get { return EnsureDirectory(Path.Combine(ExecPath, "_temp", "UploadOss")); }
+        }
+
+        /// <summary>
+        /// 日志目录（Log）
+        /// </summary>
+        public static string LogPath
+        {
+            get { return EnsureDirectory(Path.Combine(ExecPath, "Log")); }
+        }
+
+        /// <summary>
+        /// 消息自定义分类的设置目录
+        /// </summary>
+        public static string MessageCustomCategoryPath
+        {
+            get { return EnsureDirectory(Path.Combine(SettingsPath, "MessageCustomCategory")); }
+        }
+
+        /// <summary>
+        /// 品牌显示设置的目录
+        /// </summary>
+        public static string SettingsBrandPath
+        {
+            get { return EnsureDirectory(Path.Combine(SettingsPath, "Brand")); }
+        }
+
+        private static string EnsureDirectory(string path)
+        {
+            if (!Directory.Exists(path))
+            {
+                Directory.CreateDirectory(path);
+            }
+            return path;
+        }
+
+        /// <summary>
+        /// 文本文件的各行；文件不存在时返回 null
+        /// </summary>
+        public static string[] ReadFileForTxt(string fileName)
+        {
+            return File.Exists(fileName) ? File.ReadAllLines(fileName) : null;
+        }
+
+        /// <summary>
+        /// 把各行写入文本文件（目录不存在时创建）
+        /// </summary>
+        public static void SaveFileForTxt(string fileName, string[] lines)
+        {
+            EnsureDirectory(Path.GetDirectoryName(Path.GetFullPath(fileName)));
+            File.WriteAllLines(fileName, lines ?? new string[0]);
+        }
+
+        /// <summary>
+        /// 异常的详细信息（类型、消息、堆栈，含内部异常）
+        /// </summary>
+        public static string ToDetail(Exception ex)
+        {
+            var builder = new StringBuilder();
+            for (Exception e = ex; e != null; e = e.InnerException)
+            {
+                builder.AppendLine(e.GetType().FullName + ": " + e.Message);
+                builder.AppendLine(e.StackTrace);
+            }
+            return builder.ToString();
+        }
+
+        /// <summary>
+        /// 把异常写入当天的日志文件（Log\yyyyMMdd.log）
+        /// </summary>
+        public static void WriteLog(string title, Exception ex)
+        {
+            string logFile = Path.Combine(LogPath, DateTime.Now.ToString("yyyyMMdd") + ".log");
+            lock (typeof(AppUtility))
+            {
+                File.AppendAllText(logFile, string.Format("{0:yyyy-MM-dd HH:mm:ss} {1}{2}{3}{2}", DateTime.Now, title, Environment.NewLine, ToDetail(ex)));
+            }
+        }
+
+        /// <summary>
+        /// 本机第一块在用的网卡的 MAC 地址；没有时为空字符串
+        /// </summary>
+        public static string GetMacAddress()
+        {
+            NetworkInterface nic = NetworkInterface.GetAllNetworkInterfaces().FirstOrDefault(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback);
+            return nic == null ? string.Empty : nic.GetPhysicalAddress().ToString();
+        }
+
+        /// <summary>
+        /// 重新启动程序：启动新的进程，再关闭本程序
+        /// </summary>
+        public static void Restart()
+        {
+            Process.Start(ExecFile);
+            ShutdownApplication();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void ShutdownApplication()
+        {
+            var application = System.Windows.Application.Current;
+            if (application == null)
+            {
+                Environment.Exit(0);
+            }
+            application.Dispatcher.Invoke(new Action(() => application.Shutdown()));
         }
 
         /// <summary>

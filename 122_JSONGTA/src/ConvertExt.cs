@@ -235,5 +235,52 @@ namespace JSON.GTA
 
             return defaultValue;
         }
+    
+        /// <summary>
+        /// 文本（或对象的文本）转为枚举值，不能转换时返回 defaultValue
+        /// </summary>
+        public static T ToEmun<T>(this Object value, T defaultValue) where T : struct
+        {
+            if (value is T)
+            {
+                return (T)value;
+            }
+
+            T result;
+            return value != null && Enum.TryParse(value.ToString(), true, out result) ? result : defaultValue;
+        }
+
+        /// <summary>
+        /// 按分隔符拆分文本（去掉空项）；文本为 null 时返回 null
+        /// </summary>
+        public static String[] SplitExt(this String value, String separator)
+        {
+            return value == null ? null : value.Split(new[] { separator }, StringSplitOptions.RemoveEmptyEntries);
+        }
+
+        /// <summary>
+        /// 美国太平洋时间（速卖通接口的时间）转为北京时间
+        /// </summary>
+        public static DateTime UsTimeToCnTimeConverter(this DateTime value)
+        {
+            return TimeZoneInfo.ConvertTime(DateTime.SpecifyKind(value, DateTimeKind.Unspecified), FindTimeZone("Pacific Standard Time", "America/Los_Angeles"), FindTimeZone("China Standard Time", "Asia/Shanghai"));
+        }
+
+        public static DateTime? UsTimeToCnTimeConverter(this DateTime? value)
+        {
+            return value.HasValue ? UsTimeToCnTimeConverter(value.Value) : (DateTime?)null;
+        }
+
+        private static TimeZoneInfo FindTimeZone(String windowsId, String ianaId)
+        {
+            try
+            {
+                return TimeZoneInfo.FindSystemTimeZoneById(windowsId);
+            }
+            catch (TimeZoneNotFoundException)
+            {
+                return TimeZoneInfo.FindSystemTimeZoneById(ianaId);
+            }
+        }
     }
 }

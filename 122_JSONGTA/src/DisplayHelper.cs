@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Reflection;
@@ -35,6 +37,22 @@ namespace JSON.GTA
         {
             DisplayAttribute display = GetAttribute<DisplayAttribute>(value);
             return display != null && display.GetDescription() != null ? display.GetDescription() : value.ToString();
+        }
+
+        /// <summary>
+        /// 字段的显示名（Display 特性的 Name，没有时为成员名）
+        /// </summary>
+        public static String GetGtaAttributeDisplayName(this Enum value)
+        {
+            return GetDisplayName(value);
+        }
+
+        /// <summary>
+        /// 与 value 同一枚举类型的全部值
+        /// </summary>
+        public static IEnumerable<T> GetValues<T>(T value) where T : struct
+        {
+            return Enum.GetValues(typeof(T)).Cast<T>();
         }
 
         private static T GetAttribute<T>(Enum value) where T : Attribute

@@ -147,6 +147,25 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// 计算表单内容（key=value&amp;...）的数字签名：urlPath 后接按序排列的各参数 keyvalue，与方法签名同法。
+        /// </summary>
+        public static string GetSignature(string content, string urlPath)
+        {
+            List<string> paramList = new List<string>();
+            foreach (string pair in (content ?? string.Empty).Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                int index = pair.IndexOf('=');
+                paramList.Add(index < 0 ? pair : pair.Substring(0, index) + pair.Substring(index + 1));
+            }
+            paramList.Sort();
+            using (HMACSHA1 hmacsha1 = new HMACSHA1(Encoding.UTF8.GetBytes(AppSecret)))
+            {
+                byte[] hash = hmacsha1.ComputeHash(Encoding.UTF8.GetBytes(urlPath + string.Concat(paramList)));
+                return BitConverter.ToString(hash).Replace("-", string.Empty).ToUpper();
+            }
+        }
+
+        /// <summary>
         /// 生成请求参数。
         /// </summary>
         /// <param name="methodName">API方法名称。</param>

@@ -3,6 +3,7 @@ using NPOI.HPSF;
 using NPOI.HSSF.UserModel;
 using NPOI.HSSF.Util;
 using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
 
 namespace JSON.GTA.Utilities
 {
@@ -48,6 +49,17 @@ namespace JSON.GTA.Utilities
                 // stream is closed on return.
                 var hssfworkbook = new HSSFWorkbook(file);
                 return hssfworkbook;
+            }
+        }
+
+        /// <summary>
+        /// 读取 xlsx 模版
+        /// </summary>
+        public static XSSFWorkbook ReadTemplateWorkbookTall(string path)
+        {
+            using (var file = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            {
+                return new XSSFWorkbook(file);
             }
         }
     }

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.IO;
+using System.Net;
 
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -99,13 +101,23 @@ namespace JSON.GTA.Utilities
             return bitmap;
         }
 
-        private static ImageFormat GetFormate(FileType ftype)
+        public static ImageFormat GetFormate(FileType ftype)
         {
             if (ftype == FileType.GIF) return ImageFormat.Gif;
             if (ftype == FileType.bmp) return ImageFormat.Bmp;
             if (ftype == FileType.JPG) return ImageFormat.Jpeg;
             if (ftype == FileType.PNG) return ImageFormat.Png;
             return null;
+        }
+
+        public static byte[] ConvertImageFormatTo(byte[] source, FileType fileType)
+        {
+            return ConvertImageFormatTo(source, GetFormate(fileType));
+        }
+
+        public static byte[] ConvertImageFormatTo(string fileName, FileType fileType)
+        {
+            return ConvertImageFormatTo(fileName, GetFormate(fileType));
         }
 
         public static void ConvertImageFormatTo(string sourceFile, string destFile, ImageFormat imgFormat)
@@ -149,7 +161,7 @@ namespace JSON.GTA.Utilities
             }
         }
 
-        private static void Resize(string sourceFileName, string targetFileName, ZoomMode zoomMode, dynamic value)
+        public static void Resize(string sourceFileName, string targetFileName, ZoomMode zoomMode, dynamic value)
         {
             Resize(sourceFileName, targetFileName, zoomMode, value, ImageFormat.Jpeg);
         }
@@ -247,7 +259,99 @@ namespace JSON.GTA.Utilities
 
         #endregion
 
+        #region 尺寸、MD5
+        /// <summary>
+        /// 图片（由内容读出，用其 Width、Height）
+        /// </summary>
+        public static Image GetImageSize(byte[] datas)
+        {
+            return Image.FromStream(new MemoryStream(datas));
+        }
+
+        /// <summary>
+        /// 本地文件或网络地址的图片
+        /// </summary>
+        public static Image GetImageSize(string fileNameOrUrl)
+        {
+            return File.Exists(fileNameOrUrl) ? GetImage(fileNameOrUrl) : GetImageSize(DownloadImage(fileNameOrUrl));
+        }
+
+        public static string GetMD5HashFromFile(string fileName)
+        {
+            return FileUtility.GetMD5Hash(fileName);
+        }
+
+        public static string GetMD5HashFromFile(byte[] datas)
+        {
+            return FileUtility.GetMD5Hash(datas);
+        }
+
+        /// <summary>
+        /// 从图片中间截取 width×height 的部分（超出原图的部分为白色），保存为 JPG 文件
+        /// </summary>
+        public static void CutForCustom(byte[] datas, string fileName, int width, int height)
+        {
+            using (Image source = GetImageSize(datas))
+            using (var bitmap = new Bitmap(width, height))
+            {
+                using (Graphics graphics = Graphics.FromImage(bitmap))
+                {
+                    graphics.Clear(Color.White);
+                    graphics.DrawImage(source, (width - source.Width) / 2, (height - source.Height) / 2, source.Width, source.Height);
+                }
+                bitmap.Save(fileName, ImageFormat.Jpeg);
+            }
+        }
+        #endregion
+
         #region 下载图片
+        /// <summary>
+        /// 网络图片是否存在（地址可访问）
+        /// </summary>
+        public static bool ExistImageUrl(string imageURL)
+        {
+            try
+            {
+                var request = (HttpWebRequest)WebRequest.Create(imageURL);
+                request.Method = "HEAD";
+                request.Timeout = 15000;
+                using (var response = (HttpWebResponse)request.GetResponse())
+                {
+                    return (int)response.StatusCode < 300;
+                }
+            }
+            catch (WebException)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// 逐个下载图片到图片缓存（已缓存的不再下载），返回每个地址的结果
+        /// </summary>
+        public static IEnumerable<DownloadItem> BatchDownload(IEnumerable<string> imageURLs)
+        {
+            foreach (string imageURL in imageURLs)
+            {
+                var item = new DownloadItem(imageURL);
+                try
+                {
+                    string cacheFile = JSON.GTA.Caching.ImageDownloader.GetCacheFile(imageURL);
+                    if (!File.Exists(cacheFile))
+                        FileUtility.BytesToFile(DownloadImage(imageURL), cacheFile);
+                    item.DownloadFile = cacheFile;
+                    item.Status = DownloadStatus.Success;
+                }
+                catch (Exception ex)
+                {
+                    item.Error = ex;
+                    item.Status = DownloadStatus.Failed;
+                }
+                yield return item;
+            }
+        }
+
+
         public static byte[] DownloadImage(string imageURL)
         {
             Uri uri = new Uri(imageURL);
@@ -303,5 +407,31 @@ namespace JSON.GTA.Utilities
             }
         }
         #endregion
+    }
+
+    public enum DownloadStatus
+    {
+        Waiting,
+        Success,
+        Failed
+    }
+
+    /// <summary>
+    /// 批量下载中一个地址的结果
+    /// </summary>
+    public class DownloadItem
+    {
+        public DownloadItem(string uriString)
+        {
+            UriString = uriString;
+        }
+
+        public string UriString { get; private set; }
+
+        public string DownloadFile { get; internal set; }
+
+        public DownloadStatus Status { get; internal set; }
+
+        public Exception Error { get; internal set; }
     }
 }

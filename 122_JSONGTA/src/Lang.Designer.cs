@@ -1,0 +1,158 @@
+namespace JSON.GTA
+{
+    /// <summary>
+    /// 程序共用的提示文字（Lang.resx）
+    /// </summary>
+    public class Lang
+    {
+        private static global::System.Resources.ResourceManager resourceMan;
+
+        public static global::System.Resources.ResourceManager ResourceManager
+        {
+            get
+            {
+                if (resourceMan == null)
+                    resourceMan = new global::System.Resources.ResourceManager("JSON.GTA.Lang", typeof(Lang).Assembly);
+                return resourceMan;
+            }
+        }
+
+        public static global::System.Globalization.CultureInfo Culture { get; set; }
+
+        /// <summary>
+        /// 将清除店铺的授权信息，清除后需要重新授权。
+        /// </summary>
+        public static string ClearTokenInfo
+        {
+            get { return ResourceManager.GetString("ClearTokenInfo", Culture); }
+        }
+
+        /// <summary>
+        /// 授权信息已清除。
+        /// </summary>
+        public static string ClearTokenSuccess
+        {
+            get { return ResourceManager.GetString("ClearTokenSuccess", Culture); }
+        }
+
+        /// <summary>
+        /// 国家“{0}”匹配到 {1} 个结果，是否继续？
+        /// </summary>
+        public static string CountryMatchingResults
+        {
+            get { return ResourceManager.GetString("CountryMatchingResults", Culture); }
+        }
+
+        /// <summary>
+        /// 申报设置
+        /// </summary>
+        public static string DeclareSetterHeder
+        {
+            get { return ResourceManager.GetString("DeclareSetterHeder", Culture); }
+        }
+
+        /// <summary>
+        /// 申报设置已修改，请重新打开窗口。
+        /// </summary>
+        public static string DeclareSetterModifiedReopenWindow
+        {
+            get { return ResourceManager.GetString("DeclareSetterModifiedReopenWindow", Culture); }
+        }
+
+        /// <summary>
+        /// 下载打印模板失败。
+        /// </summary>
+        public static string DownloadPrintTemplateFail
+        {
+            get { return ResourceManager.GetString("DownloadPrintTemplateFail", Culture); }
+        }
+
+        /// <summary>
+        /// 正在初始化，请稍候……
+        /// </summary>
+        public static string InitializingMessage
+        {
+            get { return ResourceManager.GetString("InitializingMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 正在加载数据，请稍候……
+        /// </summary>
+        public static string LoadingDatasMessage
+        {
+            get { return ResourceManager.GetString("LoadingDatasMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 登录失败。
+        /// </summary>
+        public static string LoginFailMessage
+        {
+            get { return ResourceManager.GetString("LoginFailMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 未分组
+        /// </summary>
+        public static string NoGroup
+        {
+            get { return ResourceManager.GetString("NoGroup", Culture); }
+        }
+
+        /// <summary>
+        /// 请先选择要操作的项。
+        /// </summary>
+        public static string NoSelectOption
+        {
+            get { return ResourceManager.GetString("NoSelectOption", Culture); }
+        }
+
+        /// <summary>
+        /// 已使用的运单号不能删除。
+        /// </summary>
+        public static string NotDeleteUsedLogisticsNumber
+        {
+            get { return ResourceManager.GetString("NotDeleteUsedLogisticsNumber", Culture); }
+        }
+
+        /// <summary>
+        /// 正在执行操作，请勿关闭窗口。
+        /// </summary>
+        public static string RunningNotCloseWindow
+        {
+            get { return ResourceManager.GetString("RunningNotCloseWindow", Culture); }
+        }
+
+        /// <summary>
+        /// 发件人设置
+        /// </summary>
+        public static string SenderSetterHeader
+        {
+            get { return ResourceManager.GetString("SenderSetterHeader", Culture); }
+        }
+
+        /// <summary>
+        /// 正在添加店铺，请稍候……
+        /// </summary>
+        public static string ShopAddingMessage
+        {
+            get { return ResourceManager.GetString("ShopAddingMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 店铺设置
+        /// </summary>
+        public static string ShopSetterHeader
+        {
+            get { return ResourceManager.GetString("ShopSetterHeader", Culture); }
+        }
+
+        /// <summary>
+        /// Wish 店铺请到店铺管理中操作，是否打开店铺管理？
+        /// </summary>
+        public static string WishShopManager
+        {
+            get { return ResourceManager.GetString("WishShopManager", Culture); }
+        }
+    }
+}
