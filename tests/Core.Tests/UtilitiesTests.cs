@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Net.WebSockets;
+using System.Text;
+using System.Threading;
 using JSON.GTA.Utilities;
 using Xunit;
 
@@ -35,6 +38,38 @@ namespace Core.Tests
             {
                 Directory.Delete(root, true);
             }
+        }
+
+        [Fact]
+        public void TheCapturePluginConnectsAndItsRepliesAreKept()
+        {
+            CaptureWebSocket.InitWebSocket();
+            try
+            {
+                Assert.False(CaptureWebSocket.IsConnect());
+                using (var plugin = new ClientWebSocket())
+                {
+                    plugin.ConnectAsync(new Uri("ws://127.0.0.1:" + CaptureWebSocket.Port + "/"), CancellationToken.None).Wait(10000);
+                    for (int i = 0; i < 100 && !CaptureWebSocket.IsConnect(); i++) Thread.Sleep(50);
+                    Assert.True(CaptureWebSocket.IsConnect());
+
+                    CaptureWebSocket.WebSocketRequest("{\"method\":\"GetCookies\"}");
+                    var buffer = new byte[1024];
+                    var received = plugin.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None).Result;
+                    Assert.Equal("{\"method\":\"GetCookies\"}", Encoding.UTF8.GetString(buffer, 0, received.Count));
+
+                    string reply = "{\"method\":\"GetCookies\",\"cookies\":[]}" + new string(' ', 300);
+                    plugin.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(reply)), WebSocketMessageType.Text, true, CancellationToken.None).Wait(10000);
+                    for (int i = 0; i < 100 && CaptureWebSocket.Result != reply; i++) Thread.Sleep(50);
+                    Assert.Equal(reply, CaptureWebSocket.Result);
+                }
+            }
+            finally
+            {
+                CaptureWebSocket.DisposeWebSocket();
+            }
+            Assert.False(CaptureWebSocket.IsConnect());
+            Assert.Throws<InvalidOperationException>(() => CaptureWebSocket.WebSocketRequest("{}"));
         }
     }
 }
