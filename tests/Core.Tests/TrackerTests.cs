@@ -1,8 +1,5 @@
 using System;
 using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 using JSON.Trackers;
 using JSON.Trackers.Entity;
 using Xunit;
@@ -11,46 +8,6 @@ namespace Core.Tests
 {
     public class TrackerTests
     {
-        /// <summary>
-        /// Answers every request on 127.0.0.1 (a free port) with one saved reply.
-        /// </summary>
-        private sealed class ReplyServer : IDisposable
-        {
-            private readonly HttpListener _listener = new HttpListener();
-
-            public ReplyServer(string reply)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                Uri = "http://127.0.0.1:" + port + "/";
-                _listener.Prefixes.Add(Uri);
-                _listener.Start();
-                new Thread(() =>
-                {
-                    try
-                    {
-                        while (true)
-                        {
-                            var context = _listener.GetContext();
-                            byte[] data = Encoding.UTF8.GetBytes(reply);
-                            context.Response.OutputStream.Write(data, 0, data.Length);
-                            context.Response.Close();
-                        }
-                    }
-                    catch (Exception) { }
-                }) { IsBackground = true }.Start();
-            }
-
-            public string Uri { get; private set; }
-
-            public void Dispose()
-            {
-                _listener.Close();
-            }
-        }
-
         private const string CaiNiaoJson = @"{""data"":[{""mailNo"":""LP00123"",""originCountry"":""China"",""destCountry"":""Spain"",""success"":true,
 ""status"":""SIGNIN"",""statusDesc"":""Delivered"",""latestTrackingInfo"":{""time"":""2020-05-03 10:00:00"",""desc"":""Delivered to buyer""},
 ""section1"":{""detailList"":[{""time"":""2020-04-20 08:00:00"",""desc"":""Accepted""},{""time"":""2020-04-21 09:00:00"",""desc"":""Departed""}]},

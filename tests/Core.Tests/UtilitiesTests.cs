@@ -1,15 +1,41 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net.WebSockets;
 using System.Text;
 using System.Threading;
+using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
+using Logistics.Tests;
 using Xunit;
 
 namespace Core.Tests
 {
     public class UtilitiesTests
     {
+        [Fact]
+        public void PricesAreConvertedThroughTheSavedRatesWithTheYuanAsBase()
+        {
+            ProgramHost.Run(Rates);
+        }
+
+        static void Rates()
+        {
+            RateHelper.Current.SaveRate(RateHelper.AllRateKey, new List<ExchangeRate>
+            {
+                new ExchangeRate("美元", "USD", 7m, 7.1m),
+                new ExchangeRate("欧元", "EUR", 0m, 8m),
+            }, SerializeType.Json);
+            // read back from the settings file, as the program does at start
+            Assert.Equal(7d, RateHelper.Current.ReadRate());
+            Assert.Equal(12.25m, RateHelper.Current.GetRateConverPrice(14m, "USD", "EUR"));
+            Assert.Equal(1d, RateHelper.Current.GetRateConverPrice(7d, "CNY"));
+            Assert.Equal(0.14d, RateHelper.Current.GetRateConverPrice(1d, "CNY", "USD", true));
+            Assert.Equal(1d / 7, RateHelper.Current.GetRateConverPrice(1d, "CNY", "USD", false), 10);
+            Assert.Null(RateHelper.Current.GetRate("GBP"));
+            Assert.Throws<KeyNotFoundException>(() => RateHelper.Current.GetRateConverPrice(1d, "GBP"));
+        }
+
         [Fact]
         public void APacketIsPackedAndItsCsvComesBackAsTempCsv()
         {
