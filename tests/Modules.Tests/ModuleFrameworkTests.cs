@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using System.Threading;
+using JSON.GTA.Infrastructure.ViewModels;
 using JSON.GTA.Infrastructure.Events;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
@@ -43,10 +45,12 @@ namespace JSON.GTA.Modules.Tests
         }
 
         [Fact]
-        public void ModulesOfTheConfigurationAreInitializedInOrderAndReported()
+        public void ModulesOfTheConfigurationAreInitializedInOrderAndTheirPlatformsListed()
         {
             Assert.Equal(new[] { "WishTestModule", "TaoBaoTestModule" }, TestModuleBase.Initialized);
             Assert.Equal(new[] { "WishTestModule", "TaoBaoTestModule" }, fixture.Bootstrapper.Completed);
+            // listed in Order (TaoBao 3, Wish 7), not in load order
+            Assert.Equal(new[] { "TaoBao", "Wish" }, PlatformViewModel.EnsureInstance().Platforms.Select(p => p.Name));
         }
 
         [Fact]

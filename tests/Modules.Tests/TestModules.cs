@@ -1,11 +1,15 @@
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Windows;
+using JSON.GTA.Infrastructure;
+using JSON.GTA.Infrastructure.ViewModels;
 using Microsoft.Practices.Prism.MefExtensions.Modularity;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.UnityExtensions;
 using Microsoft.Practices.ServiceLocation;
+using Microsoft.Practices.Unity;
+using ShopType = JSON.GTA.API.Contract.ShopType;
 
 namespace JSON.GTA.Modules.Tests
 {
@@ -33,29 +37,36 @@ namespace JSON.GTA.Modules.Tests
             moduleManager.LoadModuleCompleted += (sender, e) =>
             {
                 Completed.Add(e.ModuleInfo.ModuleName);
+                PlatformViewModel.EnsureInstance().GetAddedPlatForm(e.ModuleInfo);
             };
             return null;
         }
     }
 
     /// <summary>
-    /// Test modules shaped as the platform modules: exported for MEF, built with the services
-    /// they ask for. (The program's modules hold WPF views, which Mono can't load.)
+    /// Test modules shaped as the platform modules (TaoBaoModule): exported for MEF, built with the
+    /// services they ask for, registering their platform. (The program's modules hold WPF views,
+    /// which Mono can't load.)
     /// </summary>
     public abstract class TestModuleBase : IModule
     {
         public static readonly List<string> Initialized = new List<string>();
 
+        private readonly IServiceLocator serviceLocator;
+
         protected TestModuleBase(IRegionViewRegistry registry, IRegionManager regionManager, IServiceLocator serviceLocator)
         {
-            ServiceLocator = serviceLocator;
+            this.serviceLocator = serviceLocator;
         }
 
-        protected IServiceLocator ServiceLocator { get; private set; }
+        protected abstract ShopType ShopType { get; }
 
-        public virtual void Initialize()
+        public void Initialize()
         {
             Initialized.Add(GetType().Name);
+            var container = serviceLocator.GetInstance<IUnityContainer>();
+            var platform = new Platform(null, (byte)ShopType, ShopType.ToString()) { CanUse = true, Order = (uint)ShopType };
+            container.RegisterInstance<Platform>(platform.Name, platform);
         }
     }
 
@@ -67,6 +78,11 @@ namespace JSON.GTA.Modules.Tests
             : base(registry, regionManager, serviceLocator)
         {
         }
+
+        protected override ShopType ShopType
+        {
+            get { return ShopType.Wish; }
+        }
     }
 
     [ModuleExport(typeof(TaoBaoTestModule))]
@@ -76,6 +92,11 @@ namespace JSON.GTA.Modules.Tests
         public TaoBaoTestModule(IRegionViewRegistry registry, IRegionManager regionManager, IServiceLocator serviceLocator)
             : base(registry, regionManager, serviceLocator)
         {
+        }
+
+        protected override ShopType ShopType
+        {
+            get { return ShopType.TaoBao; }
         }
     }
 }
