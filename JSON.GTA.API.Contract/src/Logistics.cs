@@ -16,7 +16,10 @@ namespace JSON.GTA.API.Contract
         /// </summary>
         public int LogisticsCompany { get; set; }
 
-        public string AccountId { get; set; }
+        /// <summary>
+        /// 物流商分配的客户编号
+        /// </summary>
+        public long? AccountId { get; set; }
 
         public string AccountName { get; set; }
 
@@ -32,7 +35,7 @@ namespace JSON.GTA.API.Contract
     /// </summary>
     public class LogisticsAddress
     {
-        public int SeqId { get; set; }
+        public long SeqId { get; set; }
 
         public long AddressId { get; set; }
 
@@ -136,18 +139,34 @@ namespace JSON.GTA.API.Contract
         public List<LogisticsFreightItem> FreightItems { get; set; }
     }
 
+    /// <summary>
+    /// 运费模板中一个国家、一段重量的运费
+    /// </summary>
     public class LogisticsFreightItem
     {
-        public string Countries { get; set; }
+        public string CountryCode { get; set; }
 
-        public decimal FirstWeight { get; set; }
+        public decimal StartWeight { get; set; }
 
-        public decimal FirstPrice { get; set; }
+        public decimal EndWeight { get; set; }
 
+        /// <summary>
+        /// 首重
+        /// </summary>
+        public decimal OneWeight { get; set; }
+
+        public decimal OneWeightFreight { get; set; }
+
+        /// <summary>
+        /// 续重
+        /// </summary>
         public decimal ContinueWeight { get; set; }
 
-        public decimal ContinuePrice { get; set; }
+        public decimal ContinueWeightFreight { get; set; }
 
-        public decimal RegistrationFee { get; set; }
+        /// <summary>
+        /// 挂号费
+        /// </summary>
+        public decimal RegisteredFreight { get; set; }
     }
 }

@@ -1,6 +1,7 @@
 using JSON.GTA.BLL;
 using JSON.GTA.Caching;
 using JSON.GTA.Controls;
+using JSON.GTA.DetailsTemplate;
 using JSON.Trackers;
 using JSON.GTA.Utilities;
 using System;

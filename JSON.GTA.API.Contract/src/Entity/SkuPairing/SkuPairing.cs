@@ -40,11 +40,13 @@ namespace JSON.GTA.API.Contract.Entity.SkuPairing
 
         public bool IsCover { get; set; }
 
-        public List<SkuPairingSave> Data { get; set; }
+        public SkuPairingSave[] Data { get; set; }
     }
 
     public class SkuPairingModel : SkuPairingSave
     {
+        public long Id { get; set; }
+
         public bool Selected { get; set; }
     }
 
