@@ -16,32 +16,6 @@ namespace JSON.GTA.API.Contract
         产品区域定价 = 2,
         [Display(Name = "国家模板")]
         国家模板 = 3,
-        [Display(Name = "系统模板")]
-        SystemTemplate = 4,
-        [Display(Name = "自定义模板")]
-        CustomTemplate = 5,
-        [Display(Name = "系统属性模板")]
-        SysPropertyTemplate = 6,
-        [Display(Name = "自定义属性")]
-        CustomAttr = 7,
-        [Display(Name = "属性")]
-        Attribute = 8,
-        [Display(Name = "自定义模块")]
-        CustomModule = 9,
-        [Display(Name = "关联营销")]
-        Marketing = 10,
-        [Display(Name = "尺码表")]
-        SizeSimil = 11,
-        [Display(Name = "文字介绍")]
-        TextIntroduction = 12,
-        [Display(Name = "图片集")]
-        ImagesCollection = 13,
-        [Display(Name = "图文平铺")]
-        ImageTextPlane = 14,
-        [Display(Name = "产品图片")]
-        ProductImage = 15,
-        [Display(Name = "产品详情")]
-        ProductDetails = 16,
     }
 
     /// <summary>
@@ -219,6 +193,11 @@ namespace JSON.GTA.API.Contract
     public class AttrMap
     {
         public string SourceAttrName { get; set; }
+
+        /// <summary>
+        /// 是否为 SKU 属性
+        /// </summary>
+        public bool IsSku { get; set; }
 
         public string TargetAttrName { get; set; }
     }

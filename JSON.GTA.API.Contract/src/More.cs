@@ -195,6 +195,8 @@ namespace JSON.GTA.API.Contract
         [Display(Name = "不包含")]
         DoesNotContain = 1,
         NotIncluded = DoesNotContain,
+        包含 = Contains,
+        不包含 = DoesNotContain,
     }
 
     /// <summary>
@@ -310,20 +312,26 @@ namespace JSON.GTA.API.Contract
 
     public class PMSProductProperty
     {
-        public string Name { get; set; }
+        public long? PropertyId { get; set; }
 
-        public string Value { get; set; }
+        public string PropertyName { get; set; }
+
+        public long? PropertyValueId { get; set; }
+
+        public string PropertyValueName { get; set; }
+
+        public string PropertyValueImage { get; set; }
     }
 
     public class PMSSkuPriceProperty
     {
-        public string Sku { get; set; }
+        public string StoreCode { get; set; }
 
         public decimal Price { get; set; }
 
         public int Stock { get; set; }
 
-        public string Properties { get; set; }
+        public List<PMSProductProperty> SkuPropertyList { get; set; }
     }
 
     public enum ImageTpye
@@ -331,6 +339,8 @@ namespace JSON.GTA.API.Contract
         Waiting = 0,
         Successful = 1,
         Failed = 2,
+        本地地址 = 3,
+        阿里云地址 = 4,
     }
 
     /// <summary>
@@ -499,6 +509,8 @@ namespace JSON.GTA.API.Contract
 
         public System.Windows.Thickness Margin { get; set; }
 
+        public System.Windows.Thickness Padding { get; set; }
+
         public bool IsDisplayPrice { get; set; }
 
         public bool IsDisplayDiscount { get; set; }
@@ -519,8 +531,6 @@ namespace JSON.GTA.API.Contract
         public string Width { get; set; }
 
         public string Height { get; set; }
-
-        public System.Windows.Thickness Padding { get; set; }
 
         public string Background { get; set; }
 
