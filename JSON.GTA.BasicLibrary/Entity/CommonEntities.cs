@@ -34,37 +34,4 @@ namespace JSON.GTA.Entity
     {
         bool CheckTokenIsExpiration(OnlineShop shop);
     }
-
-    /// <summary>
-    /// 一种货币对人民币的汇率：100 单位该货币折合的人民币
-    /// </summary>
-    public class ExchangeRate
-    {
-        public ExchangeRate(string cnName, string enName, decimal rate, decimal realTimeCurrency)
-        {
-            CnName = cnName;
-            EnName = enName;
-            Rate = rate;
-            RealTimeCurrency = realTimeCurrency;
-        }
-
-        public string CnName { get; private set; }
-
-        /// <summary>
-        /// 货币代码，如 USD
-        /// </summary>
-        public string EnName { get; private set; }
-
-        public decimal Rate { get; private set; }
-
-        /// <summary>
-        /// 实时汇率
-        /// </summary>
-        public decimal RealTimeCurrency { get; private set; }
-
-        public override string ToString()
-        {
-            return string.Format("{0}({1})", CnName, EnName);
-        }
-    }
 }
