@@ -1,4 +1,5 @@
 using JSON.GTA.Entity;
+using JSON.GTA.API.Contract;
 using System.Data.SQLite;
 using System.Linq;
 using System.IO;
