@@ -158,7 +158,7 @@ namespace JSON.GTA.BLL
             {
                 switch (item.Type)
                 {
-                    case JSON.GTA.DetailsTemplate.TemplateType.Size:
+                    case JSON.GTA.DetailsTemplate.TemplateType.SizeImage:
                         TemplateSizeImage tsi = item as TemplateSizeImage;
                         tsi.ImageUrl = ImagUploading(tsi.ImageUrl);
                         break;
