@@ -32,13 +32,13 @@ namespace JSON.GTA.Converter
                     switch (status)
                     {
                         // Automatic alignment is shown left-aligned.
-                        case AlignType.自动:
+                        case AlignType.Auto:
                             return System.Windows.TextAlignment.Left;
-                        case AlignType.左:
+                        case AlignType.Left:
                             return System.Windows.TextAlignment.Left;
-                        case AlignType.中:
+                        case AlignType.Center:
                             return System.Windows.TextAlignment.Center;
-                        case AlignType.右:
+                        case AlignType.Right:
                             return System.Windows.TextAlignment.Right;
                     }
                 }
