@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel.DataAnnotations;
 using JSON.GTA.Entity;
 using Newtonsoft.Json;
@@ -122,6 +123,128 @@ namespace JSON.GTA.API.Contract
         public DateTime? ExecuteTime { get; set; }
     }
 
+    /// <summary>
+    /// 订单上的标签
+    /// </summary>
+    public class MarkCollection : System.Collections.ObjectModel.ReadOnlyCollection<MemberMark>
+    {
+        public MarkCollection(params MemberMark[] marks)
+            : base(marks ?? new MemberMark[0])
+        { }
+
+        public MarkCollection(IEnumerable<MemberMark> marks)
+            : base(marks == null ? new List<MemberMark>() : new List<MemberMark>(marks))
+        { }
+
+        /// <summary>
+        /// 加上标签（带当前时间）；已有该标签时不变，返回 false
+        /// </summary>
+        public static bool TryAddMark(ref MarkCollection marks, MemberMark mark)
+        {
+            if (mark == null || (marks != null && marks.Any(m => m.SeqId == mark.SeqId)))
+                return false;
+            var list = marks == null ? new List<MemberMark>() : marks.ToList();
+            var copy = mark.Clone(false);
+            copy.MarkDateTime = DateTime.Now;
+            list.Add(copy);
+            marks = new MarkCollection(list);
+            return true;
+        }
+
+        /// <summary>
+        /// 取消标签；没有该标签时不变，返回 false
+        /// </summary>
+        public static bool TryCancelMark(ref MarkCollection marks, MemberMark mark)
+        {
+            if (mark == null || marks == null || !marks.Any(m => m.SeqId == mark.SeqId))
+                return false;
+            marks = new MarkCollection(marks.Where(m => m.SeqId != mark.SeqId));
+            return true;
+        }
+
+        /// <summary>
+        /// 执行标签菜单的一项：加上、取消该标签，或取消 markType 类的全部标签；有变化时返回 true
+        /// </summary>
+        public static bool TrySetMark(ref MarkCollection marks, MarkItem item, MarkType markType)
+        {
+            if (item == null)
+                return false;
+            switch (item.Type)
+            {
+                case MarkItemType.Mark:
+                    return TryAddMark(ref marks, item.Value);
+                case MarkItemType.Cancel:
+                    return TryCancelMark(ref marks, item.Value);
+                case MarkItemType.CancelAll:
+                    if (marks == null || !marks.Any(m => m.MType == markType))
+                        return false;
+                    marks = new MarkCollection(marks.Where(m => m.MType != markType));
+                    return true;
+            }
+            return false;
+        }
+    }
+
+    /// <summary>
+    /// 筛选条件中“包含”类条件的方式
+    /// </summary>
+    public enum FilterConditionKinds
+    {
+        [Display(Name = "包含")]
+        Contains = 0,
+        [Display(Name = "不包含")]
+        DoesNotContain = 1,
+        NotIncluded = DoesNotContain,
+    }
+
+    /// <summary>
+    /// 速卖通接口的版本
+    /// </summary>
+    public enum ApiVersion
+    {
+        Old = 0,
+        New = 1,
+        Agent = 2,
+        Ding = 3,
+        Ali = 4,
+    }
+
+    /// <summary>
+    /// 币种对人民币的汇率
+    /// </summary>
+    public class ExchangeRate
+    {
+        /// <summary>
+        /// 币种代码，如 USD
+        /// </summary>
+        public string EnName { get; set; }
+
+        public string CnName { get; set; }
+
+        public decimal? Rate { get; set; }
+    }
+
+    public class PMSProductImportShopInfo
+    {
+    }
+
+    /// <summary>
+    /// 批量编辑模板
+    /// </summary>
+    public class BatchEditTemplateInfo
+    {
+        public int Id { get; set; }
+
+        public string Name { get; set; }
+
+        public ShopType ShopType { get; set; }
+
+        /// <summary>
+        /// 界面上是否在改名
+        /// </summary>
+        public bool IsEdit { get; set; }
+    }
+
     public enum ReportReasonsType
     {
         None = 0,
@@ -236,7 +359,7 @@ namespace JSON.GTA.API.Contract
 
         public string CategoryDisplayName { get; set; }
 
-        public ShopSite[] ShopSites { get; set; }
+        public ShopSite ShopSites { get; set; }
 
         public List<CategoryMapClass> Categorys { get; set; }
     }
@@ -324,7 +447,7 @@ namespace JSON.GTA.API.Contract
 
         public BorderProperties ProductBackground { get; set; }
 
-        public BorderProperties ProductImage { get; set; }
+        public ImageProperties ProductImage { get; set; }
 
         public TextBlockProperties ProductTitle { get; set; }
 
@@ -334,7 +457,11 @@ namespace JSON.GTA.API.Contract
 
         public TextBlockProperties ProducDiscount { get; set; }
 
-        public List<MarketingProductNew> ProductDatas { get; set; }
+        /// <summary>
+        /// 产品区域中画出的各个元素（文字、图片、背景），按 Type 区分
+        /// </summary>
+        [JsonProperty(ItemConverterType = typeof(ComponentPropertiesConverter))]
+        public List<ComponentBasicProperties> ProductDatas { get; set; }
 
         /// <summary>
         /// 由 JSON 得到样式，空内容得到空
@@ -350,46 +477,80 @@ namespace JSON.GTA.API.Contract
         }
     }
 
-    public class TitleProperties
+    public enum PropertiesType
     {
-        public BorderProperties Properties { get; set; }
+        TextBlock = 0,
+        Image = 1,
+        Backgroud = 2,
+    }
 
-        public TextBlockProperties TextBlock { get; set; }
+    public enum BackgroundType
+    {
+        Color = 0,
+        Image = 1,
     }
 
     /// <summary>
-    /// 一块区域的尺寸、边距和背景（尺寸以字符串保存）
+    /// 样式中的一个元素：位置与显示条件
     /// </summary>
-    public class BorderProperties
+    public class ComponentBasicProperties
     {
+        public PropertiesType Type { get; set; }
+
+        public System.Windows.Thickness Margin { get; set; }
+
+        public bool IsDisplayPrice { get; set; }
+
+        public bool IsDisplayDiscount { get; set; }
+
+        public bool IsDisplayDiscountPrice { get; set; }
+    }
+
+    /// <summary>
+    /// 一块区域：尺寸（以字符串保存）、内边距、背景和边框
+    /// </summary>
+    public class BorderProperties : ComponentBasicProperties
+    {
+        public BorderProperties()
+        {
+            Type = PropertiesType.Backgroud;
+        }
+
         public string Width { get; set; }
 
         public string Height { get; set; }
 
-        public Thickness Margin { get; set; }
-
-        public Thickness Padding { get; set; }
+        public System.Windows.Thickness Padding { get; set; }
 
         public string Background { get; set; }
 
-        public int BackgroundType { get; set; }
+        public BackgroundType BackgroundType { get; set; }
+
+        public string BorderBrush { get; set; }
+
+        public System.Windows.Thickness BorderThickness { get; set; }
+
+        public System.Windows.CornerRadius CornerRadius { get; set; }
     }
 
-    public class Thickness
+    public class ImageProperties : ComponentBasicProperties
     {
-        public double Left { get; set; }
+        public ImageProperties()
+        {
+            Type = PropertiesType.Image;
+        }
 
-        public double Top { get; set; }
+        public string Source { get; set; }
 
-        public double Right { get; set; }
+        public double Width { get; set; }
 
-        public double Bottom { get; set; }
+        public double Height { get; set; }
     }
 
     /// <summary>
-    /// 一段文字的内容和字体
+    /// 一段文字的内容和字体；价格可分左右两段
     /// </summary>
-    public class TextBlockProperties
+    public class TextBlockProperties : ComponentBasicProperties
     {
         public string Text { get; set; }
 
@@ -409,13 +570,48 @@ namespace JSON.GTA.API.Contract
 
         public string HorizontalAlignment { get; set; }
 
-        public Thickness Margin { get; set; }
-
-        public bool IsDisplayPrice { get; set; }
-
         public TextBlockProperties LeftText { get; set; }
 
         public TextBlockProperties RightText { get; set; }
+    }
+
+    public class TitleProperties
+    {
+        public BorderProperties Properties { get; set; }
+
+        public TextBlockProperties TextBlock { get; set; }
+    }
+
+    /// <summary>
+    /// 按元素的 Type 读出对应的子类
+    /// </summary>
+    public class ComponentPropertiesConverter : JsonConverter
+    {
+        public override bool CanConvert(Type objectType)
+        {
+            return typeof(ComponentBasicProperties).IsAssignableFrom(objectType);
+        }
+
+        public override bool CanWrite
+        {
+            get { return false; }
+        }
+
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+        {
+            if (reader.TokenType == JsonToken.Null)
+                return null;
+            var item = Newtonsoft.Json.Linq.JObject.Load(reader);
+            var type = (PropertiesType?)(int?)item["Type"] ?? PropertiesType.TextBlock;
+            var target = type == PropertiesType.Image ? new ImageProperties() : type == PropertiesType.Backgroud ? new BorderProperties() : (ComponentBasicProperties)new TextBlockProperties();
+            serializer.Populate(item.CreateReader(), target);
+            return target;
+        }
+
+        public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+        {
+            throw new NotSupportedException();
+        }
     }
 
     #endregion
