@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;
 using JSON.GTA.Utilities;
-using JSON.GTA.Model;
-using JSON.GTA.API.Utilities;
 using JSON.GTA.Exceptions;
 
 namespace JSON.GTA.ControlLibrary

@@ -9,14 +9,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using JSON.GTA.API.Contract;
-using JSON.GTA.Map;
-using JSON.GTA.Utilities.HelpfulCollections;
 using JSON.GTA.BasicLibrary;
-using JSON.GTA.Print;
 using JSON.GTA.Entity;
-using JSON.GTA.Parcel;
-using JSON.GTA.StationCode;
-using JSON.GTA.API.Contract.Log;
 
 namespace JSON.GTA.ControlLibrary
 {

@@ -1,3 +1,4 @@
+using System;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
 using JSON.GTA.Controls;

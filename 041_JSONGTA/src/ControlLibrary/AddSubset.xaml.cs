@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BasicLibrary;
-using JSON.GTA.Client;
 using JSON.GTA.Controls;
 using JSON.GTA.Entity;
 using System.Collections.ObjectModel;

@@ -12,7 +12,6 @@ using JSON.GTA.API.Contract.Entity;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Controls;
 using JSON.GTA.Entity;
-using JSON.GTA.Entity.WordDelegate;
 using JSON.GTA.Utilities;
 
 namespace JSON.GTA.ControlLibrary

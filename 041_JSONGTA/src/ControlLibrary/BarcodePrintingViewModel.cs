@@ -309,6 +309,16 @@ namespace JSON.GTA.ControlLibrary
         }
 
 
+        /// <summary>
+        /// 加载条码模版
+        /// </summary>
+        public void Load()
+        {
+            IsWaiting = true;
+            WaitMessage = "正在加载....";
+            ThreadProxy.Execute(_client.GetList, LoadCallbackMethod);
+        }
+
         private void LoadCallbackMethod(ThreadProxyCallbackResult obj)
         {
             IsWaiting = false;

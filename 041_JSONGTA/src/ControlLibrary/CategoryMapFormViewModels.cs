@@ -1,6 +1,5 @@
 using JSON.GTA.API.Contract;
 using JSON.GTA.BasicLibrary;
-using JSON.GTA.Common;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
 using System;

@@ -86,8 +86,8 @@ namespace JSON.GTA.ControlLibrary
                     // LanguagesEnum.Default is the fallback argument for the selected site. The
                     // target language is always CHS.
                     item.CategoryCnName = bll.Translate(item.CategoryName,
-                         _viewModel.SelectLanguage.ToEmun(LanguagesEnum.Default),
-                         LanguagesEnum.CHS);
+                         _viewModel.SelectLanguage.ToEmun(LanguagesEnum.None),
+                         LanguagesEnum.Chinese);
                 }
             },
               (result) =>

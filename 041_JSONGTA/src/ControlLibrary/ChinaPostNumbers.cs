@@ -1,5 +1,4 @@
 using JSON.GTA.API.Contract;
-using JSON.GTA.BasicLibrary.Log;
 using JSON.GTA.Service;
 using JSON.GTA.Utilities;
 using System;

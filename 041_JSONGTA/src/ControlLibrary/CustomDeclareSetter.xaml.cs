@@ -1,8 +1,5 @@
 #region Using Directives
-using JSON.Entity.General;
-using JSON.Entity.Internal;
 using JSON.GTA.API.Contract;
-using JSON.GTA.BasicData;
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.Controls;
 using JSON.GTA.Entity;

@@ -8,7 +8,6 @@ using JSON.GTA.BLL;
 using JSON.GTA.ComponentModel;
 using JSON.GTA.Entity;
 using JSON.GTA.Exceptions;
-using JSON.GTA.Main.Utility;
 using System.Configuration;
 using MS.Sdk;
 

@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.Linq;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
-using JSON.GTA.ControlLibrary.Ali.Shopee;
 using JSON.GTA.Entity;
 using JSON.GTA.Entity.Filter;
 using JSON.GTA.Entity.FilterType;

@@ -1,6 +1,5 @@
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.Entity;
-using JSON.GTA.BasicViewModel;
 using JSON.GTA.Utilities;
 using System.Linq;
 using System.Windows;

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using JSON.GTA.API.Contract;
 using JSON.GTA.API.Contract.Entity.Filter;
 using JSON.GTA.BLL;
-using JSON.GTA.BLL.Client;
 using JSON.GTA.Controls;
 using JSON.GTA.Entity.Filter;
 

@@ -216,7 +216,7 @@ namespace JSON.GTA.ControlLibrary
             HelpClient = ApiClient.GetGTAErrorHelpClient();
             // Only these platforms are offered, in this order. The first one is the default
             // selection.
-            ShopTypes = new List<ShopType>() { ShopType.全球速卖通, ShopType.阿里巴巴, ShopType.敦煌网, ShopType.虾皮, ShopType.TikTok, ShopType.Shopify, ShopType.OberloXX, ShopType.亚马逊, ShopType.BigcartXX };
+            ShopTypes = new List<ShopType>() { ShopType.Ali, ShopType.CNAlibaba, ShopType.DhGate, ShopType.Shopee, ShopType.TikTok, ShopType.Shopify, ShopType.OberloXX, ShopType.Amazon, ShopType.BigcartXX };
             NavigationMenuss = Enum.GetValues(typeof(NavigationMenus)).OfType<NavigationMenus>().ToList();
             // Every value of the menu enum is offered, and the first declared value is the
             // default.

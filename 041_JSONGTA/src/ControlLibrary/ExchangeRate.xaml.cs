@@ -1,5 +1,4 @@
 using JSON.GTA.Controls;
-using JSON.GTA.Controls.CustomControls;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -11,9 +10,6 @@ using System.Windows.Documents;
 using System.Windows.Shapes;
 using JSON.GTA.Entity;
 using JSON.GTA.Excel;
-using JSON.GTA.Entity.Enums;
-using JSON.GTA.Entity.Settings;
-using JSON.GTA.Logistics.Excel;
 using JSON.GTA.Utilities;
 using JSON.GTA.Tasks;
 using NPOI.SS.UserModel;

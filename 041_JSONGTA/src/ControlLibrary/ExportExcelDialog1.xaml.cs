@@ -7,8 +7,6 @@ using System.Windows.Documents;
 using JSON.GTA.API.Contract;
 using JSON.GTA.ControlLibrary.ViewModel;
 using JSON.GTA.Excel;
-using JSON.GTA.Usercontrols;
-using JSON.GTA.UserControls;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using NPOI.HSSF.UserModel;

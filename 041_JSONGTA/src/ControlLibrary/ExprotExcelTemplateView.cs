@@ -8,7 +8,6 @@ using JSON.GTA.API.Contract;
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.Controls;
 using System.Collections.Generic;
-using JSON.GTA.ControlLibrary.Excel;
 using JSON.GTA.Entity;
 using JSON.GTA.Excel;
 using System.Windows.Controls;
@@ -244,7 +243,7 @@ namespace JSON.GTA.ControlLibrary
             ProcessHelper.OpenDirectory(Path.GetDirectoryName(template.TemplateFile));
         }
 
-        private void CollectionViewSource_Filter(object sender, FilterEventArgs e)
+        private void CollectionViewSource_Filter(object sender, System.Windows.Data.FilterEventArgs e)
         {
             // Hides the placeholder entry whose name equals ExcelTemplateInfo.EmptyName.
             e.Accepted = (e.Item as ExcelTemplateInfo).TemplateName != ExcelTemplateInfo.EmptyName;

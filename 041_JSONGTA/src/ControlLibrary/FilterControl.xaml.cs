@@ -8,7 +8,6 @@ using System.Windows.Documents;
 using JSON.GTA.Entity.Filter;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BasicLibrary;
-using JSON.GTA.GtaAttribute;
 using JSON.GTA.Entity.FilterType;
 
 namespace JSON.GTA.ControlLibrary

@@ -56,7 +56,7 @@ namespace JSON.GTA.ControlLibrary
                 MessageBoxHelper.ShowMessage(obj.Error.Message);
                 return;
             }
-            if (obj.Result)
+            if ((bool)obj.Result)
             {
                 MessageBoxHelper.ShowMessage("验证码已发送到您的手机，请注意查收（请检查是否被手机拦截）。");
             }
@@ -255,7 +255,7 @@ namespace JSON.GTA.ControlLibrary
                     MessageBoxHelper.ShowMessage(obj.Error.Message);
                     return;
                 }
-                if (obj.Result)
+                if ((bool)obj.Result)
                 {
                     this.ChangePassword();
                 }
@@ -288,7 +288,7 @@ namespace JSON.GTA.ControlLibrary
                     MessageBoxHelper.ShowMessage(obj.Error.Message);
                     return;
                 }
-                if (obj.Result)
+                if ((bool)obj.Result)
                 {
                     MessageBoxHelper.ShowDialogMessage("修改二次验证密码成功");
                     _owner.DialogResult = true;

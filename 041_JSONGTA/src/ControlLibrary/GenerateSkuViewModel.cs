@@ -8,7 +8,6 @@ using System.Text.RegularExpressions;
 using System.IO;
 using System.Collections.ObjectModel;
 
-using JSON.GTA.BasicLibrary.Entity;
 using JSON.GTA.BLL;
 using System.Windows;
 

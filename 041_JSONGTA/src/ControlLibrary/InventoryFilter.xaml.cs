@@ -1,7 +1,6 @@
 using JSON.GTA.API.Contract;
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.BLL;
-using JSON.GTA.Model;
 using System;
 using System.ComponentModel;
 using System.Linq;

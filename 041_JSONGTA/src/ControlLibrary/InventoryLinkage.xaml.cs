@@ -8,7 +8,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using JSON.GTA.API.Caching;
 using System.ComponentModel;
 
 namespace JSON.GTA.ControlLibrary

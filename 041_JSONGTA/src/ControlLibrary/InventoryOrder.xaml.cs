@@ -11,7 +11,6 @@ using System.Windows.Documents;
 using JSON.GTA.Controls;
 using System.ComponentModel;
 using JSON.GTA.Utilities;
-using JSON.GTA.API.Contract.MessageQueue;
 
 namespace JSON.GTA.ControlLibrary
 {

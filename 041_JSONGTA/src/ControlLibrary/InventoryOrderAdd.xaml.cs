@@ -1,6 +1,5 @@
 using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
-using JSON.GTA.BLL.Interface;
 using JSON.GTA.ControlLibrary.Properties;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;
 using JSON.GTA.API.Contract;
-using JSON.GTA.Model;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.BLL;
 

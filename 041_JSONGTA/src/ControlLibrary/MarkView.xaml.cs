@@ -3,7 +3,6 @@ using JSON.GTA.BLL;
 using JSON.GTA.Controls;
 using JSON.GTA.Entity;
 using JSON.GTA.Exceptions;
-using JSON.GTA.Resource;
 using JSON.GTA.Utilities;
 using System;
 using System.Collections.Generic;

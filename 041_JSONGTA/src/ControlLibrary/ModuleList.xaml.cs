@@ -1,6 +1,5 @@
 using JSON.GTA.API.Contract;
 using JSON.GTA.Utilities;
-using JSON.GTA.Utilities.Extensions;
 using System;
 using System.Linq;
 using System.Windows;

@@ -1,4 +1,3 @@
-using JSON.GTA.Controls.Language;
 using System;
 
 namespace JSON.GTA.ControlLibrary

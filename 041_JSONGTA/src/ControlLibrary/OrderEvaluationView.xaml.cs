@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using JSON.GTA.Entity;
-using JSON.GTA.ControlLibrary.PropertyTemplateSelector;
 using JSON.GTA.API;
 using JSON.GTA.BasicLibrary;
 using System.Windows.Resources;

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
-using JSON.GTA.BLL.Client;
 using JSON.GTA.Controls;
 using JSON.GTA.Entity.Filter;
 using JSON.GTA.Utilities;

@@ -1,5 +1,4 @@
 using JSON.GTA.API.Contract;
-using JSON.GTA.BLL.Platform;
 using JSON.GTA.Utilities;
 using System;
 using System.Collections.Generic;

@@ -152,7 +152,7 @@ namespace JSON.GTA.ControlLibrary
             this.SetIsShowProgressBar(false);
         }
 
-        private void CollectionViewSource_Filter(object sender, FilterEventArgs e)
+        private void CollectionViewSource_Filter(object sender, System.Windows.Data.FilterEventArgs e)
         {
             // ReportTemplate.Empty is a placeholder entry; filtering it out keeps it from
             // appearing as a row.

@@ -1,4 +1,3 @@
-using JSON.GTA.BasicLibrary.BLLTools;
 using JSON.GTA.Utilities;
 using System;
 using System.Collections.Generic;
@@ -215,7 +214,7 @@ namespace JSON.GTA.ControlLibrary
 
             foreach (var item in AppContext.AssociatedShops)
             {
-                if (item.ShopType == ShopType.AliExpress)
+                if (item.ShopType == ShopType.Ali)
                 {
                     ShopItem shopItem = new ShopItem(item);
                     this.ShopItems.Add(shopItem);

@@ -1,4 +1,3 @@
-using JSON.GTA.BasicLibrary.BLLTools;
 using JSON.GTA.Utilities;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using JSON.GTA.API.Contract;
-using JSON.GTA.BasicLibrary.BLLTools;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 using System;

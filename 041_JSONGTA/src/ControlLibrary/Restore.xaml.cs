@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Xml.Serialization;
 using JSON.GTA.BLL;
-using JSON.GTA.BLL.Values;
 using JSON.GTA.Entity;
 
 namespace JSON.GTA.ControlLibrary

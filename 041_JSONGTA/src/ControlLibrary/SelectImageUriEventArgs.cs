@@ -19,7 +19,7 @@ namespace JSON.GTA.ControlLibrary
         /// </summary>
         public SelectImageType Type { get; private set; }
 
-        public ONLINE_SHOP CurrentShop { get; private set; }
+        public OnlineShop CurrentShop { get; private set; }
 
         /// <summary>
         /// Starts false; a handler can set it to true so the raiser skips acting on this image
@@ -30,7 +30,7 @@ namespace JSON.GTA.ControlLibrary
         /// <summary>
         /// Type and CurrentShop are fixed here; only Images and Cancel stay writable for handlers.
         /// </summary>
-        public SelectImageUriEventArgs(ONLINE_SHOP currentShop, SelectImageType type)
+        public SelectImageUriEventArgs(OnlineShop currentShop, SelectImageType type)
         {
             this.Type = type;
             this.CurrentShop = currentShop;

@@ -1,6 +1,4 @@
 using JSON.GTA.BLL;
-using JSON.GTA.Common;
-using JSON.GTA.Entity.LogisticsRule;
 using JSON.GTA.Utilities;
 using System;
 using System.Collections.Generic;

@@ -306,7 +306,7 @@ namespace JSON.GTA.ControlLibrary
                     // Taobao shops count as licensed when they have an access token, micro stores
                     // always, PaiPai shops when authorised, and all other types when they have a
                     // refresh token.
-                    if (Shop.ShopType == ShopType.Taobao)
+                    if (Shop.ShopType == ShopType.TaoBao)
                     {
                         return !string.IsNullOrWhiteSpace(Shop.AccessToken);
                     }
@@ -314,7 +314,7 @@ namespace JSON.GTA.ControlLibrary
                     {
                         return true;
                     }
-                    if (Shop.ShopType == ShopType.PaiPai)
+                    if (Shop.ShopType == ShopType.Paipai)
                     {
                         return Shop.Authrized;
                     }

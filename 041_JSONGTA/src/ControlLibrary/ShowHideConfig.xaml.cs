@@ -1,6 +1,5 @@
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.API.Contract;
-using JSON.GTA.Entity.Warehouse;
 using JSON.GTA.Logistics;
 using System;
 using System.Collections.Generic;

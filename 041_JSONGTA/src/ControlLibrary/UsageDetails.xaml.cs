@@ -13,7 +13,6 @@ namespace JSON.GTA.ControlLibrary {
     using GTA.AliTranslate.Models.Enums;
     using JSON.GTA.API.Contract;
     using JSON.GTA.BasicLibrary;
-    using JSON.GTA.Shopify.Entity;
     
     
     /// <summary>

@@ -40,16 +40,16 @@ namespace JSON.GTA.ControlLibrary
             // handler.
             switch (shop)
             {
-                case ShopType.shopee:
+                case ShopType.Shopee:
                     Url = "http://www.pluginsite.example/plugin/" + param;
                     break;
-                case ShopType.taobao:
+                case ShopType.TaoBao:
                     Url = "http://www.pluginsite.example/plugin/TaoBao2.html" + param;
                     break;
-                case ShopType.alibaba:
+                case ShopType.CNAlibaba:
                     Url = "http://www.pluginsite.example/plugin/1688.html" + param;
                     break;
-                case ShopType.wish:
+                case ShopType.Wish:
                     Url = "http://www.pluginsite.example/plugin/WishIndex.html" + param;
                     break;
             }

@@ -1,7 +1,6 @@
 namespace JSON.GTA.ControlLibrary.BatchEdit
 {
     using System;
-    using JSON.GTA.Contract;
     using System.Text.RegularExpressions;
 
     /// <summary>

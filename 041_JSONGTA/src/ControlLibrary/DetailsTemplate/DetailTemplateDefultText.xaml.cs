@@ -1,5 +1,6 @@
 namespace JSON.GTA.ControlLibrary.DetailsTemplate
 {
+    using System;
     using JSON.GTA.DetailsTemplate;
     using System.ComponentModel;
     using System.Windows;

@@ -7,10 +7,8 @@ using System.Windows.Documents;
 using System.Text.RegularExpressions;
 using JSON.GTA.BLL;
 using JSON.GTA.Controls;
-using JSON.GTA.Util;
 using JSON.GTA.Utilities;
 using JSON.GTA.Entity;
-using JSON.GTA.API.Market;
 using JSON.GTA.API.Contract;
 
 namespace JSON.GTA.ControlLibrary.MarketingModuleNew

@@ -8,7 +8,6 @@ using System.Windows.Documents;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
 using JSON.GTA.Entity;
-using JSON.GTA.UI;
 using JSON.GTA.Utilities;
 using JSON.GTA.Controls;
 

@@ -1,6 +1,5 @@
 using JSON.GTA.API.Contract;
 using JSON.GTA.Controls;
-using JSON.GTA.ControlLibrary.Upload;
 using JSON.GTA.Utilities;
 using JSON.Libraries.ExcelTemplate;
 using Microsoft.Win32;

@@ -1,6 +1,5 @@
 using JSON.GTA.API.Contract;
 using JSON.GTA.Controls;
-using JSON.GTA.ControlLibrary.Upload;
 using Microsoft.Win32;
 using System.Windows;
 using System.Windows.Controls;

@@ -3,7 +3,6 @@ using JSON.GTA.API.Contract;
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.Caching;
 using JSON.GTA.Entity;
-using JSON.GTA.Entity.GtaOnline;
 using JSON.GTA.Utilities;
 using Newtonsoft.Json;
 using System.Collections.Generic;

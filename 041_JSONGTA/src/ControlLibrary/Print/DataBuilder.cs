@@ -1,8 +1,6 @@
 namespace JSON.GTA.ControlLibrary.Print
 {
     using System.Data;
-    using JSON.GTA.Global;
-    using JSON.GTA.DataAccess;
     using JSON.GTA.API.Contract;
     using System.Collections.Generic;
     using JSON.DataTableConverter;

@@ -3,7 +3,6 @@ namespace JSON.GTA.ControlLibrary.UserUsageDetails
     using GTA.AliTranslate.Models;
     using GTA.AliTranslate.Models.Enums;
     using JSON.GTA.BasicLibrary;
-    using JSON.GTA.Resources;
     using JSON.GTA.Utilities;
     using System;
     using System.Collections.Generic;

@@ -8,7 +8,6 @@ namespace JSON.GTA.ControlLibrary.Watermark
     using System;
     using System.Windows.Input;
     using Microsoft.Win32;
-    using JSON.GTA.Contract;
     using NotifyCollectionChanged = System.Collections.Specialized.NotifyCollectionChangedEventArgs;
     using System.Collections.Generic;
     using System.IO;

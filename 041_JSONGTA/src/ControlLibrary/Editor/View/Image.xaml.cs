@@ -10,7 +10,6 @@ using JSON.GTA.Entity;
 using JSON.GTA.BLL;
 using JSON.GTA.Controls;
 using JSON.GTA.Utilities;
-using JSON.GTA.Utilities.Validation;
 using JSON.GTA.API.Contract;
 
 namespace JSON.GTA.ControlLibrary.Editor.View
@@ -299,7 +298,7 @@ namespace JSON.GTA.ControlLibrary.Editor.View
             _currentShop = AppContext.CurrentShop;
 
             // This shop type hides both watermark buttons.
-            if (_currentShop.ShopType == ShopType.微店)
+            if (_currentShop.ShopType == ShopType.MicroStore)
             {
                 _addWatermark.Visibility = this._addWatermark1.Visibility = Visibility.Collapsed;
             }
@@ -350,17 +349,17 @@ namespace JSON.GTA.ControlLibrary.Editor.View
 
         private void AddLocal_Click(object sender, RoutedEventArgs e)
         {
-            AddImages(SelectImageType.LocalImage);
+            AddImages(SelectImageType.Local);
         }
 
         private void AddOnline_Click(object sender, RoutedEventArgs e)
         {
-            AddImages(SelectImageType.OnlineImage);
+            AddImages(SelectImageType.Online);
         }
 
         private void AddOnlineBank_Click(object sender, RoutedEventArgs e)
         {
-            AddImages(SelectImageType.OnlineImageBank);
+            AddImages(SelectImageType.OnlineBank);
         }
 
         /// <summary>
@@ -448,7 +447,7 @@ namespace JSON.GTA.ControlLibrary.Editor.View
             {
                 if (CanLocalImage)
                 {
-                    AddImages(SelectImageType.LocalImage);
+                    AddImages(SelectImageType.Local);
                 }
                 else
                 {
@@ -457,13 +456,13 @@ namespace JSON.GTA.ControlLibrary.Editor.View
             }
             else if (value == "2") //网络图片
             {
-                AddImages(SelectImageType.OnlineImage);
+                AddImages(SelectImageType.Online);
             }
             else if (value == "3") //图片银行
             {
                 if (CanImageBank)
                 {
-                    AddImages(SelectImageType.OnlineImageBank);
+                    AddImages(SelectImageType.OnlineBank);
                 }
                 else
                 {
@@ -494,7 +493,7 @@ namespace JSON.GTA.ControlLibrary.Editor.View
             {
                 if (CanLocalImage)
                 {
-                    AddImages(SelectImageType.LocalImage);
+                    AddImages(SelectImageType.Local);
                 }
                 else
                 {
@@ -503,13 +502,13 @@ namespace JSON.GTA.ControlLibrary.Editor.View
             }
             else if (tag == "2") //网络图片
             {
-                AddImages(SelectImageType.OnlineImage);
+                AddImages(SelectImageType.Online);
             }
             else if (tag == "3") //图片银行
             {
                 if (CanImageBank)
                 {
-                    AddImages(SelectImageType.OnlineImageBank);
+                    AddImages(SelectImageType.OnlineBank);
                 }
                 else
                 {
@@ -544,7 +543,7 @@ namespace JSON.GTA.ControlLibrary.Editor.View
             }
 
             //只留速卖通的图片银行
-            if (_currentShop.ShopType != ShopType.速卖通)
+            if (_currentShop.ShopType != ShopType.Ali)
             {
                 menuItem3.Visibility = Visibility.Collapsed;
 
