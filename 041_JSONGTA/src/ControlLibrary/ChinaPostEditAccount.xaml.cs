@@ -115,6 +115,27 @@ namespace JSON.GTA.ControlLibrary
             Close();
         }
 
+        /// <summary>
+        /// 保存账户（新账户添加，已有账户修改）；checkModified 为真且未作修改时直接关闭
+        /// </summary>
+        private void InsertOrUpdateAccount(bool checkModified)
+        {
+            if (checkModified && _sourceAccount != null && !IsModified())
+            {
+                DialogResult = false;
+                return;
+            }
+            if (string.IsNullOrWhiteSpace(_currentAccount.AccountName) || string.IsNullOrWhiteSpace(_currentAccount.AccountKey))
+            {
+                MessageBoxHelper.ShowMessage("账号名称和密钥不能为空");
+                return;
+            }
+            this.IsShowProgressBar = true;
+            this.ProgressMessage = "正在保存……";
+            var account = _currentAccount;
+            Utilities.ThreadProxy.Execute(() => BLL.ChinaPostBLL.EnsureInstance().SaveAccount(account), OnSaveCompleted);
+        }
+
         private void OnSaveCompleted(Utilities.ThreadProxyCallbackResult obj)
         {
             this.IsShowProgressBar = false;

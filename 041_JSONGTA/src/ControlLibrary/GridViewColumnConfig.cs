@@ -220,7 +220,7 @@ namespace JSON.GTA.ControlLibrary
             {
                 // A missing or unreadable file yields null rather than an exception, and callers
                 // treat that as "no saved layout".
-                return SerializeHelper.Deserialize<GridViewColumnConfig[]>(GetFileName(key));
+                return SerializeHelper.Deserialize<GridViewColumnConfig[]>(GetFileName(key), SerializeType.Xml);
             }
             catch
             {
@@ -237,7 +237,7 @@ namespace JSON.GTA.ControlLibrary
                 File.Delete(GetFileName(key));
                 return;
             }
-            SerializeHelper.Serialize(items, GetFileName(key));
+            SerializeHelper.Serialize(items, GetFileName(key), SerializeType.Xml);
         }
 
         private static string GetFileName(string key)

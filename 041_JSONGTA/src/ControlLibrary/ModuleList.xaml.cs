@@ -26,6 +26,15 @@ namespace JSON.GTA.ControlLibrary
         }
 
 
+        /// <summary>
+        /// 查询可购买的模块
+        /// </summary>
+        private void Query()
+        {
+            IsShowProgressBar = true;
+            ThreadProxy.Execute(() => ApiClient.GetModuleClient().Query(), QueryCallback);
+        }
+
         private void QueryCallback(ThreadProxyCallbackResult obj)
         {
             IsShowProgressBar = false;
