@@ -171,26 +171,18 @@ namespace JSON.GTA.ControlLibrary
                 string productUrl = string.Empty;
                 switch (AppContext.CurrentShop.ShopType)
                 {
-                    case ShopType.Ali1688:
+                    case ShopType.Ali:
                         productUrl = $"http://cn.ae.alibaba.com/wsproduct/product_detail.htm?productId={product.ProductId}";
                         break;
-                    case ShopType.Ali1688test:
-                        break;
-                    case ShopType.EBay:
-                        break;
-                    case ShopType.SMT:
-                        break;
-                    case ShopType.SMTtest:
+                    case ShopType.Ebay:
                         break;
                     case ShopType.Shopify:
-                        break;
-                    case ShopType.Qoo10:
                         break;
                     case ShopType.Shopee:
                         break;
                 }
 
-                // Only Ali1688 builds a URL. Every other shop type ends here with a message.
+                // Only AliExpress builds a URL. Every other shop type ends here with a message.
                 if (string.IsNullOrWhiteSpace(productUrl))
                 {
                     MessageBoxHelper.ShowMessage("该平台暂不支持获取产品详情");

@@ -45,7 +45,7 @@ namespace JSON.GTA.ControlLibrary
         /// </summary>
         private void cmbEstimateType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (_viewModel.SelectEstimateType == EstimateType.EstimateByUser)
+            if (_viewModel.SelectEstimateType == EstimateType.固定运费)
             {
                 txtShippingTitle.Text = "运费成本：";
                 txtShipping.Visibility = Visibility.Visible;
