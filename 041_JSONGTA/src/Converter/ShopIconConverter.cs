@@ -18,10 +18,10 @@ namespace JSON.GTA.Converter
                 var key = (ShopType)Enum.Parse(typeof(ShopType), value.ToString());
                 switch (key)
                 {
-                    case ShopType.Default: return (ImageSource)Application.Current.Resources["Images_Iocn_More"];
-                    case ShopType.AliExpress: return (ImageSource)Application.Current.Resources["Images_Iocn_AliExpress"];
-                    case ShopType.EBay: return (ImageSource)Application.Current.Resources["Images_Iocn_Ebay"];
-                    case ShopType.DHGate: return (ImageSource)Application.Current.Resources["Images_Iocn_DHGate"];
+                    case ShopType.None: return (ImageSource)Application.Current.Resources["Images_Iocn_More"];
+                    case ShopType.Ali: return (ImageSource)Application.Current.Resources["Images_Iocn_AliExpress"];
+                    case ShopType.Ebay: return (ImageSource)Application.Current.Resources["Images_Iocn_Ebay"];
+                    case ShopType.DhGate: return (ImageSource)Application.Current.Resources["Images_Iocn_DHGate"];
                     case ShopType.Wish: return (ImageSource)Application.Current.Resources["Images_Iocn_Wish"];
                     case ShopType.Shopee: return (ImageSource)Application.Current.Resources["Images_Iocn_Shopee"];
                     case ShopType.Shopyy: return (ImageSource)Application.Current.Resources["Images_Iocn_Shopyy"];
@@ -29,7 +29,7 @@ namespace JSON.GTA.Converter
                     case ShopType.Shopify: return (ImageSource)Application.Current.Resources["Images_Iocn_Shopify"];
                     case ShopType.Jumia: return (ImageSource)Application.Current.Resources["Images_Iocn_Jumia"];
                     case ShopType.Arise: return (ImageSource)Application.Current.Resources["Images_Iocn_arise"];
-                    case ShopType.AliChoice: return (ImageSource)Application.Current.Resources["Images_Iocn_AliChoice"];
+                    case ShopType.Choice: return (ImageSource)Application.Current.Resources["Images_Iocn_AliChoice"];
                     case ShopType.TikTok: return (ImageSource)Application.Current.Resources["Images_Iocn_TikTok"];
                 }
             }
