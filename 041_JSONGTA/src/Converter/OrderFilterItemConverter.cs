@@ -52,7 +52,7 @@ namespace JSON.GTA.Converter
                         // used.
                         return string.Join("，", shopNames)??"";
 
-                    case FilterFieldType.CountryCodes:
+                    case FilterFieldType.Country:
                         var countryMode = model as ContainsTypeModel;
                         var countryCodes = new System.Collections.Generic.List<string>();
                         foreach (var item in countryMode.Datas) {
@@ -65,7 +65,7 @@ namespace JSON.GTA.Converter
                         if (countryMode.IsContains) return "包含 | " + string.Join("，", countryCodes);
                         else return "不包含 | " + string.Join("，", countryCodes);
 
-                    case FilterFieldType.AliOrderOnlineStatus:
+                    case FilterFieldType.OnlineStatus:
                         var onlineStatusMode = model as ContainsTypeModel;
                         var onlineStatus = new System.Collections.Generic.List<string>();
                         foreach (var item in onlineStatusMode.Datas) {
@@ -76,7 +76,7 @@ namespace JSON.GTA.Converter
                         if (onlineStatusMode.IsContains) return "包含 | " + string.Join("，", onlineStatus);
                         else return "不包含 | " + string.Join("，", onlineStatus);
 
-                    case FilterFieldType.AliSendGoodsOperator:
+                    case FilterFieldType.SendGoodsOperators:
                         var sendGoodsMode = model as ContainsTypeModel;
                         var sendGoods = new System.Collections.Generic.List<string>();
                         foreach (var item in sendGoodsMode.Datas) {
@@ -87,7 +87,7 @@ namespace JSON.GTA.Converter
                         if (sendGoodsMode.IsContains) return "包含 | " + string.Join("，", sendGoods);
                         else return "不包含 | " + string.Join("，", sendGoods);
 
-                    case FilterFieldType.HaveMark:
+                    case FilterFieldType.Mark:
                         var markMode = model as ContainsTypeModel;
                         // Matches marks by SeqId text. Datas is cast to List<string>, so any other
                         // collection type gives null and Contains throws. Unknown ids are dropped
@@ -96,7 +96,7 @@ namespace JSON.GTA.Converter
                         if (markMode.IsContains) return "包含 | " + string.Join("，", marks.Select(s => s.DisplayTitle));
                         else return "不包含 | " + string.Join("，", marks.Select(s => s.DisplayTitle));
 
-                    case FilterFieldType.LogisticsCompany:
+                    case FilterFieldType.Logistics:
                         var logisticsMode = model as ContainsTypeModel;
                         // LogisticsCompany and LogisticsWay both look up AliLogisticsWays by
                         // SeqId. Unmatched ids are dropped silently.
@@ -104,13 +104,13 @@ namespace JSON.GTA.Converter
                         if (logisticsMode.IsContains) return "包含 | " + string.Join("，", logistics.Select(s => s.ToString()));
                         else return "不包含 | " + string.Join("，", logistics.Select(s => s.ToString()));
 
-                    case FilterFieldType.LogisticsWay:
+                    case FilterFieldType.SellerLogistics:
                         var logisticsWayMode = model as ContainsTypeModel;
                         var logisticsWays = AppContext.OnlineAccount.AliLogisticsWays.Where(l => (logisticsWayMode.Datas as System.Collections.Generic.List<string>).Contains(l.SeqId.ToString()));
                         if (logisticsWayMode.IsContains) return "包含 | " + string.Join("，", logisticsWays.Select(s => s.ToString()));
                         else return "不包含 | " + string.Join("，", logisticsWays.Select(s => s.ToString()));
 
-                    case FilterFieldType.LogisticsState:
+                    case FilterFieldType.LogisticsStatus:
                         var CommonStatusMode = model as StringArrayTypeModel;
                         var CommonStatus = new System.Collections.Generic.List<string>();
                         foreach (var item in CommonStatusMode.Datas)
@@ -121,7 +121,7 @@ namespace JSON.GTA.Converter
                         }
                         return string.Join("，", CommonStatus)??"";
 
-                    case FilterFieldType.OrderIsNumber:
+                    case FilterFieldType.HandlerContainsNumber:
                         var numberMode = model as StringArrayTypeModel;
                         // The first item is read as a code 1 to 3. Failing that, it is read as a
                         // boolean.
@@ -148,7 +148,7 @@ namespace JSON.GTA.Converter
                         // empty string.
                         break;
 
-                    case FilterFieldType.IsAEPlusOrder:
+                    case FilterFieldType.IsAePlusOrder:
                         var IsAEPlusOrderMode = model as StringArrayTypeModel;
                         if (IsAEPlusOrderMode.Datas?.Any()??false) {
                             var IsAEPlusOrder = IsAEPlusOrderMode.Datas.FirstOrDefault()?.ToBoolean();
