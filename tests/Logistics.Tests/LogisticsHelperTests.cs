@@ -17,6 +17,11 @@ namespace Logistics.Tests
         [Fact]
         public void TrackingNumbersOfPackagesAreListedOnceEachInTheirOrder()
         {
+            ProgramHost.Run(TrackingNumbers);
+        }
+
+        static void TrackingNumbers()
+        {
             var packages = new[]
             {
                 new LogisticsPackage("P1", "RR001CN", "1"),
@@ -31,6 +36,11 @@ namespace Logistics.Tests
 
         [Fact]
         public void OrderNumbersArePrefixedByTheirPlatform()
+        {
+            ProgramHost.Run(Prefixes);
+        }
+
+        static void Prefixes()
         {
             Assert.Equal("C10086", LogisticsHelper.CreateNumber("10086", ShopType.Ali));
             Assert.Equal("E10086", LogisticsHelper.CreateNumber("10086", ShopType.Ebay));
