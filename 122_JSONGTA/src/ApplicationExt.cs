@@ -12,5 +12,13 @@ namespace JSON.GTA
             // the application's dispatcher.
             return application.Dispatcher.Thread.ManagedThreadId == Thread.CurrentThread.ManagedThreadId;
         }
+
+        /// <summary>
+        /// 窗口正在显示（已加载且未关闭）
+        /// </summary>
+        public static Boolean IsOpen(this Window window)
+        {
+            return window != null && window.Dispatcher.Invoke(() => window.IsLoaded && PresentationSource.FromVisual(window) != null);
+        }
     }
 }

@@ -282,5 +282,21 @@ namespace JSON.GTA
                 return TimeZoneInfo.FindSystemTimeZoneById(ianaId);
             }
         }
+    
+        /// <summary>
+        /// 对象的 Json 文本
+        /// </summary>
+        public static String ToJsonData(this Object value)
+        {
+            return Newtonsoft.Json.JsonConvert.SerializeObject(value);
+        }
+
+        /// <summary>
+        /// Json 文本还原为对象
+        /// </summary>
+        public static T ToJsonData<T>(this String json)
+        {
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(json);
+        }
     }
 }

@@ -10,5 +10,13 @@ namespace JSON.GTA
         public abstract String SerializeObject();
 
         public abstract void DeserializeObject(String Data);
+
+        /// <summary>
+        /// 参数对象（通常为匿名对象）的 Json 文本，供子类的 SerializeObject 使用
+        /// </summary>
+        protected String SerializeObject(Object value)
+        {
+            return Newtonsoft.Json.JsonConvert.SerializeObject(value);
+        }
     }
 }

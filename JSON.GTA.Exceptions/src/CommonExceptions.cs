@@ -179,3 +179,17 @@ namespace JSON.GTA.Exceptions
         public string ImageUri { get; private set; }
     }
 }
+
+namespace JSON.GTA
+{
+    /// <summary>
+    /// 名称已存在（保存同名的模板等）
+    /// </summary>
+    [System.Serializable]
+    public class NameAlreadyExistsException : JSON.GTA.Exceptions.NORSALIOException
+    {
+        public NameAlreadyExistsException(string message)
+            : base(message)
+        { }
+    }
+}
