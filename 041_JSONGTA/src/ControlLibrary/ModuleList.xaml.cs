@@ -1,6 +1,5 @@
 using JSON.GTA.API.Contract;
 using JSON.GTA.Utilities;
-using JSON.GTA.Utilities.Extensions;
 using System;
 using System.Linq;
 using System.Windows;
@@ -26,6 +25,15 @@ namespace JSON.GTA.ControlLibrary
             guid = Guid.NewGuid();
         }
 
+
+        /// <summary>
+        /// 查询可购买的模块
+        /// </summary>
+        private void Query()
+        {
+            IsShowProgressBar = true;
+            ThreadProxy.Execute(() => ApiClient.GetModuleClient().Query(), QueryCallback);
+        }
 
         private void QueryCallback(ThreadProxyCallbackResult obj)
         {
