@@ -8,6 +8,10 @@ namespace JSON.GTA.BLL
     public enum AliShopModelType
     {
         /// <summary>
+        /// 未设置（读到时改为单店铺模式）
+        /// </summary>
+        Undefined = -1,
+        /// <summary>
         /// The stored values are 0, 1 and 2; Muilt takes 2 implicitly from following Single, so
         /// keep the order if values are persisted.
         /// </summary>

@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using HtmlAgilityPack;
+using JSON.GTA.BasicLibrary;
+using JSON.GTA.Entity;
+using JSON.GTA.Utilities;
+using JSON.Translators;
+
+namespace JSON.GTA.BLL
+{
+    /// <summary>
+    /// 文字翻译：经设置中选定的翻译服务（GTASetting.SelectedTranslator）翻译文本、文本组和 HTML 的文字
+    /// </summary>
+    public class TranslatorBLL
+    {
+        private static readonly Dictionary<LanguagesEnum, TransloatorLanguages> Languages = new Dictionary<LanguagesEnum, TransloatorLanguages>
+        {
+            { LanguagesEnum.Chinese, TransloatorLanguages.CN },
+            { LanguagesEnum.LanguageTraditionalChinese, TransloatorLanguages.ZHCHT },
+            { LanguagesEnum.English, TransloatorLanguages.EN },
+            { LanguagesEnum.German, TransloatorLanguages.DE },
+            { LanguagesEnum.Spanish, TransloatorLanguages.ES },
+            { LanguagesEnum.Italian, TransloatorLanguages.IT },
+            { LanguagesEnum.French, TransloatorLanguages.FR },
+            { LanguagesEnum.Russian, TransloatorLanguages.RU },
+            { LanguagesEnum.Portugese, TransloatorLanguages.PT },
+            { LanguagesEnum.Dutch, TransloatorLanguages.NL },
+            { LanguagesEnum.Polish, TransloatorLanguages.PL },
+            { LanguagesEnum.Indonesian, TransloatorLanguages.ID },
+            { LanguagesEnum.Japanese, TransloatorLanguages.JA },
+            { LanguagesEnum.Korean, TransloatorLanguages.KO },
+            { LanguagesEnum.Arabic, TransloatorLanguages.AR },
+            { LanguagesEnum.Thai, TransloatorLanguages.TH },
+            { LanguagesEnum.Turkish, TransloatorLanguages.TR },
+            { LanguagesEnum.Vietnamese, TransloatorLanguages.VI },
+            { LanguagesEnum.Hebrew, TransloatorLanguages.HE },
+            { LanguagesEnum.Cestina, TransloatorLanguages.CS },
+            { LanguagesEnum.Dansk, TransloatorLanguages.DA },
+            { LanguagesEnum.Filipino, TransloatorLanguages.FIL },
+            { LanguagesEnum.Magyar, TransloatorLanguages.HU },
+            { LanguagesEnum.Norsk, TransloatorLanguages.NO },
+            { LanguagesEnum.Romana, TransloatorLanguages.RO },
+            { LanguagesEnum.Svenska, TransloatorLanguages.SV },
+        };
+
+        public TranslatorBLL()
+        {
+        }
+
+        public TranslatorBLL(OnlineShop shop)
+        {
+            Shop = shop;
+        }
+
+        public TranslatorBLL(OnlineShop shop, long productId)
+            : this(shop)
+        {
+            ProductId = productId;
+        }
+
+        /// <summary>
+        /// 翻译所为的店铺、产品
+        /// </summary>
+        public OnlineShop Shop { get; private set; }
+
+        public long ProductId { get; private set; }
+
+        /// <summary>
+        /// 自动识别原文，译为英文
+        /// </summary>
+        public string Translate(string text)
+        {
+            return Translate(text, LanguagesEnum.Auto, LanguagesEnum.English);
+        }
+
+        public string Translate(string text, LanguagesEnum SourceLang, LanguagesEnum TargetLang, bool? isProfessional = null)
+        {
+            return Translate(text, ToTranslator(SourceLang), ToTranslator(TargetLang));
+        }
+
+        public string Translate(string text, TransloatorLanguages from, TransloatorLanguages to)
+        {
+            if (string.IsNullOrWhiteSpace(text))
+                return text;
+            return Translator.CreateInstance(GTASetting.Current.SelectedTranslator).Translate(text, from, to);
+        }
+
+        public string[] Translate(string[] texts, LanguagesEnum SourceLang = LanguagesEnum.Auto, LanguagesEnum TargetLang = LanguagesEnum.English, bool? isProfessional = null)
+        {
+            return texts?.Select(t => Translate(t, SourceLang, TargetLang)).ToArray();
+        }
+
+        /// <summary>
+        /// 翻译 HTML 中的文字，标签与属性不变
+        /// </summary>
+        public string TranslateForHtml(string html, LanguagesEnum SourceLang, LanguagesEnum TargetLang, bool? isProfessional = null)
+        {
+            if (string.IsNullOrWhiteSpace(html))
+                return html;
+            var document = new HtmlDocument();
+            document.LoadHtml(html);
+            foreach (var node in document.DocumentNode.Descendants().OfType<HtmlTextNode>().ToArray())
+            {
+                var text = System.Net.WebUtility.HtmlDecode(node.Text);
+                if (!string.IsNullOrWhiteSpace(text))
+                    node.Text = System.Net.WebUtility.HtmlEncode(Translate(text.Trim(), SourceLang, TargetLang));
+            }
+            return document.DocumentNode.OuterHtml;
+        }
+
+        /// <summary>
+        /// 后台翻译（自动识别原文，译为英文），完成后回调 (是否成功, 译文或错误信息)
+        /// </summary>
+        public void AsyncTranslate(string text, bool isHtml, Action<bool, string> callback)
+        {
+            AsyncTranslate(text, isHtml, LanguagesEnum.Auto, LanguagesEnum.English, callback);
+        }
+
+        public void AsyncTranslate(string text, LanguagesEnum SourceLang, LanguagesEnum TargetLang, Action<bool, string> callback)
+        {
+            AsyncTranslate(text, false, SourceLang, TargetLang, callback);
+        }
+
+        public void AsyncTranslate(string text, bool isHtml, LanguagesEnum SourceLang, LanguagesEnum TargetLang, Action<bool, string> callback)
+        {
+            ThreadProxy.Execute(() => isHtml ? TranslateForHtml(text, SourceLang, TargetLang) : Translate(text, SourceLang, TargetLang),
+                result => callback?.Invoke(!result.HasError, result.HasError ? result.Error.Message : result.Result as string));
+        }
+
+        private static TransloatorLanguages ToTranslator(LanguagesEnum language)
+        {
+            TransloatorLanguages value;
+            return Languages.TryGetValue(language, out value) ? value : TransloatorLanguages.Auto;
+        }
+    }
+}
