@@ -21,23 +21,23 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 获取所有发货类型
         /// </summary>
-        readonly string getallshipway = "http://61.145.202.114/webservices/userapi/getallshipway";
+        readonly string getallshipway = LogisticsServer.GetUri("http://61.145.202.114/webservices/userapi/getallshipway");
         /// <summary>
         /// 新增或是修改一个订单
         /// </summary>
-        readonly string addorupdateorder = "http://61.145.202.114/webservices/userapi/addorupdateorder";
+        readonly string addorupdateorder = LogisticsServer.GetUri("http://61.145.202.114/webservices/userapi/addorupdateorder");
         /// <summary>
         /// 申请追踪号接口
         /// </summary>
-        readonly string applytracking = "http://61.145.202.114/webservices/userapi/applytracking";
+        readonly string applytracking = LogisticsServer.GetUri("http://61.145.202.114/webservices/userapi/applytracking");
         /// <summary>
         /// 删除订单
         /// </summary>
-        readonly string deleteorder = "http://61.145.202.114/webservices/userapi/deleteorder";
+        readonly string deleteorder = LogisticsServer.GetUri("http://61.145.202.114/webservices/userapi/deleteorder");
         /// <summary>
         /// 打印订单
         /// </summary>
-        readonly string printorder = "http://61.145.202.114/webservices/userapi/printorder";
+        readonly string printorder = LogisticsServer.GetUri("http://61.145.202.114/webservices/userapi/printorder");
 
         /// <summary>
         /// 不需要指定发货地址

@@ -38,7 +38,7 @@ namespace JSON.GTA.Logistics
                 string data = "<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Body><GetLogisticsWay xmlns=\"http://tempuri.org/\"/></s:Body></s:Envelope>";
                 wb.Headers[HttpRequestHeader.ContentType] = "text/xml; charset=utf-8";
                 wb.Headers["SOAPAction"] = "http://tempuri.org/ILogisticsService/GetLogisticsWay";
-                rst = Encoding.UTF8.GetString(wb.UploadData(Uri + uriEnd, "POST", Encoding.UTF8.GetBytes(data)));
+                rst = Encoding.UTF8.GetString(wb.UploadData(LogisticsServer.GetUri(Uri + uriEnd), "POST", Encoding.UTF8.GetBytes(data)));
                 if (!string.IsNullOrWhiteSpace(rst))
                 {
                     XmlDocument xDoc = new XmlDocument();
@@ -98,7 +98,7 @@ namespace JSON.GTA.Logistics
                 {
                     wb.Headers[HttpRequestHeader.ContentType] = "text/xml; charset=utf-8";
                     wb.Headers["SOAPAction"] = "http://tempuri.org/ILogisticsService/GetLogisticsInfo";
-                    rst = Encoding.UTF8.GetString(wb.UploadData(Uri + uriEnd, Encoding.UTF8.GetBytes(data)));
+                    rst = Encoding.UTF8.GetString(wb.UploadData(LogisticsServer.GetUri(Uri + uriEnd), Encoding.UTF8.GetBytes(data)));
                     XmlDocument xDoc = new XmlDocument();
                     xDoc.XmlResolver = null;
                     xDoc.LoadXml(rst);
@@ -184,7 +184,7 @@ namespace JSON.GTA.Logistics
                     {
                         wb.Headers[HttpRequestHeader.ContentType] = "text/xml; charset=utf-8";
                         wb.Headers["SOAPAction"] = "http://tempuri.org/ILogisticsService/CreateOrder";
-                        rst = Encoding.UTF8.GetString(wb.UploadData(Uri + uriEnd, Encoding.UTF8.GetBytes(data)));
+                        rst = Encoding.UTF8.GetString(wb.UploadData(LogisticsServer.GetUri(Uri + uriEnd), Encoding.UTF8.GetBytes(data)));
                         XmlDocument xDoc = new XmlDocument();
                         xDoc.XmlResolver = null;
                         xDoc.LoadXml(rst);
@@ -371,7 +371,7 @@ namespace JSON.GTA.Logistics
                     wb.Headers[HttpRequestHeader.ContentType] = "text/xml; charset=utf-8 ";
                     wb.Headers["SOAPAction"] = "http://tempuri.org/ILogisticsService/Verify";
                     // This call posts to the ?wsdl address, unlike the other operations.
-                    var rst = Encoding.UTF8.GetString(wb.UploadData(Uri + "/LogisticsService.svc?wsdl", "POST", Encoding.UTF8.GetBytes(data)));
+                    var rst = Encoding.UTF8.GetString(wb.UploadData(LogisticsServer.GetUri(Uri + "/LogisticsService.svc?wsdl"), "POST", Encoding.UTF8.GetBytes(data)));
                     var xDoc = new XmlDocument();
                     xDoc.XmlResolver = null;
                     xDoc.LoadXml(rst);

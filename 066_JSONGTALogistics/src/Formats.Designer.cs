@@ -3,11 +3,11 @@ namespace JSON.GTA.Logistics
     /// <summary>
     /// 本程序集的格式字符串（Formats.resx）
     /// </summary>
-    internal class Formats
+    public class Formats
     {
         private static global::System.Resources.ResourceManager resourceMan;
 
-        internal static global::System.Resources.ResourceManager ResourceManager
+        public static global::System.Resources.ResourceManager ResourceManager
         {
             get
             {
@@ -17,12 +17,12 @@ namespace JSON.GTA.Logistics
             }
         }
 
-        internal static global::System.Globalization.CultureInfo Culture { get; set; }
+        public static global::System.Globalization.CultureInfo Culture { get; set; }
 
         /// <summary>
         /// {0}物流方式对应{1}物流方式
         /// </summary>
-        internal static string LogisticsWayMappingTitle
+        public static string LogisticsWayMappingTitle
         {
             get { return ResourceManager.GetString("LogisticsWayMappingTitle", Culture); }
         }
@@ -30,9 +30,25 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 找不到国家({0})
         /// </summary>
-        internal static string NotFoundCountry
+        public static string NotFoundCountry
         {
             get { return ResourceManager.GetString("NotFoundCountry", Culture); }
+        }
+
+        /// <summary>
+        /// {0}不能为空
+        /// </summary>
+        public static string NotNull
+        {
+            get { return ResourceManager.GetString("NotNull", Culture); }
+        }
+
+        /// <summary>
+        /// {0}必须大于0
+        /// </summary>
+        public static string GreaterThanZero
+        {
+            get { return ResourceManager.GetString("GreaterThanZero", Culture); }
         }
     }
 }

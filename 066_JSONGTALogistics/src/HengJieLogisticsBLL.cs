@@ -28,7 +28,7 @@ namespace JSON.GTA.Logistics
                 string str = null;
                 try
                 {
-                    str = Encoding.UTF8.GetString(mywebclient.UploadData(ServiceUri + DoApp, Encoding.UTF8.GetBytes(json)));
+                    str = Encoding.UTF8.GetString(mywebclient.UploadData(LogisticsServer.GetUri(ServiceUri + DoApp), Encoding.UTF8.GetBytes(json)));
                 }
                 catch
                 {

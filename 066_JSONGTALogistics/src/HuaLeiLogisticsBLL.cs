@@ -35,7 +35,7 @@ namespace JSON.GTA.Logistics
         {
             get
             {
-                var uri = new Uri(ServiceUri);
+                var uri = new Uri(LogisticsServer.GetUri(ServiceUri));
                 return uri.Scheme + "://" + uri.Host + "/order/FastRpt/PDF_NEW.aspx";
             }
         }
@@ -67,7 +67,7 @@ namespace JSON.GTA.Logistics
                 string text;
                 try
                 {
-                    text = client.DownloadString(url);
+                    text = client.DownloadString(LogisticsServer.GetUri(url));
                 }
                 catch (WebException)
                 {
@@ -158,7 +158,7 @@ namespace JSON.GTA.Logistics
                 client.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
                 try
                 {
-                    result = JObject.Parse(client.UploadString(ServiceUri + CreateOrder, "param=" + HttpUtility.UrlEncode(param.ToString(Formatting.None))));
+                    result = JObject.Parse(client.UploadString(LogisticsServer.GetUri(ServiceUri + CreateOrder), "param=" + HttpUtility.UrlEncode(param.ToString(Formatting.None))));
                 }
                 catch (WebException)
                 {

@@ -3,11 +3,11 @@ namespace JSON.GTA.Logistics
     /// <summary>
     /// 本程序集的文字资源（Lang.resx）
     /// </summary>
-    internal class Lang
+    public class Lang
     {
         private static global::System.Resources.ResourceManager resourceMan;
 
-        internal static global::System.Resources.ResourceManager ResourceManager
+        public static global::System.Resources.ResourceManager ResourceManager
         {
             get
             {
@@ -17,12 +17,12 @@ namespace JSON.GTA.Logistics
             }
         }
 
-        internal static global::System.Globalization.CultureInfo Culture { get; set; }
+        public static global::System.Globalization.CultureInfo Culture { get; set; }
 
         /// <summary>
         /// 城市不能超过60个字符
         /// </summary>
-        internal static string CityLength
+        public static string CityLength
         {
             get { return ResourceManager.GetString("CityLength", Culture); }
         }
@@ -30,7 +30,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 城市不能为空
         /// </summary>
-        internal static string CityRequried
+        public static string CityRequried
         {
             get { return ResourceManager.GetString("CityRequried", Culture); }
         }
@@ -38,7 +38,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 收件人公司名称不能超过60个字符
         /// </summary>
-        internal static string ConsigneeCompanyNameLength
+        public static string ConsigneeCompanyNameLength
         {
             get { return ResourceManager.GetString("ConsigneeCompanyNameLength", Culture); }
         }
@@ -46,7 +46,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 收件人邮箱不能超过50个字符
         /// </summary>
-        internal static string ConsigneeEmailLength
+        public static string ConsigneeEmailLength
         {
             get { return ResourceManager.GetString("ConsigneeEmailLength", Culture); }
         }
@@ -54,7 +54,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 收件人传真不能超过30个字符
         /// </summary>
-        internal static string ConsigneeFaxLength
+        public static string ConsigneeFaxLength
         {
             get { return ResourceManager.GetString("ConsigneeFaxLength", Culture); }
         }
@@ -62,7 +62,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 收件人姓名不能超过60个字符
         /// </summary>
-        internal static string ConsigneeNameLength
+        public static string ConsigneeNameLength
         {
             get { return ResourceManager.GetString("ConsigneeNameLength", Culture); }
         }
@@ -70,7 +70,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 收件人姓名不能为空
         /// </summary>
-        internal static string ConsigneeNameRequired
+        public static string ConsigneeNameRequired
         {
             get { return ResourceManager.GetString("ConsigneeNameRequired", Culture); }
         }
@@ -78,7 +78,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 收件人邮编不能超过10个字符
         /// </summary>
-        internal static string ConsigneePostCodeLength
+        public static string ConsigneePostCodeLength
         {
             get { return ResourceManager.GetString("ConsigneePostCodeLength", Culture); }
         }
@@ -86,7 +86,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 收件人电话不能超过30个字符
         /// </summary>
-        internal static string ConsigneeTelephoneLength
+        public static string ConsigneeTelephoneLength
         {
             get { return ResourceManager.GetString("ConsigneeTelephoneLength", Culture); }
         }
@@ -94,7 +94,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 配货备注不能超过256个字符
         /// </summary>
-        internal static string DeclareNoteLength
+        public static string DeclareNoteLength
         {
             get { return ResourceManager.GetString("DeclareNoteLength", Culture); }
         }
@@ -102,7 +102,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 申报件数必须在1到999之间
         /// </summary>
-        internal static string DeclarePiecesMaxMin
+        public static string DeclarePiecesMaxMin
         {
             get { return ResourceManager.GetString("DeclarePiecesMaxMin", Culture); }
         }
@@ -110,7 +110,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 目的国家代码必须是2个字符
         /// </summary>
-        internal static string DestinationCountryCodeLength
+        public static string DestinationCountryCodeLength
         {
             get { return ResourceManager.GetString("DestinationCountryCodeLength", Culture); }
         }
@@ -118,7 +118,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 目的国家不能为空
         /// </summary>
-        internal static string DestinationCountryCodeRequired
+        public static string DestinationCountryCodeRequired
         {
             get { return ResourceManager.GetString("DestinationCountryCodeRequired", Culture); }
         }
@@ -126,7 +126,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 选择了保险类型时，保险金额必须大于0
         /// </summary>
-        internal static string InsurValueRules
+        public static string InsurValueRules
         {
             get { return ResourceManager.GetString("InsurValueRules", Culture); }
         }
@@ -134,7 +134,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 申报单位代码不能超过3个字符
         /// </summary>
-        internal static string InvoiceDeclareUnitCodeLength
+        public static string InvoiceDeclareUnitCodeLength
         {
             get { return ResourceManager.GetString("InvoiceDeclareUnitCodeLength", Culture); }
         }
@@ -142,7 +142,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 英文申报品名不能超过200个字符
         /// </summary>
-        internal static string InvoiceEnNameLength
+        public static string InvoiceEnNameLength
         {
             get { return ResourceManager.GetString("InvoiceEnNameLength", Culture); }
         }
@@ -150,7 +150,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 无法连接到物流服务，请稍后重试
         /// </summary>
-        internal static string NotFoundService
+        public static string NotFoundService
         {
             get { return ResourceManager.GetString("NotFoundService", Culture); }
         }
@@ -158,7 +158,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 订单号不能超过20个字符
         /// </summary>
-        internal static string OrderNoLength
+        public static string OrderNoLength
         {
             get { return ResourceManager.GetString("OrderNoLength", Culture); }
         }
@@ -166,7 +166,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 订单号不能为空
         /// </summary>
-        internal static string OrderNoRequired
+        public static string OrderNoRequired
         {
             get { return ResourceManager.GetString("OrderNoRequired", Culture); }
         }
@@ -174,7 +174,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 订单备注不能超过256个字符
         /// </summary>
-        internal static string OrderNoteLength
+        public static string OrderNoteLength
         {
             get { return ResourceManager.GetString("OrderNoteLength", Culture); }
         }
@@ -182,7 +182,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 运输方式代码必须是2个字符
         /// </summary>
-        internal static string ProductCodeLength
+        public static string ProductCodeLength
         {
             get { return ResourceManager.GetString("ProductCodeLength", Culture); }
         }
@@ -190,7 +190,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 运输方式不能为空
         /// </summary>
-        internal static string ProductCodeRequired
+        public static string ProductCodeRequired
         {
             get { return ResourceManager.GetString("ProductCodeRequired", Culture); }
         }
@@ -198,7 +198,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 发件人地址不能超过180个字符
         /// </summary>
-        internal static string ShipperAddressLength
+        public static string ShipperAddressLength
         {
             get { return ResourceManager.GetString("ShipperAddressLength", Culture); }
         }
@@ -206,7 +206,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 发件人公司名称不能超过60个字符
         /// </summary>
-        internal static string ShipperCompanyNameLength
+        public static string ShipperCompanyNameLength
         {
             get { return ResourceManager.GetString("ShipperCompanyNameLength", Culture); }
         }
@@ -214,7 +214,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 发件人传真不能超过30个字符
         /// </summary>
-        internal static string ShipperFaxLength
+        public static string ShipperFaxLength
         {
             get { return ResourceManager.GetString("ShipperFaxLength", Culture); }
         }
@@ -222,7 +222,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 发件人姓名不能超过60个字符
         /// </summary>
-        internal static string ShipperNameLength
+        public static string ShipperNameLength
         {
             get { return ResourceManager.GetString("ShipperNameLength", Culture); }
         }
@@ -230,7 +230,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 发件人邮编不能超过10个字符
         /// </summary>
-        internal static string ShipperPostCodeLength
+        public static string ShipperPostCodeLength
         {
             get { return ResourceManager.GetString("ShipperPostCodeLength", Culture); }
         }
@@ -238,7 +238,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 发件人电话不能超过30个字符
         /// </summary>
-        internal static string ShipperTelephoneLength
+        public static string ShipperTelephoneLength
         {
             get { return ResourceManager.GetString("ShipperTelephoneLength", Culture); }
         }
@@ -246,7 +246,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 州/省不能为空
         /// </summary>
-        internal static string StateOrProvinceRequired
+        public static string StateOrProvinceRequired
         {
             get { return ResourceManager.GetString("StateOrProvinceRequired", Culture); }
         }
@@ -254,7 +254,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 街道地址不能为空
         /// </summary>
-        internal static string StreetRequired
+        public static string StreetRequired
         {
             get { return ResourceManager.GetString("StreetRequired", Culture); }
         }
@@ -262,9 +262,105 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 未知错误
         /// </summary>
-        internal static string UnknownExceptionMessage
+        public static string UnknownExceptionMessage
         {
             get { return ResourceManager.GetString("UnknownExceptionMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 所有订单提交失败
+        /// </summary>
+        public static string AllSubmitFail
+        {
+            get { return ResourceManager.GetString("AllSubmitFail", Culture); }
+        }
+
+        /// <summary>
+        /// 所有订单已提交，是否关闭窗口？
+        /// </summary>
+        public static string AllSubmittedIsCloseWindow
+        {
+            get { return ResourceManager.GetString("AllSubmittedIsCloseWindow", Culture); }
+        }
+
+        /// <summary>
+        /// 客户帐号不能为空
+        /// </summary>
+        public static string ClientAccountNotNull
+        {
+            get { return ResourceManager.GetString("ClientAccountNotNull", Culture); }
+        }
+
+        /// <summary>
+        /// 客户ID必须大于0
+        /// </summary>
+        public static string ClientIdMustGreaterThanZero
+        {
+            get { return ResourceManager.GetString("ClientIdMustGreaterThanZero", Culture); }
+        }
+
+        /// <summary>
+        /// 客户ID不能为空
+        /// </summary>
+        public static string ClientIdNotNull
+        {
+            get { return ResourceManager.GetString("ClientIdNotNull", Culture); }
+        }
+
+        /// <summary>
+        /// 提交订单到{0}
+        /// </summary>
+        public static string CreateOrderTitleFormat
+        {
+            get { return ResourceManager.GetString("CreateOrderTitleFormat", Culture); }
+        }
+
+        /// <summary>
+        /// 用户名或密码错误
+        /// </summary>
+        public static string InvalidUser
+        {
+            get { return ResourceManager.GetString("InvalidUser", Culture); }
+        }
+
+        /// <summary>
+        /// 是否移除已提交的订单？
+        /// </summary>
+        public static string IsRemoveSubmitted
+        {
+            get { return ResourceManager.GetString("IsRemoveSubmitted", Culture); }
+        }
+
+        /// <summary>
+        /// 正在获取物流方式……
+        /// </summary>
+        public static string LoadingShippingWays
+        {
+            get { return ResourceManager.GetString("LoadingShippingWays", Culture); }
+        }
+
+        /// <summary>
+        /// 电话和手机至少填写一个
+        /// </summary>
+        public static string MustCompleteATelOrMobile
+        {
+            get { return ResourceManager.GetString("MustCompleteATelOrMobile", Culture); }
+        }
+
+        /// <summary>
+        /// 没有可以提交的订单
+        /// </summary>
+        public static string NotCanSubmitOrder
+        {
+            get { return ResourceManager.GetString("NotCanSubmitOrder", Culture); }
+        }
+
+        /// <summary>
+        /// 正在提交订单……
+        /// </summary>
+        public static string SubmittingOrder
+        {
+            get { return ResourceManager.GetString("SubmittingOrder", Culture); }
         }
     }
 }

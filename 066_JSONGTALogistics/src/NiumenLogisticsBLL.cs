@@ -114,7 +114,7 @@ namespace JSON.GTA.Logistics
             {
                 try
                 {
-                    return JObject.Parse(Encoding.UTF8.GetString(client.UploadData(uri, Encoding.UTF8.GetBytes(request.ToString(Formatting.None)))));
+                    return JObject.Parse(Encoding.UTF8.GetString(client.UploadData(LogisticsServer.GetUri(uri), Encoding.UTF8.GetBytes(request.ToString(Formatting.None)))));
                 }
                 catch (WebException)
                 {
@@ -253,7 +253,7 @@ namespace JSON.GTA.Logistics
                 byte[] buffer;
                 try
                 {
-                    buffer = client.UploadData(ServiceUri + printTypeUri, Encoding.UTF8.GetBytes(request.ToString(Formatting.None)));
+                    buffer = client.UploadData(LogisticsServer.GetUri(ServiceUri + printTypeUri), Encoding.UTF8.GetBytes(request.ToString(Formatting.None)));
                 }
                 catch (WebException)
                 {

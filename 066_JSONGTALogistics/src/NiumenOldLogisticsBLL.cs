@@ -31,7 +31,7 @@ namespace JSON.GTA.Logistics
 
         private string CreateApiUri(string methodName)
         {
-            return ServiceUri + "cgi-bin/GInfo.dll?" + methodName;
+            return LogisticsServer.GetUri(ServiceUri) + "cgi-bin/GInfo.dll?" + methodName;
         }
 
         /// <summary>

@@ -66,7 +66,7 @@ namespace JSON.GTA.Logistics
                 // This request body is encoded with code page 936, while Sumbit sends UTF-8.
                 byte[] datas = System.Text.Encoding.GetEncoding(936).GetBytes("xml=" + xmlStr);
 
-                result = this.GetResponseString(string.Format(this.getChannelUrl, ServerUrl), datas);
+                result = this.GetResponseString(string.Format(this.getChannelUrl, LogisticsServer.GetUri(ServerUrl)), datas);
             }
             catch
             {
@@ -134,7 +134,7 @@ namespace JSON.GTA.Logistics
             string result = null;
             try
             {
-                result = this.GetResponseString(string.Format(this.addDJCCorder, ServerUrl), postData);
+                result = this.GetResponseString(string.Format(this.addDJCCorder, LogisticsServer.GetUri(ServerUrl)), postData);
             }
             catch 
             {
@@ -323,7 +323,7 @@ namespace JSON.GTA.Logistics
                     // This builds the request itself instead of calling GetResponseString, so the
                     // reply is always read with StreamReader's default UTF-8, whatever charset the
                     // server reports.
-                    HttpWebRequest request = WebRequest.Create(string.Format(this.getReOrderBillid, this.ServerUrl)) as HttpWebRequest;
+                    HttpWebRequest request = WebRequest.Create(string.Format(this.getReOrderBillid, LogisticsServer.GetUri(this.ServerUrl))) as HttpWebRequest;
                     request.Method = "post";
                     request.ContentType = "application/x-www-form-urlencoded";
                     request.KeepAlive = false;
@@ -442,7 +442,7 @@ namespace JSON.GTA.Logistics
             string result = null;
             try
             {
-                HttpWebRequest request = WebRequest.Create(string.Format(this.getOrderPrintLabel, this.ServerUrl)) as HttpWebRequest;
+                HttpWebRequest request = WebRequest.Create(string.Format(this.getOrderPrintLabel, LogisticsServer.GetUri(this.ServerUrl))) as HttpWebRequest;
                 request.Method = "post";
                 request.ContentType = "application/x-www-form-urlencoded";
                 request.KeepAlive = false;

@@ -66,7 +66,7 @@ namespace JSON.GTA.LogisticsFactory
                 case LogisticsCompany.Hualei:
                     // For the HualeiSystem connector, the last argument holds two endpoints joined
                     // by a hyphen.
-                    return AssemblyUtility.CreateInstance<ILogistics4>(GetFullPath("JSON.GTA.Logistics.HualeiSystem.dll"), "JSON.GTA.Logistics.HualeiSystem.HualeiSystemLogistics",LogisticsCompany.Hualei,"http://120.76.153.38:8082-http://120.76.153.38");
+                    return AssemblyUtility.CreateInstance<ILogistics4>(GetFullPath("JSON.GTA.Logistics.HualeiSystem.dll"), "JSON.GTA.Logistics.HualeiSystem.HualeiSystemLogistics",LogisticsCompany.Hualei,LogisticsServer.GetUri("http://120.76.153.38:8082-http://120.76.153.38"));
                 case LogisticsCompany.Hitek:
                     // The Emmis2 connector takes the company and a boolean flag.
                     return AssemblyUtility.CreateInstance<ILogistics4>(GetFullPath("JSON.GTA.Logistics.Emmis2.dll"), "JSON.GTA.Logistics.Emmis2.EmmisLogistics",LogisticsCompany.Hitek,false);
@@ -74,12 +74,12 @@ namespace JSON.GTA.LogisticsFactory
                     return AssemblyUtility.CreateInstance<ILogistics4>(GetFullPath("JSON.GTA.Logistics.Emmis2.dll"), "JSON.GTA.Logistics.Emmis2.EmmisLogistics",LogisticsCompany.Emmis,false);
 
                 case LogisticsCompany.OceanBridge:
-                    return AssemblyUtility.CreateInstance<ILogistics4>(GetFullPath("JSON.GTA.Logistics.HualeiSystem.dll"), "JSON.GTA.Logistics.HualeiSystem.HualeiSystemLogistics", LogisticsCompany.OceanBridge, "http://120.24.176.176:8082-http://120.24.176.176:80");
+                    return AssemblyUtility.CreateInstance<ILogistics4>(GetFullPath("JSON.GTA.Logistics.HualeiSystem.dll"), "JSON.GTA.Logistics.HualeiSystem.HualeiSystemLogistics", LogisticsCompany.OceanBridge, LogisticsServer.GetUri("http://120.24.176.176:8082-http://120.24.176.176:80"));
 
                 case LogisticsCompany.GlobalFastExpress:
-                    return AssemblyUtility.CreateInstance<ILogistics4>(GetFullPath("JSON.GTA.Logistics.HualeiSystem.dll"), "JSON.GTA.Logistics.HualeiSystem.HualeiSystemLogistics", LogisticsCompany.GlobalFastExpress, "http://123.207.108.40:8082-http://123.207.108.40:80");
+                    return AssemblyUtility.CreateInstance<ILogistics4>(GetFullPath("JSON.GTA.Logistics.HualeiSystem.dll"), "JSON.GTA.Logistics.HualeiSystem.HualeiSystemLogistics", LogisticsCompany.GlobalFastExpress, LogisticsServer.GetUri("http://123.207.108.40:8082-http://123.207.108.40:80"));
                 case LogisticsCompany.SDNingJian:
-                    return AssemblyUtility.CreateInstance<ILogistics4>(GetFullPath("JSON.GTA.Logistics.HualeiSystem.dll"), "JSON.GTA.Logistics.HualeiSystem.HualeiSystemLogistics", LogisticsCompany.SDNingJian, "http://112.124.118.93:8082-http://112.124.118.93:80");
+                    return AssemblyUtility.CreateInstance<ILogistics4>(GetFullPath("JSON.GTA.Logistics.HualeiSystem.dll"), "JSON.GTA.Logistics.HualeiSystem.HualeiSystemLogistics", LogisticsCompany.SDNingJian, LogisticsServer.GetUri("http://112.124.118.93:8082-http://112.124.118.93:80"));
                 case LogisticsCompany.SFC:
 					return AssemblyUtility.CreateInstance<ILogistics4>(GetFullPath("JSON.GTA.Logistics.SFC.dll"), "JSON.GTA.Logistics.SFC.SFCLogistics");
                 case LogisticsCompany.YunExpress:
@@ -159,16 +159,16 @@ namespace JSON.GTA.LogisticsFactory
 					return AssemblyUtility.CreateInstance<ILogistics2>(GetFullPath("JSON.GTA.Logistics.Btdair.dll"), "JSON.GTA.Logistics.Btdair.BtdairLogistics");
 				case LogisticsCompany.USPS:
 					return AssemblyUtility.CreateInstance<ILogistics2>(GetFullPath("JSON.GTA.Logistics.Emmis.dll"), "JSON.GTA.Logistics.Emmis.EmmisLogistics",
-																	   logisticsCompany, "http://116.204.11.149:8080");
+																	   logisticsCompany, LogisticsServer.GetUri("http://116.204.11.149:8080"));
 				case LogisticsCompany.Dwz56Hk:
 					return AssemblyUtility.CreateInstance<ILogistics2>(GetFullPath("JSON.GTA.Logistics.Emmis.dll"), "JSON.GTA.Logistics.Emmis.EmmisLogistics",
 																	   logisticsCompany, "http://open.dwz56.com", "<a href='http://www.dwz56.com/'>递五洲</a>-新加坡,香港及中邮小包等跨境电商专属服务商");
                 case LogisticsCompany.HkEslink88:
                     return AssemblyUtility.CreateInstance<ILogistics2>(GetFullPath("JSON.GTA.Logistics.Emmis.dll"), "JSON.GTA.Logistics.Emmis.EmmisLogistics",
-                                                                       logisticsCompany, "http://222.187.220.184:10086", "<a href='http://www.eslink88.com/'>易时联</a>-TOLL小包，荷邮小包、澳邮小包、电商仓储");
+                                                                       logisticsCompany, LogisticsServer.GetUri("http://222.187.220.184:10086"), "<a href='http://www.eslink88.com/'>易时联</a>-TOLL小包，荷邮小包、澳邮小包、电商仓储");
                 case LogisticsCompany.Bgn:
 					return AssemblyUtility.CreateInstance<ILogistics2>(GetFullPath("JSON.GTA.Logistics.Ems.dll"), "JSON.GTA.Logistics.Ems.EmsLogistics",
-																		logisticsCompany, "http://121.37.63.182");
+																		logisticsCompany, LogisticsServer.GetUri("http://121.37.63.182"));
 				case LogisticsCompany.HhExpress:
 					return AssemblyUtility.CreateInstance<ILogistics2>(GetFullPath("JSON.GTA.Logistics.Ems.dll"), "JSON.GTA.Logistics.Ems.EmsLogistics",
 																		logisticsCompany, "http://www.hh-exp.com");
@@ -471,20 +471,20 @@ namespace JSON.GTA.LogisticsFactory
 
 				case LogisticsCompany.QqpostEms:
 					return AssemblyUtility.CreateInstance<ILogistics2>(GetFullPath("JSON.GTA.Logistics.HualeiSystem.dll"), "JSON.GTA.Logistics.HualeiSystem.HualeiSystemLogistics",
-						LogisticsCompany.QqpostEms, "http://120.24.155.2:8082-http://120.24.155.2:80");
+						LogisticsCompany.QqpostEms, LogisticsServer.GetUri("http://120.24.155.2:8082-http://120.24.155.2:80"));
                 case LogisticsCompany.GlobalFastExpress:
                     return AssemblyUtility.CreateInstance<ILogistics2>(GetFullPath("JSON.GTA.Logistics.HualeiSystem.dll"), "JSON.GTA.Logistics.HualeiSystem.HualeiSystemLogistics",
-                        LogisticsCompany.GlobalFastExpress, "http://123.207.108.40:8082-http://123.207.108.40:80");
+                        LogisticsCompany.GlobalFastExpress, LogisticsServer.GetUri("http://123.207.108.40:8082-http://123.207.108.40:80"));
 				case LogisticsCompany.StandardExpress:
 					return AssemblyUtility.CreateInstance<ILogistics2>(GetFullPath("JSON.GTA.Logistics.HualeiSystem.dll"), "JSON.GTA.Logistics.HualeiSystem.HualeiSystemLogistics",
-						LogisticsCompany.StandardExpress, "http://139.196.7.201:8082-http://139.196.7.201:80");
+						LogisticsCompany.StandardExpress, LogisticsServer.GetUri("http://139.196.7.201:8082-http://139.196.7.201:80"));
 				case LogisticsCompany.Hytt:
 					return AssemblyUtility.CreateInstance<ILogistics2>(GetFullPath("JSON.GTA.Logistics.HualeiSystem.dll"), "JSON.GTA.Logistics.HualeiSystem.HualeiSystemLogistics",
-						LogisticsCompany.Hytt, "http://120.77.52.53:8082-http://120.77.52.53");
+						LogisticsCompany.Hytt, LogisticsServer.GetUri("http://120.77.52.53:8082-http://120.77.52.53"));
 
 				case LogisticsCompany.JSBST:
 					return AssemblyUtility.CreateInstance<ILogistics2>(GetFullPath("JSON.GTA.Logistics.HualeiSystem.dll"), "JSON.GTA.Logistics.HualeiSystem.HualeiSystemLogistics",
-						LogisticsCompany.JSBST, "http://120.77.85.1:8082-http://120.77.85.1");
+						LogisticsCompany.JSBST, LogisticsServer.GetUri("http://120.77.85.1:8082-http://120.77.85.1"));
 
 
 				case LogisticsCompany.SZGWDE:
@@ -768,21 +768,21 @@ namespace JSON.GTA.LogisticsFactory
 
 				case LogisticsCompany.Hytt:
 					return AssemblyUtility.CreateInstance<ILogistics5>(GetFullPath("JSON.GTA.Logistics.HualeiSystem.dll"), "JSON.GTA.Logistics.HualeiSystem.HualeiSystemLogistics",
-						LogisticsCompany.Hytt, "http://120.77.52.53:8082-http://120.77.52.53");
+						LogisticsCompany.Hytt, LogisticsServer.GetUri("http://120.77.52.53:8082-http://120.77.52.53"));
 
 				case LogisticsCompany.QqpostEms:
 					return AssemblyUtility.CreateInstance<ILogistics5>(GetFullPath("JSON.GTA.Logistics.HualeiSystem.dll"), "JSON.GTA.Logistics.HualeiSystem.HualeiSystemLogistics",
-						LogisticsCompany.QqpostEms, "http://120.24.155.2:8082-http://120.24.155.2:80");
+						LogisticsCompany.QqpostEms, LogisticsServer.GetUri("http://120.24.155.2:8082-http://120.24.155.2:80"));
 				case LogisticsCompany.GlobalFastExpress:
 					return AssemblyUtility.CreateInstance<ILogistics5>(GetFullPath("JSON.GTA.Logistics.HualeiSystem.dll"), "JSON.GTA.Logistics.HualeiSystem.HualeiSystemLogistics",
-						LogisticsCompany.GlobalFastExpress, "http://123.207.108.40:8082-http://123.207.108.40:80");
+						LogisticsCompany.GlobalFastExpress, LogisticsServer.GetUri("http://123.207.108.40:8082-http://123.207.108.40:80"));
 				case LogisticsCompany.StandardExpress:
 					return AssemblyUtility.CreateInstance<ILogistics5>(GetFullPath("JSON.GTA.Logistics.HualeiSystem.dll"), "JSON.GTA.Logistics.HualeiSystem.HualeiSystemLogistics",
-						LogisticsCompany.StandardExpress, "http://139.196.7.201:8082-http://139.196.7.201:80");
+						LogisticsCompany.StandardExpress, LogisticsServer.GetUri("http://139.196.7.201:8082-http://139.196.7.201:80"));
 
 				case LogisticsCompany.JSBST:
 					return AssemblyUtility.CreateInstance<ILogistics5>(GetFullPath("JSON.GTA.Logistics.HualeiSystem.dll"), "JSON.GTA.Logistics.HualeiSystem.HualeiSystemLogistics",
-						LogisticsCompany.JSBST, "http://120.77.85.1:8082-http://120.77.85.1");
+						LogisticsCompany.JSBST, LogisticsServer.GetUri("http://120.77.85.1:8082-http://120.77.85.1"));
 
 				case LogisticsCompany.WinitMinPacket:
 					return AssemblyUtility.CreateInstance<ILogistics5>(GetFullPath("JSON.GTA.Logistics.WinitMinPacket.dll"), "JSON.GTA.Logistics.WinitMinPacket.WinitMinPacketLogistics");

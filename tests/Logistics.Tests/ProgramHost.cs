@@ -16,7 +16,7 @@ namespace Logistics.Tests
         public static void Run(CrossAppDomainDelegate action)
         {
             var assembly = typeof(ProgramHost).Assembly.Location;
-            var domain = AppDomain.CreateDomain("program", null, new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(assembly) });
+            var domain = AppDomain.CreateDomain("program", null, new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(assembly), ConfigurationFile = assembly + ".config" });
             try
             {
                 domain.ExecuteAssembly(assembly);
