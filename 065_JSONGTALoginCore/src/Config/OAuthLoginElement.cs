@@ -22,6 +22,8 @@ namespace JSON.GTA.LoginCore.Config
         /// empty.
         /// </summary>
         private static ConfigurationProperty s_propEnable = new ConfigurationProperty("enable", typeof(bool), true);
+        private static ConfigurationProperty s_propAuthorizeUrl = new ConfigurationProperty("authorizeUrl", typeof(string), "", ConfigurationPropertyOptions.None);
+        private static ConfigurationProperty s_propAccessTokenUrl = new ConfigurationProperty("accessTokenUrl", typeof(string), "", ConfigurationPropertyOptions.None);
         private static ConfigurationPropertyCollection s_properties;
 
         /// <summary>
@@ -37,6 +39,8 @@ namespace JSON.GTA.LoginCore.Config
             s_properties.Add(s_propAppSecret);
             s_properties.Add(s_propCallbackUrl);
             s_properties.Add(s_propEnable);
+            s_properties.Add(s_propAuthorizeUrl);
+            s_properties.Add(s_propAccessTokenUrl);
         }
 
         [ConfigurationProperty("name", IsRequired = true)]
@@ -115,6 +119,24 @@ namespace JSON.GTA.LoginCore.Config
             {
                 this[s_propEnable] = value;
             }
+        }
+
+        /// <summary>
+        /// 授权页地址（没有写在代码中的服务商用）
+        /// </summary>
+        [ConfigurationProperty("authorizeUrl")]
+        public string AuthorizeUrl
+        {
+            get { return (string)this[s_propAuthorizeUrl]; }
+        }
+
+        /// <summary>
+        /// 用授权码换令牌的地址
+        /// </summary>
+        [ConfigurationProperty("accessTokenUrl")]
+        public string AccessTokenUrl
+        {
+            get { return (string)this[s_propAccessTokenUrl]; }
         }
 
         /// <summary>
