@@ -1,5 +1,6 @@
 namespace JSON.GTA.Logistics.Fooing {
     using JSON.GTA.ControlLibrary;
+    using JSON.GTA.API.Contract;
     using JSON.GTA.Entity;
     using JSON.GTA.Logistics.Fooing.Properties;
     using JSON.GTA.Utilities;

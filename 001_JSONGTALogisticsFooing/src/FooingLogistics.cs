@@ -1,4 +1,5 @@
 namespace JSON.GTA.Logistics.Fooing {
+    using JSON.GTA.API.Contract;
     using JSON.GTA.Entity;
     using Newtonsoft.Json.Linq;
     using System;

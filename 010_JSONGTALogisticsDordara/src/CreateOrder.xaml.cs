@@ -1,8 +1,7 @@
 using JSON.GTA.ControlLibrary;
+using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
-using JSON.GTA.Lang;
 using JSON.GTA.Logistics.Dordara.Properties;
-using JSON.GTA.Model;
 using JSON.GTA.Utilities;
 using System;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
 using JSON.GTA.Logistics.Dordara.Properties;
 using JSON.GTA.Utilities;
@@ -11,7 +12,7 @@ namespace JSON.GTA.Logistics.Dordara
     {
         #region ILogistics2 Members
 
-        public Entity.LogisticsCompany Company
+        public LogisticsCompany Company
         {
             get { return LogisticsCompany.Dordara; }
         }
@@ -20,7 +21,7 @@ namespace JSON.GTA.Logistics.Dordara
         /// Only opens the dialog if at least one order has a receiver with a country. The dialog
         /// still gets the full list, including orders without one.
         /// </summary>
-        public bool CreateOrders(System.Collections.ObjectModel.ReadOnlyCollection<LogisticsOrder2> datas, Entity.ShopType type)
+        public bool CreateOrders(System.Collections.ObjectModel.ReadOnlyCollection<LogisticsOrder2> datas, ShopType type)
         {
             var validDatas = datas.Where(d => d.Receiver != null && d.Receiver.Country != null).ToArray();
             if (validDatas.Length > 0)
@@ -31,7 +32,7 @@ namespace JSON.GTA.Logistics.Dordara
             return false;
         }
 
-        public Entity.LogisticsResult2 QueryLogisticsInfo(Entity.LogisticsPackage package, Entity.ShopType type)
+        public LogisticsResult2 QueryLogisticsInfo(LogisticsPackage package, ShopType type)
         {
             throw new NotSupportedException();
         }
@@ -40,7 +41,7 @@ namespace JSON.GTA.Logistics.Dordara
         /// Collects one tracking number per package, in the order given, and shows the label print
         /// window modally. A null dialog result counts as not printed.
         /// </summary>
-        public bool GetPrintLabels(Entity.LogisticsPackage[] packageList, Entity.ShopType type)
+        public bool GetPrintLabels(LogisticsPackage[] packageList, ShopType type)
         {
             var barCodes = new List<string>();
             foreach (var package in packageList)

@@ -1,5 +1,4 @@
 using JSON.GTA.Entity;
-using JSON.GTA.Lang;
 using System;
 using System.Linq;
 
@@ -55,7 +54,7 @@ namespace JSON.GTA.Logistics.Dordara
         {
             this.HaswbNo = Source.Number;
             this.Caddress1 = Source.Receiver.Street;
-            this.Country = Entity.Country2Collection.Current.FirstOrDefault(p => p.Code == Source.Receiver.Country.Code);
+            this.Country = Country2Collection.Current.FirstOrDefault(p => p.Code == Source.Receiver.Country.Code);
             this.City = Source.Receiver.City;
             this.Cstate = Source.Receiver.Province;
             this.CName = Source.Receiver.Name;

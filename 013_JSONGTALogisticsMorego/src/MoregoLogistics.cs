@@ -1,3 +1,4 @@
+using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
 using JSON.GTA.Entity;
 using JSON.GTA.Logistics.Morego.Properties;
@@ -30,7 +31,7 @@ namespace JSON.GTA.Logistics.Morego
         /// <summary>
         /// 创建物流订单
         /// </summary>
-        public bool CreateOrders(ReadOnlyCollection<LogisticsOrder2> datas, Entity.ShopType type)
+        public bool CreateOrders(ReadOnlyCollection<LogisticsOrder2> datas, ShopType type)
         {
             var morego = datas.Where(d => null != d.Receiver && null != d.Receiver.Country).ToArray();
             if (morego.Length > 0)
@@ -125,6 +126,34 @@ namespace JSON.GTA.Logistics.Morego
         public void Dispose()
         {
 
+        }
+
+        /// <summary>
+        /// 取得公司单号的标签地址(getOrderPrintLabel)：paper 为纸张规格，content 为打印内容(1 地址,2 报关,3 配货，逗号分隔)
+        /// </summary>
+        public string GetLabelUri(string[] corpbillids, string paper, string content, bool isPrintTime)
+        {
+            string[] custp = Helper.GetCusPas();
+            MemoryStream ms = new MemoryStream();
+            using (XmlWriter writer = XmlWriter.Create(ms, new XmlWriterSettings { Indent = true }))
+            {
+                writer.WriteStartElement("GeOrdertPrintServiceRequest");
+                writer.WriteElementString("authtoken", custp[1]);
+                writer.WriteElementString("clientid", custp[0]);
+                writer.WriteElementString("corpbillid", string.Join(",", corpbillids));
+                writer.WriteElementString("url", Helper.ServiceUri);
+                writer.WriteElementString("paper", paper);
+                writer.WriteElementString("content", content);
+                writer.WriteElementString("ifprinttime", isPrintTime ? "1" : "0");
+                writer.WriteEndElement();
+            }
+            var xml = Encoding.UTF8.GetString(ms.ToArray());
+            XmlDocument doc = Helper.Post(Helper.getOrderPrintLabel, System.Web.HttpUtility.UrlEncode(xml.Substring(xml.IndexOf('<'))));
+            if (string.Compare(doc.GetElementInnerText("Ack"), "true") == 0)
+            {
+                return doc.GetElementInnerText("printurl");
+            }
+            throw new Exception(doc.GetElementInnerText("Errror"));
         }
 
         private string GetXmlDatas(string[] strs, string[] corpbillidAChannelids)
