@@ -11,6 +11,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xml;
 using JSON.GTA.ControlLibrary;
+using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
 using JSON.GTA.Logistics;
 using JSON.GTA.Logistics.Fenbevan.Properties;
@@ -482,7 +483,7 @@ namespace JSON.GTA.Logistics.Fenbevan
                                             // The returned cNo becomes the new tracking number.
                                             // The user-entered number, which may be null, is
                                             // passed along as well.
-                                            order.Source.NewLogistics = new LogisticsResult2(trackingnumber, order.EMSKIND, null, order.TrackingNumber, order.EMSKIND, null, null);
+                                            order.Source.NewLogistics = new LogisticsResult2(trackingnumber, order.EMSKIND, null, null, order.TrackingNumber, order.EMSKIND, null);
                                         }
                                         else
                                         {
@@ -656,7 +657,13 @@ namespace JSON.GTA.Logistics.Fenbevan
     /// </summary>
     public static class Helper
     {
-        public static readonly String doApp = "http://203.0.113.7:80/cgi-bin/EmsData.dll?DoApp";
+        // the service address: appSettings FenbevanServiceUri, else the address the carrier gave
+        public static readonly String ServiceUri = System.Configuration.ConfigurationManager.AppSettings["FenbevanServiceUri"] ?? "http://203.0.113.7:80/";
+        public static readonly String doApp = ServiceUri + "cgi-bin/EmsData.dll?DoApp";
+        /// <summary>
+        /// 标签打印页：username、password、guahao(运单号，逗号分隔)、e(纸张)
+        /// </summary>
+        public static readonly String print = ServiceUri + "cgi-bin/EmsApiPrint.dll";
         /// <summary>
         /// The epoch is 1970-01-01 08:00, which is subtracted from UtcNow. The timestamp therefore
         /// runs 8 hours (28,800,000 ms) behind plain Unix milliseconds. The server rejects
@@ -771,12 +778,12 @@ namespace JSON.GTA.Logistics.Fenbevan
         {
             if (String.IsNullOrWhiteSpace(txtAccountId.Text))
             {
-                MessageBoxHelper.ShowMessage(Resources.ApiTokenNotNull);
+                MessageBoxHelper.ShowMessage(Properties.Resources.ApiTokenNotNull);
                 return;
             }
             if (String.IsNullOrWhiteSpace(txtAccountKey.Text))
             {
-                MessageBoxHelper.ShowMessage(Resources.KeyNotNull);
+                MessageBoxHelper.ShowMessage(Properties.Resources.KeyNotNull);
                 return;
             }
             LogisticsClientHelper.Save(LogisticsCompany.FENBEVAN, new[] { txtAccountId.Text, txtAccountKey.Text });
