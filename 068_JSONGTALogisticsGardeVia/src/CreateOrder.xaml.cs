@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using JSON.GTA.ControlLibrary;
+using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
 using JSON.GTA.Logistics.GardeVia.Properties;
 using JSON.GTA.Utilities;
@@ -98,7 +99,7 @@ namespace JSON.GTA.Logistics.GardeVia
             {
                 return true;
             }
-            return MessageBoxHelper.ConfirmYesNo(string.Format(Resources.WarehouseOrderSenderInvalidIsConfig, error), this) && ConfigAddress();
+            return MessageBoxHelper.ConfirmYesNo(string.Format(Properties.Resources.WarehouseOrderSenderInvalidIsConfig, error), this) && ConfigAddress();
         }
         private bool ConfigAddress()
         {
@@ -205,7 +206,7 @@ namespace JSON.GTA.Logistics.GardeVia
             if (item.Tag.ToString() == "Replace")
             {
                 val = string.Empty;
-                if (InputDialog.ShowInputDialog(Resources.DeclareEnNameSetAsTitle, ref val))
+                if (InputDialog.ShowInputDialog(Properties.Resources.DeclareEnNameSetAsTitle, ref val))
                 {
                     foreach (var order in _viewModels.Orders)
                     {
@@ -236,7 +237,7 @@ namespace JSON.GTA.Logistics.GardeVia
             // applied to every row.
             string item = (e.OriginalSource as MenuItem).Tag as string;
             double val = 0;
-            if (InputDialog.ShowInputDialog(string.Format(Resources.DeclarePriceTitleFormat,Converter(item)), ref val))
+            if (InputDialog.ShowInputDialog(string.Format(Properties.Resources.DeclarePriceTitleFormat,Converter(item)), ref val))
             {
                 foreach (var order in _viewModels.Orders)
                 {
@@ -251,15 +252,15 @@ namespace JSON.GTA.Logistics.GardeVia
             switch (type)
             {
                 case "Add":
-                    return Resources.AddTitle;
+                    return Properties.Resources.AddTitle;
                 case "Subtract":
-                    return Resources.SubtractTitle;
+                    return Properties.Resources.SubtractTitle;
                 case "Multiply":
-                    return Resources.MultiplyTitle;
+                    return Properties.Resources.MultiplyTitle;
                 case "Divide":
-                    return Resources.DivideTitle;
+                    return Properties.Resources.DivideTitle;
                 case "Replace":
-                    return Resources.ReplaceTitle;
+                    return Properties.Resources.ReplaceTitle;
             }
             return null;
         }
@@ -332,7 +333,7 @@ namespace JSON.GTA.Logistics.GardeVia
         {
             string item = (e.OriginalSource as MenuItem).Tag as string;
             int val = 0;
-            if (InputDialog.ShowInputDialog(string.Format(Resources.DeclarePiecesTitleFormat, Converter(item)), ref val))
+            if (InputDialog.ShowInputDialog(string.Format(Properties.Resources.DeclarePiecesTitleFormat, Converter(item)), ref val))
             {
                 foreach (var order in _viewModels.Orders)
                 {
@@ -351,7 +352,7 @@ namespace JSON.GTA.Logistics.GardeVia
         {
             string item = (e.OriginalSource as MenuItem).Tag as string;
             double val = 0;
-            if (InputDialog.ShowInputDialog(string.Format(Resources.DeclareWeightTitleFormat, Converter(item)), ref val))
+            if (InputDialog.ShowInputDialog(string.Format(Properties.Resources.DeclareWeightTitleFormat, Converter(item)), ref val))
             {
                 foreach (var order in _viewModels.Orders)
                 {

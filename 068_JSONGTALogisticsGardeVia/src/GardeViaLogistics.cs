@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
 using System.Collections.ObjectModel;
 

@@ -5,10 +5,9 @@ using System.Windows;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
 
+using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
-using JSON.GTA.Globals;
 using JSON.GTA.Utilities;
-using JSON.GTA.Language;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Logistics.GardeVia.Service;
 namespace JSON.GTA.Logistics.GardeVia
