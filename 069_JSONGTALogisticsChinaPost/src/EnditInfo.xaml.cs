@@ -10,7 +10,6 @@ namespace JSON.GTA.Logistics.ChinaPost
     /// </summary>
     public partial class EnditInfo :BaseWindow
     {
-        private ViewModels _viewModels;
         public EnditInfo()
         {
             InitializeComponent();
@@ -96,7 +95,7 @@ namespace JSON.GTA.Logistics.ChinaPost
                 {
                     // With nothing selected, the undeliverable handling falls back to
                     // EnumSource.ERP.
-                    return EnumSource.ERP;
+                    return EnumSource.退回;
                 }
             }
         }

@@ -10,5 +10,6 @@ namespace JSON.GTA.Logistics.ChinaPost
         /// </summary>
         预报 = 1,
         物流信息,
+        纸质,
     }
 }

@@ -9,6 +9,7 @@ namespace JSON.GTA.Logistics.ChinaPost
         商品货样,
         文件,
         其他,
+        物品 = 6,
     }
 
 }

@@ -54,5 +54,13 @@ namespace JSON.GTA.Logistics.ChinaPostInformation
         public void Dispose()
         {
         }
+
+        /// <summary>
+        /// 以默认账号取得邮件号的标签(PDF)
+        /// </summary>
+        public byte[] GetLabels(string[] mailNos, string labelType)
+        {
+            return Helper.GetLabels(Helper.GetCusPas(), mailNos, labelType);
+        }
     }
 }

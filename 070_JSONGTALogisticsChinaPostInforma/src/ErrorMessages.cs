@@ -56,10 +56,13 @@ namespace JSON.GTA.Logistics.ChinaPostInformation
         /// <summary>
         /// 服务器地址
         /// </summary>
-        public readonly static string serviceUrl = "http://shipping.11185.cn:8000/mqrysrv/OrderImportMultiServlet";
-        public readonly static string serviceUrlGetDatas = "http://shipping.11185.cn:8000/mqrysrv/OrderImportGetDataServlet";
-        public readonly static string serviceUrlRefNo = "http://shipping.11185.cn:9000/produceWeb/barCodesAssgineServlet";
-        public readonly static string PrintUrl = "http://shipping.11185.cn:8000/mqrysrv/LabelPdfDownloadServlet";
+        // the servers: appSettings ChinaPostServiceUri (orders and labels) and ChinaPostBarCodeUri (mail numbers), else the post's own hosts
+        private readonly static string ServiceUri = System.Configuration.ConfigurationManager.AppSettings["ChinaPostServiceUri"] ?? "http://shipping.11185.cn:8000/";
+        private readonly static string BarCodeUri = System.Configuration.ConfigurationManager.AppSettings["ChinaPostBarCodeUri"] ?? "http://shipping.11185.cn:9000/";
+        public readonly static string serviceUrl = ServiceUri + "mqrysrv/OrderImportMultiServlet";
+        public readonly static string serviceUrlGetDatas = ServiceUri + "mqrysrv/OrderImportGetDataServlet";
+        public readonly static string serviceUrlRefNo = BarCodeUri + "produceWeb/barCodesAssgineServlet";
+        public readonly static string PrintUrl = ServiceUri + "mqrysrv/LabelPdfDownloadServlet";
         /// <summary>
         /// 验证返回结果
         /// </summary>
@@ -325,6 +328,242 @@ namespace JSON.GTA.Logistics.ChinaPostInformation
             }
             // Null means the config file does not exist. An empty file gives an empty list.
             return null;
+        }
+    
+        /// <summary>
+        /// 以账号(大客户号、密钥)签名并提交一个请求：logistics_interface 为XML，data_digest 为其签名
+        /// </summary>
+        private static string PostSigned(string url, string[] cusPas, string msgType, string xml)
+        {
+            string data = string.Format("logistics_interface={0}&data_digest={1}&msg_type={2}&ecCompanyId={3}&data_type=XML",
+                System.Web.HttpUtility.UrlEncode(xml), System.Web.HttpUtility.UrlEncode(Encryption(xml, cusPas[1])), msgType, System.Web.HttpUtility.UrlEncode(cusPas[0]));
+            try
+            {
+                return Post(url, data, Encoding.UTF8);
+            }
+            catch
+            {
+                throw new NotFoundServiceException();
+            }
+        }
+
+        /// <summary>
+        /// 应答的原因代码对应的说明(ChinaPostInformation/ErrorSource.xml)，找不到时为代码本身
+        /// </summary>
+        private static string GetReason(XmlDocument doc)
+        {
+            string reason = doc.GetElementInnerText("reason");
+            string message = doc.GetElementInnerText("msg");
+            try
+            {
+                var item = GetErrorMessage().FirstOrDefault(t => t.Identity == reason);
+                if (item != null)
+                {
+                    reason = item.Value;
+                }
+            }
+            catch
+            {
+            }
+            return string.IsNullOrWhiteSpace(message) ? reason : reason + " " + message;
+        }
+
+        private static XmlDocument LoadXml(string text)
+        {
+            var doc = new XmlDocument { XmlResolver = null };
+            try
+            {
+                doc.LoadXml(text);
+            }
+            catch
+            {
+                throw new Exception(text);
+            }
+            return doc;
+        }
+
+        /// <summary>
+        /// 向中邮申请一个业务类型(businessType)的邮件号
+        /// </summary>
+        public static string GetMailNo(string[] cusPas, string businessType)
+        {
+            var xml = string.Format("<barCodesRequest><ecCompanyId>{0}</ecCompanyId><businessType>{1}</businessType><count>1</count></barCodesRequest>",
+                System.Security.SecurityElement.Escape(cusPas[0]), System.Security.SecurityElement.Escape(businessType));
+            var doc = LoadXml(PostSigned(serviceUrlRefNo, cusPas, "BAR_CODES", xml));
+            if (doc.GetElementInnerText("success") != "true")
+            {
+                throw new Exception(GetReason(doc));
+            }
+            return doc.GetElementInnerText("barCode");
+        }
+
+        /// <summary>
+        /// 校验并提交一个订单(LOGISTICS_BATCH_SEND)：没有有效邮件号时先申请一个，成功时把邮件号写回原订单
+        /// </summary>
+        public static bool Submit(string[] cusPas, Order order)
+        {
+            if (order.IsSubmitted)
+            {
+                return true;
+            }
+            string error = order.Error;
+            if (string.IsNullOrWhiteSpace(error) && order.Address != null)
+            {
+                error = order.Address.Error;
+            }
+            if (string.IsNullOrWhiteSpace(error) && order.ContainProduct != null)
+            {
+                error = order.ContainProduct.Select(p => p.Error).FirstOrDefault(e => !string.IsNullOrWhiteSpace(e));
+            }
+            if (!string.IsNullOrWhiteSpace(error))
+            {
+                order.ErrorMessage = error;
+                return false;
+            }
+            try
+            {
+                if (!VerifyTrackingNumber(order.MailNo))
+                {
+                    order.MailNo = GetMailNo(cusPas, order.ShipWay.Value);
+                }
+                var doc = LoadXml(PostSigned(serviceUrl, cusPas, "B2C_TRADE", GetOrderXml(cusPas, order)));
+                if (doc.GetElementInnerText("success") != "true")
+                {
+                    order.ErrorMessage = GetReason(doc);
+                    return false;
+                }
+                string mailNo = doc.GetElementInnerText("mailnum");
+                order.Source.NewLogistics = new LogisticsResult2(string.IsNullOrWhiteSpace(mailNo) ? order.MailNo : mailNo, order.ShipWay.Name, order.Itotlevalue, order.Totleweight, order.LogisticsOrderId);
+                order.ErrorMessage = string.Empty;
+                order.IsSubmitted = true;
+                return true;
+            }
+            catch (Exception ex)
+            {
+                order.ErrorMessage = ex.Message;
+                return false;
+            }
+        }
+
+        private static string GetOrderXml(string[] cusPas, Order order)
+        {
+            var builder = new StringBuilder();
+            using (var writer = XmlWriter.Create(builder, new XmlWriterSettings { OmitXmlDeclaration = true }))
+            {
+                writer.WriteStartElement("logisticsEventsRequest");
+                writer.WriteStartElement("logisticsEvent");
+                writer.WriteStartElement("eventHeader");
+                writer.WriteElementString("eventType", order.EventType);
+                writer.WriteElementString("eventTime", order.EventTime);
+                writer.WriteElementString("eventSource", order.EventSource);
+                writer.WriteElementString("eventTarget", order.EventTarget);
+                writer.WriteEndElement();
+                writer.WriteStartElement("eventBody");
+                writer.WriteStartElement("order");
+                writer.WriteStartElement("orderInfos");
+                foreach (var product in order.ContainProduct ?? new System.Collections.ObjectModel.ObservableCollection<OrderProduct>())
+                {
+                    writer.WriteStartElement("product");
+                    WriteElement(writer, "productID", product.ProductId);
+                    WriteElement(writer, "productNameCN", product.ProductNameCN);
+                    WriteElement(writer, "productNameEN", product.ProductNameEN);
+                    WriteElement(writer, "productQantity", product.ProductQantity.ToString());
+                    WriteElement(writer, "productCateCN", product.ProductCateCN);
+                    WriteElement(writer, "productCateEN", product.ProductCateEN);
+                    WriteElement(writer, "productWeight", product.ProductWeight.ToString());
+                    WriteElement(writer, "productPrice", product.ProductPrice.ToString());
+                    WriteElement(writer, "producingArea", product.ProducingArea);
+                    WriteElement(writer, "productSku", product.ProductSku);
+                    WriteElement(writer, "cargoSerial", product.Cargo_Serial);
+                    WriteElement(writer, "unit", product.Unit);
+                    WriteElement(writer, "remark", product.Mobile);
+                    writer.WriteEndElement();
+                }
+                writer.WriteEndElement();
+                WriteElement(writer, "ecCompanyId", cusPas[0]);
+                WriteElement(writer, "whCode", order.WhCode);
+                WriteElement(writer, "logisticsOrderId", order.LogisticsOrderId);
+                WriteElement(writer, "tradeId", order.TradeId);
+                WriteElement(writer, "mailNo", order.MailNo);
+                WriteElement(writer, "logisticsCompany", order.LogisticsCompany == null ? null : order.LogisticsCompany.Value);
+                WriteElement(writer, "logisticsBiz", order.ShipWay.Value);
+                WriteElement(writer, "receiveAgentCode", order.ReceiveAgentCode == null ? null : order.ReceiveAgentCode.Value);
+                WriteElement(writer, "rcountry", order.Rcountry);
+                WriteElement(writer, "rprovince", order.Rprovince);
+                WriteElement(writer, "rcity", order.Rcity);
+                WriteElement(writer, "raddress", order.Raddress);
+                WriteElement(writer, "rpostcode", order.Rpostcode);
+                WriteElement(writer, "rname", order.Rname);
+                WriteElement(writer, "rphone", order.Rphone);
+                if (order.Address != null)
+                {
+                    WriteElement(writer, "sname", order.Address.Sname);
+                    WriteElement(writer, "sprovince", order.Address.Sprovince);
+                    WriteElement(writer, "scity", order.Address.Scity);
+                    WriteElement(writer, "saddress", order.Address.Saddress);
+                    WriteElement(writer, "sphone", order.Address.Sphone);
+                    WriteElement(writer, "spostcode", order.Address.Spostcode);
+                }
+                WriteElement(writer, "itotleweight", order.Itotleweight.ToString());
+                WriteElement(writer, "itotlevalue", order.Itotlevalue.ToString());
+                WriteElement(writer, "totleweight", order.Totleweight.ToString());
+                WriteElement(writer, "country", order.Country);
+                WriteElement(writer, "mailKind", order.MailKind == null ? null : order.MailKind.Value);
+                WriteElement(writer, "mailClass", order.MailClass);
+                WriteElement(writer, "batchNo", order.BatchNo);
+                WriteElement(writer, "mailType", order.MailType);
+                WriteElement(writer, "faceType", order.FaceType == null ? null : order.FaceType.Value);
+                WriteElement(writer, "undeliveryOption", order.UndeliveryOption == null ? null : order.UndeliveryOption.Value);
+                WriteElement(writer, "hasBattery", order.HasBattery == null ? null : order.HasBattery.Value);
+                WriteElement(writer, "channel", order.Channel);
+                WriteElement(writer, "insureValue", order.InsureValue.HasValue ? order.InsureValue.Value.ToString() : null);
+                WriteElement(writer, "insuranceValue", order.InsuranceValue.HasValue ? order.InsuranceValue.Value.ToString() : null);
+                WriteElement(writer, "remark", order.Remark);
+                writer.WriteEndElement();
+                writer.WriteEndElement();
+                writer.WriteEndElement();
+                writer.WriteEndElement();
+            }
+            return builder.ToString();
+        }
+
+        private static void WriteElement(XmlWriter writer, string name, string value)
+        {
+            if (!string.IsNullOrWhiteSpace(value))
+            {
+                writer.WriteElementString(name, value);
+            }
+        }
+
+        /// <summary>
+        /// 邮件号的标签(PDF)；中邮以XML应答的错误抛出
+        /// </summary>
+        public static byte[] GetLabels(string[] cusPas, string[] mailNos, string labelType)
+        {
+            var xml = string.Format("<labelRequest><ecCompanyId>{0}</ecCompanyId><mailNos>{1}</mailNos><labelType>{2}</labelType></labelRequest>",
+                System.Security.SecurityElement.Escape(cusPas[0]), System.Security.SecurityElement.Escape(string.Join(",", mailNos)), System.Security.SecurityElement.Escape(labelType));
+            string data = string.Format("logistics_interface={0}&data_digest={1}&msg_type=LABEL_PDF&ecCompanyId={2}&data_type=XML",
+                System.Web.HttpUtility.UrlEncode(xml), System.Web.HttpUtility.UrlEncode(Encryption(xml, cusPas[1])), System.Web.HttpUtility.UrlEncode(cusPas[0]));
+            byte[] result;
+            string contentType;
+            using (var client = new System.Net.WebClient())
+            {
+                client.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
+                try
+                {
+                    result = client.UploadData(PrintUrl, "POST", Encoding.UTF8.GetBytes(data));
+                }
+                catch
+                {
+                    throw new NotFoundServiceException();
+                }
+                contentType = client.ResponseHeaders["Content-Type"] ?? string.Empty;
+            }
+            if (contentType.StartsWith("application/pdf"))
+            {
+                return result;
+            }
+            throw new Exception(GetReason(LoadXml(Encoding.UTF8.GetString(result))));
         }
     }
 }

@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Text.RegularExpressions;
 using JSON.GTA.Entity;
+using JSON.GTA.Logistics.ChinaPost;
 using JSON.GTA.Logistics.ChinaPostInformation.Properties;
 
 namespace JSON.GTA.Logistics.ChinaPostInformation

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
-using JSON.GTA.CommunicationCommon;
 using JSON.GTA.Logistics.ChinaPostInformation.Properties;
 namespace JSON.GTA.Logistics.ChinaPostInformation
 {
