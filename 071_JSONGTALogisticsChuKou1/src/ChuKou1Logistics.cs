@@ -11,7 +11,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text;
 using JSON.GTA.Entity;
-using JSON.GTA.BLL.Tools;
+using LogisticsAccount = JSON.GTA.API.Contract.Entity.LogisticsAccount;
 using Newtonsoft.Json.Linq;
 using System.Net;
 
@@ -165,7 +165,7 @@ namespace JSON.GTA.Logistics.ChuKou1
         /// </summary>
         /// <param name="order">出口易订单</param>
         /// <returns>返回运输路线</returns>
-        private LogisticsResult2 submit(ChuKou1Order order)
+        internal LogisticsResult2 submit(ChuKou1Order order)
         {
             try
             {
