@@ -97,5 +97,25 @@ namespace Core.Tests
             Assert.False(CaptureWebSocket.IsConnect());
             Assert.Throws<InvalidOperationException>(() => CaptureWebSocket.WebSocketRequest("{}"));
         }
+
+        [Fact]
+        public void ATaobaoCsvIsReadWithItsHeaderAndQuotedMultiLineFields()
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(file, "version 1.00\r\n宝贝名称\t宝贝价格\t宝贝描述\r\n\"Lamp, red\"\t12.5\t\"<p>line 1\r\nsay \"\"hi\"\"\t!</p>\"\r\n宝贝名称\t宝贝价格\r\n", Encoding.Unicode);
+                Assert.Equal(new[] { "宝贝名称", "宝贝价格", "宝贝描述" }, CSVHelper.GetCsvHeadFromCsv(file));
+                var table = CSVHelper.ToDataTable2(file);
+                Assert.Equal(2, table.Rows.Count);
+                Assert.Equal("Lamp, red", table.Rows[0]["宝贝名称"]);
+                Assert.Equal("<p>line 1\r\nsay \"hi\"\t!</p>", table.Rows[0]["宝贝描述"]);
+                Assert.Equal("宝贝名称", table.Rows[1]["宝贝名称"]);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
     }
 }
