@@ -48,7 +48,7 @@ namespace JSON.GTA.ControlLibrary
             {
                 try
                 {
-                    return JSON.GTA.Entity.ExtensionMemberInfo.ToMemberInfoPRE(ApiClient.GetMemberClient().FindChildMember(_id),loadMode.一般信息);
+                    return ExtensionMemberInfo.ToMemberInfoPRE(ApiClient.GetMemberClient().FindChildMember(_id), 0);
                 }
                 catch (Exception ex)
                 {

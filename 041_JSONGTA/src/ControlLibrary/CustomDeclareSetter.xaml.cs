@@ -31,12 +31,12 @@ namespace JSON.GTA.ControlLibrary
             InitializeComponent();
             // Without tax, the value-per unit and the maximum value cannot be edited, but the
             // weight fields stay open.
-            if (texedType == DeclareSetterInfo.DecalreTexedType.NoTex)
+            if (texedType == DeclareSetterInfo.DecalreTexedType.SBSNoEU)
             {
                 declareValuePer.IsEnabled = false;
                 txtMaxValue.IsEnabled = false;
             }
-            var shopInfos = new List<ShopInfo>();
+            var shopInfos = new List<API.Contract.ShopInfo>();
             var shopTypes = new List<ShopType>() { ShopType.Shopify, ShopType.Shopee, ShopType.Jumia, ShopType.Wish };
             if (_values.IsEmptyAndGreaterThanZero())
             {
@@ -143,7 +143,7 @@ namespace JSON.GTA.ControlLibrary
             // setting may be saved.
             if (string.IsNullOrWhiteSpace(DeclareSetter.Error))
             {
-                var shopinfos = downloadShop.SelectedItems?.Cast<ShopInfo>().ToArray();
+                var shopinfos = downloadShop.SelectedItems?.Cast<API.Contract.ShopInfo>().ToArray();
                 // At least one shop is required, and the dialog stays open until one is chosen.
                 if (shopinfos.IsEmptyAndGreaterThanZero())
                 {

@@ -7,6 +7,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using JSON.GTA.API.Contract;
+using JSON.GTA.Ali.Entity;
 using JSON.GTA.BLL;
 using JSON.GTA.Entity;
 using JSON.GTA.Entity.Filter;
@@ -45,7 +46,7 @@ namespace JSON.GTA.ControlLibrary
             {
                     #region 店铺名称
 
-                case FilterFieldType.ShopName:
+                case FilterFieldType.ShopId:
                     // Each case relies on the converted item being the model type for its kind.
                     // With any other type, "as" yields null and the next line throws.
                     var shopMode = FilterItem as StringArrayTypeModel;
@@ -63,7 +64,7 @@ namespace JSON.GTA.ControlLibrary
 
                     #region 使用此模式，绑定的值的类型。Datas:国家Id。
 
-                case FilterFieldType.AllShipDestination:
+                case FilterFieldType.Country:
                     var countryMode = FilterItem as ContainsTypeModel;
                     // Created even when nothing is stored, so GetValue can call Any() on it.
                     // Countries missing from CountryCodes are dropped on load and so are lost on
@@ -83,7 +84,7 @@ namespace JSON.GTA.ControlLibrary
 
                 #region 使用此模式，绑定的值的类型。Datas:邮编
 
-                case FilterFieldType.PostCode:
+                case FilterFieldType.PostCodePattern:
                     var postCodeMode = FilterItem as ContainsTypeModel;
                     // Empty array, not null, so GetValue can call Any() on it.
                     PostCodes = new string[] { };
@@ -102,7 +103,7 @@ namespace JSON.GTA.ControlLibrary
 
                     #region 最大区间模式。值类型double。MinValue:最小值。MaxValue:最大值。
 
-                case FilterFieldType.OrderCost:
+                case FilterFieldType.OrderTotalPrice:
                     var maxValueMode = FilterItem as IntervalMaxTypeModel;
                     // Zero is the stored form of an unset bound (GetValue writes 0 for blank or
                     // unparsable text), so it stays a blank box instead of showing "0".
@@ -120,11 +121,11 @@ namespace JSON.GTA.ControlLibrary
 
                     #region 使用此模式，绑定的值的类型。值类型double。MinValue:最小值。MaxValue:最大值。
 
-                case FilterFieldType.IDCardSNAlgorithms:
-                case FilterFieldType.TrackPackageWeightG:
-                case FilterFieldType.PackageTransmitWeightKG:
-                case FilterFieldType.TrackPackageReceiveWeightG:
-                case FilterFieldType.AddTimeOfDay:
+                case FilterFieldType.DeclaredTotalPrice:
+                case FilterFieldType.DeclaredWeight:
+                case FilterFieldType.ShippingCost:
+                case FilterFieldType.ProductQuantity:
+                case FilterFieldType.FinishDay:
                     var intervalMode = FilterItem as IntervalTypeModel;
                     if (intervalMode.MinValue != 0)
                     {
@@ -140,7 +141,7 @@ namespace JSON.GTA.ControlLibrary
 
                     #region 使用此模式，绑定的值的类型。Datas:OrderOnlineStatus
 
-                case FilterFieldType.Status:
+                case FilterFieldType.OnlineStatus:
                     var orderStatusMode = FilterItem as ContainsTypeModel;
                     if (orderStatusMode.Datas != null && orderStatusMode.Datas.Any())
                     {
@@ -148,11 +149,11 @@ namespace JSON.GTA.ControlLibrary
                             ? JSON.GTA.API.Contract.FilterConditionKinds.Contains
                             : JSON.GTA.API.Contract.FilterConditionKinds.DoesNotContain;
                         // Enum.Parse throws ArgumentException for a stored name that is not a
-                        // member of AliOrderOnlineStatus, so such a rule cannot be loaded. The
+                        // member of AliOrderState, so such a rule cannot be loaded. The
                         // match is case-sensitive.
                         OrderStatus =
                             orderStatusMode.Datas.Select(
-                                s => (AliOrderOnlineStatus) Enum.Parse(typeof (AliOrderOnlineStatus), s)).ToArray();
+                                s => (AliOrderState) Enum.Parse(typeof (AliOrderState), s)).ToArray();
                     }
                     break;
 
@@ -160,18 +161,18 @@ namespace JSON.GTA.ControlLibrary
 
                 #region 使用此模式，绑定的值的类型。Datas:SendGoodsOperator
 
-                case FilterFieldType.SellerOperatorName:
+                case FilterFieldType.SendGoodsOperators:
                     var sellerOperatorNameMode = FilterItem as ContainsTypeModel;
                     if (sellerOperatorNameMode.Datas != null && sellerOperatorNameMode.Datas.Any())
                     {
                         SelectFilterCondition = sellerOperatorNameMode.IsContains
                             ? JSON.GTA.API.Contract.FilterConditionKinds.Contains
                             : JSON.GTA.API.Contract.FilterConditionKinds.DoesNotContain;
-                        // Same parse rule as Status: any stored name outside AliSendGoodsOperator
+                        // Same parse rule as Status: any stored name outside SendGoodsOperator
                         // throws.
                         SendGoodsOperators =
                             sellerOperatorNameMode.Datas.Select(
-                                s => (AliSendGoodsOperator) Enum.Parse(typeof (AliSendGoodsOperator), s)).ToArray();
+                                s => (SendGoodsOperator) Enum.Parse(typeof (SendGoodsOperator), s)).ToArray();
                     }
                     break;
 
@@ -179,13 +180,13 @@ namespace JSON.GTA.ControlLibrary
 
                 #region 使用此模式，绑定的值的类型。Datas:ContainsType
 
-                case FilterFieldType.Currency:
-                case FilterFieldType.RefundType:
-                case FilterFieldType.IdentificationType:
-                case FilterFieldType.Leaveword:
-                case FilterFieldType.StockOutType:
-                case FilterFieldType.OrderType:
-                case FilterFieldType.IDCardSN:
+                case FilterFieldType.ProductSku:
+                case FilterFieldType.PaymentMethod:
+                case FilterFieldType.ProductName:
+                case FilterFieldType.ProductNameCN:
+                case FilterFieldType.ProductNameEn:
+                case FilterFieldType.BuyerInfoName:
+                case FilterFieldType.RecipientAddress:
                     var containsMode = FilterItem as ContainsTypeModel;
                     // Always replaced with a fresh collection so GetValue can call Any(). Strings
                     // are kept verbatim, with no lookup.
@@ -226,7 +227,7 @@ namespace JSON.GTA.ControlLibrary
 
                 #region 使用此模式，绑定的值的类型。Datas:MarkSeqId
 
-                case FilterFieldType.MarkName:
+                case FilterFieldType.Mark:
                     var markMode = FilterItem as ContainsTypeModel;
                     MarkList = new ObservableCollection<MemberMark>();
                     if (markMode.Datas != null && markMode.Datas.Any())
@@ -245,8 +246,8 @@ namespace JSON.GTA.ControlLibrary
 
                     #region 使用此模式，绑定的值的类型。Datas:物流方式SeqId
 
-                case FilterFieldType.LogisticsID:
-                case FilterFieldType.TrackPackageType:
+                case FilterFieldType.Logistics:
+                case FilterFieldType.SellerLogistics:
                     var logisticsMode = FilterItem as ContainsTypeModel;
                     SelectLogistics = new ObservableCollection<MemberAliLogisticsWay>();
                     if (logisticsMode.Datas != null && logisticsMode.Datas.Any())
@@ -268,7 +269,7 @@ namespace JSON.GTA.ControlLibrary
 
                     #region 使用此模式，绑定的值的类型。Datas:IsConditionNumber 1：包含 2：不包含 3：首字母为数字
 
-                case FilterFieldType.IsContainsNumber:
+                case FilterFieldType.HandlerContainsNumber:
                     var containsNumberMode = FilterItem as StringArrayTypeModel;
                     if (containsNumberMode.Datas != null && containsNumberMode.Datas.Any())
                     {
@@ -282,7 +283,7 @@ namespace JSON.GTA.ControlLibrary
                 
                 #region 物流状态
 
-                case FilterFieldType.TrackPackageSort:
+                case FilterFieldType.LogisticsStatus:
                     var containsLogisticsStatMode = FilterItem as StringArrayTypeModel;
                     if (containsLogisticsStatMode.Datas != null && containsLogisticsStatMode.Datas.Any())
                     {
@@ -295,7 +296,7 @@ namespace JSON.GTA.ControlLibrary
 
                 #region 使用此模式，绑定的值的类型。Datas:商品属性数组
 
-                case FilterFieldType.ProductAttr:
+                case FilterFieldType.CommodityCharacteristics:
                     var productAttrMode = FilterItem as StringArrayTypeModel;
                     if (productAttrMode.Datas != null && productAttrMode.Datas.Any())
                     {
@@ -345,7 +346,7 @@ namespace JSON.GTA.ControlLibrary
             {
                     #region 商铺
 
-                case FilterFieldType.ShopName:
+                case FilterFieldType.ShopId:
                     var shopMode = FilterItem as StringArrayTypeModel;
                     var shopNames = new List<string>();
                     if (SelectShops != null)
@@ -373,7 +374,7 @@ namespace JSON.GTA.ControlLibrary
 
                     #region 使用此模式，绑定的值的类型。Datas:国家Id。
 
-                case FilterFieldType.AllShipDestination:
+                case FilterFieldType.Country:
                     var countryMode = FilterItem as ContainsTypeModel;
                     if (FilterCountries.Any())
                     {
@@ -392,7 +393,7 @@ namespace JSON.GTA.ControlLibrary
 
                 #region 使用此模式，绑定的值的类型。Datas:邮编
 
-                case FilterFieldType.PostCode:
+                case FilterFieldType.PostCodePattern:
                     // Runs whatever handler is attached to DelegatedEvents.Property before
                     // PostCodes is read, so anything that handler assigns to PostCodes is what
                     // gets saved.
@@ -413,7 +414,7 @@ namespace JSON.GTA.ControlLibrary
 
                     #region 最大区间模式。值类型double。MinValue:最小值。MaxValue:最大值。
 
-                case FilterFieldType.OrderCost:
+                case FilterFieldType.OrderTotalPrice:
                     var maxValueMode = FilterItem as IntervalMaxTypeModel;
                     // Double.TryParse uses the current culture. Blank or unparsable text is saved
                     // as 0, which SetValue later reads back as blank, so the round trip is blank
@@ -440,10 +441,10 @@ namespace JSON.GTA.ControlLibrary
 
                     #region 使用此模式，绑定的值的类型。值类型double。MinValue:最小值。MaxValue:最大值。
 
-                case FilterFieldType.IDCardSNAlgorithms:
-                case FilterFieldType.TrackPackageWeightG:
-                case FilterFieldType.PackageTransmitWeightKG:
-                case FilterFieldType.TrackPackageReceiveWeightG:
+                case FilterFieldType.DeclaredTotalPrice:
+                case FilterFieldType.DeclaredWeight:
+                case FilterFieldType.ShippingCost:
+                case FilterFieldType.ProductQuantity:
                     var intervalMode = FilterItem as IntervalTypeModel;
                     if (Double.TryParse(MinValue, out temp))
                     {
@@ -467,7 +468,7 @@ namespace JSON.GTA.ControlLibrary
 
                     #region 使用此模式，绑定的值的类型。Datas:OrderOnlineStatus
 
-                case FilterFieldType.Status:
+                case FilterFieldType.OnlineStatus:
                     var orderStatusMode = FilterItem as ContainsTypeModel;
                     // Null clears Datas. A non-null but empty selection leaves Datas and
                     // IsContains exactly as they were.
@@ -496,7 +497,7 @@ namespace JSON.GTA.ControlLibrary
 
                 #region 使用此模式，绑定的值的类型。Datas:SendGoodsOperator
 
-                case FilterFieldType.SellerOperatorName:
+                case FilterFieldType.SendGoodsOperators:
                     var sellerOperatorNameMode = FilterItem as ContainsTypeModel;
                     if (SendGoodsOperators != null)
                     {
@@ -521,13 +522,13 @@ namespace JSON.GTA.ControlLibrary
 
                 #region 使用此模式，绑定的值的类型。Datas:ContainsType
 
-                case FilterFieldType.Currency:
-                case FilterFieldType.RefundType:
-                case FilterFieldType.IdentificationType:
-                case FilterFieldType.Leaveword:
-                case FilterFieldType.StockOutType:
-                case FilterFieldType.OrderType:
-                case FilterFieldType.IDCardSN:
+                case FilterFieldType.ProductSku:
+                case FilterFieldType.PaymentMethod:
+                case FilterFieldType.ProductName:
+                case FilterFieldType.ProductNameCN:
+                case FilterFieldType.ProductNameEn:
+                case FilterFieldType.BuyerInfoName:
+                case FilterFieldType.RecipientAddress:
                     var containsMode = FilterItem as ContainsTypeModel;
                     if (MultiSelectListByString.Any())
                     {
@@ -567,7 +568,7 @@ namespace JSON.GTA.ControlLibrary
 
                 #region 使用此模式，绑定的值的类型。Datas:MarkSeqId
 
-                case FilterFieldType.MarkName:
+                case FilterFieldType.Mark:
                     var markMode = FilterItem as ContainsTypeModel;
                     if (MarkList.Any())
                     {
@@ -589,8 +590,8 @@ namespace JSON.GTA.ControlLibrary
 
                     #region 使用此模式，绑定的值的类型。Datas:物流方式SeqId
 
-                case FilterFieldType.LogisticsID:
-                case FilterFieldType.TrackPackageType:
+                case FilterFieldType.Logistics:
+                case FilterFieldType.SellerLogistics:
                     var logisticsMode = FilterItem as ContainsTypeModel;
                     if (SelectLogistics.Any())
                     {
@@ -610,7 +611,7 @@ namespace JSON.GTA.ControlLibrary
 
                     #region 使用此模式，绑定的值的类型。Datas:IsConditionNumber 1：包含 2：不包含 3：首字母为数字
 
-                case FilterFieldType.IsContainsNumber:
+                case FilterFieldType.HandlerContainsNumber:
                     var containsNumberMode = FilterItem as StringArrayTypeModel;
                     if (IsConditionNumber != null)
                     {
@@ -628,7 +629,7 @@ namespace JSON.GTA.ControlLibrary
                 
                 #region 物流状态
 
-                case FilterFieldType.TrackPackageSort:
+                case FilterFieldType.LogisticsStatus:
                     var packageStatusMode = FilterItem as StringArrayTypeModel;
                     // Same null and empty handling as Status: null clears Datas, and an empty
                     // selection keeps the old Datas.
@@ -653,7 +654,7 @@ namespace JSON.GTA.ControlLibrary
 
                 #region 使用此模式，绑定的值的类型。Datas:商品属性数组
 
-                case FilterFieldType.ProductAttr:
+                case FilterFieldType.CommodityCharacteristics:
                     var productAttrMode = FilterItem as StringArrayTypeModel;
                     if (SelectCommodityCharacteristics != null)
                     {

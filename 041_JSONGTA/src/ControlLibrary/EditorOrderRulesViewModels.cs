@@ -158,7 +158,7 @@ namespace JSON.GTA.ControlLibrary
         {
             OrderRules.OrderFilter.Name = Name;
             OrderRules.OrderFilter.ShopType = ShopType;
-            return OrderRuleBLL.Current.SaveOrUpdate(OrderRules, FilterType.ALIEXPRESS);
+            return OrderRuleBLL.Current.SaveOrUpdate(OrderRules, API.Contract.Entity.Filter.FilterType.ALIEXPRESS);
         }
     }
 }

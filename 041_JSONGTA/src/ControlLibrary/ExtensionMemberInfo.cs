@@ -43,15 +43,15 @@ namespace JSON.GTA.ControlLibrary
         /// </summary>
         /// <param name="shopItems"></param>
         /// <returns></returns>
-        public static List<ShopInfo> ToShopInfos(this IList<ShopItem> shopItems)
+        public static List<API.Contract.ShopInfo> ToShopInfos(this IList<ShopItem> shopItems)
         {
-            var list = new List<ShopInfo>();
+            var list = new List<API.Contract.ShopInfo>();
             foreach (var item in shopItems)
             {
                 if (item.IsSelected)
                 {
                     var isDefault = AppContext.CheckUpShopIsPurchase(item.Shop.ShopIdentity);
-                    ShopInfo shopInfo = new ShopInfo(
+                    API.Contract.ShopInfo shopInfo = new API.Contract.ShopInfo(
                         Guid.NewGuid(),
                         item.Shop.ShopId,
                         AppContext.OnlineAccount.GetMemberId(),

@@ -35,7 +35,7 @@ namespace JSON.GTA.ControlLibrary
                 return;
 
             if (IsRemoveShop)
-                fieldTypes.Remove(FilterFieldType.Shop);
+                fieldTypes.Remove(FilterFieldType.ShopId);
 
             List<FilterFieldType> filterTypes = new List<FilterFieldType>();
 
@@ -47,7 +47,7 @@ namespace JSON.GTA.ControlLibrary
             {
                 // Flag test: a field is offered only when its platform mask shares at least one
                 // bit with the current platform.
-                if((DisplayHelper.GetFilterShopType(item)&filterShopEnum)>0)
+                if((item.GetFilterShopType()&filterShopEnum)>0)
                     filterTypes.Add(item);
                     
             }
@@ -130,7 +130,7 @@ namespace JSON.GTA.ControlLibrary
 
 
                 // With no Shop filter the shop id list is cleared.
-                if (!newFilters.Contains(s => s.FilterField == FilterFieldType.Shop))
+                if (!newFilters.Contains(s => s.FilterField == FilterFieldType.ShopId))
                 {
                     this.SetCurrentValue(SelectShopIdsProperty, null);
                 }
@@ -138,7 +138,7 @@ namespace JSON.GTA.ControlLibrary
                 {
                     foreach (OrderFilterItemModel f in newFilters)
                     {
-                        if (f.FilterField == FilterFieldType.Shop)
+                        if (f.FilterField == FilterFieldType.ShopId)
                         {
                             StringArrayTypeModel typeModel = OrderFilterItemHelper.OrderFilterItemConverter(f) as StringArrayTypeModel;
 

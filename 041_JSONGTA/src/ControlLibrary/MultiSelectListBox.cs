@@ -22,7 +22,7 @@ namespace JSON.GTA.ControlLibrary
         /// <summary>
         /// 选中项；设置时按给定的项选中
         /// </summary>
-        public new IList SelectedItems
+        public new IEnumerable SelectedItems
         {
             get { return base.SelectedItems; }
             set { SetValue(SelectedItemsProperty, value); }

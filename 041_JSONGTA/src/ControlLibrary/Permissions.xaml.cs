@@ -114,6 +114,15 @@ namespace JSON.GTA.ControlLibrary
             SetViewModel();
         }
         /// <summary>
+        /// 加载子账号列表
+        /// </summary>
+        private void SetViewModel()
+        {
+            IsShowProgressBar = true;
+            ThreadProxy.Execute(() => ApiClient.GetMemberClient().GetChildMembers(), vd);
+        }
+
+        /// <summary>
         /// Completion handler for the load started in SetViewModel; a load error shows the message
         /// and closes the whole window.
         /// </summary>

@@ -251,7 +251,7 @@ namespace JSON.GTA.ControlLibrary.DetailsTemplate
             this.DataContext = this._viewModels = new ViewModel();
             if (detail != null)
             {
-                if (detail.Type == TemplateType.Img)
+                if (detail.Type == JSON.GTA.DetailsTemplate.TemplateType.Image)
                 {
                     this.TextAttribute.Visibility = Visibility.Collapsed;
                     this._viewModels.ConvertTo((detail as TemplateImage).ImageUrls);

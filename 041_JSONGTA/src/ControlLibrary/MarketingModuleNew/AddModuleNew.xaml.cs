@@ -55,7 +55,7 @@ namespace JSON.GTA.ControlLibrary.MarketingModuleNew
         /// <param name="onlineShop">线上店铺</param>
         /// <param name="moduleInfo">模块工具类</param>
         /// <param name="marketingModuleNew">营销模块</param>
-        public AddModuleNew(OnlineShop onlineShop, MarketingModuleInfo moduleInfo, MarketingModuleNew marketingModuleNew = null)
+        public AddModuleNew(OnlineShop onlineShop, MarketingModuleInfo moduleInfo, JSON.GTA.API.Contract.MarketingModuleNew marketingModuleNew = null)
         {
             InitializeComponent();
             this.DataContext = this.viewModel = new AddModuleNewViewModel(onlineShop, moduleInfo, marketingModuleNew);

@@ -24,7 +24,7 @@ namespace JSON.GTA.ControlLibrary.MarketingModuleNew
         private PropertyChangedEventHandler _propertyChanged;
         private List<string> _currencys = new List<string> { "美元", "人民币", "欧元", "俄罗斯卢布" };
         private List<MarketingModuleStyle> _datas;
-        private MarketingModuleNew _marketing = new MarketingModuleNew();
+        private JSON.GTA.API.Contract.MarketingModuleNew _marketing = new JSON.GTA.API.Contract.MarketingModuleNew();
         private bool _isDisplayPrice = true;
         private Tuple<long, string> _uploadImageGroup;
         private Dictionary<int, string> _productRandomProduct;
@@ -143,7 +143,7 @@ namespace JSON.GTA.ControlLibrary.MarketingModuleNew
             }
         }
 
-        public MarketingModuleNew Marketing
+        public JSON.GTA.API.Contract.MarketingModuleNew Marketing
         {
             get
             {
@@ -298,7 +298,7 @@ namespace JSON.GTA.ControlLibrary.MarketingModuleNew
         /// Alibaba International Station modules are always cloned in USD; any other shop clones in
         /// its own currency.
         /// </summary>
-        public MarketingModuleNew Clone(MarketingModuleNew marketingModuleNew)
+        public JSON.GTA.API.Contract.MarketingModuleNew Clone(JSON.GTA.API.Contract.MarketingModuleNew marketingModuleNew)
         {
             if (CurrentShop.ShopType == ShopType.阿里国际站)
             {
@@ -316,7 +316,7 @@ namespace JSON.GTA.ControlLibrary.MarketingModuleNew
         /// ModuleInfo.StyleDatas. When marketingModuleNew is null, Marketing stays a fresh
         /// MarketingModuleNew and only the image group and random options are set up.
         /// </summary>
-        public AddModuleNewViewModel(OnlineShop onlineShop,MarketingModuleInfo moduleInfo, MarketingModuleNew marketingModuleNew)
+        public AddModuleNewViewModel(OnlineShop onlineShop,MarketingModuleInfo moduleInfo, JSON.GTA.API.Contract.MarketingModuleNew marketingModuleNew)
         {
             this._marketingDal = ApiClient.GetMarketingClient();
             this.CurrentShop = onlineShop;
@@ -420,7 +420,7 @@ namespace JSON.GTA.ControlLibrary.MarketingModuleNew
         /// <summary>
         /// Does nothing when MarketingID is 0 or no product is linked to the module.
         /// </summary>
-        public void SysnProductModule(MarketingModuleNew markting)
+        public void SysnProductModule(JSON.GTA.API.Contract.MarketingModuleNew markting)
         {
             if (markting.MarketingID != 0)
             {
@@ -430,7 +430,7 @@ namespace JSON.GTA.ControlLibrary.MarketingModuleNew
                     //先同步本地数据
                     this.SyncLocalProductDetail(markting, productRelations);
                     //后同步在线数据
-                    var task = new GTATask("执行 " + markting.ModuleName + " 模块更新任务", new Action<MarketingModuleNew, List<MarketingModuleProductRelation>, GTATask>(this.SyncOnlineProductDetail), true, true);
+                    var task = new GTATask("执行 " + markting.ModuleName + " 模块更新任务", new Action<JSON.GTA.API.Contract.MarketingModuleNew, List<MarketingModuleProductRelation>, GTATask>(this.SyncOnlineProductDetail), true, true);
                     // Parameters are added in the order of the delegate's first two arguments:
                     // module, then relations.
                     task.AddMethodParas(markting);
@@ -447,7 +447,7 @@ namespace JSON.GTA.ControlLibrary.MarketingModuleNew
         /// 8, 失败数量 2.
         /// </summary>
         private void SyncOnlineProductDetail(
-           MarketingModuleNew markting,
+           JSON.GTA.API.Contract.MarketingModuleNew markting,
            List<MarketingModuleProductRelation> productRelations,
            GTATask task)
         {
@@ -478,7 +478,7 @@ namespace JSON.GTA.ControlLibrary.MarketingModuleNew
             task.Message = string.Format("模块修改完成！更新产品数量 {0},更新产品模块信息成功 {1}{2}", total, (total - failCount), remark);
         }
 
-        private void SyncLocalProductDetail(MarketingModuleNew markting, List<MarketingModuleProductRelation> productRelations)
+        private void SyncLocalProductDetail(JSON.GTA.API.Contract.MarketingModuleNew markting, List<MarketingModuleProductRelation> productRelations)
         {
             foreach (var productRelation in productRelations)
             {

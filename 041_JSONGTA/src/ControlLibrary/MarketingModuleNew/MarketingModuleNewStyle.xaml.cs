@@ -73,9 +73,9 @@ namespace JSON.GTA.ControlLibrary.MarketingModuleNew
         {
             if (e.ButtonState == MouseButtonState.Pressed)
             {
-                if (sender is Image)
+                if (sender is System.Windows.Controls.Image)
                 {
-                    Image original = sender as Image;
+                    System.Windows.Controls.Image original = sender as System.Windows.Controls.Image;
 
                     // The drag payload is the image's DataContext, which is the
                     // MarketingProductNew. ListBoxItem_Drop reads the payload back by that type.
@@ -96,9 +96,9 @@ namespace JSON.GTA.ControlLibrary.MarketingModuleNew
                     Drag(data, dropData);
                 }
             }
-            else if (sender is Image)
+            else if (sender is System.Windows.Controls.Image)
             {
-                MarketingProductNew dropData = (sender as Image).DataContext as MarketingProductNew;
+                MarketingProductNew dropData = (sender as System.Windows.Controls.Image).DataContext as MarketingProductNew;
                 if (data != null && dropData != null)
                 {
                     Drag(data, dropData);

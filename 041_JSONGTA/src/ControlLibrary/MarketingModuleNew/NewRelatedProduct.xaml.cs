@@ -132,7 +132,7 @@ namespace JSON.GTA.ControlLibrary.MarketingModuleNew
         //随机选择产品
         private void ProductRandomProduct_Selected(object sender, SelectionChangedEventArgs e)
         {
-            var combobox = e.Source as ComboBox;
+            var combobox = e.Source as System.Windows.Controls.ComboBox;
             if (combobox.SelectedItem != null)
             {
                 // The selected value is a key of ProductRandomProduct. Key 0, the "==随机选择=="

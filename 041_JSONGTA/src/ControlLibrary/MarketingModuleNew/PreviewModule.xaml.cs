@@ -18,7 +18,7 @@ namespace JSON.GTA.ControlLibrary.MarketingModuleNew
     /// </summary>
     public partial class PreviewModule : BaseWindow
     {
-        public PreviewModule(MarketingModuleNew marketingModuleNew)
+        public PreviewModule(JSON.GTA.API.Contract.MarketingModuleNew marketingModuleNew)
         {
             InitializeComponent();
             // _views exists only after InitializeComponent has loaded the XAML, so the module is
