@@ -154,5 +154,61 @@ namespace JSON.GTA
         {
             get { return ResourceManager.GetString("WishShopManager", Culture); }
         }
+
+        /// <summary>
+        /// Wish_{0}
+        /// </summary>
+        public static string WishShopFormat
+        {
+            get { return ResourceManager.GetString("WishShopFormat", Culture); }
+        }
+
+        /// <summary>
+        /// Wish
+        /// </summary>
+        public static string WishTitle
+        {
+            get { return ResourceManager.GetString("WishTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 店铺昵称已存在，请换一个。
+        /// </summary>
+        public static string RepeatShopNickName
+        {
+            get { return ResourceManager.GetString("RepeatShopNickName", Culture); }
+        }
+
+        /// <summary>
+        /// 正在获取物流方式……
+        /// </summary>
+        public static string LoadingShippingWays
+        {
+            get { return ResourceManager.GetString("LoadingShippingWays", Culture); }
+        }
+
+        /// <summary>
+        /// 正在下载订单，请稍候再试。
+        /// </summary>
+        public static string OrderDownloadingMessage
+        {
+            get { return ResourceManager.GetString("OrderDownloadingMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 正在合并选中的订单……
+        /// </summary>
+        public static string MergerSelectedOrdersWaitMessage
+        {
+            get { return ResourceManager.GetString("MergerSelectedOrdersWaitMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 正在拆分选中的订单……
+        /// </summary>
+        public static string SplitSelectedOrdersWaitMessage
+        {
+            get { return ResourceManager.GetString("SplitSelectedOrdersWaitMessage", Culture); }
+        }
     }
 }

@@ -9,9 +9,12 @@ namespace JSON.GTA.Utilities
     /// </summary>
     public static class ClipboardUtility
     {
-        public static void SetText(string text)
+        /// <summary>
+        /// 复制文本，返回是否成功
+        /// </summary>
+        public static bool SetText(string text)
         {
-            Retry(() => Clipboard.SetText(text ?? string.Empty));
+            return Retry(() => Clipboard.SetText(text ?? string.Empty));
         }
 
         public static string GetText()
@@ -21,19 +24,19 @@ namespace JSON.GTA.Utilities
             return text;
         }
 
-        private static void Retry(Action action)
+        private static bool Retry(Action action)
         {
             for (int i = 0; ; i++)
             {
                 try
                 {
                     action();
-                    return;
+                    return true;
                 }
                 catch (System.Runtime.InteropServices.COMException)
                 {
                     if (i >= 9)
-                        throw;
+                        return false;
                     Thread.Sleep(50);
                 }
             }

@@ -111,6 +111,22 @@ namespace JSON.GTA.Utilities
         }
 
         /// <summary>
+        /// Xml 序列化到文件
+        /// </summary>
+        public static void Serialize<T>(this T value, string fileName)
+        {
+            Serialize(value, fileName, SerializeType.Xml);
+        }
+
+        /// <summary>
+        /// 从 Xml 文件反序列化
+        /// </summary>
+        public static T Deserialize<T>(this string fileName)
+        {
+            return Deserialize<T>(fileName, SerializeType.Xml);
+        }
+
+        /// <summary>
         /// 反序列化
         /// </summary>
         /// <typeparam name="T">要反序列化为的类型</typeparam>
