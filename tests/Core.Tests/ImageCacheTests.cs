@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Threading;
 using JSON.GTA.Caching;
-using Logistics.Tests;
 using Xunit;
 
 namespace Core.Tests
@@ -12,7 +11,7 @@ namespace Core.Tests
         [Fact]
         public void ASecondDownloadOfAnImageIsServedFromTheCache()
         {
-            ProgramHost.Run(CacheHit);
+            ProgramDomain.Run(CacheHit);
         }
 
         static void CacheHit()

@@ -6,7 +6,6 @@ using System.Text;
 using System.Threading;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
-using Logistics.Tests;
 using Xunit;
 
 namespace Core.Tests
@@ -16,7 +15,7 @@ namespace Core.Tests
         [Fact]
         public void PricesAreConvertedThroughTheSavedRatesWithTheYuanAsBase()
         {
-            ProgramHost.Run(Rates);
+            ProgramDomain.Run(Rates);
         }
 
         static void Rates()
