@@ -104,6 +104,14 @@ namespace JSON.GTA
 
         public static bool IsHwAuthorization { get; set; }
 
+        /// <summary>
+        /// 速卖通接口的版本（当前为开放平台的新接口）
+        /// </summary>
+        public static ApiVersion ApiVersion
+        {
+            get { return ApiVersion.Ali; }
+        }
+
         public static void SetAccountPassword(string password)
         {
             OnlineAccount.Password = password;
