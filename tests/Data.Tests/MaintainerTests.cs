@@ -60,7 +60,7 @@ namespace Data.Tests
         public void AShopsDatabasesAreCreatedAndRecordedInUserDb()
         {
             Maintainer.UserDBCreateOrUpgrade();
-            var shop = new OnlineShop { ShopId = 5, ShopType = ShopType.Wish, Nickname = "wish shop", ShopIdentity = "5" };
+            var shop = new OnlineShop(5, ShopType.Wish, "5") { Nickname = "wish shop" };
             Execute(UserDb, "insert into LocalAccounts (LocalId, AccountName) values (1, 'seller');");
             new AccountDAL().AddShop(1, shop);
 
@@ -82,7 +82,7 @@ namespace Data.Tests
         public void AFailedShopUpgradeWaitsForTheChoiceAndRebuildsUnderAFreeName()
         {
             Maintainer.UserDBCreateOrUpgrade();
-            var shop = new OnlineShop { ShopId = 6, ShopType = ShopType.Wish, Nickname = "wish shop" };
+            var shop = new OnlineShop(6, ShopType.Wish, "6") { Nickname = "wish shop" };
             var maintainer = new Maintainer();
             maintainer.CreateOrUpgrade(shop);
             var order = shop.Databases[DatabaseType.Order];
