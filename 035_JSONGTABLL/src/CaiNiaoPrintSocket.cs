@@ -1,3 +1,4 @@
+using JSON.GTA.BasicLibrary;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SuperSocket.ClientEngine;

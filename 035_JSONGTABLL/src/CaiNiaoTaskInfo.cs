@@ -1,3 +1,4 @@
+using JSON.GTA.BasicLibrary;
 using JSON.GTA.API.Contract;
 using JSON.GTA.Utilities;
 using System;

@@ -1,5 +1,6 @@
 #region
 
+using JSON.GTA.BasicLibrary;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,3 +1,4 @@
+using JSON.GTA.BasicLibrary;
 using JSON.GTA.API.Contract;
 using JSON.GTA.DAL;
 using JSON.GTA.Entity;
@@ -155,11 +156,11 @@ namespace JSON.GTA.BLL
                 mark.Foreground = item.Foreground;
                 if (item.IsException)
                 {
-                    mark.MType = MarkType.ExceptionNote;
+                    mark.MType = MarkType.Exception;
                 }
                 else
                 {
-                    mark.MType = MarkType.Note;
+                    mark.MType = MarkType.Normal;
                 }
                 mark.ShortTitle = item.ShortTitle;
                 mark.Sort = item.Sort;
@@ -308,7 +309,7 @@ namespace JSON.GTA.BLL
             var marks = AppContext.OnlineAccount.Marks.ToList();
             // Lists only shown ProductPoint tags, excluding SeqId 8, sorted by Sort. The
             // cancel-all entry always follows, and the edit entry only for the main account.
-            foreach (var item in Items.Where(m => m.MType == MarkType.ProductPoint && m.IsShow&&m.SeqId!=8).OrderBy(i => i.Sort))
+            foreach (var item in Items.Where(m => m.MType == MarkType.ProductMark && m.IsShow&&m.SeqId!=8).OrderBy(i => i.Sort))
             {
                 ProductMarks.AddForThread(new MarkItem(item));
             }
@@ -328,11 +329,11 @@ namespace JSON.GTA.BLL
             // within each group. A system tag with Sort 9 comes before a user tag with Sort 1.
             foreach (var item in Items.OrderBy(i => i.Sort).OrderByDescending(i => i.IsSystem))
             {
-                if (item.MType == MarkType.ExceptionNote && item.IsShow)
+                if (item.MType == MarkType.Exception && item.IsShow)
                 {
                     ExceptionOrderMarks.AddForThread(new MarkItem(item));
                 }
-                else if (item.MType == MarkType.Note && item.IsShow && item.IsCancel)
+                else if (item.MType == MarkType.Normal && item.IsShow && item.IsCancel)
                 {
                     NormalOrderMarks.AddForThread(new MarkItem(item));
                 }

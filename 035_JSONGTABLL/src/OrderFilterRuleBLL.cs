@@ -1,3 +1,4 @@
+using JSON.GTA.BasicLibrary;
 using JSON.GTA.API.Contract.Entity.Filter;
 using JSON.GTA.Entity.Filter;
 using JSON.GTA.Utilities;

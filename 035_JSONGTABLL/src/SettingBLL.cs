@@ -1,3 +1,4 @@
+using JSON.GTA.BasicLibrary;
 using JSON.GTA.API.Contract.Client;
 using JSON.GTA.DAL;
 using JSON.GTA.Entity;
@@ -127,11 +128,29 @@ namespace JSON.GTA.BLL
         /// <summary>
         /// 获取申报设置
         /// </summary>
-        public DeclareSetterInfo DeclareSetter { get; private set; }
+        public DeclareSetterInfo DeclareSetter
+        {
+            get { return _declareSetter; }
+            private set { _declareSetter = value; UpdateCurrentDeclareSetter(); }
+        }
+        private DeclareSetterInfo _declareSetter;
         /// <summary>
         /// 获取申报设置
         /// </summary>
-        public DeclareSetterInfo[] DeclareSetters { get; private set; }
+        public DeclareSetterInfo[] DeclareSetters
+        {
+            get { return _declareSetters; }
+            private set { _declareSetters = value; UpdateCurrentDeclareSetter(); }
+        }
+        private DeclareSetterInfo[] _declareSetters;
+
+        /// <summary>
+        /// 承运商从 DeclareSetterInfo.GetInstance() 取用户的申报设置
+        /// </summary>
+        private void UpdateCurrentDeclareSetter()
+        {
+            DeclareSetterInfo.Current = _declareSetter ?? _declareSetters?.FirstOrDefault();
+        }
 
         /// <summary>
         /// Precedence: the global setter first. With no setter list, a blank setting. Otherwise the
