@@ -50,6 +50,41 @@ namespace Controls.Tests
         }
 
         [Fact]
+        public void FindReplaceAndRemoveFollowTheCaseChoice()
+        {
+            var replace = new FindAndReplaceTextProcessor(false);
+            var exact = new FindAndReplaceTextProcessor.Info { FindText = "red", ReplaceText = "blue", IgnoreCase = false };
+            Assert.Equal("Red blue", replace.Process("Red red", exact));
+            var anyCase = new FindAndReplaceTextProcessor.Info { FindText = "red", ReplaceText = "blue", IgnoreCase = true };
+            Assert.Equal("blue blue", replace.Process("Red red", anyCase));
+
+            var front = new FrontRemoveTextProcessor(false);
+            Assert.Equal("Dress", front.Process("SALE-Dress", new TextProcessorByIgnoreCase.Info { Text = "sale-", IgnoreCase = true }));
+            Assert.Equal("SALE-Dress", front.Process("SALE-Dress", new TextProcessorByIgnoreCase.Info { Text = "sale-", IgnoreCase = false }));
+            // Text that would be removed whole stays as it is.
+            Assert.Equal("SALE", front.Process("SALE", new TextProcessorByIgnoreCase.Info { Text = "SALE" }));
+            Assert.Equal("Dress", new BehindRemoveTextProcessor(false).Process("Dress-NEW", new TextProcessorByIgnoreCase.Info { Text = "-new" }));
+        }
+
+        [Fact]
+        public void SavedArgumentsComeBackAsSaved()
+        {
+            var info = new FindAndReplaceTextProcessor.Info { FindText = "red", ReplaceText = "blue", IgnoreCase = true, FullWord = true };
+            var restored = new FindAndReplaceTextProcessor.Info();
+            restored.DeserializeObject(info.SerializeObject());
+            Assert.Equal("red", restored.FindText);
+            Assert.Equal("blue", restored.ReplaceText);
+            Assert.True(restored.IgnoreCase);
+            Assert.True(restored.FullWord);
+
+            var remove = new TextProcessorByIgnoreCase.Info { Text = "sale-", IgnoreCase = false };
+            var back = new TextProcessorByIgnoreCase.Info();
+            back.DeserializeObject(remove.SerializeObject());
+            Assert.Equal("sale-", back.Text);
+            Assert.False(back.IgnoreCase);
+        }
+
+        [Fact]
         public void NumberProcessorsCalculateAndRound()
         {
             Assert.Equal(12.35, new AddNumberProcessor(2).Process(10.346, 2.0));
