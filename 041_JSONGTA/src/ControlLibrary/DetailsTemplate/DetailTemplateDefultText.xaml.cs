@@ -90,7 +90,7 @@ namespace JSON.GTA.ControlLibrary.DetailsTemplate
                     case AlignType.Left:
                         this.txtTitle.TextAlignment = TextAlignment.Left;
                         break;
-                    case AlignType.Left:
+                    case AlignType.Auto:
                         this.txtTitle.TextAlignment = TextAlignment.Left;
                         break;
                     case AlignType.Center:
@@ -159,7 +159,7 @@ namespace JSON.GTA.ControlLibrary.DetailsTemplate
                     case AlignType.Left:
                         this.txtContent.TextAlignment = TextAlignment.Left;
                         break;
-                    case AlignType.Left:
+                    case AlignType.Auto:
                         this.txtContent.TextAlignment = TextAlignment.Left;
                         break;
                     case AlignType.Center:
