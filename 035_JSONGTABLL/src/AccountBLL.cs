@@ -128,7 +128,7 @@ namespace JSON.GTA.BLL
                     item.ParentShopId = shop.ParentShopId;
                     item.Currency = shop.Currency;
                     //AIB店铺特殊处理
-                    if (shop.ShopType != ShopType.AliExpressInternational && shop.ShopType != ShopType.Lazada)
+                    if (shop.ShopType != ShopType.AliInternational && shop.ShopType != ShopType.Lazada)
                     {
                         // ShopSite is not overwritten for AliExpressInternational and Lazada, so
                         // their local value is kept.
@@ -219,7 +219,7 @@ namespace JSON.GTA.BLL
         {
             switch (shop.ShopType)
             {
-                case ShopType.DHgate:
+                case ShopType.DhGate:
                     return AssemblyUtility.CreateInstance<ICheckToken>(GetFullPath("JSON.GTA.DHGate.API.dll"), "JSON.GTA.DHGate.API.Shop").CheckTokenIsExpiration(shop);
                 case ShopType.Wish:
                     return AssemblyUtility.CreateInstance<ICheckToken>(GetFullPath("JSON.GTA.Wish.API.dll"), "JSON.GTA.Wish.API.LoginAPI").CheckTokenIsExpiration(shop);
