@@ -10,7 +10,7 @@ using JSON.GTA.Entity.Filter;
 using HtmlAgilityPack;
 using JSON.GTA.Entity.GlobalEnum;
 using NPOI.HSSF.UserModel;
-using JSON.GTA.Entity.DeclareSetterInfo;
+using static JSON.GTA.Entity.DeclareSetterInfo;
 using JSON.GTA.Entity.LogisticsRule;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.LogisticsNew.Model;

@@ -6,7 +6,7 @@ using Itop.Domain.Orders;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.BLL;
 using JSON.GTA.Entity.CustomGoodsInfo;
-using JSON.GTA.Entity.DeclareSetterInfo;
+using static JSON.GTA.Entity.DeclareSetterInfo;
 using JSON.GTA.Entity.Warehouse;
 using JSON.GTA.Entity.YunTu;
 using JSON.GTA.ExtendMethod;

@@ -13,7 +13,6 @@ using JSON.GTA.Caching;
 using JSON.GTA.Exceptions;
 using JSON.GTA.Ali.BLL.Compares;
 using JSON.GTA.ComponentModel;
-using JSON.GTA.Ali.BLL.API;
 using JSON.GTA.Entity;
 
 namespace JSON.GTA.Ali.BLL

@@ -8,7 +8,6 @@ using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using JSON.GTA.Ali.API;
-using JSON.GTA.Ali.BLL.Exception;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.Entity.ViewEntity;

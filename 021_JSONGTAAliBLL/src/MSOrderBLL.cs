@@ -21,6 +21,15 @@ namespace JSON.GTA.Ali.BLL
 {
     public partial class MSOrderBLL : INotifyPropertyChanged
     {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected void OnPropertyChanged(string propertyName)
+        {
+            PropertyChangedEventHandler handler = this.PropertyChanged;
+            if (handler != null)
+                handler(this, new PropertyChangedEventArgs(propertyName));
+        }
+
         /// <summary>
         /// 获取订单规则
         /// </summary>

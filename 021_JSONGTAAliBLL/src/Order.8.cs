@@ -14,7 +14,7 @@ using JSON.GTA.BLL;
 using JSON.GTA.BLL.LogisticsFactory.DHL;
 using JSON.GTA.Caching;
 using JSON.GTA.Entity;
-using JSON.GTA.Entity.DeclareSetterInfo;
+using static JSON.GTA.Entity.DeclareSetterInfo;
 using JSON.GTA.Entity.Product;
 using JSON.GTA.Entity.SystemWebControlEntity;
 using JSON.GTA.Entity.User;

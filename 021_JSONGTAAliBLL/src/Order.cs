@@ -32,14 +32,6 @@ namespace JSON.GTA.Ali.BLL
         private readonly Dictionary<long, AliProductDeclare> _onlineProduct = new Dictionary<long, AliProductDeclare>();
         private static readonly Regex packageCodeRegex;
 
-        /// <summary> 是否已经加载完数据
-        /// </summary>
-        public bool IsLoadingData
-        {
-            get;
-            set;
-        }
-
         private ObservableCollection<DateTimeSpan> _monthItems;
         private DateTimeSpan _selectedMonthItem;
         private ObservableCollection<AliOrder> _items;
@@ -95,12 +87,6 @@ namespace JSON.GTA.Ali.BLL
                 }
             }
         }
-
-        /// <summary>
-        /// 是否开启订单提醒
-        /// </summary>
-        public bool OrderRemindVisibility
-        { get; set; }
 
         /// <summary>
         /// Loads orders for an arbitrary date without touching Items, SelectedMonthItem or the

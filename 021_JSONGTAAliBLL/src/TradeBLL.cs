@@ -609,7 +609,7 @@ namespace JSON.GTA.Ali.BLL
         /// 取得订单信息
         /// </summary>
         /// <returns></returns>
-        public TradeOrder GetTradeOrder(long orderId)
+        public JSON.GTA.Ali.Entity.TradeOrder GetTradeOrder(long orderId)
         {
             return _tradeAPI.FindOrderById(orderId);
         }

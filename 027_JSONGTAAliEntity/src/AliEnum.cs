@@ -19,17 +19,6 @@ namespace JSON.GTA.Ali.Entity
     }
 
     /// <summary>
-    /// Values start at 0, while MsgType starts at 1.
-    /// </summary>
-    public enum MsgSources
-    {
-        Member,
-
-        Order,
-
-        Store
-    }
-    /// <summary>
     /// Numbering starts at 1 and is offset from MsgSources, so one must not be cast to the other.
     /// </summary>
     public enum MsgType

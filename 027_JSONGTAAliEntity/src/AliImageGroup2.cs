@@ -1,6 +1,6 @@
 using System;
 using System.ComponentModel;
-using JSON.GTA.OnlineShop.AliInterface;
+
 
 namespace JSON.GTA.Ali.Entity
 {

@@ -1,6 +1,5 @@
 using System;
 using JSON.GTA.Entity;
-using JSON.GTA.Enums;
 
 namespace JSON.GTA.Ali.Entity
 {

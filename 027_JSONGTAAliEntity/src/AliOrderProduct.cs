@@ -261,7 +261,7 @@ namespace JSON.GTA.Ali.Entity
         {
             get
             {
-                return OrderProductImageUriHelper.GetImageUri(ProductImageUrl, OrderProductImgSizes.P200_200);
+                return OrderProductImageUriHelper.GetImageUri(ProductImageUrl, OrderProductImgSizes.PixelsFor200);
 
             }
             set

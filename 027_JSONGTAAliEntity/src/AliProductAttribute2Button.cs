@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
-using JSON.GTA.Ali.Services.Contract;
 using JSON.GTA.Utilities;
 
 namespace JSON.GTA.Ali.Entity

@@ -273,7 +273,7 @@ namespace JSON.GTA.Ali.Entity
                             return string.Format(RSEntity.ProductAttributeNotNull
                                 , DisplayName) + "，请选择您已拥有权限的品牌进行填写";
                         }
-                        validateResult = handler.Validate(API.Contract.ShopType.TM, Validate.PropertyType.ProductAttribute2, this.SelectedItem?.Id);
+                        validateResult = handler.Validate(API.Contract.ShopType.TaoBao, Validate.PropertyType.ProductAttribute2, this.SelectedItem?.Id);
                     }
                 }
                 else

@@ -1,4 +1,4 @@
-using JSON.GTA.OnlineShop.AliInterface;
+
 using System;
 using System.ComponentModel;
 

@@ -367,7 +367,7 @@ namespace JSON.GTA.Ali.Entity
         }
 
 
-        private TortField _tortFields = TortField.FullTortText;
+        private TortField _tortFields = TortField.All;
         /// <summary>
         /// 自动剔除侵权字段
         /// </summary>

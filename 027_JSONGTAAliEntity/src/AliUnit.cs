@@ -1,4 +1,3 @@
-using JSON.GTA.BasicLibrary.Collection;
 using Newtonsoft.Json.Linq;
 using System;
 

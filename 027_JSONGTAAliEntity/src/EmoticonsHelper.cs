@@ -22,7 +22,7 @@ namespace JSON.GTA.Ali.Entity
         {
             _datas = new Dictionary<string, string>();
             //加载表情
-            string emoticonsFile = Path.Combine(JSON.GTA.Entity.OnlineShop.GetPlatformDataPath(ShopType.Taobao), "Emoticons.txt");
+            string emoticonsFile = Path.Combine(JSON.GTA.Entity.OnlineShop.GetPlatformDataPath(ShopType.TaoBao), "Emoticons.txt");
             if (File.Exists(emoticonsFile))
             {
                 foreach (string line in File.ReadAllLines(emoticonsFile))

@@ -119,7 +119,7 @@ namespace JSON.GTA.Ali.Entity
         private IssueFilterBLL()
         {
             // The folder is created up front so that both loading and saving can assume it exists.
-            _directoryPath = Path.Combine(OnlineShop.GetPlatformPath(ShopType.Taobao), "Filter", "IssueManager");
+            _directoryPath = Path.Combine(OnlineShop.GetPlatformPath(ShopType.TaoBao), "Filter", "IssueManager");
             
             if (!Directory.Exists(_directoryPath))
             {

@@ -4,13 +4,11 @@ using System.Linq;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using JSON.GTA.Utilities;
-using JSON.GTA.Imaging;
 using JSON.GTA.BasicLibrary;
 using System.Drawing;
-using JSON.GTA.Ipm;
 using System.Web;
 using System.Text.RegularExpressions;
-using JSON.GTA.OnlineShop.AliInterface;
+
 
 namespace JSON.GTA.Ali.Entity
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
-using JSON.GTA.Ali.Entity.Extension;
 using JSON.GTA.Validate;
 using JSON.GTA.ValidateHandler;
 using JSON.GTA.API.Contract;

@@ -495,10 +495,10 @@ namespace JSON.GTA.Ali.Entity
                     {
                         // In percentage mode the base price check result is replaced by the
                         // percentage check, so only one of the two results applies.
-                        tempValidateResult = tempValidateHandler.Validate(ShopType.Aliexpress, PropertyType.BasePriceValue, QuotePrice);
+                        tempValidateResult = tempValidateHandler.Validate(ShopType.Ali, PropertyType.BasePriceValue, QuotePrice);
                         if (OwnerNationQuote.ConfigurationType == NationalQuoteConfigurationType.Percentage)
                         {
-                            tempValidateResult = tempValidateHandler.Validate(ShopType.Aliexpress, PropertyType.BasePricePercentage, QuotePrice);
+                            tempValidateResult = tempValidateHandler.Validate(ShopType.Ali, PropertyType.BasePricePercentage, QuotePrice);
                         }
                         // The 50 percent floor takes priority over the format checks above. A zero
                         // retail price skips it; for example, with OldPrice 10.00, any NewPrice

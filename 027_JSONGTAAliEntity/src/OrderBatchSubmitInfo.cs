@@ -1,6 +1,5 @@
 using System;
 using Newtonsoft.Json;
-using JSON.GTA.Ali.Entity.Extension;
 using System.ComponentModel;
 
 namespace JSON.GTA.Ali.Entity

@@ -489,7 +489,7 @@ namespace JSON.GTA.Ali.Entity
                             // Writes the current shop's LogisticsType onto each product's
                             // Logistics before calling ToString, so the joined text follows that
                             // display setting. This changes the product objects themselves.
-                            item.Product.Logistics.LogisticsShowType = (AppContext.CurrentShop.Setting as AliShopSetting).LogisticsType;
+                            item.Product.Logistics.LogisticsShowType = (JSON.GTA.AppContext.CurrentShop.Setting as AliShopSetting).LogisticsType;
                             // Duplicates are dropped by their display text. Names keep the order
                             // of first appearance and are joined with commas.
                             if (!delivers.Contains(item.Product.Logistics.ToString()))

@@ -1,4 +1,3 @@
-using JSON.GTA.BasicLibrary.Ali;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

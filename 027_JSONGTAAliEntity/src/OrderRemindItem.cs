@@ -1,5 +1,4 @@
 using System;
-using JSON.GTA.BasicLibrary.Ali;
 
 namespace JSON.GTA.Ali.Entity
 {

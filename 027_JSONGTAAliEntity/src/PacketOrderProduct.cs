@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Runtime.Serialization;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.BasicLibrary.Ali;
+using System.Linq;
 using JSON.GTA.Entity;
 
 namespace JSON.GTA.Ali.Entity
@@ -78,7 +78,7 @@ namespace JSON.GTA.Ali.Entity
             // SubmitOrderId are submitted. Needs OwnPacket and ShipOrder to be set.
             get
             {
-                if (JSON.GTA.Ali.Entity.AppContext.EUCountryCode.Contains(OwnPacket.ShipOrder.CountryCode))
+                if (JSON.GTA.AppContext.EUCountryCode.Contains(OwnPacket.ShipOrder.CountryCode))
                 {
                     if (Product.IsCustomOrderPro)
                     {

@@ -1,5 +1,4 @@
 using JSON.GTA.BLL;
-using JSON.GTA.Entity.Utility;
 
 namespace JSON.GTA.Ali.Entity
 {

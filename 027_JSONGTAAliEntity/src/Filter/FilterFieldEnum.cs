@@ -1,5 +1,4 @@
 using System.ComponentModel.DataAnnotations; 
-using JSON.GTA.Entity.Utility;
 
 namespace JSON.GTA.Ali.Entity.Filter
 {

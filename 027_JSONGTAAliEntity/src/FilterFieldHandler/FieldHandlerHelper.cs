@@ -56,7 +56,7 @@ namespace JSON.GTA.Ali.Entity.FilterFieldHandler
             foreach (var item in enableAliShopfilters)
             {
                 // Only field types flagged for the Ali shop type need a handler.
-                if ((item.GetFilterShopType() & FilterFieldShowShopType.Ali) > 0)
+                if ((item.GetFilterShopType() & FilterShopEnum.Ali) > 0)
                 {
                     shouldHandles.Add(item);
                 }

@@ -1,4 +1,3 @@
-using JSON.GTA.API.Extend;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

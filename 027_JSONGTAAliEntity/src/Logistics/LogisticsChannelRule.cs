@@ -4,6 +4,7 @@ using JSON.GTA.Ali.Entity.Filter;
 
 namespace JSON.GTA.Ali.Entity.Logistics
 {
+    using OrderFilter = JSON.GTA.Ali.Entity.Filter.OrderFilter;
     /// <summary>
     /// 物流渠道匹配规则
     /// </summary>

@@ -1,4 +1,3 @@
-using JSON.GTA.API.Contract.Entity.Logistics;
 using JSON.GTA.Ali.Entity.Filter;
 using JSON.GTA.Entity.Warehouse;
 using System;
@@ -6,6 +5,7 @@ using System.ComponentModel;
 
 namespace JSON.GTA.Ali.Entity.Logistics
 {
+    using OrderFilter = JSON.GTA.Ali.Entity.Filter.OrderFilter;
     /// <summary>
     /// Rule that assigns a shipping channel to orders matching OrderFilter; edits raise change
     /// notifications and are validated through IDataErrorInfo for bound screens.

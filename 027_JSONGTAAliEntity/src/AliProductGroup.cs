@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+
+namespace JSON.GTA.Ali.Entity
+{
+    /// <summary>
+    /// 商品分组（可带子分组）
+    /// </summary>
+    public class AliProductGroup
+    {
+        /// <summary>
+        /// 空分组（"未分组"）
+        /// </summary>
+        public static readonly AliProductGroup Empty = new AliProductGroup(0, string.Empty, null);
+
+        public AliProductGroup()
+        {
+        }
+
+        public AliProductGroup(long id, string name, List<AliProductGroup> childGroups)
+        {
+            this.Id = id;
+            this.Name = name;
+            this.ChildGroups = childGroups;
+        }
+
+        public long Id { get; set; }
+
+        public string Name { get; set; }
+
+        public List<AliProductGroup> ChildGroups { get; set; }
+
+        public override string ToString()
+        {
+            return this.Name;
+        }
+    }
+}
