@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BasicLibrary;
-using JSON.GTA.Client;
 using JSON.GTA.Controls;
 using JSON.GTA.Entity;
 using System.Collections.ObjectModel;
@@ -49,7 +48,7 @@ namespace JSON.GTA.ControlLibrary
             {
                 try
                 {
-                    return JSON.GTA.Entity.ExtensionMemberInfo.ToMemberInfoPRE(ApiClient.GetMemberClient().FindChildMember(_id),loadMode.一般信息);
+                    return ExtensionMemberInfo.ToMemberInfoPRE(ApiClient.GetMemberClient().FindChildMember(_id), 0);
                 }
                 catch (Exception ex)
                 {

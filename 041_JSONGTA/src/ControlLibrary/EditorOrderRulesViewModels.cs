@@ -3,7 +3,6 @@ using System.ComponentModel;
 using JSON.GTA.API.Contract;
 using JSON.GTA.API.Contract.Entity.Filter;
 using JSON.GTA.BLL;
-using JSON.GTA.BLL.Client;
 using JSON.GTA.Controls;
 using JSON.GTA.Entity.Filter;
 
@@ -159,7 +158,7 @@ namespace JSON.GTA.ControlLibrary
         {
             OrderRules.OrderFilter.Name = Name;
             OrderRules.OrderFilter.ShopType = ShopType;
-            return OrderRuleBLL.Current.SaveOrUpdate(OrderRules, FilterType.ALIEXPRESS);
+            return OrderRuleBLL.Current.SaveOrUpdate(OrderRules, API.Contract.Entity.Filter.FilterType.ALIEXPRESS);
         }
     }
 }

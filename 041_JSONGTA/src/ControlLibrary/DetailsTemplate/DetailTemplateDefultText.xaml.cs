@@ -1,5 +1,6 @@
 namespace JSON.GTA.ControlLibrary.DetailsTemplate
 {
+    using System;
     using JSON.GTA.DetailsTemplate;
     using System.ComponentModel;
     using System.Windows;
@@ -89,7 +90,7 @@ namespace JSON.GTA.ControlLibrary.DetailsTemplate
                     case AlignType.Left:
                         this.txtTitle.TextAlignment = TextAlignment.Left;
                         break;
-                    case AlignType.Left_justified:
+                    case AlignType.Left:
                         this.txtTitle.TextAlignment = TextAlignment.Left;
                         break;
                     case AlignType.Center:
@@ -158,7 +159,7 @@ namespace JSON.GTA.ControlLibrary.DetailsTemplate
                     case AlignType.Left:
                         this.txtContent.TextAlignment = TextAlignment.Left;
                         break;
-                    case AlignType.Left_justified:
+                    case AlignType.Left:
                         this.txtContent.TextAlignment = TextAlignment.Left;
                         break;
                     case AlignType.Center:

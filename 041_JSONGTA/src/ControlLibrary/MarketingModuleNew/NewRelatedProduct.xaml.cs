@@ -1,6 +1,5 @@
 using JSON.GTA.API.Contract;
 using JSON.GTA.Controls;
-using JSON.GTA.ControlLibrary.Upload;
 using JSON.GTA.Utilities;
 using JSON.Libraries.ExcelTemplate;
 using Microsoft.Win32;
@@ -133,7 +132,7 @@ namespace JSON.GTA.ControlLibrary.MarketingModuleNew
         //随机选择产品
         private void ProductRandomProduct_Selected(object sender, SelectionChangedEventArgs e)
         {
-            var combobox = e.Source as ComboBox;
+            var combobox = e.Source as System.Windows.Controls.ComboBox;
             if (combobox.SelectedItem != null)
             {
                 // The selected value is a key of ProductRandomProduct. Key 0, the "==随机选择=="

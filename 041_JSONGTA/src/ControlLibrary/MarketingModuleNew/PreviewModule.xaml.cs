@@ -1,6 +1,5 @@
 using JSON.GTA.API.Contract;
 using JSON.GTA.Controls;
-using JSON.GTA.ControlLibrary.Upload;
 using Microsoft.Win32;
 using System.Windows;
 using System.Windows.Controls;
@@ -19,7 +18,7 @@ namespace JSON.GTA.ControlLibrary.MarketingModuleNew
     /// </summary>
     public partial class PreviewModule : BaseWindow
     {
-        public PreviewModule(MarketingModuleNew marketingModuleNew)
+        public PreviewModule(JSON.GTA.API.Contract.MarketingModuleNew marketingModuleNew)
         {
             InitializeComponent();
             // _views exists only after InitializeComponent has loaded the XAML, so the module is
