@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using JSON.GTA.Ali.Entity.Filter;
+using JSON.GTA.API.Contract;
 
 namespace JSON.GTA.Ali.Entity.Logistics
 {
