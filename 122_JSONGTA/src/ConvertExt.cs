@@ -298,5 +298,18 @@ namespace JSON.GTA
         {
             return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(json);
         }
+    
+        /// <summary>
+        /// 四舍五入到 digits 位小数
+        /// </summary>
+        public static Double ToRound(this Double value, Int32 digits)
+        {
+            return Math.Round(value, digits, MidpointRounding.AwayFromZero);
+        }
+
+        public static Decimal ToRound(this Decimal value, Int32 digits)
+        {
+            return Math.Round(value, digits, MidpointRounding.AwayFromZero);
+        }
     }
 }
