@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -11,9 +10,9 @@ namespace JSON.GTA.Logistics.LorvaTia
     public static class Helper
     {
         /// <summary>
-        /// 服务器地址：appSettings LorvaTiaServiceUri，否则为物流公司给出的地址
+        /// 服务器地址(设置了 appSettings LogisticsServerUri 时换成该地址)
         /// </summary>
-        public static readonly string ServiceUri = ConfigurationManager.AppSettings["LorvaTiaServiceUri"] ?? "http://115.29.249.73:80/";
+        public static readonly string ServiceUri = LogisticsServer.GetUri("http://115.29.249.73:80/");
 
         public static readonly string doApp = ServiceUri + "cgi-bin/EmsData.dll?DoApp";
 

@@ -657,8 +657,8 @@ namespace JSON.GTA.Logistics.Fenbevan
     /// </summary>
     public static class Helper
     {
-        // the service address: appSettings FenbevanServiceUri, else the address the carrier gave
-        public static readonly String ServiceUri = System.Configuration.ConfigurationManager.AppSettings["FenbevanServiceUri"] ?? "http://203.0.113.7:80/";
+        // the server the carrier gave (appSettings LogisticsServerUri puts this machine in its place)
+        public static readonly String ServiceUri = LogisticsServer.GetUri("http://203.0.113.7:80/");
         public static readonly String doApp = ServiceUri + "cgi-bin/EmsData.dll?DoApp";
         /// <summary>
         /// 标签打印页：username、password、guahao(运单号，逗号分隔)、e(纸张)
