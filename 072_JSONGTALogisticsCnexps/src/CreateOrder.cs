@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using JSON.GTA.API.Contract;
-using JSON.GTA.BasicLibrary.Entities;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Logistics.Cnexps.Properties;
 using JSON.GTA.Utilities;
