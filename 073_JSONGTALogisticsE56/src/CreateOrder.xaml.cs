@@ -541,7 +541,7 @@ namespace JSON.GTA.Logistics.E56
                 //映射渠道
                 Dictionary<string, string> mapping = new LogisticsHelper().Mapping(ShopType, LogisticsCompany.E56, 
                     this.Source.Select(s=>s.OldLogistics.ShippingWay).Distinct().ToArray(), 
-                    this.Channels.Select(c=>c.Name).ToArray(),useDefaultMapping: true);
+                    this.Channels.Select(c=>c.Name).ToArray(), true);
                 if (mapping!=null)
                 {
                     foreach (var order in Orders)

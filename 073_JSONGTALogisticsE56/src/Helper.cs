@@ -5,16 +5,19 @@ namespace JSON.GTA.Logistics.E56
 {
     public static class Helper
     {
+        // the services' addresses: appSettings E56ServiceUri, else E56's own hosts
+        static readonly string ServiceUri = System.Configuration.ConfigurationManager.AppSettings["E56ServiceUri"] ?? "http://12.e56.wang/";
+        static readonly string TrackingServiceUri = System.Configuration.ConfigurationManager.AppSettings["E56ServiceUri"] ?? "http://ishipper.e56.com/";
 
         /// <summary>物流类型接口，用于加载要使用的物流渠道</summary>
-        public static readonly string LogisticsWaysUrl = "http://12.e56.wang/ishipper/openapi/user/1.2/listShipwayCodes";
+        public static readonly string LogisticsWaysUrl = ServiceUri + "ishipper/openapi/user/1.2/listShipwayCodes";
         /// <summary>上传订单接口</summary>
-        public static readonly string Postorder = "http://12.e56.wang/ishipper/openapi/user/1.2/addOrUpdateOrder";
+        public static readonly string Postorder = ServiceUri + "ishipper/openapi/user/1.2/addOrUpdateOrder";
         /// <summary>面单打印格式，在保存订单操作返回的JSON数据里LabelType字段值</summary>
-        public static readonly string PrintFormat = "http://12.e56.wang/ishipper/openapi/user/1.2/printOrderByLabelType";
-        public static readonly string TrackingNoUrl = "http://12.e56.wang/ishipper/openapi/user/1.2/getOrderTrackingNo";
-        public static readonly string Deleteorder = "http://12.e56.wang/ishipper/openapi/user/1.2/deleteorder";
-        public static readonly string Getordertrackingno = "http://ishipper.e56.com/ishipper/openapi/user/1.2/getOrderTrackingNo";
+        public static readonly string PrintFormat = ServiceUri + "ishipper/openapi/user/1.2/printOrderByLabelType";
+        public static readonly string TrackingNoUrl = ServiceUri + "ishipper/openapi/user/1.2/getOrderTrackingNo";
+        public static readonly string Deleteorder = ServiceUri + "ishipper/openapi/user/1.2/deleteorder";
+        public static readonly string Getordertrackingno = TrackingServiceUri + "ishipper/openapi/user/1.2/getOrderTrackingNo";
 
         public static string DownloadString(string uri, string[] datas)
         {

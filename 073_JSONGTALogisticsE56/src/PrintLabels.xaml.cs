@@ -12,7 +12,7 @@ using JSON.GTA.ControlLibrary;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using JSON.GTA.UserInterfaceFactory;
+using static JSON.GTA.BasicLibrary.UserInterfaceFactory;
 
 
 namespace JSON.GTA.Logistics.E56
