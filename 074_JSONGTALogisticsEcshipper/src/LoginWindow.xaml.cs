@@ -48,11 +48,11 @@ namespace JSON.GTA.Logistics.Ecshipper
         {
             if (string.IsNullOrWhiteSpace(this.txtCustomerCode.Text))
             {
-                MessageBoxHelper.ShowMessage(Resources.UserNotNull);
+                MessageBoxHelper.ShowMessage(Properties.Resources.UserNotNull);
             }
             else if (string.IsNullOrWhiteSpace(this.key.Text))
             {
-                MessageBoxHelper.ShowMessage(Resources.UserTokenNotNull);
+                MessageBoxHelper.ShowMessage(Properties.Resources.UserTokenNotNull);
             }
             else
             {
@@ -70,7 +70,7 @@ namespace JSON.GTA.Logistics.Ecshipper
 
         private void Hyperlink_Click(object sender, RoutedEventArgs e)
         {
-            ProcessHelper.OpenUri("http://203.0.113.12/login");
+            ProcessHelper.OpenUri(LogisticsServer.GetUri("http://203.0.113.12/login"));
         }
     }
 }

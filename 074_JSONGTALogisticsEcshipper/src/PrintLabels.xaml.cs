@@ -3,7 +3,7 @@ namespace JSON.GTA.Logistics.Ecshipper
     using JSON.GTA;
     using JSON.GTA.ControlLibrary;
     using JSON.GTA.Logistics;
-    using JSON.GTA.UserInterfaceFactory;
+    using static JSON.GTA.BasicLibrary.UserInterfaceFactory;
     using Microsoft.Win32;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
