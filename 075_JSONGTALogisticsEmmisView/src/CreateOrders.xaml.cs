@@ -10,6 +10,7 @@ namespace JSON.GTA.Logistics.Emmis.View {
     using JSON.GTA.ControlLibrary;
     using JSON.GTA.Logistics.Emmis.ViewModel;
     using JSON.GTA.Logistics.Emmis.Model;
+    using Order = JSON.GTA.Logistics.Emmis.Model.Order;
     using JSON.GTA.API.Contract;
     using JSON.GTA.Logistics.Emmis.Properties;
     using System.Windows.Controls;
@@ -199,7 +200,7 @@ namespace JSON.GTA.Logistics.Emmis.View {
             // Weight is replaced on every order with the entered value, with no add or multiply
             // modes as price and quantity have.
             var v = 0d;
-            if(InputDialog.ShowInputDialog(Resources.WeightSetAsTitle, out v)) {
+            if(InputDialog.ShowInputDialog(Properties.Resources.WeightSetAsTitle, out v)) {
                 foreach (var item in _viewModel.Orders) {
                     item.DeclareWeight = v;
                 }
@@ -214,7 +215,7 @@ namespace JSON.GTA.Logistics.Emmis.View {
             // name, any other tag opens find-and-replace over the existing names.
             if (item.Tag.ToString() == "Replace") {
                 var v = string.Empty;
-                if (InputDialog.ShowInputDialog(Resources.DeclareCnNameSetAsTitle, out v)) {
+                if (InputDialog.ShowInputDialog(Properties.Resources.DeclareCnNameSetAsTitle, out v)) {
                     foreach (var ss in _viewModel.Orders) {
                         ss.DeclareNameCn = v;
                     }
@@ -237,7 +238,7 @@ namespace JSON.GTA.Logistics.Emmis.View {
             // Same Tag rule as the Chinese name handler, applied to the English declared name.
             if (item.Tag.ToString() == "Replace") {
                 var v = string.Empty;
-                if (InputDialog.ShowInputDialog(Resources.DeclareEnNameSetAsTitle, out v)) {
+                if (InputDialog.ShowInputDialog(Properties.Resources.DeclareEnNameSetAsTitle, out v)) {
                     foreach (var ss in _viewModel.Orders) {
                         ss.DeclareNameEn = v;
                     }
@@ -264,7 +265,7 @@ namespace JSON.GTA.Logistics.Emmis.View {
             // "Replace") that Calc and Converter switch on.
             var cmd = (e.OriginalSource as MenuItem).Tag as string;
             var v = 0;
-            if (InputDialog.ShowInputDialog(string.Format(Resources.DeclarePiecesTitleFormat, Converter(cmd)), out v)) {
+            if (InputDialog.ShowInputDialog(string.Format(Properties.Resources.DeclarePiecesTitleFormat, Converter(cmd)), out v)) {
                 foreach (var ss in _viewModel.Orders) {
                     var r = Calc(ss.DeclareQuantity, v, cmd);
                     // Quantity is clamped to at least 1, e.g. 2 "Subtract" 5 gives -3 and is
@@ -284,7 +285,7 @@ namespace JSON.GTA.Logistics.Emmis.View {
         private void DeclarePriceSetAs_Click(object sender, RoutedEventArgs e) {
             var cmd = (e.OriginalSource as MenuItem).Tag as string;
             var v = 0d;
-            if (InputDialog.ShowInputDialog(String.Format(Resources.DeclarePriceTitleFormat, Converter(cmd)), out v)) {
+            if (InputDialog.ShowInputDialog(String.Format(Properties.Resources.DeclarePriceTitleFormat, Converter(cmd)), out v)) {
                 foreach (var ss in _viewModel.Orders) {
                     // Price has no lower bound, so "Subtract" can produce zero or a negative
                     // price.
@@ -356,15 +357,15 @@ namespace JSON.GTA.Logistics.Emmis.View {
         private string Converter(string type) {
             switch (type) {
                 case "Add":
-                    return Resources.AddTitle;
+                    return Properties.Resources.AddTitle;
                 case "Subtract":
-                    return Resources.SubtractTitle;
+                    return Properties.Resources.SubtractTitle;
                 case "Multiply":
-                    return Resources.MultiplyTitle;
+                    return Properties.Resources.MultiplyTitle;
                 case "Divide":
-                    return Resources.DivideTitle;
+                    return Properties.Resources.DivideTitle;
                 case "Replace":
-                    return Resources.ReplaceTitle;
+                    return Properties.Resources.ReplaceTitle;
                 default:
                     return null;
             }
