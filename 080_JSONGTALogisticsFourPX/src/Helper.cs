@@ -21,7 +21,16 @@ namespace JSON.GTA.Logistics.FourPX
     {
         private static string dir = string.Empty;
         public static readonly string WebSite = "http://order.4px.com/";
-        public static readonly string PrintUri = "http://aeapi.4px.com/label/printOrder";
+        public static readonly string PrintUri = GetUri("http://aeapi.4px.com/label/printOrder");
+
+        /// <summary>
+        /// 4PX 服务的地址：设置了 appSettings FourPXServiceUri 时，其 scheme://host:port 换掉 4PX 的(路径不变)
+        /// </summary>
+        internal static string GetUri(string uri)
+        {
+            var server = System.Configuration.ConfigurationManager.AppSettings["FourPXServiceUri"];
+            return string.IsNullOrWhiteSpace(server) ? uri : new Uri(server).GetLeftPart(UriPartial.Authority) + new Uri(uri).PathAndQuery;
+        }
         /// <summary>
         /// Units and Products are cached for the life of the process after the first non-empty
         /// load. Countries and insurance types are re-read on every call.

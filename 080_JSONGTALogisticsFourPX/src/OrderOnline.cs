@@ -46,7 +46,7 @@ namespace JSON.GTA.Logistics.FourPX
             if (_client == null || _client.State == CommunicationState.Faulted)
             {
                 var binding = new BasicHttpBinding();
-                var address = new EndpointAddress("http://api.4px.com:8059/OrderOnline/ws/OrderOnlineService.dll");
+                var address = new EndpointAddress(Helper.GetUri("http://api.4px.com:8059/OrderOnline/ws/OrderOnlineService.dll"));
                 return _client = new OrderOnlineServiceClient(binding, address);
             }
             return _client;
@@ -62,7 +62,7 @@ namespace JSON.GTA.Logistics.FourPX
             binding.MaxBufferPoolSize = 2147483647;
             binding.MaxBufferSize = int.MaxValue;
             binding.MaxReceivedMessageSize = 2147483647;
-            var address = new EndpointAddress("http://api.4px.com:8059/OrderOnlineTool/ws/OrderOnlineToolService.dll");
+            var address = new EndpointAddress(Helper.GetUri("http://api.4px.com:8059/OrderOnlineTool/ws/OrderOnlineToolService.dll"));
             return new OrderOnlineToolServiceClient(binding, address);
         }
 

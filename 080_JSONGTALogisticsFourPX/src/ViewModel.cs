@@ -3,6 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using JSON.GTA.API.Contract;
 using JSON.GTA.Commands;
 using System.ServiceModel;
 using JSON.GTA.Logistics.FourPX.OrderOnlineService;
@@ -172,7 +173,7 @@ namespace JSON.GTA.Logistics.FourPX
         public RelayCommand<OrderInfo> Reset { get; private set; }
         protected void ResetExecuted(OrderInfo info)
         {
-            if (MessageBoxHelper.Confirm(JSON.GTA.Confirms.ResetCurrentItem))
+            if (MessageBoxHelper.Confirm(Confirms.ResetCurrentItem))
             {
                 info.Reset();
             }
