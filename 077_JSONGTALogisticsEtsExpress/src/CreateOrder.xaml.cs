@@ -81,7 +81,7 @@ namespace JSON.GTA.Logistics.EtsExpress
             // user declines.
             return
                 MessageBoxHelper.ConfirmYesNo(
-                    string.Format(Resources.WarehouseOrderSenderInvalidIsConfig, error), this)
+                    string.Format(Properties.Resources.WarehouseOrderSenderInvalidIsConfig, error), this)
                 && ConfigAddress()
             ;
         }
@@ -201,7 +201,7 @@ namespace JSON.GTA.Logistics.EtsExpress
             double value = 0;
             // The entered amount replaces the insured value on every order, with no rounding or
             // range check applied.
-            if (InputDialog.ShowInputDialog(Resources.InsurValueSetAsTitle, ref value))
+            if (InputDialog.ShowInputDialog(Properties.Resources.InsurValueSetAsTitle, ref value))
                 foreach (var item in _viewModels.Orders)
                     item.InsurValue = value;
         }
@@ -240,7 +240,7 @@ namespace JSON.GTA.Logistics.EtsExpress
             if ((((MenuItem)e.OriginalSource).Tag).ToString() == "Replace")
             {
                 string value = string.Empty; ;
-                if (InputDialog.ShowInputDialog(Resources.DeclareEnNameSetAsTitle, ref value))
+                if (InputDialog.ShowInputDialog(Properties.Resources.DeclareEnNameSetAsTitle, ref value))
                 {
                     foreach (var order in _viewModels.Orders)
                         foreach (var product in order.ContainProduct)
@@ -275,7 +275,7 @@ namespace JSON.GTA.Logistics.EtsExpress
             if ((((MenuItem)e.OriginalSource).Tag).ToString() == "Replace")
             {
                 string value = string.Empty; ;
-                if (InputDialog.ShowInputDialog(Resources.DeclareCnNameSetAsTitle, ref value))
+                if (InputDialog.ShowInputDialog(Properties.Resources.DeclareCnNameSetAsTitle, ref value))
                 {
                     foreach (var order in _viewModels.Orders)
                         foreach (var product in order.ContainProduct)
@@ -322,7 +322,7 @@ namespace JSON.GTA.Logistics.EtsExpress
             // items; an unknown Tag leaves counts unchanged and gives a null title fragment.
             var type = ((MenuItem)e.OriginalSource).Tag as string;
             int value = 0;
-            if (InputDialog.ShowInputDialog(string.Format(Resources.DeclarePiecesTitleFormat, Converter(type)), ref value))
+            if (InputDialog.ShowInputDialog(string.Format(Properties.Resources.DeclarePiecesTitleFormat, Converter(type)), ref value))
                 foreach (var item in _viewModels.Orders)
                     foreach (var product in item.ContainProduct)
                     {
@@ -414,7 +414,7 @@ namespace JSON.GTA.Logistics.EtsExpress
             // applied, so subtracting can make an amount zero or negative.
             var type = ((MenuItem)e.OriginalSource).Tag as string;
             double value = 0;
-            if (InputDialog.ShowInputDialog(string.Format(Resources.DeclarePriceTitleFormat, Converter(type)), ref value))
+            if (InputDialog.ShowInputDialog(string.Format(Properties.Resources.DeclarePriceTitleFormat, Converter(type)), ref value))
                 foreach (var item in _viewModels.Orders)
                     foreach (var product in item.ContainProduct)
                     {

@@ -50,14 +50,14 @@ namespace JSON.GTA.Logistics.EtsExpress
                 // empty; with exactly one line a message is shown instead of removing it.
                 if (ds.Count > 1)
                 {
-                    if (MessageBoxHelper.Confirm(Resources.ConfirmTheRemovalTheCurrentCustomsProducts))
+                    if (MessageBoxHelper.Confirm(Properties.Resources.ConfirmTheRemovalTheCurrentCustomsProducts))
                     {
                         ds.Remove(item);
                     }
                 }
                 else
                 {
-                    MessageBoxHelper.ShowMessage(Resources.ProductContainsAtLeastOneCustoms);
+                    MessageBoxHelper.ShowMessage(Properties.Resources.ProductContainsAtLeastOneCustoms);
                 }
             }
         }
