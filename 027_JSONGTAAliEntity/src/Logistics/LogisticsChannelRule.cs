@@ -1,9 +1,11 @@
 using System;
 using System.ComponentModel;
 using JSON.GTA.Ali.Entity.Filter;
+using JSON.GTA.API.Contract;
 
 namespace JSON.GTA.Ali.Entity.Logistics
 {
+    using OrderFilter = JSON.GTA.Ali.Entity.Filter.OrderFilter;
     /// <summary>
     /// 物流渠道匹配规则
     /// </summary>
