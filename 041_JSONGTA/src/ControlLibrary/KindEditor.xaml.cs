@@ -376,6 +376,18 @@ namespace JSON.GTA.ControlLibrary
         /// The listener fills in the HTML to insert or sets IsCancel; nothing is inserted when it
         /// cancels.
         /// </summary>
+        private void DropDownOption_Click(object sender, RoutedEventArgs e)
+        {
+            // The click comes up from an option's item; the top item carries the menu.
+            var optionItem = e.OriginalSource as FrameworkElement;
+            var option = optionItem != null ? optionItem.DataContext as ToolMenuOption : null;
+            var menu = ((FrameworkElement)sender).DataContext as IToolMenu;
+            if (option != null && menu != null && menu.CanExecute(option))
+            {
+                menu.Execute(option);
+            }
+        }
+
         private void Hyperlink_Click(object sender, RoutedEventArgs e)
         {
             Editor.InsetHtmlEventArgs kindEditorInstertHtmlEventArgs = new Editor.InsetHtmlEventArgs();
