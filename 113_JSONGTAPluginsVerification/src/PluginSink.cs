@@ -115,7 +115,7 @@ namespace JSON.GTA.Plugins.Verification
                     string message = "如果要使用此功能，请先购买。";
                     string[] buttons = new string[] { "购买", "取消" };
                     string opResult;
-                    opResult = JSON.GTA.ControlLibrary.MessageBoxHelper.ShowDialogWindow(title, message, buttons);
+                    opResult = JSON.GTA.ControlLibrary.MessageBoxHelper.ShowDialogWindow(title, message, buttons, buttons[0], buttons[1]);
                     if (opResult == "购买")
                     {
                         // PluginBuyUrl is a format string, and {0} becomes the plugin's ExtentId.

@@ -1,4 +1,4 @@
-using JSON.GTA.Entity;
+using JSON.GTA.API.Contract;
 
 namespace JSON.GTA.TaoBao
 {
@@ -14,6 +14,6 @@ namespace JSON.GTA.TaoBao
         /// <summary>
         /// 店铺类型
         /// </summary>
-        public const ShopType TheShopType = ShopType.淘宝天猫店;
+        public const ShopType TheShopType = ShopType.TaoBao;
     }
 }

@@ -120,7 +120,7 @@ namespace JSON.GTA.Plugins.Translate
                         // cannot break the form fields.
                         builder.Append("&sl=").Append(fromLanguage); builder.Append("&ssel=0"); builder.Append("&text=").Append(HttpUtility.UrlEncode(text));
                         builder.Append("&tl=").Append(toLanguage); builder.Append("&tsel=0");
-                        string result = GetUrl("http://translate.google.cn/translate_a/t", builder.ToString(), true);
+                        string result = GetUrl(Helper.GetServerUri("http://translate.google.cn/translate_a/t"), builder.ToString(), true);
                         return result;
                     }
                     return text;

@@ -1,3 +1,5 @@
+using System;
+using System.Configuration;
 using System.Text.RegularExpressions;
 
 namespace JSON.GTA.Plugins.Translate
@@ -21,6 +23,18 @@ namespace JSON.GTA.Plugins.Translate
             return true;
         }
 
-
+        /// <summary>
+        /// 翻译服务的地址：设置 TranslateServerUri（如 http://127.0.0.1:5090/）给出时，
+        /// 用它换掉 url 的协议、主机和端口，路径和查询不变
+        /// </summary>
+        public static string GetServerUri(string url)
+        {
+            string server = ConfigurationManager.AppSettings["TranslateServerUri"];
+            if (string.IsNullOrEmpty(server))
+            {
+                return url;
+            }
+            return server.TrimEnd('/') + new Uri(url).PathAndQuery;
+        }
     }
 }

@@ -120,7 +120,7 @@ namespace JSON.GTA.Plugins.Translate
                         builder.Append("type=").Append(fromLanguage).Append("2").Append(toLanguage);
                         builder.Append("&doctype=json&xmlVersion=1.6&keyfrom=fanyi.com&ue=UTF-8&typoResult=true");
                         builder.Append("&i=").Append(HttpUtility.UrlEncode(text));
-                        string result = GetUrl("http://fanyi.youdao.com/translate?smartresult=dict&smartresult=rule&smartresult=ugc&sessionFrom=http://www.google.com.hk/url", builder.ToString(), true);
+                        string result = GetUrl(Helper.GetServerUri("http://fanyi.youdao.com/translate?smartresult=dict&smartresult=rule&smartresult=ugc&sessionFrom=http://www.google.com.hk/url"), builder.ToString(), true);
                         return result;
                     }
                     return text;
