@@ -14,6 +14,16 @@ namespace JSON.GTA.Logistics.Flytexpress
         /// Single shared instance; the account is read once, when the type is first used.
         /// </summary>
         public static Common Current { get; private set; }
+
+        /// <summary>
+        /// 飞特订单接口地址：appSettings FlytexpressServiceUri，否则为飞特的地址
+        /// </summary>
+        public static readonly Uri ServiceUri = new Uri(System.Configuration.ConfigurationManager.AppSettings["FlytexpressServiceUri"] ?? "https://exorderwebapi.flytcloud.com/");
+
+        /// <summary>
+        /// 飞特标签接口地址：appSettings FlytexpressLabelUri，否则为飞特的地址
+        /// </summary>
+        public static readonly Uri LabelUri = new Uri(System.Configuration.ConfigurationManager.AppSettings["FlytexpressLabelUri"] ?? "http://exapi.flytcloud.com/");
         static Common()
         {
             Current = new Common();

@@ -118,7 +118,7 @@ namespace JSON.GTA.Logistics.Flytexpress
                     // Token is the one last saved through SetAccount.
                     webClient.Headers.Add("token", Common.Current.LableToken);
                     webClient.Headers[System.Net.HttpRequestHeader.ContentType] = "application/json";
-                    string strValue = Encoding.UTF8.GetString(webClient.UploadData("http://exapi.flytcloud.com/api/label/LabelProvider/GetLabelBatchExt", Encoding.UTF8.GetBytes(postStr)));
+                    string strValue = Encoding.UTF8.GetString(webClient.UploadData(new Uri(Common.LabelUri, "api/label/LabelProvider/GetLabelBatchExt"), Encoding.UTF8.GetBytes(postStr)));
                     if (!string.IsNullOrWhiteSpace(strValue))
                     {
                         JObject jobj = JObject.Parse(strValue);

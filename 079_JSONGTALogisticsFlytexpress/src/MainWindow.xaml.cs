@@ -64,7 +64,7 @@ namespace JSON.GTA.Logistics.Flytexpress
                     wc.Headers[HttpRequestHeader.ContentType] = "text/json; charset=utf-8";
                     wc.Headers["SOAPAction"] = "http://tempuri.org/Upload";
 
-                    var downLoadData = wc.DownloadData("https://exorderwebapi.flytcloud.com/BaseInfo/GetPostTypes");
+                    var downLoadData = wc.DownloadData(new Uri(Common.ServiceUri, "BaseInfo/GetPostTypes"));
                     var htmlData = UTF8Encoding.UTF8.GetString(downLoadData);
                     var jobj = JObject.Parse(htmlData);
                     if (jobj != null)
@@ -436,7 +436,7 @@ namespace JSON.GTA.Logistics.Flytexpress
                             var postData = CreateData(item);
 
 
-                            var htmlData = UTF8Encoding.UTF8.GetString(wc.UploadData(@"https://exorderwebapi.flytcloud.com/api/OrderSyn/ErpUploadOrder", "POST", UTF8Encoding.UTF8.GetBytes(postData.ToString())));
+                            var htmlData = UTF8Encoding.UTF8.GetString(wc.UploadData(new Uri(Common.ServiceUri, "api/OrderSyn/ErpUploadOrder"), "POST", UTF8Encoding.UTF8.GetBytes(postData.ToString())));
                             var returnString = JObject.Parse(htmlData);
 
                             // Success is compared as the string "True", so the check depends on

@@ -67,7 +67,7 @@ namespace JSON.GTA.Logistics.Flytexpress.Entity
                     var list = new List<FlyPostType>();
                     wc.Headers[HttpRequestHeader.ContentType] = "text/json; charset=utf-8";
                     wc.Headers["SOAPAction"] = "http://tempuri.org/Upload";
-                    var data = wc.DownloadData("http://exorderwebapi.flytcloud.com/BaseInfo/GetCurrencys");
+                    var data = wc.DownloadData(new Uri(Common.ServiceUri, "BaseInfo/GetCurrencys"));
                     var json = System.Text.Encoding.UTF8.GetString(data);
                     JObject response = JObject.Parse(json);
                     if (response != null)
@@ -127,7 +127,7 @@ namespace JSON.GTA.Logistics.Flytexpress.Entity
                     var list = new List<FlyPostType>();
                     wc.Headers[HttpRequestHeader.ContentType] = "text/json; charset=utf-8";
                     wc.Headers["SOAPAction"] = "http://tempuri.org/Upload";
-                    var data = wc.DownloadData("http://exorderwebapi.flytcloud.com/BaseInfo/GetBatteryTypes");
+                    var data = wc.DownloadData(new Uri(Common.ServiceUri, "BaseInfo/GetBatteryTypes"));
                     var json = System.Text.Encoding.UTF8.GetString(data);
                     JObject response = JObject.Parse(json);
                     if (response != null)
