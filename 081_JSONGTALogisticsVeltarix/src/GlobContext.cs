@@ -8,6 +8,7 @@ using JSON.GTA.ControlLibrary;
 using JSON.GTA.Utilities;
 using JSON.GTA;
 using JSON.GTA.BLL;
+using JSON.Veltarix.API.Contract;
 
 namespace JSON.GTA.Logistics.Veltarix
 {
@@ -33,9 +34,9 @@ namespace JSON.GTA.Logistics.Veltarix
                 // The constructor must not throw, because it runs from the static initialiser of
                 // Current.
                 this._package = SerializeHelper.Deserialize<GlobPackageConfig>(this.GetPackageConfigFile(), SerializeType.JsonString);
-                if (this._package.ChannelKind == ChannelKinds.gjkd)
+                if (this._package.ChannelKind == ChannelKinds.Express)
                 {
-                    this._package.ChannelKind = ChannelKinds.gjkd;
+                    this._package.ChannelKind = ChannelKinds.Express;
                 }
             }
             catch

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using JSON.GTA.ControlLibrary;
+using JSON.Veltarix.API.Contract;
 
 namespace JSON.GTA.Logistics.Veltarix
 {
@@ -46,7 +47,7 @@ namespace JSON.GTA.Logistics.Veltarix
                 {
                     // On cancel or close the way is null and the kind falls back to gjkd, so
                     // callers must test the way for null.
-                    return new GlobOptimality(null, ChannelKinds.gjkd, form.isNext.IsChecked == true);
+                    return new GlobOptimality(null, ChannelKinds.Express, form.isNext.IsChecked == true);
                 }
             }
             else
@@ -109,7 +110,7 @@ namespace JSON.GTA.Logistics.Veltarix
             /// <summary>
             /// Starts at gjkd, which is also the fallback returned on cancel.
             /// </summary>
-            private ChannelKinds _channelKind = ChannelKinds.gjkd;
+            private ChannelKinds _channelKind = ChannelKinds.Express;
 
             public ChannelKinds ChannelKind
             {

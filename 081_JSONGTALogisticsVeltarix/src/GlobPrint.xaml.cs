@@ -24,7 +24,7 @@ namespace JSON.GTA.Logistics.Veltarix
         /// <summary>
         /// 请求打印的服务协议位置
         /// </summary>
-        private readonly string getPostPrintUri = "http://sys.etg56.com/apiLabelPrint/freemarkerPrint?";
+        private readonly string getPostPrintUri = (System.Configuration.ConfigurationManager.AppSettings["VeltarixPrintUri"] ?? "http://sys.etg56.com") + "/apiLabelPrint/freemarkerPrint?";
 
         /// <summary>
         /// 打印规格

@@ -1,6 +1,5 @@
 using JSON.GTA.API.Contract;
 using JSON.GTA.ControlLibrary;
-using JSON.GTA.Logistics.Modeling;
 using JSON.GTA.Utilities;
 using System;
 using System.Collections.Generic;
@@ -13,6 +12,7 @@ using JSON.GTA;
 using System.ServiceModel;
 using System.Collections.Concurrent;
 using System.Threading;
+using JSON.Veltarix.API.Contract;
 
 
 
@@ -168,7 +168,7 @@ namespace JSON.GTA.Logistics.Veltarix
             // A channel that is not blank always takes the fixed-channel path in verifyChannel.
             // The AGING and gjkd arguments are used only if the service asks for optimisation
             // through a Nonsupport fault.
-            this.verifyChannel(datas, channel, OptimalityWays.AGING, ChannelKinds.gjkd, null);
+            this.verifyChannel(datas, channel, OptimalityWays.Aging, ChannelKinds.Express, null);
         }
 
         /// <summary>
@@ -271,9 +271,9 @@ namespace JSON.GTA.Logistics.Veltarix
                         }
                         catch (FaultException<ErrorMsg> exception)
                         {
-                            if (exception.Detail.Type == ErrorType.None)
+                            if (exception.Detail.Type == ErrorType.License)
                             {
-                                // ErrorType.None is handled as an authorisation failure. If the
+                                // ErrorType.License is handled as an authorisation failure. If the
                                 // login is cancelled, the whole run stops without showing the
                                 // summary.
                                 if (GlobLogin.ShowLogin())
@@ -472,8 +472,8 @@ namespace JSON.GTA.Logistics.Veltarix
                     // A withdrawal is done in two steps: the order's logistics records are looked
                     // up, then those parcels are deleted. Only orders whose delete returns true
                     // are reported back.
-                    List<LogisticsStatu> list = veltarixBLL.LogisitcsQuery(GlobContext.Current.User, datas[index].Number);
-                    if (veltarixBLL.DelParcel(GlobContext.Current.User, list))
+                    int id = veltarixBLL.LogisitcsQuery(GlobContext.Current.User, datas[index].Number);
+                    if (veltarixBLL.DelParcel(GlobContext.Current.User, id))
                     {
                         destination.Add(datas[index]);
                     }

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.Serialization;
+using JSON.Veltarix.API.Contract;
 
 namespace JSON.GTA.Logistics.Veltarix
 {
@@ -127,8 +128,8 @@ namespace JSON.GTA.Logistics.Veltarix
             // step. A null country throws, and an empty Code is accepted here even though the
             // constructor refuses one.
             Country = country.Code;
-            CountryCn = country.CnName;
-            CountryEn = country.EnName;
+            CountryCn = country.NameCn;
+            CountryEn = country.NameEn;
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Text.RegularExpressions;
+using JSON.Veltarix.API.Contract;
 
 namespace JSON.GTA.Logistics.Veltarix
 {

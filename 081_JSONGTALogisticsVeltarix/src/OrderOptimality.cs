@@ -1,4 +1,5 @@
 using System.Runtime.Serialization;
+using JSON.Veltarix.API.Contract;
 
 namespace JSON.GTA.Logistics.Veltarix
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.Serialization;
+using JSON.Veltarix.API.Contract;
 
 namespace JSON.GTA.Logistics.Veltarix
 {

@@ -34,7 +34,7 @@ namespace JSON.GTA.Logistics.Veltarix
 
             if (obj.HasError)
             {
-                MessageBoxHelper.ShowMessage(JSON.GTA.GlobContext.Current.GetExceptionMessage(obj.Error));
+                MessageBoxHelper.ShowMessage(GlobContext.Current.GetExceptionMessage(obj.Error));
                 // Clear the previous rows so stale results are not shown after an error.
                 listView.ItemsSource = null;
                 return;

@@ -12,15 +12,24 @@ using System.Xml.XPath;
 using JSON.GTA.Controls;
 using System.Collections.ObjectModel;
 using JSON.GTA.BLL;
+using JSON.Veltarix.API.Contract;
 
 namespace JSON.GTA.Logistics.Veltarix
 {
     public class VeltarixBLL
     {
-        private readonly string url = "http://sys.carrier.example";
+        /// <summary>
+        /// 服务地址：appSettings VeltarixServiceUri，否则为物流公司的地址
+        /// </summary>
+        private static readonly string ServiceUri = System.Configuration.ConfigurationManager.AppSettings["VeltarixServiceUri"] ?? "http://sys.carrier.example";
+        /// <summary>
+        /// 运单WebService地址：appSettings VeltarixSoapUri，否则为物流公司的地址
+        /// </summary>
+        private static readonly string SoapUri = System.Configuration.ConfigurationManager.AppSettings["VeltarixSoapUri"] ?? "http://sys.carrier.example:8880/wb_lc/cxf/ParcelOprWebService?wsdl";
+        private readonly string url = ServiceUri;
         private readonly string userError = "客户不存在";
         private readonly string pwdError = "密码错误";
-        private readonly string optimalityUrl = "http://sys.carrier.example/apiLabelPrint/oneKey";
+        private readonly string optimalityUrl = ServiceUri + "/apiLabelPrint/oneKey";
         /// <summary>
         /// 订单查询
         /// </summary>
@@ -299,15 +308,15 @@ namespace JSON.GTA.Logistics.Veltarix
             switch (value)
             {
                 case "NO":
-                    return BatteryStatus.NO;
+                    return BatteryStatus.NoBattery;
                 case "IN":
-                    return BatteryStatus.IN;
+                    return BatteryStatus.InternalBattery;
                 case "WITH":
-                    return BatteryStatus.WITH;
+                    return BatteryStatus.Battery;
                 case "ALL":
-                    return BatteryStatus.ALL;
+                    return BatteryStatus.PureBattery;
                 default:
-                    return BatteryStatus.ALL;
+                    return BatteryStatus.PureBattery;
             }
         }
 
@@ -712,7 +721,7 @@ namespace JSON.GTA.Logistics.Veltarix
                     wc.Headers[HttpRequestHeader.ContentType] = "text/xml; charset=utf-8";
                     xml = Encoding.UTF8.GetString(
                         wc.UploadData(
-                            string.Format("http://sys.carrier.example:8880/wb_lc/cxf/ParcelOprWebService?wsdl"),
+                            SoapUri,
                                 "POST",
                                 Encoding.UTF8.GetBytes(args)));
                     var doc = new XmlDocument();
@@ -895,7 +904,7 @@ namespace JSON.GTA.Logistics.Veltarix
                 {
                     wc.Headers[HttpRequestHeader.AcceptEncoding] = "gzip, deflate";
                     wc.Headers[HttpRequestHeader.ContentType] = "text/xml; charset=utf-8";
-                    string xml = Encoding.UTF8.GetString(wc.UploadData(string.Format("http://sys.carrier.example:8880/wb_lc/cxf/ParcelOprWebService?wsdl"), "POST", Encoding.UTF8.GetBytes(args)));
+                    string xml = Encoding.UTF8.GetString(wc.UploadData(SoapUri, "POST", Encoding.UTF8.GetBytes(args)));
                     if (xml != null)
                     {
                         XmlDocument docInfo = new XmlDocument();
@@ -973,7 +982,7 @@ namespace JSON.GTA.Logistics.Veltarix
                     wc.Headers[HttpRequestHeader.ContentType] = "text/xml; charset=utf-8";
                     string xml = Encoding.UTF8.GetString(
                         wc.UploadData(
-                            string.Format("http://sys.carrier.example:8880/wb_lc/cxf/ParcelOprWebService?wsdl"),
+                            SoapUri,
                                 "POST",
                                 Encoding.UTF8.GetBytes(args)));
 
@@ -1318,6 +1327,24 @@ namespace JSON.GTA.Logistics.Veltarix
                 {
                     throw new Exception(ex.Message);
                 }
+            }
+        }
+
+        /// <summary>
+        /// 获取充值优惠页面的地址
+        /// </summary>
+        public string GetPreferentialURL(UserInfo userInfo)
+        {
+            using (WebClient webClient = new WebClient())
+            {
+                string result = Encoding.UTF8.GetString(webClient.DownloadData(string.Format("{0}/apiLabelPrint/queryPreferential.do?clientId={1}&pwd={2}", url, userInfo.ClientId, userInfo.Pwd)));
+                JObject resultObj = JObject.Parse(result);
+                string msg = resultObj.Value<string>("msg");
+                if (resultObj.Value<bool>("success"))
+                    return msg;
+                if (msg.Contains(pwdError) || msg.Contains(userError))
+                    throw new UnlicensedException(msg);
+                throw new Exception(msg ?? result);
             }
         }
 
