@@ -7,7 +7,6 @@ using JSON.GTA.BLL;
 using JSON.GTA.CaptureData.ResourceBusiness.Entity;
 using JSON.GTA.Entity;
 using JSON.GTA.Entity.Enums;
-using JSON.GTA.Enums;
 using JSON.GTA.Extensions;
 using JSON.GTA.Model;
 using JSON.GTA.LogisticsFactory;

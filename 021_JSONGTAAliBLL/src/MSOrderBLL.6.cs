@@ -19,7 +19,6 @@ using JSON.GTA.BLL;
 using JSON.GTA.Caching;
 using JSON.GTA.Collect.Model;
 using JSON.GTA.Entity;
-using JSON.GTA.Enums;
 using JSON.GTA.Logistics;
 using JSON.GTA.PackageMarkLibrary;
 using JSON.GTA.Utilities;

@@ -18,7 +18,6 @@ using JSON.GTA.Caching;
 using JSON.GTA.Entity;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Entity.Enterprise;
-using JSON.GTA.Enums;
 using JSON.GTA.Exceptions;
 using JSON.GTA.Expressions;
 using JSON.GTA.Logistics;

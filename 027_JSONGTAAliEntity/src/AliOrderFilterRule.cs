@@ -1,4 +1,5 @@
 using JSON.GTA.API.Contract;
+using JSON.GTA.Entity;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -63,6 +64,19 @@ namespace JSON.GTA.Ali.Entity
         /// </summary>
         [DataMember]
         public StringFilterRule AppointedLogistics { get; private set; }
+        /// <summary>
+        /// 规则的国家、仓库、标记或物流中是否有包含搜索文字的项（搜索文字为空时总是）
+        /// </summary>
+        public bool IsMatch(string searchText)
+        {
+            if (string.IsNullOrWhiteSpace(searchText))
+                return true;
+            return new[] { Country, StoreCode, OrderMark, AppointedLogistics }
+                .Where(r => r != null && r.Items != null)
+                .SelectMany(r => r.Items)
+                .Any(i => i != null && i.IndexOf(searchText.Trim(), StringComparison.OrdinalIgnoreCase) >= 0);
+        }
+
         /// <summary>
         /// 返回订单是否符合目标
         /// </summary>
