@@ -19,7 +19,7 @@ namespace Logistics.Tests
                 new LogisticsProduct2("P1", "1001", "Phone case", "http://img.example/1.jpg", "手机壳", "Phone case", "SKU-1", "Red", 2, "piece", 3.5, 2.0, 0.05, "", "http://item.example/1", "392690"),
                 new LogisticsProduct2("P2", "1001", "Cable", null, "数据线", "Cable", "SKU-2", "1m", 0, "piece", 1.2, null, 0.02, "fragile", null, null),
             };
-            return new LogisticsOrder2("PK1001", receiver, new LogisticsResult2("", "EPacket"), products, "gift", new object(), null);
+            return new LogisticsOrder2("80011001", receiver, new LogisticsResult2("", "EPacket"), products, "gift", new object(), null);
         }
 
         [Fact]
@@ -38,7 +38,7 @@ namespace Logistics.Tests
             Assert.Equal("Phone case", order2.TradeName);
 
             var order = new LogisticsOrder(order2, LogisticsCompany.Yanwen);
-            Assert.Equal("PK1001", order.Number);
+            Assert.Equal("80011001", order.Number);
             Assert.Equal("US", order.Country);
             Assert.Equal("美国", order.CountryCn);
             Assert.Equal("Springfield", order.City);

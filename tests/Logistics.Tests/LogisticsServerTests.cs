@@ -4,6 +4,7 @@ using Xunit;
 
 namespace Logistics.Tests
 {
+    [Collection("program settings")]
     public class LogisticsServerTests
     {
         /// <summary>
