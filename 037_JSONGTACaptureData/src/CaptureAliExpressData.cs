@@ -6,7 +6,9 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using System.Reflection;
 using HtmlAgilityPack;
-using RequestHelperPlus;
+using JSON.GTA.Utilities;
+using GTA.Collect.Model;
+using GTA.Collect.Model.CollectBox;
 using JSON.GTA.Entity;
 using System.Web;
 using Newtonsoft.Json.Linq;
@@ -19,13 +21,13 @@ namespace JSON.GTA.CaptureData
     public class CaptureAliExpressData:ICaptureData
     {
         public const string AliExpressHostUrl = "http://www.aliexpress.com";
-        public CaptureCountType CanCaputre(string url, out CapturePlatformType captureType)
+        public CaptureCountType CanCaputre(string url, out PlatFormType captureType)
         {
             // Only marketplace hosts are considered. All other URLs are reported as not supported,
             // with a default platform type.
             if (url.ToLower().Contains(".aliexpress.com") == false)
             {
-                captureType = default(CapturePlatformType);
+                captureType = default(PlatFormType);
                 return CaptureCountType.NotSupport;
             }
 
@@ -34,17 +36,17 @@ namespace JSON.GTA.CaptureData
             Regex storeRegex = new Regex(@"store/all-wholesale-products|/store/group", RegexOptions.IgnoreCase);
             if (storeRegex.IsMatch(url))
             {
-                captureType = CapturePlatformType.ALIEXPRESS;
+                captureType = PlatFormType.AliExpress;
                 return CaptureCountType.ProductList;
             }
             else if (url.ToLower().Contains("/store/product/"))
             {
-                captureType = CapturePlatformType.ALIEXPRESS;
+                captureType = PlatFormType.AliExpress;
                 return CaptureCountType.PerProduct;
             }
             else if (url.Contains("/item/"))
             {
-                captureType = CapturePlatformType.ALIEXPRESS;
+                captureType = PlatFormType.AliExpress;
                 return CaptureCountType.PerProduct;
             }
 
@@ -61,7 +63,7 @@ namespace JSON.GTA.CaptureData
                     url = repUrl + ".html";                
                 }
 
-                captureType = CapturePlatformType.ALIEXPRESS;
+                captureType = PlatFormType.AliExpress;
                 return CaptureCountType.ProductList;
             }
             Regex clientDetailRegex = new Regex(@"http://www.aliexpress.com/store/.*?/\d+.html", RegexOptions.IgnoreCase);
@@ -71,10 +73,10 @@ namespace JSON.GTA.CaptureData
                 // "all-wholesale-products/" in the local copy only.
                 Regex regex = new Regex(@"(?<=store/).*?(?=\d+)", RegexOptions.IgnoreCase);
                 url = regex.Replace(url, "all-wholesale-products/");
-                captureType = CapturePlatformType.ALIEXPRESS;
+                captureType = PlatFormType.AliExpress;
                 return CaptureCountType.ProductList;
             }
-            captureType = default(CapturePlatformType);
+            captureType = default(PlatFormType);
             return CaptureCountType.NotSupport;
         }
 

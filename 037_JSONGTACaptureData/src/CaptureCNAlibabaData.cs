@@ -11,7 +11,6 @@ using JSON.GTA.Utilities;
 using JSON.GTA.ControlLibrary;
 using Newtonsoft.Json.Linq;
 using GTA.Collect.Model.CollectBox;
-using JSON.GTA.CaptureData.Helpers;
 using System.Linq.Expressions;
 using GTA.Collect.Model;
 using System.Web;
@@ -81,7 +80,7 @@ namespace JSON.GTA.CaptureData
         {
             if (url.Contains(".1688.com") == false)
             {
-                captureType = global::GTA.Collect.Model.PlatFormType.NotSupport;
+                captureType = global::GTA.Collect.Model.PlatFormType.None;
                 return CaptureCountType.NotSupport;
             }
             // Matches names such as offerlist.htm and offerlist_3.htm, so numbered listing pages
@@ -103,7 +102,7 @@ namespace JSON.GTA.CaptureData
                 captureType = global::GTA.Collect.Model.PlatFormType.Alibaba;
                 return CaptureCountType.ProductList;
             }
-            captureType = global::GTA.Collect.Model.PlatFormType.NotSupport;
+            captureType = global::GTA.Collect.Model.PlatFormType.None;
             return CaptureCountType.NotSupport;
         }
 
@@ -335,7 +334,7 @@ namespace JSON.GTA.CaptureData
                     url = tfs_url;
                 }
 
-                using (var response = RequestHelperPlus.RequestHelper.CreateGetHttpResponse(url))
+                using (var response = JSON.GTA.Utilities.RequestHelper.CreateGetHttpResponse(url))
                 {
                     string responseHTML = JSON.GTA.Utilities.RequestHelper.GetResponseString(response, Encoding.GetEncoding("GB2312"));
                     if (catalog_Array != null)

@@ -5,6 +5,7 @@ namespace JSON.GTA.CaptureData
     using System.Linq;
     using System.Text.RegularExpressions;
     using System.Windows;
+    using PlatFormType = global::GTA.Collect.Model.PlatFormType;
     using JSON.GTA.API.Contract.Entity.Collection;
     using JSON.GTA.ControlLibrary;
     using JSON.GTA.Tasks;
@@ -51,7 +52,7 @@ namespace JSON.GTA.CaptureData
                 task.CheckIsPause();
                 if (new Regex("https?://(.*).1688.com/offer/(\\d+).html.*?$").IsMatch(url))
                 {
-                    if (ApiClient.GetCollectionBoxClient().SaveAlibaba(new CollectionInfo() { PlatFormType = PlatFormType.Alibaba, Url = url }))
+                    if (ApiClient.GetCollectionBoxClient().SaveAlibaba(new CollectionInfo() { PlatFormType = (int)PlatFormType.Alibaba, Url = url }))
                         successed++;
                     else
                     {

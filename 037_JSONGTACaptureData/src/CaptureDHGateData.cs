@@ -3,7 +3,7 @@ using GTA.Collect.Model.CollectBox;
 using HtmlAgilityPack;
 using JSON.GTA.CaptureData;
 using Newtonsoft.Json.Linq;
-using RequestHelperPlus;
+using JSON.GTA.Utilities;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -49,7 +49,7 @@ namespace JSON.GTA.CaptureData
             // Any URL outside the marketplace domain is rejected before any pattern is tried.
             if (!url.Contains(".dhgate.com"))
             {
-                captureType = PlatFormType.Unknown;
+                captureType = PlatFormType.None;
                 return CaptureCountType.NotSupport;
             }
             // Matches both the /product/ and the /store/product/ forms when a numeric id comes
@@ -58,7 +58,7 @@ namespace JSON.GTA.CaptureData
             Regex RegPatt = new Regex("https?://[^.]+.dhgate.com/(store/)?product/.*?/\\d+.html");
             if (RegPatt.IsMatch(url))
             {
-                captureType = PlatFormType.DH_Gate;
+                captureType = PlatFormType.DHGate;
                 return CaptureCountType.PerProduct;
             }
             else
@@ -68,7 +68,7 @@ namespace JSON.GTA.CaptureData
                 if (url.Contains("store/category/")
                     || url.Contains("/store/products/"))
                 {
-                    captureType = PlatFormType.DH_Gate;
+                    captureType = PlatFormType.DHGate;
                     return CaptureCountType.ProductList;
                 }
 
@@ -82,7 +82,7 @@ namespace JSON.GTA.CaptureData
                     Regex regStroeId = new Regex("(?<=store/).*?(?=\\d+)");
                     url = regStroeId.Replace(url, "products/");
                     url = url.Replace("#st-navigation-storehome", ".html");
-                    captureType = PlatFormType.DH_Gate;
+                    captureType = PlatFormType.DHGate;
                     return CaptureCountType.ProductList;
                 }
 
@@ -96,7 +96,7 @@ namespace JSON.GTA.CaptureData
                     {
                         url = "https?://www.dhgate.com/wholesale/store/" + sellerid + "_all_0.html";
                     }
-                    captureType = PlatFormType.DH_Gate;
+                    captureType = PlatFormType.DHGate;
                     return CaptureCountType.ProductList;
                 }
                 // Only a name with no underscore right after wholesale/store/ matches here. Forms
@@ -104,10 +104,10 @@ namespace JSON.GTA.CaptureData
                 Regex reg4 = new Regex("https?://www.dhgate.com/wholesale/store/[^_]+.html", RegexOptions.IgnoreCase);
                 if (reg4.IsMatch(url))
                 {
-                    captureType = PlatFormType.DH_Gate;
+                    captureType = PlatFormType.DHGate;
                     return CaptureCountType.ProductList;
                 }
-                captureType = PlatFormType.Unknown;
+                captureType = PlatFormType.None;
                 return CaptureCountType.NotSupport;
             }
         }

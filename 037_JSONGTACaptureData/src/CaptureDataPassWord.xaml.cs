@@ -1,3 +1,4 @@
+using GTA.Collect.Model.CollectBox;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Utilities;
 using System;

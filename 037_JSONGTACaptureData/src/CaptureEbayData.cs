@@ -1,8 +1,7 @@
 using GTA.Collect.Model;
 using GTA.Collect.Model.CollectBox;
 using HtmlAgilityPack;
-using MKNetFramework.Common;
-using RequestHelperPlus;
+using JSON.GTA.Utilities;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -43,14 +42,14 @@ namespace JSON.GTA.CaptureData
             // ahead of the "/itm/" test.
             if (url.Contains("http://myworld.ebay.com"))
             {
-                captureType = PlatFormType.Eaby;
+                captureType = PlatFormType.Ebay;
                 return CaptureCountType.NotSupport;
             }
             // Single-item links are recognised before the list patterns, because those patterns
             // are broad enough to match item links too.
             if (url.Contains("/itm/"))
             {
-                captureType = PlatFormType.Eaby;
+                captureType = PlatFormType.Ebay;
                 return CaptureCountType.PerProduct;
             }
             Regex reg = new Regex(@"https?://.*.ebay[\.\w]*?/[^/]*$", RegexOptions.IgnoreCase);
@@ -61,13 +60,13 @@ namespace JSON.GTA.CaptureData
             Regex regex = new Regex(@"https?://.*.ebay[\.\w]*?/[^/]*\??", RegexOptions.IgnoreCase);
             if (regex.IsMatch(url))
             {
-                captureType = PlatFormType.Eaby;
+                captureType = PlatFormType.Ebay;
                 return CaptureCountType.ProductList;
             }
             Regex regex2 = new Regex(@"https?://.*.ebay[\.\w]*?/.*/_i.html", RegexOptions.IgnoreCase);
             if (regex2.IsMatch(url))
             {
-                captureType = PlatFormType.Eaby;
+                captureType = PlatFormType.Ebay;
                 return CaptureCountType.ProductList;
             }
             captureType = PlatFormType.None;
@@ -424,7 +423,7 @@ namespace JSON.GTA.CaptureData
         public IEnumerable<string> CaptureList(string url)
         {
 
-            HttpWebResponse httpWebRsp = RequestHelperPlus.RequestHelper.CreateGetHttpResponse(url);
+            HttpWebResponse httpWebRsp = JSON.GTA.Utilities.RequestHelper.CreateGetHttpResponse(url);
             int pageCount = 0;
             string responseUri="";
             string vsDebuggerCausalityData;
@@ -470,7 +469,7 @@ namespace JSON.GTA.CaptureData
                 {
                     webUrl = itemurl + "&_pgn=" + i.ToString();
                 }
-                httpResponse = RequestHelperPlus.RequestHelper.CreateGetHttpResponse(webUrl, cookie: vsDebuggerCausalityData);
+                httpResponse = JSON.GTA.Utilities.RequestHelper.CreateGetHttpResponse(webUrl, cookies: vsDebuggerCausalityData);
                 using(httpResponse)
                 {
                     try
@@ -593,7 +592,7 @@ namespace JSON.GTA.CaptureData
             int result = 0;
             
             int pagePerCount = 0;
-            var wQ = RequestHelperPlus.RequestHelper.CreateGetHttpResponse(obj, cookie: cookie);
+            var wQ = JSON.GTA.Utilities.RequestHelper.CreateGetHttpResponse(obj, cookies: cookie);
             using(wQ)
             {
                 string content = "";

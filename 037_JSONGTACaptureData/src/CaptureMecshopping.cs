@@ -17,15 +17,15 @@ namespace JSON.GTA.CaptureData
         /// </summary>
         public CaptureCountType CanCaputre(string url, out PlatFormType captureType)
         {
-            captureType = PlatFormType.NOTALIBABA;
+            captureType = PlatFormType.None;
             if (url.Contains("donna.html"))
             {
-                captureType = PlatFormType.mecshopping;
+                captureType = PlatFormType.Mecshopping;
                 return CaptureCountType.ProductList;
             }
             if (url.Contains("mecshopping"))
             {
-                captureType = PlatFormType.mecshopping;
+                captureType = PlatFormType.Mecshopping;
               return CaptureCountType.PerProduct;
             }
             return CaptureCountType.NotSupport;
@@ -160,7 +160,7 @@ namespace JSON.GTA.CaptureData
                     // well, because they come after it in the same try.
                     pro.ProductPrice = Convert.ToDouble(RegexMatches(oldPrice, "((-?\\d+)(\\.\\d+)?)"));
                     pro.CaptureUrl = url;
-                    pro.CaptureUrlType = PlatFormType.mecshopping;
+                    pro.CaptureUrlType = PlatFormType.Mecshopping;
                 }
                 catch { }
                 return pro;

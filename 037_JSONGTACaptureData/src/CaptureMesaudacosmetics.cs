@@ -13,7 +13,7 @@ namespace JSON.GTA.CaptureData
     {
         public CaptureCountType CanCaputre(string url, out PlatFormType captureType)
         {
-            captureType = PlatFormType.NOTALIBABA;
+            captureType = PlatFormType.None;
             if (url.Contains("mesaudacosmetics"))
             {
                 captureType = PlatFormType.Mesaudacosmetics;

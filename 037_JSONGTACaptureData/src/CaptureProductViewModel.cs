@@ -273,7 +273,7 @@ namespace JSON.GTA.CaptureData
             {
 
                 List<CollectionInfo> collectInfoList = new List<CollectionInfo>();
-                Dictionary<CollectSdk.Common.PlatFormType, Dictionary<string, string>> dicCookie = new Dictionary<CollectSdk.Common.PlatFormType, Dictionary<string, string>>();
+                Dictionary<PlatFormType, Dictionary<string, string>> dicCookie = new Dictionary<PlatFormType, Dictionary<string, string>>();
                 int SuccessCount = 0;
                 int FailCount = 0;
                 Dictionary<string, int> dicPlatFormProductId = new Dictionary<string, int>();
@@ -281,11 +281,11 @@ namespace JSON.GTA.CaptureData
                 {
                     try
                     {
-                        CollectSdk.Common.PlatFormType platFormType = CollectSdk.CollectManager.GetPlatForm(url);
+                        PlatFormType platFormType = CollectSdk.CollectManager.GetPlatForm(url);
                         // Alibaba1688 links are never collected here; only the product id parsed
                         // from the link is stored. Every other platform goes through the cookie
                         // cache and a full collect.
-                        if (platFormType != CollectSdk.Common.PlatFormType.Alibaba1688)
+                        if (platFormType != PlatFormType.Alibaba)
                         {
                             Dictionary<string, string> diccookie = new Dictionary<string, string>();
                             // Cookies are cached per platform for this one call, so the login
@@ -297,8 +297,8 @@ namespace JSON.GTA.CaptureData
                                 diccookie = new Dictionary<string, string>();
                                 switch (platFormType)
                                 {
-                                    case CollectSdk.Common.PlatFormType.Tmall:
-                                    case CollectSdk.Common.PlatFormType.Taobao:
+                                    case PlatFormType.Tmall:
+                                    case PlatFormType.Taobao:
                                         string captureUrl = "https://login.taobao.com/?redirectURL=https%3A%2F%2Fdetail.tmall.com%2Fitem_o.htm%3Fde_count%3D1%26id%3D" + CollectSdk.CollectManager.GetProductId(url);
                                         // This may run on a worker thread.
                                         // CaptureProductsViewIsShowDialog marshals to the UI
@@ -317,8 +317,8 @@ namespace JSON.GTA.CaptureData
                                             throw new Exception("Cookie 获取失败");
                                         }
                                         break;
-                                    case CollectSdk.Common.PlatFormType.JD:
-                                    case CollectSdk.Common.PlatFormType.Amazon:
+                                    case PlatFormType.JD:
+                                    case PlatFormType.Amazon:
                                         break;
                                     default:
                                         break;
@@ -351,7 +351,7 @@ namespace JSON.GTA.CaptureData
                         else
                         {
                             //1688暂不采集，直接保存产品Id
-                            collectInfoList.Add(new CollectionInfo() { ProductId = CollectSdk.CollectManager.GetProductId(url), PlatFormType = PlatFormType.Alibaba1688 });
+                            collectInfoList.Add(new CollectionInfo() { ProductId = CollectSdk.CollectManager.GetProductId(url), PlatFormType = PlatFormType.Alibaba });
                         }
                     }
                     catch (Exception ex)
@@ -545,20 +545,20 @@ namespace JSON.GTA.CaptureData
         {
             switch (CurrentShop.ShopType)
             {
-                case ShopType.Taobao:
+                case ShopType.TaoBao:
                     return PlatFormType.Taobao;
-                case ShopType.JD:
-                    return PlatFormType.Jd;
+                case ShopType.Jindong:
+                    return PlatFormType.JD;
                 case ShopType.Amazon:
                     return PlatFormType.Amazon;
 
-                case ShopType.Ali1688:
-                    return PlatFormType.Ali1688;
+                case ShopType.CNAlibaba:
+                    return PlatFormType.Alibaba;
                 case ShopType.Wish:
                     return PlatFormType.Wish;
                 case ShopType.Lazada:
                     return PlatFormType.Lazada;
-                case ShopType.Aliexpress:
+                case ShopType.Ali:
                     return PlatFormType.AliExpress;
                 default:
                     return PlatFormType.None;
@@ -704,7 +704,7 @@ namespace JSON.GTA.CaptureData
                     {
                         CaptureProduct product = JsonConvert.DeserializeObject<CaptureProduct>(productInfo.DetailJson);
                         product.ProductLocalId = d.Id;
-                        product.CaptureType = ImportType.Csv;
+                        product.CaptureType = global::GTA.Collect.Model.Enum.ImportType.Csv;
 
                         // The first extra keyword is stripped from the title only when the setting
                         // parses as true, both strings are non-blank, and the source is Tmall.

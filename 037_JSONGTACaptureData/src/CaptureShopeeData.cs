@@ -5,7 +5,6 @@ using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
-using GTA.Collect.Common;
 using GTA.Collect.Model;
 using GTA.Collect.Model.CollectBox;
 using HtmlAgilityPack;
@@ -29,7 +28,7 @@ namespace JSON.GTA.CaptureData
         {
             if (!url.Contains("://shopee.") && !url.Contains("xiapibuy"))
             {
-                captureType = PlatFormType.nothing;
+                captureType = PlatFormType.None;
                 return CaptureCountType.NotSupport;
             }
             var productReg = new Regex(@"https?://shopee(.*?)/(.*?)-i.(\d+).(\d+)");
@@ -58,7 +57,7 @@ namespace JSON.GTA.CaptureData
                 captureType = PlatFormType.TaobaoGlobal;
                 return CaptureCountType.ProductList;
             }
-            captureType = PlatFormType.nothing;
+            captureType = PlatFormType.None;
             return CaptureCountType.NotSupport;
         }
 

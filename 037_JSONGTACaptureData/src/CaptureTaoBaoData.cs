@@ -1,4 +1,5 @@
 using GTA.Collect.Model;
+using GTA.Collect.Model.CollectBox;
 using HtmlAgilityPack;
 using JSON.GTA.API.Contract;
 using JSON.GTA.Tasks;
@@ -83,7 +84,7 @@ namespace JSON.GTA.CaptureData
             return CaptureCountType.NotSupport;
         }
 
-        public CollectBox.CaptureProduct Capture(string url, CollectBox.CaptureProduct captureProduct)
+        public CaptureProduct Capture(string url, CaptureProduct captureProduct)
         {
             captureProduct = TaobaoHelper.baobei_mess(url, captureProduct);
             captureProduct.CaptureUrl = url;
@@ -106,7 +107,7 @@ namespace JSON.GTA.CaptureData
             string _mainProtal = string.Empty;
             while (true)
             {
-                string site = WebLoginHelper.WebSiteSourceCode(new WebLoginHelper.JsonParameter { UriString = captureUri }, ShopType.Taobao);
+                string site = WebLoginHelper.WebSiteSourceCode(new WebLoginHelper.JsonParameter { UriString = captureUri }, ShopType.TaoBao);
                 catchUrlTemplateUrl = captureUri;
                 int pageCount = 0;
                 // Group 1 captures the optional quote so that \1 can require the same closing
@@ -183,7 +184,7 @@ namespace JSON.GTA.CaptureData
                     {
                         //第二种form获取网页中总页数的方式
                         catchUrlTemplateUrl = mainDomain + UrlPart;
-                        site = WebLoginHelper.WebSiteSourceCode(new WebLoginHelper.JsonParameter { UriString = catchUrlTemplateUrl }, ShopType.Taobao);
+                        site = WebLoginHelper.WebSiteSourceCode(new WebLoginHelper.JsonParameter { UriString = catchUrlTemplateUrl }, ShopType.TaoBao);
                         // The count is reset so that a failed parse of the async page leaves 0 and
                         // falls into the retry branch.
                         pageCount = 0;
@@ -306,7 +307,7 @@ namespace JSON.GTA.CaptureData
         {
             while (true)
             {
-                string html = WebLoginHelper.WebSiteSourceCode(new WebLoginHelper.JsonParameter { UriString = uriString }, ShopType.Taobao);
+                string html = WebLoginHelper.WebSiteSourceCode(new WebLoginHelper.JsonParameter { UriString = uriString }, ShopType.TaoBao);
                 List<string> targets = new List<string>();//返回值
                 HtmlDocument doc = new HtmlDocument();
                 doc.LoadHtml(html);
@@ -354,14 +355,14 @@ namespace JSON.GTA.CaptureData
                         // throw.
                         int nextPageNo = Convert.ToInt16(rgNextPageIdCheck.Match(uriString).Groups[1].Value.ToString());
                         string caputreUrlPreText = mainDomain + UrlPart + string.Format(@"&pageNum={0}&pageno={1}&pageNo={2}", nextPageNo, nextPageNo, nextPageNo);
-                        string textHtml = WebLoginHelper.WebSiteSourceCode(new WebLoginHelper.JsonParameter { UriString = caputreUrlPreText }, ShopType.Taobao);
+                        string textHtml = WebLoginHelper.WebSiteSourceCode(new WebLoginHelper.JsonParameter { UriString = caputreUrlPreText }, ShopType.TaoBao);
                         // When the response contains "rgv587_flag", it is fetched exactly once
                         // more after the delay. The second result is used whatever it contains.
                         if (textHtml.IndexOf("rgv587_flag") > 0)
                         {
                             Thread.Sleep(delayTime);
                             //重新读取一次【/item/转换error】
-                            textHtml = WebLoginHelper.WebSiteSourceCode(new WebLoginHelper.JsonParameter { UriString = caputreUrlPreText }, ShopType.Taobao);
+                            textHtml = WebLoginHelper.WebSiteSourceCode(new WebLoginHelper.JsonParameter { UriString = caputreUrlPreText }, ShopType.TaoBao);
                         }
                         // The async response is HTML inside a script string, so quotes may appear
                         // as \" . The fallbacks below are tried in order, and the last one is used
@@ -654,7 +655,7 @@ namespace JSON.GTA.CaptureData
                     {
                         asynUrl = asynUrl.Replace("amp;", "");
                     }
-                    string asynHtml = WebLoginHelper.WebSiteSourceCode(new WebLoginHelper.JsonParameter { UriString = asynUrl }, ShopType.Taobao);
+                    string asynHtml = WebLoginHelper.WebSiteSourceCode(new WebLoginHelper.JsonParameter { UriString = asynUrl }, ShopType.TaoBao);
                     // The async response escapes quotes as \" , so the href runs up to the next
                     // backslash.
                     Regex rgItemName = new Regex(@"item-name.*?href=\\""([^\\]+)\\", RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);

@@ -6,13 +6,11 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
 using HtmlAgilityPack;
+using HtmlDocument = HtmlAgilityPack.HtmlDocument;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
 using JSON.GTA.BasicLibrary;
-using RequestHelperPlus;
-using JSON.GTA.BasicLibrary.Manager;
-using MS.GTA.Common;
-using CollectSDK;
+using JSON.GTA.Utilities;
 namespace JSON.GTA.CaptureData
 {
     public class Command

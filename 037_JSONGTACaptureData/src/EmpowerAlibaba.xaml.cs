@@ -1,6 +1,7 @@
 namespace JSON.GTA.CaptureData
 {
     using System.Windows;
+    using global::GTA.Collect.Model.CollectBox;
     using JSON.GTA.ControlLibrary;
     using JSON.GTA.Utilities;
 

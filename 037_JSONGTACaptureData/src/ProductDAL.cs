@@ -9,7 +9,6 @@ using GTA.Collect.Model.CollectBox;
 using JSON.GTA.Entity;
 using System.Reflection;
 using GTA.Collect.Model;
-using JSON.GTA.Model;
 using System.Text.RegularExpressions;
 using System.Data;
 using System.Windows.Controls;
@@ -394,13 +393,13 @@ namespace JSON.GTA.CaptureData
         {
             switch (typeId)
             {
-                case "1": return PlatFormType.taobao;
-                case "2": return PlatFormType.aliexpress;
-                case "3": return PlatFormType.detail;
-                case "4": return PlatFormType.trade;
-                case "5": return PlatFormType.tmall;
-                case "6": return PlatFormType.yhd;
-                default: return PlatFormType.unknown;
+                case "1": return PlatFormType.Taobao;
+                case "2": return PlatFormType.AliExpress;
+                case "3": return PlatFormType.Alibaba;
+                case "4": return PlatFormType.Trade;
+                case "5": return PlatFormType.Tmall;
+                case "6": return PlatFormType.Yhd;
+                default: return PlatFormType.None;
             }
         }
 

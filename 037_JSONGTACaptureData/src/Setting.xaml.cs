@@ -87,7 +87,7 @@ namespace JSON.GTA.CaptureData
                     _brand.IsChecked = true;
                 }
             }
-            if (platFormType == PlatFormType.Aliexpress)
+            if (platFormType == PlatFormType.AliExpress)
             {
                 _aliGrid.Visibility = Visibility.Visible;
                 _aliStackPanel.Visibility= Visibility.Visible;

@@ -2,10 +2,8 @@ using System;
 using System.Windows;
 using GTA.Collect.Model.CollectBox;
 using JSON.GTA.BLL;
-using JSON.GTA.CaptureData.Taobao;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
-using JSON.GTA.Handle;
 using JSON.GTA.Utilities;
 
 namespace JSON.GTA.CaptureData

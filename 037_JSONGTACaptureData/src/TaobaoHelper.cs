@@ -1,4 +1,3 @@
-using RequestHelperPlus;
 using GTA.Collect.Model.CollectBox;
 using HtmlAgilityPack;
 using JSON.GTA.API;
@@ -44,7 +43,7 @@ namespace JSON.GTA.CaptureData
             {
                 try
                 {
-                    content = WebLoginHelper.WebSiteSourceCode(new WebLoginHelper.JsonParameter { UriString = captureUri }, ShopType.Taobao);
+                    content = WebLoginHelper.WebSiteSourceCode(new WebLoginHelper.JsonParameter { UriString = captureUri }, ShopType.TaoBao);
                     Uri uri = new Uri(captureUri);
 
                     if (uri.Host.ToLower().Contains("taobao.com"))
@@ -247,7 +246,7 @@ namespace JSON.GTA.CaptureData
                     // ({"cookies":[{name,value,path,domain}]}) and sent with the description
                     // request.
                     string cookieContent = WebLoginHelper.WebSiteSourceCode(
-                        new WebLoginHelper.JsonParameter { UriString = pInfo.CaptureUrl, Method = "Cookies" }, ShopType.Taobao);
+                        new WebLoginHelper.JsonParameter { UriString = pInfo.CaptureUrl, Method = "Cookies" }, ShopType.TaoBao);
 
                     if (!string.IsNullOrEmpty(cookieContent))
                     {
@@ -764,7 +763,7 @@ namespace JSON.GTA.CaptureData
                 }
 
                 string cookieContent = WebLoginHelper.WebSiteSourceCode(
-                       new WebLoginHelper.JsonParameter { UriString = pInfo.CaptureUrl, Method = "Cookies" }, ShopType.Taobao);
+                       new WebLoginHelper.JsonParameter { UriString = pInfo.CaptureUrl, Method = "Cookies" }, ShopType.TaoBao);
 
                 if (!string.IsNullOrEmpty(cookieContent))
                 {

@@ -64,7 +64,7 @@ namespace JSON.GTA.CaptureData
             sb.AppendLine(_templateViewModel.PreviewDetailHtml());
             sb.AppendLine("</body>");
             sb.AppendLine("</html>");
-            Preveiw preveiw = new Preveiw(sb.ToString()){Owner=Window.GetWindow(this)};
+            Preview preveiw = new Preview(sb.ToString()){Owner=Window.GetWindow(this)};
             preveiw.ShowDialog();
         }
 

@@ -6,8 +6,6 @@ using GTA.Collect.Model.Map.Request;
 using GTA.Collect.Model.Map.Response;
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.Entity;
-using JSON.GTA.ListingService.API.Contract;
-using JSON.GTA.ListingService.Entity;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using GTA.Collect.Model;
-using JSON.GTA.CaptureData.Infrastructures;
 using JSON.GTA.CaptureData.Windows;
 using JSON.GTA.Entity;
 using System;

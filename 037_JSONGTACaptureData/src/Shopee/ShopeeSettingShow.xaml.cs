@@ -47,7 +47,7 @@ namespace JSON.GTA.CaptureData.Shopee
 
                 // The whole Data object is stored as JSON under SettingKeys.shopee. The dialog
                 // closes only when SaveSetting returns true; exceptions are shown as a message.
-                if (SettingBLL.CreateInstance().SaveSetting(SettingKeys.shopee, JsonConvert.SerializeObject(viewModel.Data)))
+                if (SettingBLL.CreateInstance().SaveSetting(SettingKeys.ShopeeSettings, JsonConvert.SerializeObject(viewModel.Data)))
                 {
                     this.DialogResult = true;
                 }

@@ -286,7 +286,7 @@ namespace JSON.GTA.CaptureData.Views
               Url = data.LongClickUrl,
               Image=data.ImgUrl,
               Title=data.Title,
-              PlatFormType=PlatFormType.alibaba
+              PlatFormType=PlatFormType.Alibaba
           }, SaveCallbackMethod);
       }
 

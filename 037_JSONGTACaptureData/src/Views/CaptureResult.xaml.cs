@@ -27,7 +27,7 @@ namespace JSON.GTA.CaptureData.Views
         private void Capture_Cick(object sender, RoutedEventArgs e)
         {
             // The link opens whatever URL the collect API returns. This window stays open.
-            WebUtility.OpenUrl(global::GTA.Collect.Model.CollectAPI.CreateInstance().GetUrl());
+            WebUtility.OpenUrl(global::GTA.Collect.Model.CollectBox.CollectAPI.CreateInstance().GetUrl());
         }
     }
 }

@@ -1,4 +1,5 @@
 using GTA.Collect.Model.CollectBox;
+using JSON.GTA.CaptureData.Bll;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 using JSON.GTA.Entity.CaptureMapping;

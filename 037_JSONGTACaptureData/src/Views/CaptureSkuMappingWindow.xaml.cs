@@ -319,7 +319,7 @@ namespace JSON.GTA.CaptureData.Views
             ProgressMessage = "正在翻译...";
             ThreadProxy.Execute(Data =>
             {
-                new TranslatorBLL(AppContext.CurrentShop).Translate(Data, LanguagesEnum.Ch, LanguagesEnum.En); ;
+                new TranslatorBLL(AppContext.CurrentShop).Translate(Data, LanguagesEnum.Chinese, LanguagesEnum.English); ;
             }, data, result =>
             {
                 IsShowProgressBar = false;

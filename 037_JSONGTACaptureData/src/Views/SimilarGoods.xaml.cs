@@ -175,7 +175,7 @@ namespace JSON.GTA.CaptureData.Views
                 Url = data.LongClickUrl,
                 Image = data.ImgUrl,
                 Title = data.Title,
-                PlatFormType = PlatFormType.alibaba
+                PlatFormType = PlatFormType.Alibaba
 
             }, SaveCallbackMethod);
         }

@@ -1,5 +1,5 @@
 using HtmlAgilityPack;
-using RequestHelperPlus;
+using JSON.GTA.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Text;
