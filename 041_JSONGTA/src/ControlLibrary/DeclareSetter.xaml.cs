@@ -137,7 +137,7 @@ namespace JSON.GTA.ControlLibrary
                     {
                         foreach (var item in Values)
                         {
-                            item.DecalreReadWay = cbxDeclareType.SelectedItem.ToString().ToEmun(DeclareSetterInfo.DecalreReadType.PreviousName);
+                            item.DecalreReadWay = cbxDeclareType.SelectedItem.ToString().ToEmun(DeclareSetterInfo.DecalreReadType.OfInvoice);
                             item.DecalreEUWay = iossType;
                         }
                         SettingBLL.CreateInstance().SaveDeclareInfo(Values);

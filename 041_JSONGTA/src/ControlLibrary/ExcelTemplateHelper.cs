@@ -8,20 +8,20 @@ namespace JSON.GTA.ControlLibrary
     /// </summary>
     public enum InventoryManageExcelExcelImport
     {
-        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Text, Title = "商品编码")]
+        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.String, Title = "商品编码")]
         Sku = 1,
-        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Text, Title = "产品简要")]
+        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.String, Title = "产品简要")]
         Name,
         [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Integer, Title = "库存")]
         Quantity,
         /// <summary>
         /// Exported as text, not as a number, although the name says Id.
         /// </summary>
-        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Text, Title = "分类")]
+        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.String, Title = "分类")]
         CategoryId,       
-        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Text, Title = "产品URL")]
+        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.String, Title = "产品URL")]
         Url,
-        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Text, Title = "图片路径")]
+        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.String, Title = "图片路径")]
         ImageUrl,
         [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Time, Title = "创建时间")]
         CreatedTimeUtc,
@@ -31,16 +31,16 @@ namespace JSON.GTA.ControlLibrary
         DeclaredValue,
         [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Decimal, Title = "报关重量")]
         Weight,
-        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Text, Title = "报关中文品名")]
+        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.String, Title = "报关中文品名")]
         CHDeclareName,
-        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Text, Title = "报关英文品名")]
+        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.String, Title = "报关英文品名")]
         ENDeclareName,
-        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Text, Title = "备注")]
+        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.String, Title = "备注")]
         Remark,
         /// <summary>
         /// Written as text, so true or false is not stored as a spreadsheet boolean.
         /// </summary>
-        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Text, Title = "含有电池")]
+        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.String, Title = "含有电池")]
         Battery,
         [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Decimal, Title = "库存低位")]
         MinStockQuantity,
@@ -50,17 +50,17 @@ namespace JSON.GTA.ControlLibrary
         /// The header title does not match the member name; go by the member when reading code and
         /// by the title when reading sheets.
         /// </summary>
-        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Text, Title = "化妆品(非液体)")]
+        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.String, Title = "化妆品(非液体)")]
         IsLiquid,
-        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Text, Title = "含有纯电池")]
+        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.String, Title = "含有纯电池")]
         IsPureBattery,
-        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Text, Title = "仓位")]
+        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.String, Title = "仓位")]
         Positions,
-        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Text, Title = "海关编码")]
+        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.String, Title = "海关编码")]
         CustomsCode,
-        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Text, Title = "属性")]
+        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.String, Title = "属性")]
         Property,
-        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Text, Title = "在售")]
+        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.String, Title = "在售")]
         OnSale,
         [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Images, Title = "产品图片")]
         Images,
@@ -68,7 +68,7 @@ namespace JSON.GTA.ControlLibrary
         /// The plural members from here on are further columns with their own titles, separate from
         /// the singular ones above.
         /// </summary>
-        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Text, Title = "更多商品编码")]
+        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.String, Title = "更多商品编码")]
         MoreSku,
         [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Integer, Title = "库存数量")]
         Quantitys,
@@ -80,7 +80,7 @@ namespace JSON.GTA.ControlLibrary
         Weights,
         [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Decimal, Title = "单位成本")]
         UnitCosts,
-        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Text, Title = "是否在售")]
+        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.String, Title = "是否在售")]
         OnSales,
     }
     /// <summary>
@@ -89,7 +89,7 @@ namespace JSON.GTA.ControlLibrary
     /// </summary>
     public enum InventorySalesReportExcelExcelImport
     {
-        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Text, Title = "商品编码")]
+        [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.String, Title = "商品编码")]
         Sku = 1, [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Decimal, Title = "销售金额")]
         TotalAmount,
         [JSON.GTA.Excel.ExportColumn(JSON.GTA.Excel.ExcelColumnType.Decimal, Title = "佣金")]

@@ -158,7 +158,7 @@ namespace JSON.GTA.ControlLibrary
                             // Rates are matched to stored ones by EnName; if names repeat, the
                             // first stored entry wins. Only rows whose rate differs from the
                             // stored value are listed for confirmation.
-                            records.Add(new ReatEditRecords(string.Format("1{0}({1})", data.CnName, data.EnName), oldRate.Value, data.Rate));
+                            records.Add(new ReatEditRecords(string.Format("1{0}({1})", data.CnName, data.EnName), oldRate.GetValueOrDefault(), data.Rate));
                         }
                     }
                 }
@@ -192,9 +192,9 @@ namespace JSON.GTA.ControlLibrary
                 var eportsheetlist = new List<ExportColumn>();
                 // These titles must match the cases in ExcelColumnForProduct_Price, or building
                 // the column throws ArgumentOutOfRangeException.
-                eportsheetlist.Add(new ExportColumn(ExcelColumnType.字符串) { Title = "币种", IsSelected = true });
-                eportsheetlist.Add(new ExportColumn(ExcelColumnType.字符串) { Title = "固定汇率(兑换人民币)", IsSelected = true });
-                eportsheetlist.Add(new ExportColumn(ExcelColumnType.字符串) { Title = "实时汇率(兑换人民币)", IsSelected = true });
+                eportsheetlist.Add(new ExportColumn(ExcelColumnType.String) { Title = "币种", IsSelected = true });
+                eportsheetlist.Add(new ExportColumn(ExcelColumnType.String) { Title = "固定汇率(兑换人民币)", IsSelected = true });
+                eportsheetlist.Add(new ExportColumn(ExcelColumnType.String) { Title = "实时汇率(兑换人民币)", IsSelected = true });
                 Excel_fresh(new ExportSheet[] { new ExportSheet(ExportDataSource.汇率, eportsheetlist.ToArray()) }, orders.ToArray());
             }
             catch (Exception ex)

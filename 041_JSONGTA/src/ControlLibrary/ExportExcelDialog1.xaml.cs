@@ -27,7 +27,7 @@ namespace JSON.GTA.ControlLibrary
         /// already be current when the dialog is created; templates for each shop resolve under
         /// that shop's own folder.
         /// </summary>
-        string _path = Path.Combine(JSON.GTA.API.Contract.AppContext.CurrentShop.PlatformPath, "ExcelTemplates");
+        string _path = Path.Combine(JSON.GTA.AppContext.CurrentShop.PlatformPath, "ExcelTemplates");
 
         public string btSelect = "Save";
         public string addName = string.Empty;

@@ -10,6 +10,7 @@ using JSON.GTA.Controls;
 using System.Collections.Generic;
 using JSON.GTA.Entity;
 using JSON.GTA.Excel;
+using JSON.GTA.ControlLibrary.Excel;
 using System.Windows.Controls;
 using System.Windows.Data;
 using JSON.GTA.Utilities;
@@ -138,7 +139,7 @@ namespace JSON.GTA.ControlLibrary
             // The template file is moved first; each sidecar is moved only if it exists, and all
             // sidecars follow the new base name. A failure part way leaves files already moved
             // under the new name.
-            if (InputFileName.GetFileName(this, out targetFile, template.TemplateFile, true))
+            if (JSON.GTA.Controls.Print.InputFileName.GetFileName(this, out targetFile, template.TemplateFile, true))
             {
                 try
                 {
@@ -297,7 +298,8 @@ namespace JSON.GTA.ControlLibrary
             // _sheets are written to addName + ".xml".
             ExportExcelDialog dialog = new ExportExcelDialog(_shop, _sheets, null, _directory, null, true, false, true);
             dialog.ShowDialog();
-            if (dialog.btSelect == "Save")
+            // A cancelled dialog also answers "Save", with no name: nothing is written then.
+            if (dialog.btSelect == "Save" && !string.IsNullOrEmpty(dialog.addName))
             {
                 var path = Path.Combine(_directory, dialog.addName + ".xml");
                 ExcelUtility.SetTemplate(_sheets, path);

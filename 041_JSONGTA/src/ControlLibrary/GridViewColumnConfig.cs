@@ -195,7 +195,7 @@ namespace JSON.GTA.ControlLibrary
                         Name = pair.Key,
                         Header = mfColumn.Header as string,
                         Width = mfColumn.Width,
-                        IsFilterRange = mfColumn.FilterType == FilterType.List,
+                        IsFilterRange = mfColumn.FilterType == FilterType.Number,
                         FilterRange = mfColumn.FilterRange
                     };
                     var index = dislpayColumns.IndexOf(mfColumn);

@@ -23,7 +23,7 @@ namespace JSON.GTA.ControlLibrary {
             InitializeComponent();
             this.isUsed.ItemsSource = new[] { true, false };
             this.numberType.ItemsSource = Enum.GetValues(typeof(LogisticsNumberType));
-            // Building the view model starts the first load at once, with type HAVE_NUMBER, unused
+            // Building the view model starts the first load at once, with type General, unused
             // numbers and page 1.
             this.DataContext = _viewModel = new ViewModel(account);
         }
@@ -90,7 +90,7 @@ namespace JSON.GTA.ControlLibrary {
         private class ViewModel : INotifyPropertyChanged {
             [NonSerialized]
             private PropertyChangedEventHandler _propertyChanged;
-            private LogisticsNumberType _numberType = LogisticsNumberType.HAVE_NUMBER;
+            private LogisticsNumberType _numberType = LogisticsNumberType.General;
             private int _pageIndex = 1;
             private bool _isUsed;
             private LogisticsNumberCollection _data;

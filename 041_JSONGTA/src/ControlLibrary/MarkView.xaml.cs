@@ -49,10 +49,10 @@ namespace JSON.GTA.ControlLibrary
                 // Product labels with SeqId 8 are never listed in this dialog.
                 listView.ItemsSource = this._bll.Items.Where(m => m.MType == MarkType.ProductMark && m.SeqId != 8);
             }
-            else if (_markType == MarkType.OrderException)
+            else if (_markType == MarkType.Exception)
             {
                 this.Title = "配置订单异常标记";
-                listView.ItemsSource = this._bll.Items.Where(m => m.MType == MarkType.OrderException);
+                listView.ItemsSource = this._bll.Items.Where(m => m.MType == MarkType.Exception);
                 this.MarkException.Visibility = System.Windows.Visibility.Visible;
                 SettingBLL.CreateInstance().GetSetting(SettingKeys.OrderExceptionPrefixMark);
                 // The checkbox is the inverse of the stored setting. A missing or unreadable value
@@ -60,11 +60,11 @@ namespace JSON.GTA.ControlLibrary
                 // MarkException_Checked, which writes back the same negated value.
                 this.MarkException.IsChecked = !SettingBLL.CreateInstance().GetSetting(SettingKeys.OrderExceptionPrefixMark).ToBoolean(false);
             }
-            else if (_markType == MarkType.PurchaseOrder)
+            else if (_markType == MarkType.Normal)
             {
                 this.Title = "配置订单标记";
                 // Only order labels whose IsCancel is true are listed.
-                listView.ItemsSource = this._bll.Items.Where(m => m.MType == MarkType.PurchaseOrder && m.IsCancel == true);
+                listView.ItemsSource = this._bll.Items.Where(m => m.MType == MarkType.Normal && m.IsCancel == true);
             }
         }
 

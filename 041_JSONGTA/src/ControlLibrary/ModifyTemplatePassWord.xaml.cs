@@ -10,6 +10,41 @@ namespace JSON.GTA.ControlLibrary
     /// </summary>
     public partial class ModifyTemplatePassWord : BaseWindow
     {
+        /// <summary>
+        /// isCreate: share the templates with these ids (the server makes a share code for them);
+        /// otherwise import the templates another member shared, by their code.
+        /// </summary>
+        public ModifyTemplatePassWord(bool isCreate, int[] ids)
+        {
+            InitializeComponent();
+            if (isCreate)
+            {
+                Title = "分享模板";
+                _import.Visibility = Visibility.Collapsed;
+                IsShowProgressBar = true;
+                ProgressMessage = "正在生成分享口令……";
+                ThreadProxy.Execute(() => ApiClient.GetBatchEditTempClient().CreateSharePassword(ids ?? new int[0]), CreateCallbackMethod);
+            }
+            else
+            {
+                Title = "口令导入模板";
+                _create.Visibility = Visibility.Collapsed;
+            }
+        }
+
+        private void Import_Click(object sender, RoutedEventArgs e)
+        {
+            var password = _importPassWord.Text.Trim();
+            if (password.Length == 0)
+            {
+                MessageBoxHelper.ShowMessage("请输入分享口令");
+                return;
+            }
+            IsShowProgressBar = true;
+            ProgressMessage = "正在导入……";
+            ThreadProxy.Execute(() => ApiClient.GetBatchEditTempClient().ImportBySharePassword(password), importCallbackMethod);
+        }
+
         private void CreateCallbackMethod(ThreadProxyCallbackResult obj)
         {
             // Cleared before the error check so progress hides on both outcomes.

@@ -513,20 +513,4 @@ namespace JSON.GTA.ControlLibrary
 
     }
 
-    class Country
-    {
-        public string CnName { get; set; }
-
-        public string Code { get; set; }
-
-        public string EnName { get; set; }
-
-        /// <summary>
-        /// Text shown in the country combo box, for example "China(中国)".
-        /// </summary>
-        public override string ToString()
-        {
-            return string.Format("{0}({1})", this.EnName, this.CnName);
-        }
-    }
 }

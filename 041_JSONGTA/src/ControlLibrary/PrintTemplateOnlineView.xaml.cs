@@ -375,9 +375,9 @@ namespace JSON.GTA.ControlLibrary
 
                     List<string> states = new List<string>();
 
-                    string url = WebUtility.GetApiUri();   //服务器中最新的模板地址
+                    string url = Utilities.WebUtility.GetApiUri();   //服务器中最新的模板地址
 
-                    XmlElement doc = WebUtility.LoadXml(Path.Combine(url, "PrintTemplates", "Templates", "PrintTemplatesV2.xml"));
+                    XmlElement doc = Utilities.WebUtility.LoadXml(Path.Combine(url, "PrintTemplates", "Templates", "PrintTemplatesV2.xml")).DocumentElement;
                     XmlNodeList nodeTemplates = doc.GetElementsByTagName("PrintTemplate");
 
                     states.Add("所有模板");
@@ -647,7 +647,7 @@ namespace JSON.GTA.ControlLibrary
                     case ShopType.Ali:
                         return path + "\\Platforms\\Ali\\PrintTemplates\\Orders";
 
-                    case ShopType.AliInter:
+                    case ShopType.AliInternational:
                         return path + "\\Platforms\\CNAlibaba\\PrintTemplates\\Orders";
 
                     case ShopType.DhGate:

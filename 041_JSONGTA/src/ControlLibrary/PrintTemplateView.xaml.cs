@@ -31,7 +31,7 @@ namespace JSON.GTA.ControlLibrary
         public PrintTemplateView(string type)
         {
             InitializeComponent();
-            this.shopType = ShopType.All;
+            this.shopType = ShopType.None;
             this.DataContext = _bll = ReportTemplatesBLL.MsEnsureInstance(type);
         }
 
@@ -53,7 +53,7 @@ namespace JSON.GTA.ControlLibrary
             ReportTemplate printTemplate = GetPrintTemplate(sender);
 
             string newFileName;
-            var result = InputFileName.GetFileName(this, out newFileName, printTemplate.ReportFile, true);
+            var result = JSON.GTA.Controls.Print.InputFileName.GetFileName(this, out newFileName, printTemplate.ReportFile, true);
 
             if (result)
             {

@@ -22,7 +22,7 @@ namespace JSON.GTA.ControlLibrary
         /// Marks are bound through MarksViewSource, so listBox.Items exists only after
         /// InitializeComponent. Preselection must come after that call.
         /// </summary>
-        public SelectMarks(bool isAll = false, bool isSetting = false, MemberMark[] marks = null, string title = null, string pdfPath = null, MarkType markType = API.Contract.MarkType.Common)
+        public SelectMarks(bool isAll = false, bool isSetting = false, MemberMark[] marks = null, string title = null, string pdfPath = null, MarkType markType = API.Contract.MarkType.Normal)
         {
             _isAll = isAll;
 
@@ -65,7 +65,7 @@ namespace JSON.GTA.ControlLibrary
         private void Mark_Filter(object sender, FilterEventArgs e)
         {
             var t = (MemberMark)e.Item;
-            e.Accepted = t.MType != API.Contract.MarkType.IOSS && (_isAll || !(t.MType == API.Contract.MarkType.Special));
+            e.Accepted = t.MType != API.Contract.MarkType.IOSS && (_isAll || !(t.MType == API.Contract.MarkType.Exception));
         }
 
         public MemberMark[] GetSelectedMarks()

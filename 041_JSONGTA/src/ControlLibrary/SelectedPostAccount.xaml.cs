@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using JSON.GTA.Utilities;
 using JSON.GTA.Service;
 using JSON.GTA.Service.Contract;
+using LogisticsAccount = JSON.GTA.Service.Contract.LogisticsAccount;
 
 
 namespace JSON.GTA.ControlLibrary {
@@ -168,7 +169,7 @@ namespace JSON.GTA.ControlLibrary {
             }
             /// <summary>
             /// Called only with a non-empty AccountList. A missing or unparsable value falls back
-            /// to HAVE_NUMBER, SEQUENTIALLY_FILL and the first account. A stored id no longer in
+            /// to General, CPAMUnfill (the first members) and the first account. A stored id no longer in
             /// the list also falls back to the first account.
             /// </summary>
             private void ReadSetting() {
@@ -176,12 +177,12 @@ namespace JSON.GTA.ControlLibrary {
                 string value;
                 LogisticsNumberType numberType;
                 if(!settings.TryGetValue(_selectedNumberTypeKey, out value) || !Enum.TryParse<LogisticsNumberType>(value, out numberType)) {
-                    numberType = LogisticsNumberType.HAVE_NUMBER;
+                    numberType = LogisticsNumberType.General;
                 }
                 SelectedNumberType = numberType;
                 LogisticsNumberFillType fillType;
                 if(!settings.TryGetValue(_selectedFillTypeKey, out value) || !Enum.TryParse<LogisticsNumberFillType>(value, out fillType)) {
-                    fillType = LogisticsNumberFillType.SEQUENTIALLY_FILL;
+                    fillType = LogisticsNumberFillType.CPAMUnfill;
                 }
                 SelectedFillType = fillType;
                 int accountId;

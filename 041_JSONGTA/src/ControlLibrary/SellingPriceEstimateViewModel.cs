@@ -72,10 +72,10 @@ namespace JSON.GTA.ControlLibrary
                 // null, and the enum parse fails on a name that is not in ProfitType.
                 JObject selectJson = JsonConvert.DeserializeObject<JObject>(SelectTemplate.Content);
                 SelectEstimateType = (ProfitType)Enum.Parse(typeof(ProfitType), selectJson["SelectEstimateType"].ToString());
-                CostProfitRatio = selectJson["CostProfitRatio"].ToDouble();
-                FixedProfit = selectJson["FixedProfit"].ToDouble();
-                SellingProfit = selectJson["SellingProfit"].ToDouble();
-                Commission = selectJson["Commission"].ToDouble();
+                CostProfitRatio = selectJson["CostProfitRatio"].ToDouble(0);
+                FixedProfit = selectJson["FixedProfit"].ToDouble(0);
+                SellingProfit = selectJson["SellingProfit"].ToDouble(0);
+                Commission = selectJson["Commission"].ToDouble(0);
             }
         }
 

@@ -405,14 +405,14 @@ namespace JSON.GTA.ControlLibrary
     /// </summary>
     public class MarkDataInfo : IDataErrorInfo, INotifyPropertyChanged
     {
-        public MarkDataInfo(Mark mark)
+        public MarkDataInfo(JSON.GTA.Entity.Mark mark)
         {
             this.Mark = mark;
         }
         /// <summary>
         /// 实体
         /// </summary>
-        public Mark Mark { get; set; }
+        public JSON.GTA.Entity.Mark Mark { get; set; }
 
         public event PropertyChangedEventHandler PropertyChanged;
 

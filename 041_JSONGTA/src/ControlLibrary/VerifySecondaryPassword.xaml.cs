@@ -27,7 +27,7 @@ namespace JSON.GTA.ControlLibrary
             {
                 MessageBoxHelper.ShowMessage("请先输入密码");
             }
-            else if (string.Compare(passwordBox.Password.StringToMD5Hash(), AppContext.AccountSecondaryPassword, true) != 0)
+            else if (string.Compare(StringUtility.StringToMD5Hash(passwordBox.Password), AppContext.AccountSecondaryPassword, true) != 0)
             {
                 MessageBoxHelper.ShowMessage("密码有误,请重新输入密码");
             }

@@ -163,7 +163,7 @@ namespace JSON.GTA.ControlLibrary
                     {
                         Datas.AddForThread(new InventoryStockProduct(products[index])
                         {
-                            InventoryStockQuantity = liquidationProduct.RealityProductQuantity.GetValueOrDefault()
+                            InventoryStockQuantity = liquidationProduct.RealityProductQuantity
                         });
                         // Removing the matched product leaves ProductList holding only products
                         // not yet counted, which is the pool that search, scanning and import draw

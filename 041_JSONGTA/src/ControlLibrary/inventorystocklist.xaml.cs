@@ -276,7 +276,7 @@ namespace JSON.GTA.ControlLibrary
             {
                 get
                 {
-                    return LiquidationProduct.RealityProductQuantity.GetValueOrDefault() - LiquidationProduct.OriginalQuantity;
+                    return LiquidationProduct.RealityProductQuantity - LiquidationProduct.OriginalQuantity;
                 }
 
             }

@@ -11,6 +11,58 @@ namespace JSON.GTA.ControlLibrary.OrderRule
     {
         bool IsLogistics;
 
+        /// <summary>
+        /// isCreate: share the rules with these ids (the server makes a share code for them);
+        /// otherwise import the rules another member shared, by their code. isLogistics: the
+        /// rules are shipping-channel rules rather than order rules.
+        /// </summary>
+        public OrderRulePassWord(bool isCreate, int[] ids = null, bool isLogistics = false)
+        {
+            InitializeComponent();
+            IsLogistics = isLogistics;
+            if (isCreate)
+            {
+                Title = "分享规则";
+                _import.Visibility = Visibility.Collapsed;
+                IsShowProgressBar = true;
+                ProgressMessage = "正在生成分享口令……";
+                var shareIds = ids ?? new int[0];
+                if (IsLogistics)
+                {
+                    Utilities.ThreadProxy.Execute(() => ApiClient.GetLogisticsClient().CreateRuleSharePassword(shareIds), CreateCallbackMethod);
+                }
+                else
+                {
+                    Utilities.ThreadProxy.Execute(() => ApiClient.GetOrderFilterClient().CreateSharePassword(shareIds), CreateCallbackMethod);
+                }
+            }
+            else
+            {
+                Title = "口令导入规则";
+                _create.Visibility = Visibility.Collapsed;
+            }
+        }
+
+        private void Import_Click(object sender, RoutedEventArgs e)
+        {
+            var password = _importPassWord.Text.Trim();
+            if (password.Length == 0)
+            {
+                MessageBoxHelper.ShowMessage("请输入分享口令");
+                return;
+            }
+            IsShowProgressBar = true;
+            ProgressMessage = "正在导入……";
+            if (IsLogistics)
+            {
+                Utilities.ThreadProxy.Execute(() => ApiClient.GetLogisticsClient().ImportRulesBySharePassword(password), importCallbackMethod);
+            }
+            else
+            {
+                Utilities.ThreadProxy.Execute(() => ApiClient.GetOrderFilterClient().ImportBySharePassword(password), importCallbackMethod);
+            }
+        }
+
         /**
          * 创建回调方法
          * */
