@@ -262,10 +262,13 @@ namespace JSON.GTA.API.Contract
         NoPurchase = 1,
     }
 
+    /// <summary>
+    /// 发货地（Mxe56 saves the chosen value as a number: 0 Shenzhen, 1 ShangHai）
+    /// </summary>
     public enum SendPlaceKinds
     {
-        ShangHai = 0,
-        Shenzhen = 1,
+        Shenzhen = 0,
+        ShangHai = 1,
     }
 
     /// <summary>
