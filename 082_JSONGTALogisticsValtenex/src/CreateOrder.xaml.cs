@@ -9,9 +9,10 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml;
+using JSON.GTA.API.Contract;
+using JSON.GTA.BasicLibrary;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
-using JSON.GTA.UserInterfaceFactory;
 using JSON.GTA.Utilities;
 using System.Web;
 
@@ -867,7 +868,7 @@ namespace JSON.GTA.Logistics.Valtenex
                     {
                         try
                         {
-                            string[] accounts = LogisticsClientHelper.Read(LogisticsCompany.VALTENEX);
+                            string[] accounts = LogisticsClientHelper.Read(LogisticsCompany.Valtenex);
                             // Two non-blank account entries are required. Entry 0 is sent as
                             // clientid and entry 1 as authtoken.
                             if (accounts != null && accounts.Length == 2 &&
@@ -959,7 +960,7 @@ namespace JSON.GTA.Logistics.Valtenex
                                     {
                                         order.Source.NewLogistics = new LogisticsResult2(
                                             null, order.Channelid.Name, amount, weight, logis, null, null, null);
-                                        Factory.Message.ShowMessage("提示", "待后续从6LS更新到物流信息！");
+                                        UserInterfaceFactory.Message.ShowMessage("提示", "待后续从6LS更新到物流信息！");
                                     }
 
                                     // Clearing the message and setting IsSubmitted marks the order

@@ -47,11 +47,11 @@ namespace JSON.GTA.Logistics.Valtenex
         {
             if (string.IsNullOrWhiteSpace(txtCustomerCode.Text))
             {
-                MessageBoxHelper.ShowMessage(Resources.UserCodeNotNull);
+                MessageBoxHelper.ShowMessage(Properties.Resources.UserCodeNotNull);
             }
             else if (string.IsNullOrWhiteSpace(txtAccountKey.Text.ToString()))
             {
-                MessageBoxHelper.ShowMessage(Resources.UserTokenNotNull);
+                MessageBoxHelper.ShowMessage(Properties.Resources.UserTokenNotNull);
             }
             else
             {
