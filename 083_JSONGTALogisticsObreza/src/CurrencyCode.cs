@@ -1,0 +1,13 @@
+namespace JSON.GTA.Logistics.Obreza
+{
+    /// <summary>
+    /// 申报币种
+    /// </summary>
+    public enum CurrencyCode
+    {
+        USD = 0,
+        CNY = 1,
+        EUR = 2,
+        GBP = 3
+    }
+}
