@@ -9,13 +9,12 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using JSON.JsonData.Orders;
 using System.Xml;
 using System.Net;
 using System.IO;
 using System.Web;
 using JSON.GTA.API.Contract;
-using JSON.GTA.API.Utilities;
+using JSON.GTA.BasicLibrary;
 using JSON.GTA.BLL;
 
 namespace JSON.GTA.Logistics.ywbb
