@@ -168,7 +168,7 @@ namespace JSON.GTA.Logistics.Mxe56
             if (((MenuItem)e.OriginalSource).Tag.ToString() == "Replace")
             {
                 string value = string.Empty;
-                if (InputDialog.ShowInputDialog(Resources.DeclareEnNameSetAsTitle, ref value))
+                if (InputDialog.ShowInputDialog(Properties.Resources.DeclareEnNameSetAsTitle, ref value))
                 {
                     foreach (var order in _viewModel.Orders)
                     {
@@ -195,7 +195,7 @@ namespace JSON.GTA.Logistics.Mxe56
             if (((MenuItem)e.OriginalSource).Tag.ToString() == "Replace")
             {
                 string value = string.Empty;
-                if (InputDialog.ShowInputDialog(Resources.DeclareCnNameSetAsTitle, ref value))
+                if (InputDialog.ShowInputDialog(Properties.Resources.DeclareCnNameSetAsTitle, ref value))
                 {
                     foreach (var order in _viewModel.Orders)
                     {
@@ -221,7 +221,7 @@ namespace JSON.GTA.Logistics.Mxe56
         {
             string type = ((MenuItem)e.OriginalSource).Tag as string;
             double value = 0;
-            if (InputDialog.ShowInputDialog(string.Format(Resources.DeclarePriceTitleFormat, Converter(type)), ref value))
+            if (InputDialog.ShowInputDialog(string.Format(Properties.Resources.DeclarePriceTitleFormat, Converter(type)), ref value))
             {
                 foreach (var order in _viewModel.Orders)
                 {
@@ -271,15 +271,15 @@ namespace JSON.GTA.Logistics.Mxe56
             switch (type)
             {
                 case "Add":
-                    return Resources.AddTitle;
+                    return Properties.Resources.AddTitle;
                 case "Subtract":
-                    return Resources.SubtractTitle;
+                    return Properties.Resources.SubtractTitle;
                 case "Multiply":
-                    return Resources.MultiplyTitle;
+                    return Properties.Resources.MultiplyTitle;
                 case "Divide":
-                    return Resources.DivideTitle;
+                    return Properties.Resources.DivideTitle;
                 case "Replace":
-                    return Resources.ReplaceTitle;
+                    return Properties.Resources.ReplaceTitle;
                 default:
                     return null;
             }
@@ -288,7 +288,7 @@ namespace JSON.GTA.Logistics.Mxe56
         private void WeightSetAs_Click(object sender, RoutedEventArgs e)
         {
             double value = 0;
-            if (InputDialog.ShowInputDialog(Resources.WeightSetAsTitle, ref value))
+            if (InputDialog.ShowInputDialog(Properties.Resources.WeightSetAsTitle, ref value))
             {
                 foreach (var order in _viewModel.Orders)
                 {
@@ -301,7 +301,7 @@ namespace JSON.GTA.Logistics.Mxe56
         {
             string type = ((MenuItem)e.OriginalSource).Tag as string;
             int value = 0;
-            if (InputDialog.ShowInputDialog(string.Format(Resources.DeclarePiecesTitleFormat, Converter(type)), ref value))
+            if (InputDialog.ShowInputDialog(string.Format(Properties.Resources.DeclarePiecesTitleFormat, Converter(type)), ref value))
             {
                 foreach (var order in _viewModel.Orders)
                 {
