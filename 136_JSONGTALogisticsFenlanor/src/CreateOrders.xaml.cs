@@ -14,7 +14,6 @@ using Newtonsoft.Json.Linq;
 using System.Collections.Specialized;
 using JSON.GTA.Logistics.Fenlanor.Properties;
 using JSON.GTA.API;
-using JSON.GTA.CommunicationServices;
 
 namespace JSON.GTA.Logistics.Fenlanor
 {
@@ -172,7 +171,7 @@ namespace JSON.GTA.Logistics.Fenlanor
         private void WeightSetAs_Click(object sender, RoutedEventArgs e)
         {
             double iThr = 0;
-            if (InputDialog.ShowInputDialog(Resources.WeightSetAsTitle, ref iThr))
+            if (InputDialog.ShowInputDialog(Properties.Resources.WeightSetAsTitle, ref iThr))
             {
                 foreach (GdReceiver data in _viewModel.Orders)
                 {
@@ -192,7 +191,7 @@ namespace JSON.GTA.Logistics.Fenlanor
             if (((System.Windows.Controls.MenuItem)e.OriginalSource).Tag.ToString() == "Replace")
             {
                 string iThr = string.Empty;
-                if (InputDialog.ShowInputDialog(Resources.DeclareCnNameSetAsTitle, ref iThr))
+                if (InputDialog.ShowInputDialog(Properties.Resources.DeclareCnNameSetAsTitle, ref iThr))
                 {
                     foreach (GdReceiver data in _viewModel.Orders)
                     {
@@ -219,7 +218,7 @@ namespace JSON.GTA.Logistics.Fenlanor
             if (((System.Windows.Controls.MenuItem)e.OriginalSource).Tag.ToString() == "Replace")
             {
                 string iThr = string.Empty;
-                if (InputDialog.ShowInputDialog(Resources.DeclareEnNameSetAsTitle, ref iThr))
+                if (InputDialog.ShowInputDialog(Properties.Resources.DeclareEnNameSetAsTitle, ref iThr))
                 {
                    foreach (GdReceiver data in _viewModel.Orders)
                     {
@@ -249,7 +248,7 @@ namespace JSON.GTA.Logistics.Fenlanor
         {
             string type = ((System.Windows.Controls.MenuItem)e.OriginalSource).Tag as string;
             int iThr = 0;
-            if (InputDialog.ShowInputDialog(string.Format(Resources.DeclarePiecesTitleFormat, Converter(type)), ref iThr))
+            if (InputDialog.ShowInputDialog(string.Format(Properties.Resources.DeclarePiecesTitleFormat, Converter(type)), ref iThr))
             {
                 foreach (GdReceiver data in _viewModel.Orders)
                 {
@@ -274,7 +273,7 @@ namespace JSON.GTA.Logistics.Fenlanor
         {
             string type = ((System.Windows.Controls.MenuItem)e.OriginalSource).Tag as string;
             double iThr = 0;
-            if (InputDialog.ShowInputDialog(string.Format(Resources.DeclarePriceTitleFormat, Converter(type)), ref iThr))
+            if (InputDialog.ShowInputDialog(string.Format(Properties.Resources.DeclarePriceTitleFormat, Converter(type)), ref iThr))
             {
                 foreach (GdReceiver data in _viewModel.Orders)
                 {
@@ -357,15 +356,15 @@ namespace JSON.GTA.Logistics.Fenlanor
             switch (type)
             {
                 case "Add":
-                    return Resources.AddTitle;
+                    return Properties.Resources.AddTitle;
                 case "Subtract":
-                    return Resources.SubtractTitle;
+                    return Properties.Resources.SubtractTitle;
                 case "Multiply":
-                    return Resources.MultiplyTitle;
+                    return Properties.Resources.MultiplyTitle;
                 case "Divide":
-                    return Resources.DivideTitle;
+                    return Properties.Resources.DivideTitle;
                 case "Replace":
-                    return Resources.ReplaceTitle;
+                    return Properties.Resources.ReplaceTitle;
             }
             return null;
         }
