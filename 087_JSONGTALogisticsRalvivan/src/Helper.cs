@@ -28,8 +28,8 @@ namespace JSON.GTA.Logistics.Ralvivan
       // depends on this switch; an unknown company throws instead of falling back.
       switch (company)
       {
-        case LogisticsCompany.Rushen: return "http://api.ralvivan.cc/";
-        case LogisticsCompany.TeaPost: return "http://api.tea-post.com/";
+        case LogisticsCompany.Ralvivan: return "http://api.ralvivan.cc/";
+        case LogisticsCompany.RedLine: return "http://api.tea-post.com/";
         default: throw new ArgumentOutOfRangeException("company");
       }
     }

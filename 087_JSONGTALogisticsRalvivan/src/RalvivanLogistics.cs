@@ -39,7 +39,7 @@ namespace JSON.GTA.Logistics.Ralvivan
       LogisticsOrder2[] array;
       switch (Company)
       {
-        case LogisticsCompany.Rushen:
+        case LogisticsCompany.Ralvivan:
           // Country codes are compared ordinally and case-sensitively, so "ru" is rejected.
           array = (from d in datas
                    where d.Receiver != null && d.Receiver.Country != null && (string.Compare(d.Receiver.Country.Code, "RU") == 0 || string.Compare(d.Receiver.Country.Code, "UA") == 0
@@ -50,7 +50,7 @@ namespace JSON.GTA.Logistics.Ralvivan
             return false;
           }
           break;
-        case LogisticsCompany.TeaPost:
+        case LogisticsCompany.RedLine:
           array = (from d in datas where d.Receiver != null && d.Receiver.Country != null && string.Compare(d.Receiver.Country.Code,"RU")==0 select d).ToArray();
           if (array.Length == 0)
           {

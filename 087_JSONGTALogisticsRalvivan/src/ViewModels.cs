@@ -9,8 +9,8 @@ using System.Security;
 using System.Text;
 using System.Windows;
 
-using JSON.GTA.AppKit;
 using JSON.GTA.ControlLibrary;
+using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
 using NPOI.HSSF.UserModel;
@@ -489,7 +489,7 @@ namespace JSON.GTA.Logistics.Ralvivan
 
     internal void SetSender()
     {
-      SenderSetter.ShowDialog();
+      SenderSetter.ShowDialog(_owner);
     }
 
     private Addresser GetSender()
