@@ -1,5 +1,6 @@
 namespace JSON.GTA.Logistics.Selberia
 {
+    using JSON.GTA.API.Contract;
     using JSON.GTA.Entity;
     using Newtonsoft.Json.Linq;
     using System;
