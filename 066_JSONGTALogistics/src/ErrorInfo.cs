@@ -10,5 +10,11 @@ namespace JSON.GTA.Logistics
         public string CnMessage { get; set; }
 
         public string EnMessage { get; set; }
+
+        public string CnAction { get; set; }
+
+        public string EnAction { get; set; }
+
+        public string DefineMessage { get; set; }
     }
 }

@@ -362,5 +362,13 @@ namespace JSON.GTA.Logistics
         {
             get { return ResourceManager.GetString("SubmittingOrder", Culture); }
         }
+
+        /// <summary>
+        /// 接口返回未知错误
+        /// </summary>
+        public static string ApiUnknownExceptionMessage
+        {
+            get { return ResourceManager.GetString("ApiUnknownExceptionMessage", Culture); }
+        }
     }
 }

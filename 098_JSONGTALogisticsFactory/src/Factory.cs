@@ -180,6 +180,8 @@ namespace JSON.GTA.LogisticsFactory
 					return AssemblyUtility.CreateInstance<ILogistics2>(GetFullPath("JSON.GTA.Logistics.NewSelberia.dll"), "JSON.GTA.Logistics.NewSelberia.NewSelberiaLogistics");
 				case LogisticsCompany.Izi:
 					return AssemblyUtility.CreateInstance<ILogistics2>(GetFullPath("JSON.GTA.Logistics.GYYT.dll"), "JSON.GTA.Logistics.GYYT.GYYTLogistics");
+				case LogisticsCompany.HualeiFenlanor:
+					return AssemblyUtility.CreateInstance<ILogistics2>(GetFullPath("JSON.GTA.Logistics.Fenlanor.dll"), "JSON.GTA.Logistics.Fenlanor.FenlanorLogistics");
 				case LogisticsCompany.Ylexp:
 					return AssemblyUtility.CreateInstance<ILogistics2>(GetFullPath("JSON.GTA.Logistics.ylexp.dll"), "JSON.GTA.Logistics.ylexp.ylexpLogistics");
                 case LogisticsCompany.ylexpEUB:
