@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Collections.Generic;
+using CarrierServers;
 using System.Reflection;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
@@ -16,6 +18,7 @@ namespace Logistics.Tests
     /// The logistics factory (098): carriers created from the program's Logistics folder, and the
     /// batch of labels merged into one PDF.
     /// </summary>
+    [Collection("program settings")]
     public class FactoryTests
     {
         [Fact]
@@ -32,6 +35,51 @@ namespace Logistics.Tests
             Assert.Equal("company", Assert.Throws<ArgumentOutOfRangeException>(() => Factory.CreateLogistics5(LogisticsCompany.None)).ParamName);
             // a company the factory knows whose assembly is not in Logistics/ fails on loading it
             Assert.Throws<FileNotFoundException>(() => Factory.CreateLogistics2(LogisticsCompany.Cdek));
+        }
+
+        [Fact]
+        public void APacketsTrackingNumberIsReadBackFromItsCarrierThroughTheFactory()
+        {
+            using (var server = new EmmisServer(7, "seller"))
+            {
+                server.Start(StandInServer.FreePort());
+                // the packet was submitted to the carrier, which gave it a tracking number
+                server.Orders["80011001"] = new Dictionary<string, string> { { "TrackingNumber", "LX99CN" }, { "ShippingWay", "EMS" } };
+                LogisticsServerTests.SetProgramSetting("LogisticsServerUri", server.Address);
+                try
+                {
+                    ProgramHost.Run(ReadBack);
+                }
+                finally
+                {
+                    LogisticsServerTests.SetProgramSetting("LogisticsServerUri", null);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The factory creates the USPS carrier (part 075, in the program's Logistics folder) with
+        /// its server, written as an IP address: the setting sends it to the stand-in.
+        /// </summary>
+        static void ReadBack()
+        {
+            LogisticsClientHelper.Save(LogisticsCompany.USPS, "7", "seller");
+            try
+            {
+                var order = LogisticsOrderTests.CreateOrder("US");
+                using (var carrier = Factory.CreateLogistics2(LogisticsCompany.USPS))
+                {
+                    Assert.Equal(LogisticsCompany.USPS, carrier.Company);
+                    order.NewLogistics = carrier.QueryLogisticsInfo(new LogisticsPackage(order.Number, order.OldLogistics.TrackingNumber, ""), ShopType.Ali);
+                    Assert.Throws<Exception>(() => carrier.QueryLogisticsInfo(new LogisticsPackage("80019999", "", ""), ShopType.Ali));
+                }
+                Assert.Equal("LX99CN", order.NewLogistics.TrackingNumber);
+                Assert.Equal("EMS", order.NewLogistics.ShippingWay);
+            }
+            finally
+            {
+                File.Delete(Path.Combine(LogisticsClientHelper.GetConfigPath(), "USPS.config"));
+            }
         }
 
         /// <summary>

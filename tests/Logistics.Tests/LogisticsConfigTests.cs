@@ -37,8 +37,12 @@ namespace Logistics.Tests
             foreach (var item in items.Take(shipped.Length))
             {
                 // each carrier of the file offers its operations by its own name
-                Assert.Contains("提交到" + item.Name, item.Children.Select(c => c.DisplayName));
+                Assert.NotEmpty(item.Children);
+                Assert.All(item.Children, c => Assert.Contains(item.Name, c.DisplayName));
                 Assert.All(item.Children, c => Assert.Equal(item.Value, c.Value));
+                // the order screens create the carrier from the item's value
+                LogisticsCompany company;
+                Assert.True(Enum.TryParse(item.Value, out company));
             }
             var dpd = items.Single(i => i.Value == LogisticsCompanyEnum.DPD.ToString());
             Assert.Equal(new[] { "提交到DPD", "从DPD更新物流信息", "生成DPD标签" }, dpd.Children.Select(c => c.DisplayName));
