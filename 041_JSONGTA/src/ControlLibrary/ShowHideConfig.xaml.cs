@@ -1,6 +1,7 @@
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.API.Contract;
 using JSON.GTA.Logistics;
+using WlbDomesticLogistics = JSON.GTA.Ali.Entity.Warehouse.WlbDomesticLogistics;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
