@@ -26,6 +26,7 @@ namespace JSON.GTA.ControlLibrary
         {
             InitializeComponent();
             this.DataContext = viewModel = new BatchEditImageViewModel(images, imgSizeInfo);
+            viewModel.PickImages = PickImages;
 
             if (isPoorCount)
                 _comboBoxItem.Visibility = Visibility.Collapsed;
@@ -68,6 +69,20 @@ namespace JSON.GTA.ControlLibrary
                 // dialog with ImgResult filled.
                 this.DialogResult = true;
             }, null);
+        }
+
+        /// <summary>
+        /// 添加: pictures chosen in the image picker.
+        /// </summary>
+        private string[] PickImages()
+        {
+            var form = new NewAddImages(null, AppContext.CurrentShop, 0, Entity.SelectImageType.All, false) { Owner = this };
+            return form.ShowDialog() == true ? form.ImageUrls : null;
+        }
+
+        private void CustomSize_Click(object sender, RoutedEventArgs e)
+        {
+            popup.IsOpen = true;
         }
 
         private void Cancel_Click(object sender, RoutedEventArgs e)

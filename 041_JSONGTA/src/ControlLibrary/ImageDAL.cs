@@ -40,7 +40,7 @@ namespace JSON.GTA.ControlLibrary
                 }
                 if (flag2)
                 {
-                    if (filterReference == HasReferenceImage.NoHave)
+                    if (filterReference == HasReferenceImage.NotReferenceImage)
                     {
                         builder.Append(" ReferenceCount = 0 and");
                     }

@@ -25,7 +25,13 @@ namespace JSON.GTA.ControlLibrary
             // A null size is ignored, so the previous size stays in effect.
             if (e.NewValue != null)
             {
-                ((ImgEditor) d)._viewModel.SelectedSize = e.NewValue as ImgSizeInfo;
+                var editor = (ImgEditor)d;
+                editor._viewModel.SelectedSize = e.NewValue as ImgSizeInfo;
+                // A new size needs a crop of its own proportions.
+                if (editor._viewModel.HasImage)
+                {
+                    editor._viewModel.SetDefaultViewbox();
+                }
             }
         }
 
@@ -53,7 +59,9 @@ namespace JSON.GTA.ControlLibrary
         {
             InitializeComponent();
 
-            DataContext = this._viewModel = new ImgEditorViewModel(this);
+            // The view model is the inner grid's context, so UriSource and ImgSize can be bound
+            // in the context the editor is placed in.
+            grid.DataContext = this._viewModel = new ImgEditorViewModel(this);
         }
 
         private void owner_SizeChanged(object sender, SizeChangedEventArgs e)
@@ -71,7 +79,7 @@ namespace JSON.GTA.ControlLibrary
                     // Compares the cell's aspect ratio with the selected one. Example: a 800x400
                     // cell (2.0) and a 4:3 size (1.33) is wider than needed, so the height is
                     // kept.
-                    if (this.column0.ActualWidth / this.row0.ActualHeight > size.Width / size.Height)
+                    if (this.column0.ActualWidth / this.row0.ActualHeight > (double)size.Width / size.Height)
                     {
                         // The cell is relatively wider: fill the full height and derive the width,
                         // e.g. 400 high gives 400*4/3 = 533 wide.

@@ -91,5 +91,31 @@ namespace JSON.GTA.ControlLibrary
         }
 
         #endregion
+
+        /// <summary>
+        /// "宽×高", as the size list shows it.
+        /// </summary>
+        public string FormatSize
+        {
+            get { return string.Format("{0}×{1}", Width, Height); }
+        }
+
+        /// <summary>
+        /// The proportions, reduced (800×600 gives "4:3").
+        /// </summary>
+        public string Radio
+        {
+            get
+            {
+                int a = Width, b = Height;
+                while (b != 0)
+                {
+                    int t = a % b;
+                    a = b;
+                    b = t;
+                }
+                return a == 0 ? string.Empty : string.Format("{0}:{1}", Width / a, Height / a);
+            }
+        }
     }
 }

@@ -20,7 +20,7 @@ namespace JSON.GTA.ControlLibrary
     {
         private readonly InventoryCheckViewModel _viewModel;
         /// <summary>
-        /// Only AliSite shops get a download source; any other shop type shows a message, closes
+        /// Only AliInternational shops get a download source; any other shop type shows a message, closes
         /// the window and returns before DataContext is set, so no view model or background load
         /// exists for it.
         /// </summary>
@@ -30,7 +30,7 @@ namespace JSON.GTA.ControlLibrary
             IDownLoadProduct pro = null;
             switch (shop.ShopType)
             {
-                case ShopType.AliSite:
+                case ShopType.AliInternational:
                     pro = AliQmApi.Current;
                     break;                
                 default:

@@ -33,7 +33,7 @@ namespace JSON.GTA.ControlLibrary
             InitializeComponent();
             translatorBLL = new TranslatorBLL();
             this.Visibility = Visibility.Collapsed;
-            this.cmbTranslate.ItemsSource = this.translatorBLL.Langs.Where(m => m == LanguagesEnum.LanguageSimplifiedChinese|| m == LanguagesEnum.LanguageTraditionalChinese );
+            this.cmbTranslate.ItemsSource = this.translatorBLL.Langs.Where(m => m == LanguagesEnum.Chinese|| m == LanguagesEnum.LanguageTraditionalChinese );
         }
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace JSON.GTA.ControlLibrary
 
                 }
 
-                temp = translator.Translate(eventList.Select(tmp => tmp.EventDesc).ToArray(), LanguagesEnum.LanguageChinese, to);
+                temp = translator.Translate(eventList.Select(tmp => tmp.EventDesc).ToArray(), LanguagesEnum.Chinese, to);
                 if (temp.Length == eventList.Length)
                 {
                     for (int i = 0; i < eventList.Length; i++)

@@ -44,7 +44,7 @@ namespace JSON.GTA.ControlLibrary
                 var translator = new BLL.TranslatorBLL();
                 // The texts are sent in one batch, from German to Simplified Chinese, in the same
                 // order as the events.
-                var translatedList = translator.Translate(eventList.Select(tmp => tmp.EventDesc).ToArray(), BasicLibrary.LanguagesEnum.German, BasicLibrary.LanguagesEnum.SimpleChinese);
+                var translatedList = translator.Translate(eventList.Select(tmp => tmp.EventDesc).ToArray(), BasicLibrary.LanguagesEnum.German, BasicLibrary.LanguagesEnum.Chinese);
                 // If the count returned differs, nothing is changed, because the texts could no
                 // longer be matched to their events by index.
                 if (translatedList.Length == eventList.Length)

@@ -495,7 +495,7 @@ namespace JSON.GTA.ControlLibrary.DetailsTemplate
             {
                 var Singleimage = ImagUploading(url.ImgUrl);
                 Dictionary<LanguagesEnum, String[]> keyValuePairs = new Dictionary<LanguagesEnum, String[]>();
-                keyValuePairs.Add(LanguagesEnum.ZH, new String[] { Singleimage });
+                keyValuePairs.Add(LanguagesEnum.Chinese, new String[] { Singleimage });
                 Application.Current.Dispatcher.Invoke(() =>
                 {
                     MelroDex.Images images = new MelroDex.Images(keyValuePairs, ShopType.XY);
@@ -574,7 +574,7 @@ namespace JSON.GTA.ControlLibrary.DetailsTemplate
             }
             if (images.IsEmptyAndGreaterThanZero())
             {
-                Dictionaryimages.Add(LanguagesEnum.ZH, images.ToArray());
+                Dictionaryimages.Add(LanguagesEnum.Chinese, images.ToArray());
                 Application.Current.Dispatcher.Invoke(() =>
                 {
                     MelroDex.SelectTranslateImages selectWindow = new MelroDex.SelectTranslateImages(Dictionaryimages, ShopType.XY);
@@ -588,9 +588,9 @@ namespace JSON.GTA.ControlLibrary.DetailsTemplate
                                 // An item is replaced only by a ZH entry of type Translate with a
                                 // non-blank translated address. Items without one keep their
                                 // current ImgUrl.
-                                if (!string.IsNullOrWhiteSpace(selectWindow.datas.FirstOrDefault(o => o.TargetLang == LanguagesEnum.ZH)?.SelectChecked?.FirstOrDefault(o => o.InitialImagesUrl == mobileDetailForImageItems[i].ImgUrl && o.Type == MelroDex.ImagesDataType.Translate)?.TranslatedImagesUrl))
+                                if (!string.IsNullOrWhiteSpace(selectWindow.datas.FirstOrDefault(o => o.TargetLang == LanguagesEnum.Chinese)?.SelectChecked?.FirstOrDefault(o => o.InitialImagesUrl == mobileDetailForImageItems[i].ImgUrl && o.Type == MelroDex.ImagesDataType.Translate)?.TranslatedImagesUrl))
                                 {
-                                    mobileDetailForImageItems[i].ImgUrl = selectWindow.datas.FirstOrDefault(o => o.TargetLang == LanguagesEnum.ZH).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == mobileDetailForImageItems[i].ImgUrl && o.Type == MelroDex.ImagesDataType.Translate).TranslatedImagesUrl;
+                                    mobileDetailForImageItems[i].ImgUrl = selectWindow.datas.FirstOrDefault(o => o.TargetLang == LanguagesEnum.Chinese).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == mobileDetailForImageItems[i].ImgUrl && o.Type == MelroDex.ImagesDataType.Translate).TranslatedImagesUrl;
 
                                 }
                             }

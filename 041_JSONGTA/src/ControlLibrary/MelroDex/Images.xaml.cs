@@ -28,7 +28,7 @@ namespace JSON.GTA.ControlLibrary.MelroDex
         {
             this.InitializeComponent();
             this.DataContext = viewModels = new ImagesViewModels(images, shopType);
-            this._language.ItemsSource = new LanguagesEnum[] { LanguagesEnum.USEnglish, LanguagesEnum.Italian };
+            this._language.ItemsSource = new LanguagesEnum[] { LanguagesEnum.English, LanguagesEnum.Italian };
         }
 
         /// <summary>

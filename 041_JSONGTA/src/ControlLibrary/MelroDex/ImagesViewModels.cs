@@ -347,7 +347,7 @@ namespace JSON.GTA.ControlLibrary.MelroDex
                 LanguagesEnum.Chinese,
                 LanguagesEnum.English,
                 LanguagesEnum.Spanish,
-                LanguagesEnum.Portuguese,
+                LanguagesEnum.Portugese,
             };
 
             // Data is replaced before the empty check, so empty input leaves an empty list rather

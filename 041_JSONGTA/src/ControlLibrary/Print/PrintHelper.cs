@@ -7,6 +7,7 @@ namespace JSON.GTA.ControlLibrary.Print
     using JSON.GTA.Controls;
     using System.Collections.Generic;
     using JSON.GTA.API.Contract;
+    using JSON.GTA.BLL;
     using System.IO;
 
     internal class PrintHelper : Helper
