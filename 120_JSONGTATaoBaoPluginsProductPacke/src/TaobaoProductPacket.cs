@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using JSON.GTA.TaoBao.Entity;
-using JSON.GTA.TaoBao.Entity.ProductPacket;
 using JSON.GTA.Plugins.Packet;
+using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
 using System.IO;
 using JSON.GTA.Utilities;
@@ -22,7 +22,7 @@ namespace JSON.GTA.TaoBao.Plugins.ProductPacket
 
         public override int ExportShopType
         {
-            get { return (int)ONLINE_SHOP.TB; }
+            get { return (int)ShopType.TaoBao; }
         }
 
         /// <summary>
@@ -283,7 +283,7 @@ namespace JSON.GTA.TaoBao.Plugins.ProductPacket
                 }
                 if (isTao)
                 {
-                    return (int)ONLINE_SHOP.TB;
+                    return (int)ShopType.TaoBao;
                 }
                 else
                 {

@@ -44,9 +44,9 @@ namespace JSON.GTA.Plugins.Verification
             if (_lincense == null)
             {
                 GetLincense(moduleId, now);
-                return _lincense.Type == LicenseType.Demo ||
-                    _lincense.Type == LicenseType.Trial ||
-                    _lincense.Type == LicenseType.Commercial;
+                return _lincense.Type == LicenseType.Licensed ||
+                    _lincense.Type == LicenseType.TrialDay ||
+                    _lincense.Type == LicenseType.TrialCount;
             }
 
             // The minutes since the last fetch decide whether the cached licence is fetched again.
@@ -57,11 +57,11 @@ namespace JSON.GTA.Plugins.Verification
                 // An undefined licence is fetched again at most every 5 minutes, and only a Demo
                 // result is then accepted. Calls inside that window are refused without asking the
                 // service.
-                case LicenseType.Undefined:
+                case LicenseType.Unlicensed:
                     if (totalMinute > 5)
                     {
                         GetLincense(moduleId, now);
-                        if (_lincense.Type == LicenseType.Demo)
+                        if (_lincense.Type == LicenseType.Licensed)
                         {
                             return true;
                         }
@@ -71,7 +71,7 @@ namespace JSON.GTA.Plugins.Verification
                 // For a commercial licence, Value is a remaining count. It is decremented locally
                 // so the call can go ahead at once. The server's count then replaces it in the
                 // background.
-                case LicenseType.Commercial:
+                case LicenseType.TrialCount:
                     if (_lincense.Value > 0)
                     {
                         _lincense.Value -= 1;
@@ -89,7 +89,7 @@ namespace JSON.GTA.Plugins.Verification
                                     // If the background update fails, the licence becomes Error,
                                     // so the next call goes through the default branch and fetches
                                     // again.
-                                    _lincense = new License(LicenseType.Error, 0, _lincense.ModuleId, _lincense.Title);
+                                    _lincense = new License(LicenseType.Exception, 0, _lincense.ModuleId, _lincense.Title);
                                 }
                             });
                         action.BeginInvoke(null, null);
@@ -99,27 +99,27 @@ namespace JSON.GTA.Plugins.Verification
                     // Once the count reaches 0 the licence is fetched again, and only a Demo
                     // result allows the call.
                     GetLincense(moduleId, now);
-                    if (_lincense.Type == LicenseType.Demo)
+                    if (_lincense.Type == LicenseType.Licensed)
                     {
                         return true;
                     }
                     return false;
-                case LicenseType.Demo:
-                case LicenseType.Trial:
+                case LicenseType.Licensed:
+                case LicenseType.TrialDay:
                     // A Demo or Trial licence is fetched again after 30 minutes when Value is 1,
                     // and after 180 minutes otherwise. For example, with Value 2 and 45 minutes
                     // elapsed, the cached licence is still accepted.
                     if ((_lincense.Value == 1 && totalMinute > 30) || totalMinute > 180)
                     {
                         GetLincense(moduleId, now);
-                        return _lincense.Type == LicenseType.Demo;
+                        return _lincense.Type == LicenseType.Licensed;
                     }
                     return true;
                 default:
                     // For Error and other types the licence is fetched again. Unless the result is
                     // still Error, the switch runs again with the new type.
                     GetLincense(moduleId, now);
-                    if (_lincense.Type == LicenseType.Error)
+                    if (_lincense.Type == LicenseType.Exception)
                     {
                         return false;
                     }
@@ -146,7 +146,7 @@ namespace JSON.GTA.Plugins.Verification
             }
             catch
             {
-                _lincense = new License(LicenseType.Error, 0, _lincense.ModuleId, _lincense.Title);
+                _lincense = new License(LicenseType.Exception, 0, moduleId, _lincense == null ? null : _lincense.Title);
             }
         }
     }

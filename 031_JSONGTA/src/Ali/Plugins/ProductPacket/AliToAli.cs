@@ -3,6 +3,7 @@ using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.DataConverters;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.ComponentModel;
+using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
 using JSON.GTA.Exceptions;
 using JSON.GTA.Plugins;
@@ -15,7 +16,7 @@ namespace JSON.GTA.Ali.Plugins.ProductPacket
     /// <summary>
     /// Source and target are both Ali stores.
     /// </summary>
-    [ShopCrossPlatformAttributeAttribute(Platform.Ali, Platform.Ali)]
+    [ShopCrossPlatform((int)ShopType.Ali, (int)ShopType.Ali)]
     [Plugin(ExtentId)]
     public class AliToAli : ContextBoundObject, IProductSavePlugin
     {

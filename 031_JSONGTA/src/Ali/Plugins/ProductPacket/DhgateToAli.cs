@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.DataConverters;
 using JSON.GTA.Ali.Entity;
+using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
 using JSON.GTA.Exceptions;
 using JSON.GTA.Plugins;
@@ -12,7 +13,7 @@ using System;
 namespace JSON.GTA.Ali.Plugins.ProductPacket
 {
     [Plugin(ExtentId)]
-    [ShopCrossPlatformAttributeAttribute(Platform.Dhgate, Platform.Ali)]
+    [ShopCrossPlatform((int)ShopType.DhGate, (int)ShopType.Ali)]
     public class DhgateToAli : ContextBoundObject, IProductSavePlugin
     {
         /// <summary>
