@@ -1,3 +1,6 @@
+// the tests submit orders as the create-order window does
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("CarriersB.Tests")]
+
 namespace JSON.GTA.Logistics.Obreza
 {
     /// <summary>

@@ -10,6 +10,9 @@ using JSON.GTA.API.Contract;
 using JSON.GTA.Utilities;
 using Newtonsoft.Json.Linq;
 
+// the tests submit orders as the create-order window does
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("CarriersB.Tests")]
+
 namespace JSON.GTA.Logistics.Qy6
 {
     /// <summary>

@@ -28,8 +28,13 @@ namespace JSON.GTA.Logistics.ywbb
             }
             else
             {
-                return LoginWindow.ShowWindow();
+                return Login();
             }
+        }
+
+        private static bool Login()
+        {
+            return LoginWindow.ShowWindow();
         }
 
         /// <summary>
