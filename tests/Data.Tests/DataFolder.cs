@@ -1,6 +1,8 @@
 using System;
 using System.Data.SQLite;
 using System.IO;
+using System.Runtime.CompilerServices;
+using System.Threading;
 using Xunit;
 
 namespace Data.Tests
@@ -15,6 +17,24 @@ namespace Data.Tests
     public abstract class DataFolderTest
     {
         protected static readonly string DataPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
+
+        /// <summary>
+        /// AppContext starts a program-long AsyncOperation when first used; started under xunit's
+        /// test context that operation would keep the test from finishing, so it starts here.
+        /// </summary>
+        static DataFolderTest()
+        {
+            var context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            try
+            {
+                RuntimeHelpers.RunClassConstructor(typeof(JSON.GTA.AppContext).TypeHandle);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(context);
+            }
+        }
 
         protected DataFolderTest()
         {
