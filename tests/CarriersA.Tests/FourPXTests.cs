@@ -1,23 +1,28 @@
 using System.Linq;
 using CarrierServers;
+using JSON.GTA.API.Contract;
+using JSON.GTA.Logistics;
 using JSON.GTA.Logistics.EtsExpress;
+using JSON.GTA.LogisticsFactory;
 using Xunit;
 
 namespace CarriersA.Tests
 {
     /// <summary>
     /// 4PX OrderOnline family (SOAP): 077 EtsExpress's submission through 080's OrderOnline client,
-    /// as its order screen calls it, against the stand-in (address from appSettings EtsExpressServiceUri).
+    /// as its order screen calls it, 080's tracking-number query and the label of the carrier the
+    /// factory creates, against the stand-in (addresses from appSettings EtsExpressServiceUri and
+    /// FourPXServiceUri).
     /// </summary>
     public class FourPXTests
     {
         [Fact]
-        public void AnOrderIsSubmittedThroughTheOrderOnlineServiceAndItsTrackingNumberReadBack()
+        public void AnOrderIsSubmittedQueriedAndItsLabelFetchedAsPdf()
         {
             using (var server = new FourPXServer("ets-key", "AE", "AF"))
             {
                 server.Start(StandInServer.FreePort());
-                ProgramHost.Run(Submit, "EtsExpressServiceUri", server.Address);
+                ProgramHost.Run(Submit, "EtsExpressServiceUri", server.Address, "FourPXServiceUri", server.Address);
                 Assert.Equal(new[] { "D5001" }, server.Orders.Keys.ToArray());
                 Assert.Equal("RU", server.Orders["D5001"]["destinationCountryCode"]);
             }
@@ -44,6 +49,10 @@ namespace CarriersA.Tests
             Assert.Equal("RF100000001CN", result.TrackingNumber);
             Assert.Equal(26.0, result.DeclareValue);
             Assert.Equal("D5001", result.PostAccountId);
+            LogisticsClientHelper.Save(LogisticsCompany.FourPX, "1", "ets-key");
+            Assert.Equal(result.TrackingNumber, JSON.GTA.Logistics.FourPX.OrderOnline.EnsureInstance("ets-key").FindTrackingNumber(new[] { "D5001" })[0].trackingNumber);
+            var label = Factory.CreateLogistics5(LogisticsCompany.FourPx).GetPdfLabel(new LogisticsPacket("P1", "D5001", result.TrackingNumber, null, null, null), ShopType.Ebay);
+            Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(label, 0, 4));
         }
 
         private static EtsExpresOrder NewOrder(string number)
