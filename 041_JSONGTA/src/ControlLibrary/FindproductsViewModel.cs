@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using JSON.DataTableConverter;
-using JSON.DataTableConverter.Attributes;
 using System.Windows;
 using JSON.GTA.Distributor;
 using JSON.GTA.BLL;

@@ -137,7 +137,7 @@ namespace JSON.GTA.ControlLibrary
                 // 增加发件人设置按钮
                 MenuItem senderSetterButton = new MenuItem() { };
                 senderSetterButton.Header = Lang.SenderSetterHeader;
-                senderSetterButton.Icon = new Image() { Source = _ownerWindow.TryFindResource("Images_Tool_People") as System.Windows.Media.ImageSource };
+                senderSetterButton.Icon = new System.Windows.Controls.Image() { Source = _ownerWindow.TryFindResource("Images_Tool_People") as System.Windows.Media.ImageSource };
                 // The preview is stored in Tag so the click handler can refresh this same preview
                 // after the sender dialog closes.
                 senderSetterButton.Tag = printPreview;
@@ -147,7 +147,7 @@ namespace JSON.GTA.ControlLibrary
                 // 店铺设置按钮
                 MenuItem shopSetterButton = new MenuItem() { };
                 shopSetterButton.Header = Lang.ShopSetterHeader;
-                shopSetterButton.Icon = new Image() { Source = _ownerWindow.TryFindResource("Images_Tool_Shop") as System.Windows.Media.ImageSource };
+                shopSetterButton.Icon = new System.Windows.Controls.Image() { Source = _ownerWindow.TryFindResource("Images_Tool_Shop") as System.Windows.Media.ImageSource };
                 shopSetterButton.Tag = printPreview;
                 shopSetterButton.Click += new RoutedEventHandler(shopSetter_Click);
                 printPreview.AddMenuItem(shopSetterButton);
@@ -155,7 +155,7 @@ namespace JSON.GTA.ControlLibrary
                 // 申报信息设置按钮
                 MenuItem declareSetterButton = new MenuItem() { };
                 declareSetterButton.Header = Lang.DeclareSetterHeder;
-                declareSetterButton.Icon = new Image() { Source = _ownerWindow.TryFindResource("Images_Tool_Setting2") as System.Windows.Media.ImageSource };
+                declareSetterButton.Icon = new System.Windows.Controls.Image() { Source = _ownerWindow.TryFindResource("Images_Tool_Setting2") as System.Windows.Media.ImageSource };
                 // No Tag here, because declaration changes are not refreshed in place; the user is
                 // told to reopen the preview instead.
                 declareSetterButton.Click += new RoutedEventHandler(declareSetter_Click);

@@ -109,17 +109,17 @@ namespace JSON.GTA.ControlLibrary.Print
 
             this.ImageUrl = image.Picture;
             this.InventoryQuantity = items.InventoryQuantity;
-            this.MinQuantity = items.MinQuantity;
+            this.MinQuantity = items.MinQuantity.GetValueOrDefault();
             // The report shows a Chinese yes or no rather than a boolean.
             this.OnSale = items.OnSale ? "是" : "否";
             this.Positions = items.Positions;
             this.ProductName = items.ProductName;
             this.Property = items.Property;
-            this.PurchaseForecast = items.PurchaseForecast;
-            this.PurchaseQuantity = items.PurchaseQuantity;
+            this.PurchaseForecast = items.PurchaseForecast.GetValueOrDefault();
+            this.PurchaseQuantity = items.PurchaseQuantity.GetValueOrDefault();
             this.Remark = items.Remark;
             this.Sku = items.Sku;
-            this.UnitCost = items.UnitCost;
+            this.UnitCost = items.UnitCost.GetValueOrDefault();
             this.Url = items.Url;
         }
 
