@@ -113,5 +113,41 @@ namespace Logistics.Tests
                 File.WriteAllText(file, shipped);
             }
         }
+        [Fact]
+        public void CommonOnlineDeliveryCarriersAreSavedInTheirOrderAndTheRestStayOffered()
+        {
+            ProgramHost.Run(CommonCarriers);
+        }
+
+        static void CommonCarriers()
+        {
+            var file = SettingFile("SmtThridLogisticsConfig.xml");
+            var shipped = File.ReadAllText(file);
+            try
+            {
+                File.WriteAllText(file, "<List><Item Value=\"ChuKou\" Name=\"出口易\"/><Item Value=\"Yanwen\" Name=\"燕文\" IsNew=\"True\"/><Item Value=\"YunExpress\" Name=\"云途\"/></List>");
+                var config = new SmtThridLogisticsConfig();
+                Assert.Empty(config.CommonItems);
+                Assert.Equal(3, config.NoCommonItems.Count);
+                var changed = 0;
+                config.CommonItemsChanged += (sender, e) => changed++;
+                // the dialog hands back the chosen items, as copies in the order chosen
+                config.SetDisplayItems(new[] { new SmtThridLogisticsConfigItem("YunExpress", "云途", false), config.AllItems[1], config.AllItems[1] }.ToList());
+                Assert.Equal(1, changed);
+                Assert.Equal(new[] { "云途", "燕文" }, config.CommonItems.Select(i => i.DisplayName));
+                Assert.Equal(new[] { "ChuKou" }, config.NoCommonItems.Select(i => i.Value));
+                config.SetDisplayItems(null);
+                Assert.Equal(1, changed);
+
+                var next = new SmtThridLogisticsConfig();
+                Assert.Equal(new[] { "YunExpress", "Yanwen" }, next.CommonItems.Select(i => i.Value));
+                Assert.True(next.CommonItems[1].IsNew);
+            }
+            finally
+            {
+                File.WriteAllText(file, shipped);
+                File.Delete(SettingFile("SmtThridCommon.txt"));
+            }
+        }
     }
 }
