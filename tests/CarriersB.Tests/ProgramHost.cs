@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using System.Xml.Linq;
 
+// Mono's AppDomain.CreateDomain races when tests create program domains side by side.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace CarriersB.Tests
 {
     /// <summary>

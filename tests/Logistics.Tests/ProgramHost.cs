@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 
+// Mono's AppDomain.CreateDomain races when tests create program domains side by side.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Logistics.Tests
 {
     /// <summary>
