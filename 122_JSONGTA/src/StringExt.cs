@@ -32,5 +32,13 @@ namespace JSON.GTA
         {
             return HttpUtility.UrlDecode(value);
         }
+
+        /// <summary>
+        /// 是否为 null 或空字符串
+        /// </summary>
+        public static bool IsEmpty(this String value)
+        {
+            return String.IsNullOrEmpty(value);
+        }
     }
 }

@@ -592,7 +592,7 @@ namespace JSON.GTA.Wish.API
                         // Every known country is listed, not just the ones the platform returned.
                         // Countries without a matching destination keep the values from
                         // WishConvertCountry.Load.
-                        foreach (var ShippingDetail in (Wish.API.WishConvertCountry.Load()))
+                        foreach (var ShippingDetail in (WishConvertCountry.Load()))
                         {
 
                             if (item.ShippingDetails.FirstOrDefault(i => i.Destination == ShippingDetail.ApiCode) != null)

@@ -3,10 +3,6 @@ using MS.Wish.V3.Model.Enum;
 using MS.Wish.V3.Model.Request.Product;
 using MS.Wish.V3.Model.Response;
 using MS.Wish.V3.Model.Response.Product;
-using MS.Wish.V3.Constant;
-using MS.Wish.V3.Model.DTO.Request.Product;
-using MS.Wish.V3.Model.Request.Product.Variant;
-using MS.Wish.V3.Model.DTO.Product.Variant;
 
 namespace JSON.GTA.Wish.API
 {

@@ -31,6 +31,51 @@ namespace JSON.GTA.Wish.Entity
         }
 
         public ShippingCountryCode CountryCode { get; set; }
+
+        /// <summary>
+        /// 平台的目的地代码（国家二字码，或仓库的地区代码）
+        /// </summary>
+        public string ApiCode { get; set; }
+
+        /// <summary>
+        /// 地区代码（指定仓库的目的地）
+        /// </summary>
+        public string RegionalCode { get; set; }
+
+        private bool _isEnabled;
+        /// <summary>
+        /// 是否运送到此目的地
+        /// </summary>
+        public bool IsEnabled
+        {
+            get { return _isEnabled; }
+            set { if (_isEnabled != value) { _isEnabled = value; this.OnPropertyChanged("IsEnabled"); } }
+        }
+
+        private int? _maxDeliveryDays;
+        /// <summary>
+        /// 最长运达天数
+        /// </summary>
+        public int? MaxDeliveryDays
+        {
+            get { return _maxDeliveryDays; }
+            set { if (_maxDeliveryDays != value) { _maxDeliveryDays = value; this.OnPropertyChanged("MaxDeliveryDays"); } }
+        }
+
+        private double? _price;
+        /// <summary>
+        /// 运费（空则用产品的默认运费）
+        /// </summary>
+        public double? Price
+        {
+            get { return _price; }
+            set { if (_price != value) { _price = value; this.OnPropertyChanged("Price"); } }
+        }
+
+        /// <summary>
+        /// 此国家下指定仓库（地区）的运费
+        /// </summary>
+        public System.Collections.Generic.List<CountryShipping> Warehouses { get; set; }
         private ShippingType _selectShippingType;
         public ShippingType SelectShippingType
         {
@@ -87,6 +132,12 @@ namespace JSON.GTA.Wish.Entity
                 CountryCode = this.CountryCode
                 , SelectShippingType = this.SelectShippingType
                 , ShippingPrice = this.ShippingPrice
+                , ApiCode = this.ApiCode
+                , RegionalCode = this.RegionalCode
+                , IsEnabled = this.IsEnabled
+                , MaxDeliveryDays = this.MaxDeliveryDays
+                , Price = this.Price
+                , Warehouses = this.Warehouses?.ConvertAll(o => o?.Copy())
             };
         }
     }

@@ -947,7 +947,17 @@ namespace JSON.GTA.Wish.Entity
         /// Also without a Display attribute. As the last member it is 5, counting from APPROVED at
         /// 0.
         /// </summary>
-        LABEL_DOWNLOADED
+        LABEL_DOWNLOADED,
+        /// <summary>
+        /// 待处理
+        /// </summary>
+        PENDING,
+        // 同一状态的其它名称：BLL 的 Created/Shipped，v3 接口的 CONFIRMED/FULFILLED/AWAITING_RESTOCK（OrderAPI 按名称读回）
+        Created = APPROVED,
+        Shipped = SHIPPED,
+        CONFIRMED = APPROVED,
+        FULFILLED = SHIPPED,
+        AWAITING_RESTOCK = REFUNDED,
     }
 
     /// <summary>
@@ -979,6 +989,9 @@ namespace JSON.GTA.Wish.Entity
         /// </summary>
         [Display(Name = "提交出错")]
         Error,
+        // 同一状态的其它名称（OrderBLL.SubmitPackages）
+        Order = Unshipped,
+        Deliver = Shipped,
     }
 
     /// <summary>
@@ -1034,7 +1047,13 @@ namespace JSON.GTA.Wish.Entity
         /// 退货
         /// </summary>
         [Display(Name="退货")]
-        REFUNDED
+        REFUNDED,
+        // 同一状态的其它名称（OrderBLL 的分组、UploadLogisticsAPI 推送后的状态）
+        WaitingOrder = WaitSend,
+        ProcessingOrder = PackDelivery,
+        WaitingDelivery = SendOff,
+        WaitingToConfirmAfterPush = SendOff,
+        ClosedOrder = Finish,
     }
 
     /// <summary>

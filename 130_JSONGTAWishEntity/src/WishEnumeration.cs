@@ -88,6 +88,11 @@ namespace JSON.GTA.Wish.Entity{
 		CREATING = 2, // 正在创建
 		READY = 3, // 可获取创建结果
 		EXCEPTION = 4, // 执行异常
+		none = 0, // 未知状态
+		// 同一状态的其它名称：接口的 success，OrderBLL 的 Done/Download
+		success = READY,
+		Done = READY,
+		Download = READY,
 	}
 
 	public enum LogisticsState

@@ -317,7 +317,7 @@ namespace JSON.GTA.Wish.Entity
                     OnPropertyChanged("Marks");
                     // IsException is recomputed only when a new Marks collection is assigned, and
                     // no change notification is raised for it.
-                    IsException = _marks == null ? false : (_marks.Contains(m => { return m.MType == MarkType.Aladdin; }));
+                    IsException = _marks == null ? false : (_marks.Contains(m => { return m.MType == MarkType.Exception; }));
                 }
             }
         }

@@ -16,7 +16,7 @@ namespace JSON.GTA.Wish.Entity
     /// PropertyChanged only when the new value differs from the stored one, so assigning the same
     /// value again fires no event.
     /// </summary>
-    [Display(Name = "Wish订单")]
+    [DisplayName("Wish订单")]
     public class WishOrder : INotifyPropertyChanged
     {
         /// <summary>

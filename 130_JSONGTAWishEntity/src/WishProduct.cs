@@ -961,6 +961,19 @@ namespace JSON.GTA.Wish.Entity
         /// 相互匹配的产品数量
         /// </summary>
         public int? MutualCount { get; set; }
+
+        /// <summary>
+        /// 落地页、UPC
+        /// </summary>
+        public string LandingPageUrl { get; set; }
+        public string UPC { get; set; }
+
+        /// <summary>
+        /// 本地修改标记：主图、附图、图片有改动待同步
+        /// </summary>
+        public bool IsUpdateMainImage { get; set; }
+        public bool IsUpdateExtraImage { get; set; }
+        public bool IsUpdateImage { get; set; }
     }
 
     public class Video

@@ -369,5 +369,32 @@ namespace JSON.GTA.Wish.Entity
 
 
 
+
+        /// <summary>
+        /// 库存（旧版单仓库存，本地库 WishProductVariants.Inventory）
+        /// </summary>
+        public int Inventory { get; set; }
+
+        /// <summary>
+        /// 运费
+        /// </summary>
+        public double ShippingCost { get; set; }
+
+        /// <summary>
+        /// 建议零售价
+        /// </summary>
+        public double? Msrp { get; set; }
+
+        /// <summary>
+        /// 最长、最短运送天数
+        /// </summary>
+        public int ShippingMaxTime { get; set; }
+        public int ShippingMinTime { get; set; }
+
+        /// <summary>
+        /// 本地修改标记：图片、变体信息有改动待同步
+        /// </summary>
+        public bool IsUpdateImage { get; set; }
+        public bool IsUpdateVariants { get; set; }
     }
 }

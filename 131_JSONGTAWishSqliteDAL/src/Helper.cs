@@ -7,6 +7,7 @@ using System.Data.SQLite;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
+using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
 
 #endregion
@@ -15,17 +16,17 @@ namespace JSON.GTA.Wish.SqliteDAL
 {
     public static class Helper
     {
-        public static SQLiteConnection CreateConnection(ONLINE_SHOP currendShop)
+        public static SQLiteConnection CreateConnection(OnlineShop currendShop)
         {
             return new SQLiteConnection(currendShop.Databases[DatabaseType.SqlLite2].ConnectionString);
         }
 
-        public static SQLiteConnection CreateProductAttrConnection(ONLINE_SHOP currentShop)
+        public static SQLiteConnection CreateProductAttrConnection(OnlineShop currentShop)
         {
             // Ignores the shop and always uses the shared attribute database.
             return new SQLiteConnection(DatabaseInfo.WsAttributeDB.ConnectionString);
         }
-        public static SQLiteConnection CreateProductConnection(ONLINE_SHOP currentShop)
+        public static SQLiteConnection CreateProductConnection(OnlineShop currentShop)
         {
             return new SQLiteConnection(currentShop.Databases[DatabaseType.SQLite].ConnectionString);
         }
@@ -132,7 +133,7 @@ namespace JSON.GTA.Wish.SqliteDAL
             {
                 // The inverse of GetMarks: each mark becomes its optional 10-digit stamp followed
                 // by its id, joined with "|".
-                return string.Join("|", marks.Select(s => (s.MarkDateTime.HasValue ? s.MarkDateTime.Value.ToString("yyMMddHHmm") : string.Empty) + s.Id));
+                return string.Join("|", marks.Select(s => (s.MarkDateTime.HasValue ? s.MarkDateTime.Value.ToString("yyMMddHHmm") : string.Empty) + s.SeqId));
             }
             // A null collection yields null, not an empty string.
             return null;

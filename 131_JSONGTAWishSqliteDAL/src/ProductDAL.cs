@@ -13,12 +13,12 @@ namespace JSON.GTA.Wish.SqliteDAL
 {
     public class ProductDAL : IProductDAL
     {
-        public ProductDAL(ONLINE_SHOP currentShop)
+        public ProductDAL(OnlineShop currentShop)
         {
             CurrentShop = currentShop;
         }
 
-        public ONLINE_SHOP CurrentShop { get; private set; }
+        public OnlineShop CurrentShop { get; private set; }
 
         #region 保存产品
 
@@ -79,9 +79,9 @@ namespace JSON.GTA.Wish.SqliteDAL
                     new SQLiteParameter("@LandingPageUrl", DbType.String,500){Value=product.LandingPageUrl},
                     new SQLiteParameter("@UPC", DbType.String,100){Value=product.UPC},
                     new SQLiteParameter("@IsUpdateMainImage", DbType.Boolean){Value=product.IsUpdateMainImage},
-                    new SQLiteParameter("@MainImage", DbType.String,300){Value=product.MainImage},
+                    new SQLiteParameter("@MainImage", DbType.String,300){Value=product.MainImage?.ImageUri},
                     new SQLiteParameter("@IsUpdateExtraImage", DbType.Boolean){Value=product.IsUpdateExtraImage},
-                    new SQLiteParameter("@ExtraImage", DbType.String,5000){Value=product.ExtraImage},
+                    new SQLiteParameter("@ExtraImage", DbType.String,5000){Value=product.ExtraImage == null ? null : string.Join("|", product.ExtraImage.Select(i => i.ImageUri))},
                     new SQLiteParameter("@ProductLocaStatus", DbType.String,20){Value=product.ProductLocaStatus},
                     new SQLiteParameter("@IsEnable", DbType.Boolean){Value=product.IsEnable},
                     new SQLiteParameter("@IsUpdateImage", DbType.Boolean){Value=product.IsUpdateImage},
@@ -142,7 +142,7 @@ namespace JSON.GTA.Wish.SqliteDAL
                     new SQLiteParameter("@ShippingMinTime", DbType.Int32){Value=variants.ShippingMinTime},
                     new SQLiteParameter("@IsUpdateImage", DbType.Boolean){Value=variants.IsUpdateImage},
                     new SQLiteParameter("@IsUpdateVariants", DbType.Boolean){Value=variants.IsUpdateVariants},
-                    new SQLiteParameter("@MainImage", DbType.String,400){Value=variants.MainImage},
+                    new SQLiteParameter("@MainImage", DbType.String,400){Value=variants.MainImage?.ImageUri},
                     new SQLiteParameter("@VariantsErrorMessage", DbType.String,1000){Value=variants.VariantsErrorMessage},
                 };
                 using (SQLiteCommand cmd = new SQLiteCommand(sbSql.ToString(), transaction.Connection, transaction))
@@ -358,7 +358,7 @@ namespace JSON.GTA.Wish.SqliteDAL
             // instead of storing an empty string.
             if (!string.IsNullOrWhiteSpace(dr["MainImage"].ToString()) && dr["MainImage"] != DBNull.Value)
             {
-                product.MainImage = dr["MainImage"].ToString();
+                product.MainImage = WishProductImage.Create(dr["MainImage"].ToString());
             }
 
             if (dr["IsUpdateExtraImage"] != DBNull.Value)
@@ -368,7 +368,7 @@ namespace JSON.GTA.Wish.SqliteDAL
 
             if (!string.IsNullOrWhiteSpace(dr["ExtraImage"].ToString()) && dr["ExtraImage"] != DBNull.Value)
             {
-                product.ExtraImage = dr["ExtraImage"].ToString();
+                product.ExtraImage = WishProductImage.Create(dr["ExtraImage"].ToString().Split('|'));
             }
 
             if (dr["ProductLocaStatus"].ToString() != null)
@@ -406,7 +406,7 @@ namespace JSON.GTA.Wish.SqliteDAL
             }
             else
             {
-                product.ReviewStatus = ReviewStatusEnum.固定计价;
+                product.ReviewStatus = ReviewStatusEnum.Null;
             }
 
             #endregion
@@ -517,7 +517,7 @@ namespace JSON.GTA.Wish.SqliteDAL
 
             if (!string.IsNullOrWhiteSpace(dr["MainImage"].ToString()) && dr["MainImage"] != DBNull.Value)
             {
-                variants.MainImage = dr["MainImage"].ToString();
+                variants.MainImage = new ProductImageModel { ImageUri = dr["MainImage"].ToString() };
             }
 
             if (!string.IsNullOrWhiteSpace(dr["VariantsErrorMessage"].ToString()) && dr["VariantsErrorMessage"] != DBNull.Value)
@@ -591,9 +591,9 @@ namespace JSON.GTA.Wish.SqliteDAL
                     new SQLiteParameter("@LandingPageUrl", DbType.String,500){Value=product.LandingPageUrl},
                     new SQLiteParameter("@UPC", DbType.String,100){Value=product.UPC},
                     new SQLiteParameter("@IsUpdateMainImage", DbType.Boolean){Value=product.IsUpdateMainImage},
-                    new SQLiteParameter("@MainImage", DbType.String,300){Value=product.MainImage},
+                    new SQLiteParameter("@MainImage", DbType.String,300){Value=product.MainImage?.ImageUri},
                     new SQLiteParameter("@IsUpdateExtraImage", DbType.Boolean){Value=product.IsUpdateExtraImage},
-                    new SQLiteParameter("@ExtraImage", DbType.String,5000){Value=product.ExtraImage},
+                    new SQLiteParameter("@ExtraImage", DbType.String,5000){Value=product.ExtraImage == null ? null : string.Join("|", product.ExtraImage.Select(i => i.ImageUri))},
                     new SQLiteParameter("@ProductLocaStatus", DbType.String,20){Value=product.ProductLocaStatus},
                     new SQLiteParameter("@IsEnable", DbType.Boolean){Value=product.IsEnable},
                     new SQLiteParameter("@IsUpdateImage", DbType.Boolean){Value=product.IsUpdateImage},
@@ -983,7 +983,7 @@ namespace JSON.GTA.Wish.SqliteDAL
                     new SQLiteParameter("@ShippingMinTime", DbType.Int32){Value=variants.ShippingMinTime},
                     new SQLiteParameter("@IsUpdateImage", DbType.Boolean){Value=variants.IsUpdateImage},
                     new SQLiteParameter("@IsUpdateVariants", DbType.Boolean){Value=variants.IsUpdateVariants},
-                    new SQLiteParameter("@MainImage", DbType.String,400){Value=variants.MainImage},
+                    new SQLiteParameter("@MainImage", DbType.String,400){Value=variants.MainImage?.ImageUri},
                     new SQLiteParameter("@VariantsErrorMessage", DbType.String,1000){Value=variants.VariantsErrorMessage},
                 };
                 using (SQLiteCommand cmd = new SQLiteCommand(sbSql.ToString(), transaction.Connection, transaction))
@@ -1094,6 +1094,11 @@ namespace JSON.GTA.Wish.SqliteDAL
                     }
                 }
             }
+        }
+
+        public ProductDeclare GetProductDeclareBySku(string sku)
+        {
+            return LoadProductDeclare(new List<string> { sku }).FirstOrDefault();
         }
 
         public string GetDeclareSqlString(List<string> listSku)

@@ -16,12 +16,12 @@ namespace JSON.GTA.Wish.SqliteDAL
         /// All three methods open a new connection for this shop through Helper, so each call
         /// stands alone and none keeps a connection open.
         /// </summary>
-        public ShopDAL(ONLINE_SHOP currentShop)
+        public ShopDAL(OnlineShop currentShop)
         {
             this.CurrentShop = currentShop;
         }
 
-        public ONLINE_SHOP CurrentShop { get; private set; }
+        public OnlineShop CurrentShop { get; private set; }
 
         public bool InsertShop(WishShop shop)
         {
@@ -181,7 +181,7 @@ namespace JSON.GTA.Wish.SqliteDAL
             if (dr["ShopToken"].ToString() != null)
             {
                 string shopToken = dr["ShopToken"].ToString();
-                WishShop model = new WishShop(shopToken);
+                WishShop model = new WishShop { ShopToken = shopToken };
                 if (dr["ShopSeqID"].ToString() != null)
                 { model.ShopSeqID = Convert.ToInt32(dr["ShopSeqID"]); }
                 if (dr["ShopName"].ToString() != null)
@@ -204,6 +204,72 @@ namespace JSON.GTA.Wish.SqliteDAL
         public bool DelShop(WishShop shop)
         {
             return true;
+        }
+
+        /// <summary>
+        /// 登录账号的Wish账号（共用的 WishShop 库）
+        /// </summary>
+        public WishShop[] GetShop(int loginMemberId)
+        {
+            using (var con = new SQLiteConnection(DatabaseInfo.WSShopDB.ConnectionString))
+            {
+                con.Open();
+                using (var cmd = con.CreateCommand())
+                {
+                    cmd.CommandText = "select * from WishShop where LoginMemberId = @LoginMemberId;";
+                    cmd.Parameters.AddWithValue("@LoginMemberId", loginMemberId);
+                    using (var ds = Helper.GetDataSet(cmd.CommandText, cmd, null, CommandType.Text))
+                    {
+                        List<WishShop> list = new List<WishShop>();
+                        foreach (DataRow dr in ds.Tables[0].Rows)
+                        {
+                            WishShop shop = this.getShop(dr);
+                            shop.LoginMemberId = loginMemberId;
+                            shop.Currency = dr["Currency"] == DBNull.Value ? null : dr["Currency"].ToString();
+                            list.Add(shop);
+                        }
+                        return list.ToArray();
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// 按 ShopSeqID 新增或覆盖
+        /// </summary>
+        public bool InsertOrUpdateShop(WishShop shop)
+        {
+            using (var con = new SQLiteConnection(DatabaseInfo.WSShopDB.ConnectionString))
+            {
+                con.Open();
+                using (var cmd = con.CreateCommand())
+                {
+                    cmd.CommandText = "insert or replace into WishShop(ShopSeqID,ShopName,ShopToken,UpdateTime,OrderLastTime,IsEnable,LoginMemberId,Currency) values(@ShopSeqID,@ShopName,@ShopToken,@UpdateTime,@OrderLastTime,@IsEnable,@LoginMemberId,@Currency);";
+                    cmd.Parameters.AddWithValue("@ShopSeqID", shop.ShopSeqID);
+                    cmd.Parameters.AddWithValue("@ShopName", shop.ShopName);
+                    cmd.Parameters.AddWithValue("@ShopToken", shop.ShopToken);
+                    cmd.Parameters.AddWithValue("@UpdateTime", shop.UpdateTime);
+                    cmd.Parameters.AddWithValue("@OrderLastTime", (object)shop.OrderLastTime ?? DBNull.Value);
+                    cmd.Parameters.AddWithValue("@IsEnable", shop.IsEnable);
+                    cmd.Parameters.AddWithValue("@LoginMemberId", shop.LoginMemberId);
+                    cmd.Parameters.AddWithValue("@Currency", (object)shop.Currency ?? DBNull.Value);
+                    return cmd.ExecuteNonQuery() > 0;
+                }
+            }
+        }
+
+        public bool DeleteShop(int shopSeqID)
+        {
+            using (var con = new SQLiteConnection(DatabaseInfo.WSShopDB.ConnectionString))
+            {
+                con.Open();
+                using (var cmd = con.CreateCommand())
+                {
+                    cmd.CommandText = "delete from WishShop where ShopSeqID = @ShopSeqID;";
+                    cmd.Parameters.AddWithValue("@ShopSeqID", shopSeqID);
+                    return cmd.ExecuteNonQuery() > 0;
+                }
+            }
         }
     }
 }
