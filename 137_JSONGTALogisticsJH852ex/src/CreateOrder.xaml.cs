@@ -42,7 +42,7 @@ namespace JSON.GTA.Logistics.JH852ex
             var tag = ((MenuItem)e.OriginalSource).Tag as string;
             //Add,Subtract,Multiply,Divide,Replace
             var value = 0.0;
-            if (InputDialog.ShowInputDialog(String.Format(Resources.DeclareSumWeightTitleFormat, Converter(tag)), ref value))
+            if (InputDialog.ShowInputDialog(String.Format(Properties.Resources.DeclareSumWeightTitleFormat, Converter(tag)), ref value))
             {
                 foreach (var order in _viewModels.Orders)
                 {
@@ -99,19 +99,19 @@ namespace JSON.GTA.Logistics.JH852ex
             switch (type)
             {
                 case "Add":
-                    return Resources.AddTitle;
+                    return Properties.Resources.AddTitle;
 
                 case "Subtract":
-                    return Resources.SubtractTitle;
+                    return Properties.Resources.SubtractTitle;
 
                 case "Multiply":
-                    return Resources.MultiplyTitle;
+                    return Properties.Resources.MultiplyTitle;
 
                 case "Divide":
-                    return Resources.DivideTitle;
+                    return Properties.Resources.DivideTitle;
 
                 case "Replace":
-                    return Resources.ReplaceTitle;
+                    return Properties.Resources.ReplaceTitle;
             }
 
             // An unknown tag gives null, which String.Format shows as an empty part of the title.
@@ -123,7 +123,7 @@ namespace JSON.GTA.Logistics.JH852ex
             var tag = ((MenuItem)e.OriginalSource).Tag as string;//Add,Subtract,Multiply,Divide,Replace
 
             var value = 0;
-            if (InputDialog.ShowInputDialog(String.Format(Resources.DeclarePiecesTitleFormat, Converter(tag)), ref value))
+            if (InputDialog.ShowInputDialog(String.Format(Properties.Resources.DeclarePiecesTitleFormat, Converter(tag)), ref value))
             {
                 foreach (var order in _viewModels.Orders)
                 {
@@ -178,7 +178,7 @@ namespace JSON.GTA.Logistics.JH852ex
             var tag = ((MenuItem)e.OriginalSource).Tag as string;//Add,Subtract,Multiply,Divide,Replace
 
             var value = 0.0;
-            if (InputDialog.ShowInputDialog(String.Format(Resources.DeclareWeightTitleFormat, Converter(tag)), ref value))
+            if (InputDialog.ShowInputDialog(String.Format(Properties.Resources.DeclareWeightTitleFormat, Converter(tag)), ref value))
             {
                 foreach (var order in _viewModels.Orders)
                 {
@@ -210,7 +210,7 @@ namespace JSON.GTA.Logistics.JH852ex
             var tag = ((MenuItem)e.OriginalSource).Tag as string;//Add,Subtract,Multiply,Divide,Replace
 
             var value = 0.0;
-            if (InputDialog.ShowInputDialog(String.Format(Resources.DeclarePriceTitleFormat, Converter(tag)), ref value))
+            if (InputDialog.ShowInputDialog(String.Format(Properties.Resources.DeclarePriceTitleFormat, Converter(tag)), ref value))
             {
                 foreach (var order in _viewModels.Orders)
                 {
@@ -228,7 +228,7 @@ namespace JSON.GTA.Logistics.JH852ex
             if (tag == "Replace")
             {
                 var name = String.Empty;
-                if (InputDialog.ShowInputDialog(Resources.DeclareEnNameSetAsTitle, ref name))
+                if (InputDialog.ShowInputDialog(Properties.Resources.DeclareEnNameSetAsTitle, ref name))
                 {
                     foreach (var order in _viewModels.Orders)
                     {
@@ -353,7 +353,7 @@ namespace JSON.GTA.Logistics.JH852ex
             if (String.IsNullOrWhiteSpace(error)) return true;
             // ConfigAddress calls GetAddress again, so the user is asked repeatedly until the
             // address is valid or they answer no.
-            return MessageBoxHelper.ConfirmYesNo(String.Format(Resources.WarehouseOrderSenderInvalidIsConfig, error), this) && ConfigAddress();
+            return MessageBoxHelper.ConfirmYesNo(String.Format(Properties.Resources.WarehouseOrderSenderInvalidIsConfig, error), this) && ConfigAddress();
         }
 
         private bool ConfigAddress()
