@@ -833,10 +833,10 @@ namespace JSON.GTA.Logistics.SmartParcel
                 case ShopType.Ebay:
                     from = "Ebay";
                     break;
-                case ShopType.DHGate:
+                case ShopType.DhGate:
                     from = "DhGate"; 
                     break;
-                case ShopType.WishLinio:
+                case ShopType.Wish:
                     from = "Wish";
                     break;
             }
