@@ -36,7 +36,7 @@ namespace JSON.GTA.Logistics.Sunyou
         {
             if (string.IsNullOrWhiteSpace(clientKey.Text))
             {
-                MessageBoxHelper.ShowMessage(Resources.UserToken2NotNull);
+                MessageBoxHelper.ShowMessage(Properties.Resources.UserToken2NotNull);
                 return;
             }
             // Only the key is saved, as a single value, which matches the one-entry check in

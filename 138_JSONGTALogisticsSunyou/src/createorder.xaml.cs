@@ -142,7 +142,7 @@ namespace JSON.GTA.Logistics.Sunyou
             var type = ((MenuItem)e.OriginalSource).Tag as string;
             var weight = 0d;
             // The weight starts at 0, and the loop only runs when the input dialog is confirmed.
-            if (InputDialog.ShowInputDialog(string.Format(Resources.DeclareWeightTitleFormat, Converter(type)), ref weight))
+            if (InputDialog.ShowInputDialog(string.Format(Properties.Resources.DeclareWeightTitleFormat, Converter(type)), ref weight))
             {
                 foreach (var order in _viewModels.Orders)
                 {
@@ -155,11 +155,11 @@ namespace JSON.GTA.Logistics.Sunyou
         {
             switch (type)
             {
-                case "Add": return Resources.AddTitle;
-                case "Subtract": return Resources.SubtractTitle;
-                case "Multiply": return Resources.MultiplyTitle;
-                case "Divide": return Resources.DivideTitle;
-                case "Replace": return Resources.ReplaceTitle;
+                case "Add": return Properties.Resources.AddTitle;
+                case "Subtract": return Properties.Resources.SubtractTitle;
+                case "Multiply": return Properties.Resources.MultiplyTitle;
+                case "Divide": return Properties.Resources.DivideTitle;
+                case "Replace": return Properties.Resources.ReplaceTitle;
             }
             // An unrecognised tag gives null, which string.Format shows as an empty title.
             return null;
@@ -222,7 +222,7 @@ namespace JSON.GTA.Logistics.Sunyou
         {
             var type = ((MenuItem)e.OriginalSource).Tag as string;
             var price = 0d;
-            if (InputDialog.ShowInputDialog(string.Format(Resources.DeclarePriceTitleFormat, Converter((type))), ref price))
+            if (InputDialog.ShowInputDialog(string.Format(Properties.Resources.DeclarePriceTitleFormat, Converter((type))), ref price))
             {
                 foreach (var order in _viewModels.Orders)
                 {
@@ -237,7 +237,7 @@ namespace JSON.GTA.Logistics.Sunyou
             if (((MenuItem)e.OriginalSource).Tag.ToString() == "Replace")
             {
                 var name = string.Empty;
-                if (InputDialog.ShowInputDialog(Resources.DeclareEnNameSetAsTitle, ref name))
+                if (InputDialog.ShowInputDialog(Properties.Resources.DeclareEnNameSetAsTitle, ref name))
                 {
                     foreach (var order in _viewModels.Orders)
                     {
@@ -270,7 +270,7 @@ namespace JSON.GTA.Logistics.Sunyou
         {
             var type = ((MenuItem)e.OriginalSource).Tag as string;
             var pieces = 0;
-            if (InputDialog.ShowInputDialog(string.Format(Resources.DeclarePiecesTitleFormat, Converter((type))), ref pieces))
+            if (InputDialog.ShowInputDialog(string.Format(Properties.Resources.DeclarePiecesTitleFormat, Converter((type))), ref pieces))
             {
                 foreach (var order in _viewModels.Orders)
                 {
