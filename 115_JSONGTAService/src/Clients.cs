@@ -25,6 +25,14 @@ namespace JSON.GTA.Service
             return Channel.Verify(moduleId, isCount);
         }
 
+        /// <summary>
+        /// 记一次计次授权的使用，返回服务器上剩余的次数
+        /// </summary>
+        public int AddTrialCount(Guid moduleId)
+        {
+            return Channel.AddTrialCount(moduleId);
+        }
+
         public NorsalioUserModule GetUserModule(Guid moduleId)
         {
             return Channel.GetUserModule(moduleId);

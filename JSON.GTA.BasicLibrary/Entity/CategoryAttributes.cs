@@ -3,8 +3,23 @@ namespace JSON.GTA.Entity
     /// <summary>
     /// 类目映射中一个类目的属性。
     /// </summary>
-    public class Attributes
+    public class Attributes : NotifyPropertyBase
     {
+        private Attributes _targetAttributesy;
+        /// <summary>
+        /// 映射到的目标类目属性
+        /// </summary>
+        public Attributes TargetAttributesy
+        {
+            get { return _targetAttributesy; }
+            set { _targetAttributesy = value; OnPropertyChanged("TargetAttributesy"); }
+        }
+
+        /// <summary>
+        /// 可选的目标类目属性
+        /// </summary>
+        public System.Collections.Generic.List<Attributes> AttributeLists { get; set; }
+
         public string AttributesyName { get; set; }
 
         public Values[] AttributesValue { get; set; }
@@ -13,6 +28,11 @@ namespace JSON.GTA.Entity
         /// SKU 属性
         /// </summary>
         public bool IsSku { get; set; }
+
+        public override string ToString()
+        {
+            return AttributesyName;
+        }
     }
 
     /// <summary>

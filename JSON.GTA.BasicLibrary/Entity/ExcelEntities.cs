@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.IO;
 
 namespace JSON.GTA.Entity
@@ -12,11 +13,11 @@ namespace JSON.GTA.Entity
         /// </summary>
         public const string EmptyName = "请选择模板";
 
-        public ExcelTemplateInfo(string templateFile, int shopType = 0, string name = null)
+        public ExcelTemplateInfo(string templateFile, int shopType = 0, string updateTime = null)
         {
             TemplateFile = templateFile;
             ShopType = shopType;
-            Name = name ?? Path.GetFileNameWithoutExtension(templateFile);
+            UpdateTime = updateTime;
         }
 
         public string TemplateFile { get; private set; }
@@ -26,11 +27,22 @@ namespace JSON.GTA.Entity
         /// </summary>
         public int ShopType { get; private set; }
 
-        public string Name { get; private set; }
+        /// <summary>
+        /// 模板名（文件名，不含扩展名）
+        /// </summary>
+        public string TemplateName
+        {
+            get { return Path.GetFileNameWithoutExtension(TemplateFile); }
+        }
+
+        /// <summary>
+        /// 模板文件的修改时间（显示用）
+        /// </summary>
+        public string UpdateTime { get; private set; }
 
         public override string ToString()
         {
-            return Name;
+            return TemplateName;
         }
     }
 
@@ -58,7 +70,7 @@ namespace JSON.GTA.Entity
     /// <summary>
     /// 导入 Excel 时一个字段（AttrName 为实体的属性名）与表中列的对应；用户的选择按 DisplayName 保存在 Setting 下
     /// </summary>
-    public class ExcelMappingColumn
+    public class ExcelMappingColumn : NotifyPropertyBase, IDataErrorInfo
     {
         public ExcelMappingColumn()
         {
@@ -90,38 +102,72 @@ namespace JSON.GTA.Entity
 
         public bool IsShowCheckBox { get; set; }
 
+        private bool _isCheckBox;
         /// <summary>
         /// 勾选（例如作为查重的主键）
         /// </summary>
-        public bool IsCheckBox { get; set; }
+        public bool IsCheckBox
+        {
+            get { return _isCheckBox; }
+            set { _isCheckBox = value; OnPropertyChanged("IsCheckBox"); }
+        }
 
         /// <summary>
         /// 可对应多列，值依次相连
         /// </summary>
         public bool IsMultiSelect { get; set; }
 
-        public string[] MultiColumnNames { get; set; }
+        private string[] _multiColumnNames;
+        public string[] MultiColumnNames
+        {
+            get { return _multiColumnNames; }
+            set { _multiColumnNames = value; OnPropertyChanged("MultiColumnNames"); OnPropertyChanged("Error"); }
+        }
 
         public bool IsEnabled { get; set; }
 
-        public ColumnInfo AttrValue { get; set; }
+        private ColumnInfo _attrValue;
+        public ColumnInfo AttrValue
+        {
+            get { return _attrValue; }
+            set { _attrValue = value; OnPropertyChanged("AttrValue"); OnPropertyChanged("Error"); }
+        }
 
         public ColumnInfo[] ColumnNames { get; set; }
+
+        /// <summary>
+        /// 必填而未选列（“请选择”的序号为 -1）时为“必填”
+        /// </summary>
+        public string this[string columnName]
+        {
+            get
+            {
+                if (columnName != "AttrValue" || !IsRequired || !IsEnabled)
+                    return string.Empty;
+                bool chosen = (AttrValue != null && AttrValue.Index >= 0) || (IsMultiSelect && MultiColumnNames != null && MultiColumnNames.Length > 0);
+                return chosen ? string.Empty : "必填";
+            }
+        }
+
+        public string Error
+        {
+            get { return this["AttrValue"]; }
+        }
     }
 
     /// <summary>
-    /// 海关编码：按关键字查
+    /// 海关编码：Name 为品名关键字，Value 为编码
     /// </summary>
     public class HsCodeCommonModel
     {
-        public HsCodeCommonModel(string keyword, string hsCode)
+        public HsCodeCommonModel(string name, string value)
         {
-            Keyword = keyword;
-            HsCode = hsCode;
+            Name = name;
+            Value = value;
         }
 
-        public string Keyword { get; private set; }
+        public string Name { get; private set; }
 
-        public string HsCode { get; private set; }
+        public string Value { get; private set; }
     }
 }

@@ -68,6 +68,10 @@ namespace JSON.GTA.Entity.Filter
         BlackList = 28,
         [Display(Name = "邮编"), FilterShop(FilterShopEnum.Ali)]
         PostCodePattern = 29,
+        [Display(Name = "TRS订单"), FilterShop(FilterShopEnum.Ali)]
+        IsTrsOrder = 30,
+        [Display(Name = "营销活动订单"), FilterShop(FilterShopEnum.Ali)]
+        IsMarketingOrder = 31,
     }
 
     /// <summary>

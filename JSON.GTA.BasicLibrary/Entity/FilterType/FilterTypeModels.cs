@@ -191,6 +191,7 @@ namespace JSON.GTA.Entity.FilterType
                 case FilterFieldType.IsAePlusOrder:
                 case FilterFieldType.CommodityCharacteristics:
                 case FilterFieldType.BlackList:
+                case FilterFieldType.IsTrsOrder:
                     return item.ToFilterTypeModel<StringArrayTypeModel>() ?? new StringArrayTypeModel();
                 default:
                     return item.ToFilterTypeModel<ContainsTypeModel>() ?? new ContainsTypeModel();

@@ -24,6 +24,10 @@ namespace JSON.GTA.Entity
         /// 发送异常
         /// </summary>
         Error = 3,
+        /// <summary>
+        /// 已暂停（可继续发送；程序重启时读回的未完成任务也是此状态）
+        /// </summary>
+        Pause = 4,
     }
 
 
@@ -228,7 +232,11 @@ namespace JSON.GTA.Entity
         Local,
         Online,
         OnlineBank,
-        OnlineBankNoPoroductImage
+        OnlineBankNoPoroductImage,
+        /// <summary>
+        /// 商品自己的图片
+        /// </summary>
+        Product
     }
 
 

@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using JSON.GTA.Utilities;
+
+namespace JSON.GTA.Entity
+{
+    /// <summary>
+    /// 一张图片的地址（例如要翻译的图片）
+    /// </summary>
+    public class ImageUriEventArgs : EventArgs
+    {
+        public ImageUriEventArgs(Uri uri)
+        {
+            Uri = uri;
+        }
+
+        public Uri Uri { get; private set; }
+    }
+
+    /// <summary>
+    /// 一组图片地址；处理者可换上选中的图片
+    /// </summary>
+    public class ImageUrisEventArgs : EventArgs
+    {
+        public ImageUrisEventArgs(IEnumerable<string> images)
+        {
+            Images = images;
+        }
+
+        public IEnumerable<string> Images { get; set; }
+    }
+
+    /// <summary>
+    /// 店铺授权：在程序的服务器上打开平台的授权页（以本次的标识号 Identification 区分），
+    /// 授权完成后服务器按标识号记下平台给的授权码，GetCode 取回。
+    /// </summary>
+    public static class Authorization
+    {
+        private static long _identification;
+
+        /// <summary>
+        /// 本次授权的标识号；打开授权页前为 0
+        /// </summary>
+        public static long Identification
+        {
+            get { return _identification; }
+        }
+
+        /// <summary>
+        /// 平台（shopClassification 为 ShopType 的值）授权页的地址；extra 为平台要的附加信息（站点、店铺名等）
+        /// </summary>
+        public static string OpenUrl(int shopClassification, string extra = null)
+        {
+            _identification = DateTime.Now.Ticks;
+            return string.Format("{0}Authorize/Index?type={1}&id={2}&extra={3}", WebUtility.GetApiUri(), shopClassification, _identification,
+                Uri.EscapeDataString(extra ?? string.Empty));
+        }
+
+        /// <summary>
+        /// 服务器为本次授权记下的授权码；还没有时为空
+        /// </summary>
+        public static string GetCode()
+        {
+            using (var client = new System.Net.WebClient { Encoding = System.Text.Encoding.UTF8 })
+                return client.DownloadString(string.Format("{0}Authorize/GetCode?id={1}", WebUtility.GetApiUri(), _identification)).Trim();
+        }
+    }
+
+    public partial class OnlineShop
+    {
+        /// <summary>
+        /// 旧平台模块用的 ONLINE_SHOP 形式（各数据库成为 DBS，键为库类型）
+        /// </summary>
+        public static explicit operator ONLINE_SHOP(OnlineShop shop)
+        {
+            if (shop == null)
+                return null;
+            var old = new ONLINE_SHOP
+            {
+                SHOP_ID = shop.ShopId,
+                SHOP_NAME = shop.Nickname,
+                SHOP_IDENTITY = shop.ShopIdentity,
+                SHOP_AccessToken = shop.AccessToken,
+                SHOP_RefreshToken = shop.RefreshToken,
+                DefaultFromAddress = shop.DefaultFromAddress,
+                IsDisplay = shop.IsDisplay,
+                Sort = shop.Sort,
+                Currency = shop.Currency,
+                SettingString = shop.SettingString,
+                ShopType = shop.ShopType,
+            };
+            foreach (var database in shop.Databases)
+            {
+                old.DBS[(long)database.Key] = new SHOP_DBS((long)database.Key, database.Value.FilePath, database.Value.Password, shop.ShopId);
+                old.Databases[database.Key] = database.Value;
+            }
+            return old;
+        }
+    }
+}
