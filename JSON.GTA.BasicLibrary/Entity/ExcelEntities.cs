@@ -169,5 +169,21 @@ namespace JSON.GTA.Entity
         public string Name { get; private set; }
 
         public string Value { get; private set; }
+
+        /// <summary>
+        /// 旧名（072 仍用）：同 Name
+        /// </summary>
+        public string Keyword
+        {
+            get { return Name; }
+        }
+
+        /// <summary>
+        /// 旧名（072 仍用）：同 Value
+        /// </summary>
+        public string HsCode
+        {
+            get { return Value; }
+        }
     }
 }
