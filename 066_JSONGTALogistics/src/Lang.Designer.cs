@@ -300,6 +300,22 @@ namespace JSON.GTA.Logistics
         }
 
         /// <summary>
+        /// 是否打开当前文档？
+        /// </summary>
+        public static string IsOpenFileName
+        {
+            get { return ResourceManager.GetString("IsOpenFileName", Culture); }
+        }
+
+        /// <summary>
+        /// 请先选择要操作的项。
+        /// </summary>
+        public static string NoSelectOption
+        {
+            get { return ResourceManager.GetString("NoSelectOption", Culture); }
+        }
+
+        /// <summary>
         /// 客户ID不能为空
         /// </summary>
         public static string ClientIdNotNull

@@ -196,7 +196,7 @@ namespace JSON.GTA.Logistics.Yanwen
             // Each of these initial values is only the prefilled value shown in the input dialog.
             Int32 value = 1;
 
-            if (InputDialog.ShowInputDialog(Resources.InputQuantity, ref value))
+            if (InputDialog.ShowInputDialog(Properties.Resources.InputQuantity, ref value))
             {
                 foreach (YwOrder order in this._viewModel.Orders)
                 {
@@ -211,7 +211,7 @@ namespace JSON.GTA.Logistics.Yanwen
         private void SetDeclareNameCn_Click(Object sender, RoutedEventArgs e)
         {
             String value = String.Empty;
-            if (InputDialog.ShowInputDialog(Resources.InputDeclareNameCn, ref value))
+            if (InputDialog.ShowInputDialog(Properties.Resources.InputDeclareNameCn, ref value))
             {
                 foreach (YwOrder order in this._viewModel.Orders)
                 {
@@ -225,7 +225,7 @@ namespace JSON.GTA.Logistics.Yanwen
         private void SetDeclareNameEn_Click(Object sender, RoutedEventArgs e)
         {
             String value = String.Empty;
-            if (InputDialog.ShowInputDialog(Resources.InputDeclareNameEn, ref value))
+            if (InputDialog.ShowInputDialog(Properties.Resources.InputDeclareNameEn, ref value))
             {
                 foreach (YwOrder order in this._viewModel.Orders)
                 {
@@ -243,7 +243,7 @@ namespace JSON.GTA.Logistics.Yanwen
             // across lines.
             Int32 value = 200;
 
-            if (InputDialog.ShowInputDialog(Resources.InputWeight, ref value))
+            if (InputDialog.ShowInputDialog(Properties.Resources.InputWeight, ref value))
             {
                 foreach (YwOrder order in this._viewModel.Orders)
                 {
@@ -267,7 +267,7 @@ namespace JSON.GTA.Logistics.Yanwen
         {
             Double value = 20;
 
-            if (InputDialog.ShowInputDialog(Resources.InputDeclaredValue, ref value))
+            if (InputDialog.ShowInputDialog(Properties.Resources.InputDeclaredValue, ref value))
             {
                 foreach (YwOrder order in this._viewModel.Orders)
                 {
@@ -282,7 +282,7 @@ namespace JSON.GTA.Logistics.Yanwen
         private void SetHsCode_Click(Object sender, RoutedEventArgs e)
         {
             String value = String.Empty;
-            if (InputDialog.ShowInputDialog(Resources.InputHsCode, ref value))
+            if (InputDialog.ShowInputDialog(Properties.Resources.InputHsCode, ref value))
             {
                 foreach (YwOrder order in this._viewModel.Orders)
                 {
@@ -301,7 +301,7 @@ namespace JSON.GTA.Logistics.Yanwen
             MenuItem itemControl = (MenuItem)e.OriginalSource;
             String value = itemControl.DataContext as String;
 
-            if (MessageBoxHelper.Confirm(Resources.InputDeclaredCurrency))
+            if (MessageBoxHelper.Confirm(Properties.Resources.InputDeclaredCurrency))
             {
                 foreach (YwOrder order in this._viewModel.Orders)
                 {

@@ -30,7 +30,7 @@ namespace JSON.GTA.Logistics.Yanwen
         /// <returns></returns>
         public static bool ValidationLogin(ViewModel viewModels)
         {
-            var logisticsCustomer = LogisticsClientHelper.Read(Obridor.TemplateApi.Type.LogisticsCompany.YANWEN);
+            var logisticsCustomer = LogisticsClientHelper.Read(LogisticsCompany.YANWEN);
             // A saved account record is three lines (name, password, open flag), so fewer than
             // three lines counts as not logged in.
             if (logisticsCustomer != null && logisticsCustomer.Length >= 3) return true;
@@ -198,7 +198,7 @@ namespace JSON.GTA.Logistics.Yanwen
         /// <returns></returns>
         public static ObservableCollection<YWType> GetAccounts()
         {
-            var ywaccountLines = LogisticsClientHelper.Read(Obridor.TemplateApi.Type.LogisticsCompany.YANWEN);
+            var ywaccountLines = LogisticsClientHelper.Read(LogisticsCompany.YANWEN);
             List<YWType> ywCustomer = new List<YWType>();
             if (ywaccountLines != null && ywaccountLines.Length >= 2)
             {
@@ -242,7 +242,7 @@ namespace JSON.GTA.Logistics.Yanwen
         /// </summary>
         /// <param name="company"></param>
         /// <param name="datas"></param>
-        public static void WriteAccounts(Obridor.TemplateApi.Type.LogisticsCompany company, bool isAdd, params string[] datas)
+        public static void WriteAccounts(LogisticsCompany company, bool isAdd, params string[] datas)
         {
             string configPath = GetConfigPath(company);
             if (System.IO.File.Exists(configPath))
@@ -295,7 +295,7 @@ namespace JSON.GTA.Logistics.Yanwen
         {
             try
             {
-                System.IO.File.Delete(GetConfigPath(Obridor.TemplateApi.Type.LogisticsCompany.YANWEN));
+                System.IO.File.Delete(GetConfigPath(LogisticsCompany.YANWEN));
                 return true;
             }
             catch (Exception)
@@ -309,7 +309,7 @@ namespace JSON.GTA.Logistics.Yanwen
         /// </summary>
         /// <param name="company"></param>
         /// <returns></returns>
-        public static string GetConfigPath(Obridor.TemplateApi.Type.LogisticsCompany company)
+        public static string GetConfigPath(LogisticsCompany company)
         {
             // The directory is created here, so callers can write to the returned path without
             // checking.

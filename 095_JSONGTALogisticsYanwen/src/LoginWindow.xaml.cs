@@ -98,11 +98,11 @@ namespace JSON.GTA.Logistics.Yanwen
             /***********将账户密码clientId状态码写入账户记录***********/
             if (IsAdd)
             {
-                Helper.WriteAccounts(Obridor.TemplateApi.Type.LogisticsCompany.YANWEN, true, userId, password, "true");
+                Helper.WriteAccounts(LogisticsCompany.YANWEN, true, userId, password, "true");
             }
             else
             {
-                Helper.WriteAccounts(Obridor.TemplateApi.Type.LogisticsCompany.YANWEN, false, userId, password, "true");
+                Helper.WriteAccounts(LogisticsCompany.YANWEN, false, userId, password, "true");
             }
             /***********将账户密码clientId状态码写入账户记录***********/
         }
@@ -171,7 +171,7 @@ namespace JSON.GTA.Logistics.Yanwen
                     Helper.DeleteFile();
 
                     //输出数据
-                    Helper.WriteAccounts(Obridor.TemplateApi.Type.LogisticsCompany.YANWEN, true, customer.ToArray());
+                    Helper.WriteAccounts(LogisticsCompany.YANWEN, true, customer.ToArray());
 
                     var newaccouts = new List<YWType>(Helper.GetAccounts());
                     if (newaccouts != null && newaccouts.Count > 0)

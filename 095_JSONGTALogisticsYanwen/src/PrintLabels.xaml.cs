@@ -1,3 +1,4 @@
+using JSON.GTA.BasicLibrary;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Utilities;
 using Microsoft.Win32;

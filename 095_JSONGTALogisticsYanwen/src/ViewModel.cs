@@ -299,7 +299,7 @@ namespace JSON.GTA.Logistics.Yanwen
                         // The list call posts an empty body. The content type is still set to JSON
                         // because the endpoint requires it.
                         responseContent = System.Text.Encoding.UTF8.GetString(client.UploadData(
-                            Helper.GetUrL(Account, "express.channel.getlist"), System.Text.Encoding.UTF8.GetBytes("")));
+                            Helper.GetUrL(Account, "express.channel.getlist", ""), System.Text.Encoding.UTF8.GetBytes("")));
                     }
                     var jo = Newtonsoft.Json.Linq.JObject.Parse(responseContent);
 

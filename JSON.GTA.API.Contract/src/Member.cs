@@ -314,9 +314,18 @@ namespace JSON.GTA.API.Contract
     /// <summary>
     /// 速卖通等平台的物流方式（会员自定义的和系统的）
     /// </summary>
-    public class MemberAliLogisticsWay : NotifyEntity
+    public class MemberAliLogisticsWay : NotifyEntity, IComparable
     {
         public int SeqId { get; set; }
+
+        /// <summary>
+        /// 映射窗口按物流服务名匹配预设的物流方式
+        /// </summary>
+        public int CompareTo(object obj)
+        {
+            var other = obj as MemberAliLogisticsWay;
+            return string.CompareOrdinal(ServiceName, other == null ? obj as string : other.ServiceName);
+        }
 
         public string ServiceName { get; set; }
 
