@@ -19,8 +19,8 @@ namespace JSON.GTA.BLL
       string dirp = Path.Combine(BackupPath, dtPath);
       Directory.CreateDirectory(dirp);
 
-      string source_User_db = Path.Combine(AppUtility.ExecPath, @"Data\User.db");
-      string dest_User_db = Path.Combine(dirp, @"Data\User.db");
+      string source_User_db = DatabaseInfo.UserDB.FullFilePath;
+      string dest_User_db = Path.Combine(dirp, DatabaseInfo.UserDB.FilePath);
       Directory.CreateDirectory(Path.GetDirectoryName(dest_User_db));
       // User.db is copied even with no shops, but only the shop branch creates a .bak; with no
       // shops the copy is deleted and nothing is kept.

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using JSON.GTA.API.Contract;
@@ -107,6 +108,51 @@ namespace Data.Tests
             Assert.NotEqual(order.FilePath, rebuilt.FilePath);
             Assert.Equal(18L, Scalar(rebuilt.FullFilePath, "PRAGMA user_version"));
             Assert.Equal(rebuilt.FilePath, Scalar(UserDb, "select DBPath from LocalShopDBs where ShopId = 6 and DBType = 1"));
+        }
+
+        [Fact]
+        public void IgnoringAFailedStepOfACommonStoreRecordsItAsDone()
+        {
+            Maintainer.UserDBCreateOrUpgrade();
+            JSON.GTA.AppContext.SetAccount(null, null, null);
+            new Maintainer().CreateOrUpgrade();
+            var setting = DatabaseInfo.SettingDB.FullFilePath;
+            // step 6 adds the declaration columns, which are already there: the step fails
+            Execute(setting, "PRAGMA user_version = 5;");
+            var maintainer = new Maintainer();
+            var offered = new List<SelectKinds[]>();
+            maintainer.PropertyChanged += (s, e) =>
+            {
+                var maintain = maintainer.CurrentMaintain;
+                maintain.PropertyChanged += (ms, me) =>
+                {
+                    if (me.PropertyName == "IsSelecting" && maintain.IsSelecting)
+                    {
+                        offered.Add(maintain.CanSelectKinds);
+                        maintain.Select(SelectKinds.Ignore);
+                    }
+                };
+            };
+
+            maintainer.CreateOrUpgrade();
+
+            Assert.Equal(new[] { SelectKinds.Retry, SelectKinds.Rebuild, SelectKinds.Ignore }, offered.Single());
+            Assert.Equal(6L, Scalar(setting, "PRAGMA user_version"));
+        }
+
+        [Fact]
+        public void AShopWhoseStoresAreAtTheLatestVersionIsLeftAlone()
+        {
+            Maintainer.UserDBCreateOrUpgrade();
+            var shop = new OnlineShop(8, ShopType.Wish, "8") { Nickname = "wish shop" };
+            new Maintainer().CreateOrUpgrade(shop);
+            var order = shop.Databases[DatabaseType.Order];
+            Execute(order.FullFilePath, "create table Kept (Id integer);");
+
+            new Maintainer().CreateOrUpgrade(shop);
+
+            Assert.Same(order, shop.Databases[DatabaseType.Order]);
+            Assert.Equal(1L, Scalar(order.FullFilePath, "select count(*) from sqlite_master where name = 'Kept'"));
         }
     }
 }
