@@ -3,6 +3,9 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Threading;
 
+// Mono's AppDomain.CreateDomain races when tests create program domains side by side.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Data.Tests
 {
     /// <summary>
