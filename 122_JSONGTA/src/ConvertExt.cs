@@ -150,6 +150,29 @@ namespace JSON.GTA
             return null;
         }
         /// <summary>
+        /// Converts object to Double, rounded to the given number of decimal digits; the default
+        /// when the value is null or does not parse.
+        /// </summary>
+        public static Double ToDouble(this Object value, Double defaultValue, Int32 digits)
+        {
+            return Math.Round(ToDouble(value, defaultValue), digits);
+        }
+
+        /// <summary>
+        /// Converts object to Decimal? type (null when the value is null or does not parse).
+        /// </summary>
+        public static Decimal? ToDecimal(this Object value)
+        {
+            Decimal result;
+            if (value != null && Decimal.TryParse(value.ToString(), out result))
+            {
+                return result;
+            }
+
+            return null;
+        }
+
+        /// <summary>
         /// Converts string to Double type.
         /// </summary>
         /// <param name="value">Specifies the instance hosting the extension method.</param>

@@ -210,5 +210,21 @@ namespace JSON.GTA
         {
             get { return ResourceManager.GetString("SplitSelectedOrdersWaitMessage", Culture); }
         }
+
+        /// <summary>
+        /// Wish店铺的授权已失效，请重新授权。
+        /// </summary>
+        public static string WishRefreshAuthorization
+        {
+            get { return ResourceManager.GetString("WishRefreshAuthorization", Culture); }
+        }
+
+        /// <summary>
+        /// 应用未获授权，请重新授权店铺。
+        /// </summary>
+        public static string UnauthorizedApplications
+        {
+            get { return ResourceManager.GetString("UnauthorizedApplications", Culture); }
+        }
     }
 }

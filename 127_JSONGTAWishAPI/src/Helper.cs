@@ -148,7 +148,7 @@ namespace JSON.GTA.Wish.API
             JSON.GTA.Utilities.RequestHelper.CreateSecurityProtocol();
             string postData = BuildParam(paramData);
             byte[] byteArray = dataEncode.GetBytes(postData);
-            HttpWebRequest webReq = (HttpWebRequest)WebRequest.Create(new Uri(postUrl));
+            HttpWebRequest webReq = (HttpWebRequest)WebRequest.Create(new Uri(URLUtility.ToConfigured(postUrl)));
             webReq.ProtocolVersion = HttpVersion.Version10;
             webReq.KeepAlive = true;
             webReq.Credentials = CredentialCache.DefaultCredentials;
@@ -184,7 +184,7 @@ namespace JSON.GTA.Wish.API
         private static string Get(string url)
         {
             JSON.GTA.Utilities.RequestHelper.CreateSecurityProtocol();
-            HttpWebRequest webReq = (HttpWebRequest)WebRequest.Create(url);
+            HttpWebRequest webReq = (HttpWebRequest)WebRequest.Create(URLUtility.ToConfigured(url));
             webReq.ProtocolVersion = HttpVersion.Version10;
             webReq.KeepAlive = true;
             webReq.Credentials = CredentialCache.DefaultCredentials;

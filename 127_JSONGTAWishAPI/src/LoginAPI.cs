@@ -9,7 +9,7 @@ using System.Text;
 
 namespace JSON.GTA.Wish.API
 {
-    public class LoginAPI : ICheckToken
+    public class LoginAPI : ICheckToken, IAPI.ILoginAPI
     {
         /// <summary>
         /// 刷新令牌

@@ -17,7 +17,7 @@ using System.Threading.Tasks;
 
 namespace JSON.GTA.Wish.API
 {
-    public class OrderAPI
+    public class OrderAPI : IAPI.IOrderAPI
     {
         /// <summary>
         /// 获取单个订单信息

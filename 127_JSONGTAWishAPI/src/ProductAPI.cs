@@ -22,7 +22,7 @@ namespace JSON.GTA.Wish.API
     /// <summary>
     /// 产品
     /// </summary>
-    public class ProductAPI
+    public class ProductAPI : IAPI.IProductAPI
     {
         private static readonly ShippingAPI _shippingAPI = new ShippingAPI();
 

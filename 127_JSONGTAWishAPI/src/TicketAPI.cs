@@ -13,7 +13,7 @@ namespace JSON.GTA.Wish.API
     /// Buyer support ticket calls; each one needs a non-blank shop token before any request is
     /// sent.
     /// </summary>
-    public class TicketAPI
+    public class TicketAPI : IAPI.ITicketAPI
     {
         /// <summary>
         /// 获取全部工单

@@ -13,7 +13,7 @@ namespace JSON.GTA.Wish.API
     /// Pushes tracking for every order in an invoice; first upload and later edits use the same
     /// call.
     /// </summary>
-    public class UploadLogisticsAPI
+    public class UploadLogisticsAPI : IAPI.IUploadLogisticsAPI
     {
         public void UploadLogistics(WishInvoice invoice, WishShop shop)
         {

@@ -35,7 +35,9 @@ namespace JSON.GTA.Wish.Entity
         /// The highest value, 3; code that compares levels by number depends on this staying last.
         /// </summary>
         [Display(Name = "必需的")]
-        REQUIRED
+        REQUIRED,
+
+        None = UNSPECIFIED
     }
 
     /// <summary>

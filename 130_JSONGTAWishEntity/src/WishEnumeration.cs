@@ -41,6 +41,11 @@ namespace JSON.GTA.Wish.Entity{
 		/// </summary>
 		[System.ComponentModel.DataAnnotations.Display(Name="多选")]
 		MULTI_SELECTION = 3,
+		// 同一输入方式的其它名称（ProductAPI 按接口的名称读取）
+		None = UNSPECIFIED,
+		TextBox = FREE_TEXT,
+		SuggestBox = SINGLE_SELECTION,
+		MultiSelect = MULTI_SELECTION,
 	}
 
 	public enum DataType
@@ -53,6 +58,7 @@ namespace JSON.GTA.Wish.Entity{
 		STRING = 2,
 		[System.ComponentModel.DataAnnotations.Display(Name="日期")]
 		DATE = 3,
+		None = UNSPECIFIED,
 	}
 
 	public enum DataTypeFormat
@@ -69,6 +75,7 @@ namespace JSON.GTA.Wish.Entity{
 		DATE_YYYY_MM = 4,
 		[System.ComponentModel.DataAnnotations.Display(Name="年月日")]
 		DATE_YYYY_MM_DD = 5,
+		None = UNSPECIFIED,
 	}
 
 	public enum DefaultDeclare
@@ -155,6 +162,10 @@ namespace JSON.GTA.Wish.Entity{
 
 		[System.ComponentModel.DataAnnotations.Display(Name="翻新")]
 		REFURBISHED = 3,
+		// 同一新旧程度的其它名称（接口的名称）
+		New = NEW,
+		Used = USED,
+		Refurbished = REFURBISHED,
 	}
 
 	/// <summary>
@@ -191,6 +202,7 @@ namespace JSON.GTA.Wish.Entity{
 		/// </summary>
 		ORDER_RE_RELEASED = 6,
 
+		None = none,
 	}
 	/// <summary>
 	/// 限制标签,多个标签用逗号隔开
@@ -209,6 +221,12 @@ namespace JSON.GTA.Wish.Entity{
 		HAS_BATTERY = 3,
 		[System.ComponentModel.DataAnnotations.Display(Name="含金属")]
 		HAS_METAL = 4,
+		[System.ComponentModel.DataAnnotations.Display(Name="含食品")]
+		Food = 5,
+		// 同一标签的其它名称（接口的名称）
+		LithiumBattery = HAS_BATTERY,
+		Liquid = HAS_LIQUID,
+		Powder = HAS_POWDER,
 	}
 
 	/// <summary>
@@ -247,6 +265,10 @@ namespace JSON.GTA.Wish.Entity{
 		/// </summary>
 		[System.ComponentModel.DataAnnotations.Display(Name="已拒绝")]
 		REJECTED = 5,
+		// 同一状态的其它名称（ProductAPI）
+		Pending = pending,
+		Approved = approved,
+		Rejected = rejected,
 	}
 }
 namespace JSON.GTA.Wish.Entity

@@ -69,5 +69,11 @@ namespace JSON.GTA.Wish.Entity
         /// 2048: Max Delivery Days requirement
         /// </summary>
         MAX_DELIVERY_DAY_REQUIREMENT = 2048,
+
+        // 同一类型的其它名称（OrderAPI）
+        PREMIUMCARRIER_UPGRADED = PREMIUM_SHIPPING_CARRIER_UPGRADE,
+        FBW = FULFILLED_BY_WISH,
+        FBS = FULFILLED_BY_STORE,
+        WISH_ADVANCED_LOGISTICS = ADVANCED_LOGISTICS,
     }
 }

@@ -47,11 +47,7 @@ namespace MS.Wish.V3.Model.Response.Merchant
 
     public class GetCurrencySettingsRes
     {
-        public string LocalizedCurrencyCode { get; set; }
-
-        public string PaymentCurrencyCode { get; set; }
-
-        public string ProductBoostCurrencyCode { get; set; }
+        public string LocalizedCurrency { get; set; }
     }
 }
 

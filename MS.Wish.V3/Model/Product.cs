@@ -310,6 +310,8 @@ namespace MS.Wish.V3.Model.Request.Product
 
         public string ParentSku { get; set; }
 
+        public string BrandId { get; set; }
+
         public ProductConditionEnum? Condition { get; set; }
 
         public List<string> Tags { get; set; }
