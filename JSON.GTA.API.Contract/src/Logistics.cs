@@ -153,7 +153,7 @@ namespace JSON.GTA.API.Contract
         /// <summary>
         /// 首重
         /// </summary>
-        public decimal OneWeight { get; set; }
+        public double OneWeight { get; set; }
 
         public decimal OneWeightFreight { get; set; }
 

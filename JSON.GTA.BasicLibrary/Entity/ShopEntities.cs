@@ -58,12 +58,24 @@ namespace JSON.GTA.Entity
         }
 
         /// <summary>
-        /// 服务器为本次授权记下的授权码；还没有时为空
+        /// 服务器为本次授权记下的授权码；还没有时为空（服务器答 404）
         /// </summary>
         public static string GetCode()
         {
             using (var client = new System.Net.WebClient { Encoding = System.Text.Encoding.UTF8 })
-                return client.DownloadString(string.Format("{0}Authorize/GetCode?id={1}", WebUtility.GetApiUri(), _identification)).Trim();
+            {
+                try
+                {
+                    return client.DownloadString(string.Format("{0}Authorize/GetCode?id={1}", WebUtility.GetApiUri(), _identification)).Trim();
+                }
+                catch (System.Net.WebException ex)
+                {
+                    var response = ex.Response as System.Net.HttpWebResponse;
+                    if (response != null && response.StatusCode == System.Net.HttpStatusCode.NotFound)
+                        return string.Empty;
+                    throw;
+                }
+            }
         }
     }
 

@@ -8,6 +8,8 @@ using System.Text;
 using System.Threading.Tasks;
 using JSON.GTA.LoginCore;
 using JSON.GTA.LoginCore.Config;
+using Authorization = JSON.GTA.Entity.Authorization;
+using ShopType = JSON.GTA.API.Contract.ShopType;
 using Xunit;
 
 namespace Basic.Tests
@@ -66,6 +68,54 @@ namespace Basic.Tests
         }
 
         [Fact]
+        public void AShopAuthorizationFetchesTheCodeOfItsOwnPage()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var http = new HttpListener();
+            http.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", port));
+            http.Start();
+            string codeFor = null;
+            var server = Task.Run(() =>
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    var context = http.GetContext();
+                    if (context.Request.Url.AbsolutePath == "/Authorize/GetCode" && context.Request.QueryString["id"] == codeFor)
+                    {
+                        var reply = Encoding.UTF8.GetBytes("CODE-7\r\n");
+                        context.Response.OutputStream.Write(reply, 0, reply.Length);
+                    }
+                    else
+                    {
+                        context.Response.StatusCode = 404;
+                    }
+                    context.Response.Close();
+                }
+            });
+            try
+            {
+                SetApiPort(port);
+
+                string page = Authorization.OpenUrl((int)ShopType.Wish, "Site A");
+                long id = Authorization.Identification;
+                Assert.True(id > 0);
+                Assert.Equal(string.Format("http://127.0.0.1:{0}/Authorize/Index?type=7&id={1}&extra=Site%20A", port, id), page);
+                Assert.Equal(string.Empty, Authorization.GetCode());
+                codeFor = id.ToString();
+                Assert.Equal("CODE-7", Authorization.GetCode());
+                server.Wait(5000);
+            }
+            finally
+            {
+                http.Stop();
+                SetApiPort(1);
+            }
+        }
+
+        [Fact]
         public void ProvidersWithoutSettingsRefuseToAuthorize()
         {
             Assert.Throws<OAuthElementNoExistException>(() => new TopLogin().Authorize());
@@ -78,10 +128,24 @@ namespace Basic.Tests
         /// </summary>
         private static void SetSinaPort(int port)
         {
+            SetConfiguration(@"127\.0\.0\.1:\d+/oauth2", "127.0.0.1:" + port + "/oauth2", LoginConfiguration.SectionName);
+        }
+
+        /// <summary>
+        /// Points the program's ApiUri setting at a port (the tests of this class run one after
+        /// another, so they share the configuration file safely).
+        /// </summary>
+        private static void SetApiPort(int port)
+        {
+            SetConfiguration(@"127\.0\.0\.1:\d+/""", "127.0.0.1:" + port + "/\"", "appSettings");
+        }
+
+        private static void SetConfiguration(string pattern, string replacement, string section)
+        {
             string file = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
-            string text = System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(file), @"127\.0\.0\.1:\d+/oauth2", "127.0.0.1:" + port + "/oauth2");
+            string text = System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(file), pattern, replacement);
             File.WriteAllText(file, text);
-            ConfigurationManager.RefreshSection(LoginConfiguration.SectionName);
+            ConfigurationManager.RefreshSection(section);
             var system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
             var loaded = system == null ? null : system.GetValue(null);
             var cfg = loaded == null ? null : loaded.GetType().GetField("cfg", BindingFlags.Instance | BindingFlags.NonPublic);
