@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
-using JSON.GTA.Common;
 using System.ComponentModel;
-using JSON.GTA.Resources;
 
 namespace JSON.GTA.Ebay.Entity
 {

@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using System;
 using System.Linq;
 using System.ComponentModel;
-using JSON.GTA.EntityModel.Trade;
 using JSON.GTA.Verification;
 
 namespace JSON.GTA.Ebay.Entity

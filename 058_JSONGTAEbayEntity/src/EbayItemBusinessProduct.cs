@@ -3387,7 +3387,7 @@ namespace JSON.GTA.Ebay.Entity
         /// </summary>
         ShopType IPlatformProduct.FromShopType
         {
-            get { return ShopType.ShopCommon; }
+            get { return ShopType.Ebay; }
         }
 
         public ShopType ImportSoure { get; set; }

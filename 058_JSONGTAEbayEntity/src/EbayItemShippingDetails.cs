@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
-using JSON.GTA.EntityModel.Trade;
 
 namespace JSON.GTA.Ebay.Entity
 {

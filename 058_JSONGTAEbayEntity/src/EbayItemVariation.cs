@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Xml.Serialization;
-using JSON.GTA.Resources;
 using System.Linq;
 
 namespace JSON.GTA.Ebay.Entity

@@ -19,6 +19,8 @@ namespace JSON.GTA.Ebay.Entity
 
         public ShopType? FromShopType { get; set; }
 
+        int? ICrossPlatform.FromShopType { get { return (int?)FromShopType; } set { FromShopType = (ShopType?)value; } }
+
         public long ProductID { get; set; }
 
         public string Subject { get; set; }

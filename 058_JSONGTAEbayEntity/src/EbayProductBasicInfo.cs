@@ -303,6 +303,8 @@ namespace JSON.GTA.Ebay.Entity
 
         public ShopType? FromShopType { get; set; }
 
+        int? ICrossPlatform.FromShopType { get { return (int?)FromShopType; } set { FromShopType = (ShopType?)value; } }
+
         public string GetProductOnlineId()
         {
             return string.Empty;

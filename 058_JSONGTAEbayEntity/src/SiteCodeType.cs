@@ -3,7 +3,7 @@ namespace JSON.GTA.Ebay.Entity
     /// <summary>
     /// Site Codes
     /// </summary>
-    public enum SiteCodeType
+    public enum EbaySiteCodeType
     {
         /// <summary>
         /// No explicit values, so each member's number is its position; inserting or reordering

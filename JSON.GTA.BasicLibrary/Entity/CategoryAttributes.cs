@@ -33,5 +33,9 @@ namespace JSON.GTA.Entity
     /// </summary>
     public interface IPlatformProduct
     {
+        /// <summary>
+        /// 商品来自的平台
+        /// </summary>
+        API.Contract.ShopType FromShopType { get; }
     }
 }
