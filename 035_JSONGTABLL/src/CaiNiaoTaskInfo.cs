@@ -196,7 +196,7 @@ namespace JSON.GTA.BLL
             {
                 // A missing or unreadable settings file is swallowed and cn stays null; the
                 // PdfPath assignment below then throws NullReferenceException.
-                cn = SerializeHelper.Deserialize<CaiNiaoPrintSetting>(Path.Combine(AppUtility.SettingsPath, "CaiNiaoSelectedPrints.txt"), SerializeType.XML);
+                cn = SerializeHelper.Deserialize<CaiNiaoPrintSetting>(Path.Combine(AppUtility.SettingsPath, "CaiNiaoSelectedPrints.txt"), SerializeType.Json);
             }
             catch { }
 

@@ -86,14 +86,14 @@ namespace JSON.GTA.BLL
         }
 
         /// <summary>
-        /// Uses the first displayed 全球制造 shop; with none, or with a new empty folder, the result is
+        /// Uses the first displayed AliExpress shop; with none, or with a new empty folder, the result is
         /// an empty array, never null.
         /// </summary>
         public static ExcelTemplateInfo[] GetByShop()
         {
             //加载自定义格式
             var temps = new List<ExcelTemplateInfo>();
-            var shop = AppContext.AssociatedShops.Where(i => i.IsDisplay && i.ShopType == API.Contract.ShopType.全球制造);
+            var shop = AppContext.AssociatedShops.Where(i => i.IsDisplay && i.ShopType == API.Contract.ShopType.Ali);
             if (shop != null && shop.Any())
             {
                 var dir = System.IO.Path.Combine(shop.FirstOrDefault().PlatformPath, "MSExcelTemplates");
@@ -102,7 +102,7 @@ namespace JSON.GTA.BLL
                     var files = System.IO.Directory.GetFiles(dir, "*.xls");
                     foreach (var file in files)
                     {
-                        temps.Add(new ExcelTemplateInfo(file, (int)API.Contract.ShopType.全球制造));
+                        temps.Add(new ExcelTemplateInfo(file, (int)API.Contract.ShopType.Ali));
                     }
                     return temps.ToArray();
                 }

@@ -16,7 +16,7 @@ namespace JSON.GTA.BLL
     {
         public static ILog Logger = LogProvider.GetCurrentClassLogger();
 
-        private static string OcsUrl = "http://oss-cn-zhangjiakou.aliyuncs.com";
+        internal static string OcsUrl = "http://oss-cn-zhangjiakou.aliyuncs.com";
         private static string OcsAccessKeyId = "YOUR_ACCESS_KEY_ID";
         private static string OcsAccessKeySecret = "YOUR_ACCESS_KEY_SECRET";
         public static string OssImageUrl = "http://product.example/api/Image/OssImage?taskType={0}&imgeIdentity={1}";

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using HtmlAgilityPack;
 using JSON.GTA.BasicLibrary;
+using JSON.GTA.ComponentModel;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
 using JSON.Translators;
@@ -67,6 +69,25 @@ namespace JSON.GTA.BLL
         public long ProductId { get; private set; }
 
         /// <summary>
+        /// 当前翻译服务可译的语言（All：自动识别原文）；程序没有该服务的客户端时为空
+        /// </summary>
+        public IEnumerable<LanguagesEnum> Langs
+        {
+            get
+            {
+                switch (GTASetting.Current.SelectedTranslator)
+                {
+                    case TranslatorType.Default:
+                    case TranslatorType.YouDao:
+                    case TranslatorType.Google:
+                        return new[] { LanguagesEnum.All }.Concat(Languages.Keys).ToArray();
+                    default:
+                        return null;
+                }
+            }
+        }
+
+        /// <summary>
         /// 自动识别原文，译为英文
         /// </summary>
         public string Translate(string text)
@@ -89,6 +110,35 @@ namespace JSON.GTA.BLL
         public string[] Translate(string[] texts, LanguagesEnum SourceLang = LanguagesEnum.Auto, LanguagesEnum TargetLang = LanguagesEnum.English, bool? isProfessional = null)
         {
             return texts?.Select(t => Translate(t, SourceLang, TargetLang)).ToArray();
+        }
+
+        /// <summary>
+        /// 就地翻译对象中标有 TranslateAble 的文字属性（IsHtml 的按 HTML 翻译），及其可翻译的子对象
+        /// </summary>
+        public void Translate(ITranslate obj, LanguagesEnum SourceLang, LanguagesEnum TargetLang, bool? isProfessional = null)
+        {
+            if (obj == null)
+                return;
+            foreach (PropertyInfo property in obj.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (property.GetIndexParameters().Length > 0 || !property.CanRead)
+                    continue;
+                var attribute = property.GetCustomAttribute<TranslateAbleAttribute>();
+                if (attribute != null && property.PropertyType == typeof(string) && property.CanWrite)
+                {
+                    var text = (string)property.GetValue(obj);
+                    property.SetValue(obj, attribute.IsHtml ? TranslateForHtml(text, SourceLang, TargetLang) : Translate(text, SourceLang, TargetLang));
+                }
+                else if (property.PropertyType != typeof(string))
+                {
+                    var value = property.GetValue(obj);
+                    if (value is ITranslate)
+                        Translate((ITranslate)value, SourceLang, TargetLang, isProfessional);
+                    else if (value is System.Collections.IEnumerable)
+                        foreach (var item in ((System.Collections.IEnumerable)value).OfType<ITranslate>())
+                            Translate(item, SourceLang, TargetLang, isProfessional);
+                }
+            }
         }
 
         /// <summary>

@@ -137,7 +137,7 @@ namespace JSON.GTA
             Dispatcher dispatcher = GetDispatcher();
             if (dispatcher == null || dispatcher.CheckAccess())
                 return func();
-            return (TResult)dispatcher.Invoke(func);
+            return (TResult)dispatcher.Invoke((Delegate)func);
         }
 
         /// <summary>
