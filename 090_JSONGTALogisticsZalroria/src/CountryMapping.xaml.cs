@@ -1,20 +1,11 @@
 using System.Collections.Generic;
-using JSON.GTA.BLL.Base;
 using JSON.GTA.ControlLibrary;
-using JSON.GTA.API.Contract.TF;
-using JSON.GTA.API.Contract.LAP;
-using JSON.GTA.API.Contract.Base;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Controls.Primitives;
-using JSON.GTA.BLL.Common;
 using System.Windows.Threading;
 using JSON.GTA.API.Contract;
-using JSON.GTA.BasicLibrary.Encrypt;
-using JSON.GTA.BLL.DownloadLabel;
-using JSON.GTA.API.Contract.Logistics.Zalroria;
-using JSON.GTA.BLL.Zalroria;
 
 namespace JSON.GTA.Logistics.Zalroria
 {

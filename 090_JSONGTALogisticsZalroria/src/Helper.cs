@@ -21,7 +21,7 @@ namespace JSON.GTA.Logistics.Zalroria
 
         public static string[] CusIdAndToken()
         {
-            return JSON.GTA.LogisticsClientHelper.Read(LogisticsCompany.Zalroria);
+            return LogisticsClientHelper.Read(LogisticsCompany.Zalroria);
         }
     }
 }
