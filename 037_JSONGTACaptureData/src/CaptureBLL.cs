@@ -29,12 +29,34 @@ namespace JSON.GTA.CaptureData.Bll
             {
                 if (_engines == null)
                 {
-                    using (var container = new CompositionContainer(new AssemblyCatalog(typeof(ICaptureData).Assembly)))
+                    // 只取能加载的类型：窗体类型在没有 WPF 的运行时里加载不了，采集插件不受影响
+                    Type[] types;
+                    try
+                    {
+                        types = typeof(ICaptureData).Assembly.GetTypes();
+                    }
+                    catch (System.Reflection.ReflectionTypeLoadException ex)
+                    {
+                        types = ex.Types;
+                    }
+                    using (var container = new CompositionContainer(new TypeCatalog(types.Where(IsEngine))))
                     {
                         _engines = container.GetExportedValues<ICaptureData>().ToArray();
                     }
                 }
                 return _engines;
+            }
+        }
+
+        private static bool IsEngine(Type type)
+        {
+            try
+            {
+                return type != null && typeof(ICaptureData).IsAssignableFrom(type);
+            }
+            catch (TypeLoadException)
+            {
+                return false;
             }
         }
 

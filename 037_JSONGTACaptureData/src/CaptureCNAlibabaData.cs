@@ -46,7 +46,7 @@ namespace JSON.GTA.CaptureData
                 {
                     // Any failure inside the login helper is swallowed here, so it surfaces only
                     // as the generic login exception below.
-                    webCookies = WebLoginHelper.LoginSmt(e.SkippedUri.OriginalString, API.Contract.ShopType.Alibaba);
+                    webCookies = WebLoginHelper.LoginSmt(e.SkippedUri.OriginalString, API.Contract.ShopType.CNAlibaba);
 
                 }
                 catch (Exception)
@@ -187,7 +187,7 @@ namespace JSON.GTA.CaptureData
             // the retry allowance counts across calls and is not restarted for each URL.
             while (true)
             {
-                result = WebLoginHelper.WebSiteSourceCode(new WebLoginHelper.JsonParameter() { UriString = url }, API.Contract.ShopType.Alibaba);
+                result = WebLoginHelper.WebSiteSourceCode(new WebLoginHelper.JsonParameter() { UriString = url }, API.Contract.ShopType.CNAlibaba);
                 HtmlDocument doc = new HtmlDocument();
                 doc.LoadHtml(result);
                 itemHtmlNode = doc.DocumentNode;
@@ -796,7 +796,7 @@ namespace JSON.GTA.CaptureData
                         pageUrl = "http:" + pageUrl;
                     }
 
-                    content = Utilities.WebLoginHelper.WebSiteSourceCode(new WebLoginHelper.JsonParameter() { UriString = pageUrl }, API.Contract.ShopType.Alibaba);
+                    content = WebLoginHelper.WebSiteSourceCode(new WebLoginHelper.JsonParameter() { UriString = pageUrl }, API.Contract.ShopType.CNAlibaba);
 
                     var urls = GetUrlListFromContent(content);
                     if (urls.Count() > 0)
@@ -823,7 +823,7 @@ namespace JSON.GTA.CaptureData
             {
                 // A page carrying the sub-logo marker is treated as unsupported. The thrown
                 // exception is caught below and becomes the "unknown error" exception.
-                string content = Utilities.WebLoginHelper.WebSiteSourceCode(new WebLoginHelper.JsonParameter() { UriString = url }, API.Contract.ShopType.Alibaba);
+                string content = WebLoginHelper.WebSiteSourceCode(new WebLoginHelper.JsonParameter() { UriString = url }, API.Contract.ShopType.CNAlibaba);
                 Regex photoRegex = new Regex(@"class=""sub-logo""", RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline);
                 if (photoRegex.IsMatch(content))
                 {

@@ -25,11 +25,11 @@ namespace JSON.GTA.CaptureData
         /// <summary>
         /// 当前Db文件
         /// </summary>
-        private static readonly string _dbFileName = AppUtility.DataPath + "\\CaptureProduct.db";
+        private static readonly string _dbFileName = Path.Combine(AppUtility.DataPath, "CaptureProduct.db");
         /// <summary>
         /// 连接字符串
         /// </summary>
-        private static readonly string _connectionString = "Data Source=" + _dbFileName + "; Version=3;Password=123;";
+        private static readonly string _connectionString = "Data Source=" + _dbFileName + "; Version=3;";
 
         /// <summary>
         /// 当前ShopId
@@ -816,10 +816,9 @@ namespace JSON.GTA.CaptureData
             using (SQLiteConnection sqlConn = new SQLiteConnection())
             {
                 SQLiteConnectionStringBuilder sqlBuilder = new SQLiteConnectionStringBuilder();
-                sqlBuilder.DataSource = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Data\\" + "CaptureProduct.db";
-                sqlBuilder.Password = "123";
+                sqlBuilder.DataSource = _dbFileName;
                 sqlConn.ConnectionString = sqlBuilder.ToString();
-                SQLiteConnection.CreateFile(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Data\\" + "CaptureProduct.db");
+                SQLiteConnection.CreateFile(_dbFileName);
                 sqlConn.Open();
                 using (SQLiteTransaction tramSaction = sqlConn.BeginTransaction())
                 {
@@ -1076,7 +1075,7 @@ namespace JSON.GTA.CaptureData
                     sqlConn.Close();
                     if (maxId == 0)
                     {
-                        File.Delete(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Data\\" + "CaptureProduct.db");
+                        File.Delete(_dbFileName);
 
                         Directory.Delete(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "Capture", "Images"), true);
                         System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "Capture", "Images"));

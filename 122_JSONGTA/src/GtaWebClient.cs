@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Text;
+
+namespace JSON.GTA
+{
+    /// <summary>
+    /// 请求被转到登录或验证页时的参数：处理者设好新的 Cookie 后置 IsHandle，请求即重发
+    /// </summary>
+    public class RequsetSkippedEventArgs : EventArgs
+    {
+        public RequsetSkippedEventArgs(Uri skippedUri, string sourceValue)
+        {
+            SkippedUri = skippedUri;
+            SourceValue = sourceValue;
+        }
+
+        /// <summary>
+        /// 被转到的地址（登录、验证页）
+        /// </summary>
+        public Uri SkippedUri { get; private set; }
+
+        /// <summary>
+        /// 原来请求的地址
+        /// </summary>
+        public string SourceValue { get; private set; }
+
+        public bool IsHandle { get; set; }
+    }
+
+    /// <summary>
+    /// 带 Cookie 的网页下载；网站把请求转到登录或验证页时引发 Skipped
+    /// </summary>
+    public class GtaWebClient
+    {
+        private CookieContainer _cookies = new CookieContainer();
+
+        public event EventHandler<RequsetSkippedEventArgs> Skipped;
+
+        public void SetCookies(CookieContainer cookies)
+        {
+            _cookies = cookies ?? new CookieContainer();
+        }
+
+        /// <summary>
+        /// 下载网页文本（UTF-8）；被转到登录或验证页而处理者处理了时重发一次
+        /// </summary>
+        public string DownlaodString(string url, bool isPost)
+        {
+            for (int i = 0; ; i++)
+            {
+                var request = (HttpWebRequest)WebRequest.Create(url);
+                request.Method = isPost ? "POST" : "GET";
+                request.CookieContainer = _cookies;
+                if (isPost)
+                {
+                    request.ContentLength = 0;
+                }
+                using (var response = (HttpWebResponse)request.GetResponse())
+                {
+                    Uri final = response.ResponseUri;
+                    if (i == 0 && final != null && final.AbsoluteUri != request.RequestUri.AbsoluteUri
+                        && (final.AbsoluteUri.IndexOf("login", StringComparison.OrdinalIgnoreCase) >= 0
+                            || final.AbsoluteUri.IndexOf("verify", StringComparison.OrdinalIgnoreCase) >= 0))
+                    {
+                        var args = new RequsetSkippedEventArgs(final, url);
+                        Skipped?.Invoke(this, args);
+                        if (args.IsHandle)
+                        {
+                            continue;
+                        }
+                    }
+                    using (var reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+                    {
+                        return reader.ReadToEnd();
+                    }
+                }
+            }
+        }
+    }
+}

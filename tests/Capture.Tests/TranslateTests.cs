@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using JSON.GTA.Plugins.Translate;
+using Xunit;
+
+namespace Capture.Tests
+{
+    [Collection("program")]
+    public class TranslateTests
+    {
+        private static readonly Dictionary<string, string> Glossary = new Dictionary<string, string>
+        {
+            { "纯棉衬衫", "Cotton shirt" }, { "柔软", "soft" }, { "透气", "breathable" }, { "白色", "white" },
+        };
+
+        /// <summary>
+        /// A captured product's title (plain text) and description (HTML, its text nodes only) go to
+        /// the translation server the setting names and come back translated, the markup kept.
+        /// </summary>
+        [Fact]
+        public void ProductFieldsAreTranslatedThroughTheServer()
+        {
+            using (var server = new TranslateServer.TranslateServer(Glossary))
+            {
+                ProgramHost.Run(TranslateProductFields, "TranslateServerUri", server.Uri);
+                Assert.Equal(new[] { "ZH_CN>EN", "ZH_CN>EN", "zh-CN>en", "zh-CN>en", "zh-CN>en" }, server.Requests);
+            }
+        }
+
+        private static void TranslateProductFields()
+        {
+            var youdao = new YoudaoTranslate();
+            Assert.Equal("Cotton shirt white", youdao.Translate("ZH_CN", "EN", "纯棉衬衫 白色", ContentType.PureText));
+            Assert.Equal("<p>soft</p><ul><li>breathable</li></ul>", youdao.Translate("ZH_CN", "EN", "<p>柔软</p><ul><li>透气</li></ul>", ContentType.Html));
+
+            var google = new GoogleTranslateProvider();
+            Assert.Equal("Cotton shirt", google.Translate("zh-CN", "en", "纯棉衬衫", ContentType.PureText));
+            Assert.Equal("<p>soft</p><b>breathable</b>", google.Translate("zh-CN", "en", "<p>柔软</p><b>透气</b>", ContentType.Html));
+        }
+
+        /// <summary>
+        /// Blank text, and text already in Latin letters bound for English, is not sent at all.
+        /// </summary>
+        [Fact]
+        public void TextThatNeedsNoTranslationIsNotSent()
+        {
+            using (var server = new TranslateServer.TranslateServer(Glossary))
+            {
+                ProgramHost.Run(TranslateNothing, "TranslateServerUri", server.Uri);
+                Assert.Empty(server.Requests);
+            }
+        }
+
+        private static void TranslateNothing()
+        {
+            var youdao = new YoudaoTranslate();
+            Assert.Equal("Cotton shirt", youdao.Translate("ZH_CN", "EN", "Cotton shirt", ContentType.PureText));
+            Assert.Equal("  ", new GoogleTranslateProvider().Translate("zh-CN", "en", "  ", ContentType.PureText));
+        }
+    }
+}
