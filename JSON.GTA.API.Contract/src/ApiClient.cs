@@ -48,6 +48,7 @@ namespace JSON.GTA
         public static CommonClient GetCommonClient() { return new CommonClient(_member); }
         public static GtaNoticeClient GetGtaNoticeClient() { return new GtaNoticeClient(_member); }
         public static ModuleClient GetModuleClient() { return new ModuleClient(_member); }
+        public static ChinaPostClient GetChinaPostClient() { return new ChinaPostClient(_member); }
         public static OrderFilterClient GetOrderFilterClient() { return new OrderFilterClient(_member); }
         public static CombinationFilterClient GetCombinationFilterClient() { return new CombinationFilterClient(_member); }
         public static InventoryClient GetInventoryClient() { return new InventoryClient(_member); }

@@ -597,7 +597,10 @@ namespace JSON.GTA.API.Contract
 
         public string Sku { get; set; }
 
-        public DateTime Date { get; set; }
+        /// <summary>
+        /// 发货日期（销售按它汇总）
+        /// </summary>
+        public DateTime DeliverDate { get; set; }
 
         public int Quantity { get; set; }
 

@@ -314,9 +314,17 @@ namespace JSON.GTA.API.Contract
     /// <summary>
     /// 速卖通等平台的物流方式（会员自定义的和系统的）
     /// </summary>
-    public class MemberAliLogisticsWay : NotifyEntity
+    public class MemberAliLogisticsWay : NotifyEntity, IComparable
     {
         public int SeqId { get; set; }
+
+        /// <summary>
+        /// 按 ServiceName 比较（映射界面用它匹配预设的物流方式）
+        /// </summary>
+        public int CompareTo(object obj)
+        {
+            return string.CompareOrdinal(ServiceName, (obj as MemberAliLogisticsWay)?.ServiceName);
+        }
 
         public string ServiceName { get; set; }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 
 namespace JSON.GTA.API.Contract
@@ -107,9 +108,30 @@ namespace JSON.GTA.API.Contract
     /// </summary>
     public class ModuleInfo
     {
-        public int Id { get; set; }
+        public ModuleInfo()
+        { }
+
+        public ModuleInfo(Guid id, string title, decimal price, string icon, string url, string description)
+        {
+            Id = id;
+            Title = title;
+            Price = price;
+            Icon = icon;
+            Url = url;
+            Description = description;
+        }
+
+        public Guid Id { get; set; }
 
         public string Title { get; set; }
+
+        public decimal Price { get; set; }
+
+        public string Icon { get; set; }
+
+        public string Url { get; set; }
+
+        public string Description { get; set; }
     }
 
     /// <summary>
@@ -120,6 +142,11 @@ namespace JSON.GTA.API.Contract
         public int Id { get; set; }
 
         public string Title { get; set; }
+
+        /// <summary>
+        /// 可选的购买数量及价格
+        /// </summary>
+        public List<ModulePackageItem> Items { get; set; }
     }
 
     public class ModulePackageItem

@@ -65,6 +65,7 @@ namespace GtaApiServer
             Route("Inventory/SwitchIsCountingInventory", (s, a) => { s.Table("counting").Clear(); if ((bool)a["isCounting"]) s.Table("counting").Add(new JObject()); return true; });
             Route("Inventory/AddLiquidationTask", (s, a) => Insert(s.Table("liquidation"), a["task"], "SeqId") != null);
             Route("Inventory/GetLiquidationProducts", (s, a) => Page(s.Table("liquidation").Where(l => Matches(l, (string)a["searchValue"], "Sku")), a));
+            Route("Inventory/DeleteLiquidationProduct", (s, a) => Delete(s.Table("liquidation"), "ProductId", a["productId"]));
             Route("Inventory/GetLiquidationProductsById", (s, a) => new JArray(s.Table("liquidation").Where(l => Same(l["SeqId"], a["seqId"]))));
             Route("Inventory/GetSalesReport", (s, a) => Page(Sales(s, a), a));
         }
@@ -267,7 +268,7 @@ namespace GtaApiServer
                     {
                         ["ProductId"] = d["ProductId"],
                         ["Sku"] = d["Sku"],
-                        ["Date"] = ((DateTime)d["CreateTime"]).Date,
+                        ["DeliverDate"] = ((DateTime)d["CreateTime"]).Date,
                         ["Quantity"] = quantity,
                         ["TotalAmount"] = total,
                         ["EscrowFee"] = escrow,

@@ -100,6 +100,16 @@ namespace GtaApiServer
             Route("LanShouPeople/Save", (s, a) => Insert(s.Table("lanShouPeople"), a["people"], "SeqId") != null);
             Route("LanShouPeople/Update", (s, a) => Update(s.Table("lanShouPeople"), a["people"], "SeqId"));
             Route("BatchEditTemp/ExistName", (s, a) => s.Table("batchEditTemplates").Any(t => Same(t["Name"], a["name"]) && (a["shopType"] == null || Same(t["ShopType"], a["shopType"]))));
+            Route("ChinaPost/UseNumber", (s, a) => new JArray(PostNumbers(s, a, false).Take((int)a["count"]).ToList().Select(n => { n["IsUsed"] = true; n["UserName"] = a["userName"]; return n["Number"]; })));
+            Route("ChinaPost/QueryNumbers", (s, a) => Page(PostNumbers(s, a, (bool)a["isUsed"]).Where(n => Matches(n, (string)a["trackNumber"], "Number")), a));
+            Route("ChinaPost/DeleteNumbers", (s, a) => Global("chinaPostNumbers").RemoveAll(n => Same(n["AccountId"], a["accountId"]) && a["numbers"].Any(x => Same(n["Number"], x))) > 0);
+            Route("ChinaPost/DeleteAllNumbers", (s, a) => { var all = PostNumbers(s, a, (bool)a["isUsed"]).ToList(); Global("chinaPostNumbers").RemoveAll(all.Contains); return true; });
+            Route("BatchEditTemp/CreateSharePassword", (s, a) => Share(s, "batchEditTemplates", "Id", a["ids"]));
+            Route("BatchEditTemp/ImportBySharePassword", (s, a) => ImportShare(s, "batchEditTemplates", "Id", (string)a["code"]));
+            Route("OrderFilter/CreateSharePassword", (s, a) => Share(s, "orderFilters", "SeqId", a["ids"]));
+            Route("OrderFilter/ImportBySharePassword", (s, a) => ImportShare(s, "orderFilters", "SeqId", (string)a["code"]));
+            Route("Logistics/CreateRuleSharePassword", (s, a) => Share(s, "channelRules", "SeqId", a["ids"]));
+            Route("Logistics/ImportRulesBySharePassword", (s, a) => ImportShare(s, "channelRules", "SeqId", (string)a["code"]));
             Route("BatchEditTemp/UpdateName", (s, a) => Set(s.Table("batchEditTemplates"), "Id", a["id"], "Name", a["name"]));
             Route("CollectionBox/GetAlibabaMembers", (s, a) => new JArray(s.Table("alibabaMembers").Select(m => m["LoginId"])));
             Route("CollectionBox/SaveAlibaba", (s, a) => Add(s.Table("collectionBox"), a["info"]));
@@ -216,6 +226,41 @@ namespace GtaApiServer
                 results.Add(result);
             }
             return new JObject { ["Success"] = true, ["Data"] = results };
+        }
+
+        /// <summary>
+        /// Shares copies of the member's records with these keys (at most 100) under a new code.
+        /// </summary>
+        private JToken Share(Session s, string table, string key, JToken ids)
+        {
+            var items = s.Table(table).Where(o => ids.Any(id => Same(o[key], id))).Select(o => o.DeepClone()).ToList();
+            if (items.Count == 0 || items.Count > 100)
+                throw new ApiError(1, "请选择 1 到 100 条要分享的数据");
+            var code = NextId().ToString("X8");
+            Global("shares").Add(new JObject { ["Code"] = code, ["Table"] = table, ["Items"] = new JArray(items) });
+            return code;
+        }
+
+        /// <summary>
+        /// Adds copies of the shared records to the member's own, under new keys.
+        /// </summary>
+        private JToken ImportShare(Session s, string table, string key, string code)
+        {
+            var share = Global("shares").FirstOrDefault(o => Same(o["Code"], code) && Same(o["Table"], table));
+            if (share == null)
+                return false;
+            foreach (var item in share["Items"])
+                Insert(s.Table(table), Stamp(item, s), key);
+            return true;
+        }
+
+        /// <summary>
+        /// The mail numbers China Post assigned to the account (rows AccountId, Number, NumberType, IsUsed), of one kind;
+        /// China Post's account ids are its own, so the pool is kept across members.
+        /// </summary>
+        private IEnumerable<JObject> PostNumbers(Session s, JObject a, bool isUsed)
+        {
+            return Global("chinaPostNumbers").Where(n => Same(n["AccountId"], a["accountId"]) && Same(n["NumberType"], a["numberType"]) && (bool?)n["IsUsed"] == isUsed);
         }
     }
 }

@@ -85,6 +85,21 @@ namespace Api.Tests
         }
 
         [Fact]
+        public void Shared_order_rules_are_imported_by_their_code_and_an_unknown_code_imports_nothing()
+        {
+            SignIn();
+            var client = ApiClient.GetOrderFilterClient();
+            var id = client.Save(new OrderFilterInfo { Name = "Shared rule", FilterType = FilterType.OrderRule, IsEnable = true });
+
+            var code = client.CreateSharePassword(new[] { id });
+
+            Assert.False(string.IsNullOrWhiteSpace(code));
+            Assert.False(client.ImportBySharePassword("no-such-code"));
+            Assert.True(client.ImportBySharePassword(code));
+            Assert.Equal(2, client.GetList(FilterType.OrderRule).Count(f => f.Name == "Shared rule"));
+        }
+
+        [Fact]
         public void Notices_are_read_newest_first_and_by_type()
         {
             SignIn();

@@ -49,6 +49,22 @@ namespace JSON.GTA.API.Contract.Client
         {
             return Invoke<bool>("SetOftened", new { id, isOftened });
         }
+
+        /// <summary>
+        /// 为所选的（至多 100 条）订单规则生成分享码，其他会员可凭它导入
+        /// </summary>
+        public string CreateSharePassword(int[] ids)
+        {
+            return Invoke<string>("CreateSharePassword", new { ids });
+        }
+
+        /// <summary>
+        /// 凭分享码导入别人分享的订单规则
+        /// </summary>
+        public bool ImportBySharePassword(string code)
+        {
+            return Invoke<bool>("ImportBySharePassword", new { code });
+        }
     }
 
     /// <summary>

@@ -313,6 +313,14 @@ namespace JSON.GTA.API.Contract
             return Invoke<ListResult<LiquidationProducts>>("GetLiquidationProducts", new { pageIndex, pageSize, time, searchValue, isTask });
         }
 
+        /// <summary>
+        /// 从进行中的盘点里删除一个已盘点的产品
+        /// </summary>
+        public bool DeleteLiquidationProduct(long productId)
+        {
+            return Invoke<bool>("DeleteLiquidationProduct", new { productId });
+        }
+
         public List<LiquidationProducts> GetLiquidationProductsById(long seqId)
         {
             return Invoke<List<LiquidationProducts>>("GetLiquidationProductsById", new { seqId });
@@ -363,6 +371,8 @@ namespace JSON.GTA.API.Contract
         ListResult<LiquidationProducts> GetLiquidationProducts(int pageIndex, int pageSize);
 
         ListResult<LiquidationProducts> GetLiquidationProducts(int pageIndex, int pageSize, DateTime? time, string searchValue, bool isTask);
+
+        bool DeleteLiquidationProduct(long productId);
 
         List<LiquidationProducts> GetLiquidationProductsById(long seqId);
     }

@@ -124,6 +124,22 @@ namespace JSON.GTA.API.Contract.Client
         }
 
         /// <summary>
+        /// 为所选的（至多 100 条）物流渠道规则生成分享码，其他会员可凭它导入
+        /// </summary>
+        public string CreateRuleSharePassword(int[] ids)
+        {
+            return Invoke<string>("CreateRuleSharePassword", new { ids });
+        }
+
+        /// <summary>
+        /// 凭分享码导入别人分享的物流渠道规则
+        /// </summary>
+        public bool ImportRulesBySharePassword(string code)
+        {
+            return Invoke<bool>("ImportRulesBySharePassword", new { code });
+        }
+
+        /// <summary>
         /// 按数组的顺序重排规则的优先级
         /// </summary>
         public bool UpdateLogistucsChannelRulePriority(LogisticsChannelRule[] rules)

@@ -1,3 +1,4 @@
+using System;
 using JSON.GTA.Entity;
 using System.Collections.Generic;
 using JSON.GTA.API.Contract.Client;
@@ -320,9 +321,17 @@ namespace JSON.GTA.API.Contract.Client
             : base("Module", member)
         { }
 
-        public List<ModuleInfo> Query()
+        public ModuleInfo[] Query()
         {
-            return Invoke<List<ModuleInfo>>("Query");
+            return Invoke<ModuleInfo[]>("Query");
+        }
+
+        /// <summary>
+        /// 模块的套餐
+        /// </summary>
+        public ModulePackage[] GetPackages(Guid moduleId)
+        {
+            return Invoke<ModulePackage[]>("GetPackages", new { moduleId });
         }
 
         /// <summary>
@@ -331,6 +340,39 @@ namespace JSON.GTA.API.Contract.Client
         public string CreateQrCode(int packageId, int quantity, PaymentMethod method)
         {
             return Invoke<string>("CreateQrCode", new { packageId, quantity, method });
+        }
+    }
+
+    /// <summary>
+    /// 中国邮政大客户账号的邮件号池
+    /// </summary>
+    public class ChinaPostClient : ApiClientBase
+    {
+        public ChinaPostClient(MemberInfo member)
+            : base("ChinaPost", member)
+        { }
+
+        /// <summary>
+        /// 领用 count 个未用的邮件号（记为 userName 使用）；没有可用的号码时返回空数组
+        /// </summary>
+        public string[] UseNumber(string accountId, ChinaPostNumberType numberType, string userName, int count)
+        {
+            return Invoke<string[]>("UseNumber", new { accountId, numberType, userName, count });
+        }
+
+        public ListResult<ChinaPostNumber> QueryNumbers(string accountId, ChinaPostNumberType numberType, bool isUsed, string trackNumber, int pageIndex, int pageSize)
+        {
+            return Invoke<ListResult<ChinaPostNumber>>("QueryNumbers", new { accountId, numberType, isUsed, trackNumber, pageIndex, pageSize });
+        }
+
+        public bool DeleteNumbers(string accountId, string[] numbers)
+        {
+            return Invoke<bool>("DeleteNumbers", new { accountId, numbers });
+        }
+
+        public bool DeleteAllNumbers(string accountId, ChinaPostNumberType numberType, bool isUsed)
+        {
+            return Invoke<bool>("DeleteAllNumbers", new { accountId, numberType, isUsed });
         }
     }
 }

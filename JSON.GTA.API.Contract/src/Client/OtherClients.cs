@@ -429,6 +429,22 @@ namespace JSON.GTA.API.Contract.Client
         {
             return Invoke<bool>("UpdateName", new { id, name });
         }
+
+        /// <summary>
+        /// 为所选的（至多 100 条）批量编辑模板生成分享码，其他会员可凭它导入
+        /// </summary>
+        public string CreateSharePassword(int[] ids)
+        {
+            return Invoke<string>("CreateSharePassword", new { ids });
+        }
+
+        /// <summary>
+        /// 凭分享码导入别人分享的批量编辑模板
+        /// </summary>
+        public bool ImportBySharePassword(string code)
+        {
+            return Invoke<bool>("ImportBySharePassword", new { code });
+        }
     }
 
     /// <summary>
