@@ -319,11 +319,12 @@ namespace JSON.GTA.API.Contract
         public int SeqId { get; set; }
 
         /// <summary>
-        /// 按 ServiceName 比较（映射界面用它匹配预设的物流方式）
+        /// 映射窗口按物流服务名匹配预设的物流方式
         /// </summary>
         public int CompareTo(object obj)
         {
-            return string.CompareOrdinal(ServiceName, (obj as MemberAliLogisticsWay)?.ServiceName);
+            var other = obj as MemberAliLogisticsWay;
+            return string.CompareOrdinal(ServiceName, other == null ? obj as string : other.ServiceName);
         }
 
         public string ServiceName { get; set; }
