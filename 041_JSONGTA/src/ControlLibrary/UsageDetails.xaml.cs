@@ -9,8 +9,8 @@ namespace JSON.GTA.ControlLibrary {
     using System.Windows.Documents;
     using System.Windows.Ink;
     using System.Windows.Media.Animation;
-    using GTA.AliTranslate.Models;
-    using GTA.AliTranslate.Models.Enums;
+    using global::GTA.AliTranslate.Models;
+    using global::GTA.AliTranslate.Models.Enums;
     using JSON.GTA.API.Contract;
     using JSON.GTA.BasicLibrary;
     

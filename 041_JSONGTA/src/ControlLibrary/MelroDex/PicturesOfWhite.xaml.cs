@@ -1,5 +1,6 @@
 using GTA.AliTranslate.Models.Enums;
 using GTA.AliTranslate.SdkModel;
+using PicturesOfWhiteEntity = GTA.AliTranslate.SdkModel.PicturesOfWhiteEntity;
 using JSON.GTA.API.Contract;
 using JSON.GTA.Utilities;
 using System.Collections.Generic;

@@ -1,4 +1,5 @@
 using GTA.AliTranslate.SdkModel;
+using PicturesOfWhiteEntity = GTA.AliTranslate.SdkModel.PicturesOfWhiteEntity;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.Caching;

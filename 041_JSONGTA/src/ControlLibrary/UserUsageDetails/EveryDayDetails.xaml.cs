@@ -1,7 +1,7 @@
 namespace JSON.GTA.ControlLibrary.UserUsageDetails
 {
-    using GTA.AliTranslate.Models;
-    using GTA.AliTranslate.Models.Enums;
+    using global::GTA.AliTranslate.Models;
+    using global::GTA.AliTranslate.Models.Enums;
     using JSON.GTA.BasicLibrary;
     using JSON.GTA.Utilities;
     using System;
