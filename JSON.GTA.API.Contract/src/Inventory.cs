@@ -38,9 +38,9 @@ namespace JSON.GTA.API.Contract
     }
 
     /// <summary>
-    /// 库存产品
+    /// 库存产品（界面的 ControlLibrary.ProductInfo 在它之上通知属性变化）
     /// </summary>
-    public class Product
+    public class Product : NotifyEntity
     {
         public long Id { get; set; }
 

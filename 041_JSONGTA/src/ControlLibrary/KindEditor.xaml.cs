@@ -132,7 +132,7 @@ namespace JSON.GTA.ControlLibrary
             if (htmlEdit.ViewModel != null)
             {
                 if (e.NewValue != null)
-                    htmlEdit.ViewModel.ImgIsUploadByOss = e.NewValue.ToBoolean();
+                    htmlEdit.ViewModel.ImgIsUploadByOss = e.NewValue.ToBoolean(false);
                 else
                     htmlEdit.ViewModel.ImgIsUploadByOss = false;
             }

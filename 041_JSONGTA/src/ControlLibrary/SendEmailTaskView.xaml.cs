@@ -68,7 +68,7 @@ namespace JSON.GTA.ControlLibrary
         /// </summary>
         private void ShowConfig()
         {
-            if (Value.Status == SendStatus.StandBy)
+            if (Value.Status == SendStatus.Wait)
             {
                 if (Value.Template != null)
                 {
@@ -161,7 +161,7 @@ namespace JSON.GTA.ControlLibrary
                 return;
             }
             // Both StandBy and Pause may start sending; Pause resumes the same task.
-            if (Value.Status == SendStatus.StandBy || Value.Status == SendStatus.Pause)
+            if (Value.Status == SendStatus.Wait || Value.Status == SendStatus.Pause)
             {
                 var error = Value.Error;
                 if (string.IsNullOrWhiteSpace(error))
@@ -221,7 +221,7 @@ namespace JSON.GTA.ControlLibrary
         /// </summary>
         private static void Send(SendEmailTask value, GTATask task)
         {
-            if (value.Status == SendStatus.StandBy || value.Status == SendStatus.Pause)
+            if (value.Status == SendStatus.Wait || value.Status == SendStatus.Pause)
             {
                 // The second argument, 3, is passed as it stands.
                 var bll = new SendEmailBLL(value, 3);
@@ -280,7 +280,7 @@ namespace JSON.GTA.ControlLibrary
                     task.PercentProgress = (uint)data.Postion;
                 });
             }
-            else if (value.Status == SendStatus.Send)
+            else if (value.Status == SendStatus.Sending)
             {
                 throw new BaseException(lang.InvalidSendEmailTaskStatusForSend);
             }
