@@ -4,14 +4,6 @@ using System.Linq;
 namespace JSON.GTA.Entity
 {
     /// <summary>
-    /// 有数量的一行（包裹里的商品等），拆分包裹时按它拆
-    /// </summary>
-    public interface IQuantity
-    {
-        int Quantity { get; }
-    }
-
-    /// <summary>
     /// 拆分包裹时的一行：原来的 Data 与要拆出去的数量（默认为全部）
     /// </summary>
     public class SplitItem<T> : NotifyPropertyBase where T : IQuantity
