@@ -9,14 +9,11 @@ using System.Xml;
 using eBay.Service.Call;
 using eBay.Service.Core.Soap;
 using eBay.Service.Util;
-using eBay.Service.Call.Attribute;
-using eBay.Service.Util.Attribute;
 using JSON.GTA.Ebay.Entity;
 using System.Security.Cryptography.X509Certificates;
 using eBay.Service.Core.Sdk;
 using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
-using JSON.GTA.Integration.Platforms.Ebay;
 
 namespace JSON.GTA.Ebay.API
 {

@@ -90,7 +90,7 @@ namespace JSON.GTA.Ebay.API
 
                 CreateXmlElement(xwFinal, "OrderRole", "Seller");
                 // ALL is not sent, which leaves the status filter off.
-                if (status != EbayOrderStatusCodeType.ALL)
+                if (status != EbayOrderStatusCodeType.All)
                 {
                     CreateXmlElement(xwFinal, "OrderStatus", status.ToString());
                 }

@@ -54,6 +54,8 @@ namespace JSON.GTA.Ebay.Entity
 
         CustomCode = 20,
 
+        zh_HK = 22,
+
     }
 
 }

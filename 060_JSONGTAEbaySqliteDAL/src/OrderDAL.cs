@@ -11,6 +11,7 @@ using JSON.GTA.DALFactory;
 using System.Data;
 using System.Data.SQLite;
 using JSON.GTA.Exceptions;
+using JSON.GTA.API.Contract;
 
 namespace JSON.GTA.Ebay.SqliteDAL
 {
@@ -2806,5 +2807,24 @@ namespace JSON.GTA.Ebay.SqliteDAL
             }
         }
         #endregion
+        /// <summary>
+        /// 记录包裹的出库次数和出库的错误信息
+        /// </summary>
+        public void UpdatePackageDeliveryCount(string packageID, int deliveryCount, string errorMessage)
+        {
+            using (SQLiteConnection conn = Helper.CreateConnection(CurrentShop))
+            {
+                conn.Open();
+                using (SQLiteCommand command = conn.CreateCommand())
+                {
+                    command.CommandText = "update EbayPackage set DeliveryCount=@DeliveryCount,UploadErrorMessage=@UploadErrorMessage where PackageID=@PackageID";
+                    Helper.AddParameter(command, new SQLiteParameter[] {
+                        new SQLiteParameter("@DeliveryCount", DbType.Int32) { Value = deliveryCount },
+                        new SQLiteParameter("@UploadErrorMessage", DbType.String, 500) { Value = errorMessage },
+                        new SQLiteParameter("@PackageID", DbType.String, 50) { Value = packageID } });
+                    command.ExecuteNonQuery();
+                }
+            }
+        }
     }
 }
