@@ -1,4 +1,5 @@
 using JSON.GTA.API.Contract;
+using JSON.GTA.API.Contract.Client;
 using JSON.GTA.Entity;
 using System.Collections.Generic;
 using System.Linq;

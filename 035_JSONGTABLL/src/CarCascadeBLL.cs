@@ -330,7 +330,7 @@ namespace JSON.GTA.BLL
     /// </summary>
     public static void DelTemplate(CarCascadeTemp temp)
     {
-      CarCascadeDAL.DelTempate(temp.ID);
+      CarCascadeDAL.DelTempate(temp.ID.Value);
       Templates.RemoveForThread(t => t.ID == temp.ID);
     }
   }

@@ -38,7 +38,7 @@ namespace JSON.GTA.BLL
     {
       foreach (OnlineShop shop in AppContext.AssociatedShops)
       {
-        if (shop.ShopType == API.Contract.ShopType.速卖通)
+        if (shop.ShopType == API.Contract.ShopType.Ali)
         {
           CorssShopOrder.Init(shop);
           if (CorssShopOrder.IsLock)
@@ -65,7 +65,7 @@ namespace JSON.GTA.BLL
     {
       foreach (OnlineShop shop in AppContext.AssociatedShops)
       {
-        if (shop.ShopType == API.Contract.ShopType.速卖通)
+        if (shop.ShopType == API.Contract.ShopType.Ali)
         {
           CorssShopOrder.Init(shop);//对应跨境速卖通
           if (CorssShopOrder.UpdateShippingInfo(shop, package, shippingCompany, shippingWay, trackingNumber,

@@ -8,6 +8,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using JSON.GTA.API.Contract;
+using JSON.Veltarix.API.Contract;
 using JSON.GTA.Excel;
 using JSON.GTA.Utilities;
 using JSON.Libraries.ExcelTemplate;

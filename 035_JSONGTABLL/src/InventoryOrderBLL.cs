@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using JSON.GTA.API.Contract;
+using JSON.Veltarix.API.Contract;
 using System.IO;
 namespace JSON.GTA.BLL
 {

@@ -293,7 +293,7 @@ namespace JSON.GTA.BLL
             {
                 // Page size comes from the label size in millimetres, with 5-unit margins on every
                 // side.
-                using (var document = new Document(new Rectangle(MillimeterConvertPixel(barcodePrintingData.PaperWidth), MillimeterConvertPixel(barcodePrintingData.PaperHeight)), 5, 5, 5, 5))
+                using (var document = new Document(new Rectangle(MillimeterConvertPixel((float)barcodePrintingData.PaperWidth), MillimeterConvertPixel((float)barcodePrintingData.PaperHeight)), 5, 5, 5, 5))
                 {
                     PdfWriter.GetInstance(document, stream);
                     document.Open();
@@ -306,7 +306,7 @@ namespace JSON.GTA.BLL
                     table.SetWidths(new float[] { 30f });
                     var cell = CreateTableCell(1, 1, Border.None);
                     // The barcode is always drawn, even when the Sku text row is hidden.
-                    cell.AddElement(CreateBarCode(product.Sku, MillimeterConvertPixel(barcodePrintingData.BarcodeHeight)));
+                    cell.AddElement(CreateBarCode(product.Sku, MillimeterConvertPixel((float)barcodePrintingData.BarcodeHeight)));
                     table.AddCell(cell);
                     if (barcodePrintingData.IsSkuCode && !String.IsNullOrWhiteSpace(product.Sku))
                     {
@@ -387,7 +387,11 @@ namespace JSON.GTA.BLL
                 {
                     try
                     {
-                       return Image.GetInstance(barcode.Encode(BarcodeLib.TYPE.CODE128, content), System.Drawing.Imaging.ImageFormat.Jpeg);
+                       using (var jpeg = new MemoryStream())
+                       {
+                           barcode.Encode(BarcodeLib.TYPE.CODE128, content).Save(jpeg, System.Drawing.Imaging.ImageFormat.Jpeg);
+                           return Image.GetInstance(jpeg.ToArray());
+                       }
                     }
                     catch
                     {

@@ -325,7 +325,7 @@ namespace JSON.GTA.BLL
                     List<string> ShopNames = new List<string>();
                     // Only the first ShopTag filter item is read. A rule with no such item gets an
                     // empty UseShopsName.
-                    var orderFilterItemModel = rule?.OrderFilter?.OrderFilterItems?.FirstOrDefault(s => s.FilterField == FilterFieldType.ShopTag);
+                    var orderFilterItemModel = rule?.OrderFilter?.OrderFilterItems?.FirstOrDefault(s => s.FilterField == FilterFieldType.ShopId);
                     if (orderFilterItemModel != null)
                     {
                         // FilterJson is expected to deserialize into a StringArrayTypeModel whose
@@ -336,7 +336,7 @@ namespace JSON.GTA.BLL
                             // A shop id with no matching associated shop adds null, which
                             // string.Join writes as an empty entry. For example, ids 3 and 7 with
                             // only shop 3 known give "Nick3,".
-                            ShopNames.Add(AppContext.AssociatedShops.FirstOrDefaultForThread(s => s.ShopId == Utilities.ConvertExt.ToInt32(shop))?.Nickname);
+                            ShopNames.Add(AppContext.AssociatedShops.FirstOrDefaultForThread(s => s.ShopId == ConvertExt.ToInt32(shop))?.Nickname);
 
                         }
                     }
@@ -503,12 +503,12 @@ namespace JSON.GTA.BLL
                         new LogisticsFreightItemModel()
                         {
                             ContinueWeight = item.ContinueWeight,
-                            ContinueWeightFreight = Utilities.ConvertExt.ToDouble(item.ContinueWeightFreight),
+                            ContinueWeightFreight = ConvertExt.ToDouble(item.ContinueWeightFreight),
                             CountryCode = item.CountryCode,
                             EndWeight = item.EndWeight,
                             OneWeight = item.OneWeight,
-                            OneWeightFreight = Utilities.ConvertExt.ToDouble(item.OneWeightFreight),
-                            RegisteredFreight = Utilities.ConvertExt.ToDouble(item.RegisteredFreight),
+                            OneWeightFreight = ConvertExt.ToDouble(item.OneWeightFreight),
+                            RegisteredFreight = ConvertExt.ToDouble(item.RegisteredFreight),
                             StartWeight = item.StartWeight,
                         });
                 }

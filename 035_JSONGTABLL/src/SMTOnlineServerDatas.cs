@@ -28,7 +28,7 @@ namespace JSON.GTA.BLL
         #region 国内物流
 
         private string _fileDomesticLogisticsName = System.IO.Path.Combine(
-                    System.IO.Path.Combine(OnlineShop.GetPlatformPath(ShopType.SMT), "Setting", "OnlineDomesticLogistics.txt"));
+                    System.IO.Path.Combine(OnlineShop.GetPlatformPath(ShopType.Ali), "Setting", "OnlineDomesticLogistics.txt"));
         private List<WlbDomesticLogistics> _wlbDomesticLogisticsDatas;
 
         #endregion

@@ -34,7 +34,7 @@ public  class VideoBLL : INotifyPropertyChanged
 
             // Taobao and Tmall Supermarket shops set StoreType; every other type sets IsNotAli
             // instead, so exactly one of the two is true after construction.
-            if (currentShop.ShopType == ShopType.Taobao|| currentShop.ShopType == ShopType.TmallSupermarket)
+            if (currentShop.ShopType == ShopType.TaoBao|| currentShop.ShopType == ShopType.TaoBao)
             {
                 StoreType = true;
             }

@@ -170,6 +170,16 @@ namespace JSON.GTA.API.Contract
     /// </summary>
     public class Category
     {
+        public Category()
+        {
+        }
+
+        public Category(int id, string name)
+        {
+            Id = id;
+            Name = name;
+        }
+
         public int Id { get; set; }
 
         public string Name { get; set; }
