@@ -1,3 +1,4 @@
+using JSON.GTA.API.Contract;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

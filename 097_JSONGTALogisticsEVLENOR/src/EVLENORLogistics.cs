@@ -1,6 +1,7 @@
 namespace JSON.GTA.Logistics.EVLENOR
 {
     using JSON.GTA.Entity;
+    using JSON.GTA.API.Contract;
     using System;
     using System.Collections.ObjectModel;
     using System.Linq;

@@ -33,13 +33,13 @@ namespace JSON.GTA.Logistics.EVLENOR
         {
             if (string.IsNullOrWhiteSpace(userId.Text))
             {
-                MessageBoxHelper.ShowMessage(Resources.UserIdNotNull);
+                MessageBoxHelper.ShowMessage(Properties.Resources.UserIdNotNull);
                 return;
             }
 
             if (string.IsNullOrWhiteSpace(userPassword.Password))
             {
-                MessageBoxHelper.ShowMessage(Resources.UserPasswordNotNull);
+                MessageBoxHelper.ShowMessage(Properties.Resources.UserPasswordNotNull);
                 return;
             }
             // Values are saved in the same order they are read back at startup, ID first, then

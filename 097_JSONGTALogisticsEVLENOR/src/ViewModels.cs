@@ -2,6 +2,7 @@ namespace JSON.GTA.Logistics.EVLENOR
 {
     using JSON.GTA.ControlLibrary;
     using JSON.GTA.Entity;
+    using JSON.GTA.API.Contract;
     using JSON.GTA.Logistics.EVLENOR.Service;
     using JSON.GTA.Utilities;
     using System;
@@ -428,7 +429,7 @@ namespace JSON.GTA.Logistics.EVLENOR
         /// </summary>
         internal void GetAddress()
         {
-            var a = GTA.BLL.AddresserBLL.EnsureInstance().GetShopDefaultAddress(AppContext.CurrentShop);
+            var a = GTA.BLL.AddresserBLL.EnsureInstance().GetShopDefaultAddress(GTA.AppContext.CurrentShop);
             Address = new SendAddressInfo();
             if (a != null)
             {
