@@ -77,7 +77,7 @@ namespace JSON.GTA.Logistics.CalraNo
             var msg = _viewModels.Address.Error;
             if (string.IsNullOrWhiteSpace(msg))
                 return true;
-            return MessageBoxHelper.ConfirmYesNo(string.Format(Resources.WarehouseOrderSenderInvalidIsConfig, msg), this)
+            return MessageBoxHelper.ConfirmYesNo(string.Format(Properties.Resources.WarehouseOrderSenderInvalidIsConfig, msg), this)
                 && ConfigAddress();
         }
 
@@ -813,7 +813,7 @@ namespace JSON.GTA.Logistics.CalraNo
         private void DeleteItem_Click(object sender, RoutedEventArgs e)
         {
             var product = (sender as ImageButton).Tag as OrderProduct;
-            if (MessageBoxHelper.Confirm(Resources.ConfirmTheRemovalTheCurrentCustomsProducts))
+            if (MessageBoxHelper.Confirm(Properties.Resources.ConfirmTheRemovalTheCurrentCustomsProducts))
             {
                 foreach (var order in _viewModels.Orders)
                 {
@@ -829,7 +829,7 @@ namespace JSON.GTA.Logistics.CalraNo
         private void WeightSetAs_Click(object sender, RoutedEventArgs e)
         {
             double result = 0;
-            bool ok = InputDialog.ShowInputDialog(Resources.WeightSetAsTitle, ref result);
+            bool ok = InputDialog.ShowInputDialog(Properties.Resources.WeightSetAsTitle, ref result);
 
             if (ok)
             {
@@ -855,7 +855,7 @@ namespace JSON.GTA.Logistics.CalraNo
             {
                 string resultText = string.Empty;
 
-                bool ok = InputDialog.ShowInputDialog(Resources.DeclareEnNameSetAsTitle, ref resultText);
+                bool ok = InputDialog.ShowInputDialog(Properties.Resources.DeclareEnNameSetAsTitle, ref resultText);
 
                 if (ok)
                 {
@@ -898,7 +898,7 @@ namespace JSON.GTA.Logistics.CalraNo
 
             int result2 = 0;
 
-            bool ok = InputDialog.ShowInputDialog(string.Format(Resources.DeclarePiecesTitleFormat, Converter(result)), ref result2);
+            bool ok = InputDialog.ShowInputDialog(string.Format(Properties.Resources.DeclarePiecesTitleFormat, Converter(result)), ref result2);
 
             if (ok)
             {
@@ -929,7 +929,7 @@ namespace JSON.GTA.Logistics.CalraNo
 
             double result2 = 0;
 
-            bool ok = InputDialog.ShowInputDialog(string.Format(Resources.DeclarePriceTitleFormat, Converter(result)), ref result2);
+            bool ok = InputDialog.ShowInputDialog(string.Format(Properties.Resources.DeclarePriceTitleFormat, Converter(result)), ref result2);
 
             if (ok)
             {
@@ -1022,15 +1022,15 @@ namespace JSON.GTA.Logistics.CalraNo
             switch (type)
             {
                 case "Add":
-                    return Resources.AddTitle;
+                    return Properties.Resources.AddTitle;
                 case "Subtract":
-                    return Resources.SubtractTitle;
+                    return Properties.Resources.SubtractTitle;
                 case "Multiply":
-                    return Resources.MultiplyTitle;
+                    return Properties.Resources.MultiplyTitle;
                 case "Divide":
-                    return Resources.DivideTitle;
+                    return Properties.Resources.DivideTitle;
                 case "Replace":
-                    return Resources.ReplaceTitle;
+                    return Properties.Resources.ReplaceTitle;
                 default:
                     return null;
             }

@@ -1,3 +1,4 @@
+using JSON.GTA.BasicLibrary;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Logistics.CalraNo.Service;
 
