@@ -159,6 +159,14 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// Converts object to Byte, or the default when the value is null or does not parse.
+        /// </summary>
+        public static Byte ToByte(this Object value, Byte defaultValue)
+        {
+            return ToByte(value) ?? defaultValue;
+        }
+
+        /// <summary>
         /// Converts object to Decimal? type (null when the value is null or does not parse).
         /// </summary>
         public static Decimal? ToDecimal(this Object value)

@@ -226,5 +226,45 @@ namespace JSON.GTA
         {
             get { return ResourceManager.GetString("UnauthorizedApplications", Culture); }
         }
+
+        /// <summary>
+        /// 正在标记选中的订单（{0:F0}%）……
+        /// </summary>
+        public static string DoMarkTheSelectedOrders
+        {
+            get { return ResourceManager.GetString("DoMarkTheSelectedOrders", Culture); }
+        }
+
+        /// <summary>
+        /// 正在自动填写物流单号（{0:F0}%）……
+        /// </summary>
+        public static string AutoFillLogisticsNumber
+        {
+            get { return ResourceManager.GetString("AutoFillLogisticsNumber", Culture); }
+        }
+
+        /// <summary>
+        /// 物流单号导入完成。
+        /// </summary>
+        public static string ImportPostLogisticsNumbersCompleted
+        {
+            get { return ResourceManager.GetString("ImportPostLogisticsNumbersCompleted", Culture); }
+        }
+
+        /// <summary>
+        /// 正在导出数据，请稍候……
+        /// </summary>
+        public static string ExportingDataMessage
+        {
+            get { return ResourceManager.GetString("ExportingDataMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 服务器未返回数据，请稍后重试。
+        /// </summary>
+        public static string ApiUnknownExceptionMessage
+        {
+            get { return ResourceManager.GetString("ApiUnknownExceptionMessage", Culture); }
+        }
     }
 }

@@ -97,7 +97,7 @@ namespace JSON.GTA.Wish.BLL
         private string GetDatasFile(string typeName)
         {
             //创建config文件夹存放基类数据
-            var configPath = Path.Combine(OnlineShop.GetPlatformPath(ShopType.Landed), "Config");
+            var configPath = Path.Combine(OnlineShop.GetPlatformPath(ShopType.Wish), "Config");
             if (!Directory.Exists(configPath))
                 Directory.CreateDirectory(configPath);
 

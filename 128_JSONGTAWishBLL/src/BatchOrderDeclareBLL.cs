@@ -9,7 +9,7 @@ using System.Linq;
 using HtmlAgilityPack;
 using JSON.GTA.Entity;
 using JSON.GTA.Wish.BLL;
-using JSON.GTA.Wish.DALFactory;
+using JSON.GTA.Wish.DAL;
 using JSON.GTA.Wish.Entity;
 using JSON.GTA.Wish.IDAL;
 using NPOI.HSSF.UserModel;
@@ -36,7 +36,7 @@ namespace JSON.GTA.Wish.BLL
         private ObservableCollection<ProductDeclare> _declareList;
         private int _selectSkuQuantity;
         private IOrderDAL orderDAL;
-        public BatchOrderDeclareBLL(ONLINE_SHOP currentShop)
+        public BatchOrderDeclareBLL(OnlineShop currentShop)
         {
             // The data layer is bound to the shop given at construction, so an instance only ever
             // reads and saves that shop's declarations.
@@ -318,15 +318,15 @@ namespace JSON.GTA.Wish.BLL
         /// Returns the same instance for every call with the same SHOP_ID, so the declaration list
         /// is shared by all callers for that shop.
         /// </summary>
-        public static BatchOrderDeclareBLL CreateInstances(ONLINE_SHOP currentShop)
+        public static BatchOrderDeclareBLL CreateInstances(OnlineShop currentShop)
         {
             BatchOrderDeclareBLL instances;
             lock (_instances)
             {
-                if (!_instances.TryGetValue(currentShop.SHOP_ID,out instances))
+                if (!_instances.TryGetValue(currentShop.ShopId,out instances))
                 {
                     instances = new BatchOrderDeclareBLL(currentShop);
-                    _instances[currentShop.SHOP_ID] = instances;
+                    _instances[currentShop.ShopId] = instances;
                 }
             }
             return instances;

@@ -1,3 +1,4 @@
+using JSON.GTA.BasicLibrary;
 using JSON.GTA.Wish.API;
 using JSON.GTA.Wish.Entity;
 using System;

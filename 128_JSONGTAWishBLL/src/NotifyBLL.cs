@@ -1,8 +1,5 @@
-using JSON.GTA.BasicLibrary.Configuration;
-using JSON.GTA.BasicLibrary.SOA;
 using JSON.GTA.Entity;
 using JSON.GTA.Wish.API;
-using JSON.GTA.Wish.API.TokenNotExist;
 using JSON.GTA.Wish.Entity;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -65,13 +62,13 @@ namespace JSON.GTA.Wish.BLL
                 case NotifyType.Notify:
                     results = _notifyAPI.GetNotifications(CurrentPage, shop);
                     break;
-                case NotifyType.DBAnnouncement:
+                case NotifyType.DbAnnouncement:
                     results = _notifyAPI.GetDbAnnouncement(shop);
                     break;
                 case NotifyType.Infractions:
                     results = _notifyAPI.GetInfractions(CurrentPage, shop);
                     break;
-                case NotifyType.SysUpdates:
+                case NotifyType.SysUpdatesNotify:
                     results = _notifyAPI.GetSysUpdatesNotify(shop);
                     break;
                 default:

@@ -13,14 +13,14 @@ using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
 using JSON.GTA.Caching;
 using JSON.GTA.CaptureData;
-using JSON.GTA.ControlLibrary.Controls;
+using JSON.GTA.BasicLibrary;
 using JSON.GTA.Entity;
 using JSON.GTA.Exceptions;
 using JSON.GTA.Logistics;
-using JSON.GTA.Messaging;
 using JSON.GTA.Utilities;
 using JSON.GTA.Wish.API;
 using JSON.GTA.Wish.DAL;
+using JSON.GTA.Wish.IDAL;
 using JSON.GTA.Wish.Entity;
 using JSON.Libraries.ExcelTemplate;
 using JSON.Trackers;
@@ -238,7 +238,7 @@ namespace JSON.GTA.Wish.BLL
                         // Every detail line gets the whole package's logistics cost converted at
                         // the USD rate. For example, a cost of 4 at rate 7 puts 28 on each line of
                         // a two-order package.
-                        detail.LogisticsCost = model.Package.LogisticsCosts * rate;
+                        detail.LogisticsCost = (model.Package.LogisticsCosts ?? 0) * rate;
                         details.Add(detail);
                     }
                     model.Package.PackageDetails = details.ToArray();
@@ -588,7 +588,7 @@ namespace JSON.GTA.Wish.BLL
         {
             get
             {
-                return VerifyHelper.Verify(Modules.WishExport, false, true);
+                return JSON.GTA.BLL.VerifyHelper.Verify(Modules.WishExport, false, true);
             }
         }
         public ReportTemplatesBLL ReportTemplatesBLL { get { return _reportTemplatesBLL; } private set { if (_reportTemplatesBLL != value) { _reportTemplatesBLL = value; OnPropertyChanged("ReportTemplatesBLL"); } } }
@@ -1059,7 +1059,7 @@ namespace JSON.GTA.Wish.BLL
                                 var packNoResults = ApiClient.GetMemberClient().QueryPackageCode(ShopType.Wish, references);
                                 foreach (var order in orderList)
                                 {
-                                    order.ReferencenNo = packNoResults.FirstOrDefault(p => p.OrderId == order.OrderID).PackageCode;
+                                    order.ReferencenNo = Convert.ToInt64(packNoResults.FirstOrDefault(p => p.OrderId == order.OrderID).PackageCode);
                                     var newInvoice = new WishInvoice(order, kvp.Value);
                                     setLogisticsExce(order, newInvoice);
                                     _dal.SaveInvoice(newInvoice);
@@ -1721,7 +1721,7 @@ namespace JSON.GTA.Wish.BLL
                     MarkType markType = MarkType.None;
                     if (isException)
                     {
-                        markType = MarkType.Abnormal;
+                        markType = MarkType.Exception;
                     }
                     Message = string.Format(Lang.DoMarkTheSelectedOrders, i * 100d / invoices.Length);
 
@@ -2817,7 +2817,7 @@ namespace JSON.GTA.Wish.BLL
                         // The refreshed package codes are written onto the orders. The invoice's
                         // PackageID becomes the largest of them, and the store gets the
                         // invoice-level ID and every per-order code.
-                        invoice.OrderList.FirstOrDefault(x => x.OrderID == pItem.OrderId).ReferencenNo = pItem.PackageCode;
+                        invoice.OrderList.FirstOrDefault(x => x.OrderID == pItem.OrderId).ReferencenNo = Convert.ToInt64(pItem.PackageCode);
                     }
                     invoice.PackageID = invoice.OrderList.Max(x => x.ReferencenNo).ToString();
                     Dictionary<string, long> changPackageCode = invoice.OrderList.ToDictionary(x=>x.OrderID,x=>x.ReferencenNo);

@@ -50,7 +50,7 @@ namespace JSON.GTA.Wish.BLL
             var list = ExcelTemplate.RefreshByShop(CurrentShop);
             // A blank entry at index 0 gives the list a "no template" choice ahead of the shop's
             // templates.
-            list.Insert(0, new ExcelTemplateInfo());
+            list.Insert(0, new ExcelTemplateInfo(null));
             // Replacing the whole collection, rather than editing it, is what raises the
             // ExcelTemplates change notification.
             ExcelTemplates = new ObservableCollection<ExcelTemplateInfo>(list);

@@ -7,6 +7,8 @@ using System.Web;
 using JSON.GTA.Entity;
 using JSON.GTA.Wish.API;
 using JSON.GTA.Wish.DAL;
+using JSON.GTA.Wish.IDAL;
+using JSON.GTA.Wish.SqliteDAL;
 using JSON.GTA.Wish.Entity;
 
 #endregion

@@ -8,6 +8,7 @@ using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 using JSON.GTA.Wish.API;
 using JSON.GTA.Wish.DAL;
+using JSON.GTA.Wish.IDAL;
 using JSON.GTA.Wish.Entity;
 using JSON.GTA.API.Contract;
 using System.Collections.ObjectModel;
@@ -81,12 +82,12 @@ namespace JSON.GTA.Wish.BLL
                 AccountBLL account = new AccountBLL();
                 foreach (WishShop shop in shops)
                 {
-                    int localShopId = ApiClient.GetShopClient().AddWishShop(ShopType.wish, shop.ShopMerchantId, shop.ShopName, shop.RefreshToken, shop.Currency);
+                    int localShopId = ApiClient.GetShopClient().AddWishShop(ShopType.Wish, shop.ShopMerchantId, shop.ShopName, shop.RefreshToken, shop.Currency);
                     // A non-positive id means the remote add did not succeed, so that shop is
                     // skipped and its local row is kept.
                     if (localShopId > 0)
                     {
-                        var oldId = account.AddWish(new OnlineShop(localShopId, ShopType.wish, shop.ShopMerchantId)
+                        var oldId = account.AddWish(new OnlineShop(localShopId, ShopType.Wish, shop.ShopMerchantId)
                         {
                             Nickname = shop.ShopName,
                             WishLocalId = shop.ShopSeqID,
@@ -110,7 +111,7 @@ namespace JSON.GTA.Wish.BLL
             List<WishShop> list = new List<WishShop>();
             foreach (var item in AppContext.AssociatedShops)
             {
-                if (item.ShopType == ShopType.wish && item.ShopId != AppContext.WishLocalParentId)
+                if (item.ShopType == ShopType.Wish && item.ShopId != AppContext.WishLocalParentId)
                 {
                     list.Add(new WishShop()
                     {
@@ -389,7 +390,7 @@ namespace JSON.GTA.Wish.BLL
             {
                 if(_loginAPI.ValidationToken(wishShop))
                 {
-                    return new OnlineShop(0, ShopType.wish, wishShop.ShopMerchantId)
+                    return new OnlineShop(0, ShopType.Wish, wishShop.ShopMerchantId)
                     {
                         RefreshToken = wishShop.RefreshToken,
                         AccessToken = wishShop.ShopToken,
@@ -485,7 +486,7 @@ namespace JSON.GTA.Wish.BLL
         /// </summary>
         public bool GetVerify()
         {
-            return SPDatas.Count < 1 || VerifyHelper.Verify(JSON.GTA.API.Contract.Modules.Spoc, false, true);
+            return SPDatas.Count < 1 || JSON.GTA.BLL.VerifyHelper.Verify(JSON.GTA.API.Contract.Modules.Spoc, false, true);
         }
 
         /// <summary>

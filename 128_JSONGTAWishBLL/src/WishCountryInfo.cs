@@ -34,6 +34,14 @@ namespace JSON.GTA.Wish.BLL
         /// Matches the country code first, then the English name, both case-insensitively. It
         /// returns null when the data is not loaded or nothing matches.
         /// </summary>
+        /// <summary>
+        /// 国家列表取自程序的国家资料（CountryCodeBll）
+        /// </summary>
+        protected override Country[] GetOnlineList(OnlineShop currentShop)
+        {
+            return CountryCodeBll.EnsureInstance().CountryCodes.Select(c => new Country { CountryCode = c.Code, CountryEnName = c.EnName, CountryCnName = c.CnName }).ToArray();
+        }
+
         public Country this[string shortName]
         {
             get

@@ -1,7 +1,7 @@
 using JSON.GTA.API.Contract;
 using JSON.GTA.Caching;
-using JSON.GTA.CaptureData.Wish;
 using JSON.GTA.ControlLibrary;
+using JSON.GTA.BasicLibrary;
 using JSON.GTA.Entity;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Logistics;
@@ -327,7 +327,7 @@ namespace JSON.GTA.Wish.BLL
                         {
                             tasks.Message = string.Format("产品数据导入\r\n正在导入第 {0} 个产品，成功 {1} 个，失败 {2} 个", i + 1, sucess, errorr);
                             WishProduct wishPro = new WishProduct();
-                            wishPro.ProductLocaStatus = WSProductLocalStatus.InDraft;
+                            wishPro.ProductLocaStatus = WSProductLocalStatus.Draft;
 
                             wishPro.Name = dataTable.Rows[i][1].ToString();//产品名称 
                             wishPro.Description = GetData(dataTable.Rows[i][2].ToString(), txtPath);//产品描述

@@ -13,6 +13,10 @@ namespace JSON.GTA.Wish.Entity{
 		NotTheSame = 1,
 		[System.ComponentModel.DataAnnotations.Display(Name="不一致(线上为空)")]
 		OnlineIsEmpty = 2,
+		// 同一结果的其它名称（OrderBLL）
+		consistency = consistent,
+		inconsistency = NotTheSame,
+		Empty = OnlineIsEmpty,
 	}
 
 	/// <summary>
@@ -203,6 +207,10 @@ namespace JSON.GTA.Wish.Entity{
 		ORDER_RE_RELEASED = 6,
 
 		None = none,
+		/// <summary>
+		/// 运单号（转运码）已被删除
+		/// </summary>
+		TransferVectorCode_Deleted = 7,
 	}
 	/// <summary>
 	/// 限制标签,多个标签用逗号隔开

@@ -8,19 +8,18 @@ using JSON.GTA.Wish;
 using MS.Wish.V3.Model.Response;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Newtonsoft.Json.Serialization;
 
 namespace MS.Wish.V3.API
 {
     /// <summary>
     /// v3 接口调用的公共部分：以店铺令牌（Bearer）发送 JSON 请求到 URLUtility.ApiV3Root，
-    /// 回复 {"code":0,"message":"","data":...} 读成 BaseResponse&lt;T&gt;（字段名为下划线形式）
+    /// 回复 {"code":0,"message":"","data":...} 读成 BaseResponse&lt;T&gt;（字段名与模型的属性名相同，
+    /// 批量下载的文件逐行也是这种 JSON，调用方直接用 JsonConvert 读）
     /// </summary>
     public abstract class WishApiBase
     {
         public static readonly JsonSerializerSettings JsonSettings = new JsonSerializerSettings
         {
-            ContractResolver = new DefaultContractResolver { NamingStrategy = new SnakeCaseNamingStrategy() },
             NullValueHandling = NullValueHandling.Ignore,
             Converters = { new Newtonsoft.Json.Converters.StringEnumConverter() },
             DateTimeZoneHandling = DateTimeZoneHandling.Utc

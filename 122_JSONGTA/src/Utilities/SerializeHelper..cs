@@ -133,7 +133,7 @@ namespace JSON.GTA.Utilities
         /// <param name="value">反序列化的字符串</param>
         /// <param name="type">反序列化的类型</param>
         /// <returns>如果反序列化成功，返回反序列化后的实例，否则返回空</returns>
-        public static T DeserializeString<T>(string value, SerializeType type)
+        public static T DeserializeString<T>(this string value, SerializeType type)
         {
             using (var stream = new MemoryStream(Encoding.UTF8.GetBytes(value)))
                 return Deserialize<T>(stream, type);
