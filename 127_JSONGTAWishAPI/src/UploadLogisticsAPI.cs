@@ -91,7 +91,7 @@ namespace JSON.GTA.Wish.API
                                     var orderFulfillmentRecord = new List<OrderFulfillmentRecord>();
                                     // Records are rebuilt from the order's own existing list, not
                                     // from the response records checked above.
-                                    foreach (var r in wsOrder.FulfillmentRecords)
+                                    foreach (var r in response.Data.FulfillmentRecords)
                                     {
                                         orderFulfillmentRecord.Add(new OrderFulfillmentRecord
                                         {

@@ -415,7 +415,9 @@ namespace WishServer
             product["Status"] = "Pending";
             product["NumSold"] = 0;
             product["NumSaves"] = 0;
-            foreach (JObject variation in variations.Cast<JObject>().ToList())
+            if (product["Tags"] == null || product["Tags"].Type == JTokenType.Null)
+                product["Tags"] = new JArray();
+            foreach (JObject variation in ((JArray)product["Variations"]).Cast<JObject>())
                 AddVariation(product, variation, false);
             merchant.Products[(string)product["Id"]] = product;
             return product;
