@@ -106,7 +106,7 @@ namespace JSON.GTA.Logistics.YunExpress
                 // NaN is the dialog's starting value. A cast of NaN or an out-of-range value to
                 // decimal throws, which the catch turns into zero.
                 var value = double.NaN;
-                if (InputDialog.ShowInputDialog(Resources.InsurValueSetAsTitle, ref value))
+                if (InputDialog.ShowInputDialog(Properties.Resources.InsurValueSetAsTitle, ref value))
                 {
                     foreach (var order in _viewModels.Orders)
                     {
@@ -141,7 +141,7 @@ namespace JSON.GTA.Logistics.YunExpress
             {
                 return true;
             }
-            return MessageBoxHelper.ConfirmYesNo(string.Format(Resources.WarehouseOrderSenderInvalidIsConfig, error), this) &&
+            return MessageBoxHelper.ConfirmYesNo(string.Format(Properties.Resources.WarehouseOrderSenderInvalidIsConfig, error), this) &&
                 ConfigAddress();
         }
 
@@ -255,7 +255,7 @@ namespace JSON.GTA.Logistics.YunExpress
         private void WeightSetAs_Click(object sender, RoutedEventArgs e)
         {
             var value = 0.0d;
-            if (!InputDialog.ShowInputDialog(Resources.WeightSetAsTitle, ref value))
+            if (!InputDialog.ShowInputDialog(Properties.Resources.WeightSetAsTitle, ref value))
             {
                 return;
             }
@@ -278,7 +278,7 @@ namespace JSON.GTA.Logistics.YunExpress
             if (((MenuItem) e.OriginalSource).Tag.ToString() == "Replace")
             {
                 var value = string.Empty;
-                if (InputDialog.ShowInputDialog(Resources.DeclareEnNameSetAsTitle, ref value))
+                if (InputDialog.ShowInputDialog(Properties.Resources.DeclareEnNameSetAsTitle, ref value))
                 {
                     foreach (var order in _viewModels.Orders)
                     {
@@ -314,7 +314,7 @@ namespace JSON.GTA.Logistics.YunExpress
         {
             var type = ((MenuItem) e.OriginalSource).Tag as string;
             var value = 0;
-            if (InputDialog.ShowInputDialog(string.Format(Resources.DeclarePiecesTitleFormat, Converter(type)), ref value))
+            if (InputDialog.ShowInputDialog(string.Format(Properties.Resources.DeclarePiecesTitleFormat, Converter(type)), ref value))
             {
                 foreach (var order in _viewModels.Orders)
                 {
@@ -346,7 +346,7 @@ namespace JSON.GTA.Logistics.YunExpress
             var type = ((MenuItem)e.OriginalSource).Tag as string;
             var value = 0.0d;
             if (InputDialog.ShowInputDialog(
-                string.Format(Resources.DeclarePriceTitleFormat, Converter(type)), ref value))
+                string.Format(Properties.Resources.DeclarePriceTitleFormat, Converter(type)), ref value))
             {
                 foreach (var order in _viewModels.Orders)
                 {
@@ -425,15 +425,15 @@ namespace JSON.GTA.Logistics.YunExpress
             switch (type)
             {
                 case "Add":
-                    return Resources.AddTitle;
+                    return Properties.Resources.AddTitle;
                 case "Subtract":
-                    return Resources.SubtractTitle;
+                    return Properties.Resources.SubtractTitle;
                 case "Multiply":
-                    return Resources.MultiplyTitle;
+                    return Properties.Resources.MultiplyTitle;
                 case "Divide":
-                    return Resources.DivideTitle;
+                    return Properties.Resources.DivideTitle;
                 case "Replace":
-                    return Resources.ReplaceTitle;
+                    return Properties.Resources.ReplaceTitle;
             }
             return null;
         }

@@ -2,15 +2,9 @@ namespace JSON.GTA.Logistics.YunExpress
 {
     using JSON.GTA.API.Contract;
     using JSON.GTA.BLL;
-    using JSON.GTA.BLL.UtilBLL;
     using JSON.GTA.ControlLibrary;
-    using JSON.GTA.Core;
     using JSON.GTA.Entity;
-    using JSON.GTA.Entity.Extension;
-    using JSON.GTA.Entity.Log.Exceptions;
     using JSON.GTA.Logistics;
-    using JSON.GTA.Logistics.Extension;
-    using JSON.GTA.Wish.PlatformClient;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
     using System;
