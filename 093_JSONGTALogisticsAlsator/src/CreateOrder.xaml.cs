@@ -108,7 +108,7 @@ namespace JSON.GTA.Logistics.Alsator
             }
             // The user may decline, or open the sender editor; after editing the address is
             // re-read and checked again, so this recurses until it is valid or the user gives up.
-            return MessageBoxHelper.ConfirmYesNo(string.Format(Resources.WarehouseOrderSenderInvalidIsConfig, error), this) && ConfigAddress();
+            return MessageBoxHelper.ConfirmYesNo(string.Format(Properties.Resources.WarehouseOrderSenderInvalidIsConfig, error), this) && ConfigAddress();
         }
 
         private void ResetSingle_Click(object sender, RoutedEventArgs e)
@@ -214,7 +214,7 @@ namespace JSON.GTA.Logistics.Alsator
         private void WeightSetAs_Click(object sender, RoutedEventArgs e)
         {
             double value = 0;
-            if (InputDialog.ShowInputDialog(Resources.WeightSetAsTitle, ref value))
+            if (InputDialog.ShowInputDialog(Properties.Resources.WeightSetAsTitle, ref value))
             {
                 foreach (var order in _viewModels.Orders)
                 {
@@ -234,7 +234,7 @@ namespace JSON.GTA.Logistics.Alsator
             if (((MenuItem)e.OriginalSource).Tag.ToString() == "Replace")
             {
                 string value = string.Empty;
-                if (InputDialog.ShowInputDialog(Resources.DeclareEnNameSetAsTitle, ref value))
+                if (InputDialog.ShowInputDialog(Properties.Resources.DeclareEnNameSetAsTitle, ref value))
                 {
                     foreach (var order in _viewModels.Orders)
                     {
@@ -268,7 +268,7 @@ namespace JSON.GTA.Logistics.Alsator
             {
                 string value = string.Empty;
                 // This reuses the English-name title for the customs code prompt.
-                if (InputDialog.ShowInputDialog(Resources.DeclareEnNameSetAsTitle, ref value))
+                if (InputDialog.ShowInputDialog(Properties.Resources.DeclareEnNameSetAsTitle, ref value))
                 {
                     foreach (var order in _viewModels.Orders)
                     {
@@ -301,7 +301,7 @@ namespace JSON.GTA.Logistics.Alsator
             if (((MenuItem)e.OriginalSource).Tag.ToString() == "Replace")
             {
                 string value = string.Empty;
-                if (InputDialog.ShowInputDialog(Resources.DeclareCnNameSetAsTitle, ref value))
+                if (InputDialog.ShowInputDialog(Properties.Resources.DeclareCnNameSetAsTitle, ref value))
                 {
                     foreach (var order in _viewModels.Orders)
                     {
@@ -333,7 +333,7 @@ namespace JSON.GTA.Logistics.Alsator
         {
             string type = ((MenuItem)e.OriginalSource).Tag as string;
             int value = 0;
-            var title = string.Format(Resources.DeclarePiecesTitleFormat, Converter(type));
+            var title = string.Format(Properties.Resources.DeclarePiecesTitleFormat, Converter(type));
             if (InputDialog.ShowInputDialog(title, ref value))
             {
                 foreach (var order in _viewModels.Orders)
@@ -360,7 +360,7 @@ namespace JSON.GTA.Logistics.Alsator
         {
             string type = ((MenuItem)e.OriginalSource).Tag as string;
             double value = 0;
-            var title = string.Format(Resources.DeclarePriceTitleFormat, Converter(type));
+            var title = string.Format(Properties.Resources.DeclarePriceTitleFormat, Converter(type));
             if (InputDialog.ShowInputDialog(title, ref value))
             {
                 foreach (var order in _viewModels.Orders)
@@ -435,15 +435,15 @@ namespace JSON.GTA.Logistics.Alsator
             switch (type)
             {
                 case "Add":
-                    return Resources.AddTitle;
+                    return Properties.Resources.AddTitle;
                 case "Subtract":
-                    return Resources.SubtractTitle;
+                    return Properties.Resources.SubtractTitle;
                 case "Multiply":
-                    return Resources.MultiplyTitle;
+                    return Properties.Resources.MultiplyTitle;
                 case "Divide":
-                    return Resources.DivideTitle;
+                    return Properties.Resources.DivideTitle;
                 case "Replace":
-                    return Resources.ReplaceTitle;
+                    return Properties.Resources.ReplaceTitle;
             }
             // An unknown tag gives null, which string.Format shows as empty.
             return null;

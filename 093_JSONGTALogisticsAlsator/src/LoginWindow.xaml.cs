@@ -47,7 +47,7 @@ namespace JSON.GTA.Logistics.Alsator
             // 验证账户是否合法
             if (string.IsNullOrWhiteSpace(key.Text))
             {
-                MessageBoxHelper.ShowMessage(Resources.UserTokenNotNull);
+                MessageBoxHelper.ShowMessage(Properties.Resources.UserTokenNotNull);
                 return;
             }
 
