@@ -28,6 +28,14 @@ namespace Capture.Tests
 
         public static void Run(CrossAppDomainDelegate action, params string[] settings)
         {
+            Run(action, null, settings);
+        }
+
+        /// <summary>
+        /// section: a configuration section (e.g. system.serviceModel with a client endpoint) put into the program's file too.
+        /// </summary>
+        public static void Run(CrossAppDomainDelegate action, XElement section, params string[] settings)
+        {
             var assembly = typeof(ProgramHost).Assembly.Location;
             var file = assembly + ".config";
             var original = File.ReadAllText(file);
@@ -40,6 +48,10 @@ namespace Capture.Tests
             for (int i = 0; i + 1 < settings.Length; i += 2)
             {
                 appSettings.Add(new XElement("add", new XAttribute("key", settings[i]), new XAttribute("value", settings[i + 1])));
+            }
+            if (section != null)
+            {
+                config.Root.Add(section);
             }
             config.Save(file);
             var domain = AppDomain.CreateDomain("program", null, new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(assembly), ConfigurationFile = file });
