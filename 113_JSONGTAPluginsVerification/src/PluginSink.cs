@@ -111,6 +111,19 @@ namespace JSON.GTA.Plugins.Verification
                 // id for the purchase link.
                 if (!verifyAttr.VerifyProvider.Verify(veriobj))
                 {
+                    OfferPurchase(pluginAttr);
+                }
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// 无权限：提示购买（窗口在其自己的方法里，没有 WPF 的运行时只在到达这里时才失败）
+        /// </summary>
+        private static void OfferPurchase(PluginAttribute pluginAttr)
+        {
+                {
                     string title = "无权限使用此功能";
                     string message = "如果要使用此功能，请先购买。";
                     string[] buttons = new string[] { "购买", "取消" };
@@ -125,9 +138,6 @@ namespace JSON.GTA.Plugins.Verification
                     // Thrown whichever button was chosen, so the call never reaches the method.
                     throw new JSON.GTA.Exceptions.PluginExpiredException();
                 }
-            }
-
-            return true;
         }
 
         private void PostProcess(IMethodCallMessage iMethodCallMessage, ref IMethodReturnMessage mrm)

@@ -1,5 +1,9 @@
 using System.Collections.Generic;
+using System.Xml.Linq;
+using JSON.GTA;
 using JSON.GTA.Plugins.Translate;
+using JSON.GTA.Plugins.Verification;
+using JSON.GTA.Wish.Entity;
 using Xunit;
 
 namespace Capture.Tests
@@ -24,6 +28,38 @@ namespace Capture.Tests
                 ProgramHost.Run(TranslateProductFields, "TranslateServerUri", server.Uri);
                 Assert.Equal(new[] { "ZH_CN>EN", "ZH_CN>EN", "zh-CN>en", "zh-CN>en", "zh-CN>en" }, server.Requests);
             }
+        }
+
+        /// <summary>
+        /// With the translation plug-in installed (its record and its folder), a product's marked
+        /// fields go through the provider the settings choose to the server and come back
+        /// translated; fields not marked stay; the install check asks the module service for updates.
+        /// (One marked field is set: with more, the lines are joined by Environment.NewLine, which
+        /// under Mono is not the separator the providers split the reply on.)
+        /// </summary>
+        [Fact]
+        public void ProductFieldsAreTranslatedThroughTheTranslationPlugin()
+        {
+            using (var server = new TranslateServer.TranslateServer(Glossary))
+            using (var modules = new ModuleServer.ModuleServer())
+            {
+                var serviceModel = new XElement("system.serviceModel", new XElement("client", new XElement("endpoint",
+                    new XAttribute("address", modules.Address), new XAttribute("binding", "basicHttpBinding"),
+                    new XAttribute("contract", "NORSALIO.Service.Contract.INorsalioModule"))));
+                ProgramHost.Run(TranslateProduct, serviceModel, "TranslateServerUri", server.Uri);
+                Assert.Single(server.Requests);
+                Assert.Contains("ShouldUpdate " + TranslateHelper.ExtentId.ToLower(), modules.Calls);
+            }
+        }
+
+        private static void TranslateProduct()
+        {
+            PluginInstallManage.Init(AppUtility.ExecPath).InstallPlugins.Add(new PluginInfo { ExtentId = TranslateHelper.ExtentId, MD5 = "" });
+            JSON.GTA.BLL.GTASetting.Default.USETranslateProvider = "有道";
+            var product = new WishProduct { Name = "纯棉衬衫 白色", Tags = "白色" };
+            product.Translate("ZH_CN", "EN");
+            Assert.Equal("Cotton shirt white", product.Name);
+            Assert.Equal("白色", product.Tags);
         }
 
         private static void TranslateProductFields()

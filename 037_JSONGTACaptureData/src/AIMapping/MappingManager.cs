@@ -5,6 +5,7 @@ using GTA.Collect.Model.Map.Model;
 using GTA.Collect.Model.Map.Request;
 using GTA.Collect.Model.Map.Response;
 using JSON.GTA.BasicLibrary;
+using JSON.GTA.CaptureData.AIMapping.SourceHandler;
 using JSON.GTA.Entity;
 using System;
 using System.Collections.Generic;
