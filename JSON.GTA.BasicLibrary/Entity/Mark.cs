@@ -1,3 +1,4 @@
+using System;
 using JSON.GTA.API.Contract;
 
 namespace JSON.GTA.Entity
@@ -41,5 +42,29 @@ namespace JSON.GTA.Entity
         public int Sort { get; set; }
 
         public MarkType Type { get; set; }
+
+        /// <summary>
+        /// 打上这个标记的时间（打印类标记保存时带上，yyMMddHHmm）
+        /// </summary>
+        public DateTime? MarkDateTime { get; set; }
+
+        /// <summary>
+        /// 打印类系统标记：102 已打印地址标签、103 已打印拣货单（User.db 建库时写入）
+        /// </summary>
+        public bool IsPrintMark()
+        {
+            return IsSystem && (Id == 102 || Id == 103);
+        }
+
+        /// <summary>
+        /// 复制一份；withTime 为假时不带标记时间
+        /// </summary>
+        public Mark Clone(bool withTime)
+        {
+            var mark = (Mark)MemberwiseClone();
+            if (!withTime)
+                mark.MarkDateTime = null;
+            return mark;
+        }
     }
 }
