@@ -107,6 +107,16 @@ namespace JSON.GTA.Excel
     }
 
     /// <summary>
+    /// 导出列所属的子行
+    /// </summary>
+    public enum ChildType
+    {
+        None,
+        Sku,
+        Specification
+    }
+
+    /// <summary>
     /// 导出的一列；Id 为字段枚举的值
     /// </summary>
     public class ExportColumn
@@ -133,6 +143,11 @@ namespace JSON.GTA.Excel
         public bool IsDH { get; set; }
 
         public bool IsEbay { get; set; }
+
+        /// <summary>
+        /// 这一列的值来自哪种子行（商品的 SKU 或规格属性）；None 为商品本身
+        /// </summary>
+        public ChildType ChildObj { get; set; }
 
         /// <summary>
         /// 按字段枚举成员上的 ExportColumn 标记建列；没有标记的成员不成列
