@@ -2,7 +2,6 @@ using JSON.GTA.Entity;
 namespace JSON.GTA.Ali.API
 {
     public partial interface IProductAPI { }
-    public partial interface IOrderApi { }
     public partial interface ILogisticsApi { }
     public partial interface IImageAPI { }
     public partial interface IMessage2Api { }
@@ -13,7 +12,6 @@ namespace JSON.GTA.Ali.API
     public partial interface ICaiNiaoHandoverOrderApi { }
     public partial interface IProductTrafficApi { }
     public partial class ProductQmApi : IProductAPI { public static IProductAPI EnsureInstance(OnlineShop shop) { return null; } }
-    public partial class OrderQmApi : IOrderApi { public static IOrderApi Current { get { return null; } } }
     public partial class LogisticsQmApi : ILogisticsApi { public static ILogisticsApi Current { get { return null; } } }
     public partial class ImageQmAPI : IImageAPI { public static IImageAPI Current(OnlineShop shop) { return null; } }
     public partial class MessageQmApi : IMessage2Api { public static IMessage2Api Current { get { return null; } } }

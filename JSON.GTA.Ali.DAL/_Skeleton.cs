@@ -1,7 +1,6 @@
 using JSON.GTA.Entity;
 namespace JSON.GTA.Ali.DAL
 {
-    public partial interface IMSOrderDAL { }
     public partial interface IProductDAL { }
     public partial interface IProductCategoryDAL { }
     public partial interface IOnlineDeliveryDAL { }
@@ -16,8 +15,6 @@ namespace JSON.GTA.Ali.DAL
     public partial interface IProductDetailModuleDAL { }
     public partial class DALFactory
     {
-        public static DALFactory EnsureInstance { get { return null; } }
-        public IMSOrderDAL CreateMSOrderDAL() { return null; }
         public IProductDAL CreateProductDAL(OnlineShop shop) { return null; }
         public IProductCategoryDAL CreateProductCategoryDAL(OnlineShop shop) { return null; }
         public IOnlineDeliveryDAL CreateOnlineDeliveryDAL() { return null; }

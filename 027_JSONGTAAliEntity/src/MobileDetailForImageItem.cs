@@ -151,7 +151,7 @@ namespace JSON.GTA.Ali.Entity
             try
             {
 
-                if (type == SelectImageType.LocalFile)
+                if (type == SelectImageType.Local)
                 {
                     // For local files the stored ImgUrl is the file system path, not a URI string;
                     // remote images keep the absolute URI.

@@ -5,7 +5,6 @@ using JSON.GTA.IUserInterface;
 using JSON.GTA.Logistics;
 using JSON.GTA.Security;
 using JSON.GTA.Tasks;
-using JSON.GTA.UserInterfaceFactory;
 using JSON.Libraries.ExcelTemplate;
 using JSON.Trackers;
 using NPOI.HSSF.UserModel;

@@ -1,0 +1,24 @@
+namespace JSON.GTA.Ali.DAL
+{
+    /// <summary>
+    /// 速卖通数据访问对象的工厂（单例）
+    /// </summary>
+    public partial class DALFactory
+    {
+        private static readonly DALFactory _instance = new DALFactory();
+
+        private DALFactory()
+        {
+        }
+
+        public static DALFactory EnsureInstance
+        {
+            get { return _instance; }
+        }
+
+        public IMSOrderDAL CreateMSOrderDAL()
+        {
+            return new MSOrderDAL();
+        }
+    }
+}
