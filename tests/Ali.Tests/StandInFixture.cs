@@ -1,5 +1,7 @@
 using System;
+using System.Configuration;
 using System.IO;
+using System.Threading;
 using AliExpressServer;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.API.Contract;
@@ -8,22 +10,17 @@ using JSON.GTA.Entity;
 namespace Ali.Tests
 {
     /// <summary>
-    /// Starts the AliExpress stand-in on 127.0.0.1 at the port the test configuration's
-    /// AliGatewayUri names; makes an authorised shop whose order and product stores are
+    /// Starts the AliExpress stand-in on 127.0.0.1 at the port of the test configuration's
+    /// AliGatewayUri (the program's setting); makes an authorised shop whose order and product stores are
     /// files in a fresh temporary folder.
     /// </summary>
     public sealed class StandIn : IDisposable
     {
         public const string ShopIdentity = "cn1000000001";
 
-        /// <summary>
-        /// The port of App.config's AliGatewayUri.
-        /// </summary>
-        public const int Port = 38611;
-
         public StandIn()
         {
-            Server = new AliServer(Port);
+            Server = new AliServer(new Uri(ConfigurationManager.AppSettings["AliGatewayUri"]).Port);
             Server.Start();
 
             Folder = Path.Combine(Path.GetTempPath(), "AliTests_" + Guid.NewGuid().ToString("N"));
@@ -32,7 +29,18 @@ namespace Ali.Tests
             Shop.Databases[DatabaseType.Order] = new DatabaseInfo(Path.Combine(Folder, "Order.db"), string.Empty);
             Shop.Databases[DatabaseType.Product] = new DatabaseInfo(Path.Combine(Folder, "Ali.db"), string.Empty);
             Shop.Setting = new AliShopSetting();
-            JSON.GTA.AppContext.CurrentShop = Shop;
+            // AppContext starts a program-long AsyncOperation when first used: not under xunit's context,
+            // which would wait for it to end
+            var context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            try
+            {
+                JSON.GTA.AppContext.CurrentShop = Shop;
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(context);
+            }
         }
 
         public AliServer Server { get; private set; }
@@ -44,8 +52,11 @@ namespace Ali.Tests
 
         public void Dispose()
         {
+            System.IO.File.AppendAllText("/tmp/qm.log", "disp\n");
             Server.Dispose();
+            System.IO.File.AppendAllText("/tmp/qm.log", "disp2\n");
             try { Directory.Delete(Folder, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+            System.IO.File.AppendAllText("/tmp/qm.log", "disp3\n");
         }
     }
 }
