@@ -210,5 +210,61 @@ namespace JSON.GTA
         {
             get { return ResourceManager.GetString("SplitSelectedOrdersWaitMessage", Culture); }
         }
+
+        /// <summary>
+        /// Wish店铺的授权已失效，请重新授权。
+        /// </summary>
+        public static string WishRefreshAuthorization
+        {
+            get { return ResourceManager.GetString("WishRefreshAuthorization", Culture); }
+        }
+
+        /// <summary>
+        /// 应用未获授权，请重新授权店铺。
+        /// </summary>
+        public static string UnauthorizedApplications
+        {
+            get { return ResourceManager.GetString("UnauthorizedApplications", Culture); }
+        }
+
+        /// <summary>
+        /// 正在标记选中的订单（{0:F0}%）……
+        /// </summary>
+        public static string DoMarkTheSelectedOrders
+        {
+            get { return ResourceManager.GetString("DoMarkTheSelectedOrders", Culture); }
+        }
+
+        /// <summary>
+        /// 正在自动填写物流单号（{0:F0}%）……
+        /// </summary>
+        public static string AutoFillLogisticsNumber
+        {
+            get { return ResourceManager.GetString("AutoFillLogisticsNumber", Culture); }
+        }
+
+        /// <summary>
+        /// 物流单号导入完成。
+        /// </summary>
+        public static string ImportPostLogisticsNumbersCompleted
+        {
+            get { return ResourceManager.GetString("ImportPostLogisticsNumbersCompleted", Culture); }
+        }
+
+        /// <summary>
+        /// 正在导出数据，请稍候……
+        /// </summary>
+        public static string ExportingDataMessage
+        {
+            get { return ResourceManager.GetString("ExportingDataMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 服务器未返回数据，请稍后重试。
+        /// </summary>
+        public static string ApiUnknownExceptionMessage
+        {
+            get { return ResourceManager.GetString("ApiUnknownExceptionMessage", Culture); }
+        }
     }
 }

@@ -13,7 +13,7 @@ namespace JSON.GTA.Wish.API
     /// Pushes tracking for every order in an invoice; first upload and later edits use the same
     /// call.
     /// </summary>
-    public class UploadLogisticsAPI
+    public class UploadLogisticsAPI : IAPI.IUploadLogisticsAPI
     {
         public void UploadLogistics(WishInvoice invoice, WishShop shop)
         {
@@ -91,7 +91,7 @@ namespace JSON.GTA.Wish.API
                                     var orderFulfillmentRecord = new List<OrderFulfillmentRecord>();
                                     // Records are rebuilt from the order's own existing list, not
                                     // from the response records checked above.
-                                    foreach (var r in wsOrder.FulfillmentRecords)
+                                    foreach (var r in response.Data.FulfillmentRecords)
                                     {
                                         orderFulfillmentRecord.Add(new OrderFulfillmentRecord
                                         {

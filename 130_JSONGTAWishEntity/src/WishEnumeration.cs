@@ -13,6 +13,10 @@ namespace JSON.GTA.Wish.Entity{
 		NotTheSame = 1,
 		[System.ComponentModel.DataAnnotations.Display(Name="不一致(线上为空)")]
 		OnlineIsEmpty = 2,
+		// 同一结果的其它名称（OrderBLL）
+		consistency = consistent,
+		inconsistency = NotTheSame,
+		Empty = OnlineIsEmpty,
 	}
 
 	/// <summary>
@@ -41,6 +45,11 @@ namespace JSON.GTA.Wish.Entity{
 		/// </summary>
 		[System.ComponentModel.DataAnnotations.Display(Name="多选")]
 		MULTI_SELECTION = 3,
+		// 同一输入方式的其它名称（ProductAPI 按接口的名称读取）
+		None = UNSPECIFIED,
+		TextBox = FREE_TEXT,
+		SuggestBox = SINGLE_SELECTION,
+		MultiSelect = MULTI_SELECTION,
 	}
 
 	public enum DataType
@@ -53,6 +62,7 @@ namespace JSON.GTA.Wish.Entity{
 		STRING = 2,
 		[System.ComponentModel.DataAnnotations.Display(Name="日期")]
 		DATE = 3,
+		None = UNSPECIFIED,
 	}
 
 	public enum DataTypeFormat
@@ -69,6 +79,7 @@ namespace JSON.GTA.Wish.Entity{
 		DATE_YYYY_MM = 4,
 		[System.ComponentModel.DataAnnotations.Display(Name="年月日")]
 		DATE_YYYY_MM_DD = 5,
+		None = UNSPECIFIED,
 	}
 
 	public enum DefaultDeclare
@@ -88,6 +99,11 @@ namespace JSON.GTA.Wish.Entity{
 		CREATING = 2, // 正在创建
 		READY = 3, // 可获取创建结果
 		EXCEPTION = 4, // 执行异常
+		none = 0, // 未知状态
+		// 同一状态的其它名称：接口的 success，OrderBLL 的 Done/Download
+		success = READY,
+		Done = READY,
+		Download = READY,
 	}
 
 	public enum LogisticsState
@@ -150,6 +166,10 @@ namespace JSON.GTA.Wish.Entity{
 
 		[System.ComponentModel.DataAnnotations.Display(Name="翻新")]
 		REFURBISHED = 3,
+		// 同一新旧程度的其它名称（接口的名称）
+		New = NEW,
+		Used = USED,
+		Refurbished = REFURBISHED,
 	}
 
 	/// <summary>
@@ -186,6 +206,11 @@ namespace JSON.GTA.Wish.Entity{
 		/// </summary>
 		ORDER_RE_RELEASED = 6,
 
+		None = none,
+		/// <summary>
+		/// 运单号（转运码）已被删除
+		/// </summary>
+		TransferVectorCode_Deleted = 7,
 	}
 	/// <summary>
 	/// 限制标签,多个标签用逗号隔开
@@ -204,6 +229,12 @@ namespace JSON.GTA.Wish.Entity{
 		HAS_BATTERY = 3,
 		[System.ComponentModel.DataAnnotations.Display(Name="含金属")]
 		HAS_METAL = 4,
+		[System.ComponentModel.DataAnnotations.Display(Name="含食品")]
+		Food = 5,
+		// 同一标签的其它名称（接口的名称）
+		LithiumBattery = HAS_BATTERY,
+		Liquid = HAS_LIQUID,
+		Powder = HAS_POWDER,
 	}
 
 	/// <summary>
@@ -242,6 +273,10 @@ namespace JSON.GTA.Wish.Entity{
 		/// </summary>
 		[System.ComponentModel.DataAnnotations.Display(Name="已拒绝")]
 		REJECTED = 5,
+		// 同一状态的其它名称（ProductAPI）
+		Pending = pending,
+		Approved = approved,
+		Rejected = rejected,
 	}
 }
 namespace JSON.GTA.Wish.Entity
