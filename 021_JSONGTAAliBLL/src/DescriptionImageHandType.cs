@@ -1,6 +1,5 @@
 using AliOrderEntity = JSON.GTA.Ali.Entity.AliOrder;
 using Entity = JSON.GTA.Ali.Entity;
-using MSOrderEntity = JSON.GTA.Ali.Entity.MSOrder;
 
 namespace JSON.GTA.Ali.BLL
 {

@@ -1,6 +1,4 @@
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Ali.IAli;
-using JSON.GTA.Ali.IDAL;
 using JSON.GTA.Entity;
 using JSON.GTA.Tasks;
 using System;

@@ -17,7 +17,6 @@ using System.Drawing.Imaging;
 
 using System.Data;
 using System.IO;
-using JSON.GTA.BasicInformation;
 using JSON.GTA.Tasks;
 using JSON.GTA.ControlLibrary;
 using PDO = JSON.GTA.Entity;

@@ -12,13 +12,10 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using JSON.GTA.Entity.AliWarehouse;
 using JSON.GTA.BLL;
 using JSON.GTA.Entity.Warehouse;
-using JSON.GTA.Trackers;
 using JSON.Trackers;
 using JSON.Trackers.Entity;
-using JSON.Trackers.Utilities;
 using JSON.GTA.Logistics;
 using JSON.GTA.BasicLibrary;
 

@@ -1,30 +1,18 @@
 using JSON.GTA.Ali.API;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Ali.Entity.Export;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.BLL;
-using JSON.GTA.Constants;
 using JSON.GTA.Entity;
-using JSON.GTA.Entity.Chamael;
 using JSON.GTA.Entity.Warehouse;
 using JSON.GTA.Utilities;
-using JSON.GTA.Utilities.Validation;
-using JSON.GTA.Utilities.Data;
-using JSON.GTA.WarehouseEntity.Common;
-using JSON.GTA.WarehouseEntity.ModelEntity.V3;
 using JSON.Trackers;
-using JSON.Trackers.Libraries;
 using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.ComponentModel;
-using JSON.GTA.LogisticsNew.BLL;
-using JSON.GTA.LogisticsNew.Model;
 using JSON.GTA.Ali.DAL;
-using JSON.Libraries.LogicHelper;
 using Willv.Logistics.Sdk.Enums;
-using JSON.GTA.Collect.Model;
 
 namespace JSON.GTA.Ali.BLL
 {

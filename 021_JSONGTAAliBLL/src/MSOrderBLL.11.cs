@@ -10,12 +10,9 @@ using System.Text;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
-using JSON.GTA.Clock;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 using JSON.GTA.LogisticsFactory;
-using JSON.GTA.LogisticsNew;
-using JSON.GTA.LogisticsNew.Model;
 using JSON.GTA.Utilities;
 
 namespace JSON.GTA.Ali.BLL

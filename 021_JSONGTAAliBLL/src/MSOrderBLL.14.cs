@@ -8,7 +8,6 @@ using JSON.GTA.API.Contract;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.BLL;
-using JSON.GTA.BLL.POCO;
 using JSON.GTA.Caching;
 using JSON.GTA.Entity;
 using JSON.GTA.Logistics;

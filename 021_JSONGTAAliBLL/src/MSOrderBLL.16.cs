@@ -2,13 +2,11 @@ using JSON.GTA.API.Contract;
 using JSON.GTA.Ali.API;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Ali.Entity.StaticCodes;
 using JSON.GTA.Ali.Exceptions;
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.BLL;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
-using JSON.GTA.LogisticsNew;
 using JSON.Trackers;
 using Newtonsoft.Json;
 using NPOI.HSSF.UserModel;
@@ -20,7 +18,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using Willv.Logistics.Sdk.Common.EMS;
 
 namespace JSON.GTA.Ali.BLL
 {

@@ -4,7 +4,6 @@ using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
-using JSON.GTA.BO;
 using JSON.GTA.Caching;
 using JSON.GTA.CaptureData;
 using JSON.GTA.Entity;

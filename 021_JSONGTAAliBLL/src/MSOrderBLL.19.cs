@@ -1,41 +1,23 @@
 using JSON.GTA.Ali.API;
 using JSON.GTA.BLL;
-using JSON.GTA.BLL.FixedData;
-using JSON.GTA.BLL.Logistics;
-using JSON.GTA.BLL.Translate;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Airfreight;
 using JSON.GTA.Entity;
-using JSON.GTA.Entity.Enums;
-using JSON.GTA.Ali.API.Responses;
-using JSON.GTA.Ali.API.Request;
 using JSON.GTA.Logistics;
-using JSON.GTA.Common;
-using JSON.GTA.Common.Logger;
-using JSON.GTA.Common.Serialization;
-using JSON.GTA.Common.Text;
-using JSON.GTA.ControlLibrary.DataEntryControls.GroupEntry;
-using JSONGTALibrary;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using JSON.GTA.LogisticsNew;
 using PdfPrintingNet;
 using System.Collections;
-using PdfPrintingNet.Binding.DataSource;
 using System.Web;
 using System.ComponentModel;
 using JSON.GTA.ControlLibrary;
-using JSON.GTA.Entity.Report;
-using JSON.GTA.Common.Serialization.StreamConvert;
 using JSON.GTA.Caching;
 using JSON.Libraries.ExcelTemplate;
 using IOFile = System.IO.File;
 using DrawingImage = System.Drawing.Image;
-using Willv.Logistics.Sdk.Common;
 
 namespace JSON.GTA.Ali.BLL
 {

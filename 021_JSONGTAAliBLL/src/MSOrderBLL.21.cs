@@ -2,22 +2,13 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 using HtmlAgilityPack;
-using Itop.Domain.Orders;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.BLL;
-using JSON.GTA.Entity.CustomGoodsInfo;
 using static JSON.GTA.Entity.DeclareSetterInfo;
 using JSON.GTA.Entity.Warehouse;
-using JSON.GTA.Entity.YunTu;
-using JSON.GTA.ExtendMethod;
 using JSON.GTA.Logistics;
-using JSON.GTA.LogisticsFactory.Bound.FinancialAudit;
-using JSON.GTA.LogisticsFactory.Bound.Jhfile;
-using JSON.GTA.LogisticsNew.Model;
-using JSON.GTA.Services;
 using JSON.Libraries.ExcelTemplate;
 using GTA.Collect.Model;
-using DHLCommon = JSON.GTA.Logistics.Jhfile.DHLCommon;
 namespace JSON.GTA.Ali.BLL
 {
     public partial class MSOrderBLL: 

@@ -11,9 +11,7 @@ using JSON.GTA.Tasks;
 using JSON.GTA.Utilities;
 using System.ComponentModel;
 using System.Web;
-using JSON.Logistics.Extension;
 using JSON.GTA.API.Contract.Entity;
-using JSON.GTA.Data;
 using JSON.GTA.CaptureData;
 
 namespace JSON.GTA.Ali.BLL

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using JSON.GTA.Ali.API;
-using JSON.GTA.Ali.Caching;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.Exceptions;
@@ -11,7 +10,6 @@ using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
 using JSON.GTA.Caching;
 using JSON.GTA.Exceptions;
-using JSON.GTA.Ali.BLL.Compares;
 using JSON.GTA.ComponentModel;
 using JSON.GTA.Entity;
 

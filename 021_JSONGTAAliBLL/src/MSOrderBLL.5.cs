@@ -7,14 +7,11 @@ using JSON.GTA;
 using JSON.GTA.Ali.API;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.BLL;
-using JSON.GTA.Framework;
-using JSON.GTA.Contract;
 using JSON.GTA.Logistics;
 using JSON.GTA.Entity;
 using Newtonsoft.Json;
 using JSON.GTA.Caching;
 using JSON.Libraries.ExcelTemplate;
-using JSON.GTA.API.Framework;
 using JSON.GTA.API.Contract;
 using System.ComponentModel;
 

@@ -10,20 +10,13 @@ using System.Windows;
 using JSON.GTA.Ali.API;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Ali.Entity.ViewEntity;
 using JSON.GTA.API.Contract;
-using JSON.GTA.API.Contract.Operator.Aliexpress;
-using JSON.GTA.API.Contract.OrderDeclare;
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.BLL;
 using JSON.GTA.Caching;
-using JSON.GTA.Collect.Model;
 using JSON.GTA.Entity;
 using JSON.GTA.Logistics;
-using JSON.GTA.PackageMarkLibrary;
 using JSON.GTA.Utilities;
-using JSON.GTA.Utilities.Api;
-using JSON.GTA.AliSync.Ordering;
 
 namespace JSON.GTA.Ali.BLL
 {

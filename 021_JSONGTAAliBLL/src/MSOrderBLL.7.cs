@@ -6,7 +6,6 @@ using System.Linq;
 using NPOI.HSSF.UserModel;
 using NPOI.POIFS.FileSystem;
 using System.Windows;
-using JSON.GTA.Ali.API.MSApi;
 using JSON.GTA.Logistics;
 using JSON.GTA.BLL;
 using JSON.GTA.BasicLibrary;

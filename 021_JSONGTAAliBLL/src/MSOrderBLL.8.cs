@@ -1,38 +1,16 @@
-using GTA.WAPI.Common;
 using JSON.GTA.Ali.API;
-using JSON.GTA.Ali.API.Utility;
-using JSON.GTA.Ali.BLL.MSOrder;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.BLL;
 using JSON.GTA.Entity;
-using JSON.GTA.Entity.Cargo.Debtor;
-using JSON.GTA.Entity.Company;
-using JSON.GTA.Entity.Logistics;
-using JSON.GTA.Entity.Purchase;
-using JSON.GTA.Entity.Truck;
 using JSON.GTA.Entity.Warehouse;
 using JSON.GTA.Logistics;
 using JSON.GTA.Utilities;
 using JSON.Libraries.ExcelTemplate;
 using Newtonsoft.Json;
 using JSON.GTA.Ali.BLL;
-using JSON.GTA.Entity.Cargo;
-using JSON.GTA.Entity.PrintTemplates;
-using JSON.GTA.GlobalExpress.API.Utilities;
-using JSON.GTA.Order;
-using JSON.GTA.Purchase.Entity.Purchase.GTA;
-using JSON.GTA.Purchase.ShopStock;
-using JSON.GTA.Utilities.Extention.EntityBll.GTT.GTTLogistics;
-using JSON.GTA.Utilities.Services.NewERP;
-using JSON.GTA.Warehouse;
-using JSON.GTA.WpfApp.ErrorHandler;
-using JSON.GTA.WpfApp.Orders.AliOrder;
-using JSON.GTA.WpfApp.Orders.YouZanOrder;
-using JSON.Libraries.ExcelTemplate.Models;
-using JSON.Logistics.GTT.Models.NewApi.Request;
 using JSON.Trackers;
 using Microsoft.Win32;
 using NPOI.SS.UserModel;
@@ -41,7 +19,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
-using JSON.GTA.AliPrint;
 
 
 namespace JSON.GTA.Ali.BLL

@@ -1,33 +1,13 @@
 using JSON.GTA.API.Contract;
-using JSON.GTA.API.Contract.Entity.Lighting;
-using JSON.GTA.Ali.API.MessageService;
-using JSON.GTA.Ali.API.OpenService;
-using JSON.GTA.Ali.BLL.Info;
-using JSON.GTA.Ali.BLL.RequestService;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Ali.Entity.MarketServiceRequest;
-using JSON.GTA.Ali.Entity.MarketServiceResponses;
 using JSON.GTA.BasicLibrary;
-using JSON.GTA.BasicLibrary.Commom;
-using JSON.GTA.BasicLibrary.Encrypt;
-using JSON.GTA.BasicLibrary.IO;
-using JSON.GTA.BasicLibrary.IO.Zip;
-using JSON.GTA.BasicLibrary.Label;
 using JSON.GTA.BLL;
-using JSON.GTA.BLL.CommonInfo;
 using JSON.GTA.Caching;
-using JSON.GTA.CaptureData.Start;
-using JSON.GTA.CaptureDataContract.CommonHelp.Stamp;
 using JSON.GTA.Entity;
-using JSON.GTA.Entity.PDFHelp;
 using JSON.GTA.Logistics;
-using JSON.GTA.Logistics.Orders;
-using JSON.GTA.LogisticsNew.Model;
 using JSON.GTA.Utilities;
 using JSON.Libraries.ExcelTemplate;
-using JSON.Trackers.Mail;
-using JSON.Trackers.QueryTrack;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
@@ -45,11 +25,7 @@ using System.Security.Cryptography;
 using System.Windows;
 using System.Windows.Documents;
 using JSON.GTA.LogisticsFactory;
-using GTA.Collect.Model.OrderCollect;
-using JSON.GTA.Entity.ExpressTemplate.Model.New;
 using JSON.GTA.ControlLibrary;
-using JSON.GTA.Ali.Entity.ServicePriorityModel;
-using JSON.GTA.Entity.ExpressTemplate.Model;
 
 namespace JSON.GTA.Ali.BLL
 {

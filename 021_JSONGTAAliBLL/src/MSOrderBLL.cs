@@ -3,7 +3,6 @@ using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.Entity.Filter;
 using JSON.GTA.Ali.Exceptions;
-using JSON.GTA.Ali.UI;
 using JSON.GTA.API;
 using JSON.GTA.API.Contract;
 using JSON.GTA.API.Contract.Entity.Filter;

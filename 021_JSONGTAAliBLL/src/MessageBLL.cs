@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JSON.GTA.Ali.IAli;
-using JSON.GTA.Ali.IDAL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.AliFactory;
 using JSON.GTA.Ali.DALFactory;

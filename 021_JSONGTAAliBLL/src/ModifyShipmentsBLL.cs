@@ -1,8 +1,6 @@
 using JSON.GTA.Ali.API;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.API.Contract;
-using JSON.GTA.API.Contract.Attr;
-using JSON.GTA.Logistics.LogisticsModelification;
 using JSON.GTA.Utilities;
 using System;
 using System.Collections.Generic;

@@ -12,12 +12,8 @@ using HtmlAgilityPack;
 using JSON.GTA.Entity;
 using JSON.GTA.Logistics;
 using System.Data;
-using JSON.GTA.Ali.FormulaEditBll;
-using JSON.GTA.Ali.BLL.Helper;
 using JSON.GTA.API.Contract;
-using JSON.GTA.Ali.Enum;
 using JSON.GTA.Caching;
-using JSON.GTA.Ali.BLL.Helper.ExcelExport;
 using ShipOrder = JSON.GTA.API.Contract.Order;
 
 namespace JSON.GTA.Ali.BLL

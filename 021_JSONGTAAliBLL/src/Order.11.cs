@@ -1,10 +1,8 @@
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.Exceptions;
 using JSON.GTA.BLL;
-using JSON.GTA.BLL.Preload;
 using JSON.GTA.DAL;
 using JSON.GTA.Entity;
-using JSON.GTA.Entity.Tag;
 using JSON.GTA.Tasks;
 using JSON.GTA.Utilities;
 using Newtonsoft.Json;
@@ -15,21 +13,15 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Net;
-using JSON.Trackers.BaseTracker;
 using JSON.GTA.Entity.Warehouse;
 using JSON.GTA.Caching;
 using System.Threading;
-using JSON.GTA.ControlLibrary.InvokeExt;
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.ControlLibrary;
 using System.Windows.Controls;
-using Willv.Logistics.Sdk.Interface;
-using JSON.GTA.API.Contract.MemberLogistics;
 using JSON.GTA.API.Contract;
-using Willv.Logistics.Sdk.Common;
 using JSON.GTA.Ali.API;
 using System.Text.RegularExpressions;
-using JSON.GTA.Expression;
 
 namespace JSON.GTA.Ali.BLL
 {

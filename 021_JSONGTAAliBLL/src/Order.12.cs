@@ -8,12 +8,10 @@ using JSON.GTA.Ali.Entity;
 using JSON.GTA.Caching;
 using JSON.GTA.ControlLibrary;
 using HtmlAgilityPack;
-using JSON.GTA.Utility;
 using System.Threading.Tasks;
 using JSON.GTA.Tasks;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Logistics;
-using JSON.GTA.Ali.Config;
 using JSON.Libraries.ExcelTemplate;
 using JSON.GTA.API.Contract;
 

@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using JSON.GTA.Ali.API;
-using JSON.GTA.Ali.BLL.Factory;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
-using JSON.GTA.DAL.Factory;
 
 namespace JSON.GTA.Ali.BLL
 {

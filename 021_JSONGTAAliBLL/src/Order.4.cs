@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Ali.API.Models;
 using JSON.GTA.Ali.Exceptions;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.BLL;
 using JSON.GTA.API.Contract;
-using JSON.GTA.ControlLibrary.Entity;
-using JSON.GTA.Ali.BLL.Compares;
 
 
 namespace JSON.GTA.Ali.BLL

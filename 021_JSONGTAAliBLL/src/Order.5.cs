@@ -9,7 +9,6 @@ using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.Exceptions;
 using JSON.GTA.BLL;
-using JSON.GTA.Ali.BLL.Compares;
 using JSON.GTA.ComponentModel;
 
 namespace JSON.GTA.Ali.BLL

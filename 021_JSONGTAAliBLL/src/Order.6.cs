@@ -7,8 +7,6 @@ using JSON.GTA.BLL;
 using JSON.GTA.API.Contract;
 using JSON.GTA.Caching;
 using JSON.GTA.Entity.Warehouse;
-using JSON.GTA.UICommon.Library.Controls;
-using JSON.GTA.UICommon.Library.Dialogs;
 using JSON.GTA.Ali.API;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.DAL;

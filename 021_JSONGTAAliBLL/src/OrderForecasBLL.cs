@@ -7,8 +7,6 @@ using JSON.GTA.Caching;
 using JSON.GTA.ComponentModel;
 using JSON.GTA.Entity;
 using JSON.GTA.Logistics;
-using JSON.GTA.LogisticsNew.BLL;
-using JSON.GTA.LogisticsNew.Model;
 using JSON.GTA.Utilities;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using JSON.GTA.ControlLibrary;
-using JSON.Trackers.SF;
 using JSON.Trackers;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Utilities;

@@ -9,7 +9,6 @@ using System.ComponentModel;
 using System.Linq;
 using JSON.GTA.BLL;
 using JSON.GTA.Utilities;
-using JSON.GTA.Ali.Common;
 using JSON.GTA.API.Contract;
 using JSON.GTA.API.Contract.Entity.Filter;
 

@@ -1,7 +1,6 @@
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.Caching;
-using JSON.GTA.LogisticsNew.BLL;
 using System;
 using System.IO;
 using System.Linq;

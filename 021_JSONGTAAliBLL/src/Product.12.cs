@@ -2,7 +2,6 @@ using System.Web;
 using HtmlAgilityPack;
 using JSON.GTA.API.Contract;
 using JSON.GTA.API.Contract.Entity;
-using JSON.GTA.Ali.Api;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.BasicLibrary;
@@ -10,8 +9,6 @@ using JSON.GTA.BLL;
 using JSON.GTA.Caching;
 using JSON.GTA.Entity;
 using JSON.Libraries.ExcelTemplate;
-using JSON.Libraries.ExcelTemplate.Packages;
-using ApiReturnCode = JSON.GTA.Ali.Api.ApiReturnCode;
 
 namespace JSON.GTA.Ali.BLL
 {

@@ -1,13 +1,8 @@
 using HtmlAgilityPack;
-using JSON.GTA.Ali.API.Models;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Ali.Entity.Base;
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.BLL;
-using JSON.GTA.CaptureData.Entity;
-using JSON.GTA.DomainTypeConvert;
 using JSON.GTA.Entity;
-using JSON.GTA.Logistics.Model;
 using JSON.Libraries.ExcelTemplate;
 using System;
 using System.Collections.Generic;

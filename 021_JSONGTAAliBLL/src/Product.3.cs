@@ -7,8 +7,6 @@ using JSON.GTA.Ali.Entity;
 using JSON.GTA.Caching;
 using JSON.GTA.Entity;
 using JSON.GTA.API.Contract;
-using JSON.GTA.Entity.API;
-using JSON.GTA.Ali.Entity.API;
 using JSON.GTA.BLL;
 
 namespace JSON.GTA.Ali.BLL

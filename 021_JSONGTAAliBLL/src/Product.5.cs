@@ -14,29 +14,20 @@ using System.Windows;
 using JSON.GTA.Ali.API;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Ali.Entity.MarketPlace.ShoppingOrder;
-using JSON.GTA.Ali.Entity.Other;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
 using JSON.GTA.Caching;
 using JSON.GTA.Entity;
-using JSON.GTA.Entity.Ali;
-using JSON.GTA.Export.ExportFactory;
 using JSON.GTA.Logistics;
-using JSON.GTA.LogisticsNew;
-using JSON.GTA.Translation;
 using JSON.GTA.Utilities;
 using JSON.Libraries.ExcelTemplate;
 using JSON.Trackers;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using HtmlAgilityPack;
-using JSON.GTA.BasicLibrary.Forms;
 using JSON.GTA.LogisticsFactory;
 using JSON.GTA.BasicLibrary;
-using JSON.GTA.BasicLibrary.Controls;
 using JSON.GTA.CaptureData;
-using JSON.GTA.Entity.ErrorLog;
 
 namespace JSON.GTA.Ali.BLL
 {

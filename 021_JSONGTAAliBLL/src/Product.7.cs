@@ -17,8 +17,6 @@ using System.Collections.Concurrent;
 using JSON.GTA.ComponentModel;
 using JSON.GTA.Tasks;
 using JSON.GTA.WatermarkTemplate;
-using JSON.GTA.MetaApi;
-using JSON.GTA.BasicLibrary.Network;
 using System.IO.Compression;
 using System.Net.Sockets;
 

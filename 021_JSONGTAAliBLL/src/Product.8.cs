@@ -13,14 +13,10 @@ using JSON.GTA.Utilities;
 using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
 using JSON.GTA.BasicLibrary;
-using JSON.GTA.PerformanceConstraint;
 using JSON.GTA.Exceptions;
 using System.Threading;
-using JSON.GTA.CaptureData.AI;
 using JSON.GTA.CaptureData.AIMapping;
-using JSON.GTA.CaptureData.ImageCompose.Model;
 using JSON.GTA.CaptureData;
-using JSON.GTA.Collect.Model.Collect.QiYeLife;
 
 namespace JSON.GTA.Ali.BLL
 {

@@ -5,30 +5,17 @@ using System.Text;
 using JSON.GTA.Ali.API;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.Exceptions;
-using JSON.GTA.Ali.Service;
 using JSON.GTA.API.Contract;
 using JSON.GTA.ComponentModel;
 using JSON.GTA.Entity;
-using JSON.GTA.ExternalAPI.Aliexpress.Entity;
-using JSON.GTA.ExternalAPI.Aliexpress.Request;
-using JSON.GTA.ExternalAPI.Aliexpress.Response;
-using JSON.GTA.ExternalAPI.Aliexpress.Service.Category;
-using JSON.GTA.ExternalAPI.Aliexpress.Service.Logistics;
-using JSON.GTA.ExternalAPI.Ali.Response;
-using JSON.GTA.UI;
 using JSON.GTA.Validate;
 using System.Collections.ObjectModel;
 using System.Windows.Threading;
 
 
 using JSON.GTA.BLL;
-using JSON.GTA.IO;
-using JSON.GTA.ProcessSettingsFactory.BLL;
-using JSON.GTA.UIFactory.GeneralControls.Common;
 using JSON.GTA.ValidateHandler;
 using JSON.GTA.Caching;
-using JSON.GTA.ProcessSettingsFactory.Entity.PhotoTool;
-using JSON.GTA.OSSService.OSSService;
 
 namespace JSON.GTA.Ali.BLL
 {

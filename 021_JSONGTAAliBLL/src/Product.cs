@@ -1,5 +1,4 @@
 using Newtonsoft.Json.Linq;
-using com.one.api;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BasicLibrary;
@@ -9,8 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GTA.Collect.Model.CollectBox;
-using JSON.GTA.Ali.API.Requests;
-using JSON.GTA.Ali.API.Products;
 using JSON.Trackers;
 using JSON.GTA.Ali.API;
 

@@ -12,9 +12,6 @@ using JSON.GTA.Entity;
 using JSON.GTA.Exceptions;
 using JSON.GTA.Tasks;
 
-using JSON.GTA.Ali.Common;
-using JSON.GTA.Ali.IDAL;
-using JSON.GTA.Ali.IAli;
 using JSON.GTA.Ali.Exceptions;
 using JSON.GTA.Ali.DALFactory;
 using JSON.GTA.Ali.AliFactory;

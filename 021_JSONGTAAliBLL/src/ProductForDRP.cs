@@ -1,7 +1,6 @@
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.BLL;
 using JSON.GTA.ControlLibrary;
-using JSON.GTA.Distributor;
 using JSON.GTA.Entity;
 using System;
 using System.Collections.Generic;

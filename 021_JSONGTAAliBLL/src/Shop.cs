@@ -1,4 +1,3 @@
-using JSON.GTA.Ali.IAli;
 using JSON.GTA.Ali.AliFactory;
 
 namespace JSON.GTA.Ali.BLL

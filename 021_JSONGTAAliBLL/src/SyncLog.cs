@@ -10,8 +10,6 @@ using JSON.GTA.ComponentModel;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Tasks;
 using System.Xml.XPath;
-using JSON.GTA.Ali.Common;
-using JSON.GTA.Ali.IAli;
 
 
 namespace JSON.GTA.Ali.BLL

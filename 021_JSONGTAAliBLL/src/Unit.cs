@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using System.Xml.XPath;
-using JSON.GTA.Ali.IAli;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Utilities;
 using JSON.GTA.Ali.Exceptions;
 using JSON.GTA.Ali.AliFactory;
 using JSON.GTA.BLL;
-using JSON.GTA.Ali.Common;
 using JSON.GTA.Entity;
 
 namespace JSON.GTA.Ali.BLL

@@ -1,9 +1,7 @@
 using JSON.GTA.Ali.API;
-using JSON.GTA.Ali.BLL.Context;
 using JSON.GTA.Ali.BLL.Filters;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.BLL;
-using JSON.GTA.QiMenOss;
 using System;
 using System.Collections.Generic;
 using System.Linq;

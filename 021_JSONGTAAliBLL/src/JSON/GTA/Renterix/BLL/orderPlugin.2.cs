@@ -12,18 +12,11 @@ using NPOI.SS.UserModel;
 using System;
 using System.Windows;
 using JSON.GTA.Utilities;
-using JSON.GTA.Language;
-using JSON.GTA.Renterix.Entity;
-using JSON.GTA.Renterix.Exceptions;
-using JSON.GTA.Renterix.IDAL;
-using JSON.GTA.Renterix.IRenterix;
-using JSON.GTA.Renterix.DALFactory;
 using HtmlAgilityPack;
 using System.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using JSON.GTA.Plugins.Verification;
-using JSON.GTA.Renterix.RenterixFactory;
 
 namespace JSON.GTA.Renterix.BLL
 {
