@@ -20,5 +20,10 @@ namespace JSON.GTA.Ali.DAL
         {
             return new MSOrderDAL();
         }
+
+        public IOnlineDeliveryDAL CreateOnlineDeliveryDAL()
+        {
+            return new OnlineDeliveryDAL();
+        }
     }
 }

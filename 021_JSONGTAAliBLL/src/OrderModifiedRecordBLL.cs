@@ -91,7 +91,7 @@ namespace JSON.GTA.Ali.BLL
         public void SaveAllStatusTime(DateTime time, AliOrderState statu)
         {
             // Only the ALL and FINISH states are recorded. Any other state writes nothing.
-            if (statu == AliOrderState.ALL)
+            if (statu == AliOrderState.All)
             {
                 if (AllModifiedStartTime == null || AllModifiedStartTime < time)
                 {
