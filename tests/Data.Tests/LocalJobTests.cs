@@ -92,5 +92,27 @@ namespace Data.Tests
             Assert.Equal("美利坚", new CountryCodeDAL().GetCountryCodes().Single(c => c.Code == "US").CnName);
             Assert.Same(edited, bll["US"]);
         }
+    
+        [Fact]
+        public void EachUseOfAFunctionIsCountedUnderItsOwnEnum()
+        {
+            ProgramHost.Run(CountFunctionUses);
+        }
+
+        private static void CountFunctionUses()
+        {
+            new JSON.GTA.DAL.DB.FunctionRecord().CreateOrUpgrade();
+            JSON.GTA.FunctionRecord.Current.Record(GtaFunctions.AddProduct);
+            JSON.GTA.FunctionRecord.Current.Record(GtaFunctions.AddProduct);
+            JSON.GTA.FunctionRecord.Current.Record(System.DayOfWeek.Wednesday);
+
+            var file = DatabaseInfo.FunctionRecordDB.FullFilePath;
+            Assert.Equal(2L, Scalar(file, "SELECT Count FROM FunctionRecord WHERE FunctionType = 'JSON.GTA.Entity.GtaFunctions' AND FunctionId = 3"));
+            Assert.Equal(1L, Scalar(file, "SELECT Count FROM FunctionRecord WHERE FunctionType = 'System.DayOfWeek' AND FunctionId = 3"));
+
+            // a store without the table only logs: the screen goes on
+            Execute(file, "DROP TABLE FunctionRecord");
+            JSON.GTA.FunctionRecord.Current.Record(GtaFunctions.AddProduct);
+        }
     }
 }
