@@ -2,7 +2,7 @@ using JSON.GTA.Ebay.IDAL;
 using JSON.GTA.Ebay.SqliteDAL;
 using JSON.GTA.Entity;
 
-namespace JSON.GTA.Ebay.DALFactory {
+namespace JSON.GTA.Ebay.DAL {
     public static class DALFactory {
         /// <summary>
         /// Every call builds a new object bound to the given shop; nothing is cached or shared

@@ -250,6 +250,11 @@ namespace JSON.GTA.Ebay.Entity
         public string VariationSpecificValue { get; set; }
 
         public EbayPictures[] Picture { get; set; }
+
+        /// <summary>
+        /// 本地保存的图片序号（以逗号分隔，EbayPictures 表）
+        /// </summary>
+        public string URL { get; set; }
     }
 
     /// <summary>

@@ -134,5 +134,34 @@ namespace JSON.GTA.Ebay.SqliteDAL
                 return null;
             return JsonConvert.DeserializeObject<string[][]>(source);
         }
+        /// <summary>
+        /// 商品的属性（名称和值）存成一列的文字
+        /// </summary>
+        public static string ItemAttr(EbayItemAttr[] attrs)
+        {
+            if (attrs == null)
+                return null;
+            return JsonConvert.SerializeObject(attrs.Select(a => new ItemAttrData { Name = a.Name, Value = a.Value, MaxValues = a.MaxValues, MinValues = a.MinValues, IsCustom = a.IsCustom }));
+        }
+
+        /// <summary>
+        /// ItemAttr 存的文字读回属性，属性属于 product
+        /// </summary>
+        public static EbayItemAttr[] ItemAttr(string source, EbayItemBusinessProduct product)
+        {
+            if (string.IsNullOrWhiteSpace(source))
+                return null;
+            return JsonConvert.DeserializeObject<ItemAttrData[]>(source)
+                .Select(a => new EbayItemAttr { Name = a.Name, Value = a.Value, MaxValues = a.MaxValues, MinValues = a.MinValues, IsCustom = a.IsCustom, Product = product }).ToArray();
+        }
+
+        private class ItemAttrData
+        {
+            public string Name { get; set; }
+            public string[] Value { get; set; }
+            public int MaxValues { get; set; }
+            public int MinValues { get; set; }
+            public bool IsCustom { get; set; }
+        }
     }
 }
