@@ -4,6 +4,7 @@ using System.Linq;
 using JSON.GTA.Entity;
 using JSON.GTA.Ebay.API;
 using JSON.GTA.Ebay.DAL;
+using JSON.GTA.Ebay.IDAL;
 using System.IO;
 using JSON.GTA.Ebay.Entity;
 using System.Xml.Serialization;

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using JSON.GTA.Ebay.API;
 using JSON.GTA.Ebay.DAL;
+using JSON.GTA.Ebay.IDAL;
 using JSON.GTA.Ebay.Entity;
 using JSON.GTA.Basic;
 

@@ -8,13 +8,13 @@ using System.IO;
 using JSON.GTA.API.Contract;
 using JSON.GTA.Ebay.API;
 using JSON.GTA.Ebay.DAL;
+using JSON.GTA.Ebay.IDAL;
 using JSON.GTA.Ebay.Entity;
 using JSON.GTA.Entity;
 using JSON.GTA.Exceptions;
 using JSON.GTA.Logistics;
 using JSON.GTA.Tasks;
 using JSON.GTA.Utilities;
-using JSON.GTA.Logistics.sto;
 using JSON.GTA.BLL;
 using JSON.GTA.ComponentModel;
 using JSON.GTA.BasicLibrary;
@@ -70,7 +70,7 @@ namespace JSON.GTA.Ebay.BLL
             : base(currentShop)
         {
             _api = new OrderAPI(currentShop);
-            _dal = Ebay.DAL.DALFactory.CreateOrderDAL(currentShop);
+            _dal = Ebay.DAL.DALFactory.CreateOrderDAL((ONLINE_SHOP)currentShop);
             _upLoadAPI = new UploadLogisticsAPI(currentShop);
             _paypalAPI = new PaypalAPI(currentShop);
 
@@ -396,7 +396,7 @@ namespace JSON.GTA.Ebay.BLL
             }
 
             Customer customer = new Customer();
-            customer.EShopType = ShopType.eBay.ToString();
+            customer.EShopType = ShopType.Ebay.ToString();
             customer.CustomerOnlineId = order.Address.BuyerUserID;
             customer.CustomerName = order.Address.Name;
             customer.Phone = order.Address.Phone;
@@ -880,7 +880,7 @@ namespace JSON.GTA.Ebay.BLL
                 IsWaiting = true;
                 Message = Lang.InitializingMessage;
                 ReportTemplatesBLL = JSON.GTA.BLL.ReportTemplatesBLL.EnsureInstanceEbayOrders;
-                return _dal.GetEbayInvoce(MarkBLL.Instance.Items.ToArray());
+                return _dal.GetEbayInvoce();
             }
             finally
             {
@@ -956,7 +956,7 @@ namespace JSON.GTA.Ebay.BLL
                         {
                             //保存订单时，根据配置，获取配置中的申报信息，赋值给订单产品的各个字段
                             var setter = SettingBLL.CreateInstance().GetDeclareSetter(CurrentShop);
-                            if (setter.DecalreReadWay == DeclareSetterInfo.DecalreReadType.DataBase)
+                            if (setter.DecalreReadWay == DeclareSetterInfo.DecalreReadType.Inventory)
                             {
                                 foreach (var item in orders[i].ItemArray)
                                 {
@@ -1088,7 +1088,7 @@ namespace JSON.GTA.Ebay.BLL
             try
             {
                 IsWaiting = true;
-                if (owner == AddressOwnerCode.Paypal)
+                if (owner == AddressOwnerCode.PayPal)
                 {
                     foreach (var item in invoices)
                     {
@@ -1096,7 +1096,7 @@ namespace JSON.GTA.Ebay.BLL
                         if (!string.IsNullOrWhiteSpace(item.ContainOrders[0].PaypalAddress.Name))
                         {
                             EbayAddress address = item.ContainOrders[0].PaypalAddress;
-                            address.AddressOwner = AddressOwnerCode.Paypal;
+                            address.AddressOwner = AddressOwnerCode.PayPal;
                             // The PayPal address has no buyer id of its own, so it is copied from
                             // the eBay address before saving.
                             address.BuyerUserID = item.ContainOrders[0].Address.BuyerUserID;
@@ -1109,14 +1109,14 @@ namespace JSON.GTA.Ebay.BLL
                         }
                     }
                 }
-                else if (owner == AddressOwnerCode.Ebay)
+                else if (owner == AddressOwnerCode.eBay)
                 {
                     foreach (var item in invoices)
                     {
                         if (!string.IsNullOrWhiteSpace(item.ContainOrders[0].Address.Name))
                         {
                             EbayAddress address = item.ContainOrders[0].Address;
-                            address.AddressOwner = AddressOwnerCode.Ebay;
+                            address.AddressOwner = AddressOwnerCode.eBay;
                             UpdateAddress(item, address);
                             successCount++;
                         }
@@ -1168,7 +1168,7 @@ namespace JSON.GTA.Ebay.BLL
                     EbayAddress paypalAddress = new EbayAddress();
                     // The PayPal transaction id comes from the first transaction-type detail that
                     // has a real external id. Entries marked SIS are skipped.
-                    EbayPayPalTransactionDetails[] paypaldetails = invoice.PayPalDetails.Where(p => p.TransactionReferenceCodeType == TransactionReferenceCode.Transaction && !string.IsNullOrWhiteSpace(p.ExternalTransactionID) && p.ExternalTransactionID != "SIS").ToArray();
+                    EbayPayPalTransactionDetails[] paypaldetails = invoice.PayPalDetails.Where(p => p.TransactionReferenceCodeType == TransactionReferenceCode.ExternalTransactionID && !string.IsNullOrWhiteSpace(p.ExternalTransactionID) && p.ExternalTransactionID != "SIS").ToArray();
                     if (paypaldetails.Count() > 0)
                     {
                         // Each configured PayPal email is tried in order until one returns an
@@ -1228,7 +1228,7 @@ namespace JSON.GTA.Ebay.BLL
             if (invoice.ContainOrders != null && invoice.ContainOrders.Count() == 1)
             {
                 EbayAddress paypalAddress = new EbayAddress();
-                EbayPayPalTransactionDetails[] paypaldetails = invoice.PayPalDetails.Where(p => p.TransactionReferenceCodeType == TransactionReferenceCode.Transaction && !string.IsNullOrWhiteSpace(p.ExternalTransactionID) && p.ExternalTransactionID != "SIS").ToArray();
+                EbayPayPalTransactionDetails[] paypaldetails = invoice.PayPalDetails.Where(p => p.TransactionReferenceCodeType == TransactionReferenceCode.ExternalTransactionID && !string.IsNullOrWhiteSpace(p.ExternalTransactionID) && p.ExternalTransactionID != "SIS").ToArray();
                 if (paypaldetails.Count() > 0)
                 {
                     foreach (var emial in PaypalEmail)
@@ -2141,11 +2141,11 @@ namespace JSON.GTA.Ebay.BLL
                     packageProductItem.Message = uploadErrorMessage;
                     if (isAlreadyUpload) //如果发货成功，将包裹的上传状态修改为已上传
                     {
-                        packageProductItem.ShippingStatus = EbayPackageUploadStatus.Uploaded;
+                        packageProductItem.ShippingStatus = EbayPackageUploadStatus.Shipped;
                     }
                     else //反之，修改为异常，以此方便后面订单显示是否修改正常的订单状态。
                     {
-                        packageProductItem.ShippingStatus = EbayPackageUploadStatus.Abnormal;
+                        packageProductItem.ShippingStatus = EbayPackageUploadStatus.Error;
                     }
                 }
                 dictionaryPackage.Add(packageItem);
@@ -2265,7 +2265,7 @@ namespace JSON.GTA.Ebay.BLL
                             foreach (var product in packageProducts)
                             {
                                 product.Message = uploadErrorMessage;
-                                product.ShippingStatus = EbayPackageUploadStatus.Uploaded;
+                                product.ShippingStatus = EbayPackageUploadStatus.Shipped;
                             }
                             PackageIsAlreadyUpload(item, true, uploadErrorMessage);
                             foreach (var temp in ppList)
@@ -2286,7 +2286,7 @@ namespace JSON.GTA.Ebay.BLL
                             foreach (var product in packageProducts)
                             {
                                 product.Message = uploadErrorMessage;
-                                product.ShippingStatus = EbayPackageUploadStatus.Abnormal;
+                                product.ShippingStatus = EbayPackageUploadStatus.Error;
                             }
                             EbayPackage thePackage = PackageIsAlreadyUpload(item, false, uploadErrorMessage);
                             UserInterfaceFactory.Message.ShowMessage(string.Format(
@@ -2430,25 +2430,25 @@ namespace JSON.GTA.Ebay.BLL
                     {
                         case "EbayOrder":
                             List<EbayOrder> orders = new List<EbayOrder>();
-                            foreach (var item in invoices)
+                            foreach (var invoice in invoices)
                             {
-                                orders.AddRange(item.ContainOrders); 
+                                orders.AddRange(invoice.ContainOrders); 
                             }
                             ExcelTemplates.Export<EbayOrder>(destFile, templateInfo, orders, GetNamespaces());
                             break;
                         case "EbayPackage":
                             List<EbayPackage> packages = new List<EbayPackage>();
-                            foreach (var item in invoices)
+                            foreach (var invoice in invoices)
                             {
-                                packages.AddRange(item.ContainPackage);
+                                packages.AddRange(invoice.ContainPackage);
                             }
                             ExcelTemplates.Export<EbayPackage>(destFile, templateInfo, packages, GetNamespaces());
                             break;
                         case "EbayPackageProduct":
                             List<EbayPackageProduct> pros = new List<EbayPackageProduct>();
-                            foreach (var item in invoices)
+                            foreach (var invoice in invoices)
                             {
-                                foreach (var p in item.ContainPackage)
+                                foreach (var p in invoice.ContainPackage)
                                 {
                                     pros.AddRange(p.PackageProduct);
                                 }
@@ -2556,7 +2556,7 @@ namespace JSON.GTA.Ebay.BLL
                 calList.Add(new DeclareSetterInfo.CalculationDeclare<EbayPackageProduct>()
                 { 
                     Parameter = product,
-                    CHDeclareName = string.IsNullOrWhiteSpace(product.EbayItem.CategoryNameCN) ? new TranslatorBLL().Translate(product.EbayItem.CategoryName, LanguagesEnum.EN, LanguagesEnum.CN).ToString() : product.EbayItem.CategoryNameCN,
+                    CHDeclareName = string.IsNullOrWhiteSpace(product.EbayItem.CategoryNameCN) ? new TranslatorBLL().Translate(product.EbayItem.CategoryName, LanguagesEnum.English, LanguagesEnum.Chinese).ToString() : product.EbayItem.CategoryNameCN,
                     ENDeclareName = product.EbayItem.CategoryName,
                     DeclaredValue = product.EbayItem.DeclaredValue == 0 ? product.EbayItem.CurrentPrice : product.EbayItem.DeclaredValue,
                     DeclaredWeight = product.EbayItem.DeclaredWeight == 0 ? product.EbayItem.Weight == 0 ? 0.1 : product.EbayItem.Weight : product.EbayItem.DeclaredWeight,
@@ -2758,7 +2758,7 @@ namespace JSON.GTA.Ebay.BLL
                     {
 
                         var orderList = new System.Collections.ObjectModel.ReadOnlyCollection<LogisticsOrder2>(createLogisticsOrders(invoiceList));
-                        log.CreateOrders(orderList, ShopType.eBay);
+                        log.CreateOrders(orderList, ShopType.Ebay);
 
                         //返回的物流中，提取出来查询到的有效的信息
                         var ls = orderList.Where(d => d.NewLogistics != null).ToArray();
@@ -2818,7 +2818,7 @@ namespace JSON.GTA.Ebay.BLL
                 {
                     try
                     {
-                        var log = logistics.QueryLogisticsInfo(new LogisticsPackage(p.PackageId, p.TrackingNumber, p.AccountID),  ShopType.eBay);
+                        var log = logistics.QueryLogisticsInfo(new LogisticsPackage(p.PackageId, p.TrackingNumber, p.AccountID),  ShopType.Ebay);
                         if (log != null)
                         {
                             resultLS.Add(new KeyValuePair<EbayPackage, LogisticsResult2>(p, log));
@@ -2870,7 +2870,7 @@ namespace JSON.GTA.Ebay.BLL
             {
                 using (ILogistics2 logistics = LogisticsFactory.Factory.CreateLogistics2(company,""))
                 {
-                    if (logistics.GetPrintLabels(lps.ToArray(), ShopType.eBay))
+                    if (logistics.GetPrintLabels(lps.ToArray(), ShopType.Ebay))
                     {
                         invoiceList = selectedInvoiceList.ToArray();
                         return true;
@@ -3179,7 +3179,7 @@ namespace JSON.GTA.Ebay.BLL
                 SelectedOption = SearchOptionList.FirstOrDefault();
                 Keyword = String.Empty;
                 OrderStatus = EbayPaymentStatusCodeType.All;
-                DateType = EbayOrderDateType.CreateTime;
+                DateType = EbayOrderDateType.OrderDate;
                 BeginDate = null;
                 EndDate = null;
                 Search();
@@ -3227,16 +3227,16 @@ namespace JSON.GTA.Ebay.BLL
                 {
                     switch (_fDateType)
                     {
-                        case EbayOrderDateType.CreateTime:
+                        case EbayOrderDateType.OrderDate:
                             result = CompareDate(value.CreateTime);
                             break;
-                        case EbayOrderDateType.PaidTime:
+                        case EbayOrderDateType.PayDate:
                             result = CompareDate(value.PaidTime);
                             break;
-                        case EbayOrderDateType.ShippingTime:
+                        case EbayOrderDateType.SendDate:
                             result = CompareDate(value.ShippingTime);
                             break;
-                        case EbayOrderDateType.LastTimeModified:
+                        case EbayOrderDateType.OnlineUpdateDate:
                             result = CompareDate(value.LastTimeModified);
                             break;
                         default:

@@ -4,8 +4,10 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using JSON.GTA.Ebay.API;
 using JSON.GTA.Ebay.DAL;
+using JSON.GTA.Ebay.IDAL;
 using JSON.GTA.Ebay.Entity;
 using JSON.GTA.Entity;
+using JSON.GTA.BasicLibrary;
 
 namespace JSON.GTA.Ebay.BLL
 {
@@ -44,7 +46,7 @@ namespace JSON.GTA.Ebay.BLL
 
 		private PayPalBLL(OnlineShop currentShop)
 		{
-		    _orderDal = DALFactory.CreateOrderDAL(currentShop);
+		    _orderDal = Ebay.DAL.DALFactory.CreateOrderDAL((ONLINE_SHOP)currentShop);
 		    _paypalAPI = new PaypalAPI(currentShop);
 		}
 

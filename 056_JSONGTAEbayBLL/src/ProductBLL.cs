@@ -13,6 +13,7 @@ using JSON.GTA.Tasks;
 using JSON.GTA.Utilities;
 using JSON.GTA.Ebay.API;
 using JSON.GTA.Ebay.DAL;
+using JSON.GTA.Ebay.IDAL;
 using JSON.GTA.Ebay.Entity;
 using JSON.GTA.Security;
 using JSON.GTA.BLL;

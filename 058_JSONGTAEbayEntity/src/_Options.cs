@@ -128,6 +128,8 @@ namespace JSON.GTA.Ebay.Entity {
         Active = 5,
         [Display(Name = "未付款")]
         WaitPayment = 6,
+        [Display(Name = "已删除")]
+        Delete = 7,
     }
 
     public enum EbayOrderStatusCodeType {

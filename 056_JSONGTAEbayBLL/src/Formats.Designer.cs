@@ -1,0 +1,53 @@
+namespace JSON.GTA.Ebay.BLL
+{
+    /// <summary>
+    /// 本程序集的文字资源（Formats.resx）
+    /// </summary>
+    public class Formats
+    {
+        private static global::System.Resources.ResourceManager resourceMan;
+
+        public static global::System.Resources.ResourceManager ResourceManager
+        {
+            get
+            {
+                if (resourceMan == null)
+                    resourceMan = new global::System.Resources.ResourceManager("JSON.GTA.Ebay.BLL.Formats", typeof(Formats).Assembly);
+                return resourceMan;
+            }
+        }
+
+        public static global::System.Globalization.CultureInfo Culture { get; set; }
+        /// <summary>
+        /// {0}（无运单号）
+        /// </summary>
+        public static string EmptyTrackingNumber
+        {
+            get { return ResourceManager.GetString("EmptyTrackingNumber", Culture); }
+        }
+
+        /// <summary>
+        /// 日期格式不正确，例如：{0:yyyy-MM-dd HH:mm:ss}
+        /// </summary>
+        public static string InvalidDateTimeFormat
+        {
+            get { return ResourceManager.GetString("InvalidDateTimeFormat", Culture); }
+        }
+
+        /// <summary>
+        /// 至少选择{0}项
+        /// </summary>
+        public static string LeastSelectNItems
+        {
+            get { return ResourceManager.GetString("LeastSelectNItems", Culture); }
+        }
+
+        /// <summary>
+        /// {0:0.00}%
+        /// </summary>
+        public static string Progress
+        {
+            get { return ResourceManager.GetString("Progress", Culture); }
+        }
+    }
+}
