@@ -45,7 +45,7 @@ namespace JSON.GTA.Wish
 
         public void Authorize()
         {
-            WebUtility.OpenUrl(ShopBLL.GetAuthorizeUrl());
+            WebUtility.OpenUrl(Authorization.OpenUrl((int)ShopType.Wish, null));
         }
 
         public bool Login(RequireLoginEventArgs loginEventArgs)
@@ -77,7 +77,7 @@ namespace JSON.GTA.Wish
             }
             else
             {
-                return ShopBLL.Bind(string.Format(ShopFormat, AppContext.MemberId));
+                return (ONLINE_SHOP)ShopBLL.ShopBind(this.AuthorizationCode);
             }
         }
 

@@ -1,7 +1,6 @@
 using Ali = JSON.GTA.Ali.Entity;
 using JSON.GTA.Wish.BLL;
 using JSON.GTA.Wish.Entity;
-using JSON.GTA.Wish.IDataConverter;
 using JSON.GTA.Entity;
 using JSON.GTA.Tasks;
 using System;

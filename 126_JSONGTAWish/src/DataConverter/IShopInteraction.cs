@@ -1,8 +1,6 @@
 using JSON.GTA.BatchEditBase;
 using JSON.GTA.BLL;
 using JSON.GTA.Entity;
-using JSON.GTA.SQLHelper;
-using JSON.GTA.SQLHelper.Model;
 using System.ComponentModel.DataAnnotations;
 using JSON.GTA.Tasks;
 

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
-using JSON.GTA.ControlLibrary.DataConvert;
 using JSON.GTA.Wish.Entity;
 
 namespace JSON.GTA.Wish.DataConverter

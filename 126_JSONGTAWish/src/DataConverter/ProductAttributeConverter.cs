@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Xml.Serialization;
-using GTA.Wish.DataConverter;
 
 namespace JSON.GTA.Wish.DataConverter
 {

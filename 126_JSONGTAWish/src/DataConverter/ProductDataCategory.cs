@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using JSON.GTA.ControlLibrary.DataConvert;
 
 namespace JSON.GTA.Wish.DataConverter
 {

@@ -25,7 +25,7 @@ namespace JSON.GTA.Wish.Views
             : this(new WishShop())
         {
             // The chained constructor has already set OpenUrl; this repeats the same call.
-            OpenUrl = Authorization.OpenUrl((int)ShopDataClassification.Wish, null);
+            OpenUrl = Authorization.OpenUrl((int)ShopType.Wish, null);
         }
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace JSON.GTA.Wish.Views
         /// <param name="shop"></param>
         public AddWishShop(WishShop shop)
         {
-            OpenUrl = Authorization.OpenUrl((int)ShopDataClassification.Wish, null);
+            OpenUrl = Authorization.OpenUrl((int)ShopType.Wish, null);
             // The dialog binds to a copy, so edits reach the passed shop only through the texs
             // callback.
             this.DataContext = StagingShop = WishShop.Copy(shop);
@@ -115,7 +115,7 @@ namespace JSON.GTA.Wish.Views
         {
             // The URL is recomputed before opening so the copy button below uses the same value
             // that was last opened.
-            OpenUrl = Authorization.OpenUrl((int)ShopDataClassification.Wish, null);
+            OpenUrl = Authorization.OpenUrl((int)ShopType.Wish, null);
             WebUtility.OpenUrl(OpenUrl);
         }
 
