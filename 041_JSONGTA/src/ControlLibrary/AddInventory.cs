@@ -429,7 +429,7 @@ namespace JSON.GTA.ControlLibrary
                     // After a successful add, Product is replaced with a blank one for the next
                     // entry. The caller reads Product.Sku after this, so it gets the new, empty
                     // SKU.
-                    if (InventoryBLL.AddProduct(Product))
+                    if (InventoryBLL.AddProduct(Product, null))
                     {
                         Product = new Product();
 

@@ -291,8 +291,8 @@ namespace JSON.GTA.ControlLibrary
         {
             // Only items are queried, newest SKU first, filtered by the current keyword, page and
             // size.
-            return _inventoryBLL.GetProducts(pageIndex: PageIndex, pageSize: PageSize, keywords: SearchValue,
-                                            sortField: ProductSortField.SKU, order: OrderBy.Descending,filter:new FilterInfo() { IsItem = true});
+            return _inventoryBLL.GetProducts(pageIndex: PageIndex, pageSize: PageSize, searchValue: SearchValue,
+                                            sortField: ProductSortField.SKU, orderBy: OrderBy.Descending,filter:new FilterInfo() { IsItem = true}, filterType: ProductFilterType.Sku);
         }
 
         private void LoadDatasCallback(ThreadProxyCallbackResult obj)

@@ -64,8 +64,8 @@ namespace JSON.GTA.ControlLibrary
                 // A waiting task may be started by anyone; a running task only by the member
                 // already recorded as its operator. Any other case falls through to the same
                 // prompt as having nothing selected.
-                if (orderModel.TaskStatus == TaskStatusType.等待盘点 ||
-              (orderModel.TaskStatus == TaskStatusType.正在盘点 && orderModel.LiquidationOperator == ApiClient.GetMemberInfo().Id))
+                if (orderModel.TaskStatus == TaskStatusType.Waiting ||
+              (orderModel.TaskStatus == TaskStatusType.Liquidating && orderModel.LiquidationOperator == ApiClient.GetMemberInfo().Id))
                 {
                     InventoryOrderInput input = new InventoryOrderInput(orderModel);
                     input.ShowDialog();
@@ -88,7 +88,7 @@ namespace JSON.GTA.ControlLibrary
                 List<LiquidationTask> orders = listView.SelectedItems.Cast<LiquidationTask>().ToList();
                 // Only waiting or running tasks are sent for cancellation; other selected rows are
                 // dropped, and if none are left the user is prompted.
-                orders = orders.Where(i => i.TaskStatus == TaskStatusType.等待盘点 || i.TaskStatus == TaskStatusType.正在盘点).ToList();
+                orders = orders.Where(i => i.TaskStatus == TaskStatusType.Waiting || i.TaskStatus == TaskStatusType.Liquidating).ToList();
                 if (orders.Count > 0)
                 {
                     // Runs off the UI thread; DefaultCallback clears the waiting flag. The list is
@@ -138,7 +138,7 @@ namespace JSON.GTA.ControlLibrary
             #endregion
 
             //状态
-            string _selectedStatus = DisplayHelper.GetDisplayName(TaskStatusType.等待盘点);
+            string _selectedStatus = DisplayHelper.GetDisplayName(TaskStatusType.Waiting);
 
             readonly InventoryOrderBLL _bll;
             public InventoryOrderViewModel()
@@ -338,7 +338,7 @@ namespace JSON.GTA.ControlLibrary
                     Waiting = string.Format("正在取消中 {0}/{1}.....", ++index, orders.Length);
                     // Tasks are cancelled one at a time; if one throws, the rest are skipped and
                     // the earlier ones stay cancelled.
-                    _bll.UpdateLiquidationTaskStatus(item.SeqId, TaskStatusType.订单已取消);
+                    _bll.UpdateLiquidationTaskStatus(item.SeqId, TaskStatusType.Canceled);
                 }
             }
         }

@@ -225,7 +225,7 @@ namespace JSON.GTA.ControlLibrary
                 Waiting = "正在取消中.....";
                 // Marks the task as cancelled, keyed by its SeqId. This runs off the calling
                 // thread through ThreadProxy.
-                _bll.UpdateLiquidationTaskStatus(Model.SeqId, TaskStatusType.CANCEL);
+                _bll.UpdateLiquidationTaskStatus(Model.SeqId, TaskStatusType.Canceled);
 
             }
         }

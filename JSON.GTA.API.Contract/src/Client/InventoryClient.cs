@@ -278,7 +278,7 @@ namespace JSON.GTA.API.Contract
 
         #region 预警、盘点与报表
 
-        public ListResult<Product> GetPurchaseQuantity(int pageIndex, int pageSize, int avgDay, int procurementDay, string searchValue, Category category, FilterInfo filter)
+        public ListResult<Product> GetPurchaseQuantity(int pageIndex, int pageSize, int avgDay, int procurementDay, string searchValue, ShortageWarningEnum category, FilterInfo filter)
         {
             return Invoke<ListResult<Product>>("GetPurchaseQuantity", new { pageIndex, pageSize, avgDay, procurementDay, searchValue, category, filter });
         }
