@@ -31,6 +31,15 @@ namespace JSON.GTA.Utilities
         }
 
         /// <summary>
+        /// 给内存中的图片加水印（图片被复制，原图不变）
+        /// </summary>
+        public Watermarker(Image image, WatermarkPromotion promotion, WatermarkSetting setting)
+        {
+            _source = new Bitmap(image);
+            ResetImage();
+        }
+
+        /// <summary>
         /// 当前的图片（加过水印后为加了水印的图片）
         /// </summary>
         public Image Image { get; private set; }
