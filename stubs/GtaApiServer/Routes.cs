@@ -96,6 +96,7 @@ namespace GtaApiServer
 
             AddInventoryRoutes();
             AddOtherRoutes();
+            AddWatermarkRoutes();
 
             // Set by tests or an operator only: notices, licences and purchases stay absent otherwise
             Public("Admin/AddNotice", (s, a) => Insert(Global("notices"), Stamp(a["notice"], null), "Id"));

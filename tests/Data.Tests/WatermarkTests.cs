@@ -1,0 +1,90 @@
+using System;
+using System.Configuration;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using GtaApiServer;
+using JSON.GTA;
+using JSON.GTA.API.Contract;
+using JSON.GTA.API.Contract.Entity;
+using JSON.GTA.BLL;
+using JSON.GTA.Entity;
+using JSON.GTA.Utilities;
+using JSON.GTA.WatermarkTemplate;
+using Xunit;
+
+namespace Data.Tests
+{
+    /// <summary>
+    /// The watermark templates the member keeps on the program's server (the stand-in on
+    /// 127.0.0.1), signed in as the program signs in.
+    /// </summary>
+    public class WatermarkTests : IDisposable
+    {
+        private readonly ApiServer _server;
+
+        public WatermarkTests()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            _server = new ApiServer(port);
+            _server.RegisterAccount("seller01", "pass-01");
+            _server.Start();
+            SetApiUri(string.Format("http://127.0.0.1:{0}/", port));
+            ApiClient.GtaLoginClient(ApiClient.GetLoginMemberInfo()).Login(new GtaLoginReq { Account = "seller01", Password = StringUtility.StringToMD5Hash("pass-01"), Version = "1.0" });
+        }
+
+        /// <summary>
+        /// WebUtility.GetApiUri reads appSettings on each call; Mono keeps the loaded configuration
+        /// past RefreshSection, so its copy is dropped too.
+        /// </summary>
+        private static void SetApiUri(string uri)
+        {
+            var map = new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile };
+            var config = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
+            config.AppSettings.Settings.Remove("ApiUri");
+            config.AppSettings.Settings.Add("ApiUri", uri);
+            config.Save(ConfigurationSaveMode.Modified);
+            ConfigurationManager.RefreshSection("appSettings");
+            var system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
+            var loaded = system == null ? null : system.GetValue(null);
+            var cfg = loaded == null ? null : loaded.GetType().GetField("cfg", BindingFlags.Instance | BindingFlags.NonPublic);
+            if (cfg != null)
+                cfg.SetValue(loaded, null);
+        }
+
+        public void Dispose()
+        {
+            _server.Dispose();
+        }
+
+        [Fact]
+        public void TemplatesAndMarketingWatermarksListTogetherAndTheShopDefaultPicksItsTemplate()
+        {
+            var bll = WatermarkTemplateDatasBLL.EnsureInstance();
+            bll.load();
+            bll.load1();
+            Assert.True(bll.AddWatermarkSettings(new WatermarkSetting { TemplateName = "Logo", Text = "SHOP" }));
+            Assert.True(bll.Save(new WatermarkPromotion { TempName = "Sale", StyleId = 1, Discount = 20 }));
+            Assert.Equal(new[] { "Logo:CaiNiao", "Sale:Promotion" }, bll.WatermarlTemplatDatas.Select(t => t.TemplateName + ":" + t.WatermarkType));
+
+            var shop = new OnlineShop(9, ShopType.Ali, "9");
+            var template = bll.WatermarlTemplatDatas.First(t => t.WatermarkType == WatermarkType.CaiNiao);
+            var watermark = ImageWaterMark.EnsureInstance(shop);
+            Assert.Null(watermark.Setting);
+
+            Assert.True(WatermarkTemplateDefaultBLL.EnsureInstance(shop).DefaultWatermarkSetting(new WatermarkSettingDefault { ShopId = 9, WatermarkTemplateId = template.Id, WatermarkType = WatermarkType.CaiNiao, MainFigureWatermark = true, DescribeWatermark = true }));
+            Assert.Equal(new[] { "主图", "描述图片" }, watermark.Setting.ImagePeciess);
+            Assert.Equal("SHOP", watermark.GetWatermarkSetting().Text);
+            Assert.Null(watermark.GetWatermarkPromotion());
+
+            // the template goes: the shop's default no longer finds it
+            Assert.True(bll.DeleteWatermarkSettings(template));
+            Assert.Null(watermark.Setting);
+            Assert.Equal("Sale", bll.WatermarlTemplatDatas.Single().TemplateName);
+        }
+    }
+}
