@@ -42,5 +42,21 @@ namespace JSON.GTA.BasicLibrary
         {
             get { return ResourceManager.GetString("Ignore", Culture); }
         }
+
+        /// <summary>
+        /// 购买
+        /// </summary>
+        public static string Buy
+        {
+            get { return ResourceManager.GetString("Buy", Culture); }
+        }
+
+        /// <summary>
+        /// 取消
+        /// </summary>
+        public static string Cancel
+        {
+            get { return ResourceManager.GetString("Cancel", Culture); }
+        }
     }
 }

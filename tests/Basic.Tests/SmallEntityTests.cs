@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
 using Xunit;
@@ -39,6 +41,22 @@ namespace Basic.Tests
             Assert.Equal("token", old.SHOP_AccessToken);
             Assert.True(old.DBS.ContainsKey((long)DatabaseType.Order));
             Assert.Null((ONLINE_SHOP)(OnlineShop)null);
+        }
+
+        [Fact]
+        public void OnlyLongerLoadRangesAreOfferedAfterTheDefaultOne()
+        {
+            var month = DateTimeSpan.OrderItems.First(i => i.Value == 1 && i.Unit == DateTimeUnit.Month);
+            var all = DateTimeSpan.OrderItems.First(i => i.Unit == DateTimeUnit.All);
+
+            var longer = DateTimeSpan.OrderItems.Where(i => i.CompareTo(month) == 1).ToArray();
+
+            Assert.DoesNotContain(month, longer);
+            Assert.Equal(DateTimeSpan.OrderItems.Skip(DateTimeSpan.OrderItems.IndexOf(month) + 1), longer);
+            Assert.Empty(DateTimeSpan.OrderItems.Where(i => i.CompareTo(all) == 1));
+            Assert.Equal(DateTime.MinValue, all.GetDatetime);
+            Assert.InRange(month.GetDatetime, DateTime.Now.AddMonths(-1).AddMinutes(-1), DateTime.Now.AddMonths(-1));
+            Assert.Equal(1, month.CompareTo(null));
         }
     }
 }
