@@ -18,9 +18,15 @@ namespace Ali.Tests
     {
         public const string ShopIdentity = "cn1000000001";
 
+        /// <summary>
+        /// Read before any web request: Mono reads the configuration anew when the first one loads
+        /// system.net, and misses the test's own settings after that.
+        /// </summary>
+        private static readonly int Port = new Uri(ConfigurationManager.AppSettings["AliGatewayUri"]).Port;
+
         public StandIn()
         {
-            Server = new AliServer(new Uri(ConfigurationManager.AppSettings["AliGatewayUri"]).Port);
+            Server = new AliServer(Port);
             Server.Start();
 
             Folder = Path.Combine(Path.GetTempPath(), "AliTests_" + Guid.NewGuid().ToString("N"));
