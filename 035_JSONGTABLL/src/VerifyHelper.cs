@@ -2,7 +2,6 @@ using JSON.GTA.BasicLibrary;
 using System;
 using System.Collections.Generic;
 using JSON.GTA.API.Contract;
-using JSON.GTA.Common;
 using JSON.GTA.Utilities;
 
 namespace JSON.GTA.BLL
