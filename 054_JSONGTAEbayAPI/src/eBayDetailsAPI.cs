@@ -219,7 +219,7 @@ namespace JSON.GTA.Ebay.API
                                 // Each SDK service-type enum is converted by name. Every name the
                                 // SDK can return must also exist in EbayShippingTypeCode, or the
                                 // whole call fails.
-                                foreach (ShippingTypeCodeType STC in detais.ServiceType)
+                                foreach (eBay.Service.Core.Soap.ShippingTypeCodeType STC in detais.ServiceType)
                                 {
                                     serverType.Add((EbayShippingTypeCode)Enum.Parse(typeof(EbayShippingTypeCode), STC.ToString()));
                                 }
