@@ -100,6 +100,8 @@ namespace GtaApiServer
             Route("LanShouPeople/Save", (s, a) => Insert(s.Table("lanShouPeople"), a["people"], "SeqId") != null);
             Route("LanShouPeople/Update", (s, a) => Update(s.Table("lanShouPeople"), a["people"], "SeqId"));
             Route("BatchEditTemp/ExistName", (s, a) => s.Table("batchEditTemplates").Any(t => Same(t["Name"], a["name"]) && (a["shopType"] == null || Same(t["ShopType"], a["shopType"]))));
+            Route("ChinaPost/GetAccounts", (s, a) => All(s.Table("chinaPostAccounts")));
+            Route("ChinaPost/SaveAccount", (s, a) => Save(s.Table("chinaPostAccounts"), a["account"], "SeqId"));
             Route("ChinaPost/UseNumber", (s, a) => new JArray(PostNumbers(s, a, false).Take((int)a["count"]).ToList().Select(n => { n["IsUsed"] = true; n["UserName"] = a["userName"]; return n["Number"]; })));
             Route("ChinaPost/QueryNumbers", (s, a) => Page(PostNumbers(s, a, (bool)a["isUsed"]).Where(n => Matches(n, (string)a["trackNumber"], "Number")), a));
             Route("ChinaPost/DeleteNumbers", (s, a) => Global("chinaPostNumbers").RemoveAll(n => Same(n["AccountId"], a["accountId"]) && a["numbers"].Any(x => Same(n["Number"], x))) > 0);

@@ -353,6 +353,22 @@ namespace JSON.GTA.API.Contract.Client
         { }
 
         /// <summary>
+        /// 会员的中国邮政账户
+        /// </summary>
+        public List<ChinaPostAccount> GetAccounts()
+        {
+            return Invoke<List<ChinaPostAccount>>("GetAccounts") ?? new List<ChinaPostAccount>();
+        }
+
+        /// <summary>
+        /// 保存账户（SeqId 为 0 时新增），返回账户的 SeqId
+        /// </summary>
+        public int SaveAccount(ChinaPostAccount account)
+        {
+            return Invoke<int>("SaveAccount", new { account });
+        }
+
+        /// <summary>
         /// 领用 count 个未用的邮件号（记为 userName 使用）；没有可用的号码时返回空数组
         /// </summary>
         public string[] UseNumber(string accountId, ChinaPostNumberType numberType, string userName, int count)

@@ -17,14 +17,14 @@ using Xunit;
 namespace Data.Tests
 {
     /// <summary>
-    /// The watermark templates the member keeps on the program's server (the stand-in on
-    /// 127.0.0.1), signed in as the program signs in.
+    /// The jobs whose data the member keeps on the program's server (the stand-in on 127.0.0.1),
+    /// signed in as the program signs in.
     /// </summary>
-    public class WatermarkTests : IDisposable
+    public class ServerJobTests : IDisposable
     {
         private readonly ApiServer _server;
 
-        public WatermarkTests()
+        public ServerJobTests()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -85,6 +85,23 @@ namespace Data.Tests
             Assert.True(bll.DeleteWatermarkSettings(template));
             Assert.Null(watermark.Setting);
             Assert.Equal("Sale", bll.WatermarlTemplatDatas.Single().TemplateName);
+        }
+
+        [Fact]
+        public void ChinaPostAccountsAreAddedAndChangedOnTheServer()
+        {
+            var bll = ChinaPostBLL.EnsureInstance();
+            Assert.Empty(bll.GetAccounts());
+            Assert.True(bll.IsEmpty);
+
+            var account = new ChinaPostAccount { AccountId = "CP01", AccountName = "Shenzhen", AccountKey = "k-1" };
+            bll.SaveAccount(account);
+            Assert.True(account.SeqId > 0);
+            Assert.False(bll.IsEmpty);
+
+            account.AccountName = "Guangzhou";
+            bll.SaveAccount(account);
+            Assert.Equal("Guangzhou", bll.GetAccounts().Single().AccountName);
         }
     }
 }
