@@ -1,6 +1,6 @@
 // EbayServer: a stand-in for the eBay trading API server and the PayPal NVP server, which can't be had.
 // A small console program listening on http://127.0.0.1:<port>/. It answers, from what it holds in memory,
-// the calls the eBay part makes: GetOrders, CompleteSale, GetSellerList, GetItem, AddFixedPriceItem,
+// the calls the eBay part makes: GetOrders, GeteBayDetails (shipping services), CompleteSale, GetSellerList, GetItem, AddFixedPriceItem,
 // ReviseItem/ReviseFixedPriceItem, EndItem/EndFixedPriceItem, UploadSiteHostedPictures (XML POST, call name in
 // the X-EBAY-API-CALL-NAME header or the callname query), FetchToken/GetUser, and PayPal's GetTransactionDetails
 // (form POST with METHOD=...). Only the tokens it knows are accepted. Orders come from an XML file of <Order>

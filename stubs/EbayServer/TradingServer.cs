@@ -23,6 +23,7 @@ namespace EbayServer
         readonly string _token;
         readonly List<XElement> _orders = new List<XElement>();
         readonly Dictionary<string, XElement> _items = new Dictionary<string, XElement>();
+        readonly List<XElement> _shippingServices = new List<XElement>();
         readonly object _sync = new object();
         long _nextItemId = 110000000001;
         int _nextPicture = 1;
@@ -71,6 +72,16 @@ namespace EbayServer
                 item.Add(new XElement("SellingStatus", new XElement("ListingStatus", "Active")));
             lock (_sync)
                 _items[(string)item.Element("ItemID")] = item;
+        }
+
+        /// <summary>
+        /// Holds a shipping service of the site (GeteBayDetails' ShippingServiceDetails).
+        /// </summary>
+        public void AddShippingService(int id, string name, string description)
+        {
+            lock (_sync)
+                _shippingServices.Add(new XElement("ShippingServiceDetails", new XElement("Description", description), new XElement("ShippingService", name),
+                    new XElement("ShippingServiceID", id), new XElement("ShippingTimeMax", 20), new XElement("ShippingTimeMin", 7), new XElement("ValidForSellingFlow", "true")));
         }
 
         /// <summary>
@@ -168,6 +179,8 @@ namespace EbayServer
                         XElement item = GetListing((string)request.Element("ItemID"));
                         return item == null ? Failure(call, "17", "This item cannot be accessed because the listing has been deleted or you are not the seller.") : Success(call, new XElement(item));
                     }
+                case "GeteBayDetails":
+                    return Success(call, _shippingServices.Select(s => new XElement(s)));
                 case "GetSellerList":
                     return GetSellerList(request);
                 case "UploadSiteHostedPictures":
