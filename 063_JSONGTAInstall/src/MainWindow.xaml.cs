@@ -17,6 +17,7 @@ namespace JSON.GTA.Install
     using JSON.GTA.View.Utility;
     using MyDownloader.Core;
     using Application = System.Windows.Application;
+    using ResourceLocation = MyDownloader.Core.ResourceLocation;
     using MessageBox = System.Windows.MessageBox;
     using Process = System.Diagnostics.Process;
     using ContextMenu = System.Windows.Forms.ContextMenu;

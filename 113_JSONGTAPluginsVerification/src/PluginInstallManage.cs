@@ -22,7 +22,7 @@ namespace JSON.GTA.Plugins.Verification
 
         readonly string execPath;
 
-        internal string recordFileName
+        public string recordFileName
         {
             get
             {

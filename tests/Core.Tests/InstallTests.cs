@@ -54,5 +54,35 @@ namespace Core.Tests
                 Directory.Delete(root, true);
             }
         }
+
+        [Fact]
+        public void StepsOfAPackageListRunInOrderReportingTheirPackageAndAMissingFileFails()
+        {
+            string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(Path.Combine(root, "Update"));
+            File.WriteAllText(Path.Combine(root, "Update", "a.dll"), "new");
+            var first = new InstallPackage { FileName = "a.dll" };
+            var second = new InstallPackage { FileName = "b.dll" };
+            var steps = new StepCollection(Path.Combine(root, "JSON.GTA.View.exe"));
+            steps.Add(new FileCopy(Path.Combine(root, "Update", "a.dll"), Path.Combine(root, "Plugins", "a.dll")), first);
+            steps.Add(new FileCopy(Path.Combine(root, "Update", "b.dll"), Path.Combine(root, "b.dll")), second);
+            var done = new System.Collections.Generic.List<object>();
+            EventHandler<AfterExcuteEventArgs> after = (s, e) => { if (e.Result) done.Add(e.Own); };
+            BaseStep.AfterExcute += after;
+            try
+            {
+                Assert.Equal(Path.Combine(root, "JSON.GTA.View.exe"), steps[0].AppPath);
+                Assert.True(steps[0].Excute());
+                Assert.False(steps[1].Excute());
+                Assert.False(string.IsNullOrEmpty(steps[1].Message));
+                Assert.Equal(new object[] { first }, done);
+                Assert.Equal("new", File.ReadAllText(Path.Combine(root, "Plugins", "a.dll")));
+            }
+            finally
+            {
+                BaseStep.AfterExcute -= after;
+                Directory.Delete(root, true);
+            }
+        }
     }
 }

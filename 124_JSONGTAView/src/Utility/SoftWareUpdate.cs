@@ -1,7 +1,6 @@
 using JSON.GTA.Install.Core;
 using JSON.GTA.Update.Core;
 using JSON.GTA.Verification;
-using JSON.GTA.ViewModel.Entities;
 using System;
 using System.Configuration;
 using System.Diagnostics;
