@@ -154,7 +154,7 @@ namespace JSON.GTA.BLL
             {
                 var text = System.Net.WebUtility.HtmlDecode(node.Text);
                 if (!string.IsNullOrWhiteSpace(text))
-                    node.Text = System.Net.WebUtility.HtmlEncode(Translate(text.Trim(), SourceLang, TargetLang));
+                    node.Text = Translate(text.Trim(), SourceLang, TargetLang).Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
             }
             return document.DocumentNode.OuterHtml;
         }
