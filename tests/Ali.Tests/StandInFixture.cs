@@ -26,21 +26,21 @@ namespace Ali.Tests
 
         public StandIn()
         {
-            Server = new AliServer(Port);
-            Server.Start();
-
-            Folder = Path.Combine(Path.GetTempPath(), "AliTests_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Folder);
-            Shop = new OnlineShop(7, ShopType.Ali, ShopIdentity) { Nickname = "test shop", Authrized = true };
-            Shop.Databases[DatabaseType.Order] = new DatabaseInfo(Path.Combine(Folder, "Order.db"), string.Empty);
-            Shop.Databases[DatabaseType.Product] = new DatabaseInfo(Path.Combine(Folder, "Ali.db"), string.Empty);
-            Shop.Setting = new AliShopSetting();
-            // AppContext starts a program-long AsyncOperation when first used: not under xunit's context,
-            // which would wait for it to end
+            // AppContext starts a program-long AsyncOperation when first used: not under xunit's
+            // context, which would wait for it to end
             var context = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(null);
             try
             {
+                Server = new AliServer(Port);
+                Server.Start();
+
+                Folder = Path.Combine(Path.GetTempPath(), "AliTests_" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(Folder);
+                Shop = new OnlineShop(7, ShopType.Ali, ShopIdentity) { Nickname = "test shop", Authrized = true };
+                Shop.Databases[DatabaseType.Order] = new DatabaseInfo(Path.Combine(Folder, "Order.db"), string.Empty);
+                Shop.Databases[DatabaseType.Product] = new DatabaseInfo(Path.Combine(Folder, "Ali.db"), string.Empty);
+                Shop.Setting = new AliShopSetting();
                 JSON.GTA.AppContext.CurrentShop = Shop;
             }
             finally
@@ -58,11 +58,8 @@ namespace Ali.Tests
 
         public void Dispose()
         {
-            System.IO.File.AppendAllText("/tmp/qm.log", "disp\n");
             Server.Dispose();
-            System.IO.File.AppendAllText("/tmp/qm.log", "disp2\n");
             try { Directory.Delete(Folder, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
-            System.IO.File.AppendAllText("/tmp/qm.log", "disp3\n");
         }
     }
 }

@@ -1,0 +1,141 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using JSON.GTA.Ali.Entity;
+using JSON.GTA.Entity;
+using JSON.GTA.Exceptions;
+using Newtonsoft.Json.Linq;
+
+namespace JSON.GTA.Ali.API
+{
+    /// <summary>
+    /// 速卖通产品接口（一个店铺一个实例）
+    /// </summary>
+    public interface IProductAPI
+    {
+        /// <summary>
+        /// 发布产品：没有产品编号时新发布（成功后产品得到编号），有编号时编辑线上产品。
+        /// 网关拒绝时抛 AliApiException。
+        /// </summary>
+        bool PublishNew(AliProduct product, bool isMultilin);
+
+        /// <summary>
+        /// 线上产品的信息
+        /// </summary>
+        AliProduct GetProductInfo(long productId, bool isDetail);
+    }
+
+    public partial class ProductQmApi : QmApiBase, IProductAPI
+    {
+        private static readonly Dictionary<long, ProductQmApi> _instances = new Dictionary<long, ProductQmApi>();
+
+        private ProductQmApi(OnlineShop shop)
+        {
+            CurrentShop = shop;
+        }
+
+        public OnlineShop CurrentShop { get; private set; }
+
+        public static IProductAPI EnsureInstance(OnlineShop shop)
+        {
+            lock (_instances)
+            {
+                ProductQmApi instance;
+                if (!_instances.TryGetValue(shop.ShopId, out instance) || instance.CurrentShop != shop)
+                    _instances[shop.ShopId] = instance = new ProductQmApi(shop);
+                return instance;
+            }
+        }
+
+        private JObject CallProduct(string apiName, Dictionary<string, string> parameters)
+        {
+            try
+            {
+                return Call(CurrentShop, apiName, parameters);
+            }
+            catch (ApiException ex)
+            {
+                throw new AliApiException(apiName, string.Empty, ex.Message);
+            }
+        }
+
+        public bool PublishNew(AliProduct product, bool isMultilin)
+        {
+            bool isEdit = product.ProductId.HasValue && product.ProductId.Value > 0;
+            var skus = new JArray(product.SKUInfo.Select(s => new JObject
+            {
+                { "skuPrice", s.SkuPrice },
+                { "skuDiscountPrice", s.SkuDiscountPrice },
+                { "ipmSkuStock", s.IpmSkuStock },
+                { "skuCode", s.SkuCode },
+            }));
+            // 没有 SKU 的产品以一口价与库存发一个 SKU
+            if (skus.Count == 0 && product.ProductPrice > 0)
+                skus.Add(new JObject { { "skuPrice", product.ProductPrice }, { "ipmSkuStock", product.IpmSkuStock }, { "skuCode", product.SkuCode } });
+            Dictionary<string, string> parameters = Params(
+                "productId", isEdit ? (object)product.ProductId.Value : null,
+                "subject", product.Subject,
+                "categoryId", product.CategoryId > 0 ? (object)product.CategoryId : null,
+                "detail", product.Detail,
+                "keyword", product.Keyword,
+                "imageURLs", product.Images == null ? null : string.Join(";", product.Images.Where(i => i != null && !string.IsNullOrWhiteSpace(i.ImageUri)).Select(i => i.ImageUri)),
+                "productUnit", product.UnitID > 0 ? (object)product.UnitID : null,
+                "packageType", product.PackageType,
+                "lotNum", product.LotNum,
+                "deliveryTime", product.DeliveryTime > 0 ? (object)product.DeliveryTime : null,
+                "wsValidNum", product.WsValidNum,
+                "promiseTemplateId", product.PromiseTemplateID > 0 ? (object)product.PromiseTemplateID : null,
+                "freightTemplateId", product.FreightTemplateId > 0 ? (object)product.FreightTemplateId : null,
+                "grossWeight", product.GrossWeight > 0 ? (object)product.GrossWeight : null,
+                "packageLength", product.PackageLength > 0 ? (object)product.PackageLength : null,
+                "packageWidth", product.PackageWidth > 0 ? (object)product.PackageWidth : null,
+                "packageHeight", product.PackageHeight > 0 ? (object)product.PackageHeight : null,
+                "groupIds", product.GroupIds == null || product.GroupIds.Count == 0 ? null : product.GroupIds,
+                "currencyCode", product.Currency,
+                "aeopAeProductSKUs", skus);
+            JObject json = CallProduct(isEdit ? "api.editAeProduct" : "api.postAeProduct", parameters);
+            bool success = Bool(json, "success");
+            if (success && !isEdit)
+                product.ProductId = Long(json, "productId");
+            return success;
+        }
+
+        public AliProduct GetProductInfo(long productId, bool isDetail)
+        {
+            JObject json = CallProduct("api.findAeProductById", Params("productId", productId));
+            var product = new AliProduct
+            {
+                ProductId = Long(json, "productId"),
+                ShopId = CurrentShop.ShopId,
+                Subject = Str(json, "subject"),
+                CategoryId = Long(json, "categoryId"),
+                Keyword = Str(json, "keyword"),
+                UnitID = Int(json, "productUnit"),
+                DeliveryTime = Int(json, "deliveryTime"),
+                WsValidNum = Int(json, "wsValidNum"),
+                PromiseTemplateID = Long(json, "promiseTemplateId"),
+                FreightTemplateId = Long(json, "freightTemplateId"),
+                GrossWeight = Dbl(json, "grossWeight"),
+                PackageLength = Int(json, "packageLength"),
+                PackageWidth = Int(json, "packageWidth"),
+                PackageHeight = Int(json, "packageHeight"),
+                Currency = Str(json, "currencyCode"),
+                GmtCreate = Time(json, "gmtCreate"),
+                GmtModified = Time(json, "gmtModified"),
+            };
+            if (isDetail)
+                product.Detail = Str(json, "detail");
+            string images = Str(json, "imageURLs");
+            if (!string.IsNullOrWhiteSpace(images))
+                product.Images = AliProductImage.Create(images.Split(';'));
+            product.SkuPriceList = new ReadOnlyCollection<AliProductSkuPrice>(Items(json, "aeopAeProductSKUs").Select(s => new AliProductSkuPrice(new List<AliProductSkuProperty>())
+            {
+                SkuPrice = Dbl(s, "skuPrice"),
+                SkuDiscountPrice = Dbl(s, "skuDiscountPrice"),
+                IpmSkuStock = Long(s, "ipmSkuStock"),
+                SkuCode = Str(s, "skuCode"),
+            }).ToList());
+            return product;
+        }
+    }
+}
