@@ -23,6 +23,7 @@ namespace Data.Tests
     public class ServerJobTests : IDisposable
     {
         private readonly ApiServer _server;
+        private readonly string _uri;
 
         public ServerJobTests()
         {
@@ -33,7 +34,8 @@ namespace Data.Tests
             _server = new ApiServer(port);
             _server.RegisterAccount("seller01", "pass-01");
             _server.Start();
-            SetApiUri(string.Format("http://127.0.0.1:{0}/", port));
+            _uri = string.Format("http://127.0.0.1:{0}/", port);
+            SetApiUri(_uri);
             ApiClient.GtaLoginClient(ApiClient.GetLoginMemberInfo()).Login(new GtaLoginReq { Account = "seller01", Password = StringUtility.StringToMD5Hash("pass-01"), Version = "1.0" });
         }
 
@@ -54,6 +56,18 @@ namespace Data.Tests
             var cfg = loaded == null ? null : loaded.GetType().GetField("cfg", BindingFlags.Instance | BindingFlags.NonPublic);
             if (cfg != null)
                 cfg.SetValue(loaded, null);
+        }
+
+        /// <summary>
+        /// The stand-in's Admin service, which only tests call (licences).
+        /// </summary>
+        private void Admin(string method, object args)
+        {
+            using (var client = new WebClient { Encoding = System.Text.Encoding.UTF8 })
+            {
+                client.Headers[HttpRequestHeader.ContentType] = "application/json";
+                Assert.Contains("\"Code\":0", client.UploadString(_uri + "api/Admin/" + method, Newtonsoft.Json.JsonConvert.SerializeObject(args)));
+            }
         }
 
         public void Dispose()
@@ -102,6 +116,20 @@ namespace Data.Tests
             account.AccountName = "Guangzhou";
             bll.SaveAccount(account);
             Assert.Equal("Guangzhou", bll.GetAccounts().Single().AccountName);
+        }
+
+        [Fact]
+        public void AModuleIsUsableOnlyWhileTheServerLicensesIt()
+        {
+            Assert.False(VerifyHelper.Verify(Modules.Wish, false, false));
+
+            // one counted use left: granted once, then the trial is over
+            Admin("SetLicense", new { account = "seller01", module = (int)Modules.Wish, licenseResult = (int)ModuleLicenseResult.Limited, licenseValue = 1 });
+            Assert.True(VerifyHelper.Verify(Modules.Wish, true, false));
+            Assert.False(VerifyHelper.Verify(Modules.Wish, true, false));
+
+            Admin("SetLicense", new { account = "seller01", module = (int)Modules.DHgate, licenseResult = (int)ModuleLicenseResult.Exist, licenseValue = 30 });
+            Assert.True(VerifyHelper.Verify(Modules.DHgate, false, false));
         }
     }
 }
