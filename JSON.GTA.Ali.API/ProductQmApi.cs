@@ -23,6 +23,11 @@ namespace JSON.GTA.Ali.API
         /// 线上产品的信息
         /// </summary>
         AliProduct GetProductInfo(long productId, bool isDetail);
+
+        /// <summary>
+        /// 一页 DSR 纠纷率高的产品（pageIndex 从 1 起）；没有更多时为空表
+        /// </summary>
+        List<DRSProduct> Querydsrddisputeproductlist(int pageIndex, int pageSize);
     }
 
     public partial class ProductQmApi : QmApiBase, IProductAPI
@@ -136,6 +141,12 @@ namespace JSON.GTA.Ali.API
                 SkuCode = Str(s, "skuCode"),
             }).ToList());
             return product;
+        }
+    
+        public List<DRSProduct> Querydsrddisputeproductlist(int pageIndex, int pageSize)
+        {
+            JObject json = CallProduct("api.querydsrddisputeproductlist", Params("current_page", pageIndex, "page_size", pageSize));
+            return Items(json, "product_list").Select(p => p.ToObject<DRSProduct>()).ToList();
         }
     }
 }
