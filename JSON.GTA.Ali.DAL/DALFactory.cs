@@ -21,6 +21,11 @@ namespace JSON.GTA.Ali.DAL
             return new MSOrderDAL();
         }
 
+        public IMappingDAL CreateMappingDAL()
+        {
+            return new MappingDAL();
+        }
+
         public IOnlineDeliveryDAL CreateOnlineDeliveryDAL()
         {
             return new OnlineDeliveryDAL();
