@@ -84,7 +84,7 @@ namespace JSON.GTA.Logistics.SFExpress
 
         private void DeleteItem_Click(object sender, RoutedEventArgs e)
         {
-            ImageButton sen = (ImageButton)sender;
+            ControlLibrary.ImageButton sen = (ControlLibrary.ImageButton)sender;
             if (Datas != null)
             {
                 if (Datas.Count > 1)

@@ -5,9 +5,7 @@ using System.Xml.Schema;
 using System.Xml.Serialization;
 using System.Text;
 using JSON.GTA.API.Contract;
-using JSON.GTA.Contract.Basic;
 using JSON.GTA.ControlLibrary;
-using JSON.GTA.Contract;
 using System.IO.Compression;
 using JSON.GTA.BLL;
 using JSON.GTA.Entity;
@@ -15,7 +13,6 @@ using JSON.GTA.Logistics.SFExpress;
 using JSON.GTA.Logistics.SFExpress.Service;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
-using JSON.GTA.Logistics.SFExpress.GuoNei;
 
 namespace JSON.GTA.Logistics.SFExpress
 {

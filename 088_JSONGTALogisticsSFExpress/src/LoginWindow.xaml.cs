@@ -9,11 +9,9 @@ namespace JSON.GTA.Logistics.SFExpress
     using JSON.GTA.ControlLibrary;
     using JSON.GTA;
     using JSON.GTA.API.Contract;
-    using JSON.GTA.Contract;
     using System.Security.Cryptography;
     using JSON.GTA.Entity;
     using JSON.GTA.Logistics.SFExpress.Service;
-    using JSON.GTA.Contract.Basic;
 
     /// <summary>
     /// LoginWindow

@@ -15,7 +15,6 @@ namespace JSON.GTA.Logistics.SFExpress
     using JSON.GTA.API.Contract;
     using JSON.GTA.BLL;
     using JSON.GTA.ControlLibrary;
-    using JSON.GTA.Contract.Basic;
     using JSON.GTA.Utilities;
     using JSON.GTA.Entity;
     using JSON.GTA.Logistics.SFExpress;

@@ -335,16 +335,16 @@ namespace JSON.GTA.Logistics.SFExpress
                 // then leaves the attribute out.
                 switch (Type)
                 {
-                    case ShopType.速卖通:
+                    case ShopType.Ali:
                         CreateArrtibuteString(writer, "platform_code", "aliexpress");
                         break;
                     case ShopType.Wish:
                         CreateArrtibuteString(writer, "platform_code", "wish");
                         break;
-                    case ShopType.敦煌网:
+                    case ShopType.DhGate:
                         CreateArrtibuteString(writer, "platform_code", "DhGate");
                         break;
-                    case ShopType.eBay:
+                    case ShopType.Ebay:
                         CreateArrtibuteString(writer, "platform_code", "ebay");
                         break;
                     default:
