@@ -4,6 +4,7 @@ namespace JSON.GTA.CaptureData
     using JSON.GTA.ControlLibrary;
     using JSON.GTA.Utilities;
     using System;
+    using AppContext = JSON.GTA.AppContext;
     using System.Collections.ObjectModel;
     using System.ComponentModel;
     using System.Windows;

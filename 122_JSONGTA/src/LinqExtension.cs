@@ -16,6 +16,18 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// 两个集合的值相同（不论次序）
+        /// </summary>
+        public static Boolean IsAssignment<T>(this IEnumerable<T> items, IEnumerable<T> others)
+        {
+            if (items == null || others == null)
+            {
+                return items == null && others == null;
+            }
+            return items.OrderBy(x => x).SequenceEqual(others.OrderBy(x => x));
+        }
+
+        /// <summary>
         /// 文本（UTF-8）的 MD5
         /// </summary>
         public static String GetMD5Hash(this String value)
