@@ -472,6 +472,8 @@ namespace JSON.GTA.Magento.Entity
 
         public ShopType? FromShopType { get; set; }
 
+        int? ICrossPlatform.FromShopType { get { return (int?)FromShopType; } set { FromShopType = (ShopType?)value; } }
+
         public string GetProductOnlineId()
         {
             // When ProductId is null, Nullable.ToString returns an empty string rather than null.

@@ -6,6 +6,7 @@ using JSON.GTA.Exceptions;
 using JSON.GTA.Magento.Entity;
 using JSON.GTA.Magento.IAPI;
 using JSON.GTA.Security.AutoLogin;
+using AutoLogin = JSON.GTA.Security.AutoLogin;
 using JSON.GTA.Magento.IAPI.MagentoService;
 
 using System.Linq;
@@ -484,13 +485,13 @@ namespace JSON.GTA.Magento.SoapAPI
                 case "holded":
                     return MgtOrderStatus.Holded;
                 case "payment_review":
-                    return MgtOrderStatus.Payment_review;
+                    return MgtOrderStatus.PaymentReview;
                 case "pending":
                     return MgtOrderStatus.Pending;
                 case "pending_payment":
-                    return MgtOrderStatus.Pending_payment;
+                    return MgtOrderStatus.PendingPayment;
                 case "pending_paypal":
-                    return MgtOrderStatus.Pending_paypal;
+                    return MgtOrderStatus.PendingPayPal;
                 case "processing":
                     return MgtOrderStatus.Processing;
             }

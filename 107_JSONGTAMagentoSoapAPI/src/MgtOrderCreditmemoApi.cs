@@ -4,6 +4,7 @@ using JSON.GTA.Magento.Entity;
 using JSON.GTA.Magento.IAPI;
 using JSON.GTA.Magento.IAPI.MagentoService;
 using JSON.GTA.Security.AutoLogin;
+using AutoLogin = JSON.GTA.Security.AutoLogin;
 using System.ServiceModel;
 
 namespace JSON.GTA.Magento.SoapAPI
