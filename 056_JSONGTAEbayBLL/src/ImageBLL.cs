@@ -4,7 +4,6 @@ using JSON.GTA.Ebay.API;
 using JSON.GTA.Ebay.DAL;
 using JSON.GTA.Ebay.IDAL;
 using JSON.GTA.Ebay.Entity;
-using JSON.GTA.Basic;
 
 namespace JSON.GTA.Ebay.BLL
 {
@@ -19,7 +18,7 @@ namespace JSON.GTA.Ebay.BLL
         public ImageBLL(JSON.GTA.Entity.OnlineShop currentShop)
             :base(currentShop)
         {
-            this._imageDAL = DALFactory.ImageDAL(currentShop);
+            this._imageDAL = Ebay.DAL.DALFactory.ImageDAL((JSON.GTA.Entity.ONLINE_SHOP)currentShop);
             _imageAPI = new UploadPicturesAPI(currentShop);
         }
         /// <summary>

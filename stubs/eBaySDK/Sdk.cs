@@ -25,6 +25,11 @@ namespace eBay.Service.Core.Sdk
 
         public string SoapApiServerUrl { get; set; }
 
+        /// <summary>
+        /// The picture service's address (UploadSiteHostedPictures)
+        /// </summary>
+        public string EPSServerUrl { get; set; }
+
         public string SignInUrl { get; set; }
 
         public string RuName { get; set; }
