@@ -8,7 +8,7 @@ using System.Reflection;
 using JSON.GTA.Magento.IDAL;
 using JSON.GTA.Entity;
 
-namespace JSON.GTA.Magento.DALFactory
+namespace JSON.GTA.Magento.DAL
 {
     public class DALFactory
     {

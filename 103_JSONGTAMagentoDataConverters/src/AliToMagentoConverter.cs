@@ -4,13 +4,14 @@ using System.Linq;
 using System.Text;
 using System.Web;
 using System.Text.RegularExpressions;
-using Entity = JSON.GTA.Entity;
-using Ali = JSON.GTA.Ali.Entity;
-using Mgt = JSON.GTA.Magento.Entity;
-using Plugins = JSON.GTA.Plugins;
 
 namespace JSON.GTA.Magento.DataConverters
 {
+    using Entity = JSON.GTA.Entity;
+    using Ali = JSON.GTA.Ali.Entity;
+    using Mgt = JSON.GTA.Magento.Entity;
+    using Plugins = JSON.GTA.Plugins;
+
     /// <summary>
     /// 从阿里到Magento
     /// </summary>
@@ -23,7 +24,7 @@ namespace JSON.GTA.Magento.DataConverters
         {
             get
             {
-                return (int)Entity.SHOP_TYPE.Ali;
+                return (int)JSON.GTA.API.Contract.ShopType.Ali;
             }
         }
 
@@ -31,7 +32,7 @@ namespace JSON.GTA.Magento.DataConverters
         {
             get
             {
-                return (int)Entity.SHOP_TYPE.MAGENTO;
+                return (int)JSON.GTA.API.Contract.ShopType.Magento;
             }
         }
 
@@ -123,7 +124,7 @@ namespace JSON.GTA.Magento.DataConverters
                         tmps.Add(new Mgt.MgtProductOption
                         {
                             Title = ((Ali.AliProductAttribute2)group.Key).Names.NameEn,
-                            Type = Mgt.MgtProductOptionType.Drop_down,
+                            Type = Mgt.MgtProductOptionType.DropDown,
                             IsRequire = true,
                             Fields = group.Select(tmp => new Mgt.MgtProductOptionField(true)
                             {
@@ -146,14 +147,14 @@ namespace JSON.GTA.Magento.DataConverters
                     magentoProduct.Sku = aliProduct.SkuCode;
                 }
                 magentoProduct.Stock = Mgt.MgtProductStock.InStock;
-                magentoProduct.Status = Mgt.MgtProductStatus.Enable;
+                magentoProduct.Status = Mgt.MgtProductStatus.Enabled;
                 magentoProduct.TaxClassId = Mgt.MgtProductTaxClass.None;
-                magentoProduct.Visibility = Mgt.MgtProductVisibility.Catalog_Search;
+                magentoProduct.Visibility = Mgt.MgtProductVisibility.CategoryAndSearch;
                 magentoProduct.Weight = aliProduct.GrossWeight;
-                magentoProduct.LocalStatus = Mgt.MgtProductLocalStatus.ToPosted;
+                magentoProduct.LocalStatus = Mgt.MgtProductLocalStatus.New;
 
                 //产品类型 从一个店铺转换而来
-                magentoProduct.FromShopType = (int)Entity.SHOP_TYPE.Ali;
+                magentoProduct.FromShopType = JSON.GTA.API.Contract.ShopType.Ali;
 
                 if (aliProduct.Images != null && aliProduct.Images.Length > 0)
                 {

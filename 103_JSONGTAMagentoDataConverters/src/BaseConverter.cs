@@ -1,9 +1,10 @@
 using JSON.GTA.Plugins;
-using Entity = JSON.GTA.Entity;
 using JSON.GTA.Plugins.CrossPlatform;
 
 namespace JSON.GTA.Magento.DataConverters
 {
+    using Entity = JSON.GTA.Entity;
+
     /// <summary>
     /// 数据转换器基类
     /// </summary>

@@ -526,7 +526,7 @@ namespace JSON.GTA.Magento.SQLiteDAL
                                        MetaDescription = dataTable.Rows[0].GetString("MetaDescription"),
                                        Quantity = dataTable.Rows[0].ToInt32("Quantity"),
                                        Stock = (MgtProductStock) dataTable.Rows[0].ToInt32("Stock").Value,
-                                       WebsiteIds = dataTable.Rows[0].GetArray("WebsiteIds", '.').ToInt32(),
+                                       WebsiteIds = dataTable.Rows[0].GetArray("WebsiteIds", ',').ToInt32(),
                                        CategoryIds = dataTable.Rows[0].GetArray("CategoryIds", ',').ToInt32(),
                                        Relateds = dataTable.Rows[0].GetArray("Relateds", ',').ToInt32(),
                                        UpSells = dataTable.Rows[0].GetArray("UpSells", ',').ToInt32(),
@@ -891,7 +891,7 @@ namespace JSON.GTA.Magento.SQLiteDAL
                     {
                         new SQLiteParameter("@SKU",sku)   
                         ,new SQLiteParameter("@ProductID",productId)
-                        ,new SQLiteParameter("@LocalStatus",(byte)MgtProductLocalStatus.UpLoad)
+                        ,new SQLiteParameter("@LocalStatus",(byte)MgtProductLocalStatus.Online)
                     });
 
                     // The updated row is read back by online ProductId. productId is an int, so
