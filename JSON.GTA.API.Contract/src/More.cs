@@ -10,7 +10,7 @@ namespace JSON.GTA.API.Contract
     /// <summary>
     /// 批量评价的设置：按国家的评价内容，以及用于哪些店铺
     /// </summary>
-    public class SmtOrderEvaluationMsg
+    public class SmtOrderEvaluationMsg : NotifyEntity
     {
         public int MsgId { get; set; }
 
@@ -101,7 +101,7 @@ namespace JSON.GTA.API.Contract
 
         public ExecuteStatus ExecuteStatus { get; set; }
 
-        public DateTime ExecuteTime { get; set; }
+        public DateTime? ExecuteTime { get; set; }
 
         public int ProductQtd { get; set; }
 
@@ -116,7 +116,7 @@ namespace JSON.GTA.API.Contract
     {
         public long smtProductOnlineOrOfflineId { get; set; }
 
-        public long ProductId { get; set; }
+        public string ProductId { get; set; }
 
         public ExecuteStatus ExecuteStatus { get; set; }
 

@@ -115,6 +115,7 @@ namespace GtaApiServer
             Route("CollectionBox/SaveAlibaba", (s, a) => Add(s.Table("collectionBox"), a["info"]));
             Route("ProductOptimization/SetIsOptimization", (s, a) => Add(s.Table("optimized"), a));
             Route("BlackList/AddBuyerToBlackList", (s, a) => Add(s.Table("blackList"), a["list"]));
+            Route("BarcodePrinting/GetList", (s, a) => All(s.Table("barcodeTemplates")));
             Route("BarcodePrinting/Add", (s, a) => Insert(s.Table("barcodeTemplates"), a["data"], "Id") != null);
             Route("BarcodePrinting/Update", (s, a) => Update(s.Table("barcodeTemplates"), a["data"], "Id"));
             Route("BarcodePrinting/Delete", (s, a) => Delete(s.Table("barcodeTemplates"), "Id", a["id"]));

@@ -60,6 +60,7 @@ namespace GtaApiServer
             Route("Member/ChangeSecondaryPassword", (s, a) => { s.Account["SecondaryPassword"] = a["newPassword"]; return true; });
             Route("Member/GetInfringementWords", (s, a) => new JArray(s.Table("infringementWords").Select(w => w["Word"])));
             Route("Member/SaveInfringementWords", (s, a) => { var t = s.Table("infringementWords"); t.Clear(); t.AddRange(a["words"].Select(w => new JObject { ["Word"] = w })); return true; });
+            Route("Member/GetChildMembers", (s, a) => new JArray(Children(s).Select(c => MemberOf(c, false))));
             Route("Member/FindChildMember", (s, a) => Children(s).Where(c => Same(c["Id"], a["id"])).Select(c => MemberOf(c, false)).FirstOrDefault());
             Route("Member/AddChildMember", (s, a) => AddChild(s, (JObject)a["member"]));
             Route("Member/UpdateChildMember", (s, a) => UpdateChild(s, (JObject)a["member"]));

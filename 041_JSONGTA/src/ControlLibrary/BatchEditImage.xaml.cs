@@ -76,7 +76,7 @@ namespace JSON.GTA.ControlLibrary
         /// </summary>
         private string[] PickImages()
         {
-            var form = new NewAddImages(null, AppContext.CurrentShop, 0, Entity.SelectImageType.All, false) { Owner = this };
+            var form = new NewAddImages(null, AppContext.CurrentShop, 0, Entity.SelectImageType.Local, false) { Owner = this };
             return form.ShowDialog() == true ? form.ImageUrls : null;
         }
 
@@ -230,7 +230,7 @@ namespace JSON.GTA.ControlLibrary
         {
             var image = ((System.Windows.Documents.Hyperlink)sender).Tag as EditImageInfo;
 
-            var form = new NewAddImages(null, AppContext.CurrentShop, 1, Entity.SelectImageType.All, false);
+            var form = new NewAddImages(null, AppContext.CurrentShop, 1, Entity.SelectImageType.Local, false);
             var result = form.ShowDialog();
             if (result == true)
             {

@@ -20,7 +20,7 @@ namespace JSON.GTA.ControlLibrary
     {
         NewAddImagesViewModel ViewModel;
 
-        public NewAddImages(Func<string[]> getImages, OnlineShop CurrentShop, int count = 1, SelectImageType selectImageType = SelectImageType.Default, bool isImmobilization = false)
+        public NewAddImages(Func<string[]> getImages, OnlineShop CurrentShop, int count = 1, Entity.SelectImageType selectImageType = Entity.SelectImageType.Local, bool isImmobilization = false)
         {
             InitializeComponent();
             DataContext = ViewModel = new NewAddImagesViewModel(getImages, CurrentShop, count, selectImageType, this, isImmobilization);
@@ -139,12 +139,12 @@ namespace JSON.GTA.ControlLibrary
             switch (ViewModel.SelectImageType)
             {
                 //---------------------当前只有右边上传本地图片触发当前操作---------------------// 
-                case SelectImageType.Default:
+                case Entity.SelectImageType.Local:
                     OnHyperLinkClick();
                     break;
 
                 //---------------------当前只有左边上传网络图片触发当前操作---------------------// 
-                case SelectImageType.Supplyimg:
+                case Entity.SelectImageType.Online:
                     ViewModel.IsOnlineUploading = false;
                     but.Content = "取消";
                     break;
@@ -165,12 +165,12 @@ namespace JSON.GTA.ControlLibrary
             switch (ViewModel.SelectImageType)
             {
                 //---------------------当前只有右边上传本地图片触发当前操作---------------------// 
-                case SelectImageType.Default:
+                case Entity.SelectImageType.Local:
                     OnHyperLinkClick();
                     break;
 
                 //---------------------当前只有左边上传网络图片触发当前操作---------------------// 
-                case SelectImageType.Supplyimg:
+                case Entity.SelectImageType.Online:
                     ViewModel.IsOnlineUploading = false;
                     this._cancel.Content = "取消";
                     break;

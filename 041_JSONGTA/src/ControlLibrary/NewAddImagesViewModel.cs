@@ -34,7 +34,7 @@ namespace JSON.GTA.ControlLibrary
         [NonSerialized]
         private PropertyChangedEventHandler _propertyChanged;
 
-        public NewAddImagesViewModel(Func<string[]> getImages, OnlineShop currentShop, int count, SelectImageType selectImageType, NewAddImages addImages, bool isImmobilization)
+        public NewAddImagesViewModel(Func<string[]> getImages, OnlineShop currentShop, int count, Entity.SelectImageType selectImageType, NewAddImages addImages, bool isImmobilization)
         {
             this.GetProductImages = getImages;
             this.CurrentShop = currentShop;
@@ -47,11 +47,11 @@ namespace JSON.GTA.ControlLibrary
             // Only Global shops get the photo bank (Ali) source.
             if (currentShop.ShopType == API.Contract.ShopType.Global)
             {
-                this.SelectImageTypes = new SelectImageType[] { SelectImageType.NONE,SelectImageType.LocalUploading, SelectImageType.Ali, SelectImageType.Product };
+                this.SelectImageTypes = new Entity.SelectImageType[] { Entity.SelectImageType.Online,Entity.SelectImageType.Local, Entity.SelectImageType.OnlineBank, Entity.SelectImageType.Product };
             }
             else
             {
-                this.SelectImageTypes = new SelectImageType[] { SelectImageType.NONE,SelectImageType.LocalUploading, SelectImageType.Product };
+                this.SelectImageTypes = new Entity.SelectImageType[] { Entity.SelectImageType.Online,Entity.SelectImageType.Local, Entity.SelectImageType.Product };
             }
             // Without a product image callback the Product source is removed, since OnProductImage
             // would call it.
@@ -59,17 +59,17 @@ namespace JSON.GTA.ControlLibrary
             {
                 if (currentShop.ShopType == API.Contract.ShopType.Global)
                 {
-                    this.SelectImageTypes = new SelectImageType[] { SelectImageType.NONE,SelectImageType.LocalUploading, SelectImageType.Ali};
+                    this.SelectImageTypes = new Entity.SelectImageType[] { Entity.SelectImageType.Online,Entity.SelectImageType.Local, Entity.SelectImageType.OnlineBank};
                 }
                 else
                 {
-                    this.SelectImageTypes = new SelectImageType[] {SelectImageType.NONE, SelectImageType.LocalUploading};
+                    this.SelectImageTypes = new Entity.SelectImageType[] {Entity.SelectImageType.Online, Entity.SelectImageType.Local};
                 }
             }
             // A fixed dialog offers only the requested source.
             if (isImmobilization)
             {
-                this.SelectImageTypes = new SelectImageType[] { selectImageType };
+                this.SelectImageTypes = new Entity.SelectImageType[] { selectImageType };
             }
             // Set last, because the setter may start loading and uses SelectImageTypes, AddImages
             // and the DAL set above.
@@ -180,9 +180,9 @@ namespace JSON.GTA.ControlLibrary
         #endregion
 
         #region
-        private SelectImageType[] _selectImageTypes;
-        private SelectImageType _selectImageType;
-        public SelectImageType[] SelectImageTypes
+        private Entity.SelectImageType[] _selectImageTypes;
+        private Entity.SelectImageType _selectImageType;
+        public Entity.SelectImageType[] SelectImageTypes
         {
             get
             {
@@ -199,7 +199,7 @@ namespace JSON.GTA.ControlLibrary
             }
         }
 
-        public SelectImageType SelectImageType
+        public Entity.SelectImageType SelectImageType
         {
             get
             {
@@ -214,7 +214,7 @@ namespace JSON.GTA.ControlLibrary
                     OnPropertyChanged("SelectImageType");
                     // Loads the chosen source on first use before the buttons are updated.
                     OnSelectImageType();
-                    if (SelectImageType == SelectImageType.NONE || SelectImageType == SelectImageType.LocalUploading)
+                    if (SelectImageType == Entity.SelectImageType.Online || SelectImageType == Entity.SelectImageType.Local)
                     {
                         AddImages._AddImage.Visibility = Visibility.Visible;
                     }
@@ -224,7 +224,7 @@ namespace JSON.GTA.ControlLibrary
                     }
                     // The cancel button becomes "continue upload" when the user leaves a pending
                     // upload page, local upload on NONE or web upload on LocalUploading.
-                    if ((SelectImageType == SelectImageType.NONE && IsLocalUploading) || (SelectImageType == SelectImageType.LocalUploading && IsOnlineUploading))
+                    if ((SelectImageType == Entity.SelectImageType.Online && IsLocalUploading) || (SelectImageType == Entity.SelectImageType.Local && IsOnlineUploading))
                     {
                         AddImages._cancel.Content = "继续上传";
                     }
@@ -240,12 +240,12 @@ namespace JSON.GTA.ControlLibrary
         {
             // A null list means not loaded yet; loaders store empty arrays, so an empty result is
             // not fetched again.
-            if (SelectImageType == SelectImageType.Product && ProductImages == null)
+            if (SelectImageType == Entity.SelectImageType.Product && ProductImages == null)
             {
 
                 OnProductImage();
             }
-            if (SelectImageType == SelectImageType.Ali && Images == null)
+            if (SelectImageType == Entity.SelectImageType.OnlineBank && Images == null)
             {
                 OnGroupsImages();
             }

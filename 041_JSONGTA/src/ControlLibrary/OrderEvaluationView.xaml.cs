@@ -102,10 +102,10 @@ namespace JSON.GTA.ControlLibrary
             private void Initialize(List<int> shops)
             {
                 List<string> shopNicknames = new List<string>();
-                // Only shops of type AliexpressStore are offered.
+                // Only AliExpress shops are offered.
                 foreach (var item in AppContext.AssociatedShops)
                 {
-                    if (item.ShopType == ShopType.AliexpressStore)
+                    if (item.ShopType == ShopType.Ali)
                     {
                         ShopItem shopItem = new ShopItem(item);
                         if (shops != null)

@@ -1,4 +1,5 @@
 using JSON.GTA.BLL;
+using JSON.GTA.Entity.LogisticsRule;
 using JSON.GTA.Utilities;
 using System;
 using System.Collections.Generic;

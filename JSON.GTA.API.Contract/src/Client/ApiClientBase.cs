@@ -97,6 +97,8 @@ namespace JSON.GTA.API.Contract.Client
                 throw new RequestWebException(new WebException(ex.Message, ex), url) { Description = text };
             }
             var code = reply.Value<int?>("Code") ?? 0;
+            if (System.Enum.IsDefined(typeof(ErrorType), code))
+                throw new ErrorMsgException((ErrorType)code, url, reply.Value<string>("Message")) { Description = text };
             if (code != 0)
                 throw new ApiException(code.ToString(), url, reply.Value<string>("Message")) { Description = text };
             return reply["Data"];

@@ -90,6 +90,14 @@ namespace JSON.GTA.API.Contract
             return Invoke<bool>("SaveInfringementWords", new { words });
         }
 
+        /// <summary>
+        /// 主账号的全部子账号
+        /// </summary>
+        public List<MemberInfo> GetChildMembers()
+        {
+            return Invoke<List<MemberInfo>>("GetChildMembers");
+        }
+
         public MemberInfo FindChildMember(int id)
         {
             return Invoke<MemberInfo>("FindChildMember", new { id });

@@ -519,6 +519,14 @@ namespace JSON.GTA.API.Contract.Client
             return Invoke<bool>("Update", new { data });
         }
 
+        /// <summary>
+        /// 会员保存的全部条码模板
+        /// </summary>
+        public List<BarcodePrintingData> GetList()
+        {
+            return Invoke<List<BarcodePrintingData>>("GetList");
+        }
+
         public bool Delete(int id)
         {
             return Invoke<bool>("Delete", new { id });

@@ -314,12 +314,12 @@ namespace JSON.GTA.ControlLibrary.DetailsTemplate
 
         private void AddLocal_Click(object sender, RoutedEventArgs e)
         {
-            AddImages(SelectImageType.LocalFile);
+            AddImages(SelectImageType.Local);
         }
 
         private void AddOnline_Click(object sender, RoutedEventArgs e)
         {
-            AddImages(SelectImageType.OnlineUrl);
+            AddImages(SelectImageType.Online);
         }
 
         private void AddOnlineBank_Click(object sender, RoutedEventArgs e)
@@ -335,11 +335,11 @@ namespace JSON.GTA.ControlLibrary.DetailsTemplate
         {
             SelectImageUriEventArgs eventArgs = new SelectImageUriEventArgs(_currentShop, type);
             IEnumerable<Uri> local = null;
-            if (type == SelectImageType.LocalFile)
+            if (type == SelectImageType.Local)
             {
                 eventArgs.Cancel = !SelectImageHelper.SelectLocalImages(out local, true, true, true);
             }
-            else if (type == SelectImageType.OnlineUrl)
+            else if (type == SelectImageType.Online)
             {
                 eventArgs.Cancel = !SelectImageHelper.SelectOnlineImages(out local, true);
             }
@@ -350,7 +350,7 @@ namespace JSON.GTA.ControlLibrary.DetailsTemplate
                     try
                     {
                         TemplateImageItem tii = new TemplateImageItem();
-                        if (type != SelectImageType.LocalFile) { tii.ImgUrl = uri.AbsoluteUri; }
+                        if (type != SelectImageType.Local) { tii.ImgUrl = uri.AbsoluteUri; }
                         else { tii.ImgUrl = uri.LocalPath; }
                         this._viewModels.Images.Add(tii);
                         // Adding to SelectedItems keeps earlier selections, so new images join the
@@ -632,11 +632,11 @@ namespace JSON.GTA.ControlLibrary.DetailsTemplate
             if (String.IsNullOrWhiteSpace(tag)) { tag = "1"; }
             if (tag == "1")
             {
-                this.AddImages(SelectImageType.LocalFile);
+                this.AddImages(SelectImageType.Local);
             }
             else if (tag == "2")
             {
-                this.AddImages(SelectImageType.OnlineUrl);
+                this.AddImages(SelectImageType.Online);
             }
         }
         /// <summary>
@@ -661,11 +661,11 @@ namespace JSON.GTA.ControlLibrary.DetailsTemplate
             if (String.IsNullOrWhiteSpace(tag)) { tag = "1"; }
             if (tag == "1")
             {
-                this.AddImages(SelectImageType.LocalFile);
+                this.AddImages(SelectImageType.Local);
             }
             else if (tag == "2")
             {
-                this.AddImages(SelectImageType.OnlineUrl);
+                this.AddImages(SelectImageType.Online);
             }
             else if (tag == "3")
             {
