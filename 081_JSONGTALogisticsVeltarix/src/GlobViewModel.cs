@@ -271,7 +271,7 @@ namespace JSON.GTA.Logistics.Veltarix
                         }
                         catch (FaultException<ErrorMsg> exception)
                         {
-                            if (exception.Detail.Type == ErrorType.License)
+                            if (exception.Detail.Type == JSON.Veltarix.API.Contract.ErrorType.License)
                             {
                                 // ErrorType.License is handled as an authorisation failure. If the
                                 // login is cancelled, the whole run stops without showing the
@@ -282,7 +282,7 @@ namespace JSON.GTA.Logistics.Veltarix
                                 }
                                 return;
                             }
-                            else if ((exception.Detail.Type == ErrorType.Nonsupport) && this.IsOptimality(exception.Detail.Message, ref optimality2))
+                            else if ((exception.Detail.Type == JSON.Veltarix.API.Contract.ErrorType.Nonsupport) && this.IsOptimality(exception.Detail.Message, ref optimality2))
                             {
 
                                 way2 = new OrderOptimality(data.Number, optimality2.OptimalityWay.Value, optimality2.ChannelKind, data.Country.Code, data.Country.NameEN, data.Country.NameCN, data.BatteryStatus, data.IsSupportRefund, data.Weight);
