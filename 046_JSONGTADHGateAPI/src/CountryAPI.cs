@@ -8,7 +8,7 @@ using System;
 namespace JSON.GTA.DHGate.API
 {
     [Authorize]
-    public class CountryAPI : ContextBoundObject
+    public class CountryAPI : ContextBoundObject, IAPI.ICountrysAPI
     {
         /// <summary>  
         ///  构造函数.  
@@ -26,7 +26,7 @@ namespace JSON.GTA.DHGate.API
         /// 获取国家列表
         /// </summary>
         /// <returns></returns>
-        [AutoLogin(autologinMethod: "CurrentShop")]
+        [AutoLogin("CurrentShop")]
         public DHCountry[] GetCountryList()
         {
             // The country list is fetched with a GET request, so every system parameter, the

@@ -25,7 +25,7 @@ namespace JSON.GTA.DHGate.API
         /// 获取物流渠道
         /// </summary>
         /// <returns></returns>
-        [AutoLogin(autologinMethod: "CurrentShop")]
+        [AutoLogin("CurrentShop")]
         public List<DHOrderChannel> GetDHChannel()
         {
 

@@ -12,7 +12,7 @@ namespace JSON.GTA.DHGate.API
     /// CurrentShop.
     /// </summary>
     [Authorize]
-    public class MeasureAPI : ContextBoundObject
+    public class MeasureAPI : ContextBoundObject, IAPI.IMeasureAPI
     {
         /// <summary>  
         ///  构造函数.  
@@ -30,7 +30,7 @@ namespace JSON.GTA.DHGate.API
         /// 获取计量单位列表
         /// </summary>
         /// <returns></returns>
-        [AutoLogin(autologinMethod: "CurrentShop")]
+        [AutoLogin("CurrentShop")]
         public DHMeasure[] GetMeasureList()
         {
             var result = Helper.AccessApi(Helper.CreateSystemDatas("dh.base.measures.get", "1.0", CurrentShop.AccessToken));

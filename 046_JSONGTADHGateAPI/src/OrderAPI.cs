@@ -11,7 +11,7 @@ using System.Linq;
 namespace JSON.GTA.DHGate.API
 {
     [AuthorizeAttribute]
-    public class OrderAPI : System.ContextBoundObject
+    public class OrderAPI : System.ContextBoundObject, IAPI.IOrderAPI
     {
         public OrderAPI(OnlineShop currentShop)
         {
@@ -370,6 +370,39 @@ namespace JSON.GTA.DHGate.API
                 return new System.Collections.ObjectModel.ReadOnlyCollection<DHOrderDelivery2>(result);
             }
             return null;
+        }
+
+        /// <summary>
+        /// 获取订单商品（dh.order.product.get 2.0）
+        /// </summary>
+        /// <param name="orderNo">订单号</param>
+        [AutoLoginAttribute("CurrentShop")]
+        public DHOrderProduct2[] GetOrderProduct2(long orderNo)
+        {
+            var datas = Helper.CreateSystemDatas("dh.order.product.get", "2.0", CurrentShop.AccessToken);
+            datas["orderNo"] = orderNo.ToString();
+
+            var json = Helper.AccessApi(datas, HttpMethod.Get);
+            JToken jToken = null;
+            if (!json.TryGetValue("orderProductList", out jToken))
+                throw new ApiException(Lang.ApiUnknownExceptionMessage);
+            return jToken.Select(p => new DHOrderProduct2
+            {
+                Grossweight = p.Value<double>("grossweight"),
+                Height = p.Value<double>("height"),
+                Itemcode = p.Value<string>("itemcode"),
+                Length = p.Value<double>("length"),
+                ProdCategoryName = p.Value<string>("prodCategoryName"),
+                ProductAttrVal = p.Value<string>("productAttrVal"),
+                ProductCount = p.Value<long>("productCount"),
+                ProductImage = p.Value<string>("productImage"),
+                ProductName = p.Value<string>("productName"),
+                ProductRemark = p.Value<string>("productRemark"),
+                ProductUrl = p.Value<string>("productUrl"),
+                SkuCode = p.Value<string>("skuCode"),
+                Targetprice = p.Value<double>("targetprice"),
+                Width = p.Value<double>("width"),
+            }).ToArray();
         }
 
         private DHOrderContactinfo2 GetContactinfo(JToken jToken)

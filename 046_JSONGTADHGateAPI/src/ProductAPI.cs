@@ -10,7 +10,7 @@ using JSON.GTA.Exceptions;
 namespace JSON.GTA.DHGate.API
 {
     [AuthorizeAttribute]
-    public class ProductAPI : System.ContextBoundObject
+    public class ProductAPI : System.ContextBoundObject, IAPI.IProductAPI
     {
         # region Construct
         public ProductAPI(OnlineShop currentShop)

@@ -10,7 +10,7 @@ using JSON.GTA.Exceptions;
 namespace JSON.GTA.DHGate.API
 {
     [AuthorizeAttribute]
-    public class ShippingTypeAPI : System.ContextBoundObject
+    public class ShippingTypeAPI : System.ContextBoundObject, IAPI.IShippingTypeAPI
     {
         #region Construct
         public ShippingTypeAPI(OnlineShop currentShop)

@@ -10,7 +10,7 @@ namespace JSON.GTA.DHGate.API
     /// <summary>
     /// 店铺
     /// </summary>
-    public class Shop
+    public class Shop : IAPI.IShopAPI
     {
         private const string AuthorizeCallbackUri = "http://www.shop.example/Login/apilogin.aspx";
 

@@ -22,26 +22,26 @@ namespace JSON.GTA.DHGate
         /// The shop is passed to the client unchecked here, so a null shop reaches the constructor
         /// as is.
         /// </summary>
-        public static IAPI.IOrderAPI CreateOrderAPI(ONLINE_SHOP currentShop)
+        public static IAPI.IOrderAPI CreateOrderAPI(OnlineShop currentShop)
         {
             return new OrderAPI(currentShop);
         }
 
-        public static IAPI.IProductAPI CreateProductAPI(ONLINE_SHOP currentShop)
+        public static IAPI.IProductAPI CreateProductAPI(OnlineShop currentShop)
         {
             return new ProductAPI(currentShop);
         }
-        public static IAPI.IMeasureAPI CreateMeasureAPI(ONLINE_SHOP currentShop)
+        public static IAPI.IMeasureAPI CreateMeasureAPI(OnlineShop currentShop)
         { 
             return new MeasureAPI(currentShop);
         }
 
-        public static IAPI.ICountrysAPI CreateCountryAPI(ONLINE_SHOP currentShop)
+        public static IAPI.ICountrysAPI CreateCountryAPI(OnlineShop currentShop)
         {
             return new CountryAPI(currentShop);
         }
 
-        public static IAPI.IShippingTypeAPI CreateShippingTypeAPI(ONLINE_SHOP currentShop)
+        public static IAPI.IShippingTypeAPI CreateShippingTypeAPI(OnlineShop currentShop)
         {
             return new ShippingTypeAPI(currentShop);
         }

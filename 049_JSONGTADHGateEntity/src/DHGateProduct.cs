@@ -14,7 +14,7 @@ namespace JSON.GTA.DHGate.Entity
             get
             {
                 // Always DHGate, whatever the product data says.
-                return JSON.GTA.API.Contract.ShopType.DHGate;
+                return JSON.GTA.API.Contract.ShopType.DhGate;
             }
         }
 
@@ -142,6 +142,7 @@ namespace JSON.GTA.DHGate.Entity
         /// 铺货所在市场开始
         /// </summary>
         public ShopType? FromShopType { get; set; }
+        int? JSON.GTA.Entity.ICrossPlatform.FromShopType { get { return (int?)FromShopType; } set { FromShopType = (ShopType?)value; } }
 
         /// <summary>
         /// First default image, or an empty string when the list is null or empty, so bindings

@@ -1,4 +1,3 @@
-using JSON.GTA.BasicLibrary.OOP;
 using System;
 using System.ComponentModel;
 

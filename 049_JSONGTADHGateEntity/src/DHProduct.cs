@@ -1,5 +1,4 @@
 using JSON.GTA.API.Contract;
-using JSON.GTA.BasicLibrary.OOP;
 using System.ComponentModel.DataAnnotations;
 
 namespace JSON.GTA.DHGate.Entity

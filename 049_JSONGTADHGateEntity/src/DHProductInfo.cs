@@ -152,7 +152,15 @@ namespace JSON.GTA.DHGate.Entity
         /// </summary>
         [EnumMember(Value = "111111")]
         [Display(Name = "交易关闭")]
-        TradingClose = 111111
+        TradingClose = 111111,
+        /// <summary>
+        /// 交易成功，等待评价（DHPackageProduct 视为已发货；这些文件中没有它的平台代码）
+        /// </summary>
+        TradingWaitingForAppraisal = -1,
+        /// <summary>
+        /// 拒绝发货（DHPackageProduct 视为已发货；这些文件中没有它的平台代码）
+        /// </summary>
+        RefusedToSend = -2
     }
 
     /// <summary>
