@@ -1,17 +1,17 @@
 using System;
 using System.Collections.Generic;
 using JSON.GTA.Utilities;
-using JSON.GTA.BasicLibrary.FrameworkExtend;
 using JSON.GTA.Entity;
 using JSON.GTA.Magento.DAL;
-using JSON.GTA.Magento.API;
+using JSON.GTA.Magento.IAPI;
+using JSON.GTA.Magento.IDAL;
 
 
 namespace JSON.GTA.Magento.BLL
 {
     public class MgtCategoryBll : Base<Entity.MgtCategory>
     {
-        private MgtCategoryApi _api;
+        private IMgtCategoryApi _api;
         private IMgtCategoryDAL _dal;
         private static Dictionary<OnlineShop, MgtCategoryBll> _dict = new Dictionary<OnlineShop, MgtCategoryBll>();
         private Entity.MgtCategory _root;
@@ -23,8 +23,8 @@ namespace JSON.GTA.Magento.BLL
 
         protected override void OnInit()
         {
-            _api = new MgtCategoryApi(CurrentShop);
-            _dal = DALFactory.EnsureInstance().CreateCategoryDAL(CurrentShop);
+            _api = APIFactory.APIFactory.CreateCategoryAPI((ONLINE_SHOP)CurrentShop);
+            _dal = JSON.GTA.Magento.DAL.DALFactory.EnsureInstance().CreateCategoryDAL((ONLINE_SHOP)CurrentShop);
         }
 
         protected override void OnCallback(Entity.MgtCategory value)

@@ -1,16 +1,15 @@
 using System.Collections.Generic;
 using JSON.GTA.Utilities;
-using JSON.GTA.Magento.API.BackendModel;
 using JSON.GTA.Entity;
 using JSON.GTA.Logistics;
-using JSON.GTA.Magento.API.MagentoService;
-using JSON.GTA.Magento.API;
+using JSON.GTA.Magento.IAPI.MagentoService;
+using JSON.GTA.Magento.IAPI;
 
 namespace JSON.GTA.Magento.BLL
 {
     public class MgtCustomerBll : Base<customerGroupEntity[]>
     {
-        private MgtCustomerApi _api;
+        private IMgtCustomerApi _api;
         /// <summary>
         /// One cached instance per shop, keyed by OnlineShop's own equality. A shop's first request
         /// builds the instance and starts its load.
@@ -22,7 +21,7 @@ namespace JSON.GTA.Magento.BLL
 
         protected override void OnInit()
         {
-            _api = new MgtCustomerApi(CurrentShop);
+            _api = APIFactory.APIFactory.CreateCustomerApi((ONLINE_SHOP)CurrentShop);
         }
         protected override void OnCallback(customerGroupEntity[] value)
         {

@@ -8,16 +8,18 @@ using JSON.GTA.BLL;
 using JSON.GTA.Entity;
 using JSON.GTA.Logistics;
 using JSON.GTA.LogisticsFactory;
-using JSON.GTA.Magento.API;
+using JSON.GTA.Magento.IAPI;
 using JSON.GTA.Magento.Entity;
 using JSON.GTA.Utilities;
 
 namespace JSON.GTA.Magento.BLL
 {
+    using UserInterfaceFactory = JSON.GTA.UserInterfaceFactory.Factory;
+
     public class MgtOrderBll : Base<MgtOrder[]>
     {
         private static Dictionary<OnlineShop, MgtOrderBll> _dict = new Dictionary<OnlineShop, MgtOrderBll>();
-        private MgtOrderApi _api;
+        private IMgtOrderApi _api;
 
         private string _listFilePath;
         private string _directoryPath;
@@ -187,7 +189,7 @@ namespace JSON.GTA.Magento.BLL
             }
             this._listFilePath = System.IO.Path.Combine(this._directoryPath, "list.xml");
 
-            this._api = new MgtOrderApi(CurrentShop);
+            this._api = APIFactory.APIFactory.CreateOrderApi((ONLINE_SHOP)CurrentShop);
         }
 
         protected override void OnCallback(MgtOrder[] value)
@@ -253,7 +255,7 @@ namespace JSON.GTA.Magento.BLL
                     }
                     catch (Exception err)
                     {
-                        item.LoadStatus = MgtLoadStatus.Initialized;
+                        item.LoadStatus = MgtLoadStatus.NoLoad;
                         ExceptionHelper.OnProcess(this, err);
                     }
                 }
@@ -414,7 +416,7 @@ namespace JSON.GTA.Magento.BLL
             // Only orders still in Initialized state are processed. They are set to Loading first,
             // so a second pass over the same order skips it while it is in flight. A failed load
             // is reset to Initialized by AsyncLoadInfos so it can be retried.
-            if (value.LoadStatus == MgtLoadStatus.Initialized)
+            if (value.LoadStatus == MgtLoadStatus.NoLoad)
             {
                 value.LoadStatus = MgtLoadStatus.Loading;
                 string filePath = this.GetSingleFilePath(value.OrderId);
@@ -543,13 +545,11 @@ namespace JSON.GTA.Magento.BLL
                             switch (fillType)
                             {
                                 case ChinaPostNumberFillType.Default:
-                                case ChinaPostNumberFillType.HasNone:
                                     if (String.IsNullOrWhiteSpace(order.TrackingNumber))
                                     {
                                         packages.Add(order);
                                     }
                                     break;
-                                case ChinaPostNumberFillType.HasNoneBuyerCancel:
                                 case ChinaPostNumberFillType.HasNoneAndBuyerCancel:
                                     packages.Add(order);
                                     break;

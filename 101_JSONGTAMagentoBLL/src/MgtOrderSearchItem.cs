@@ -15,7 +15,7 @@ namespace JSON.GTA.Magento.BLL
         /// </summary>
         public static bool CheckIsPending(MgtOrderStatus value)
         {
-            return value == MgtOrderStatus.New || value == MgtOrderStatus.PaymentReview || value == MgtOrderStatus.PendingPayment;
+            return value == MgtOrderStatus.Pending || value == MgtOrderStatus.PaymentReview || value == MgtOrderStatus.PendingPayment;
         }
 
         public static bool Filter(MgtOrder value, MgtOrderSearchItemKey key)
@@ -26,11 +26,11 @@ namespace JSON.GTA.Magento.BLL
                     // PendingPaypal counts as awaiting payment only while TotalDue is above zero;
                     // at exactly zero it moves to AwaitingShipping, so the two groups never both
                     // claim one order.
-                    return CheckIsPending(value.Status) || value.Status == MgtOrderStatus.PendingPaypal && value.TotalDue > 0.0;
+                    return CheckIsPending(value.Status) || value.Status == MgtOrderStatus.PendingPayPal && value.TotalDue > 0.0;
                 case MgtOrderSearchItemKey.AwaitingShipping:
                     // Exact comparison with 0.0 means any nonzero remainder, even a rounding
                     // residue, keeps the order out of this group.
-                    return value.Status == MgtOrderStatus.PendingPaypal && value.TotalDue == 0.0;
+                    return value.Status == MgtOrderStatus.PendingPayPal && value.TotalDue == 0.0;
                 case MgtOrderSearchItemKey.Complete:
                     return value.Status == MgtOrderStatus.Complete;
                 case MgtOrderSearchItemKey.Holded:

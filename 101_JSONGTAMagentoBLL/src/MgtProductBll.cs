@@ -4,7 +4,8 @@ using JSON.GTA.BasicLibrary;
 using JSON.GTA.BLL;
 using JSON.GTA.Entity;
 using JSON.GTA.Logistics;
-using JSON.GTA.Magento.API;
+using JSON.GTA.Magento.IAPI;
+using JSON.GTA.Magento.IDAL;
 using JSON.GTA.Magento.DAL;
 using JSON.GTA.Magento.Entity;
 using JSON.GTA.Tasks;
@@ -36,7 +37,7 @@ public class MgtProductBll : Base<MgtSimpleProduct[]>
         private set;
     }
 
-    private MgtProductApi _api;
+    private IMgtProductApi _api;
     private IMgtProductDAL _dal;
       private string _attributeSetPath;
     private ObservableCollection<MgtSimpleProduct> _items;
@@ -174,8 +175,8 @@ public class MgtProductBll : Base<MgtSimpleProduct[]>
     #region base override
     protected override void OnInit()
     {
-        _api = new MgtProductApi(CurrentShop);
-        _dal = JSON.GTA.Magento.DAL.DALFactory.EnsureInstance().CreateProductDAL(CurrentShop);
+        _api = APIFactory.APIFactory.CreateProductAPI((ONLINE_SHOP)CurrentShop);
+        _dal = JSON.GTA.Magento.DAL.DALFactory.EnsureInstance().CreateProductDAL((ONLINE_SHOP)CurrentShop);
         
         _attributeSetPath = System.IO.Path.Combine(CurrentShop.GetShopDBPath(true), "attrSet.xml");
 
@@ -366,7 +367,7 @@ public class MgtProductBll : Base<MgtSimpleProduct[]>
                 listItems.Add(new MgtProductOption()
                 {
                     Title = item.Key.Names.NameEn,
-                    Type = MgtProductOptionType.drop_down,
+                    Type = MgtProductOptionType.DropDown,
                     IsRequire = true,
                     Fields = item.Select(tmp => new MgtProductOptionField(true) { Title = string.IsNullOrWhiteSpace(tmp.CustomAttrValue) ? tmp.AttrValue.Names.NameEn : tmp.CustomAttrValue }).ToArray()
 
@@ -383,7 +384,7 @@ public class MgtProductBll : Base<MgtSimpleProduct[]>
             retVal.Sku = sourceItem.SkuCode;
 
         //D - 实际库存由自有存货决定，这里统一填有库存
-        retVal.Stock = MgtProductStock.Instock;
+        retVal.Stock = MgtProductStock.InStock;
 
         //E - 状态
         retVal.Status = MgtProductStatus.Enabled; 
@@ -392,15 +393,15 @@ public class MgtProductBll : Base<MgtSimpleProduct[]>
         retVal.TaxClassId =MgtProductTaxClass.None;
 
         //G
-        retVal.Visibility = MgtProductVisibility.Both;
+        retVal.Visibility = MgtProductVisibility.CategoryAndSearch;
 
         //H - 商品重量
         retVal.Weight = sourceItem.GrossWeight;
 
         //设置本地状态
-        retVal.LocalStatus = MgtProductLocalStatus.NotPublish;
+        retVal.LocalStatus = MgtProductLocalStatus.New;
 
-        retVal.FromShopType = ShopType.ALi;
+        retVal.FromShopType = ShopType.Ali;
 
         //ROW 3 - 图片
         if (sourceItem.Images != null && sourceItem.Images.Length > 0)
@@ -551,7 +552,7 @@ public class MgtProductBll : Base<MgtSimpleProduct[]>
                 if (item.ProductId.HasValue)
                 {
                     if (!onlineIds.Contains(item.ProductId.Value)
-                        && item.LocalStatus != MgtProductLocalStatus.Deleted
+                        && item.LocalStatus != MgtProductLocalStatus.Delete
                     )
                         localItems.Add(item);
                 }
@@ -560,7 +561,7 @@ public class MgtProductBll : Base<MgtSimpleProduct[]>
             //处理标记为本地删除的产品
             if (localItems.Count > 0)
             {
-                UpdateLocalStatus(localItems.ToArray(), MgtProductLocalStatus.Deleted);
+                UpdateLocalStatus(localItems.ToArray(), MgtProductLocalStatus.Delete);
             }
         }
     }
@@ -633,8 +634,8 @@ public class MgtProductBll : Base<MgtSimpleProduct[]>
     {
         // Only a Default (in sync) product is promoted to Create, so it is picked up as changed.
         // Other local states such as NotPublish are kept as they are.
-        if (item.LocalStatus == MgtProductLocalStatus.Default)
-            item.LocalStatus = MgtProductLocalStatus.Create;
+        if (item.LocalStatus == MgtProductLocalStatus.Online)
+            item.LocalStatus = MgtProductLocalStatus.Update;
 
         OnSave(item);
     }
@@ -739,7 +740,7 @@ public class MgtProductBll : Base<MgtSimpleProduct[]>
                     _api.Publish(value, 4); //默认属性集
                 
                 //刷新本地状态
-                value.LocalStatus = MgtProductLocalStatus.Default;
+                value.LocalStatus = MgtProductLocalStatus.Online;
                 value.ErrorMessage = null;
             }
             else 
@@ -820,7 +821,7 @@ public class MgtProductBll : Base<MgtSimpleProduct[]>
         // overwriting the source product.
         value.Id = 0;
         value.ProductId = null;
-        value.LocalStatus = MgtProductLocalStatus.NotPublish;
+        value.LocalStatus = MgtProductLocalStatus.New;
 
         OnSave(value);
     }
@@ -905,7 +906,7 @@ public class MgtProductBll : Base<MgtSimpleProduct[]>
         }
         else
         {
-            UpdateLocalStatus(products, MgtProductLocalStatus.Deleted);
+            UpdateLocalStatus(products, MgtProductLocalStatus.Delete);
         }
 
     }
@@ -952,12 +953,12 @@ public class MgtProductBll : Base<MgtSimpleProduct[]>
 
         if (listProduct.Count > 0)
         {
-            UpdateLocalStatus(listProduct.ToArray(), MgtProductLocalStatus.Create);
+            UpdateLocalStatus(listProduct.ToArray(), MgtProductLocalStatus.Update);
         }
 
         if (listProductInfo.Count > 0)
         {
-            UpdateLocalStatus(listProductInfo.ToArray(), MgtProductLocalStatus.NotPublish);
+            UpdateLocalStatus(listProductInfo.ToArray(), MgtProductLocalStatus.New);
         }
 
     }
@@ -1027,7 +1028,7 @@ public class MgtProductBll : Base<MgtSimpleProduct[]>
 
                 // Only unpublished products with a SKU are looked up. A matching online id links
                 // the local row to the existing shop product.
-                if (item.LocalStatus == MgtProductLocalStatus.NotPublish && !string.IsNullOrWhiteSpace(item.Sku))
+                if (item.LocalStatus == MgtProductLocalStatus.New && !string.IsNullOrWhiteSpace(item.Sku))
                 {
                     int? productId = _api.GetProductId(item.Sku);
                     if (productId.HasValue && productId.Value > 0)

@@ -11,7 +11,7 @@ namespace JSON.GTA.Magento.BLL
     /// Filter node that admits every non-null product; its private constructor passes a null title
     /// and the Root key.
     /// </summary>
-    public class MgtProductSearchItem : SearchItemBase<MgtSimpleProduct, MgtProductTreeKey>
+    public partial class MgtProductSearchItem : SearchItemBase<MgtSimpleProduct, MgtProductTreeKey>
     {
         private MgtProductSearchItem()
             : base(null, MgtProductTreeKey.Root, false)

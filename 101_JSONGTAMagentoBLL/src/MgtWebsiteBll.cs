@@ -6,7 +6,7 @@ using JSON.GTA.Magento.Entity;
 
 namespace JSON.GTA.Magento.BLL
 {
-    public class MgtWebsiteBll : JSON.GTA.BLL.Base<MgtWebsite[]>
+    public class MgtWebsiteBll : Base<MgtWebsite[]>
     {
         /// <summary>
         /// One instance per shop, kept for the process lifetime; the dictionary has no locking, so
@@ -14,8 +14,8 @@ namespace JSON.GTA.Magento.BLL
         /// </summary>
         static Dictionary<JSON.GTA.Entity.OnlineShop, MgtWebsiteBll> _dict = new Dictionary<JSON.GTA.Entity.OnlineShop, MgtWebsiteBll>();
 
-        private JSON.GTA.Magento.DAL.IMgtWebsiteDAL _dal;
-        private JSON.GTA.Magento.API.MgtWebsiteApi _api;
+        private JSON.GTA.Magento.IDAL.IMgtWebsiteDAL _dal;
+        private JSON.GTA.Magento.IAPI.IMgtWebsiteApi _api;
         private MgtWebsite[] _items;
 
         private MgtWebsiteBll(JSON.GTA.Entity.OnlineShop currentShop)
@@ -62,8 +62,8 @@ namespace JSON.GTA.Magento.BLL
 
         protected override void OnInit()
         {
-            _dal = JSON.GTA.Magento.DAL.DALFactory.EnsureInstance().CreateWebsiteDAL(CurrentShop);
-            _api = new JSON.GTA.Magento.API.MgtWebsiteApi(CurrentShop);
+            _dal = JSON.GTA.Magento.DAL.DALFactory.EnsureInstance().CreateWebsiteDAL((JSON.GTA.Entity.ONLINE_SHOP)CurrentShop);
+            _api = APIFactory.APIFactory.CreateWebsiteApi((JSON.GTA.Entity.ONLINE_SHOP)CurrentShop);
         }
 
         protected override void OnCallback(MgtWebsite[] value)

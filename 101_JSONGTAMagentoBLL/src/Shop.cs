@@ -1,7 +1,6 @@
 using System;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
-using JSON.GTA.Magento.API;
 
 namespace JSON.GTA.Magento.BLL
 {
@@ -26,7 +25,7 @@ namespace JSON.GTA.Magento.BLL
                 }
                 if (lst != null && lst.Length == 2)
                 {
-                    var token = new JSON.GTA.Magento.API.Shop(shop)
+                    var token = APIFactory.APIFactory.CreateShopAPI((ONLINE_SHOP)shop)
                         .Login(shop.ShopIdentity, lst[0], lst[1]);
                     // A null or empty token means failure and leaves AccessToken as it was.
                     if (!String.IsNullOrEmpty(token))
