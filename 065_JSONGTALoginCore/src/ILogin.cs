@@ -27,6 +27,21 @@ namespace JSON.GTA.LoginCore
         string ProviderName { get; }
 
         Stream Logo { get; }
+
+        /// <summary>
+        /// 图标（Logo 存成的文件）
+        /// </summary>
+        Uri Icon { get; }
+
+        /// <summary>
+        /// 打开授权页（同 IOAuthLogin.Authorize）
+        /// </summary>
+        void OpenAuthorizeUri();
+
+        /// <summary>
+        /// 用授权码取得第三方账号（同 IOAuthLogin.AccessToken）；授权码无效时为 null
+        /// </summary>
+        UserInfo Authorize(string code, string loginId);
     }
 
     /// <summary>

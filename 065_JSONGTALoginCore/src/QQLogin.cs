@@ -61,6 +61,22 @@ namespace JSON.GTA.LoginCore
             }
         }
 
+
+        public Uri Icon
+        {
+            get { return Utility.GetIconUri(ProviderName, Logo); }
+        }
+
+        public void OpenAuthorizeUri()
+        {
+            Authorize();
+        }
+
+        public UserInfo Authorize(string code, string loginId)
+        {
+            return AccessToken(null, code, loginId);
+        }
+
         public void Authorize()
         {
             if (string.IsNullOrEmpty(this.AppKey) || string.IsNullOrEmpty(this.AppSecret) || string.IsNullOrEmpty(this.CallBackUrl))

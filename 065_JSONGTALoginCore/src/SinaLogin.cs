@@ -44,6 +44,22 @@ namespace JSON.GTA.LoginCore
             }
         }
 
+
+        public Uri Icon
+        {
+            get { return Utility.GetIconUri(ProviderName, Logo); }
+        }
+
+        public void OpenAuthorizeUri()
+        {
+            Authorize();
+        }
+
+        public UserInfo Authorize(string code, string loginId)
+        {
+            return AccessToken(null, code, loginId);
+        }
+
         public void Authorize()
         {
             WebUtil.OpenUrl(string.Format("{0}?client_id={1}&response_type=code&redirect_uri={2}", Element.AuthorizeUrl, Element.AppKey, Uri.EscapeDataString(Element.CallbackUrl)));

@@ -116,6 +116,22 @@ namespace JSON.GTA.LoginCore
         /// <summary>
         /// 授权
         /// </summary>
+
+        public Uri Icon
+        {
+            get { return Utility.GetIconUri(ProviderName, Logo); }
+        }
+
+        public void OpenAuthorizeUri()
+        {
+            Authorize();
+        }
+
+        public UserInfo Authorize(string code, string loginId)
+        {
+            return AccessToken(null, code, loginId);
+        }
+
         public void Authorize()
         {
             if (string.IsNullOrEmpty(AppKey) || string.IsNullOrEmpty(AppSecret) || string.IsNullOrEmpty(CallBackUrl))

@@ -7,6 +7,14 @@ namespace JSON.GTA.LoginCore
     {
         public string UserId { get; set; }
 
+        /// <summary>
+        /// 第三方账号的标识（同 UserId）
+        /// </summary>
+        public string Identity
+        {
+            get { return UserId; }
+        }
+
         public string UserName { get; set; }
 
         public string UserType { get; set; }

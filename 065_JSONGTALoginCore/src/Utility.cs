@@ -151,5 +151,24 @@ namespace JSON.GTA.LoginCore
             return stream;
         }
 
+        /// <summary>
+        /// 把登录方式的 Logo 存到临时文件夹（只存一次），返回该文件的地址；没有 Logo 时为 null
+        /// </summary>
+        public static Uri GetIconUri(string providerName, Stream logo)
+        {
+            if (logo == null)
+                return null;
+            string file = Path.Combine(Path.GetTempPath(), "JSON.GTA.LoginCore", providerName + ".png");
+            if (!File.Exists(file))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                long position = logo.CanSeek ? logo.Position : 0;
+                using (var output = File.Create(file))
+                    logo.CopyTo(output);
+                if (logo.CanSeek)
+                    logo.Position = position;
+            }
+            return new Uri(file);
+        }
     }
 }

@@ -51,12 +51,13 @@ namespace Basic.Tests
             {
                 SetSinaPort(port);
 
-                var user = new SinaLogin().AccessToken("seller", "C0DE");
+                // As 124's third-party login calls it, through ILogin.
+                var user = ((ILogin)new SinaLogin()).Authorize("C0DE", string.Empty);
 
                 server.Wait(5000);
                 Assert.Contains("code=C0DE", body);
                 Assert.Contains("client_secret=sina-secret", body);
-                Assert.Equal("5001", user.UserId);
+                Assert.Equal("5001", user.Identity);
                 Assert.Equal("T-1", user.AccessToken);
                 Assert.Equal("新浪微博", user.UserType);
             }

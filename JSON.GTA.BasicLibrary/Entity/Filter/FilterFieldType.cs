@@ -116,6 +116,11 @@ namespace JSON.GTA.Entity.Filter
         MicroStore = 1L << 33,
         OberloXX = 1L << 34,
         BigcartXX = 1L << 35,
+        Pinduoduo = 1L << 36,
+        CrossBorderErp = 1L << 37,
+        DistributionErp = 1L << 38,
+        MercadoLibre = 1L << 39,
+        YingbeiWish = 1L << 40,
     }
 
     [AttributeUsage(AttributeTargets.Field)]

@@ -201,6 +201,16 @@ namespace JSON.GTA.API.Contract
         OberloXX = 34,
         [Display(Name = "Bigcartel")]
         BigcartXX = 35,
+        [Display(Name = "拼多多")]
+        Pinduoduo = 36,
+        [Display(Name = "跨境ERP")]
+        CrossBorderErp = 37,
+        [Display(Name = "分销ERP")]
+        DistributionErp = 38,
+        [Display(Name = "美客多")]
+        MercadoLibre = 39,
+        [Display(Name = "婴贝Wish")]
+        YingbeiWish = 40,
     }
 }
 
