@@ -180,7 +180,7 @@ namespace JSON.GTA.ControlLibrary
                 int accountId;
                 if (dictionary.TryGetValue(_selectedAccountIdKey, out valueString) && int.TryParse(valueString, out accountId))
                 {
-                    this.SelectedAccount = this.AccountList.FirstOrDefault(a => a.AccountId == accountId);
+                    this.SelectedAccount = this.AccountList.FirstOrDefault(a => a.AccountId == accountId.ToString());
                 }
 
                 if (this.SelectedAccount == null)
