@@ -1,4 +1,4 @@
-namespace JSON.GTA.DHGate
+namespace JSON.GTA.DHGate.DAL
 {
     public static class DALFactory
     {

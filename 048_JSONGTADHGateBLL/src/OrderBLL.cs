@@ -15,13 +15,12 @@ using JSON.GTA.API.Contract;
 
 using JSON.GTA.BLL;
 using JSON.GTA.DHGate.DAL;
+using JSON.GTA.DHGate.IDAL;
 using JSON.GTA.DHGate.Entity;
 using JSON.GTA.Entity;
-using JSON.GTA.Entity.DeclareSetterInfo;
 using JSON.GTA.Exceptions;
 using JSON.GTA.Logistics;
 using JSON.GTA.Security;
-using JSON.GTA.UI;
 using JSON.GTA.Utilities;
 
 using JSON.Libraries.ExcelTemplate;

@@ -8,6 +8,7 @@ using System.Text;
 using JSON.GTA.DALFactory;
 using JSON.GTA.DHGate.Entity;
 using JSON.GTA.DHGate.IDAL;
+using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
 using JSON.GTA.Exceptions;
 
@@ -134,6 +135,7 @@ namespace JSON.GTA.DHGate.SqliteDAL
             if (row["Country"].ToString() != null) invoice.Receiver.Country = row["Country"].ToString();
             if (row["Tel"].ToString() != null) invoice.Receiver.Tel = row["Tel"].ToString();
             if (row["PostalCode"].ToString() != null) invoice.Receiver.PostalCode = row["PostalCode"].ToString();
+            invoice.Remark = row["Remark"].ToString();
             // UpdateTime is stored as an Int64 tick count and turned back into a DateTime here.
             if (row["UpdateTime"].ToString() != null) invoice.UpdateTime = Convert.ToDateTime(Helper.ToTicks(row["UpdateTime"].ToInt64()));
 
@@ -214,6 +216,7 @@ namespace JSON.GTA.DHGate.SqliteDAL
             if (row["PostalCode"].ToString() != null) order.Receiver.PostalCode = row["PostalCode"].ToString();
             if (row["Remark"].ToString() != null) order.Remark = row["Remark"].ToString();
             if (row["DeliverTime"].ToString() != null) order.DeliverTime = Helper.ToTicks(row["DeliverTime"].ToInt64());
+            order.HasMerge = row["HasMerge"] is bool && (bool)row["HasMerge"];
 
             // An OrderId of zero skips loading the items.
             if (order.OrderId != 0)
@@ -272,6 +275,7 @@ namespace JSON.GTA.DHGate.SqliteDAL
             if (row["Height"].ToString() != null) orderProduct.Height = Convert.ToDouble(row["Height"]);
             if (row["Length"].ToString() != null) orderProduct.Length = Convert.ToDouble(row["Length"]);
             if (row["ProAttrDTOLst"].ToString() != null) orderProduct.ProAttrDTOLst = EncryptAttr(row["ProAttrDTOLst"].ToString());
+            orderProduct.SetDeclare(row["DeclareJson"].ToString());
 
             return orderProduct;
         }
@@ -365,6 +369,8 @@ namespace JSON.GTA.DHGate.SqliteDAL
             package.PostAccountName = row["PostAccountName"].ToString();
             package.PostAccountAddress = row["PostAccountAddress"].ToString();
             package.ReturnPostOffice = row["ReturnPostOffice"].ToString();
+            package.DeliveryCount = (int)row["DeliveryCount"].ToInt64();
+            package.ErrorMessage = row["ErrorMessage"].ToString();
             // A PackageId of zero skips loading the package items.
             if (package.PackageId != 0)
             {
@@ -1267,6 +1273,69 @@ namespace JSON.GTA.DHGate.SqliteDAL
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// 执行一条修改语句；没有修改到行时抛出 NotFoundUpdatedDataException。
+        /// </summary>
+        void ExecuteUpdate(string sql, params SQLiteParameter[] parameters)
+        {
+            using (SQLiteConnection conn = Helper.CreateOrderCollection(CurrentShop))
+            {
+                conn.Open();
+                using (SQLiteCommand cmd = new SQLiteCommand(sql, conn))
+                {
+                    Helper.AddParameters(cmd, parameters);
+                    if (cmd.ExecuteNonQuery() == 0)
+                        throw new NotFoundUpdatedDataException();
+                }
+            }
+        }
+
+        /// <summary>
+        /// 设置合单的本地备注。
+        /// </summary>
+        public void SetRemark(int invoiceSeqId, string remark)
+        {
+            ExecuteUpdate("update DHInvoice set Remark=@Remark where SeqId=@SeqId",
+                new SQLiteParameter("@Remark", DbType.String) { Value = remark },
+                new SQLiteParameter("@SeqId", DbType.Int32) { Value = invoiceSeqId });
+        }
+
+        /// <summary>
+        /// 取消订单的合并标志并保存合单的标记。
+        /// </summary>
+        /// <returns>修改时间。</returns>
+        public DateTime CancelMergeMark(int invoiceSeqId, IList<long> orderIds, MarkCollection marks)
+        {
+            foreach (long orderId in orderIds)
+            {
+                ExecuteUpdate("update DHOrder set HasMerge=0 where OrderId=@OrderId",
+                    new SQLiteParameter("@OrderId", DbType.Int64) { Value = orderId });
+            }
+            return SetMarks(invoiceSeqId, marks);
+        }
+
+        /// <summary>
+        /// 保存订单商品的报关信息。
+        /// </summary>
+        public void UpdateOrderProduct(DHOrderProduct product, long orderId)
+        {
+            ExecuteUpdate("update DHOrderProduct set DeclareJson=@DeclareJson where SeqId=@SeqId and OrderId=@OrderId",
+                new SQLiteParameter("@DeclareJson", DbType.String) { Value = product.GetDeclareJson() },
+                new SQLiteParameter("@SeqId", DbType.Int64) { Value = product.SeqId },
+                new SQLiteParameter("@OrderId", DbType.Int64) { Value = orderId });
+        }
+
+        /// <summary>
+        /// 保存包裹的配货次数和错误消息。
+        /// </summary>
+        public void UpdatePackageDeliveryCount(long packageId, int deliveryCount, string errorMessage)
+        {
+            ExecuteUpdate("update DHPackage set DeliveryCount=@DeliveryCount,ErrorMessage=@ErrorMessage where PackageId=@PackageId",
+                new SQLiteParameter("@DeliveryCount", DbType.Int32) { Value = deliveryCount },
+                new SQLiteParameter("@ErrorMessage", DbType.String) { Value = errorMessage },
+                new SQLiteParameter("@PackageId", DbType.Int64) { Value = packageId });
         }
     }
 }
