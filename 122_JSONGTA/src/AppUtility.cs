@@ -229,7 +229,7 @@ namespace JSON.GTA
         /// <summary>
         /// 异常的详细信息（类型、消息、堆栈，含内部异常）
         /// </summary>
-        public static string ToDetail(Exception ex)
+        public static string ToDetail(this Exception ex)
         {
             var builder = new StringBuilder();
             for (Exception e = ex; e != null; e = e.InnerException)

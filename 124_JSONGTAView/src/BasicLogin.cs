@@ -4,13 +4,11 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using JSON.GTA.API.Contract;
-using JSON.GTA.API.Contract.Caching;
 using JSON.GTA.API.Contract.Client;
 using JSON.GTA.API.Contract.Entity;
 using JSON.GTA.BLL;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
-using JSON.Network.Extension;
 using Microsoft.VisualBasic.Devices;
 
 namespace JSON.GTA.View
@@ -194,12 +192,12 @@ namespace JSON.GTA.View
 
                 if (member.Shops.IsEmptyAndGreaterThanZero())
                 {
-                    var allowActions = member.Shops.Where(s => s.ShopType == ShopType.Taobao
+                    var allowActions = member.Shops.Where(s => s.ShopType == ShopType.TaoBao
                                                             || s.ShopType == ShopType.Paipai
                                                             || s.ShopType == ShopType.GTA
-                                                            || s.ShopType == ShopType.Alibaba
+                                                            || s.ShopType == ShopType.CNAlibaba
                                                             || s.ShopType == ShopType.Amazon
-                                                            || s.ShopType == ShopType.eBay
+                                                            || s.ShopType == ShopType.Ebay
                                                             || s.ShopType == ShopType.Jindong
                                                             || s.ShopType == ShopType.Dangdang
                                                             || s.ShopType == ShopType.CNXP

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using JSON.GTA.API.Contract;
-using JSON.GTA.API.Contract.Caching;
 using JSON.GTA.API.Contract.Client;
 using JSON.GTA.API.Contract.Entity;
 using JSON.GTA.BLL;
@@ -17,7 +16,6 @@ using JSON.GTA.DAL.DB;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
 using JSON.GTA.View.Utility;
-using JSON.Network.Extension;
 using Microsoft.VisualBasic.Devices;
 using WebUtility = JSON.GTA.Utilities.WebUtility;
 

@@ -1,6 +1,5 @@
 using System;
 using JSON.GTA.API.Contract.Entity;
-using JSON.GTA.API.Contract.Enums;
 using JSON.GTA.DAL;
 using System.Windows;
 using JSON.GTA.BLL;

@@ -12,7 +12,7 @@ namespace JSON.GTA.Utilities
         /// <summary>
         /// 复制文本，返回是否成功
         /// </summary>
-        public static bool SetText(string text)
+        public static bool SetText(this string text)
         {
             return Retry(() => Clipboard.SetText(text ?? string.Empty));
         }
