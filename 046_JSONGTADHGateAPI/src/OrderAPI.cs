@@ -405,6 +405,21 @@ namespace JSON.GTA.DHGate.API
             }).ToArray();
         }
 
+        /// <summary>
+        /// 取消订单的平台合单（DPC 合单）
+        /// </summary>
+        /// <param name="orderNo">订单号</param>
+        /// <param name="reason">取消原因</param>
+        [AutoLoginAttribute("CurrentShop")]
+        public bool CancelMerge(long orderNo, string reason)
+        {
+            var datas = Helper.CreateSystemDatas("dh.order.merge.cancel", "1.0", CurrentShop.AccessToken);
+            datas["orderNo"] = orderNo.ToString();
+            datas["reason"] = reason;
+            Helper.AccessApi(datas, HttpMethod.Post);
+            return true;
+        }
+
         private DHOrderContactinfo2 GetContactinfo(JToken jToken)
         {
             return new DHOrderContactinfo2

@@ -38,7 +38,7 @@ namespace JSON.GTA.DHGate.BLL
         {
             // The cache lives under the Common platform path, shared by all shops, and the folder
             // is created on first use.
-            string configDirectory = Path.Combine(OnlineShop.GetPlatformPath(ShopType.Common), "Config");
+            string configDirectory = Path.Combine(OnlineShop.GetPlatformPath(ShopType.DhGate), "Config");
             if (!Directory.Exists(configDirectory))
             {
                 Directory.CreateDirectory(configDirectory);

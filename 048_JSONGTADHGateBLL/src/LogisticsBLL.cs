@@ -267,7 +267,7 @@ namespace JSON.GTA.DHGate.BLL
         private string GetLogisticsIsDefaultPath()
         {
             // Per-platform settings file that holds a single SeqId.
-            return Path.Combine(OnlineShop.GetPlatformSettingPath(ShopType.Dh), "DefaultLogisticsList.txt");
+            return Path.Combine(OnlineShop.GetPlatformSettingPath(ShopType.DhGate), "DefaultLogisticsList.txt");
         }
 
         /// <summary>
@@ -278,7 +278,7 @@ namespace JSON.GTA.DHGate.BLL
         {
             // Per-platform settings file that holds either hidden SeqIds or shown names, separated
             // by commas.
-            return Path.Combine(OnlineShop.GetPlatformSettingPath(ShopType.Dh), "ShowLogisticsList.txt");
+            return Path.Combine(OnlineShop.GetPlatformSettingPath(ShopType.DhGate), "ShowLogisticsList.txt");
         }
     }
 }

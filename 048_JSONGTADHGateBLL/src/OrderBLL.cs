@@ -14,10 +14,12 @@ using JSON.GTA.API;
 using JSON.GTA.API.Contract;
 
 using JSON.GTA.BLL;
+using JSON.GTA.BasicLibrary;
 using JSON.GTA.DHGate.DAL;
 using JSON.GTA.DHGate.IDAL;
 using JSON.GTA.DHGate.Entity;
 using JSON.GTA.Entity;
+using static JSON.GTA.Entity.DeclareSetterInfo;
 using JSON.GTA.Exceptions;
 using JSON.GTA.Logistics;
 using JSON.GTA.Security;
@@ -41,11 +43,11 @@ namespace JSON.GTA.DHGate.BLL
 
         public static readonly DHOrderLocalStatus[] LocalStatuses = new DHOrderLocalStatus[]
         {
-            DHOrderLocalStatus.Unpaid,
-            DHOrderLocalStatus.Paid,
-            DHOrderLocalStatus.Processing,
-            DHOrderLocalStatus.FBA,
-            DHOrderLocalStatus.Completed
+            DHOrderLocalStatus.Other,
+            DHOrderLocalStatus.WaitSend,
+            DHOrderLocalStatus.PackDelivery,
+            DHOrderLocalStatus.SendOff,
+            DHOrderLocalStatus.Finish
         };
 
         /// <summary>
@@ -83,7 +85,7 @@ namespace JSON.GTA.DHGate.BLL
             _productAPI = new API.ProductAPI(CurrentShop);
             _api = new API.OrderAPI(CurrentShop);
             _logisticsAPI = new API.LogisticsAPI(CurrentShop);
-            _dal = DALFactory.CreateOrderDAL(CurrentShop);
+            _dal = DAL.DALFactory.CreateOrderDAL((ONLINE_SHOP)CurrentShop);
 
             DisplayGroups = DHOrderGroup.CreateInstances();
             // The exception group is selected first. The ReFilter it raises fires before
@@ -355,7 +357,7 @@ namespace JSON.GTA.DHGate.BLL
                 newOrder.Products = products.ToArray();
             }
             Customer customer = new Customer();
-            customer.EShopType = ShopType.DHgate.ToString();
+            customer.EShopType = ShopType.DhGate.ToString();
             customer.CustomerName = order.Receiver.Name;
             customer.Phone = order.Receiver.Tel;
             customer.Email = order.Receiver.Email;
@@ -499,8 +501,8 @@ namespace JSON.GTA.DHGate.BLL
             {
                 IsWaiting = true;
                 Message = Lang.InitializingMessage;
-                ReportTemplatesBLL = ReportTemplatesBLL.EnsureInstance(ShopType.DHgate, "Orders");
-                return _dal.GetInvoices(MarkBLL.Instance.Items.ToArray());
+                ReportTemplatesBLL = ReportTemplatesBLL.EnsureInstance(ShopType.DhGate, "Orders");
+                return _dal.GetInvoices();
             }
             finally
             {
@@ -1089,7 +1091,7 @@ namespace JSON.GTA.DHGate.BLL
                     Message = Lang.MergingOrders + string.Format(Formats.Progress, 0);
                     // Candidates are paid, non-exception invoices. Unless isIgnoreMerged is set,
                     // only invoices with a single order are included.
-                    List<DHInvoice> invoices = new List<DHInvoice>(Datas.Where(i => i.LocalStatus == DHOrderLocalStatus.Paid && !i.IsException && (isIgnoreMerged || i.ContainOrders.Count == 1)));
+                    List<DHInvoice> invoices = new List<DHInvoice>(Datas.Where(i => i.LocalStatus == DHOrderLocalStatus.WaitSend && !i.IsException && (isIgnoreMerged || i.ContainOrders.Count == 1)));
                     List<int> indexes = new List<int>();
                     // Each pass takes the first invoice and collects every invoice with the same
                     // receiver. That group is merged when it has two or more invoices, and then
@@ -1564,9 +1566,9 @@ namespace JSON.GTA.DHGate.BLL
 
                 foreach (var item in packages)
                 {
-                    if (item.ShippingStatus != DHShippingStatus.Delivered)
+                    if (item.ShippingStatus != DHShippingStatus.Shipped)
                     {
-                        foreach (var eachOrder in item.ContainProducts.Where(p => p.ShippingStatus != DHShippingStatus.Delivered).GroupBy(p => p.OrderProduct.OwnerOrder)) //订单
+                        foreach (var eachOrder in item.ContainProducts.Where(p => p.ShippingStatus != DHShippingStatus.Shipped).GroupBy(p => p.OrderProduct.OwnerOrder)) //订单
                         {
                             var eachOrderProduct = eachOrder.ToArray(); //整个订单产品的数量
                             DHShippingStatus changeTypeValue;
@@ -1578,7 +1580,7 @@ namespace JSON.GTA.DHGate.BLL
                                 if (eachOrder.Key.HasMerge && item.LogisticsCompany != "线上发货")
                                     CancelMerge(new DHInvoice[] { item.OwnerInvoice });
                                 _api.Delivery(eachOrder.Key.OrderId, item.TrackingNumber, item.ShippingType, item.ShippingRemark, GetDelvieryMode(item, eachOrder.Key.OrderId));
-                                changeTypeValue = DHShippingStatus.Delivered;
+                                changeTypeValue = DHShippingStatus.Shipped;
                                 message = string.Empty;
                                 items.Add(new SubmitDeliveryItem()
                                 {
@@ -1592,7 +1594,7 @@ namespace JSON.GTA.DHGate.BLL
                             }
                             catch (Exception ex)
                             {
-                                changeTypeValue = DHShippingStatus.Failure;
+                                changeTypeValue = DHShippingStatus.Error;
                                 message = ex.Message;
                             }
                             // The status is saved whether the call succeeded or failed, and then
@@ -1607,9 +1609,9 @@ namespace JSON.GTA.DHGate.BLL
 
                             // The invoice moves to FBA once its aggregate shipping status becomes
                             // delivered.
-                            if (changeTypeValue == DHShippingStatus.Delivered && item.OwnerInvoice.ShippingStatus == DHShippingStatus.Delivered)
+                            if (changeTypeValue == DHShippingStatus.Shipped && item.OwnerInvoice.ShippingStatus == DHShippingStatus.Shipped)
                             {
-                                SetLocalStatus(item.OwnerInvoice, DHOrderLocalStatus.FBA);
+                                SetLocalStatus(item.OwnerInvoice, DHOrderLocalStatus.SendOff);
                             }
                         }
                     }
@@ -1646,7 +1648,7 @@ namespace JSON.GTA.DHGate.BLL
                     continue;
                 foreach (var d in p.ContainProducts)
                 {
-                    if (d.ShippingStatus != DHShippingStatus.Delivered)
+                    if (d.ShippingStatus != DHShippingStatus.Shipped)
                     {
                         if (d.OrderProduct.OwnerOrder.OrderId == currentOrderId)
                             return DelvieryMode.Part;
@@ -1937,7 +1939,7 @@ namespace JSON.GTA.DHGate.BLL
                     // on each order after CreateOrders returns.
                     var qq = createLogisticsOrders(invoiceList);
                     ReadOnlyCollection<LogisticsOrder2> oldLogistics = new ReadOnlyCollection<LogisticsOrder2>(qq);
-                    logistics.CreateOrders(oldLogistics, ShopType.DHgate);
+                    logistics.CreateOrders(oldLogistics, ShopType.DhGate);
 
                     var newLogistics = oldLogistics.Where(d => d.NewLogistics != null).ToArray();
                     if (newLogistics.Length > 0)
@@ -1967,7 +1969,7 @@ namespace JSON.GTA.DHGate.BLL
                     {
                         foreach (var package in s.ContainPackages)
                         {
-                            var result = logistics.QueryLogisticsInfo(new LogisticsPackage(package.PackageId.ToString(), package.TrackingNumber, package.PostAccountId), ShopType.DHgate);
+                            var result = logistics.QueryLogisticsInfo(new LogisticsPackage(package.PackageId.ToString(), package.TrackingNumber, package.PostAccountId), ShopType.DhGate);
                             if (result != null)
                             {
                                 list.Add(new KeyValuePair<DHPackage, LogisticsResult2>(package, result));
@@ -2002,7 +2004,7 @@ namespace JSON.GTA.DHGate.BLL
             {
                 using (var logistics = LogisticsFactory.Factory.CreateLogistics2(company, ""))
                 {
-                    if (logistics.GetPrintLabels(packages.ToArray(), ShopType.DHgate) == true)
+                    if (logistics.GetPrintLabels(packages.ToArray(), ShopType.DhGate) == true)
                     {
                         // newInvoiceList is never filled, so on success the caller's array becomes
                         // empty.

@@ -58,7 +58,7 @@ namespace JSON.GTA.DHGate.BLL
             // Creates a new shop with id 0 whose identity comes from the new access token; nothing
             // checks it against an existing shop.
             var logininfo = _shopApi.Authorization(authorizationCode);
-            return new OnlineShop(0, ShopType.敦煌, _shopApi.GetIdentity(logininfo.AccessToken))
+            return new OnlineShop(0, ShopType.DhGate, _shopApi.GetIdentity(logininfo.AccessToken))
             {
                 RefreshToken = logininfo.RefreshToken, AccessToken = logininfo.AccessToken
             };

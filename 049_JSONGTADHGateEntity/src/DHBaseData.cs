@@ -1,3 +1,4 @@
+using System;
 using System.Collections.ObjectModel;
 
 namespace JSON.GTA.DHGate.Entity
@@ -65,8 +66,17 @@ namespace JSON.GTA.DHGate.Entity
     /// <summary>
     /// 运输方式（dh.shipping.typelist）
     /// </summary>
-    public class DHShippingType
+    public class DHShippingType : IComparable
     {
+        /// <summary>
+        /// 按运输方式ID比较（物流对应窗口用）
+        /// </summary>
+        public int CompareTo(object obj)
+        {
+            return string.CompareOrdinal(ShippingTypeId, (obj as DHShippingType)?.ShippingTypeId);
+        }
+
+
         public string Description { get; set; }
         public string Name { get; set; }
         public string ShippingTypeId { get; set; }

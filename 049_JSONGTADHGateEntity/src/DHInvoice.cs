@@ -133,7 +133,7 @@ namespace JSON.GTA.DHGate.Entity
         public string ErrorMessage
         {
             get { return _errorMessage; }
-            private set { if (_errorMessage != value) { _errorMessage = value; OnPropertyChanged("ErrorMessage"); } }
+            set { if (_errorMessage != value) { _errorMessage = value; OnPropertyChanged("ErrorMessage"); } }
         }
 
         /// <summary>
@@ -161,6 +161,62 @@ namespace JSON.GTA.DHGate.Entity
                     RefreshShippingStatus();
                 }
             }
+        }
+
+        /// <summary>
+        /// 获取所有订单的商品
+        /// </summary>
+        public ReadOnlyCollection<DHOrderProduct> ContainProducts
+        {
+            get { return new ReadOnlyCollection<DHOrderProduct>(ContainOrders.SelectMany(o => o.ContainProducts ?? Enumerable.Empty<DHOrderProduct>()).ToList()); }
+        }
+
+        /// <summary>
+        /// 获取最早的下单时间
+        /// </summary>
+        public DateTime? StartedDate
+        {
+            get { return ContainOrders.Min(o => o.StartedDate); }
+        }
+
+        /// <summary>
+        /// 获取最早的付款时间
+        /// </summary>
+        public DateTime? PayDate
+        {
+            get { return ContainOrders.Min(o => o.PayDate); }
+        }
+
+        /// <summary>
+        /// 获取最早的发货期限
+        /// </summary>
+        public DateTime? DeliverTime
+        {
+            get { return ContainOrders.Min(o => o.DeliverTime); }
+        }
+
+        /// <summary>
+        /// 获取订单总金额
+        /// </summary>
+        public double TotalPrice
+        {
+            get { return ContainOrders.Sum(o => o.TotalPrice); }
+        }
+
+        /// <summary>
+        /// 获取买家选择的运输方式（各订单不同时以逗号分隔）
+        /// </summary>
+        public string ShippingType
+        {
+            get { return string.Join(",", ContainOrders.Select(o => o.ShippingType).Distinct()); }
+        }
+
+        /// <summary>
+        /// 获取各订单的平台状态（显示名，不同时以逗号分隔）
+        /// </summary>
+        public string DisplayTotalStatus
+        {
+            get { return string.Join(",", ContainOrders.Select(o => DisplayHelper.GetDisplayName(o.Status)).Distinct()); }
         }
 
         /// <summary>

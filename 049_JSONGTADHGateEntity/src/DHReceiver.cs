@@ -1,3 +1,5 @@
+using System.Linq;
+
 namespace JSON.GTA.DHGate.Entity
 {
     /// <summary>
@@ -5,6 +7,22 @@ namespace JSON.GTA.DHGate.Entity
     /// </summary>
     public class DHReceiver
     {
+        /// <summary>
+        /// 收货人姓名（名 + 姓）
+        /// </summary>
+        public string Name
+        {
+            get { return string.Join(" ", new[] { FirstName, LastName }.Where(s => !string.IsNullOrWhiteSpace(s))); }
+        }
+
+        /// <summary>
+        /// 地址（两行合成一行）
+        /// </summary>
+        public string AddressLine
+        {
+            get { return string.Join(" ", new[] { AddressLine1, AddressLine2 }.Where(s => !string.IsNullOrWhiteSpace(s))); }
+        }
+
         public string FirstName { get; set; }
         public string LastName { get; set; }
         public string Email { get; set; }
@@ -15,6 +33,18 @@ namespace JSON.GTA.DHGate.Entity
         public string Country { get; set; }
         public string Tel { get; set; }
         public string PostalCode { get; set; }
+
+        /// <summary>
+        /// 比较两个收货人：各项收货信息都相同时为 0（合单只合并同一收货人）
+        /// </summary>
+        public int CompareTo(DHReceiver other)
+        {
+            if (other == null)
+                return 1;
+            string[] mine = { FirstName, LastName, Email, AddressLine1, AddressLine2, City, State, Country, Tel, PostalCode };
+            string[] theirs = { other.FirstName, other.LastName, other.Email, other.AddressLine1, other.AddressLine2, other.City, other.State, other.Country, other.Tel, other.PostalCode };
+            return mine.Zip(theirs, (a, b) => string.CompareOrdinal(a ?? string.Empty, b ?? string.Empty)).FirstOrDefault(c => c != 0);
+        }
 
         /// <summary>
         /// 将source的收货信息复制到target
