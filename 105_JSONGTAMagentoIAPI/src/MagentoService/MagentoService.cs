@@ -14,6 +14,14 @@ namespace JSON.GTA.Magento.IAPI.MagentoService
 
         [OperationContract] catalogCategoryTree catalogCategoryTree(string sessionId, string parentId, string storeView);
 
+        [OperationContract] catalogProductEntity[] catalogProductList(string sessionId, filters filters, string storeView);
+        [OperationContract] catalogProductReturnEntity catalogProductInfo(string sessionId, string productId, string storeView, string identifierType);
+        [OperationContract] int catalogProductCreate(string sessionId, string type, string set, string sku, catalogProductCreateEntity productData, string storeView);
+        [OperationContract] bool catalogProductUpdate(string sessionId, string productId, catalogProductCreateEntity productData, string storeView, string identifierType);
+        [OperationContract] bool catalogProductDelete(string sessionId, string productId, string identifierType);
+        [OperationContract] catalogProductAttributeSetEntity[] catalogProductAttributeSetList(string sessionId);
+        [OperationContract] storeEntity[] storeList(string sessionId);
+
         [OperationContract] salesOrderListEntity[] salesOrderList(string sessionId, filters filters);
         [OperationContract] salesOrderEntity salesOrderInfo(string sessionId, string orderIncrementId);
         [OperationContract] bool salesOrderHold(string sessionId, string orderIncrementId);
@@ -60,6 +68,14 @@ namespace JSON.GTA.Magento.IAPI.MagentoService
         public string login(string username, string apiKey) { return Channel.login(username, apiKey); }
 
         public catalogCategoryTree catalogCategoryTree(string sessionId, string parentId, string storeView) { return Channel.catalogCategoryTree(sessionId, parentId, storeView); }
+
+        public catalogProductEntity[] catalogProductList(string sessionId, filters filters, string storeView) { return Channel.catalogProductList(sessionId, filters, storeView); }
+        public catalogProductReturnEntity catalogProductInfo(string sessionId, string productId, string storeView, string identifierType) { return Channel.catalogProductInfo(sessionId, productId, storeView, identifierType); }
+        public int catalogProductCreate(string sessionId, string type, string set, string sku, catalogProductCreateEntity productData, string storeView) { return Channel.catalogProductCreate(sessionId, type, set, sku, productData, storeView); }
+        public bool catalogProductUpdate(string sessionId, string productId, catalogProductCreateEntity productData, string storeView, string identifierType) { return Channel.catalogProductUpdate(sessionId, productId, productData, storeView, identifierType); }
+        public bool catalogProductDelete(string sessionId, string productId, string identifierType) { return Channel.catalogProductDelete(sessionId, productId, identifierType); }
+        public catalogProductAttributeSetEntity[] catalogProductAttributeSetList(string sessionId) { return Channel.catalogProductAttributeSetList(sessionId); }
+        public storeEntity[] storeList(string sessionId) { return Channel.storeList(sessionId); }
 
         public salesOrderListEntity[] salesOrderList(string sessionId, filters filters) { return Channel.salesOrderList(sessionId, filters); }
         public salesOrderEntity salesOrderInfo(string sessionId, string orderIncrementId) { return Channel.salesOrderInfo(sessionId, orderIncrementId); }

@@ -134,4 +134,62 @@ namespace JSON.GTA.Magento.IAPI.MagentoService
     {
         public string method;
     }
+
+    public class catalogProductEntity
+    {
+        public string product_id;
+        public string sku;
+        public string name;
+    }
+
+    public class catalogProductCreateEntity
+    {
+        public string name;
+        public string description;
+        public string short_description;
+        public string weight;
+        public string status;
+        public string url_key;
+        public string visibility;
+        public string price;
+        public string special_price;
+        public string tax_class_id;
+        public string meta_title;
+        public string meta_keyword;
+        public string meta_description;
+        public string[] category_ids;
+        public string[] website_ids;
+        public catalogInventoryStockItemUpdateEntity stock_data;
+    }
+
+    public class catalogProductReturnEntity : catalogProductCreateEntity
+    {
+        public string product_id;
+        public string sku;
+        public string type;
+        public string set;
+    }
+
+    public class catalogInventoryStockItemUpdateEntity
+    {
+        public string qty;
+        public int is_in_stock;
+    }
+
+    public class catalogProductAttributeSetEntity
+    {
+        public int set_id;
+        public string name;
+    }
+
+    public class storeEntity
+    {
+        public int store_id;
+        public string code;
+        public int website_id;
+        public int group_id;
+        public string name;
+        public int sort_order;
+        public int is_active;
+    }
 }
