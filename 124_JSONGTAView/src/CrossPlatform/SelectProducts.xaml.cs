@@ -7,6 +7,7 @@ using JSON.GTA.Infrastructure;
 using JSON.GTA.ViewModel.CrossPlatform;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
+using JSON.GTA.API.Contract;
 using Microsoft.Practices.ServiceLocation;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Unity;
