@@ -11,7 +11,7 @@ using System.Linq;
 namespace JSON.GTA.Magento.ShopInteraction
 {
     [PluginAttribute(ExtentId)]
-    [ShopCrossPlatform(ShopType.Magento, ShopModeType.Judge)]
+    [ShopCrossPlatform((int)JSON.GTA.API.Contract.ShopType.Ali, (int)JSON.GTA.API.Contract.ShopType.Magento)]
     public class AliToMagento : ContextBoundObject, IProductSavePlugin
     {
         public const string ExtentId = "03AFCB51-E044-4CD2-A50F-8630DF34F1E6";
