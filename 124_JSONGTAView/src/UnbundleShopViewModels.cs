@@ -1,6 +1,7 @@
 namespace JSON.GTA.View
 {
     using JSON.GTA.API.Contract.Entity;
+    using JSON.GTA.BasicLibrary;
     using JSON.GTA.Utilities;
     using System;
     using System.Collections.Generic;
