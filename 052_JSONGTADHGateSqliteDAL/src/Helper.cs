@@ -20,7 +20,8 @@ namespace JSON.GTA.DHGate.SqliteDAL
         /// </summary>
         public static SQLiteConnection CreateOrderCollection(ONLINE_SHOP currentShop)
         {
-            return new SQLiteConnection(currentShop.Databases[DatabaseType.Shop].ConnectionString);
+            // 时间列（DATETIME）存的是 DateTime.Ticks
+            return new SQLiteConnection(currentShop.Databases[DatabaseType.Shop].ConnectionString + ";DateTimeFormat=Ticks");
         }
 
         public static DataSet GetDataSet(string sql, SQLiteCommand command, SQLiteParameter[] param, CommandType type)
@@ -60,10 +61,12 @@ namespace JSON.GTA.DHGate.SqliteDAL
         }
 
         /// <summary>
-        /// 列值转成 long；NULL 为 0
+        /// 列值转成 long；NULL 为 0，时间列为其 Ticks
         /// </summary>
         public static long ToInt64(this object value)
         {
+            if (value is DateTime)
+                return ((DateTime)value).Ticks;
             return value == null || value is DBNull ? 0 : Convert.ToInt64(value, CultureInfo.InvariantCulture);
         }
 

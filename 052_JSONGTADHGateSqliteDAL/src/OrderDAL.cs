@@ -190,7 +190,7 @@ namespace JSON.GTA.DHGate.SqliteDAL
         DHOrder GetOrder(DataRow row, DataTable dtOrderProduct)
         {
             // OrderId is cast straight to long, so the column must hold an integer value.
-            DHOrder order = new DHOrder((long)row["OrderId"], row["OrderKey"].ToString());
+            DHOrder order = new DHOrder(Convert.ToInt64(row["OrderId"]), row["OrderKey"].ToString());
             // The status is stored as an integer and cast to DHOrderStatus without checking that
             // it is a defined value.
             order.Status = (DHOrderStatus)int.Parse(row["Status"].ToString());
@@ -618,7 +618,7 @@ namespace JSON.GTA.DHGate.SqliteDAL
             sbSql.Append(");");
 
             SQLiteParameter[] parameters = new SQLiteParameter[] { 
-                new SQLiteParameter("@invoiceSeqID", DbType.Int64) { Value = invoiceSeqID },
+                new SQLiteParameter("@InvoiceSeqId", DbType.Int64) { Value = invoiceSeqID },
                 new SQLiteParameter("@Status", DbType.Int32) { Value = Convert.ToInt32(order.Status) },
                 new SQLiteParameter("@StartedDate", DbType.Int64) { Value = Helper.ToTicks(order.StartedDate) },
                 new SQLiteParameter("@OrderKey", DbType.String, 64) { Value = order.OrderKey },

@@ -5,13 +5,13 @@ using JSON.GTA.Entity;
 namespace JSON.GTA.DAL.DB
 {
     /// <summary>
-    /// Maintains DHGate order stores; schema version 7, and each case below brings a database up
+    /// Maintains DHGate order stores; schema version 8, and each case below brings a database up
     /// from the previous version.
     /// </summary>
     internal class DHGateOrder : ShopDBMaintain
     {
         public DHGateOrder()
-            : base(7, "DHGateOrder.Sql", ShopType.DhGate, DatabaseType.Shop)
+            : base(8, "DHGateOrder.Sql", ShopType.DhGate, DatabaseType.Shop)
         {
         }
 
@@ -44,8 +44,20 @@ namespace JSON.GTA.DAL.DB
                 case 7:
                     this.Upgrade7(transaction);
                     break;
+                case 8:
+                    this.Upgrade8(transaction);
+                    break;
             }
             base.Upgrade(transaction, version);
+        }
+
+        /// <summary>
+        /// The order's own remark, which 052's OrderDAL reads with each order.
+        /// </summary>
+        private void Upgrade8(SQLiteTransaction transaction)
+        {
+            using (var command = new SQLiteCommand("alter table [DHOrder] add column [Remark] nvarchar(2000);", transaction.Connection, transaction))
+                command.ExecuteNonQuery();
         }
 
         private void Upgrade7(SQLiteTransaction transaction)

@@ -36,7 +36,7 @@ CREATE TABLE [DHOrder] (
   [Country] VARCHAR(100),
   [PostalCode] VARCHAR(50),
   [Tel] VARCHAR(100),
-  [Email] VARCHAR(200), [AddressLine2] varchar(255), [HasMerge] bool);
+  [Email] VARCHAR(200), [AddressLine2] varchar(255), [HasMerge] bool, [Remark] nvarchar(2000));
 CREATE TABLE [DHOrderProduct] (
   [SeqId] INTEGER NOT NULL PRIMARY KEY AUTOINCREMENT,
   [OrderId] VARCHAR(50),
