@@ -1,0 +1,17 @@
+using JSON.GTA.API.Contract;
+using JSON.GTA.Entity;
+
+namespace JSON.GTA.Ali.Entity
+{
+    /// <summary>
+    /// 速卖通商品作为跨平台商品（转换器与商品包插件按 ICrossPlatform 接收它）
+    /// </summary>
+    public partial class AliProduct : ICrossPlatform
+    {
+        int? ICrossPlatform.FromShopType
+        {
+            get { return (int)FromShopType; }
+            set { FromShopType = (ShopType)(value ?? 0); }
+        }
+    }
+}
