@@ -2,7 +2,6 @@ using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Utilities;
-using JSON.GTA.View.Business;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

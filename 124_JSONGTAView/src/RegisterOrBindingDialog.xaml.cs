@@ -1,7 +1,6 @@
 using JSON.GTA.API.Contract;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Utilities;
-using JSON.GTA.View.Business;
 using Microsoft.VisualBasic.Devices;
 using System;
 using System.Collections.Generic;

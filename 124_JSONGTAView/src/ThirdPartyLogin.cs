@@ -162,7 +162,7 @@ namespace JSON.GTA.View
                 if (member.Shops.IsEmptyAndGreaterThanZero())
                 {
                     // These are the only shop types this login channel keeps.
-                    var noAuthShops = member.Shops.Where(s => s.ShopType == ShopType.TaoBao || s.ShopType == ShopType.拼多多 || s.ShopType == ShopType.跨境ERP || s.ShopType == ShopType.Ali || s.ShopType == ShopType.Amazon || s.ShopType == ShopType.分销ERP || s.ShopType == ShopType.Wish || s.ShopType == ShopType.Ebay || s.ShopType == ShopType.DhGate || s.ShopType == ShopType.美客多 || s.ShopType == ShopType.婴贝Wish);
+                    var noAuthShops = member.Shops.Where(s => s.ShopType == ShopType.TaoBao || s.ShopType == ShopType.Pinduoduo || s.ShopType == ShopType.CrossBorderErp || s.ShopType == ShopType.Ali || s.ShopType == ShopType.Amazon || s.ShopType == ShopType.DistributionErp || s.ShopType == ShopType.Wish || s.ShopType == ShopType.Ebay || s.ShopType == ShopType.DhGate || s.ShopType == ShopType.MercadoLibre || s.ShopType == ShopType.YingbeiWish);
                     // Shops are replaced only when some but not all of them match. If none match,
                     // or all match, the original list stays. For example, 5 shops with 3 matches
                     // leaves 3, while 5 shops with 0 matches leaves 5.

@@ -106,7 +106,7 @@ namespace JSON.GTA.Utilities
         /// <summary>
         /// UTF-8 文本的 MD5（32 位小写十六进制）
         /// </summary>
-        public static string StringToMD5Hash(string value)
+        public static string StringToMD5Hash(this string value)
         {
             using (MD5 md5 = MD5.Create())
             {
