@@ -1,8 +1,6 @@
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Convert;
 using JSON.GTA.Entity;
-using JSON.GTA.Model;
 using JSON.GTA.Utilities;
 using JSON.Libraries.ExcelTemplate;
 using Newtonsoft.Json;

@@ -11,9 +11,6 @@ using System.Windows;
 using JSON.GTA.ComponentModel;
 using JSON.DataTableConverter;
 using JSON.GTA.Ali.BLL;
-using JSON.CommonModel.Dictionary;
-using JSON.GTA.LogisticsNew.BLL;
-using JSON.CommonModel.Converter;
 using JSON.GTA.Logistics;
 using JSON.GTA.Exceptions;
 namespace JSON.GTA.Ali

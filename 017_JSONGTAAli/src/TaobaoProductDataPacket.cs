@@ -8,8 +8,6 @@ using System.Collections.Generic;
 using System.Data;
 using JSON.GTA.Entity;
 using JSON.GTA.Ali.BLL;
-using JSON.GTA.Ali.API.WebAPI.ProductService;
-using JSON.GTA.UserManager.Entity;
 
 namespace JSON.GTA.Ali
 {

@@ -7,7 +7,6 @@ using JSON.GTA.Ali.Entity;
 using JSON.GTA.BatchEditBase;
 using JSON.GTA.Entity;
 using Newtonsoft.Json;
-using JSON.GTA.Ali.API.Contract;
 using JSON.GTA.Ali.BLL;
 using JSON.Trackers;
 

@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
-using JSON.CommonLibrary.Extention;
 using JSON.GTA.Ali.BatchEdit.Model;
 using JSON.GTA.Ali.BatchEdit.Processor;
 using JSON.GTA.ControlLibrary.Editor;

@@ -9,7 +9,6 @@ using System.Windows.Input;
 using System.Windows.Shapes;
 using System.IO;
 using System.Xml.Serialization;
-using ProductModel;
 using JSON.GTA.Utilities;
 using JSON.GTA.ControlLibrary;
 using System.Drawing;

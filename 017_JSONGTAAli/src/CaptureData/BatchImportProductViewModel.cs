@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using GTA.AliTranslate.SdkModel;
-using GTA.AliTranslate.SdkModel.BizOperation;
 using GTA.Collect.Model.CollectBox;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.DAL;
@@ -20,10 +19,8 @@ using JSON.GTA.Utilities;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NPOI.XSSF.Util;
-using JSON.GTA.Ali.CaptureData.AIMapping;
 using JSON.GTA.ComponentModel;
 using System.ComponentModel;
-using JSON.GTA.LogisticsNew;
 using JSON.GTA.Ali.CaptureData;
 
 

@@ -7,7 +7,6 @@ using System.Collections.Specialized;
 using System.Linq;
 using JSON.GTA.Entity;
 using System.Text.RegularExpressions;
-using ControlLibrary.Common;
 using JSON.GTA.ControlLibrary;
 
 namespace JSON.GTA.Ali.CaptureData

@@ -9,7 +9,6 @@ using System.Net;
 using System.IO;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.BLL;
-using JSON.GTA.PMS;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Entity;
 using JSON.GTA.API.Contract;

@@ -1,5 +1,4 @@
 using GTA.Collect.Model.CollectBox;
-using GTA.Collect.Model.CollectBox.AlibabaDataEntity;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.BLL;

@@ -1,4 +1,3 @@
-using CaptureDataViewModels;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Entity;
 using System.Collections.ObjectModel;

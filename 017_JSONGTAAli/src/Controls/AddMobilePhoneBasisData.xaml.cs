@@ -13,12 +13,8 @@ using JSON.GTA.Ali.Views;
 using JSON.GTA.ControlLibrary.Editor.View;
 using JSON.GTA.ControlLibrary.Editor;
 using JSON.GTA.Ali.Views.ProductDetailsNew;
-using JSON.GTA.Model;
-using JSON.GTA.Entity.Ali;
 using JSON.GTA.Utilities;
-using JSON.GTA.Entity.Common;
 using JSON.GTA.BLL;
-using JSON.GTA.Entity.Ali.Enum;
 using System.Windows.Input;
 
 namespace JSON.GTA.Ali.Controls

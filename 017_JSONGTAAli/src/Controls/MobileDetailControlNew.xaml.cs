@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Ali.Properties;
 using JSON.GTA.Ali.ViewModels;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BasicLibrary;

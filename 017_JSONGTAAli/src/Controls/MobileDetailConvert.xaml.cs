@@ -1,4 +1,3 @@
-using elaster.net.utils.image;
 using System.Windows;
 using System.Windows.Controls;
 using JSON.GTA.ControlLibrary;

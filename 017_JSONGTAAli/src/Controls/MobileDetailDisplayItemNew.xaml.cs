@@ -1,5 +1,4 @@
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Logistics.View;
 using System.Windows;
 using System.Windows.Controls;
 

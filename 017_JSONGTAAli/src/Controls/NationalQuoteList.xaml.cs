@@ -13,8 +13,6 @@ using JSON.GTA.ControlLibrary;
 using JSON.GTA.Ali.Views;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Entity;
-using JSON.GTA.PMS;
-using JSON.GTA.UserManger;
 
 namespace JSON.GTA.Ali.Controls
 {

@@ -4,11 +4,7 @@ using JSON.GTA.Ali.ViewModels;
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.BLL;
 using JSON.GTA.ControlLibrary;
-using JSON.GTA.CustomFunctionLibrary;
-using JSON.GTA.Elementis;
 using JSON.GTA.Entity;
-using JSON.GTA.InvokeService;
-using JSON.GTA.TrendingSearch;
 using JSON.GTA.Utilities;
 using JSON.Libraries.ExcelTemplate;
 using Newtonsoft.Json;
@@ -21,18 +17,11 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Documents;
 using JSON.GTA.Ali.Views;
-using Garnevex.Project.DAL.DataModel;
-using Garnevex.Project.Log;
 using System.Windows.Input;
-using JSON.GTA.Entity.KeyDatas;
 using System.Windows.Controls.Primitives;
 using JSON.GTA.API.Contract;
-using JSON.GTA.UIData.Contract;
 using static JSON.GTA.UIData.Contract.Products;
-using JSON.GTA.Ali.Implements;
-using JSON.GTA.API.Contract.Context;
 using FastReport;
-using JSON.GTA.WebAPI.HttpClient;
 
 namespace JSON.GTA.Ali.Controls
 {

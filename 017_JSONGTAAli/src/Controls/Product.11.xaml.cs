@@ -8,7 +8,6 @@ using JSON.GTA.Ali.ViewModels;
 using System.Collections.ObjectModel;
 using JSON.GTA.Utilities;
 using Newtonsoft.Json;
-using JSON.GTA.Ali.Controls.API;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;

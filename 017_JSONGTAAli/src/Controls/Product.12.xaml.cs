@@ -8,7 +8,6 @@ namespace JSON.GTA.Ali.Controls
     using System.Windows.Controls;
     using System.Windows.Documents;
     using System.Windows.Input;
-    using JSON.GTA.Ali.Controls.Properties;
     using JSON.GTA.Ali.ViewModels;
     using JSON.GTA.ControlLibrary;
     using JSON.GTA.ControlLibrary.MelroDex;

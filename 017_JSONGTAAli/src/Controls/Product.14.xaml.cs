@@ -1,14 +1,10 @@
 using JSON.GTA.BasicLibrary;
-using JSON.GTA.BasicLibrary.MessageBox;
-using JSON.GTA.BasicLibrary.Properties;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
-using JSON.GTA.Controls.Forms;
 using JSON.GTA.Entity;
 using JSON.Libraries.ExcelTemplate;
-using JSON.Libraries.ExcelTemplate.Entity;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using System.Collections.Generic;
@@ -17,8 +13,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using GTA.Collect.Model.Order;
-using JSON.GTA.API.Common.Repository;
 using JSON.GTA.Ali.Controls;
 
 namespace JSON.GTA.Ali.Controls

@@ -12,7 +12,6 @@ using System.Windows.Documents;
 using JSON.GTA.Utilities;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.ViewModels;
-using JSON.GTA.GuestHelper;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Ali.ViewModel;
 using System.Collections.ObjectModel;
@@ -21,11 +20,9 @@ using System.ComponentModel;
 using GTA.Collect.Model;
 using JSON.GTA.ControlLibrary.MelroDex;
 using JSON.GTA.BasicLibrary;
-using JSON.GTA.Controls.MelroDex;
 using JSON.GTA.MelroDex;
 using System.Drawing;
 using System.Linq;
-using JSON.GTA.GuestHelper.MelroDex;
 using Newtonsoft.Json;
 
 namespace JSON.GTA.Ali.Controls

@@ -14,32 +14,14 @@ using JSON.GTA.ControlLibrary;
 using JSON.GTA.ControlLibrary.MelroDex;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.Views;
-using JSON.GTA.ControlLibrary.MelroDex.ProductTemplate;
 using JSON.GTA.Entity;
 using JSON.GTA.API.Contract;
-using JSON.GTA.PhotoEditMerge.UserControls1;
 using JSON.GTA.Utilities;
 using Microsoft.Win32;
-using JSON.GTA.PhotoEditMerge.UserControls1.template;
 using JSON.GTA.BasicLibrary;
-using JSON.GTA.Ali.API.Request.Params.TopSecond;
-using JSON.GTA.Ali.Controls.Editor2;
-using JSON.GTA.PhotoEditMerge;
-using JSON.GTA.ControlLibrary.srtControl;
-using JSON.GTA.Ali.Convert;
-using IconOverlayManger;
-using JSON.GTA.Entity.New;
-using JSON.GTA.BLL.New;
-using JSON.GTA.Common;
 using System.Collections.Concurrent;
-using JSON.GTA.Ali.API.Domain;
-using JSON.GTA.Ali.API.Response.New;
 using JSON.GTA;
-using JSON.GTA.Ali.API.Request.Params;
-using JSON.GTA.Collect.Model;
 using JSON.GTA.Ali.ViewModels;
-using JSON.GTA.Ali.API.Request.Params.AliCore;
-using JSON.GTA.CaptureData.XiaoMi;
 
 namespace JSON.GTA.Ali.Controls
 {

@@ -1,7 +1,5 @@
 using GTA.AliTranslate.SdkModel;
 using JSON.GTA.Ali.BLL;
-using JSON.GTA.Ali.Constant.Const;
-using JSON.GTA.Ali.Constant.Const.ComboDataSource;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.ViewModels;
 using JSON.GTA.Ali.Views;
@@ -11,8 +9,6 @@ using JSON.GTA.ControlLibrary;
 using JSON.GTA.ControlLibrary.MarketingModuleNew;
 using JSON.GTA.DetailsTemplate;
 using JSON.GTA.Entity;
-using JSON.GTA.Logistics.Const;
-using JSON.GTA.Translate.BingImpl;
 using JSON.GTA.Utilities;
 using JSON.Trackers;
 using Newtonsoft.Json;

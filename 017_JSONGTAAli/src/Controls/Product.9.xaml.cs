@@ -1,4 +1,3 @@
-using JSON.GTA.Ali.API.Model;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.ViewModels;
 using JSON.GTA.ControlLibrary;

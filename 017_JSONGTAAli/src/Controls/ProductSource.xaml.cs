@@ -10,7 +10,6 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Willv.Logistics.Common.Sdk.Api;
 
 namespace JSON.GTA.Ali.Controls
 {

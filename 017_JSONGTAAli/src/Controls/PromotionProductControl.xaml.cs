@@ -1,16 +1,10 @@
 using GTA.AliTranslate.SdkModel;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Ali.Entity.PMS;
 using JSON.GTA.Ali.Views;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Controls;
 using JSON.GTA.Entity;
-using JSON.GTA.PMS.EditView;
-using JSON.GTA.PMS.Entity;
-using JSON.GTA.PMS.ViewModel;
-using JSON.GTA.Services;
-  using JSON.ValueInjection;
   using System;
   using System.Collections.Generic;
   using System.Collections.ObjectModel;

@@ -1,5 +1,4 @@
 using JSON.GTA.API.Contract.Entity;
-using JSON.GTA.LogisticsNew.BLL;
 using System;
 using System.Globalization;
 using System.Linq;

@@ -2,8 +2,6 @@ using JSON.GTA.Ali.API;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.Exceptions;
 using JSON.GTA.Entity;
-using JSON.GTA.Logistics.BLL;
-using JSON.GTA.Logistics.Entity;
 using System;
 using System.Linq;
 

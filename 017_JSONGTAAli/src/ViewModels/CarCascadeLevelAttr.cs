@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using JSON.GTA.BLL;
-using JSON.GTA.CommandBuilder;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
 

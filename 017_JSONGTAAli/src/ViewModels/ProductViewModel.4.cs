@@ -1,18 +1,14 @@
-using GTA.Collect.WebSiteApi.Contract;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Ali.Proxy;
 using JSON.GTA.Ali.Views;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.BLL;
-using JSON.GTA.Collect.BLL;
 using JSON.GTA.Commands;
 using JSON.GTA.Controls;
 using JSON.GTA.Entity;
 using JSON.GTA.LogisticsFactory;
 using JSON.GTA.Utilities;
-using JSON.GTA.ViewModels;
 using JSON.Translators;
 using Newtonsoft.Json;
 using System;
@@ -30,7 +26,6 @@ using HtmlAgilityPack;
 using System.Web;
 using JSON.GTA.ControlLibrary;
 using System.Text.RegularExpressions;
-using JSON.GTA.Ali.Entity.RelateProductModel;
 
 namespace JSON.GTA.Ali.ViewModels
 {

@@ -12,37 +12,20 @@ using JSON.GTA.Ali.API;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Ali.ViewModels.Pages;
-using JSON.GTA.ApplyForCertification.BLL;
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.BLL;
-using JSON.GTA.BLL.Translate;
-using JSON.GTA.Caching.WorkContext;
 using JSON.GTA.Commands;
 using JSON.GTA.ControlLibrary;
-using JSON.GTA.ControlLibrary.Validation;
 using JSON.GTA.Ali.Controls;
-using JSON.GTA.ControlLibrary.Windows;
-using JSON.GTA.Entity.Aliexpress.Products;
-using JSON.GTA.PMS.Sdk.Products.Products.Entity;
-using JSON.GTA.Ali.ViewModels.Pages.Product;
-using JSON.GTA.Logger;
 using System.IO;
 using GTA.Collect.Model;
-using JSON.GTA.Ali.Resources;
 using JSON.GTA.API.Contract;
 using System.Collections.ObjectModel;
-using JSON.GTA.Ali.Agency.Entity;
 using System.Windows;
-using JSON.GTA.Ali.Managers;
 using HtmlAgilityPack;
 using JSON.GTA.Utilities;
 using WebSocket4Net;
 using System.Windows.Documents;
-using JSON.GTA.PMS.Sdk.Imaging;
-using JSON.GTA.API.Contract.Managers;
-using JSON.GTA.Extensions;
-using JSON.GTA.ImageEditor;
 
 namespace JSON.GTA.Ali.ViewModels
 {

@@ -1,7 +1,6 @@
 using GTA.Collect.Model;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Ali.Export;
 using JSON.GTA.API;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BasicLibrary;
@@ -11,9 +10,6 @@ using JSON.GTA.Controls;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.ControlLibrary.MelroDex;
 using JSON.GTA.Entity;
-using JSON.GTA.Logistics.Alibaba;
-using JSON.GTA.NewLogistics;
-using JSON.GTA.TrendingSearch;
 using JSON.GTA.Utilities;
 using JSON.GTA.ViewModel;
 using JSON.Translators;
@@ -25,7 +21,6 @@ using System.Dynamic;
 using System.Linq;
 using System.Timers;
 using System.Windows;
-using Willv.Logistics.Sdk.Common.Models;
 
 namespace JSON.GTA.Ali.ViewModels
 {

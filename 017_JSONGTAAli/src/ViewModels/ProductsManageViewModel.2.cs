@@ -2,10 +2,7 @@ using JSON.GTA.Ali.API;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Entity;
 using JSON.GTA.Excel;
-using JSON.GTA.ViewModels;
-using JSON.GTA.MVVM;
 using JSON.GTA.Tasks;
-using JSON.OSS;
 using NPOI.SS.UserModel;
 using System;
 using System.Collections.Generic;
@@ -16,7 +13,6 @@ using System.Windows.Input;
 using System.IO;
 using System.Collections.ObjectModel;
 using JSON.GTA.Ali;
-using JSON.GTA.Excels;
 
 namespace JSON.GTA.Ali.ViewModels
 {

@@ -1,6 +1,3 @@
-using GTA.Model;
-using JSON.Charts.Controls;
-using JSON.Charts.Models;
 using JSON.GTA.Ali.API;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Commands;
@@ -8,23 +5,14 @@ using JSON.GTA.Ali.Controls;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.API.Contract;
-using JSON.GTA.BasicLibrary.Security;
-using JSON.GTA.BasicLibrary.Utilities;
 using JSON.GTA.BLL;
 using JSON.GTA.Caching;
 using JSON.GTA.Commands;
-using JSON.GTA.Constructions;
 using JSON.GTA.ControlLibrary.MarketingModuleNew;
 using JSON.GTA.Controls;
 using JSON.GTA.Entity;
-using JSON.GTA.Libraries.ExcelTemplate;
-using JSON.GTA.PLMS.Client;
-using JSON.GTA.PMSContract;
 using JSON.GTA.Tasks;
-using JSON.MobxModel;
 using JSON.Translators;
-using JSON.Translators.Colletion;
-using JSON.Utilities.Common;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Concurrent;
@@ -38,7 +26,6 @@ using System.Web;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
-using TranslateModel;
 
 namespace JSON.GTA.Ali.ViewModels
 {

@@ -11,25 +11,13 @@ using JSON.GTA.Ali.API;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Ali.Translate;
-using JSON.GTA.Api;
 using JSON.GTA.BasicLibrary;
-using JSON.GTA.BasicLibrary.Common;
 using JSON.GTA.BLL;
 using JSON.GTA.Caching;
 using JSON.GTA.ControlLibrary;
-using JSON.GTA.ControlLibrary.Command;
 using JSON.GTA.Controls;
-using JSON.GTA.ECF.Business;
-using JSON.GTA.ECF.Business.Organization;
-using JSON.GTA.ECF.Business.Organization.ViewModel;
 using JSON.GTA.Entity;
 using JSON.GTA.Excel;
-using JSON.GTA.Logistics.View.View;
-using JSON.GTA.LogisticsFactory.Logistics.Business;
-using JSON.GTA.Seller.Business.Domain.Abstract;
-using JSON.GTA.Shops;
-using JSON.GTA.Translators;
 
 namespace JSON.GTA.Ali.ViewModels
 {

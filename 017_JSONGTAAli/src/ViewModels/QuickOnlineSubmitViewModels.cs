@@ -18,7 +18,6 @@ using JSON.GTA.Entity.Warehouse;
 using JSON.GTA.Utilities;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using JSON.GTA.Translators;
 
 namespace JSON.GTA.Ali.ViewModels
 {

@@ -1,4 +1,3 @@
-using JSON.GTA.CaptureData.GuaoSystemOfficial;
 using JSON.GTA.Commands;
 
 using System;

@@ -4,7 +4,6 @@ using JSON.GTA.ControlLibrary;
 using JSON.GTA.Controls;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
-using JSON.GTA.ViewPart;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -20,7 +20,6 @@ using System.IO;
 using Microsoft.Win32;
 using NPOI.HSSF.UserModel;
 using NPOI.XSSF.UserModel;
-using Willv.Logistics.Sdk.Common;
 
   /// <summary>
   /// EditCountryPrice.xaml 的交互逻辑

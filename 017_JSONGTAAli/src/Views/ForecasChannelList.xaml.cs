@@ -1,5 +1,4 @@
 using JSON.GTA.ControlLibrary;
-using JSON.GTA.LogisticsNew.Model;
 using System.Linq;
 using System.Windows;
 using System.Windows.Data;

@@ -2,7 +2,6 @@ using JSON.GTA.BLL;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Controls;
 using JSON.GTA.Entity;
-using JSON.GTA.LogisticsNew.Model;
 using JSON.GTA.Utilities;
 using JSON.Translators;
 using Newtonsoft.Json;

@@ -2,7 +2,6 @@ using JSON.GTA.Controls;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Excel;
 using JSON.GTA.Logistics;
-using JSON.GTA.Logistics.Views.ChooserWindow;
 using JSON.GTA.Utilities;
 using NPOI.SS.UserModel;
 using System.Collections.Generic;

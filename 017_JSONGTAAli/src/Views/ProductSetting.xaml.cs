@@ -5,7 +5,6 @@ using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 using System.Windows.Interop;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Logistics.LabelPrinting;
 
 
 namespace JSON.GTA.Ali.Views

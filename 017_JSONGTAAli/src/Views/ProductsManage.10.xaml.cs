@@ -1,7 +1,6 @@
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.ControlLibrary;
-using JSON.GTA.ControlLibrary.Behaviors;
 using JSON.GTA.ControlLibrary.MelroDex;
 using JSON.Trackers;
 using System;

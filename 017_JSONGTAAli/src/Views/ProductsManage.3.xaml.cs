@@ -1,7 +1,6 @@
 using JSON.GTA.Ali.ViewModels;
 using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
-using JSON.GTA.PMS.ProductConvert;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -15,7 +14,6 @@ using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.Entity.OfflineProduct;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Ali.Controls;
-using JSON.GTA.PMS;
 using JSON.GTA.Utilities;
 using JSON.GTA.Tasks;
 

@@ -3,18 +3,10 @@ using JSON.GTA.Ali.API;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Collect.Controls;
-using JSON.GTA.Collect.Model;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.ControlLibrary.MelroDex;
 using JSON.GTA.ControlLibrary.Properties;
-using JSON.GTA.Ditu;
-using JSON.GTA.Ditu.Bll;
-using JSON.GTA.Ditu.Model;
 using JSON.GTA.Entity;
-using JSON.GTA.UpLoad;
-using JSON.GTA.Utility;
-using JSON.Library.Nuget;
 using JSON.Libraries.ExcelTemplate;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -26,7 +18,6 @@ using System.Media;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using TransExtension;
 
 namespace JSON.GTA.Ali.Views
 {

@@ -9,32 +9,20 @@ namespace JSON.GTA.Ali.Views
     using System.Windows.Controls;
     using JSON.GTA.Ali.Controls;
     using JSON.GTA.Ali.Entity;
-    using JSON.GTA.Ali.Repository;
     using JSON.GTA.Ali.ViewModels;
     using JSON.GTA.API.Contract;
     using JSON.GTA.BasicLibrary;
     using JSON.GTA.CaptureData;
-    using JSON.GTA.Data;
     using JSON.GTA.Entity;
-    using JSON.GTA.Extension;
-    using JSON.GTA.Fractory;
-    using JSON.GTA.ExportFactory.ExcelTemplate;
     using JSON.GTA.ControlLibrary;
     using JSON.GTA.ControlLibrary.Watermark;
     using System.Linq.Expressions;
-    using JSON.GTA.CaptureData.Server;
-    using ExcelTranslationImage;
-    using JSON.Data;
     using JSON.GTA.ControlLibrary.MelroDex;
     using JSON.GTA.Caching;
-    using Willv.Logistics.Sdk.Common;
     using JSON.Trackers;
-    using JSON.GTA.Extension.Matching;
     using JSON.Translators;
 
-    using JSON.Libraries.Translators.Utilities;
 
-    using JSON.GTA.ControlLibrary.MelroDex.ProductEdit;
     using JSON.GTA.Utilities;
 
     #endregion USING

@@ -1,33 +1,17 @@
 namespace JSON.GTA.Ali.Views
 {
     using GTA.AliTranslate.SdkModel;
-    using GTA.AmazonShop.SdkModel;
-    using GTA.AmazonShop.SdkModel.Responses;
     using JSON.GTA.Ali;
     using JSON.GTA.Ali.API;
     using JSON.GTA.Ali.BLL;
     using JSON.GTA.Ali.Entity;
-    using JSON.GTA.Ali.Entity.Enums;
     using JSON.GTA.Ali.Entity.OfflineProduct;
-    using JSON.GTA.Common.BLL.Setting;
-    using JSON.GTA.Common.Entity.Helper;
-    using JSON.GTA.Common.Entity.Setting;
     using JSON.GTA.ControlLibrary;
-    using JSON.GTA.ControlLibrary.Ali.Product;
     using JSON.GTA.ControlLibrary.MelroDex;
     using JSON.GTA.Entity;
-    using JSON.GTA.Entity.Caching;
     using JSON.GTA.Excel;
-    using JSON.GTA.Extension;
-    using JSON.GTA.Helpers;
-    using JSON.GTA.Resources;
     using JSON.GTA.Tasks;
     using JSON.GTA.Utilities;
-    using JSON.TranslationSdk.SDKModel;
-    using JSON.TranslationSdk.SDKModel.Ali.Products;
-    using JSON.TranslationSdk.SDKModel.Ali.Products.Requests;
-    using JSON.TranslationSdk.SDKModel.EnumType;
-    using JSON.TranslationSdk.SDKModel.Logistics;
     using Microsoft.Win32;
     using Newtonsoft.Json;
     using System;

@@ -1,17 +1,11 @@
 using JSON.GTA.Ali.BatchEdit;
-using JSON.GTA.Ali.Common;
 using JSON.GTA.Ali.Controls;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Ali.Helpers;
-using JSON.GTA.Ali.Logging;
-using JSON.GTA.Ali.Service;
 using JSON.GTA.Ali.ViewModels;
 using JSON.GTA.API.Contract;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Controls;
-using JSON.GTA.Core.Utilities;
 using JSON.GTA.Entity;
-using JSON.GTA.Services;
 using JSON.GTA.Utilities;
 using JSON.Libraries.ExcelTemplate;
 using Microsoft.Win32;
@@ -23,9 +17,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using JSON.GTA.LogisticsNew.Views;
 using JSON.GTA.Ali.Model;
-using JSON.GTA.ControlLibrary.AddService;
 
 namespace JSON.GTA.Ali.Views
 {

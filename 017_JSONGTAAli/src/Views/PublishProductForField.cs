@@ -1,7 +1,5 @@
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Collect.Model;
-using JSON.GTA.Components;
 using JSON.GTA.ControlLibrary;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using GTA.AliTranslate.SdkModel;
-using GTA.Collect.Model.Service;
 using JSON.GTA.API.Contract;
 using JSON.GTA.Controls;
 using JSON.GTA.ControlLibrary;

@@ -1,5 +1,4 @@
 using GTA.AliTranslate.SdkModel;
-using GTA.Collect.Model.Service;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
 using JSON.GTA.Controls;
@@ -8,8 +7,6 @@ using JSON.GTA.Ali.Controls;
 using JSON.GTA.Entity;
 using JSON.GTA.Excel;
 using JSON.GTA.Logistics;
-using JSON.GTA.Logistics.ViewModels;
-using JSON.GTA.Logistics.Views;
 using JSON.GTA.Utilities;
 using NPOI.SS.UserModel;
 using System;

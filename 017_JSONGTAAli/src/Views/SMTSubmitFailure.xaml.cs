@@ -5,7 +5,6 @@ using JSON.GTA.Controls;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Utilities;
 using JSON.GTA.Caching;
-using JSON.GTA.Contollers;
 
 namespace JSON.GTA.Ali.Views
 {

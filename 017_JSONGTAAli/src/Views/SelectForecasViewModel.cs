@@ -1,6 +1,4 @@
 using JSON.GTA.API.Contract.Entity;
-using JSON.GTA.LogisticsNew.BLL;
-using JSON.GTA.LogisticsNew.Model;
 using JSON.GTA.Utilities;
 using System;
 using System.Collections.Generic;

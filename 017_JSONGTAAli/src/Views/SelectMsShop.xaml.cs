@@ -2,7 +2,6 @@ using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
-using JSON.GTA.LogisticsNew.Views;
 using System;
 using System.Collections.Generic;
 using System.Linq;

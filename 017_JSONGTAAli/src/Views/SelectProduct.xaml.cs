@@ -10,11 +10,9 @@ using System.Windows.Input;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.ViewModels;
-using JSON.GTA.Common;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Controls;
 using JSON.GTA.Entity;
-using JSON.GTA.PMS.View;
 using JSON.GTA.Tasks;
 using JSON.GTA.Utilities;
 

@@ -5,7 +5,6 @@ using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.BLL;
 using JSON.GTA.Logistics;
-using JSON.GTA.Logistics.Modules;
 using JSON.GTA.Utilities;
 using JSON.Libraries.ExcelTemplate;
 using Newtonsoft.Json;

@@ -6,7 +6,6 @@ using JSON.GTA.Caching;
 using Newtonsoft.Json;
 using JSON.GTA.Entity;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.BasicLibrary.Common.Extensions.LinqExtension;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.DAL;
 

@@ -1,6 +1,5 @@
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.ControlLibrary;
-using JSON.GTA.DataAccessLayer;
 using JSON.GTA.Entity;
 using System.Collections.ObjectModel;
 using System.Windows;

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace JSON.GTA.Ali.BatchEdit.Model
 {
-    class BrandModels : Abstraction.SimpleModelBase<AliProductAttributeValue2>
+    class BrandModels : SimpleModelBase<AliProductAttributeValue2>
     {
         private ProductCategory2BLL productCategory2;
         public BrandModels(OnlineShop currentShop)

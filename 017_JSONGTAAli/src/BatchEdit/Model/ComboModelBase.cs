@@ -9,7 +9,7 @@ namespace JSON.GTA.Ali.BatchEdit.Model
     /// Base for models whose only step is a ComboProcessor; subclasses supply the compare, read and
     /// refresh functions.
     /// </summary>
-    abstract class ComboModelBase<T> : Abstraction.SimpleModelBase<T>
+    abstract class ComboModelBase<T> : SimpleModelBase<T>
     {
         public override abstract string Title { get; }
 

@@ -4,7 +4,6 @@ using JSON.GTA.BatchEditBase;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Collections.Generic;
-using JSON.GTA.Core.Extension;
 
 namespace JSON.GTA.Ali.BatchEdit.Model
 {

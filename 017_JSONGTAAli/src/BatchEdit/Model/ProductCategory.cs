@@ -1,8 +1,6 @@
 using JSON.GTA.Ali.BatchEdit.Processor;
 using JSON.GTA.BatchEditBase;
-using JSON.GTA.Interface;
 using JSON.GTA.Ali.Entity;
-using JsonTool = JSON.GTA.Tool.JsonTool;
 
 namespace JSON.GTA.Ali.BatchEdit.Model
 {

@@ -1,13 +1,10 @@
 using JSON.GTA.Ali.BatchEdit.Processor;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Ali.View;
-using JSON.GTA.BasicLibrary.Extension;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using JSON.GTA.BatchEditBase;
-using BrushConverter=JSON.GTA.BasicLibrary.WPF.BrushConverter;
 
 namespace JSON.GTA.Ali.BatchEdit.Model
 {

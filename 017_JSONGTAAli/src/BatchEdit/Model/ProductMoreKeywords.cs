@@ -3,13 +3,9 @@ using JSON.GTA.Ali.Entity;
 using Newtonsoft.Json.Linq;
 using control = JSON.GTA.ControlLibrary;
 using System.Windows.Controls;
-using JSON.GTA.BasicLibrary.Extension;
 using System.ComponentModel;
-using JSON.GTA.Ali.View;
 using JSON.GTA.Ali.DAL;
-using BrushConverter=JSON.GTA.BasicLibrary.WPF.BrushConverter;
 using JSON.GTA.BatchEditBase;
-using DropDownButton=JSON.GTA.Controls.DropDownButton;
 namespace JSON.GTA.Ali.BatchEdit.Model
 {
     /// <summary>

@@ -3,16 +3,12 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using control = JSON.GTA.ControlLibrary;
 using System.Windows.Controls;
-using JSON.GTA.BasicLibrary.Extension;
 using System.Windows.Media;
 using JSON.GTA.Ali.BatchEdit.Processor;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Ali.View;
 using Newtonsoft.Json.Linq;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Caching;
-using BrushConverter=JSON.GTA.BasicLibrary.WPF.BrushConverter;
-using ManageAttribute=JSON.GTA.Ali.View.ManageAttribute;
 using JSON.GTA.BatchEditBase;
 
 namespace JSON.GTA.Ali.BatchEdit.Model

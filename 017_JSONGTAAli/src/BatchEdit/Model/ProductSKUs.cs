@@ -26,6 +26,8 @@ namespace JSON.GTA.Ali.BatchEdit.Model
             _currentShop = currentShop;
         }
 
+        public override string Category { get; set; } = "属性";
+
         public override string Title
         {
             get { return lang.ProductSKUs; }
@@ -52,9 +54,10 @@ namespace JSON.GTA.Ali.BatchEdit.Model
             return product;
         }
 
-        protected override void SetValue(ref AliProduct product, AliProduct value)
+        protected override bool SetValue(ref AliProduct product, AliProduct value)
         {
             product = value;
+            return true;
         }
     }
 }

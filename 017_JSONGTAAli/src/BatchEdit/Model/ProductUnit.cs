@@ -1,6 +1,5 @@
 using JSON.GTA.Ali.BatchEdit.Processor;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.BasicLibrary.Extension;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

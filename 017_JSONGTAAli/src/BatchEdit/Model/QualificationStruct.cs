@@ -1,9 +1,9 @@
 using JSON.GTA.Ali.BatchEdit.Processor;
 using JSON.GTA.Ali.Entity;
+using JSON.GTA.BatchEditBase;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Linq;
-using JSON.GTA.BasicLibrary.Extension;
 
 namespace JSON.GTA.Ali.BatchEdit.Model
 {

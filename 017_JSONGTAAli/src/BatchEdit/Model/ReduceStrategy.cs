@@ -1,7 +1,6 @@
 using JSON.GTA.Ali.BatchEdit.Processor;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Ali.View;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,6 @@
 using JSON.GTA.Ali.BatchEdit.Processor;
 using JSON.GTA.Ali.Entity;
+using JSON.GTA.BatchEditBase;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Linq;

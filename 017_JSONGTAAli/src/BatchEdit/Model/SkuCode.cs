@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.BatchEditBase;
-using BrushConverter=JSON.GTA.BasicLibrary.WPF.BrushConverter;
 
 namespace JSON.GTA.Ali.BatchEdit.Model
 {

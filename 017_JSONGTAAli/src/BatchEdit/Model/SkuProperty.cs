@@ -1,13 +1,10 @@
 using JSON.GTA.Ali.BatchEdit.Processor;
-using JSON.GTA.Ali.Common;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.Entity;
 using Newtonsoft.Json.Linq;
-using JSON.GTA.BasicLibrary.Extension;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using result = JSON.GTA.BasicLibrary.Result;
 using JSON.GTA.BatchEditBase;
 
 namespace JSON.GTA.Ali.BatchEdit.Model

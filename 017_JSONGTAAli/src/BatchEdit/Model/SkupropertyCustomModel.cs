@@ -1,14 +1,13 @@
 using JSON.GTA.Ali.BatchEdit.Processor;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.Entity;
+using JSON.GTA.BatchEditBase;
 using Newtonsoft.Json.Linq;
-using JSON.GTA.BasicLibrary.Extension;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using control = JSON.GTA.ControlLibrary;
-using result = JSON.GTA.BasicLibrary.Result;
 
 namespace JSON.GTA.Ali.BatchEdit.Model
 {

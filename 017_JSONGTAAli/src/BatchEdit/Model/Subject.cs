@@ -1,6 +1,5 @@
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.BatchEditBase;
-using JSON.GTA.Entity.Collect;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

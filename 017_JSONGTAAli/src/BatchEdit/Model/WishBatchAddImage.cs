@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using JSON.GTA.BasicLibrary;
-using JSON.GTA.BatchEdit.Processor;
 using JSON.GTA.BatchEditBase;
 using JSON.GTA.Entity;
-using JSON.GTA.Entity.Ali;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.BatchEdit.Processor;
 

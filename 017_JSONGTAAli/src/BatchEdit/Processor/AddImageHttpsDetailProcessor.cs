@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using JSON.GTA.Ali.Common.MultilingualControl;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Entity;
 using HtmlAgilityPack;

@@ -1,5 +1,4 @@
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Ali.Views.ProductManage;
 using JSON.GTA.BatchEditBase;
 using JSON.GTA.Commands;
 using JSON.GTA.ControlLibrary;

@@ -5,7 +5,6 @@ using JSON.GTA.Entity;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
-using JSON.GTA.Resource;
 using Newtonsoft.Json.Linq;
 using System.ComponentModel;
 

@@ -1,5 +1,4 @@
 using JSON.GTA.Ali.BatchEdit.Model;
-using JSON.GTA.Ali.BLL.ForAli;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.BatchEditBase;
 using JSON.GTA.Entity;

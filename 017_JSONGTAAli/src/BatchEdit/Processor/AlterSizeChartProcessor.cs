@@ -1,5 +1,5 @@
 using System;
-using JSON.GTA.Ali.BatchEdit.Model.SizeChart;
+using static JSON.GTA.Ali.BatchEdit.Model.SizeChart;
 using JSON.GTA.BatchEditBase;
 using JSON.GTA.Entity;
 

@@ -1,5 +1,4 @@
 using JSON.GTA.Ali.Entity;
-using JSON.Windows;
 using System;
 using System.ComponentModel;
 

@@ -1,5 +1,4 @@
 using JSON.GTA.BatchEditBase;
-using JSON.GTA.BatchEditBase.LanguagePackage;
 
 namespace JSON.GTA.Ali.BatchEdit.Processor
 {

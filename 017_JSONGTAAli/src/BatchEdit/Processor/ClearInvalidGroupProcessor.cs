@@ -3,7 +3,6 @@ using JSON.GTA.Ali.Entity;
 using JSON.GTA.BatchEditBase;
 using JSON.GTA.ComponentModel;
 using JSON.GTA.Entity;
-using JSON.GTA.Resource;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

@@ -11,9 +11,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using JSON.GTA.Ali.BatchEdit;
-using JSON.GTA.BLL.TranslatorInterfaces;
 using JSON.GTA.Ali.BLL;
-using JSON.GTA.Ali.Entity.BatchEdit;
 
 namespace JSON.GTA.Ali.BatchEdit.Processor
 {

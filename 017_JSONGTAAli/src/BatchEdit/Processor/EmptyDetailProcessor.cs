@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using JSON.GTA.Ali.BLL;
-using JSON.GTA.Ali.Entity.BatchEdit;
 using Newtonsoft.Json.Linq;
 
 namespace JSON.GTA.Ali.BatchEdit.Processor

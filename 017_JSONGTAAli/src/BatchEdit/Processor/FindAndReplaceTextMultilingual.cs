@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Info = JSON.GTA.BatchEditBase.FindAndReplaceTextProcessor.Info;
-using JSON.GTA.Collect.Model;
 using JSON.GTA.Utilities;
 using JSON.GTA.ControlLibrary;
-using JSON.GTA.Ali.Utilities;
 using JSON.GTA.Ali.Entity;
 using System;
-using JSON.Libraries.Utility;
 
 namespace JSON.GTA.Ali.BatchEdit.Processor
 {

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Text.RegularExpressions;
-using JSON.GTA.Collect.Model;
-using JSON.GTA.Ali.Utilities;
 using JSON.GTA.Ali.Entity;
 
 namespace JSON.GTA.Ali.BatchEdit.Processor

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using JSON.GTA.Collect.Model;
-using JSON.GTA.Ali.Utilities;
 using JSON.GTA.Ali.Entity;
 
 namespace JSON.GTA.Ali.BatchEdit.Processor

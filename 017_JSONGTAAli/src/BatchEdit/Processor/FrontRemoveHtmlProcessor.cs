@@ -1,5 +1,4 @@
 using JSON.GTA.BatchEditBase;
-using JSON.GTA.Entity.GTA.Entity;
 
 namespace JSON.GTA.Ali.BatchEdit.Processor
 {

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Info = JSON.GTA.BatchEditBase.TextProcessorByIgnoreCase.Info;
-using JSON.GTA.Collect.Model;
 using JSON.GTA.Utilities;
 using JSON.GTA.ControlLibrary;
-using JSON.GTA.Ali.Utilities;
 using JSON.GTA.Ali.Entity;
 
 namespace JSON.GTA.Ali.BatchEdit.Processor

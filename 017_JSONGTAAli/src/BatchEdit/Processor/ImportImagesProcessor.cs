@@ -1,7 +1,6 @@
 using System;
 using JSON.GTA.BatchEditBase;
 using JSON.GTA.Entity;
-using GTA.Framework;
 using JSON.GTA.Commands;
 using JSON.GTA.ControlLibrary;
 namespace JSON.GTA.Ali.BatchEdit.Processor

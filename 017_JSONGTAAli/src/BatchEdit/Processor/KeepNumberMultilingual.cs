@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using JSON.GTA.Collect.Model;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Utilities;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Ali.Utilities;
 
 namespace JSON.GTA.Ali.BatchEdit.Processor
 {

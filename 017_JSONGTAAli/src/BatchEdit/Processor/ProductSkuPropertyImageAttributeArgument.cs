@@ -9,7 +9,6 @@ using JSON.GTA.Ali.Entity;
 using JSON.GTA.BatchEditBase;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
-using lang = JSON.GTA.ResManagement.lang_pages_class2_product_search;
 using Newtonsoft.Json.Linq;
 using JSON.GTA.ControlLibrary;
 

@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using JSON.GTA.Ali.BLL;
-using JSON.GTA.Ali.Utilities;
 using JSON.GTA.BatchEditBase;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Ali.Entity;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using JSON.GTA.Ali.Entity;
-using JSON.Common;
 using System.Text.RegularExpressions;
 
 namespace JSON.GTA.Ali.BatchEdit.Processor

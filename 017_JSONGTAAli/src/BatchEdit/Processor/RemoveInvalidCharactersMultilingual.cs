@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Text.RegularExpressions;
-using JSON.GTA.Collect.Model;
 using JSON.GTA.Controls;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Utilities;
-using JSON.GTA.Ali.Utilities;
 using JSON.GTA.Ali.Entity;
 
 namespace JSON.GTA.Ali.BatchEdit.Processor

@@ -1,6 +1,4 @@
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Language;
-using JSON.GTA.Properties;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

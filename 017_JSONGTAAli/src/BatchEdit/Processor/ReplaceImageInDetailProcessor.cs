@@ -2,8 +2,6 @@ using HtmlAgilityPack;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Commands;
 using JSON.GTA.Entity;
-using JSON.GTA.Language;
-using JSON.GTA.Properties;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -4,14 +4,9 @@ using System.ComponentModel;
 using System.Linq;
 using JSON.GTA.BatchEditBase;
 using System.Windows;
-using JSON.GTA.Utilities.WPF;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Entity;
-using JSON.Libraries.Utilities;
-using JSON.GTA.AliTranslate;
 using JSON.GTA.Commands;
-using JSON.GTA.Language;
-using JSON.GTA.Properties;
 using JSON.GTA.ControlLibrary;
 
 namespace JSON.GTA.Ali.BatchEdit.Processor

@@ -1,4 +1,3 @@
-using GTA.AliTranslate.SdkModel.Entity;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.BatchEditBase;

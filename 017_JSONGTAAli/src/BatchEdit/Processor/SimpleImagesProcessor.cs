@@ -5,14 +5,11 @@ using System.Linq;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.Model;
-using JSON.GTA.Ali.View.Dto;
 using JSON.GTA.BatchEditBase;
 using JSON.GTA.BLL;
 using JSON.GTA.CaptureData;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
-using PdfPrintingNet.Control;
-using PdfPrintingNet.Model.Element.Base;
 namespace JSON.GTA.Ali.BatchEdit.Processor
 {
     /// <summary>

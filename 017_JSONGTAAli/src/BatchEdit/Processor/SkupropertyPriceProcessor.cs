@@ -2,7 +2,6 @@ using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.BatchEditBase;
 using JSON.GTA.Ali.BatchEdit.Model;
-using JSON.GTA.BatchEditBase.Arguments;
 using JSON.GTA.Entity;
 using System;
 using System.Collections;

@@ -4,9 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.BatchEditBase;
-using JSON.GTA.Collect.Model;
 using JSON.GTA.ControlLibrary;
-using JSON.GTA.Ali.Utilities;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Entity;
 namespace JSON.GTA.Ali.BatchEdit.Processor

@@ -1,8 +1,6 @@
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.BatchEditBase;
 using JSON.GTA.BLL;
-using JSON.GTA.PMS;
-using JSON.GTA.PMS.Entity;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -218,7 +216,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
         /// Choices for which product parts get translated; each setter raises a change notice only
         /// when the value really changes.
         /// </summary>
-        public class Info : Processor.ProcessorConvert
+        public class Info : ProcessorConvert
         {
             private bool _selectItemTitle;
 

@@ -10,11 +10,8 @@ using JSON.GTA.Utilities;
 using JSON.GTA.Logistics;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali;
-using JSON.GTA.PMS;
-using JSON.GTA.Entity.Auth;
 using JSON.GTA.API.Contract.Entity.Filter;
 using JSON.GTA.API.Contract;
-using JSON.GTA.Entity.AE;
 using JSON.GTA.Ali.Controls;
 using JSON.GTA.Ali.ViewModels;
 
