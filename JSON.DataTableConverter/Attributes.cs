@@ -26,6 +26,14 @@ namespace JSON.DataTableConverter
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
     public class DataColumnAttribute : Attribute
     {
+        /// <summary>
+        /// The column takes the member's name.
+        /// </summary>
+        public DataColumnAttribute()
+            : this(null, false)
+        {
+        }
+
         public DataColumnAttribute(string columnName)
             : this(columnName, false)
         {

@@ -93,7 +93,7 @@ namespace JSON.DataTableConverter
             {
                 var type = m.Member is PropertyInfo ? ((PropertyInfo)m.Member).PropertyType : ((FieldInfo)m.Member).FieldType;
                 type = Nullable.GetUnderlyingType(type) ?? type;
-                var column = table.Columns.Add(m.Column.ColumnName, type.IsEnum ? typeof(string) : type);
+                var column = table.Columns.Add(m.Column.ColumnName ?? m.Member.Name, type.IsEnum ? typeof(string) : type);
                 if (m.Column.IsPrimaryKey)
                 {
                     keys.Add(column);

@@ -2,7 +2,7 @@ namespace JSON.GTA.DHGate
 {
     public class CommonData
     {
-        public const JSON.GTA.Entity.ShopType TheShopType = JSON.GTA.Entity.ShopType.洋南瓜;
+        public const JSON.GTA.API.Contract.ShopType TheShopType = JSON.GTA.API.Contract.ShopType.DhGate;
         /// <summary>
         /// Same text the module uses as the platform's display and registration name.
         /// </summary>

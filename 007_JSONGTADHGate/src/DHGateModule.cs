@@ -10,6 +10,7 @@ using Microsoft.Practices.Prism.MefExtensions.Modularity;
 using System.ComponentModel.Composition;
 using JSON.GTA.Security;
 using JSON.GTA.Entity;
+using JSON.GTA.API.Contract;
 namespace JSON.GTA.DHGate
 {
     [ModuleExport(typeof(DHGateModule))]
@@ -44,7 +45,7 @@ namespace JSON.GTA.DHGate
         void ONLINE_SHOP_SettingRequesting(object sender, SettingRequestingEventArgs e)
         {
             // Shops of any other type are left untouched here.
-            if (e.oNLINE_SHOP.ShopType == ShopType.洋南瓜)
+            if (e.oNLINE_SHOP.ShopType == ShopType.DhGate)
             {
                 IShopSetting settingClass = new DHGate.Entity.ShopSetting();
                 // Null or empty stored text keeps the default ShopSetting; otherwise the

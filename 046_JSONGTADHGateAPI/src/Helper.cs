@@ -22,8 +22,9 @@ namespace JSON.GTA.DHGate.API
         public const string AppKey = "YOUR_APP_KEY";
         public const string AppSecret = "YOUR_APP_SECRET";
        
-        private static readonly string ApiUri = "https://api.dhgate.com/dop/router";
-        public static readonly string AuthorizationUri = "https://secure.dhgate.com/dop/oauth2/access_token";
+        // appSettings DHGateRouterUri / DHGateAuthorizationUri; without them the platform's addresses.
+        private static readonly string ApiUri = System.Configuration.ConfigurationManager.AppSettings["DHGateRouterUri"] ?? "https://api.dhgate.com/dop/router";
+        public static readonly string AuthorizationUri = System.Configuration.ConfigurationManager.AppSettings["DHGateAuthorizationUri"] ?? "https://secure.dhgate.com/dop/oauth2/access_token";
 
         /// <summary>
         /// Every request carries the app secret as a plain parameter, so HideSecrets must run on

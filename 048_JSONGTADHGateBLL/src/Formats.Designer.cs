@@ -58,5 +58,13 @@ namespace JSON.GTA.DHGate.BLL
         {
             get { return ResourceManager.GetString("Progress", Culture); }
         }
+
+        /// <summary>
+        /// 包裹 {0} 的{1}更新失败：{2}
+        /// </summary>
+        public static string UpdatedPackageFailedField
+        {
+            get { return ResourceManager.GetString("UpdatedPackageFailedField", Culture); }
+        }
     }
 }

@@ -266,5 +266,61 @@ namespace JSON.GTA
         {
             get { return ResourceManager.GetString("ApiUnknownExceptionMessage", Culture); }
         }
+        /// <summary>
+        /// 复制成功。
+        /// </summary>
+        public static string CopySucceed
+        {
+            get { return ResourceManager.GetString("CopySucceed", Culture); }
+        }
+
+        /// <summary>
+        /// 打印预览
+        /// </summary>
+        public static string PrintPreviewTitle
+        {
+            get { return ResourceManager.GetString("PrintPreviewTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 请至少选择一个订单状态。
+        /// </summary>
+        public static string AssignOrderStatusMustChooseOne
+        {
+            get { return ResourceManager.GetString("AssignOrderStatusMustChooseOne", Culture); }
+        }
+
+        /// <summary>
+        /// 店铺显示名称不能为空。
+        /// </summary>
+        public static string DispalyShopNameEmptyMessage
+        {
+            get { return ResourceManager.GetString("DispalyShopNameEmptyMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 店铺显示名称不能超过50个字符。
+        /// </summary>
+        public static string InvalidLengthDispalyShopNameMessage
+        {
+            get { return ResourceManager.GetString("InvalidLengthDispalyShopNameMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 无效的包裹编号。
+        /// </summary>
+        public static string InvalidPackageCode
+        {
+            get { return ResourceManager.GetString("InvalidPackageCode", Culture); }
+        }
+
+        /// <summary>
+        /// 店铺设置 - {0}
+        /// </summary>
+        public static string ShopOptionTitleFormat
+        {
+            get { return ResourceManager.GetString("ShopOptionTitleFormat", Culture); }
+        }
+
     }
 }

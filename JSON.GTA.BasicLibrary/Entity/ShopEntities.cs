@@ -109,5 +109,26 @@ namespace JSON.GTA.Entity
             }
             return old;
         }
+
+        /// <summary>
+        /// 旧平台模块的 ONLINE_SHOP 所指的店铺：关联店铺中同编号的那个；不在其中时按它的字段新建
+        /// </summary>
+        public static explicit operator OnlineShop(ONLINE_SHOP shop)
+        {
+            if (shop == null)
+                return null;
+            var associated = AppContext.FindShop(shop.SHOP_ID);
+            if (associated != null)
+                return associated;
+            var result = new OnlineShop((int)shop.SHOP_ID, shop.ShopType, shop.SHOP_IDENTITY)
+            {
+                Nickname = shop.SHOP_NAME,
+                AccessToken = shop.SHOP_AccessToken,
+                RefreshToken = shop.SHOP_RefreshToken,
+            };
+            foreach (var database in shop.Databases)
+                result.Databases[database.Key] = database.Value;
+            return result;
+        }
     }
 }

@@ -1,4 +1,3 @@
-using JSON.GTA.Controls.Resources;
 using JSON.GTA.DHGate.Entity;
 using JSON.GTA.Utilities;
 using System;

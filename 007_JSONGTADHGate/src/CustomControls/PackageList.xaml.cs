@@ -165,7 +165,7 @@ namespace JSON.GTA.DHGate.CustomControls
         /// </summary>
         private void ShippingType_LostFocus(object sender, RoutedEventArgs e)
         {
-            var cb = (ComboBox)sender;
+            var cb = (System.Windows.Controls.ComboBox)sender;
             var val = cb.Text.Trim();
             var package = (DHPackage)cb.Tag;
             if (StringUtility.CompareIgnoreSpace(package.ShippingType, val) != 0)
@@ -215,7 +215,7 @@ namespace JSON.GTA.DHGate.CustomControls
 
         private static void ShowUpdateFailMessage(long packageId, string fieldName, string errorMessage)
         {
-            MessageBoxHelper.ShowDialogMessage(string.Format(Formats.UpdatedPackageFailedField,
+            MessageBoxHelper.ShowDialogMessage(string.Format(BLL.Formats.UpdatedPackageFailedField,
                                                              packageId,
                                                              fieldName,
                                                              errorMessage));
@@ -286,7 +286,7 @@ namespace JSON.GTA.DHGate.CustomControls
             {
                 return true;
             }
-            MessageBoxHelper.ShowMessage(string.Format(Formats.LeastSelectNItems, minValue));
+            MessageBoxHelper.ShowMessage(string.Format(BLL.Formats.LeastSelectNItems, minValue));
             return false;
         }
 

@@ -93,7 +93,7 @@ namespace JSON.GTA.DHGate.ViewModels
         }
         private string FilePath()
         {
-            var path = OnlineShop.GetPlatformSettingPath(ShopType.DHGate);
+            var path = OnlineShop.GetPlatformSettingPath(ShopType.DhGate);
             // Creates the settings folder so that WriteAllText does not fail on first use.
             if (!Directory.Exists(path)) Directory.CreateDirectory(path);
             return Path.Combine(path, "BatchInputIsWeighing.txt");

@@ -12,7 +12,6 @@ using JSON.GTA.Utilities;
 using Newtonsoft.Json;
 using System.IO;
 using Newtonsoft.Json.Linq;
-using JSON.GTA.DHGate.Resources.Language.TrackingLanguage;
 
 namespace JSON.GTA.DHGate.Views
 {
@@ -147,8 +146,8 @@ namespace JSON.GTA.DHGate.Views
 		/// </summary>
 		public void MappingWays()
 		{
-			var maps = UserInterfaceFactory.Common.Mapping(string.Format(Formats.LogisticsWayMappingTitle,
-				DisplayHelper.GetDisplayName(ShopType.DHGate), "DH线上物流"),
+			var maps = BasicLibrary.UserInterfaceFactory.Common.Mapping(string.Format(Logistics.Formats.LogisticsWayMappingTitle,
+				DisplayHelper.GetDisplayName(ShopType.DhGate), "DH线上物流"),
 				Datas.Select(o => o.DHPackage.ShippingType).Distinct().ToArray(), Channels.Select(c => c.Name).ToArray());
 
 			if (maps != null)
@@ -237,7 +236,7 @@ namespace JSON.GTA.DHGate.Views
 
 			// Both sender address files are read on every call and both are required. The Chinese
 			// address fills customsender and the English one fills sender.
-			var addressDir = Path.Combine(_currentShop.GetShopDBPath(), "Address");
+			var addressDir = Path.Combine(_currentShop.GetShopDBPath(true), "Address");
 			DHAddressInfo SendAdressCn = null;
 			DHAddressInfo SendAdressEn = null;
 

@@ -115,22 +115,22 @@ namespace JSON.GTA.DHGate.Views
         {
             this.orderStatuses.ItemsSource = new DHOrderStatus[]
                 {
-                    DHOrderStatus.C101003_Confirmed,
-                    DHOrderStatus.C102001_PendingModification,
-                    DHOrderStatus.C103001_ToBeShipped,
-                    DHOrderStatus.C105003_HaveToVoid,
-                    DHOrderStatus.C103002_RefundExecution,
-                    DHOrderStatus.C101009_ToBePaid,
-                    DHOrderStatus.C102007_DeliveryDateExpired,
-                    DHOrderStatus.C102006_PaymentExpired,
-                    DHOrderStatus.C102111_AdminRefuseToModify,
-                    DHOrderStatus.C111111_QualityInspectionIsNotPassed,
-                    DHOrderStatus.C106002_ReturnApproved,
-                    DHOrderStatus.C105004_Closed,
-                    DHOrderStatus.C106001_RefundApply,
-                    DHOrderStatus.C106003_ReturnShipped,
-                    DHOrderStatus.C105001_CancelledNoPayment,
-                    DHOrderStatus.C105002_HaveToCancel
+                    DHOrderStatus.WaitingForBuyersPayShippingDo,
+                    DHOrderStatus.TheBuyerHasPaidButMoneyHasNotBeenToDHgate,
+                    DHOrderStatus.TheSellerShippedReady,
+                    DHOrderStatus.AfterAPartialRefundTheSellerShippedPreparation,
+                    DHOrderStatus.SellerShippedPartially,
+                    DHOrderStatus.TheSellerHasShippedWaitingForConfirmation,
+                    DHOrderStatus.ExceedsAPredeterminedDeadlineAutomaticPayments,
+                    DHOrderStatus.BuyerToConfirmReceiptOfTheGoods,
+                    DHOrderStatus.TradingSuccess,
+                    DHOrderStatus.TradingClose,
+                    DHOrderStatus.BuyersComplainedToDHgatePlatform,
+                    DHOrderStatus.BuyersCancelYourRefundRequest,
+                    DHOrderStatus.WaitAgreementConfirmed,
+                    DHOrderStatus.AgreementHasBeenReached,
+                    DHOrderStatus.TheSellerBeforeDeliveryWaitingRefundAgreement,
+                    DHOrderStatus.TheSellerBeforeDeliveryRefundAgreementHasBeenReached
                 };
             // Modes come straight from the enums, so adding an enum member adds a choice to the
             // dialog.
@@ -236,9 +236,9 @@ namespace JSON.GTA.DHGate.Views
                 this.StatusMode = StatusMode.Assign;
                 this.SelectStatuses = new DHOrderStatus[]
                 {
-                    DHOrderStatus.C103001_ToBeShipped,
-                    DHOrderStatus.C105003_HaveToVoid,
-                    DHOrderStatus.C103002_RefundExecution
+                    DHOrderStatus.TheSellerShippedReady,
+                    DHOrderStatus.AfterAPartialRefundTheSellerShippedPreparation,
+                    DHOrderStatus.SellerShippedPartially
                 };
             }
 

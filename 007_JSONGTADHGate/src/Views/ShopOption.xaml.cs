@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using JSON.GTA.ControlLibrary;
-using JSON.GTA.DHGate.Chat;
 using JSON.GTA.BLL;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.DHGate.BLL;
 using JSON.GTA.DHGate.Entity;
-using JSON.GTA.DHGate.ProxyProcess;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
 

@@ -1,12 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
 using JSON.GTA.BLL;
-using JSON.GTA.DHGate.AutomationBLL;
 using JSON.GTA.DHGate.BLL;
 using JSON.GTA.DHGate.CustomControls;
 using JSON.GTA.DHGate.Entity;
-using JSON.GTA.DHGate.ProxyProcess;
-using JSON.GTA.DHGate.Service_Reference1;
 using JSON.GTA.Entity;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Utilities;

@@ -34,5 +34,13 @@ namespace JSON.GTA.Utilities
         {
             get { return ResourceManager.GetString("ResourceNotFoundMessageFormat", Culture); }
         }
+
+        /// <summary>
+        /// 请先选择要操作的项。
+        /// </summary>
+        public static string NoSelectItemsMessage
+        {
+            get { return ResourceManager.GetString("NoSelectItemsMessage", Culture); }
+        }
     }
 }
