@@ -30,6 +30,11 @@ namespace JSON.GTA
         /// </summary>
         public static event EventHandler ShopChange;
 
+        /// <summary>
+        /// 店铺取得了新的授权（令牌）
+        /// </summary>
+        public static event EventHandler<ShopAuthorizeEventArgs> ShopAuthorized;
+
         #region 程序
 
         private static string _execFile;
@@ -163,5 +168,15 @@ namespace JSON.GTA
         }
 
         public OnlineShop CurrentShop { get; private set; }
+    }
+
+    public class ShopAuthorizeEventArgs : EventArgs
+    {
+        public ShopAuthorizeEventArgs(OnlineShop shop)
+        {
+            this.Shop = shop;
+        }
+
+        public OnlineShop Shop { get; private set; }
     }
 }

@@ -1,6 +1,5 @@
 using JSON.GTA.Infrastructure.ViewModels;
 using JSON.GTA.View.Utility;
-using JSON.GTA.ViewModel.Entities;
 using Microsoft.Practices.ServiceLocation;
 using Microsoft.Practices.Unity;
 using System;

@@ -7,6 +7,8 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using FilterEventArgs = System.Windows.Data.FilterEventArgs;
+using Image = System.Windows.Controls.Image;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Navigation;
@@ -15,13 +17,11 @@ using JSON.GTA.Controls;
 using JSON.GTA.Entity;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
-using JSON.GTA.BLL.Entity;
 using JSON.GTA.View.Utility;
 using JSON.GTA.Utilities;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Tasks;
 using System.Configuration;
-using JSON.GTA.BLL.Entity;
 using JSON.GTA.Entity;
 using JSON.GTA.API.Contract.Entity;
 using System.Net;
@@ -29,9 +29,7 @@ using JSON.Libraries.Socket.Core;
 using JSON.GTA.DAL;
 using JSON.GTA.WatermarkTemplate;
 using JSON.GTA.View.ViewModels;
-using JSON.GTA.View.UserControls;
 using System.Windows.Forms.Integration;
-using JSON.GTA.View.Menus;
 
 // ReSharper disable once CheckNamespace
 namespace JSON.GTA.View

@@ -313,6 +313,7 @@ namespace JSON.GTA.Tasks
                 else
                     TaskCompleted(this, e);
             }
+            TaskEngine.OnTaskCompleted(this, _context);
             TaskEngine.Schedule();
         }
 

@@ -73,6 +73,27 @@ namespace JSON.GTA.Tasks
         }
 
         /// <summary>
+        /// 一个任务加入了任务栏
+        /// </summary>
+        public static event EventHandler<AddedTaskEventArgs> TaskAdded;
+
+        /// <summary>
+        /// 一个任务执行结束（在任务的同步上下文中引发）
+        /// </summary>
+        public static event EventHandler<TaskCompletedEventArgs> TaskCompleted;
+
+        internal static void OnTaskCompleted(GTATask task, SynchronizationContext context)
+        {
+            var handler = TaskCompleted;
+            if (handler == null)
+                return;
+            if (context != null)
+                context.Post(state => handler(null, new TaskCompletedEventArgs(task)), null);
+            else
+                handler(null, new TaskCompletedEventArgs(task));
+        }
+
+        /// <summary>
         /// 加入任务栏并排队执行
         /// </summary>
         public static void AddTask(GTATask task)
@@ -80,7 +101,10 @@ namespace JSON.GTA.Tasks
             if (task == null)
                 throw new ArgumentNullException("task");
             if (!Tasks.Contains(task))
+            {
                 Tasks.Add(task);
+                TaskAdded?.Invoke(null, new AddedTaskEventArgs(task));
+            }
             Schedule();
         }
 
@@ -97,5 +121,28 @@ namespace JSON.GTA.Tasks
                     task.Start();
             }
         }
+    }
+}
+
+namespace JSON.GTA.Tasks
+{
+    public class AddedTaskEventArgs : EventArgs
+    {
+        public AddedTaskEventArgs(GTATask addedTask)
+        {
+            AddedTask = addedTask;
+        }
+
+        public GTATask AddedTask { get; private set; }
+    }
+
+    public class TaskCompletedEventArgs : EventArgs
+    {
+        public TaskCompletedEventArgs(GTATask completedTask)
+        {
+            CompletedTask = completedTask;
+        }
+
+        public GTATask CompletedTask { get; private set; }
     }
 }

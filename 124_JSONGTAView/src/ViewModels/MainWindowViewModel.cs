@@ -29,12 +29,12 @@ namespace JSON.GTA.View.ViewModels
     using JSON.GTA.Magento;
     using JSON.GTA.Shopyy;
     using JSON.GTA.Lazada;
-    using JSON.GTA.View.View.AliView;
     using JSON.GTA.Shopee;
     using JSON.GTA.Jumia;
     using JSON.GTA.Arise;
     using JSON.GTA.Choice;
     using JSON.GTA.TikTok;
+    using AppContext = JSON.GTA.AppContext;
 
     internal class MainWindowViewModel
        : INotifyPropertyChanged
