@@ -1,4 +1,5 @@
 using System;
+using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
 
 namespace JSON.GTA.Ebay
@@ -9,6 +10,6 @@ namespace JSON.GTA.Ebay
         /// Container key for the platform and the publisher name of navigation events.
         /// </summary>
         public const String PlatformName = "eBay";
-        public const ShopType TheShopType = ShopType.eBay;
+        public const ShopType TheShopType = ShopType.Ebay;
     }
 }

@@ -67,7 +67,7 @@ namespace JSON.GTA.Ebay
             if (Verify())
             {
                 //根据AuthorizationCode换取eBayAuthToken并将用户信息储存到Shop表中
-                return ShopBLL.Bind(AuthorizationCode);
+                return (ONLINE_SHOP)ShopBLL.Bind(AuthorizationCode);
             }
             else
             {

@@ -10,6 +10,7 @@ using JSON.GTA.Ebay.ViewModels;
 using System.ComponentModel.Composition;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.ServiceLocation;
+using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
 using JSON.GTA.Ebay.Entity;
 using JSON.GTA.BLL;
@@ -48,7 +49,7 @@ namespace JSON.GTA.Ebay
             ModuleATaskButtonViewModel viewModel = new ModuleATaskButtonViewModel();
             var ebayPlatform = new Platform(
                 viewModel,
-                (Byte)ShopType.eBay,
+                (Byte)ShopType.Ebay,
                 CommonData.PlatformName);
             ebayPlatform.LoginController = new EbayLoginController();
             ebayPlatform.CanUse = true;
@@ -64,7 +65,7 @@ namespace JSON.GTA.Ebay
 
         void ONLINE_SHOP_SettingRequesting(object sender, SettingRequestingEventArgs e)
         {
-            if (e.oNLINE_SHOP.ShopType == ShopType.eBay)
+            if (e.oNLINE_SHOP.ShopType == ShopType.Ebay)
             {
                 IShopSetting setting = new ShopSetting();
                 // A null or empty setting string gives a fresh default ShopSetting; otherwise the

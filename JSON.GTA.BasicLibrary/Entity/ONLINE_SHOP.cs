@@ -56,7 +56,7 @@ namespace JSON.GTA.Entity
 
         public bool? Expired { get; set; }
 
-        public string Currency { get; set; }
+        public Currency Currency { get; set; }
 
         /// <summary>
         /// 平台模块所在目录

@@ -98,7 +98,7 @@ namespace JSON.GTA.Entity
                 DefaultFromAddress = shop.DefaultFromAddress,
                 IsDisplay = shop.IsDisplay,
                 Sort = shop.Sort,
-                Currency = shop.Currency,
+                Currency = shop.Currency == null ? null : new Currency { CurrencyCode = shop.Currency },
                 SettingString = shop.SettingString,
                 ShopType = shop.ShopType,
             };
