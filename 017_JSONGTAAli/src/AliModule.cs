@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.ComponentModel.Exporter;
 using JSON.GTA.Entity;
 using JSON.GTA.Infrastructure;
 using JSON.GTA.Infrastructure.Events;

@@ -5,10 +5,7 @@ using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
-using JSON.GTA.Legacy;
-using JSON.GTA.Services.WebSocket;
 using JSON.GTA.Utilities;
-using JSON.GTA.Utilities.Extensions;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Concurrent;
@@ -18,7 +15,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using JSON.GTA.Ali.Views;
-using JSON.GTA.Ali.Views.ProductManage;
 
 using Binding = JSON.GTA.API.Contract.Binding;
 using System.IO;

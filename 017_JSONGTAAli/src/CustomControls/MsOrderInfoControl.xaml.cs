@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using JSON.Common.Util;
 using JSON.GTA.Ali;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.ControlLibrary;

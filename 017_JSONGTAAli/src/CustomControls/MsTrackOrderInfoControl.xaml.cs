@@ -1,6 +1,5 @@
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Ali.Properties;
 using JSON.GTA.Ali.ViewModels;
 using JSON.GTA.API.Contract.Entity;
 using JSON.GTA.ControlLibrary;

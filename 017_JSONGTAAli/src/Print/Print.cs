@@ -1,10 +1,5 @@
 using FastReport.Utils;
 using JSON.GTA.Entity;
-using JSON.GTA.Logistics.Enum;
-using JSON.GTA.LogisticsNew.Model;
-using JSON.GTA.LogisticsNew.Sender;
-using JSON.GTA.Schema;
-using JSON.GTA.Util;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,10 +1,8 @@
 namespace JSON.GTA.Ali.ViewModels
 {
-    using LanreRa.Contract;
     using JSON.GTA.Ali.API;
     using JSON.GTA.Ali.BLL;
     using JSON.GTA.Ali.Entity;
-    using JSON.GTA.Ali.Entity.DynamicType;
     using JSON.GTA.Entity;
     using JSON.GTA.Utilities;
     using System;

@@ -1,12 +1,9 @@
 namespace JSON.GTA.Ali.ViewModels
 {
-    using LanreRa.Contract;
     using JSON.GTA.Ali.API;
     using JSON.GTA.Ali.BLL;
     using JSON.GTA.Ali.Entity;
-    using JSON.GTA.Ali.Entity.DynamicType;
     using JSON.GTA.BLL;
-    using JSON.GTA.Data;
     using JSON.GTA.Entity;
     using JSON.GTA.Entity.Warehouse;
     using JSON.GTA.Utilities;

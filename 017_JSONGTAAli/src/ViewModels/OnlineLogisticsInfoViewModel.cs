@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JSON.GTA.Library;
 using System.ComponentModel;
 using JSON.GTA.Entity;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.BLL;
 using System.Collections.ObjectModel;
-using JSON.GTA.Warehouse;
 using System.ComponentModel.DataAnnotations;
 
 namespace JSON.GTA.Ali.ViewModels

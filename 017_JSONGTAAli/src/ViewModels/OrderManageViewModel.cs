@@ -3,7 +3,6 @@ using JSON.GTA.API.Contract;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.BLL;
-using JSON.GTA.BLL.GtaCache;
 using JSON.GTA.ComponentModel;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Controls;

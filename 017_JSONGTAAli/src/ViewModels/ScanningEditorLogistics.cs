@@ -15,12 +15,7 @@ using JSON.GTA.Ali.Entity;
 using JSON.GTA.CaptureData;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.API;
-using JSON.GTA.Utilities.Extensions;
-using JSON.GTA.Ali.Translate;
 using JSON.GTA.BLL;
-using JSON.GTA.Entity.Enums;
-using JSON.GTA.Ali.WebTrack;
-using JSON.Model.TableObject.Order;
 
 namespace JSON.GTA.Ali.ViewModels
 {

@@ -1,5 +1,4 @@
 using JSON.GTA.Ali.BLL;
-using JSON.GTA.Data;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
 using System;
@@ -16,7 +15,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.TextFormatting;
 using JSON.GTA.API.Contract;
-using JSON.GTA.ClassLibrary;
 using JSON.GTA.Ali.API;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Controls;

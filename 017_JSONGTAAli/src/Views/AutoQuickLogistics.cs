@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.ControlLibrary;
-using JSON.GTA.LogisticsNew.Views;
 using JSON.GTA.Utilities;
 using System.Collections.ObjectModel;
 using JSON.GTA.BLL;

@@ -5,8 +5,6 @@ namespace JSON.GTA.Ali.Views {
     using JSON.GTA.Ali.API;
     using JSON.GTA.Ali.BLL;
     using JSON.GTA.Ali.Entity;
-    using JSON.GTA.BasicLibrary.Configuration;
-    using JSON.GTA.BasicLibrary.UI;
     using JSON.GTA.BLL;
     using JSON.GTA.ControlLibrary;
     using JSON.GTA.Entity;

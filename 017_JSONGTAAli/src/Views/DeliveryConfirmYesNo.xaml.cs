@@ -2,7 +2,6 @@ using System.Windows;
 using JSON.GTA.BLL;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
-using JSON.GTA.Libraries.MEF;
 using JSON.GTA.Utilities;
 
 namespace JSON.GTA.Ali.Views

@@ -1,6 +1,5 @@
 using JSON.GTA.Ali.ViewModels;
 using JSON.GTA.Ali.Entity.Logistics;
-using JSON.GTA.Ali.Entity.Enum;
 
 namespace JSON.GTA.Ali.Views
 {

@@ -14,11 +14,9 @@ using JSON.GTA.Entity;
 using JSON.GTA.BLL;
 using Newtonsoft.Json;
 using JSON.GTA.Logistics;
-using JSON.GTA.Logistics.View;
 using JSON.GTA.Utilities;
 using JSON.GTA.Ali.BLL;
 using System.Windows.Controls;
-using JSON.GTA.Logistics.Entity;
 
 namespace JSON.GTA.Ali.Views
 {

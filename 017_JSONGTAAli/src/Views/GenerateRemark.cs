@@ -2,7 +2,6 @@ using JSON.GTA.Ali.Entity;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
 using JSON.GTA.ControlLibrary;
-using JSON.GTA.Entity.Plugin;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;

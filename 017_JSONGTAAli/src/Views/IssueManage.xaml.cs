@@ -17,7 +17,6 @@ using System.Windows.Input;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.BLL;
 using JSON.GTA.Controls;
-using JSON.GTA.PMS;
 
 namespace JSON.GTA.Ali.Views
 {

@@ -5,8 +5,6 @@ using JSON.GTA.BLL;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 using JSON.GTA.Entity.LogisticsRule;
-using JSON.GTA.LogisticsNew.BLL;
-using JSON.GTA.LogisticsNew.Views;
 using JSON.GTA.Utilities;
 using System;
 using System.Collections;

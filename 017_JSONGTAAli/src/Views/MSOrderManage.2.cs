@@ -9,24 +9,12 @@ using JSON.GTA.Entity;
 using JSON.GTA.Ali.Views;
 using JSON.GTA.Ali.Views.OverseaLocation;
 using JSON.GTA.Entity.Warehouse;
-using JSON.GTA.LogisticsNew.Views;
 using JSON.GTA.BLL;
-using JSON.GTA.Logistics.Views;
 using System.Windows;
-using JSON.GTA.Entity.AliTranslate.Setting;
-using JSON.GTA.Entity.AliTranslate.Base;
-using GTA.AliTranslate.API.Views;
 using GtaFunctions = JSON.GTA.Entity.Infrastructure.Security.GtaFunctions;
 using JSON.GTA.Utilities;
-using JSON.GTA.LogisticsNew.Model;
 using JSON.Translators;
-using OperationLog;
-using JSON.GTA.Entity.Infrastructure.Security;
 using JSON.GTA.API.Contract;
-using JSON.GTA.CaptureData.ConnectSitter;
-using JSON.GTA.LogisticsNew.ViewModel;
-using JSON.GTA.LogisticsNew.Model.Extensions;
-using OperationLog.Model;
 
 namespace JSON.GTA.Ali.Views
 {

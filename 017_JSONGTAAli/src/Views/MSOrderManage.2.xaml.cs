@@ -12,31 +12,18 @@ using JSON.GTA.Ali.CustomControls;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.ViewModels;
-using JSON.GTA.Ali.ViewModels.Filter;
-using JSON.GTA.API.Contract.APIData.Base;
 using JSON.GTA.API.Contract;
-using JSON.GTA.API.Exceptions;
 using JSON.GTA.BLL;
 using JSON.GTA.Entity;
-using JSON.GTA.Entity.Filter.Fields;
 using JSON.GTA.Entity.Filter;
 using JSON.GTA.Entity.LogisticsRule;
 using JSON.GTA.Caching;
 using JSON.GTA.Logistics;
-using JSON.GTA.LogisticsNew.BLL;
-using JSON.GTA.LogisticsNew.Views;
-using JSON.GTA.Caching.MSDefault;
-using JSON.GTA.Trackers;
 using JSON.GTA.Utilities;
-using JSON.Authorization;
 using ExcelMappingColumn = JSON.GTA.Entity.ExcelMappingColumn;
 using MessageBox = JSON.GTA.ControlLibrary.MessageBoxHelper;
 using JSON.Libraries.ExcelTemplate;
-using JSON.GTA.Entity.Logistics;
 using JSON.GTA.Excel;
-using JSON.GTA.PMS.BLL;
-using JSON.GTA.PMS.Entity;
-using JSON.Extensions;
 
 namespace JSON.GTA.Ali.Views
 {

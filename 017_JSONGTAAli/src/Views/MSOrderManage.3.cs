@@ -7,7 +7,6 @@ namespace JSON.GTA.Ali.Views
     using JSON.GTA.Entity;
     using JSON.GTA.Entity.FourPXBig;
     using JSON.GTA.Entity.Warehouse;
-    using JSON.GTA.LogisticsNew._4PXCaiNiaoReceipt;
     using JSON.GTA.Utilities;
     using System;
     using System.Collections.Generic;

@@ -16,13 +16,8 @@ using JSON.GTA.BLL;
 using JSON.GTA.Caching;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
-using JSON.GTA.Logistics.TrackController;
-using JSON.GTA.Logistics.View;
-using JSON.GTA.LogisticsNew;
-using JSON.GTA.LogisticsNew.Model;
 using JSON.GTA.Tasks;
 using JSON.GTA.Utilities;
-using JSON.GTA.Utilities.KeyboardCapture;
 
 namespace JSON.GTA.Ali.Views
 {

@@ -3,7 +3,6 @@ using JSON.GTA.Ali.Entity;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 using JSON.GTA.Logistics;
-using JSON.GTA.Logistics.Entity;
 using JSON.GTA.LogisticsFactory;
 using JSON.GTA.Tasks;
 using JSON.GTA.Utilities;

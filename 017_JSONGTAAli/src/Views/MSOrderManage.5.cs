@@ -4,7 +4,6 @@ using JSON.GTA.Ali.Entity;
 using JSON.GTA.API.Contract;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
-using JSON.GTA.Handlers;
 using JSON.GTA.Utilities;
 using System;
 using System.Collections.Generic;

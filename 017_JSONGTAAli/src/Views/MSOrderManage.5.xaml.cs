@@ -9,8 +9,6 @@ using JSON.GTA.Ali.Entity;
 using JSON.GTA.API.Contract;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Logistics;
-using JSON.GTA.LogisticsNew.Model;
-using JSON.GTA.LogisticsNew.Views;
 using JSON.GTA.Utilities;
 using Willv.Logistics.Sdk.Enums;
 using AliLogisticsBLL = JSON.GTA.Ali.BLL.LogisticsBLL;

@@ -8,28 +8,18 @@ using JSON.GTA.Ali.API;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Ali.Msg;
 using JSON.GTA.Ali.ViewModel;
 using JSON.GTA.API;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
-using JSON.GTA.CaptureData.Entity;
-using JSON.GTA.Collection.ViewModels;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 
 using JSON.GTA.Utilities;
-using SendReturnGoodsManagement;
-using JSON.GTA.Ali.Entity.DeliveryEvent;
 using JSON.GTA.Ali.BLL.DeliveryEvent;
-using JSON.GTA.Ali.Translate.Factory;
 using JSON.Trackers.Entity;
-using JSON.GTA.Ali.Views.Common;
 using JSON.GTA.Logistics;
-using JSON.GTA.Logistics.Support;
-using JSON.GTA.Ali.Views.Report.OrderView;
 using JSON.GTA.Ali.Views.Warehouse;
-using JSON.GTA.Infrastructure.QueryBill;
 
 namespace JSON.GTA.Ali.Views
 {

@@ -1,18 +1,14 @@
-using JSON.Entity.WplsCloudPrint;
 using JSON.GTA.Ali.API;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
-using JSON.GTA.Collect.Model;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.ControlLibrary.CaiNiao;
-using JSON.GTA.Ali.Views.OrderHandlers;
 using JSON.GTA.Entity;
 using JSON.GTA.Entity.CaiNiao;
 using JSON.GTA.Entity.Warehouse;
 
-using JSON.GTA.Extensions;
 using JSON.GTA.Utilities;
 
 using Microsoft.Win32;

@@ -5,7 +5,6 @@ using JSON.GTA.BLL;
 using JSON.GTA.Controls;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
-using JSON.GTA.LogisticsNew.Views;
 using JSON.GTA.Utilities;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using EntityBase.Generic;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.ControlLibrary;

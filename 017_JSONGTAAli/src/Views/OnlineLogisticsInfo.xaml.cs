@@ -10,7 +10,6 @@ using JSON.GTA.ControlLibrary;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
-using JSON.GTA.Contract;
 
 #endregion
 

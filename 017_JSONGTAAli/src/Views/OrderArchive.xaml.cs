@@ -1,7 +1,5 @@
-using FlowEngineLib.UIAssist;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Ali.ShopHelper.Ali;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;

@@ -1,6 +1,5 @@
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
-using JSON.Language;
 
 namespace JSON.GTA.Ali.Views
 {

@@ -2,7 +2,6 @@ using JSON.GTA.Ali.Entity;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.ControlLibrary;
-using JSON.GTA.ControlLibrary.Utility;
 using JSON.GTA.Entity;
 using System;
 using System.Collections;

@@ -8,10 +8,7 @@ using System.Windows.Input;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.ComponentModel;
 using JSON.GTA.ControlLibrary;
-using JSON.Language;
-using JSON.GTA.LogisticsNew.BLL;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.LogisticsNew.Model;
 
 namespace JSON.GTA.Ali.Views
 {

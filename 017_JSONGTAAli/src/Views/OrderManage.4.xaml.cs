@@ -15,16 +15,11 @@ using System.Windows.Media.Effects;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.ViewModels;
 using System.Collections.Generic;
-using JSON.GTA.ViewModels.Message;
 using JSON.GTA.API.Contract;
 using System.Windows.Threading;
 using JSON.Trackers.Entity;
 using JSON.GTA.Ali.Views.Message;
-using JSON.GTA.Ali.Constants;
-using JSON.GTA.Ali.Views.Message.MessageProcess;
 using System.ComponentModel;
-using JSON.GTA.ViewModels.E3.ProductEditor;
-using JSON.GTA.Ali.Views.E3ProductEditor;
 
 namespace JSON.GTA.Ali.Views
 {

@@ -15,7 +15,6 @@ using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using JSON.GTA.Ali.Views;
 using System.Windows.Input;
-using JSON.Ali.Tracker.Extender;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
 using JSON.GTA.Ali.BLL;

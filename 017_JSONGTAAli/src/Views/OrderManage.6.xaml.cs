@@ -1,4 +1,3 @@
-using JSON.Chart;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.CustomControls;
 using JSON.GTA.Ali.Entity;
@@ -6,10 +5,8 @@ using JSON.GTA.Ali.ViewModels;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
 using JSON.GTA.ControlLibrary;
-using JSON.GTA.Distributor;
 using JSON.GTA.Entity;
 using JSON.GTA.Logistics;
-using JSON.GTA.Logistics.View;
 using JSON.GTA.Utilities;
 using Newtonsoft.Json;
 using System;

@@ -10,27 +10,17 @@ namespace JSON.GTA.Ali.Views {
     using System.Windows.Input;
     using System.Windows.Shapes;
     using System.Linq.Expressions;
-    using JSON.Scripting;
     using JSON.GTA.Ali.Entity;
     using JSON.GTA.Ali.BLL;
     using JSON.GTA.ControlLibrary;
-    using JSON.GTA.Collection;
     using JSON.GTA.Utilities;
-    using JSON.GTA.ControlLibrary.CustomControls;
-    using JSON.GTA.Translators;
     using JSON.GTA.API.Contract;
     using JSON.GTA.Ali.Print;
     using JSON.GTA.BLL;
     using JSON.GTA.Entity;
-    using JSON.GTA.LogisticsNew.Views;
-    using JSON.Carrier.GTA;
-    using JSON.GTA.PMS;
     using JSON.GTA.API;
-    using JSON.GTA.CroBuy;
-    using JSON.GTA.GDPR;
     using JSON.GTA.Ali.API;
     using Microsoft.Win32;
-    using JSON.GTA.EditBox;
     using JSON.GTA.CaptureData;
     public partial class MSOrderManage : Page {
 

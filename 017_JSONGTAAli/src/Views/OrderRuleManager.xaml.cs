@@ -6,7 +6,6 @@ using JSON.GTA.ControlLibrary.OrderRule;
 using JSON.GTA.Entity;
 using JSON.GTA.Entity.Filter;
 using JSON.GTA.Entity.LogisticsRule;
-using JSON.GTA.LogisticsNew.Views;
 using JSON.GTA.Utilities;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.Views.Message;
 using JSON.GTA.API.Contract;
-using JSON.GTA.API.Contract.Ali;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Entity;
 using JSON.GTA.Service.Contract;
@@ -21,11 +20,7 @@ using JSON.GTA.ControlLibrary;
 using Trackers = JSON.Trackers;
 using message = JSON.GTA.ControlLibrary.MessageBoxHelper;
 using ap = JSON.GTA.ApiInvokes.AliInvoke;
-using JSON.GTA.Entity.Picking;
-using JSON.GTA.Entity.CustomEntity.LogisticsServiceInfo;
-using JSON.GTA.LogisticsFactory.Entity;
 using JSON.GTA.LogisticsFactory;
-using JSON.GTA.BLL.DataObject;
 using JSON.GTA.BLL;
 
 using EXCM = JSON.GTA.DXBLL.ExpressConfigMappingDXBLL;

@@ -1,7 +1,6 @@
 using JSON.GTA.Ali.Views.Message;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Utilities;
-using LiveCharts.Helpers;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

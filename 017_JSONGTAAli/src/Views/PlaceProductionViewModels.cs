@@ -7,7 +7,6 @@ using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
-using JSON.GTA.PMS.BLL;
 using JSON.GTA.Utilities;
 
 namespace JSON.GTA.Ali.Views

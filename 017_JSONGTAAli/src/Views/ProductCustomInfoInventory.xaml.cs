@@ -10,15 +10,10 @@ using JSON.GTA.Ali.Entity;
 using JSON.GTA.BLL;
 using JSON.GTA.Utilities;
 using JSON.GTA.Verification;
-using JSON.GTA.Ali.API.Request;
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Entity;
-using JSON.GTA.Ali.Properties;
 using JSON.GTA.Ali;
-using JSON.GTA.Ali.MarketingEntity;
-using JSON.GTA.Ali.Order;
-using JSON.GTA.Ali.Order.Entity;
 
 namespace JSON.GTA.Ali.Views
 {

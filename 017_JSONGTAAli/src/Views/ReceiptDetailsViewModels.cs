@@ -2,8 +2,6 @@ using JSON.GTA.Ali.Entity;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Excel;
 using JSON.GTA.Logistics;
-using MscorlibExtension;
-using News;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using System;

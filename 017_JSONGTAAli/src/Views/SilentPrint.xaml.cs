@@ -10,23 +10,17 @@ using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Utilities;
 using JSON.GTA.Ali.API;
-using JSON.GTA.Contollers;
-using JSON.GTA.Ali.Platforms;
-using JSON.GTA.BasicLibrary.Common.Extensions.LinqExtension;
 using JSON.GTA.ControlLibrary;
 using System.IO;
 using System.Collections.ObjectModel;
-using JSON.GTA.Trackers;
 using JSON.GTA.Controls;
 using System.ComponentModel;
 using PdfPrintingNet;
 using System.Drawing.Printing;
-using JSON.GTA.PMS.Caching;
 using Newtonsoft.Json;
 using GTA.Collect.Model;
 using JSON.GTA.Entity;
 using JSON.GTA.LogisticsFactory;
-using JSON.GTA.Translators;
 
 namespace JSON.GTA.Ali.Views
 {

@@ -3,7 +3,6 @@ using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.BLL;
 using JSON.GTA.CaptureData;
-using JSON.GTA.CaptureData.Entity;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Controls;
 using JSON.GTA.Entity;

@@ -1,11 +1,8 @@
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.ViewModels;
-using JSON.GTA.API.Entity;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity.Warehouse;
-using JSON.GTA.Entity.Warehouse.Business;
 using JSON.Libraries.ExcelTemplate;
-using JSON.WarehouseDataDownload;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;

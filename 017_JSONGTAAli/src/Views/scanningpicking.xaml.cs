@@ -1,8 +1,6 @@
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.API.Contract.Entity;
 using JSON.GTA.ControlLibrary;
-using JSON.GTA.LogisticsNew.BLL;
-using JSON.GTA.PMS;
 using JSON.GTA.Utilities;
 using LiveCharts;
 using System;

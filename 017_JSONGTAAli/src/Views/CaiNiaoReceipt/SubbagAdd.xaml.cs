@@ -3,7 +3,6 @@ using JSON.GTA.Ali.ViewModels;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 using JSON.GTA.Logistics;
-using JSON.GTA.Logistics.Entity;
 using JSON.GTA.Utilities;
 using System;
 using System.Windows;

@@ -5,7 +5,6 @@ using JSON.GTA.Tasks;
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using JSON.GTA.Language;
 
 namespace JSON.GTA.Ali.Views.Message
 {

@@ -6,7 +6,6 @@ using JSON.GTA.Ali.BLL;
 using System;
 using System.Linq;
 using JSON.GTA.Infrastructure;
-using JSON.GTA.Ali.Controller;
 using System.Windows;
 using System.Text.RegularExpressions;
 

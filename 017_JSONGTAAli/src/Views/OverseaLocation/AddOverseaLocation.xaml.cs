@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows;
 using JSON.GTA.ControlLibrary;
-using Garnevex.Logistics.Sdk.Enums;
 
 namespace JSON.GTA.Ali.Views.OverseaLocation
 {

@@ -4,7 +4,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
-using Garnevex.Logistics.Sdk.Enums;
 
 namespace JSON.GTA.Ali.Views.OverseaLocation
 {

@@ -1,9 +1,7 @@
-using GTA.Ali.Entity;
 using JSON.GTA.API.Contract.Client;
 using JSON.GTA.API.Contract.Entity.SkuPairing;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Excel;
-using JSON.GTA.LogisticsNew.BLL;
 using JSON.GTA.Utilities;
 using Microsoft.Win32;
 using NPOI.SS.UserModel;

@@ -5,10 +5,8 @@ using System.Windows;
 using System.Windows.Controls;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.API.Contract.Entity.SkuPairing;
-using JSON.GTA.LogisticsNew.BLL;
 using JSON.GTA.Utilities;
 using Willv.Logistics.Sdk.Enums;
-using Willv.Logistics.Sdk.Common;
 namespace JSON.GTA.Ali.Views.OverseaLocation
 {
     /// <summary>

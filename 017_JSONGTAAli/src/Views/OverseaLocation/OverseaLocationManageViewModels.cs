@@ -4,14 +4,12 @@ using System.Linq;
 using System.ComponentModel;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.API.Contract.Entity.SkuPairing;
-using JSON.GTA.LogisticsNew.BLL;
 using JSON.GTA.Utilities;
 using Willv.Logistics.Sdk.Enums;
 using JSON.GTA.API.Contract.Client;
 using System.IO;
 using NPOI.SS.UserModel;
 using JSON.GTA.Excel;
-using Willv.Logistics.Sdk.Common;
 
 namespace JSON.GTA.Ali.Views.OverseaLocation
 {

@@ -1,14 +1,11 @@
 namespace JSON.GTA.Ali.Views.Warehouse
 {
     using JSON.GTA.API.Contract;
-    using JSON.GTA.Ali.API.LogisticsFactory;
     using JSON.GTA.Ali.BLL;
     using JSON.GTA.Ali.Entity;
-    using JSON.GTA.Business.LogisticsSubmit;
     using JSON.GTA.ControlLibrary;
     using JSON.GTA.Logistics;
     using JSON.GTA.Utilities;
-    using JSON.GTA.View.Common;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;

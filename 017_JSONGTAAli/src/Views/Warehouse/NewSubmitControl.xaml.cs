@@ -1,12 +1,10 @@
 using JSON.GTA.Ali.BLL;
-using JSON.GTA.Ali.Common;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.ViewModels;
 using JSON.GTA.BLL;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity.Warehouse;
-using JSON.GTA.Translators;
 using JSON.GTA.Utilities;
 using System;
 using System.Collections.Generic;

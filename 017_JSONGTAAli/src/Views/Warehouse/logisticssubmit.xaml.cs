@@ -1,5 +1,4 @@
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Ali.Views.Warehouse.Aliexprss;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 using JSON.GTA.Exceptions;
@@ -15,7 +14,6 @@ using JSON.GTA.Verification;
 using JSON.GTA.Ali.API;
 using JSON.GTA.Ali.ViewModels;
 using System.Collections.Generic;
-using JSON.GTA.Ali.WPF.Views.Warehouse;
 using System.Resources;
 
 
