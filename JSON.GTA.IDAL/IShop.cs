@@ -5,5 +5,9 @@ namespace JSON.GTA.IDAL
     /// </summary>
     public interface IShop
     {
+        /// <summary>
+        /// 改店铺的显示名称（本地）
+        /// </summary>
+        bool ChangeDisplayName(JSON.GTA.Entity.ONLINE_SHOP online_shop, string displayName);
     }
 }

@@ -5,5 +5,9 @@ namespace JSON.GTA.IDAL
     /// </summary>
     public interface IShopSettingDAL
     {
+        /// <summary>
+        /// 保存店铺的设置
+        /// </summary>
+        bool EnsureSettings(JSON.GTA.Entity.ONLINE_SHOP shop, JSON.GTA.Entity.IShopSetting setting);
     }
 }

@@ -1245,9 +1245,9 @@ namespace JSON.GTA.DHGate.SqliteDAL
         /// <param name="message">物流信息。</param>
         public void UpdatePackageProductShipInfo(DHPackageProduct[] packageProducts, DHShippingStatus shippingStatus, string message)
         {
-            // This connection is opened from the shop's connection string directly, not through
-            // Helper.CreateOrderCollection like the other methods.
-            using (SQLiteConnection conn = new SQLiteConnection(CurrentShop.OrderConnectionString))
+            // The shop's order database, opened as the other methods open it (the old
+            // OrderConnectionString names a database the shop no longer records).
+            using (SQLiteConnection conn = Helper.CreateOrderCollection(CurrentShop))
             {
                 conn.Open();
                 using (SQLiteTransaction transaction = conn.BeginTransaction())

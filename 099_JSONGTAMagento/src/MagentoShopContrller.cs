@@ -9,7 +9,7 @@ namespace JSON.GTA.Magento
     /// Singleton controller for this shop type. It holds the address and credentials typed into the
     /// login and add-shop forms, and validates them through IDataErrorInfo.
     /// </summary>
-    public class MagentoShopContrller : IShopContrller, System.ComponentModel.IDataErrorInfo
+    public partial class MagentoShopContrller : IShopContrller, System.ComponentModel.IDataErrorInfo
     {
         private MagentoShopContrller()
         {
@@ -256,7 +256,8 @@ JSON.GTA.API.Contract.NavigationMenus.FirstPage, JSON.GTA.API.Contract.Navigatio
             switch (navigationMenu)
             {
                 case API.Contract.NavigationMenus.ProductsManage:
-                    return new JSON.GTA.Magento.Views.ProductsManage(currentShop);
+                    AppContext.CurrentShop = currentShop;
+                    return new JSON.GTA.Magento.Views.ProductsManage();
 
                 case API.Contract.NavigationMenus.OrderManage:
                     return new JSON.GTA.Magento.Views.OrderManage(currentShop);
@@ -279,7 +280,7 @@ JSON.GTA.API.Contract.NavigationMenus.FirstPage, JSON.GTA.API.Contract.Navigatio
 
         private static void Setting_Execute(OnlineShop shop)
         {
-            var shopOption = new JSON.GTA.Magento.Views.ShopOption(shop);
+            var shopOption = new JSON.GTA.Magento.Views.ShopOption((ONLINE_SHOP)shop);
             shopOption.ShowDialog();
         }
 

@@ -23,6 +23,10 @@ namespace JSON.GTA.Magento.BLL
         Online,
         ToBeAnnounced,
         Delete,
+        /// <summary>
+        /// 上传（发布）失败的商品
+        /// </summary>
+        UploadFail,
     }
 
 

@@ -12,7 +12,6 @@ using Microsoft.Practices.Prism.MefExtensions;
 using Microsoft.Practices.ServiceLocation;
 using JSON.GTA.Entity;
 using JSON.GTA.Magento.Entity;
-using JSON.GTA.Magento.Language;
 using JSON.GTA.Magento.BLL;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Utilities;

@@ -12,11 +12,9 @@ using Microsoft.Practices.Prism.MefExtensions;
 using Microsoft.Practices.ServiceLocation;
 using JSON.GTA.Entity;
 using JSON.GTA.Magento.Entity;
-using JSON.GTA.Magento.Language;
 using JSON.GTA.Magento.BLL;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Utilities;
-using JSON.GTA.LogisticsFactory.DataObject;
 
 namespace JSON.GTA.Magento.Views
 {

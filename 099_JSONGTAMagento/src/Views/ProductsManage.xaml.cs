@@ -173,12 +173,12 @@ namespace JSON.GTA.Magento.Views
 
     void Import_Click(object sender, RoutedEventArgs e)
     {
-      var helper = ShopInteractionPluginHelper.EnsureInstance(AppContext.CurrentShop);
+      var helper = ShopInteractionPluginHelper.EnsureInstance((ONLINE_SHOP)AppContext.CurrentShop);
       try
       {
         // The plugin runs in its own flow; any exception it throws is swallowed so the page stays
         // usable.
-        helper.ExcuteInteraction(AppContext.CurrentShop, true);
+        helper.ExcuteInteraction((ONLINE_SHOP)AppContext.CurrentShop);
       }
       catch { }
     }

@@ -19,7 +19,7 @@ namespace JSON.GTA.Magento.Views
     SelectProduct(ONLINE_SHOP currentShop, Predicate<MgtSimpleProduct> filter)
     {
       InitializeComponent();
-      this.DataContext = MgtProductBll.CreateInstance(currentShop);
+      this.DataContext = MgtProductBll.CreateInstance((OnlineShop)currentShop);
       // A null filter leaves Accepted at its default, so every product is shown.
       _filter = filter;
     }
