@@ -266,5 +266,93 @@ namespace JSON.GTA
         {
             get { return ResourceManager.GetString("ApiUnknownExceptionMessage", Culture); }
         }
+
+        /// <summary>
+        /// 获取包裹号失败
+        /// </summary>
+        public static string GetPackageErrorMessage
+        {
+            get { return ResourceManager.GetString("GetPackageErrorMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 该跟踪号已扫描过
+        /// </summary>
+        public static string ScannedPackageCodeMessage
+        {
+            get { return ResourceManager.GetString("ScannedPackageCodeMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 本地物流信息与线上不一致，是否继续？
+        /// </summary>
+        public static string LogisticsIsNotConsistentConfirm
+        {
+            get { return ResourceManager.GetString("LogisticsIsNotConsistentConfirm", Culture); }
+        }
+
+        /// <summary>
+        /// 没有包裹
+        /// </summary>
+        public static string PackageEmpty
+        {
+            get { return ResourceManager.GetString("PackageEmpty", Culture); }
+        }
+
+        /// <summary>
+        /// 包裹号不能为空
+        /// </summary>
+        public static string ErrorMessageForPackageCodeEmptyValue
+        {
+            get { return ResourceManager.GetString("ErrorMessageForPackageCodeEmptyValue", Culture); }
+        }
+
+        /// <summary>
+        /// 包裹号无效
+        /// </summary>
+        public static string ErrorMessageForPackageCodeInvalidValue
+        {
+            get { return ResourceManager.GetString("ErrorMessageForPackageCodeInvalidValue", Culture); }
+        }
+
+        /// <summary>
+        /// 跟踪号无效
+        /// </summary>
+        public static string InvalidTrackingNumberMessage
+        {
+            get { return ResourceManager.GetString("InvalidTrackingNumberMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 数据不能为空
+        /// </summary>
+        public static string ErrorMessageForDataEmptyValue
+        {
+            get { return ResourceManager.GetString("ErrorMessageForDataEmptyValue", Culture); }
+        }
+
+        /// <summary>
+        /// 下载 PayPal 地址
+        /// </summary>
+        public static string DownLoadPayPalAddress
+        {
+            get { return ResourceManager.GetString("DownLoadPayPalAddress", Culture); }
+        }
+
+        /// <summary>
+        /// 下载订单
+        /// </summary>
+        public static string DownloadOrderTaskTitle
+        {
+            get { return ResourceManager.GetString("DownloadOrderTaskTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 打印预览 - {0}
+        /// </summary>
+        public static string PrintPreviewTitle
+        {
+            get { return ResourceManager.GetString("PrintPreviewTitle", Culture); }
+        }
     }
 }

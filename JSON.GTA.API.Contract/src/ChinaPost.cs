@@ -37,7 +37,7 @@ namespace JSON.GTA.API.Contract
         Random = 4,
         Default = Empty,
         NoFilled = Empty,
-        NumberIsEmpty = Empty,
+        NumberIsEmpty = 13,
         NoneNuber = Empty,
         HasNone = Empty,
         HasNoneAndBuyerCancel = 5,

@@ -371,13 +371,13 @@ namespace JSON.GTA.Ebay.Print
             window.Owner = this._owner;
             MenuItem shippingSetter = new MenuItem();
             shippingSetter.Header = Lang.SenderSetterHeader;
-            shippingSetter.Icon = new Image { Source = _owner.TryFindResource("Images_Tool_People") as ImageSource };
+            shippingSetter.Icon = new System.Windows.Controls.Image { Source = _owner.TryFindResource("Images_Tool_People") as ImageSource };
             shippingSetter.Tag = printPreview;
             shippingSetter.Click += new RoutedEventHandler(this.senderSetter_Click);
             printPreview.AddMenuItem(shippingSetter);
             MenuItem shopSetter = new MenuItem();
             shopSetter.Header = Lang.ShopSetterHeader;
-            shopSetter.Icon = new Image { Source = _owner.TryFindResource("Images_Tool_Shop") as ImageSource };
+            shopSetter.Icon = new System.Windows.Controls.Image { Source = _owner.TryFindResource("Images_Tool_Shop") as ImageSource };
             shopSetter.Tag = printPreview;
             shopSetter.Click += new RoutedEventHandler(this.shopSetter_Click);
             printPreview.AddMenuItem(shopSetter);

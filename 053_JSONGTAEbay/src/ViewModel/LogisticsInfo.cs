@@ -1,4 +1,3 @@
-using JSON.GTA.BLL.Utilities;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Ebay.BLL;
 using JSON.GTA.Ebay.Entity;

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
-using JSON.GTA.BLL.Utilities;
 using JSON.GTA.ControlLibrary;
-using JSON.GTA.ControlLibrary.Export;
 using JSON.GTA.Ebay.BLL;
 using JSON.GTA.Ebay.Entity;
 using JSON.GTA.Entity;
@@ -132,7 +130,7 @@ namespace JSON.GTA.Ebay.ViewModel
         /// Runs on the calling thread. The finally block clears IsWaiting even when a number
         /// request or a save throws.
         /// </summary>
-        public void ImportPostLogisticsNumbers(ChinaPostAccount account, API.Contract.ChinaPostNumberType numberType, ChinaPostNumberFillType fillType, EbayInvoice[] invoices)
+        public void ImportPostLogisticsNumbers(ChinaPostAccount account, JSON.GTA.API.Contract.ChinaPostNumberType numberType, ChinaPostNumberFillType fillType, EbayInvoice[] invoices)
         {
             try
             {

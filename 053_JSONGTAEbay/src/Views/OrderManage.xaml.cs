@@ -1,6 +1,7 @@
 namespace JSON.GTA.Ebay.Views
 {
     using JSON.GTA.API.Contract;
+    using JSON.GTA.BLL;
     using JSON.GTA.ComponentModel;
     using JSON.GTA.Controls;
     using JSON.GTA.ControlLibrary;
