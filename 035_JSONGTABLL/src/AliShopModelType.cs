@@ -27,5 +27,10 @@ namespace JSON.GTA.BLL
         /// </summary>
         [System.ComponentModel.DataAnnotations.Display(Name = "多店铺模式")]
         Muilt ,
+        /// <summary>
+        /// The order modes the main window offers (MainWindowViewModel.OrderModels).
+        /// </summary>
+        ScarlettOrder,
+        DistributeOrder,
     }
 }

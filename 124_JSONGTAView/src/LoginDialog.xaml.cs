@@ -300,7 +300,7 @@ namespace JSON.GTA.View
 
                 var exe = ApiClient.GetLoginClient().IsDefaultVersion();
 
-                var version = AppContext.Version;
+                int.TryParse(AppContext.Version, out var version);
 
                     if (exe>0&&version>0&& exe > version)
                     {

@@ -327,7 +327,7 @@ namespace JSON.GTA.View
             // window closes.
             if (this._viewModel.CurrentShop == null)
             {
-                var result = new AddShop(ShopType.AliExpress) { Owner = this }.ShowDialog();
+                var result = new AddShop(ShopType.Ali) { Owner = this }.ShowDialog();
                 if (!result.GetValueOrDefault())
                     Close();
             }
@@ -852,7 +852,7 @@ namespace JSON.GTA.View
             }
             else
             {
-                new AddShop(ShopType.AliExpress) { Owner = this }.ShowDialog();
+                new AddShop(ShopType.Ali) { Owner = this }.ShowDialog();
             }
 
         }

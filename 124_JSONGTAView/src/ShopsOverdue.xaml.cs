@@ -3,7 +3,6 @@ using JSON.GTA.BLL;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
-using JSON.GTA.View.Business;
 using System.Windows;
 using System.Windows.Controls;
 

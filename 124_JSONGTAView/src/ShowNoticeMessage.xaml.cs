@@ -16,6 +16,14 @@ namespace JSON.GTA.View
         /// An Id of zero means the notice is not stored, so its own Content is shown instead of
         /// being fetched.
         /// </summary>
+        /// <summary>
+        /// A notice pushed through the notice channel: no read record is kept.
+        /// </summary>
+        public ShowNoticeMessage(GtaNotice notice)
+            : this(notice, null)
+        {
+        }
+
         public ShowNoticeMessage(GtaNotice notice, AccountDAL dal)
         {
             this.InitializeComponent();

@@ -55,7 +55,19 @@ namespace JSON.GTA.ControlLibrary
         AriseProduct,
         AliChoiceProduct,
         ChoiceOrder,
-        TikTokProduct
+        TikTokProduct,
+        /// <summary>
+        /// The main window's menus (MainWindowViewModel.SelectedNavigationMenu).
+        /// </summary>
+        ListingWindow,
+        MyOrderListWindow,
+        OrderManageWindow,
+        InventoryManageWindow,
+        DataAnalysisWindow,
+        EfficiencyBoostWindow,
+        QueryWindow,
+        AdvertisementWindow,
+        MyAssetsWindow
 
     }
 }

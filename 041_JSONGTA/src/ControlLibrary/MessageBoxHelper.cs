@@ -257,6 +257,11 @@ namespace JSON.GTA.ControlLibrary
             return ShowDialogWindow(title, message, null, buttons, defaultButton, cancelButton);
         }
 
+        public static string ShowDialogWindow(string title, string message, JSON.GTA.Entity.SettingKeys settingKeys, string[] buttons, string defaultButton, string cancelButton)
+        {
+            return ShowDialogWindow(title, message, settingKeys, buttons, defaultButton, cancelButton, false);
+        }
+
         public static string ShowDialogWindow(string title, string message, JSON.GTA.Entity.SettingKeys settingKeys, string[] buttons, string defaultButton, string cancelButton, bool defaultCheck)
         {
             return DialogWindow.ShowDialogAndIsHint(title, message, settingKeys, null, buttons, defaultButton, cancelButton, defaultCheck);

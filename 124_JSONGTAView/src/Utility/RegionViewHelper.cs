@@ -1,5 +1,3 @@
-using JSON.GTA.Language.Properties;
-using JSON.GTA.ViewModel.Entities;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.ServiceLocation;
 using Microsoft.Practices.Unity;

@@ -15,6 +15,7 @@ using System.Xml;
 using ICSharpCode.SharpZipLib.Zip;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Utilities;
+using WebClientTimeout = JSON.GTA.Caching.WebClientWithTimeout;
 
 #endregion Usings
 

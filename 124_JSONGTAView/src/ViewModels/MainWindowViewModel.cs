@@ -349,7 +349,7 @@ namespace JSON.GTA.View.ViewModels
 
         public int VerSion
         {
-            get { return AppContext.Version; }
+            get { int.TryParse(AppContext.Version, out var version); return version; }
         }
 
         /// <summary>
@@ -394,7 +394,7 @@ namespace JSON.GTA.View.ViewModels
                     return AliShopContrller.Current;
                 case ShopType.Ebay:
                     return EbayShopContrller.Current;
-                case ShopType.DHGate:
+                case ShopType.DhGate:
                     return DHGateShopContrller.Current;
                 case ShopType.Magento:
                     return MagentoShopContrller.Current;
