@@ -1,12 +1,23 @@
 using System;
+using System.ComponentModel;
 
 namespace JSON.GTA
 {
     /// <summary>
     /// 批量编辑处理器的参数：能把自身保存为文本并由文本还原
     /// </summary>
-    public abstract class ProcessorConvert
+    public abstract class ProcessorConvert : INotifyPropertyChanged
     {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// 参数的属性改变时通知界面（批量编辑的参数对象由 setter 调用）
+        /// </summary>
+        protected void OnPropertyChanged(String propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
         public abstract String SerializeObject();
 
         public abstract void DeserializeObject(String Data);

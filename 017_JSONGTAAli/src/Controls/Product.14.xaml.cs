@@ -49,28 +49,5 @@ namespace JSON.GTA.Ali.Controls
             return flag;
         }
 
-        /// <summary>
-        /// Depth-first, lazy walk of the visual tree: a match is yielded before its own
-        /// descendants, and matching elements are still searched below.
-        /// </summary>
-        private IEnumerable<T> FindChildren<T>(DependencyObject parent) where T : class
-        {
-            int count = VisualTreeHelper.GetChildrenCount(parent);
-            if (count > 0)
-            {
-                for (int i = 0; i < count; i++)
-                {
-                    DependencyObject child = VisualTreeHelper.GetChild(parent, i);
-                    if (child is T t)
-                    {
-                        yield return t;
-                    }
-                    foreach (var c in FindChildren<T>(child))
-                    {
-                        yield return c;
-                    }
-                }
-            }
-        }
     }
 }

@@ -32,12 +32,6 @@ namespace JSON.GTA.Ali.Controls
     /// </summary>
     public partial class Product : System.Windows.Controls.UserControl, IDisposable
     {
-        /// <summary>
-        /// The shop used for API calls and passed to the template editors. Image selection uses
-        /// AppContext.CurrentShop instead.
-        /// </summary>
-        public OnlineShop CurrentShop { get; set; }
-        private readonly ProductViewModel _viewModel;
 
         private void SaveAsTemplate_Click(object sender, RoutedEventArgs e)
         {

@@ -18,8 +18,6 @@ namespace JSON.GTA.Ali.Views
     /// </summary>
     public partial class ProductsManage : Page
     {
-        private ProductsManageViewModel _viewModel;
-
         private void BatchPrettyPictures_Click(object sender, RoutedEventArgs e)
         {
             // Nothing happens unless at least one product is selected.

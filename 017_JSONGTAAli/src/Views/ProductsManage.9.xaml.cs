@@ -34,7 +34,7 @@ namespace JSON.GTA.Ali.Views
         /// prohibited-content check on a worker thread. Only the products returned by that check
         /// are queued as a background upload task.
         /// </summary>
-        private void OfflinePublish_Click(object sender, RoutedEventArgs e)
+        private void OfflineProductsPublish_Click(object sender, RoutedEventArgs e)
         {
             if (_viewModel.GetSelectedItems().Length == 0)
             {

@@ -30,7 +30,7 @@ namespace JSON.GTA.Ali.BatchEdit.Model
             return NumberModelBase.CreateNumberProecssors(2);
         }
 
-        protected override Info Process(Info value, IProcessor processor, object argument)
+        protected override Info Process(Info value, IProcessor processor, dynamic argument)
         {
             Info productDisCountPrice = value;
             // This changes the passed Info in place and returns that same object. It does not

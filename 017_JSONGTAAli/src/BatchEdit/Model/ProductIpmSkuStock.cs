@@ -36,7 +36,7 @@ namespace JSON.GTA.Ali.BatchEdit.Model
 
         #region Process
 
-        protected override ProductIpmSkuStock.Info Process(ProductIpmSkuStock.Info value, IProcessor processor, object argument)
+        protected override ProductIpmSkuStock.Info Process(ProductIpmSkuStock.Info value, IProcessor processor, dynamic argument)
         {
             // A null argument means no edit was chosen, so the value is returned as read.
             if (argument != null)

@@ -38,7 +38,7 @@ namespace JSON.GTA.Ali.BatchEdit.Model
         /// <summary>
         /// A null argument leaves both the product price and the SKU prices as read.
         /// </summary>
-        protected override ProductPrice.Info Process(ProductPrice.Info value, IProcessor processor, object argument)
+        protected override ProductPrice.Info Process(ProductPrice.Info value, IProcessor processor, dynamic argument)
         {
             if (argument != null)
             {

@@ -39,7 +39,7 @@ namespace JSON.GTA.Ali.BatchEdit.Model
         /// <summary>
         /// Unlike price and stock, there is no null-argument check; the processor is always called.
         /// </summary>
-        protected override Info Process(Info value, IProcessor processor, object argument)
+        protected override Info Process(Info value, IProcessor processor, dynamic argument)
         {
             value.SkuCode = processor.Process(value.SkuCode, argument);
 

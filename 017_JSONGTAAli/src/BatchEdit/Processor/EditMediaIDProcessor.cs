@@ -1,6 +1,7 @@
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.BatchEditBase;  //用于批量修改
 using JSON.GTA.Entity;
+using VideoInfo = JSON.GTA.Ali.Entity.VideoInfo;
 
 namespace JSON.GTA.Ali.BatchEdit.Processor
 {

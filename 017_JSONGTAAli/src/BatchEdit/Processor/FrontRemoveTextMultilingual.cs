@@ -4,6 +4,7 @@ using Info = JSON.GTA.BatchEditBase.TextProcessorByIgnoreCase.Info;
 using JSON.GTA.Utilities;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Ali.Entity;
+using JSON.GTA.BatchEditBase;
 
 namespace JSON.GTA.Ali.BatchEdit.Processor
 {
@@ -11,7 +12,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
     /// When State is true, matching text is removed from the start of the value. When it is false,
     /// it is removed from the end.
     /// </summary>
-    class FrontRemoveTextMultilingual : SubjectMultilingual<Info>
+    class FrontRemoveTextMultilingual : SubjectMultilingual<TextProcessorByIgnoreCase.Info>
     {
         public bool State { get; set; }
         public FrontRemoveTextMultilingual(bool state)
@@ -42,7 +43,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
             }
         }
 
-        protected override string ConvertString(string value, Info argument)
+        protected override string ConvertString(string value, TextProcessorByIgnoreCase.Info argument)
         {
             string result;
 
@@ -103,14 +104,14 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
             target = string.Empty;
             return false;
         }
-        protected override KeyValuePair<ReadOnlyCollection<CommonModel>, string> Process(KeyValuePair<ReadOnlyCollection<CommonModel>, string> value, Info argument)
+        protected override KeyValuePair<ReadOnlyCollection<CommonModel>, string> Process(KeyValuePair<ReadOnlyCollection<CommonModel>, string> value, TextProcessorByIgnoreCase.Info argument)
         {
             return this.ConvertString(value, argument);
         }
 
-        protected override Info GetArgumentDefault()
+        protected override TextProcessorByIgnoreCase.Info GetArgumentDefault()
         {
-            return new Info();
+            return new TextProcessorByIgnoreCase.Info();
         }
     }
 }

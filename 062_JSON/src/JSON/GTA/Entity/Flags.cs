@@ -246,7 +246,11 @@ namespace JSON.GTA.Entity
         /// <summary>
         /// 商品自己的图片
         /// </summary>
-        Product
+        Product,
+        /// <summary>
+        /// 全球图片银行
+        /// </summary>
+        WordBankProductImage
     }
 
 

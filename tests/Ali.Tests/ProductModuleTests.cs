@@ -1,0 +1,66 @@
+using System.Linq;
+using JSON.GTA.Ali.BatchEdit.Model;
+using JSON.GTA.Ali.Entity;
+using JSON.GTA.BatchEditBase;
+using Xunit;
+
+namespace Ali.Tests
+{
+    /// <summary>
+    /// The batch edit (017 JSON.GTA.Ali.BatchEdit): a model's selected processor, with the argument
+    /// the window's processor panel sets, run on a product the way an action item runs it
+    /// (ActionItem.Process: Model.Process(ref product, SelectedProcessorIndex, Argument)).
+    /// </summary>
+    public class ProductModuleTests
+    {
+        static ProductModuleTests()
+        {
+            // a SKU row reads its default stock from the local settings store (Data/Setting.db)
+            System.Threading.Tasks.Task.Run(() => JSON.GTA.AppContext.ExecPath).Wait();
+            if (!System.IO.File.Exists(JSON.GTA.Entity.DatabaseInfo.SettingDB.FullFilePath))
+                new JSON.GTA.DAL.DB.Setting().CreateOrUpgrade();
+        }
+
+        private static AliProduct ProductWithSkus(double price, long stock, params double[] skuPrices)
+        {
+            var product = new AliProduct { ProductPrice = price, IpmSkuStock = stock };
+            product.SkuPriceList = skuPrices.Select(p => new AliProductSkuPrice(new AliProductSkuProperty[0]) { SkuPrice = p, IpmSkuStock = 10 }).ToList().AsReadOnly();
+            return product;
+        }
+
+        private static bool RunAction(IModel model, int processorIndex, object argument, ref AliProduct product)
+        {
+            model.SelectedProcessorIndex = processorIndex;
+            IProcessor processor = model.GetSelectedProcessor();
+            processor.GetArgument(); // the processor's panel shows its default before the user types
+            processor.SetArgument(argument);
+            return model.Process(ref product, model.SelectedProcessorIndex, processor.GetArgument());
+        }
+
+        [Fact]
+        public void PriceEditRaisesTheProductAndEverySkuPrice()
+        {
+            AliProduct product = ProductWithSkus(10, 5, 20, 30);
+            var model = new ProductPrice();
+            int addPercentage = model.Processors.ToList().FindIndex(p => p is AddPercentageProcessor);
+
+            Assert.True(RunAction(model, addPercentage, 10d, ref product));
+
+            Assert.Equal(11, product.ProductPrice, 2);
+            Assert.Equal(new[] { 22d, 33d }, product.SkuPriceList.Select(s => System.Math.Round(s.SkuPrice, 2)));
+        }
+
+        [Fact]
+        public void StockEditSetsEverySkuStockAndLeavesTheProductStock()
+        {
+            AliProduct product = ProductWithSkus(10, 5, 20, 30);
+            var model = new ProductIpmSkuStock();
+            int replace = model.Processors.ToList().FindIndex(p => p is ReplaceNumberProcessor);
+
+            Assert.True(RunAction(model, replace, 99d, ref product));
+
+            Assert.Equal(new[] { 99, 99 }, product.SkuPriceList.Select(s => (int)s.IpmSkuStock));
+            Assert.Equal(5, product.IpmSkuStock);
+        }
+    }
+}
