@@ -669,6 +669,20 @@ namespace JSON.GTA.View
         }
 
 
+        /// <summary>
+        /// 充值：查询模块，QueryCallback 打开“高级翻译”的购买窗口
+        /// </summary>
+        private void Recharge_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            this.IsShowProgressBar = true;
+            ThreadProxy.Execute(() => ApiClient.GetModuleClient().Query(), QueryCallback);
+        }
+
+        private void Hyperlink_Click_2(object sender, RoutedEventArgs e)
+        {
+            Recharge_MouseDown(sender, null);
+        }
+
         private void UserDetails_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             new UsageDetails(AppContext.CharactersRemaining, AppContext.staticDepositModelShow) { Owner = this }.ShowDialog();

@@ -35,6 +35,7 @@ namespace JSON.GTA.View.ViewModels
     using JSON.GTA.Choice;
     using JSON.GTA.TikTok;
     using AppContext = JSON.GTA.AppContext;
+    using Authorization = JSON.GTA.ControlLibrary.MelroDex.Authorization;
 
     internal class MainWindowViewModel
        : INotifyPropertyChanged
