@@ -13,7 +13,8 @@ using MS.Qm.Sdk;
 using JSON.GTA.Ali.Entity;
 using QimenCloud.Api.scene6h9hgk3463.Request;
 using QimenCloud.Api.scene6h9hgk3463.Response;
-using ConvertExt = JSON.GTA.Ali.Entity.ConvertExtend;
+using ConvertExt = JSON.GTA.ConvertExt;
+using UserInterfaceFactory = JSON.GTA.BasicLibrary.UserInterfaceFactory;
 
 namespace JSON.GTA.ControlLibrary
 {
@@ -45,7 +46,7 @@ namespace JSON.GTA.ControlLibrary
             qimenTools = new QimenTools(CurrentShop.ShopIdentity, new MS.Qm.SDK.Common.UserInfo(AppContext.AccountId, AppContext.AccountName, AppContext.AccountPassword),false);
             this.Count = count;
             // Only Global shops get the photo bank (Ali) source.
-            if (currentShop.ShopType == API.Contract.ShopType.Global)
+            if (currentShop.ShopType == API.Contract.ShopType.Ali)
             {
                 this.SelectImageTypes = new Entity.SelectImageType[] { Entity.SelectImageType.Online,Entity.SelectImageType.Local, Entity.SelectImageType.OnlineBank, Entity.SelectImageType.Product };
             }
@@ -57,7 +58,7 @@ namespace JSON.GTA.ControlLibrary
             // would call it.
             if (getImages == null)
             {
-                if (currentShop.ShopType == API.Contract.ShopType.Global)
+                if (currentShop.ShopType == API.Contract.ShopType.Ali)
                 {
                     this.SelectImageTypes = new Entity.SelectImageType[] { Entity.SelectImageType.Online,Entity.SelectImageType.Local, Entity.SelectImageType.OnlineBank};
                 }

@@ -40,6 +40,23 @@ namespace JSON.GTA.Utilities
         }
 
         /// <summary>
+        /// System.Drawing 读不了的图片（WebP 等）：以 SkiaSharp 解码，转成 JPG 的图片
+        /// </summary>
+        public static Image WebpConvrtJpg(byte[] data)
+        {
+            using (SkiaSharp.SKBitmap bitmap = SkiaSharp.SKBitmap.Decode(data))
+            {
+                if (bitmap == null)
+                    throw new ArgumentException("不支持的图片格式");
+                using (SkiaSharp.SKImage image = SkiaSharp.SKImage.FromBitmap(bitmap))
+                using (SkiaSharp.SKData jpg = image.Encode(SkiaSharp.SKEncodedImageFormat.Jpeg, 100))
+                {
+                    return Image.FromStream(new MemoryStream(jpg.ToArray()));
+                }
+            }
+        }
+
+        /// <summary>
         /// 当前的图片（加过水印后为加了水印的图片）
         /// </summary>
         public Image Image { get; private set; }

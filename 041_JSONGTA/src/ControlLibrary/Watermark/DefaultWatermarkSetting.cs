@@ -73,7 +73,7 @@ namespace JSON.GTA.ControlLibrary.Watermark
                 }
             }
         }
-        private ToolButton CreateLogisticsToolButton(WatermarkSetting item)
+        private ToolButton CreateLogisticsToolButton(Utilities.WatermarkSetting item)
         {
             ToolButton button = new ToolButton();
             button.Tag = item;
@@ -162,7 +162,7 @@ namespace JSON.GTA.ControlLibrary.Watermark
             if (this.listView.SelectedItems.Count > 0)
             {
                 ToolButton item = e.OriginalSource as ToolButton;
-                var Setting = item.Tag as WatermarkSetting;
+                var Setting = item.Tag as Utilities.WatermarkSetting;
                 if (Setting != null)
                 {
                     var defaultWatermarkSettingData = this.listView.SelectedItems.OfType<DefaultWatermarkSettingData>().ToArray();
@@ -172,7 +172,7 @@ namespace JSON.GTA.ControlLibrary.Watermark
                     {
                         viewModel.WaitMessage = "正在设置默认模版";
                         viewModel.IsWaiting = true;
-                        ThreadProxy.Execute<DefaultWatermarkSettingData[], int, WatermarkTemplate.WatermarkType>(RemoveDefaultSetting, defaultWatermarkSettingData, Setting.Id, WatermarkTemplate.WatermarkType.Default, (obj) =>
+                        ThreadProxy.Execute<DefaultWatermarkSettingData[], int, WatermarkTemplate.WatermarkType>(RemoveDefaultSetting, defaultWatermarkSettingData, Setting.Id, WatermarkTemplate.WatermarkType.CaiNiao, (obj) =>
                         {
                             viewModel.WaitMessage = "";
                             viewModel.IsWaiting = false;

@@ -95,6 +95,8 @@ namespace JSON.GTA.ControlLibrary.Watermark
         public void DefaultWatermarkSetting(WatermarkTemplate.WatermarkSettingDefault SettingDefault)
         {
             SettingDefault.ShopId = this.Shop.ShopId;
+            // 下拉框里只有普通水印模板
+            SettingDefault.WatermarkType = WatermarkTemplate.WatermarkType.CaiNiao;
             this._bll.DefaultWatermarkSetting(SettingDefault);
         }
     }

@@ -576,7 +576,7 @@ namespace JSON.GTA.ControlLibrary.Editor.View
                     {
                         // Only image-type templates match. If none matches the id, data is null
                         // and is passed on as is.
-                        JSON.GTA.WatermarkTemplate.WatermarlTemplat data = JSON.GTA.BLL.WatermarkTemplateDatasBLL.EnsureInstance().WatermarlTemplatDatas.FirstOrDefault(o => o.Id.ToString() == DefaultSelectWatermark && o.WatermarkType == JSON.GTA.WatermarkTemplate.WatermarkType.Image);
+                        JSON.GTA.WatermarkTemplate.WatermarlTemplat data = JSON.GTA.BLL.WatermarkTemplateDatasBLL.EnsureInstance().WatermarlTemplatDatas.FirstOrDefault(o => o.Id.ToString() == DefaultSelectWatermark && o.WatermarkType == JSON.GTA.WatermarkTemplate.WatermarkType.CaiNiao);
                         int index = 0;
                         foreach (JSON.GTA.ControlLibrary.Editor.Model.Image item in imgs)
                         {
