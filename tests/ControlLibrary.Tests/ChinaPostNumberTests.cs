@@ -13,6 +13,7 @@ namespace ControlLibrary.Tests
     /// ChinaPostImportNumber.UseNumber, which the order screens call to fill China Post mail numbers,
     /// against the stand-in server's number pool.
     /// </summary>
+    [Collection("ApiServer")]
     public class ChinaPostNumberTests : IClassFixture<ApiServerFixture>
     {
         private readonly ApiServerFixture _server;

@@ -17,8 +17,10 @@ namespace ControlLibrary.Tests
     /// <summary>
     /// The description editor's "add watermark" on chosen pictures (KindEditor's Image view): a
     /// template saved as AddWatermark saves it, picked from the template list as the editor picks
-    /// it, drawn by ImageWaterMark.SaveImage into the shop's picture folder.
+    /// it, drawn by ImageWaterMark.SaveImage into the shop's picture folder. (One collection with
+    /// the other server tests: each fixture rewrites the test's configuration file.)
     /// </summary>
+    [Collection("ApiServer")]
     public class EditorWatermarkTests : IClassFixture<ApiServerFixture>
     {
         public EditorWatermarkTests(ApiServerFixture server)
