@@ -24,6 +24,22 @@ namespace JSON.GTA.Ali.CustomControls
         #region Constructions
 
         /// <summary>
+        /// A null filter opens the dialog for a new category.
+        /// </summary>
+        public MsgCustomCategory(MsgCustomFilter filter)
+        {
+            InitializeComponent();
+            DataContext = _viewModel = new ViewModel(filter);
+            if (_viewModel.MsgStatus != null)
+            {
+                foreach (var state in _viewModel.MsgStatus)
+                {
+                    listBox.SelectedItems.Add(state);
+                }
+            }
+        }
+
+        /// <summary>
         /// Each non-empty line of the dialog becomes one keyword; both CR and LF split, so Windows
         /// line endings leave no empty pieces.
         /// </summary>

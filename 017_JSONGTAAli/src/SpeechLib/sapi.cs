@@ -109,4 +109,31 @@ namespace SpeechLib
         /// </summary>
         SVSFUnusedFlags = -512
     }
+
+    /// <summary>
+    /// A SAPI object token (here: a voice), as GetVoices hands it back and ISpeechVoice.Voice takes it.
+    /// </summary>
+    [Guid("C74A3ADC-B727-4500-A84A-B526721C8B8C")]
+    [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    public interface SpObjectToken
+    {
+    }
+
+    /// <summary>
+    /// The SAPI voice; <c>new SpVoice()</c> creates the COM class SpVoiceClass.
+    /// </summary>
+    [Guid("269316D8-57BD-11D2-9EEE-00C04F797396")]
+    [ComImport]
+    [CoClass(typeof(SpVoiceClass))]
+    public interface SpVoice : ISpeechVoice
+    {
+    }
+
+    [Guid("96749377-3391-11D2-9EE3-00C04F797396")]
+    [ComImport]
+    [ClassInterface(ClassInterfaceType.None)]
+    public class SpVoiceClass
+    {
+    }
 }

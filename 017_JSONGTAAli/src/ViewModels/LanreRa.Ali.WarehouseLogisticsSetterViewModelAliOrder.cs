@@ -11,6 +11,7 @@ namespace JSON.GTA.Ali.ViewModels
     using System.Linq;
     using System.Windows;
     using JSON.GTA.Entity.Warehouse;
+    using OnlineLogisticsService = JSON.GTA.Entity.Warehouse.OnlineLogisticsService;
     using JSON.GTA.Ali.DAL;
 
     public class WarehouseLogisticsSetterViewModelAliOrder : WarehouseLogisticsSetterViewModel

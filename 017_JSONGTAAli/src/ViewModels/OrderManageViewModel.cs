@@ -30,6 +30,7 @@ using System.IO;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using System.Threading;
+using JSON.GTA.Entity.CaiNiao;
 
 namespace JSON.GTA.Ali.ViewModels
 {

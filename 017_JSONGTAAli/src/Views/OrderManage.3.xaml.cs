@@ -14,6 +14,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using LogisticsInfo = JSON.GTA.Ali.ViewModels.LogisticsInfo;
+using JSON.GTA.Entity.CaiNiao;
 
 namespace JSON.GTA.Ali.Views
 {

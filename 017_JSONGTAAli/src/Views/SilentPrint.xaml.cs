@@ -21,6 +21,7 @@ using Newtonsoft.Json;
 using GTA.Collect.Model;
 using JSON.GTA.Entity;
 using JSON.GTA.LogisticsFactory;
+using JSON.GTA.Entity.CaiNiao;
 
 namespace JSON.GTA.Ali.Views
 {

@@ -5,6 +5,7 @@ using JSON.GTA.BLL;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 using JSON.GTA.Entity.Warehouse;
+using OnlineLogisticsService = JSON.GTA.Entity.Warehouse.OnlineLogisticsService;
 using JSON.GTA.Utilities;
 using System;
 using System.Collections.Generic;
