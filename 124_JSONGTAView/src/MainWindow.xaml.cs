@@ -7,6 +7,8 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using FilterEventArgs = System.Windows.Data.FilterEventArgs;
+using Image = System.Windows.Controls.Image;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Navigation;
@@ -15,13 +17,11 @@ using JSON.GTA.Controls;
 using JSON.GTA.Entity;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
-using JSON.GTA.BLL.Entity;
 using JSON.GTA.View.Utility;
 using JSON.GTA.Utilities;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Tasks;
 using System.Configuration;
-using JSON.GTA.BLL.Entity;
 using JSON.GTA.Entity;
 using JSON.GTA.API.Contract.Entity;
 using System.Net;
@@ -29,9 +29,7 @@ using JSON.Libraries.Socket.Core;
 using JSON.GTA.DAL;
 using JSON.GTA.WatermarkTemplate;
 using JSON.GTA.View.ViewModels;
-using JSON.GTA.View.UserControls;
 using System.Windows.Forms.Integration;
-using JSON.GTA.View.Menus;
 
 // ReSharper disable once CheckNamespace
 namespace JSON.GTA.View
@@ -329,7 +327,7 @@ namespace JSON.GTA.View
             // window closes.
             if (this._viewModel.CurrentShop == null)
             {
-                var result = new AddShop(ShopType.AliExpress) { Owner = this }.ShowDialog();
+                var result = new AddShop(ShopType.Ali) { Owner = this }.ShowDialog();
                 if (!result.GetValueOrDefault())
                     Close();
             }
@@ -854,7 +852,7 @@ namespace JSON.GTA.View
             }
             else
             {
-                new AddShop(ShopType.AliExpress) { Owner = this }.ShowDialog();
+                new AddShop(ShopType.Ali) { Owner = this }.ShowDialog();
             }
 
         }
