@@ -28,6 +28,8 @@ namespace JSON.GTA.Ali.API
         /// 一页 DSR 纠纷率高的产品（pageIndex 从 1 起）；没有更多时为空表
         /// </summary>
         List<DRSProduct> Querydsrddisputeproductlist(int pageIndex, int pageSize);
+
+        bool OnlineAeProducts(long[] productIds);
     }
 
     public partial class ProductQmApi : QmApiBase, IProductAPI
@@ -147,6 +149,15 @@ namespace JSON.GTA.Ali.API
         {
             JObject json = CallProduct("api.querydsrddisputeproductlist", Params("current_page", pageIndex, "page_size", pageSize));
             return Items(json, "product_list").Select(p => p.ToObject<DRSProduct>()).ToList();
+        }
+    
+        /// <summary>
+        /// 商品重新上架（编号以分号分隔）
+        /// </summary>
+        public bool OnlineAeProducts(long[] productIds)
+        {
+            JObject json = CallProduct("api.onlineAeProduct", Params("productIds", string.Join(";", productIds)));
+            return Bool(json, "success");
         }
     }
 }

@@ -21,6 +21,11 @@ namespace JSON.GTA.Ali.DAL
             return new MSOrderDAL();
         }
 
+        public IProductDAL CreateProductDAL(JSON.GTA.Entity.OnlineShop shop)
+        {
+            return new ProductDAL(shop);
+        }
+
         public IMappingDAL CreateMappingDAL()
         {
             return new MappingDAL();

@@ -5,5 +5,9 @@ namespace JSON.GTA.IDAL
     /// </summary>
     public interface IShop
     {
+        /// <summary>
+        /// 用户名下的一个店铺（用户没有该店铺时为空）
+        /// </summary>
+        JSON.GTA.Entity.ONLINE_SHOP Get(long userID, long shopId);
     }
 }

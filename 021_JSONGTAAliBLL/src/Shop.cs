@@ -1,4 +1,5 @@
 using JSON.GTA.Ali.AliFactory;
+using JSON.GTA.Ali.IAli;
 
 namespace JSON.GTA.Ali.BLL
 {

@@ -13,5 +13,10 @@ namespace JSON.GTA.Ali.Entity
             get { return (int)FromShopType; }
             set { FromShopType = (ShopType)(value ?? 0); }
         }
+
+        public string GetProductOnlineId()
+        {
+            return ProductId.HasValue ? ProductId.Value.ToString() : string.Empty;
+        }
     }
 }

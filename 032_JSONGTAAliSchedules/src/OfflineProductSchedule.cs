@@ -1,6 +1,5 @@
 using JSON.GTA.Entity;
 using JSON.GTA.Infrastructure;
-using JSON.GTA.Plugins.TaskSchedule;
 using JSON.Libraries.TaskService.Core;
 using JSON.Libraries.TaskService.Extension;
 using System;

@@ -14,5 +14,10 @@ namespace JSON.GTA.Entity
         /// 标题
         /// </summary>
         string Subject { get; set; }
+
+        /// <summary>
+        /// 商品在其平台上的线上编号（未发布时为空）
+        /// </summary>
+        string GetProductOnlineId();
     }
 }

@@ -109,5 +109,31 @@ namespace JSON.GTA.Entity
             }
             return old;
         }
+
+        /// <summary>
+        /// 旧平台模块的 ONLINE_SHOP 转为店铺（DBS 与 Databases 成为 Databases）
+        /// </summary>
+        public static explicit operator OnlineShop(ONLINE_SHOP shop)
+        {
+            if (shop == null)
+                return null;
+            var result = new OnlineShop((int)shop.SHOP_ID, shop.ShopType, shop.SHOP_IDENTITY)
+            {
+                Nickname = shop.SHOP_NAME,
+                AccessToken = shop.SHOP_AccessToken,
+                RefreshToken = shop.SHOP_RefreshToken,
+                DefaultFromAddress = shop.DefaultFromAddress,
+                IsDisplay = shop.IsDisplay,
+                Sort = shop.Sort,
+                Currency = shop.Currency,
+                SettingString = shop.SettingString,
+                Authrized = shop.Expired == false,
+            };
+            foreach (var database in shop.Databases)
+                result.Databases[database.Key] = database.Value;
+            foreach (var database in shop.DBS.Values)
+                result.Databases[(DatabaseType)database.DB_TYPE] = new DatabaseInfo(database.DB_PATH, database.DB_PASSWORD);
+            return result;
+        }
     }
 }

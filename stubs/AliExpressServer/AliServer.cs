@@ -58,6 +58,7 @@ namespace AliExpressServer
                 { "api.findAeProductById", FindProductById },
                 { "api.postAeProduct", PostProduct },
                 { "api.editAeProduct", EditProduct },
+                { "api.onlineAeProduct", OnlineProducts },
             };
         }
 
@@ -497,6 +498,31 @@ namespace AliExpressServer
             edited["gmtModified"] = ApiTime(DateTime.Now);
             shop.Products[shop.Products.IndexOf(product)] = edited;
             return new JObject { { "success", true }, { "productId", productId } };
+        }
+
+        /// <summary>
+        /// Puts products back on sale (productIds separated by ';'); an unknown product is refused and none changes.
+        /// </summary>
+        private JObject OnlineProducts(Shop shop, Dictionary<string, string> parameters)
+        {
+            string ids = Get(parameters, "productIds");
+            if (string.IsNullOrWhiteSpace(ids))
+                throw new ApiError("isv.missing-parameter:productIds", "productIds is required");
+            var products = new List<JObject>();
+            foreach (string id in ids.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                long productId;
+                JObject product = long.TryParse(id, out productId) ? Find(shop.Products, "productId", productId) : null;
+                if (product == null)
+                    throw new ApiError("isv.product-not-found", "product " + id + " not found");
+                products.Add(product);
+            }
+            foreach (JObject product in products)
+            {
+                product["productStatusType"] = "onSelling";
+                product["gmtModified"] = ApiTime(DateTime.Now);
+            }
+            return new JObject { { "success", true }, { "modifyCount", products.Count } };
         }
         #endregion
     }
