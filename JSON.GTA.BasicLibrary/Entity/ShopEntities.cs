@@ -128,7 +128,7 @@ namespace JSON.GTA.Entity
                 DefaultFromAddress = shop.DefaultFromAddress,
                 IsDisplay = shop.IsDisplay,
                 Sort = shop.Sort,
-                Currency = shop.Currency,
+                Currency = shop.Currency == null ? null : shop.Currency.CurrencyCode,
                 SettingString = shop.SettingString,
                 Authrized = shop.Expired == false,
             };
