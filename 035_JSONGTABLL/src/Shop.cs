@@ -1,16 +1,22 @@
 using JSON.GTA.DALFactory;
+using JSON.GTA.Entity;
 
 namespace JSON.GTA.BLL
 {
     /// <summary>
-    /// 本地用户库中的店铺（ONLINE_SHOP），经数据层工厂的店铺对象读取
+    /// 店铺的本地资料（显示名称；用户名下的店铺）
     /// </summary>
     public class Shop
     {
+        public bool ChangeDisplayName(ONLINE_SHOP shop, string displayName)
+        {
+            return Factory.EnsureInstance().CreateShopDAL().ChangeDisplayName(shop, displayName);
+        }
+
         /// <summary>
         /// 用户名下的一个店铺；用户没有该店铺时为空
         /// </summary>
-        public JSON.GTA.Entity.ONLINE_SHOP GetById(long userId, long shopId)
+        public ONLINE_SHOP GetById(long userId, long shopId)
         {
             return Factory.EnsureInstance().CreateShopDAL().Get(userId, shopId);
         }
