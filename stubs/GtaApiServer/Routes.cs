@@ -368,7 +368,7 @@ namespace GtaApiServer
                 if (code == null || refresh)
                 {
                     codes.Remove(code);
-                    codes.Add(code = new JObject { ["OrderId"] = orderId, ["PackageCode"] = "PK" + NextId().ToString("D8") });
+                    codes.Add(code = new JObject { ["OrderId"] = orderId, ["PackageCode"] = NextId().ToString("D10") });
                 }
                 result.Add(code);
             }

@@ -81,6 +81,9 @@ namespace WishServer
         {
             lock (_lock)
             {
+                // a released order's history starts with its release (RecordsType.ORDER_RELEASED)
+                if (!(order["FulfillmentRecords"] is JArray))
+                    order["FulfillmentRecords"] = new JArray(new JObject { ["EventType"] = "ORDER_RELEASED", ["EventTime"] = order["Releasedat"] });
                 _merchants[merchantId].Orders[(string)order["Id"]] = order;
             }
         }

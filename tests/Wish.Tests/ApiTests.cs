@@ -21,18 +21,7 @@ namespace Wish.Tests
 
         private void AddOrder(string id, string state, int daysAgo)
         {
-            DateTime released = DateTime.UtcNow.AddDays(-daysAgo);
-            _fixture.Server.AddOrder(WishServerFixture.MerchantId, JObject.FromObject(new
-            {
-                Id = id,
-                TransactionId = "T" + id,
-                State = state,
-                Releasedat = released,
-                Updatedat = released,
-                OrderPayment = new { GeneralPaymentDetails = new { ProductPrice = new { Amount = 12.5m, CurrencyCode = "USD" }, ProductQuantity = 3, PaymentTotal = new { Amount = 40m, CurrencyCode = "USD" }, ProductMerchantPayment = new { Amount = 30m, CurrencyCode = "USD" }, ProductShippingPrice = new { Amount = 2.5m, CurrencyCode = "USD" }, ShippingMerchantPayment = new { Amount = 2m, CurrencyCode = "USD" } } },
-                ProductInformation = new { Id = "P" + id, VariationId = "V" + id, Sku = "SKU-" + id, Name = "Mug", Color = "red", Size = "M" },
-                FullAddress = new { ShippingDetail = new { Name = "Ann Lee", StreetAddress1 = "1 Main St", StreetAddress2 = "Apt 2", StreetAddress3 = "Floor 3", City = "Austin", State = "TX", Zipcode = "73301", CountryCode = "US", PhoneNumber = new { CountryCode = "1", Number = "5550100" } } }
-            }));
+            _fixture.AddOrder(WishServerFixture.MerchantId, id, state, daysAgo);
         }
 
         private JObject Online(string orderId)
