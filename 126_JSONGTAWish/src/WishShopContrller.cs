@@ -18,7 +18,7 @@ namespace JSON.GTA.Wish
     /// Singleton controller for this store type. IDataErrorInfo only reports whether an
     /// authorization code is present.
     /// </summary>
-    public class WishShopContrller : IShopContrller, IDataErrorInfo
+    public partial class WishShopContrller : IShopContrller, IDataErrorInfo
     {
         /// <summary>
         /// The only instance, because the constructor is private.

@@ -19,7 +19,7 @@ namespace JSON.GTA.Wish.ViewModels
             get; private set;
         }
         
-        private ONLINE_SHOP _currentShop;
+        private OnlineShop _currentShop;
 
         private bool  _isWaiting;
         /// <summary>

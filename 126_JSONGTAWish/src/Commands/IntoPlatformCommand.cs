@@ -12,10 +12,8 @@ using Microsoft.Practices.Unity;
 using System;
 using System.Windows.Input;
 using System.Windows;
-using JSON.GTA.Controls.Image;
 using JSON.GTA.Wish.ViewModels;
 using System.Reflection;
-using JSON.GTA.Language;
 
 
 namespace JSON.GTA.Wish.Commands
