@@ -13,6 +13,9 @@ namespace JSON.GTA.Magento.IAPI
 
         public static MagentoServiceClient GetClient(string shopAddress)
         {
+            // the shop is kept as host[:port] (MagentoShopContrller.Add); http:// as Add assumes it
+            if (!shopAddress.StartsWith("http"))
+                shopAddress = "http://" + shopAddress;
             var uri = new Uri(shopAddress.TrimEnd('/') + ServicePath);
             var binding = new BasicHttpBinding(uri.Scheme == Uri.UriSchemeHttps ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.None);
             binding.MaxReceivedMessageSize = int.MaxValue;

@@ -1,0 +1,121 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using JSON.GTA.Entity;
+using JSON.GTA.Exceptions;
+using JSON.GTA.Magento.BLL;
+using JSON.GTA.Magento.Entity;
+using JSON.GTA.Utilities;
+using Xunit;
+using ShopType = JSON.GTA.API.Contract.ShopType;
+
+namespace Magento.Tests
+{
+    /// <summary>
+    /// The shop jobs against the Magento stand-in (stubs/MagentoServer), through the BLL and the
+    /// SOAP API the program loads: sign-in, products, and an order held, invoiced and shipped.
+    /// </summary>
+    public class ShopJobTests : IDisposable
+    {
+        private readonly MagentoServer.MagentoServer _server;
+
+        public ShopJobTests()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            _server = new MagentoServer.MagentoServer(port);
+            _server.AddUser("apiuser", "key-1");
+            _server.Start();
+        }
+
+        public void Dispose()
+        {
+            _server.Dispose();
+        }
+
+        /// <summary>
+        /// A shop as the add-shop window makes it: the address's host:port and the API user and key.
+        /// </summary>
+        private OnlineShop Shop(string apiKey)
+        {
+            var shop = new OnlineShop(0, ShopType.Magento, new Uri(_server.ShopUri).Authority);
+            shop.RefreshToken = SerializeHelper.Serialize<string[]>(new[] { "apiuser", apiKey }, SerializeType.Json);
+            return shop;
+        }
+
+        private OnlineShop SignedIn()
+        {
+            var shop = Shop("key-1");
+            Assert.True(JSON.GTA.Magento.BLL.Shop.Login(shop));
+            return shop;
+        }
+
+        [Fact]
+        public void TheApiUserSignsInAndAWrongKeyIsRefused()
+        {
+            var shop = SignedIn();
+            Assert.False(string.IsNullOrEmpty(shop.AccessToken));
+            var refused = Assert.Throws<ApiException>(() => JSON.GTA.Magento.BLL.Shop.Login(Shop("wrong")));
+            Assert.Contains("Access denied", refused.Message);
+        }
+
+        [Fact]
+        public void ProductsAreDownloadedAndANewOneIsPublished()
+        {
+            int id = _server.AddProduct("MUG-1", "Coffee mug", 9.5, 20);
+            var api = JSON.GTA.Magento.APIFactory.APIFactory.CreateProductAPI((ONLINE_SHOP)SignedIn());
+
+            Assert.Equal(new[] { id }, api.GetProductIds());
+            var mug = api.GetFullInfo(id);
+            Assert.Equal("Coffee mug", mug.Subject);
+            Assert.Equal(9.5, mug.Price);
+
+            var scarf = new MgtProduct { Sku = "SC-1", Subject = "Cotton scarf", Price = 12.5, Weight = 0.2, Quantity = 3, Stock = MgtProductStock.InStock };
+            api.Publish(scarf, api.GetAttributeSet().AttrSetId);
+            Assert.NotNull(scarf.ProductId);
+            var published = _server.GetProduct("SC-1");
+            Assert.Equal("Cotton scarf", (string)published.Element(MagentoServer.MagentoServer.M + "name"));
+            Assert.Equal(2, api.GetProductIds().Length);
+        }
+
+        [Fact]
+        public void AnOrderIsHeldThenInvoicedAndShippedWithATrack()
+        {
+            _server.AddOrder("100000042", "Ann", "Lee", new MagentoServer.MagentoServer.OrderLine { Sku = "MUG-1", Name = "Coffee mug", Qty = 2, Price = 9.5 });
+            ProgramHost.Run(HoldInvoiceAndShip, new Uri(_server.ShopUri).Authority);
+            Assert.Equal("complete", (string)_server.GetOrder("100000042").Element(MagentoServer.MagentoServer.M + "status"));
+            var sent = Assert.Single(_server.GetTracks("100000042"));
+            Assert.Equal("1Z999AA10123456784", (string)sent.Element(MagentoServer.MagentoServer.M + "number"));
+            Assert.Equal("fedex", (string)sent.Element(MagentoServer.MagentoServer.M + "carrier_code"));
+        }
+
+        static void HoldInvoiceAndShip(string shopAddress)
+        {
+            var shop = new OnlineShop(0, ShopType.Magento, shopAddress);
+            shop.RefreshToken = SerializeHelper.Serialize<string[]>(new[] { "apiuser", "key-1" }, SerializeType.Json);
+            Assert.True(JSON.GTA.Magento.BLL.Shop.Login(shop));
+            // the orders page makes its shop the current one before it opens the BLL
+            JSON.GTA.AppContext.CurrentShop = shop;
+            var bll = MgtOrderBll.CreateInstance(shop);
+            var order = bll.GetSingle(new MgtOrder { IncrementId = "100000042" });
+            Assert.Equal(MgtOrderStatus.Pending, order.Status);
+            Assert.Equal("Ann Lee", order.ShippingName);
+
+            Assert.Equal(MgtOrderStatus.Holded, bll.Hold(order).Status);
+            // a held order takes no invoice
+            Assert.Throws<ApiException>(() => bll.Invoice("100000042", new MgtOrderItemModify[0], null));
+            order = bll.Unhold(order);
+            Assert.Equal(MgtOrderStatus.Pending, order.Status);
+
+            bll.LoadInfo(order, true);
+            var items = order.Info.Items;
+            Assert.NotNull(bll.Invoice(order.IncrementId, items.Select(i => new MgtOrderItemModify(i, MgtOrderItemModifyKind.Invoice)).ToArray(), "paid"));
+            var track = new MgtOrderTrackInfo { CarrierCode = Carrier.Instances.First(c => c.Value == "fedex"), TrackingNumber = "1Z999AA10123456784" };
+            Assert.True(bll.Ship(order.IncrementId, items.Select(i => new MgtOrderItemModify(i, MgtOrderItemModifyKind.Ship)).ToArray(), new[] { track }, "sent"));
+            Assert.Equal(MgtOrderStatus.Complete, bll.GetSingle(order).Status);
+        }
+    }
+}
