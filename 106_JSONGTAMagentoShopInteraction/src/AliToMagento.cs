@@ -22,13 +22,13 @@ namespace JSON.GTA.Magento.ShopInteraction
         {
             var convertedSource = Converter.ConvertFrom(sourceProduct);
             var targetProduct = convertedSource as MgtProduct;
-            var targetBll = MgtProductBll.CreateInstance(toShop);
+            var targetBll = MgtProductBll.CreateInstance((OnlineShop)toShop);
             // When the target shop lists websites, the product is linked to every one of them;
             // with no list, WebsiteIds keeps whatever the converter set.
-            if (MgtWebsiteBll.CreateInstance(toShop).Items != null)
+            if (MgtWebsiteBll.CreateInstance((OnlineShop)toShop).Items != null)
             {
                 targetProduct.WebsiteIds =
-                        MgtWebsiteBll.CreateInstance(toShop).Items.Select(tmp => { return tmp.WebsiteId; }).ToArray();
+                        MgtWebsiteBll.CreateInstance((OnlineShop)toShop).Items.Select(tmp => { return tmp.WebsiteId; }).ToArray();
 
             }
             targetBll.Save(targetProduct);

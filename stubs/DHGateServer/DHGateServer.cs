@@ -32,6 +32,7 @@ namespace DHGateServer
             public string AuthorizationCode;
             public readonly List<JObject> Orders = new List<JObject>();
             public readonly List<JObject> Deliveries = new List<JObject>();
+            public readonly List<JObject> OnlineOrders = new List<JObject>();
         }
 
         private readonly HttpListener _listener = new HttpListener();
@@ -60,6 +61,12 @@ namespace DHGateServer
         {
             new JObject { ["shippingTypeId"] = "1", ["name"] = "EMS", ["description"] = "EMS" },
             new JObject { ["shippingTypeId"] = "2", ["name"] = "CHINAPOST", ["description"] = "China Post Air Mail" },
+        };
+
+        public readonly JArray Channels = new JArray
+        {
+            new JObject { ["channelId"] = "1001", ["gateCode"] = "SZ", ["collectType"] = "1", ["name"] = "DHLink-Standard", ["description"] = "敦煌线上发货标准物流" },
+            new JObject { ["channelId"] = "1002", ["gateCode"] = "SZ", ["collectType"] = "2", ["name"] = "DHLink-Express", ["description"] = "敦煌线上发货快速物流" },
         };
 
         public DHGateServer(int port)
@@ -175,9 +182,17 @@ namespace DHGateServer
                     body = reader.ReadToEnd();
                 }
                 NameValueCollection form = HttpUtility.ParseQueryString(context.Request.Url.Query);
-                if (context.Request.HttpMethod == "POST")
+                // order placement posts "data=" and the JSON as it is; the other calls post a form
+                if (context.Request.HttpMethod == "POST" && form["method"] != null && body.StartsWith("data="))
+                    form["data"] = body.Substring(5);
+                else if (context.Request.HttpMethod == "POST")
                     form.Add(HttpUtility.ParseQueryString(body));
                 string path = context.Request.Url.AbsolutePath.TrimEnd('/');
+                if (path.StartsWith("/dop/label/"))
+                {
+                    Label(context, path.Substring(11));
+                    return;
+                }
                 lock (_lock)
                 {
                     if (path == "/dop/oauth2/access_token")
@@ -301,8 +316,90 @@ namespace DHGateServer
                     return new JObject { ["meauserList"] = Measures.DeepClone() };
                 case "dh.shipping.typelist":
                     return new JObject { ["shippingTypeList"] = ShippingTypes.DeepClone() };
+                case "dh.online.channel.list":
+                    return new JObject { ["data"] = Channels.DeepClone() };
+                case "dh.online.order.place":
+                    return PlaceOnlineOrder(seller, JObject.Parse(form["data"] ?? "{}"));
+                case "dh.online.order.get":
+                    var wanted = JObject.Parse(form["data"] ?? "{}");
+                    var placed = seller.OnlineOrders.FirstOrDefault(o => (string)o["trackno"] == (string)wanted["trackingNumber"] || (string)o["refnumb"] == (string)wanted["order_no"]);
+                    if (placed == null)
+                        throw new RefusedException("21", "物流订单不存在");
+                    return new JObject { ["data"] = placed.DeepClone() };
+                case "dh.online.label.get":
+                    var numbers = (JArray)JObject.Parse(form["data"] ?? "{}")["trackingNumbers"] ?? new JArray();
+                    return new JObject { ["data"] = new JObject { ["urls"] = new JArray(numbers.Select(n => (string)n)
+                        .Where(n => seller.OnlineOrders.Any(o => (string)o["trackno"] == n))
+                        .Select(n => string.Format("http://127.0.0.1:{0}/dop/label/{1}.pdf", Port, n))) } };
                 default:
                     throw new RefusedException("3", "不支持的方法 " + form["method"]);
+            }
+        }
+
+        /// <summary>
+        /// A DHGate online-logistics order for one package: a tracking number is issued on the
+        /// channel given (channelId), refnumb is the seller's order number (order_no).
+        /// </summary>
+        private JObject PlaceOnlineOrder(Seller seller, JObject data)
+        {
+            string orderNo = (string)data["order_no"];
+            if (string.IsNullOrWhiteSpace(orderNo) || !(data["product"] is JArray) || !((JArray)data["product"]).Any())
+                throw new RefusedException("25", "订单号和商品不能为空");
+            if (seller.OnlineOrders.Any(o => (string)o["refnumb"] == orderNo))
+                throw new RefusedException("26", "订单号已存在");
+            var placed = new JObject
+            {
+                ["trackno"] = "DH" + (100000000 + seller.OnlineOrders.Count + 1) + "CN",
+                ["refnumb"] = orderNo,
+                ["channelId"] = data["channelId"] ?? data["channel_id"],
+                ["order"] = data.DeepClone(),
+            };
+            seller.OnlineOrders.Add(placed);
+            return new JObject { ["data"] = new JObject { ["trackno"] = placed["trackno"], ["refnumb"] = orderNo } };
+        }
+
+        /// <summary>
+        /// A placed order's label: a one-page PDF naming the tracking number
+        /// </summary>
+        private void Label(HttpListenerContext context, string file)
+        {
+            string number = Path.GetFileNameWithoutExtension(file);
+            bool known;
+            lock (_lock)
+                known = _sellers.Values.Any(s => s.OnlineOrders.Any(o => (string)o["trackno"] == number));
+            string text = "BT /F1 18 Tf 40 100 Td (" + number + ") Tj ET";
+            var objects = new[]
+            {
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 283 425] /Contents 4 0 R /Resources << /Font << /F1 5 0 R >> >> >>",
+                "<< /Length " + text.Length + " >>\nstream\n" + text + "\nendstream",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
+            };
+            var pdf = new StringBuilder("%PDF-1.4\n");
+            var offsets = new List<int>();
+            for (int i = 0; i < objects.Length; i++)
+            {
+                offsets.Add(pdf.Length);
+                pdf.AppendFormat("{0} 0 obj\n{1}\nendobj\n", i + 1, objects[i]);
+            }
+            int xref = pdf.Length;
+            pdf.AppendFormat("xref\n0 {0}\n0000000000 65535 f \n", objects.Length + 1);
+            foreach (var offset in offsets)
+                pdf.AppendFormat("{0:D10} 00000 n \n", offset);
+            pdf.AppendFormat("trailer\n<< /Size {0} /Root 1 0 R >>\nstartxref\n{1}\n%%EOF\n", objects.Length + 1, xref);
+            byte[] bytes = Encoding.ASCII.GetBytes(pdf.ToString());
+            try
+            {
+                context.Response.StatusCode = known ? 200 : 404;
+                context.Response.ContentType = "application/pdf";
+                context.Response.ContentLength64 = known ? bytes.Length : 0;
+                if (known)
+                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+            }
+            catch (Exception)
+            {
             }
         }
 

@@ -3,7 +3,9 @@
 // jobs make: the OAuth token service (/dop/oauth2/access_token: authorization_code and
 // refresh_token grants) and the dop router (/dop/router, GET or form POST, "method" and "v" naming
 // the call): dh.user.seller.get, dh.order.list.get (2.0), dh.order.get (2.0), dh.order.product.get
-// (1.0), dh.order.delivery.save, dh.base.countrys.get, dh.base.measures.get, dh.shipping.typelist.
+// (1.0), dh.order.delivery.save, dh.base.countrys.get, dh.base.measures.get, dh.shipping.typelist,
+// and the online logistics: dh.online.channel.list, dh.online.order.place, dh.online.order.get,
+// dh.online.label.get (the labels, one-page PDFs, at /dop/label/<tracking number>.pdf).
 // It answers from what it holds in memory: sellers registered on its command line
 // (supplierId:authorizationCode) or by a test, and the orders it is given.
 //

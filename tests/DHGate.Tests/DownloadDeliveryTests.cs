@@ -154,6 +154,30 @@ namespace DHGate.Tests
             Assert.Equal("EMS", (string)order["orderDeliveryList"][0]["shippingType"]);
         }
 
+        [Fact]
+        public void AnOnlineLogisticsOrderIsPlacedOnAChannelAndItsLabelFetched()
+        {
+            ProgramHost.Run(PlaceOnlineOrder);
+        }
+
+        static void PlaceOnlineOrder()
+        {
+            var bll = OrderBLL.CreateInstance(ProgramHost.CreateShop());
+            var channel = bll.GetDHChannel().First();
+            Assert.Equal("DHLink-Standard", channel.Name);
+
+            var data = new { order_no = "88001", channelId = channel.ChannelId, product = new[] { new { quantity = 2, en_name = "mug", cn_name = "杯子", product_price = 11.0 } } };
+            var placed = bll.CreadOrdert(Newtonsoft.Json.JsonConvert.SerializeObject(data)).Value<JObject>("data");
+            Assert.Equal("88001", (string)placed["refnumb"]);
+            // the same order number is refused a second time
+            Assert.ThrowsAny<Exception>(() => bll.CreadOrdert(Newtonsoft.Json.JsonConvert.SerializeObject(data)));
+
+            var urls = bll.GetOnlinePrintLabels(null, new System.Collections.Generic.List<DHPackage> { new DHPackage { TrackingNumber = (string)placed["trackno"] } });
+            var url = Assert.Single(urls);
+            using (var client = new WebClient())
+                Assert.StartsWith("%PDF", System.Text.Encoding.ASCII.GetString(client.DownloadData(url)));
+        }
+
         static void Deliver()
         {
             OnlineShop shop;

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
 using JSON.GTA.Exceptions;
 using JSON.GTA.Magento.BLL;
@@ -63,22 +64,52 @@ namespace Magento.Tests
         }
 
         [Fact]
-        public void ProductsAreDownloadedAndANewOneIsPublished()
+        public void AProductIsDownloadedIntoTheShopsStoreAndANewOneIsPublished()
         {
             int id = _server.AddProduct("MUG-1", "Coffee mug", 9.5, 20);
-            var api = JSON.GTA.Magento.APIFactory.APIFactory.CreateProductAPI((ONLINE_SHOP)SignedIn());
+            ProgramHost.Run(DownloadAndPublish, new Uri(_server.ShopUri).Authority + "|" + id);
+            Assert.Equal("Cotton scarf", (string)_server.GetProduct("SC-1").Element(MagentoServer.MagentoServer.M + "name"));
+        }
 
-            Assert.Equal(new[] { id }, api.GetProductIds());
-            var mug = api.GetFullInfo(id);
-            Assert.Equal("Coffee mug", mug.Subject);
-            Assert.Equal(9.5, mug.Price);
+        static void DownloadAndPublish(string argument)
+        {
+            var parts = argument.Split('|');
+            var shop = OpenShop(parts[0]);
+            var bll = MgtProductBll.CreateInstance(shop);
+            // the products page loads the shop's local products first
+            bll.Load();
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => bll.Items != null, 10000));
 
-            var scarf = new MgtProduct { Sku = "SC-1", Subject = "Cotton scarf", Price = 12.5, Weight = 0.2, Quantity = 3, Stock = MgtProductStock.InStock };
-            api.Publish(scarf, api.GetAttributeSet().AttrSetId);
+            var mug = bll.DownloadSingle(int.Parse(parts[1]));
+            var stored = bll.GetFullInfo(mug.Id);
+            Assert.Equal("Coffee mug", stored.Subject);
+            Assert.Equal(9.5, stored.Price);
+            Assert.Equal(int.Parse(parts[1]), stored.ProductId);
+
+            var scarf = new MgtProduct { Sku = "SC-1", Subject = "Cotton scarf", Description = "soft", ShortDescription = "scarf", Price = 12.5, Weight = 0.2, Quantity = 3, Stock = MgtProductStock.InStock };
+            bll.Publish(scarf);
+            Assert.Null(scarf.ErrorMessage);
             Assert.NotNull(scarf.ProductId);
-            var published = _server.GetProduct("SC-1");
-            Assert.Equal("Cotton scarf", (string)published.Element(MagentoServer.MagentoServer.M + "name"));
-            Assert.Equal(2, api.GetProductIds().Length);
+            Assert.Equal(MgtProductLocalStatus.Online, bll.GetFullInfo(scarf.Id).LocalStatus);
+        }
+
+        /// <summary>
+        /// The shop signed in and opened as the program opens it: its stores created, made the current shop.
+        /// </summary>
+        static OnlineShop OpenShop(string shopAddress)
+        {
+            string data = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
+            if (System.IO.Directory.Exists(data))
+                System.IO.Directory.Delete(data, true);
+            JSON.GTA.DAL.DB.Maintainer.UserDBCreateOrUpgrade();
+            var shop = new OnlineShop(11, ShopType.Magento, shopAddress) { Nickname = "mgt" };
+            shop.RefreshToken = SerializeHelper.Serialize<string[]>(new[] { "apiuser", "key-1" }, SerializeType.Json);
+            Assert.True(JSON.GTA.Magento.BLL.Shop.Login(shop));
+            new JSON.GTA.DAL.DB.Maintainer().CreateOrUpgrade(shop);
+            JSON.GTA.AppContext.SetAccount(new MemberInfo(1, "seller", "password", new System.Collections.Generic.List<ShopInfo>()) { Marks = new System.Collections.ObjectModel.ReadOnlyCollection<MemberMark>(new MemberMark[0]) }, null, new[] { shop });
+            // the shop's pages make it the current shop before they open its BLLs
+            JSON.GTA.AppContext.CurrentShop = shop;
+            return shop;
         }
 
         [Fact]
@@ -94,11 +125,7 @@ namespace Magento.Tests
 
         static void HoldInvoiceAndShip(string shopAddress)
         {
-            var shop = new OnlineShop(0, ShopType.Magento, shopAddress);
-            shop.RefreshToken = SerializeHelper.Serialize<string[]>(new[] { "apiuser", "key-1" }, SerializeType.Json);
-            Assert.True(JSON.GTA.Magento.BLL.Shop.Login(shop));
-            // the orders page makes its shop the current one before it opens the BLL
-            JSON.GTA.AppContext.CurrentShop = shop;
+            var shop = OpenShop(shopAddress);
             var bll = MgtOrderBll.CreateInstance(shop);
             var order = bll.GetSingle(new MgtOrder { IncrementId = "100000042" });
             Assert.Equal(MgtOrderStatus.Pending, order.Status);

@@ -31,6 +31,7 @@ namespace JSON.GTA.DAL.DB
                 new AriseProduct(),
                 new JumiaProduct(),
                 new DHGateOrder(),
+                new MgtProduct(),
                 new EbayOrder() };
         }
 
