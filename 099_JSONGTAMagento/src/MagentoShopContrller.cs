@@ -280,7 +280,10 @@ JSON.GTA.API.Contract.NavigationMenus.FirstPage, JSON.GTA.API.Contract.Navigatio
 
         private static void Setting_Execute(OnlineShop shop)
         {
-            var shopOption = new JSON.GTA.Magento.Views.ShopOption((ONLINE_SHOP)shop);
+            // the window edits the shop's own settings (MgtShopSetting) through the old shop form
+            var oldShop = (ONLINE_SHOP)shop;
+            oldShop.Setting = shop.Setting;
+            var shopOption = new JSON.GTA.Magento.Views.ShopOption(oldShop);
             shopOption.ShowDialog();
         }
 
