@@ -32,7 +32,7 @@ namespace DHGate.Tests
         public DownloadDeliveryTests()
         {
             _dhgate = new DHGateServer.DHGateServer(FreePort());
-            _dhgate.AddSeller("dhseller");
+            _dhgate.AddSeller("dhseller", "code-1");
             _dhgate.AddAccessToken("dhseller", "token-1");
             _dhgate.AddOrder("dhseller", Order(7001, "103001", "Ann"));
             _dhgate.AddOrder("dhseller", Order(7002, "111111", "Bob"));
@@ -40,7 +40,7 @@ namespace DHGate.Tests
             _api = new GtaApiServer.ApiServer(_apiPort);
             _api.RegisterAccount("seller01", "pass-01");
             _api.Start();
-            SetAppSettings(_dhgate.RouterUri, string.Format("http://127.0.0.1:{0}/", _apiPort));
+            SetAppSettings(_dhgate.RouterUri, _dhgate.AuthorizationUri, string.Format("http://127.0.0.1:{0}/", _apiPort));
         }
 
         public void Dispose()
@@ -61,12 +61,12 @@ namespace DHGate.Tests
         /// <summary>
         /// The program domain reads the test program's .config afresh: the router and the program's server go there.
         /// </summary>
-        static void SetAppSettings(string routerUri, string apiUri)
+        static void SetAppSettings(string routerUri, string authorizationUri, string apiUri)
         {
             string file = typeof(ProgramHost).Assembly.Location + ".config";
             var config = XDocument.Load(file);
             var settings = config.Root.Element("appSettings");
-            foreach (var pair in new[] { Tuple.Create("DHGateRouterUri", routerUri), Tuple.Create("ApiUri", apiUri) })
+            foreach (var pair in new[] { Tuple.Create("DHGateRouterUri", routerUri), Tuple.Create("DHGateAuthorizationUri", authorizationUri), Tuple.Create("ApiUri", apiUri) })
             {
                 settings.Elements("add").Where(e => (string)e.Attribute("key") == pair.Item1).Remove();
                 settings.Add(new XElement("add", new XAttribute("key", pair.Item1), new XAttribute("value", pair.Item2)));
@@ -115,6 +115,23 @@ namespace DHGate.Tests
             bll.RefreshCountrys();
             bll.Download(new DateTime(2026, 11, 25), new DateTime(2026, 12, 5), new[] { DHOrderStatus.TheSellerShippedReady });
             return bll;
+        }
+
+        [Fact]
+        public void AShopIsBoundByItsAuthorizationCodeAndSignsInAgainByItsRefreshToken()
+        {
+            ProgramHost.Run(Bind);
+        }
+
+        static void Bind()
+        {
+            var shop = ShopBLL.Bind("code-1");
+            Assert.Equal("dhseller", shop.ShopIdentity);
+            string firstToken = shop.AccessToken;
+            // the code is spent: binding again with it is refused
+            Assert.ThrowsAny<Exception>(() => ShopBLL.Bind("code-1"));
+            Assert.True(ShopBLL.Login(shop));
+            Assert.NotEqual(firstToken, shop.AccessToken);
         }
 
         [Fact]
