@@ -10,6 +10,7 @@ using eBay.Service.Core.Sdk;
 using eBay.Service.Util;
 using JSON.GTA.Entity;
 using JSON.GTA.Security.AutoLogin;
+using JSON.GTA.BasicLibrary;
 
 namespace JSON.GTA.Ebay.API {
     /// <summary>
@@ -1061,7 +1062,7 @@ namespace JSON.GTA.Ebay.API {
             // FixedPriceItem. Every other local type is converted by its enum member name and must
             // exist in the SDK enum, or Enum.Parse throws.
             if (i.ListingType == EbayListingTypeCode.Variation ) {
-                item.ListingType = ListingTypeCodeType.FixedPriceItem ;
+                item.ListingType = eBay.Service.Core.Soap.ListingTypeCodeType.FixedPriceItem ;
             } else {
                 item.ListingType = (eBay.Service.Core.Soap.ListingTypeCodeType)Enum.Parse(typeof(eBay.Service.Core.Soap.ListingTypeCodeType), i.ListingType.ToString());
             }
@@ -1460,7 +1461,7 @@ namespace JSON.GTA.Ebay.API {
                     shippingDetails.ShippingDiscountProfileID = i.ShippingDetails.ShippingDiscountProfileID;
                 }
                 // The shipping type is always sent and is converted by enum member name.
-                shippingDetails.ShippingType = (ShippingTypeCodeType)Enum.Parse(typeof(ShippingTypeCodeType), i.ShippingDetails.ShippingType.ToString());
+                shippingDetails.ShippingType = (eBay.Service.Core.Soap.ShippingTypeCodeType)Enum.Parse(typeof(eBay.Service.Core.Soap.ShippingTypeCodeType), i.ShippingDetails.ShippingType.ToString());
                 if (i.ShippingDetails.InternationalShippingServiceOption != null && i.ShippingDetails.InternationalShippingServiceOption.Count() > 0) {
                     InternationalShippingServiceOptionsTypeCollection isoc = new  InternationalShippingServiceOptionsTypeCollection ();
                     foreach (EbayItemInternationalShippingServiceOptions iss  in i.ShippingDetails.InternationalShippingServiceOption) {

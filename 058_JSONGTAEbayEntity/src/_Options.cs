@@ -82,7 +82,8 @@ namespace JSON.GTA.Ebay.Entity {
         Shopping = 12,
         CustomCode = 13,
         [Display(Name = "多属性")]
-        Multiattribute = 14
+        Multiattribute = 14,
+        Variation = Multiattribute
     }
 
     public enum EbayMeasurementSystemCode {
@@ -548,6 +549,8 @@ namespace JSON.GTA.Ebay.Entity {
         /// </summary>
         Custom,
         CustomCode,
+        Start = Active,
+        Close = Ended,
     }
 
     public enum SelectAttr {
@@ -599,7 +602,8 @@ namespace JSON.GTA.Ebay.Entity {
         [Display(Name = "成功")]
         Success,
         [Display(Name = "失败")]
-        Fail
+        Fail,
+        Fali = Fail
     }
 
     public enum WhetherEnableFunctionsCode {

@@ -41,9 +41,26 @@ namespace eBay.Service.Core.Soap
         public string eBayAuthToken { get; set; }
     }
 
+    public enum DetailLevelCodeType { ReturnAll, ItemReturnDescription, ItemReturnAttributes, ItemReturnCategories, ReturnSummary, ReturnHeaders, ReturnMessages, CustomCode }
+
+    public class DetailLevelCodeTypeCollection : List<DetailLevelCodeType>
+    {
+        public DetailLevelCodeTypeCollection()
+        {
+        }
+
+        public DetailLevelCodeTypeCollection(DetailLevelCodeType[] items)
+            : base(items)
+        {
+        }
+    }
+
     public abstract class AbstractRequestType
     {
         public string Version { get; set; }
+
+        [XmlElement("DetailLevel")]
+        public DetailLevelCodeTypeCollection DetailLevel { get; set; }
 
         public string ErrorLanguage { get; set; }
 

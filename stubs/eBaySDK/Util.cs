@@ -20,6 +20,15 @@ namespace eBay.Service.Util
             int index = System.Array.IndexOf(SiteIds, siteID);
             return index < 0 ? SiteCodeType.CustomCode : (SiteCodeType)index;
         }
+
+        /// <summary>
+        /// The numeric site id of a site (-1 when unknown).
+        /// </summary>
+        public static int GetSiteID(SiteCodeType site)
+        {
+            int index = (int)site;
+            return index >= 0 && index < SiteIds.Length ? SiteIds[index] : -1;
+        }
     }
 
     public static class CurrencyUtility

@@ -11,7 +11,9 @@ namespace Ebay.Tests
         {
             return XElement.Parse(@"<Item><ItemID>110000000500</ItemID><Title>Blue ceramic mug</Title><Site>US</Site><Currency>USD</Currency>
   <SellingStatus><CurrentPrice currencyID='USD'>12.5</CurrentPrice><ListingStatus>Active</ListingStatus></SellingStatus>
-  <StartPrice currencyID='USD'>12.5</StartPrice><SKU>MUG-BLUE</SKU><ViewItemURL>http://www.ebay.com/itm/110000000500</ViewItemURL></Item>");
+  <StartPrice currencyID='USD'>12.5</StartPrice><SKU>MUG-BLUE</SKU><Quantity>10</Quantity><ListingType>FixedPriceItem</ListingType><ListingDuration>GTC</ListingDuration>
+  <PrimaryCategory><CategoryID>20625</CategoryID><CategoryName>Mugs</CategoryName></PrimaryCategory><ShipToLocations>Worldwide</ShipToLocations>
+  <ListingDetails><StartTime>2026-12-01T00:00:00.000Z</StartTime><EndTime>2026-12-31T00:00:00.000Z</EndTime><ViewItemURL>http://www.ebay.com/itm/110000000500</ViewItemURL></ListingDetails></Item>");
         }
 
         public static XElement Order(string orderId)
