@@ -125,9 +125,17 @@ namespace JSON.GTA.Entity
                 Nickname = shop.SHOP_NAME,
                 AccessToken = shop.SHOP_AccessToken,
                 RefreshToken = shop.SHOP_RefreshToken,
+                DefaultFromAddress = shop.DefaultFromAddress,
+                IsDisplay = shop.IsDisplay,
+                Sort = shop.Sort,
+                Currency = shop.Currency == null ? null : shop.Currency.CurrencyCode,
+                SettingString = shop.SettingString,
+                Authrized = shop.Expired == false,
             };
             foreach (var database in shop.Databases)
                 result.Databases[database.Key] = database.Value;
+            foreach (var database in shop.DBS.Values)
+                result.Databases[(DatabaseType)database.DB_TYPE] = new DatabaseInfo(database.DB_PATH, database.DB_PASSWORD);
             return result;
         }
     }
