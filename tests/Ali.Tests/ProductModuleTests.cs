@@ -62,5 +62,19 @@ namespace Ali.Tests
             Assert.Equal(new[] { 99, 99 }, product.SkuPriceList.Select(s => (int)s.IpmSkuStock));
             Assert.Equal(5, product.IpmSkuStock);
         }
+
+        [Fact]
+        public void AddImagePutsTheImageAtItsPlaceAndKeepsSixImages()
+        {
+            var product = new AliProduct { Images = AliProductImage.Create(new[] { 1, 2, 3, 4, 5, 6 }.Select(i => "https://img.example/" + i + ".jpg").ToArray()) };
+            var processor = new JSON.GTA.Ali.BatchEdit.Processor.AddImageProcessor(null, () => "https://img.example/bank.jpg");
+            var argument = (JSON.GTA.Ali.BatchEdit.Processor.AddImageProcessor.Info)processor.GetArgument();
+            argument.Postion = 3;
+            argument.Uri = "https://img.example/new.jpg";
+
+            product = (AliProduct)processor.Process(product, argument);
+
+            Assert.Equal(new[] { "1", "2", "new", "3", "4", "5" }, product.Images.Select(i => i.ImageUri.Replace("https://img.example/", "").Replace(".jpg", "")));
+        }
     }
 }

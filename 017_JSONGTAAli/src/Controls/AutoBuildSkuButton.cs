@@ -1,4 +1,6 @@
 using JSON.GTA.Ali.Entity;
+using JSON.GTA.BasicLibrary;
+using JSON.GTA.Entity;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -15,7 +17,7 @@ namespace JSON.GTA.Ali.Controls
             {
                 // The SKU dialog opens modally, owned by this button's window.
                 if (product.SkuPriceList.IsEmptyAndGreaterThanZero())
-                    new AutoBuildSkuCode(product) { Owner = Window.GetWindow(this) }.ShowDialog();
+                    new AutoBuildSkuCode(product.SkuPriceList) { Owner = Window.GetWindow(this) }.ShowDialog();
                 else
                     UserInterfaceFactory.Message.ShowMessage("规格为空");
             }

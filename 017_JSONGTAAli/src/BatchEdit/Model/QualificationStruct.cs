@@ -41,7 +41,7 @@ namespace JSON.GTA.Ali.BatchEdit.Model
 
         protected override CategoryQualification[] GetValue(AliProduct product)
         {
-            return product.QualificationStruct;
+            return product.QualificationStruct?.ToArray();
         }
 
         protected override bool SetValue(ref AliProduct product, CategoryQualification[] value)
@@ -50,7 +50,7 @@ namespace JSON.GTA.Ali.BatchEdit.Model
             // included.
             if (!product.QualificationStruct.IsEmptyAndGreaterThanZero())
             {
-                product.QualificationStruct = value;
+                product.QualificationStruct = value?.ToList();
             }
             else if (value == null)
             {
@@ -76,7 +76,7 @@ namespace JSON.GTA.Ali.BatchEdit.Model
                     }
                 }
 
-                product.QualificationStruct = list.ToArray();
+                product.QualificationStruct = list;
             }
             return true;
         }
