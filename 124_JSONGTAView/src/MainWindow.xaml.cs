@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using FilterEventArgs = System.Windows.Data.FilterEventArgs;
 using Image = System.Windows.Controls.Image;
+using WatermarkSetting = JSON.GTA.Utilities.WatermarkSetting;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Navigation;

@@ -244,7 +244,7 @@ namespace JSON.GTA.View.Utility
             return downloadUri;
         }
 
-        public void Start(int memberId, int level)
+        public void Start(int memberId, int level = 0)
         {
             // A temp directory left from an earlier run means staged files are waiting, so the
             // updater is launched without contacting the server.
