@@ -45,7 +45,7 @@ namespace JSON.GTA.Ali.Controls
         {
             // The directory is created on demand so that SaveSetting's WriteAllText does not fail
             // on a first run.
-            string path = JSON.GTA.Entity.OnlineShop.GetPlatformSettingPath(JSON.GTA.API.Contract.ShopType.AliExpress);
+            string path = JSON.GTA.Entity.OnlineShop.GetPlatformSettingPath(JSON.GTA.API.Contract.ShopType.Ali);
             if (!Directory.Exists(path))
             {
                 Directory.CreateDirectory(path);

@@ -27,7 +27,7 @@ namespace JSON.GTA.Ali.Views
             kinds.ItemsSource = Enum.GetValues(typeof(SmtOrderAnalyzeKinds));
             kinds.SelectedItem = SmtOrderAnalyzeKinds.ByDay;
 
-            shops.ItemsSource = _shops = AppContext.AssociatedShops.Where(s => s.IsDisplay && s.ShopType == ShopType.Ali_IAlibaba).ToArray();
+            shops.ItemsSource = _shops = AppContext.AssociatedShops.Where(s => s.IsDisplay && s.ShopType == ShopType.Ali).ToArray();
             // A missing or unreadable settings file yields null, so the first five shops are
             // preselected instead.
             var arr = Reader();

@@ -17,7 +17,7 @@ namespace JSON.GTA.Ali.Views.Warehouse
         /// The setting file sits in the AliExpress platform settings folder and holds a single
         /// "True" or "False".
         /// </summary>
-        private string configUrl = Path.Combine(JSON.GTA.Entity.OnlineShop.GetPlatformSettingPath(JSON.GTA.API.Contract.ShopType.AliExpress), "IsNoRemindSubmit.txt");
+        private string configUrl = Path.Combine(JSON.GTA.Entity.OnlineShop.GetPlatformSettingPath(JSON.GTA.API.Contract.ShopType.Ali), "IsNoRemindSubmit.txt");
 
         /// <summary>
         /// 是否提交
