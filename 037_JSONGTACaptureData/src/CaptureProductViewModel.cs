@@ -14,6 +14,7 @@ using System.Linq;
 using System.Windows;
 using GTA.Collect.Model;
 using JSON.GTA.CaptureData.Views;
+using ProductInfo = GTA.Collect.Model.ProductInfo;
 
 namespace JSON.GTA.CaptureData
 {
