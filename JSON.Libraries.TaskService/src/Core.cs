@@ -103,6 +103,17 @@ namespace JSON.Libraries.TaskService.Core
         {
             _folder.DeleteTask(name);
         }
+
+        /// <summary>
+        /// 注册（或替换）每天 start 时刻运行 path arguments 的任务
+        /// </summary>
+        public void RegisterTask(string name, string path, string arguments, DateTime start)
+        {
+            Scheduler.TaskDefinition definition = _folder.TaskService.NewTask();
+            definition.Triggers.Add(new Scheduler.DailyTrigger { StartBoundary = start });
+            definition.Actions.Add(new Scheduler.ExecAction(path, arguments, System.IO.Path.GetDirectoryName(path)));
+            _folder.RegisterTaskDefinition(name, definition);
+        }
     }
 
     /// <summary>
