@@ -23,7 +23,6 @@ namespace Wish.Tests
     [Collection("WishServer")]
     public class OrderStoreTests
     {
-        private const string Merchant = "merchant-store";
         private readonly WishServerFixture _fixture;
 
         public OrderStoreTests(WishServerFixture fixture)
@@ -34,12 +33,17 @@ namespace Wish.Tests
         [Fact]
         public void DownloadedOrdersLandInTheStoreAndReadBack()
         {
-            _fixture.Server.AddMerchant(Merchant, "code-store");
-            _fixture.AddOrder(Merchant, "s-open", "CONFIRMED", 3);
-            ProgramHost.Run(DownloadIntoStore, "token", _fixture.Server.IssueToken(Merchant));
+            _fixture.Server.AddMerchant("merchant-store");
+            _fixture.AddOrder("merchant-store", "s-open", "CONFIRMED", 3);
+            ProgramHost.Run(DownloadIntoStore, "merchant", "merchant-store", "token", _fixture.Server.IssueToken("merchant-store"));
         }
 
-        static void DownloadIntoStore()
+        /// <summary>
+        /// A signed-in account whose Wish sub-shop (as the program's server lists it) is the
+        /// stand-in's merchant, its order store created, and the order page's BLLs initialized as
+        /// the page does.
+        /// </summary>
+        static OrderBLL OpenOrderStore(out WishShop wishShop)
         {
             string data = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Data");
             if (Directory.Exists(data))
@@ -49,16 +53,23 @@ namespace Wish.Tests
             new Maintainer().CreateOrUpgrade();
             var shop = new OnlineShop(72, ShopType.Wish, "72") { Nickname = "wish-store", Setting = new ShopSetting() };
             new Maintainer().CreateOrUpgrade(shop);
-            // the account's Wish sub-shop as the program's server lists it
-            var subShop = new OnlineShop(73, ShopType.Wish, Merchant) { Nickname = "wish-02", WishLocalId = 2, IsDisplay = true, Authrized = true, AccessToken = ProgramHost.Arg("token") };
+            var subShop = new OnlineShop(73, ShopType.Wish, ProgramHost.Arg("merchant")) { Nickname = "wish-02", WishLocalId = 2, IsDisplay = true, Authrized = true, AccessToken = ProgramHost.Arg("token") };
             AppContext.SetAccount(new MemberInfo(1, "seller01", "pass-01", new List<ShopInfo>()) { Marks = new ReadOnlyCollection<MemberMark>(new MemberMark[0]) }, null, new[] { shop, subShop });
             var shops = ShopBLL.CreateInstance(shop);
             shops.EndInitialize(shops.BeginInitialize());
+            wishShop = shops.EnableShop.Single();
             var bll = OrderBLL.CreateInstance(shop);
             bll.EndInitialize(bll.BeginInitialize());
+            return bll;
+        }
+
+        static void DownloadIntoStore()
+        {
+            WishShop wishShop;
+            var bll = OpenOrderStore(out wishShop);
             var task = new GTATask("download", new Action(() => { }));
 
-            bll.HighDownloadOrder(shops.EnableShop.ToArray(), null, null, new[] { WishOrderOnlineState.APPROVED }, false, task);
+            bll.HighDownloadOrder(new[] { wishShop }, null, null, new[] { WishOrderOnlineState.APPROVED }, false, task);
 
             WishInvoice invoice = bll.BeginInitialize().Single();
             WishOrder order = invoice.OrderList.Single();
@@ -69,6 +80,38 @@ namespace Wish.Tests
             Assert.Equal("Ann Lee", invoice.Receiver.ReceiverName);
             Assert.Equal(WishOrderLocalStatus.WaitingOrder, invoice.LocalStatus);
             Assert.Equal("wish-02", invoice.ShopName);
+        }
+
+        [Fact]
+        public void InvoicesOfOneReceiverAreMergedAndSplitBackInTheStore()
+        {
+            _fixture.Server.AddMerchant("merchant-merge");
+            _fixture.AddOrder("merchant-merge", "m-1", "CONFIRMED", 2);
+            _fixture.AddOrder("merchant-merge", "m-2", "CONFIRMED", 1);
+            ProgramHost.Run(MergeAndSplit, "merchant", "merchant-merge", "token", _fixture.Server.IssueToken("merchant-merge"));
+        }
+
+        static void MergeAndSplit()
+        {
+            WishShop wishShop;
+            var bll = OpenOrderStore(out wishShop);
+            var api = new JSON.GTA.Wish.API.OrderAPI();
+            var dal = DALFactory.CreateOrderDAL(AppContext.AssociatedShops[0]);
+            foreach (string id in new[] { "m-1", "m-2" })
+                dal.SaveInvoice(new WishInvoice(api.GetOneOrder(id, wishShop), wishShop));
+            bll.EndInitialize(bll.BeginInitialize());
+
+            bll.MergerInvoice(null, false);
+
+            WishInvoice merged = bll.BeginInitialize().Single();
+            Assert.Equal(new[] { "m-1", "m-2" }, merged.OrderList.Select(o => o.OrderID).OrderBy(i => i));
+
+            bll.EndInitialize(new[] { merged });
+            bll.SplitInvoice(new[] { merged });
+
+            WishInvoice[] split = bll.BeginInitialize();
+            Assert.Equal(2, split.Length);
+            Assert.All(split, i => Assert.Single(i.OrderList));
         }
     }
 }
