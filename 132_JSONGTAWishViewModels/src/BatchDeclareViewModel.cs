@@ -17,7 +17,7 @@ namespace JSON.GTA.Wish.ViewModels
         /// this instance.
         /// </summary>
         public ProductDeclareBLL productDeclareBLL { get;private set; } 
-        private OnlineShop _currentShop;
+        private ONLINE_SHOP _currentShop;
         private bool _isWaiting;
 
         private string _waitMessage;
@@ -128,7 +128,7 @@ namespace JSON.GTA.Wish.ViewModels
         {
             IsWaiting = true;
             WaitMessage = "保存....";
-            ThreadProxy.Execute(() => productDeclareBLL.SaveData(), CallBack);
+            ThreadProxy.Execute(productDeclareBLL.SaveData, CallBack);
         }
 
         /// <summary>
