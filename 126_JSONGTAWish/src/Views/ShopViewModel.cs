@@ -179,7 +179,7 @@ namespace JSON.GTA.Wish.Views
         {
             // Adding the first shop skips the module check; any later shop needs VerifyHelper to
             // allow Modules.NewWishShop.
-            return ShopBLL.SPDatas.Count < 1 || VerifyHelper.Verify(Modules.NewWishShop, false, true);
+            return ShopBLL.SPDatas.Count < 1 || JSON.GTA.BLL.VerifyHelper.Verify(Modules.NewWishShop, false, true);
         }
 
         [NonSerialized]
