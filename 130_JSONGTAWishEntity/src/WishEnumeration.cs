@@ -151,6 +151,9 @@ namespace JSON.GTA.Wish.Entity{
 		AllOrder = 0,
 		[System.ComponentModel.DataAnnotations.Display(Name="等待发货")]
 		WaitingOrder = 1,
+		// 同一状态的其它名称（下载订单窗口与订单页）
+		All = AllOrder,
+		Waiting_for_shipment = WaitingOrder,
 	}
 
 	/// <summary>
