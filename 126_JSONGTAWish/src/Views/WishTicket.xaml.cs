@@ -11,6 +11,8 @@ namespace JSON.GTA.Wish.Views
 	using JSON.GTA.Wish.Entity;
 	using JSON.GTA.BasicLibrary;
 	using JSON.GTA.Utilities;
+	using lang = JSON.GTA.Wish.lang;
+	using AppContext = JSON.GTA.AppContext;
 
 	/// <summary>
 	/// View model for the ticket list. Pages are counted from zero, and a page starts at PageSize *

@@ -10,6 +10,8 @@ namespace JSON.GTA.Wish.Views
 	using JSON.GTA.Wish.Entity;
 	using JSON.GTA.ControlLibrary;
 	using JSON.GTA.Utilities;
+	using lang = JSON.GTA.Wish.lang;
+	using AppContext = JSON.GTA.AppContext;
 	using System.Linq;
 
 	public partial class WishTicketReply : BaseWindow
