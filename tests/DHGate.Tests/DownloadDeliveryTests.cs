@@ -108,12 +108,17 @@ namespace DHGate.Tests
 
         static OrderBLL DownloadOrders(out OnlineShop shop)
         {
+            return DownloadOrders(out shop, new[] { DHOrderStatus.TheSellerShippedReady });
+        }
+
+        static OrderBLL DownloadOrders(out OnlineShop shop, DHOrderStatus[] statuses)
+        {
             typeof(UserInterfaceFactory).GetField("_message", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new Messages());
             shop = ProgramHost.CreateShop();
             var bll = OrderBLL.CreateInstance(shop);
             bll.EndInitialize(bll.BeginInitialize());
             bll.RefreshCountrys();
-            bll.Download(new DateTime(2026, 11, 25), new DateTime(2026, 12, 5), new[] { DHOrderStatus.TheSellerShippedReady });
+            bll.Download(new DateTime(2026, 11, 25), new DateTime(2026, 12, 5), statuses);
             return bll;
         }
 
@@ -155,8 +160,10 @@ namespace DHGate.Tests
             Assert.Equal(2, product.Quantity);
         }
 
-        [Fact]
-        public void ADeliveryIsSavedOnTheServerWithItsTrackingNumber()
+        /// <summary>
+        /// The member's DHGate module licence, which only a test sets (the stand-in's Admin service)
+        /// </summary>
+        void License()
         {
             using (var client = new WebClient())
             {
@@ -164,6 +171,35 @@ namespace DHGate.Tests
                 client.UploadString(string.Format("http://127.0.0.1:{0}/api/Admin/SetLicense", _apiPort),
                     Newtonsoft.Json.JsonConvert.SerializeObject(new { account = "seller01", module = (int)Modules.DHgate, licenseResult = (int)ModuleLicenseResult.Exist, licenseValue = 30 }));
             }
+        }
+
+        [Fact]
+        public void ADeliveryThePlatformRefusesLeavesThePackageInError()
+        {
+            License();
+            ProgramHost.Run(DeliverClosedOrder);
+            Assert.Equal("111111", (string)_dhgate.GetOrder("dhseller", 7002)["orderStatus"]);
+        }
+
+        static void DeliverClosedOrder()
+        {
+            OnlineShop shop;
+            var bll = DownloadOrders(out shop, null);
+            ApiClient.GtaLoginClient(ApiClient.GetLoginMemberInfo()).Login(new GtaLoginReq { Account = "seller01", Password = StringUtility.StringToMD5Hash("pass-01"), Version = "1.0" });
+            var invoice = bll.Datas.Single(i => i.ContainOrders.Any(o => o.OrderId == 7002));
+            var package = invoice.ContainPackages.Single();
+            bll.SetPackageTrackingNumber(invoice, package, "LX000000001CN");
+            bll.SetPackageShippingType(invoice, package, "EMS");
+            bll.Delivery(new[] { package });
+            Assert.Equal(DHShippingStatus.Error, package.ShippingStatus);
+            Assert.Contains("不能发货", package.ErrorMessage);
+            Assert.NotEqual(DHOrderLocalStatus.SendOff, invoice.LocalStatus);
+        }
+
+        [Fact]
+        public void ADeliveryIsSavedOnTheServerWithItsTrackingNumber()
+        {
+            License();
             ProgramHost.Run(Deliver);
             var order = _dhgate.GetOrder("dhseller", 7001);
             Assert.Equal("101009", (string)order["orderStatus"]);

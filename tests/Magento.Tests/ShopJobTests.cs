@@ -76,8 +76,7 @@ namespace Magento.Tests
             var parts = argument.Split('|');
             var shop = OpenShop(parts[0]);
             var bll = MgtProductBll.CreateInstance(shop);
-            // the products page loads the shop's local products first
-            bll.Load();
+            // the BLL loads the shop's local products when it opens
             Assert.True(System.Threading.SpinWait.SpinUntil(() => bll.Items != null, 10000));
 
             var mug = bll.DownloadSingle(int.Parse(parts[1]));
@@ -113,11 +112,11 @@ namespace Magento.Tests
         }
 
         [Fact]
-        public void AnOrderIsHeldThenInvoicedAndShippedWithATrack()
+        public void AnOrderIsHeldThenInvoicedShippedWithATrackAndRefunded()
         {
             _server.AddOrder("100000042", "Ann", "Lee", new MagentoServer.MagentoServer.OrderLine { Sku = "MUG-1", Name = "Coffee mug", Qty = 2, Price = 9.5 });
             ProgramHost.Run(HoldInvoiceAndShip, new Uri(_server.ShopUri).Authority);
-            Assert.Equal("complete", (string)_server.GetOrder("100000042").Element(MagentoServer.MagentoServer.M + "status"));
+            Assert.Equal("closed", (string)_server.GetOrder("100000042").Element(MagentoServer.MagentoServer.M + "status"));
             var sent = Assert.Single(_server.GetTracks("100000042"));
             Assert.Equal("1Z999AA10123456784", (string)sent.Element(MagentoServer.MagentoServer.M + "number"));
             Assert.Equal("fedex", (string)sent.Element(MagentoServer.MagentoServer.M + "carrier_code"));
@@ -127,7 +126,9 @@ namespace Magento.Tests
         {
             var shop = OpenShop(shopAddress);
             var bll = MgtOrderBll.CreateInstance(shop);
-            var order = bll.GetSingle(new MgtOrder { IncrementId = "100000042" });
+            // the orders page lists the shop's orders and loads their details in the background
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => bll.Items != null && bll.Items.All(o => o.LoadStatus == MgtLoadStatus.Loaded), 10000));
+            var order = bll.Items.Single(o => o.IncrementId == "100000042");
             Assert.Equal(MgtOrderStatus.Pending, order.Status);
             Assert.Equal("Ann Lee", order.ShippingName);
 
@@ -143,6 +144,14 @@ namespace Magento.Tests
             var track = new MgtOrderTrackInfo { CarrierCode = Carrier.Instances.First(c => c.Value == "fedex"), TrackingNumber = "1Z999AA10123456784" };
             Assert.True(bll.Ship(order.IncrementId, items.Select(i => new MgtOrderItemModify(i, MgtOrderItemModifyKind.Ship)).ToArray(), new[] { track }, "sent"));
             Assert.Equal(MgtOrderStatus.Complete, bll.GetSingle(order).Status);
+
+            // refunded in full, shipping included: the order is closed
+            var shipped = bll.GetSingle(order);
+            bll.LoadInfo(shipped, true);
+            Assert.NotNull(bll.Refunded(shipped.IncrementId, shipped.Info.Items.Select(i => new MgtOrderItemModify(i, MgtOrderItemModifyKind.Creditmemo)).ToArray(), "returned", 5, 0));
+            var closed = bll.GetSingle(shipped);
+            Assert.Equal(MgtOrderStatus.Closed, closed.Status);
+            Assert.Equal(24, closed.TotalRefunded);
         }
     }
 }
