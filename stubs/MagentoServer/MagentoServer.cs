@@ -456,28 +456,28 @@ namespace MagentoServer
 
         /// <summary>
         /// Adds the asked quantities (every open quantity when none is asked) to field, none past
-        /// limitField's; refuses when nothing is left to add
+        /// limitField's; refuses, changing nothing, when one is or when nothing is left to add
         /// </summary>
         private static double Apply(XElement order, XElement itemsQty, string field, string limitField, string refusal)
         {
             var asked = itemsQty == null ? new Dictionary<string, double>() : itemsQty.Elements().ToDictionary(
                 e => e.Elements().First(c => c.Name.LocalName == "order_item_id").Value,
                 e => double.Parse(e.Elements().First(c => c.Name.LocalName == "qty").Value, CultureInfo.InvariantCulture));
-            double amount = 0, added = 0;
-            foreach (var item in Items(order))
+            var quantities = Items(order).ToDictionary(item => item, item =>
             {
-                double open = Qty(item, limitField) - Qty(item, field);
                 double qty;
                 if (!asked.TryGetValue((string)item.Element(M + "item_id"), out qty))
-                    qty = asked.Count == 0 ? open : 0;
-                if (qty > open)
-                    throw new FaultException(refusal);
-                item.SetElementValue(M + field, Number(Qty(item, field) + qty));
-                amount += qty * double.Parse((string)item.Element(M + "base_price"), CultureInfo.InvariantCulture);
-                added += qty;
-            }
-            if (added <= 0)
+                    qty = asked.Count == 0 ? Qty(item, limitField) - Qty(item, field) : 0;
+                return qty;
+            });
+            if (quantities.Values.Sum() <= 0 || quantities.Any(q => q.Value < 0 || q.Value > Qty(q.Key, limitField) - Qty(q.Key, field)))
                 throw new FaultException(refusal);
+            double amount = 0;
+            foreach (var q in quantities)
+            {
+                q.Key.SetElementValue(M + field, Number(Qty(q.Key, field) + q.Value));
+                amount += q.Value * double.Parse((string)q.Key.Element(M + "base_price"), CultureInfo.InvariantCulture);
+            }
             return amount;
         }
 
