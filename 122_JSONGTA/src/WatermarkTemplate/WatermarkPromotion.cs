@@ -128,6 +128,11 @@ namespace JSON.GTA.WatermarkTemplate
         public Dictionary<int, string> Customs { get; set; }
 
         /// <summary>
+        /// 最后保存的时间（选择营销水印时新的在前）
+        /// </summary>
+        public DateTime Updatetime { get; set; }
+
+        /// <summary>
         /// 取得本水印的样式（由加载水印的一方设置）
         /// </summary>
         [XmlIgnore, JsonIgnore]

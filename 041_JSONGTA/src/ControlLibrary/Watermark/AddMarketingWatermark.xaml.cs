@@ -159,7 +159,7 @@ namespace JSON.GTA.ControlLibrary.Watermark
         /// </summary>
         private void Border_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            NewAddImages images = new NewAddImages(null, AppContext.CurrentShop, 1, Entity.SelectImageType.Local, false);
+            NewAddImages images = new NewAddImages(null, JSON.GTA.AppContext.CurrentShop, 1, Entity.SelectImageType.Local, false);
             if (images.ShowDialog() == true)
             {
                 this.viewModel.Data.LogoImg = images.ImageUrls.FirstOrDefault();

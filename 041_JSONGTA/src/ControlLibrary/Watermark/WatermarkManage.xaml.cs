@@ -172,7 +172,7 @@ namespace JSON.GTA.ControlLibrary.Watermark
                     // every other type is looked up in _bll.WatermarkDatas and opened in
                     // AddMarketingWatermark. The Id must exist in the matching collection, or the
                     // dialog receives null.
-                    if (data.WatermarkType == WatermarkType.CaiNiao)
+                    if (data.WatermarkType == WatermarkTemplate.WatermarkType.CaiNiao)
                     {
                         // Here the edited template goes in the second argument; Copy_Click passes
                         // it in the third.
@@ -211,7 +211,7 @@ namespace JSON.GTA.ControlLibrary.Watermark
         {
             var hyperlink = sender as Hyperlink;
             var data = hyperlink.Tag as WatermarlTemplat;
-            if (data.WatermarkType == WatermarkType.CaiNiao)
+            if (data.WatermarkType == WatermarkTemplate.WatermarkType.CaiNiao)
             {
                 new AddWatermark(this.viewModel.Shop, null, this.viewModel._bll.Datas.FirstOrDefault(o => o.Id == data.Id)).ShowDialog();
             }
