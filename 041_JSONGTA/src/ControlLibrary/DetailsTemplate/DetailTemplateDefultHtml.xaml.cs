@@ -29,7 +29,7 @@ namespace JSON.GTA.ControlLibrary.DetailsTemplate
             this.InitializeComponent();
             if (detail != null)
             {
-                _viewModel.Content = detail.Html;
+                _viewModel.Content = detail.Content;
             }
         }
 
@@ -45,7 +45,7 @@ namespace JSON.GTA.ControlLibrary.DetailsTemplate
         private void HtmlEditor_SelectOnlineBankImage(object sender, SelectImageUriEventArgs e)
         {
             IEnumerable<Uri> images;
-            if (e.Type == SelectImageType.Local)
+            if (e.Type == ControlLibrary.SelectImageType.Local)
             {
                 e.Cancel = !SelectImageHelper.SelectLocalImages(out images, isMulti: true, isCanOrigin: true, isCanRepeat: true);
             }
