@@ -32,7 +32,7 @@ namespace DHGate.Tests
         public DownloadDeliveryTests()
         {
             _dhgate = new DHGateServer.DHGateServer(FreePort());
-            _dhgate.AddSeller("dhseller");
+            _dhgate.AddSeller("dhseller", "code-1");
             _dhgate.AddAccessToken("dhseller", "token-1");
             _dhgate.AddOrder("dhseller", Order(7001, "103001", "Ann"));
             _dhgate.AddOrder("dhseller", Order(7002, "111111", "Bob"));
@@ -40,7 +40,7 @@ namespace DHGate.Tests
             _api = new GtaApiServer.ApiServer(_apiPort);
             _api.RegisterAccount("seller01", "pass-01");
             _api.Start();
-            SetAppSettings(_dhgate.RouterUri, string.Format("http://127.0.0.1:{0}/", _apiPort));
+            SetAppSettings(_dhgate.RouterUri, _dhgate.AuthorizationUri, string.Format("http://127.0.0.1:{0}/", _apiPort));
         }
 
         public void Dispose()
@@ -61,12 +61,12 @@ namespace DHGate.Tests
         /// <summary>
         /// The program domain reads the test program's .config afresh: the router and the program's server go there.
         /// </summary>
-        static void SetAppSettings(string routerUri, string apiUri)
+        static void SetAppSettings(string routerUri, string authorizationUri, string apiUri)
         {
             string file = typeof(ProgramHost).Assembly.Location + ".config";
             var config = XDocument.Load(file);
             var settings = config.Root.Element("appSettings");
-            foreach (var pair in new[] { Tuple.Create("DHGateRouterUri", routerUri), Tuple.Create("ApiUri", apiUri) })
+            foreach (var pair in new[] { Tuple.Create("DHGateRouterUri", routerUri), Tuple.Create("DHGateAuthorizationUri", authorizationUri), Tuple.Create("ApiUri", apiUri) })
             {
                 settings.Elements("add").Where(e => (string)e.Attribute("key") == pair.Item1).Remove();
                 settings.Add(new XElement("add", new XAttribute("key", pair.Item1), new XAttribute("value", pair.Item2)));
@@ -108,13 +108,35 @@ namespace DHGate.Tests
 
         static OrderBLL DownloadOrders(out OnlineShop shop)
         {
+            return DownloadOrders(out shop, new[] { DHOrderStatus.TheSellerShippedReady });
+        }
+
+        static OrderBLL DownloadOrders(out OnlineShop shop, DHOrderStatus[] statuses)
+        {
             typeof(UserInterfaceFactory).GetField("_message", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new Messages());
             shop = ProgramHost.CreateShop();
             var bll = OrderBLL.CreateInstance(shop);
             bll.EndInitialize(bll.BeginInitialize());
             bll.RefreshCountrys();
-            bll.Download(new DateTime(2026, 11, 25), new DateTime(2026, 12, 5), new[] { DHOrderStatus.TheSellerShippedReady });
+            bll.Download(new DateTime(2026, 11, 25), new DateTime(2026, 12, 5), statuses);
             return bll;
+        }
+
+        [Fact]
+        public void AShopIsBoundByItsAuthorizationCodeAndSignsInAgainByItsRefreshToken()
+        {
+            ProgramHost.Run(Bind);
+        }
+
+        static void Bind()
+        {
+            var shop = ShopBLL.Bind("code-1");
+            Assert.Equal("dhseller", shop.ShopIdentity);
+            string firstToken = shop.AccessToken;
+            // the code is spent: binding again with it is refused
+            Assert.ThrowsAny<Exception>(() => ShopBLL.Bind("code-1"));
+            Assert.True(ShopBLL.Login(shop));
+            Assert.NotEqual(firstToken, shop.AccessToken);
         }
 
         [Fact]
@@ -138,8 +160,10 @@ namespace DHGate.Tests
             Assert.Equal(2, product.Quantity);
         }
 
-        [Fact]
-        public void ADeliveryIsSavedOnTheServerWithItsTrackingNumber()
+        /// <summary>
+        /// The member's DHGate module licence, which only a test sets (the stand-in's Admin service)
+        /// </summary>
+        void License()
         {
             using (var client = new WebClient())
             {
@@ -147,11 +171,64 @@ namespace DHGate.Tests
                 client.UploadString(string.Format("http://127.0.0.1:{0}/api/Admin/SetLicense", _apiPort),
                     Newtonsoft.Json.JsonConvert.SerializeObject(new { account = "seller01", module = (int)Modules.DHgate, licenseResult = (int)ModuleLicenseResult.Exist, licenseValue = 30 }));
             }
+        }
+
+        [Fact]
+        public void ADeliveryThePlatformRefusesLeavesThePackageInError()
+        {
+            License();
+            ProgramHost.Run(DeliverClosedOrder);
+            Assert.Equal("111111", (string)_dhgate.GetOrder("dhseller", 7002)["orderStatus"]);
+        }
+
+        static void DeliverClosedOrder()
+        {
+            OnlineShop shop;
+            var bll = DownloadOrders(out shop, null);
+            ApiClient.GtaLoginClient(ApiClient.GetLoginMemberInfo()).Login(new GtaLoginReq { Account = "seller01", Password = StringUtility.StringToMD5Hash("pass-01"), Version = "1.0" });
+            var invoice = bll.Datas.Single(i => i.ContainOrders.Any(o => o.OrderId == 7002));
+            var package = invoice.ContainPackages.Single();
+            bll.SetPackageTrackingNumber(invoice, package, "LX000000001CN");
+            bll.SetPackageShippingType(invoice, package, "EMS");
+            bll.Delivery(new[] { package });
+            Assert.Equal(DHShippingStatus.Error, package.ShippingStatus);
+            Assert.Contains("不能发货", package.ErrorMessage);
+            Assert.NotEqual(DHOrderLocalStatus.SendOff, invoice.LocalStatus);
+        }
+
+        [Fact]
+        public void ADeliveryIsSavedOnTheServerWithItsTrackingNumber()
+        {
+            License();
             ProgramHost.Run(Deliver);
             var order = _dhgate.GetOrder("dhseller", 7001);
             Assert.Equal("101009", (string)order["orderStatus"]);
             Assert.Equal("LX123456789CN", (string)order["orderDeliveryList"][0]["deliveryNo"]);
             Assert.Equal("EMS", (string)order["orderDeliveryList"][0]["shippingType"]);
+        }
+
+        [Fact]
+        public void AnOnlineLogisticsOrderIsPlacedOnAChannelAndItsLabelFetched()
+        {
+            ProgramHost.Run(PlaceOnlineOrder);
+        }
+
+        static void PlaceOnlineOrder()
+        {
+            var bll = OrderBLL.CreateInstance(ProgramHost.CreateShop());
+            var channel = bll.GetDHChannel().First();
+            Assert.Equal("DHLink-Standard", channel.Name);
+
+            var data = new { order_no = "88001", channelId = channel.ChannelId, product = new[] { new { quantity = 2, en_name = "mug", cn_name = "杯子", product_price = 11.0 } } };
+            var placed = bll.CreadOrdert(Newtonsoft.Json.JsonConvert.SerializeObject(data)).Value<JObject>("data");
+            Assert.Equal("88001", (string)placed["refnumb"]);
+            // the same order number is refused a second time
+            Assert.ThrowsAny<Exception>(() => bll.CreadOrdert(Newtonsoft.Json.JsonConvert.SerializeObject(data)));
+
+            var urls = bll.GetOnlinePrintLabels(null, new System.Collections.Generic.List<DHPackage> { new DHPackage { TrackingNumber = (string)placed["trackno"] } });
+            var url = Assert.Single(urls);
+            using (var client = new WebClient())
+                Assert.StartsWith("%PDF", System.Text.Encoding.ASCII.GetString(client.DownloadData(url)));
         }
 
         static void Deliver()
