@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using JSON.GTA.API.Contract;
 using JSON.GTA.DAL.DB;
@@ -5,6 +7,7 @@ using JSON.GTA.Entity;
 using JSON.GTA.Wish.BLL;
 using JSON.GTA.Wish.DAL;
 using JSON.GTA.Wish.Entity;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Wish.Tests
@@ -48,6 +51,34 @@ namespace Wish.Tests
             Assert.Equal(WSProductLocalStatus.None, saved.ProductLocaStatus);
             Assert.Equal("MUG-2", saved.Variants.Single().SKU);
             Assert.Equal("Big mug", new JSON.GTA.Wish.API.ProductAPI().GetOneProduct(product, wishShop).Name);
+        }
+
+        [Fact]
+        public void TicketIsListedAndRepliedTo()
+        {
+            DateTime opened = DateTime.UtcNow.AddDays(-1);
+            _fixture.Server.AddTicket(WishServerFixture.MerchantId, JObject.FromObject(new Dictionary<string, object>
+            {
+                ["id"] = "t-1", ["subject"] = "Where is my order?", ["label"] = "Shipping", ["state"] = "Awaiting your response",
+                ["open_date"] = opened, ["last_update_date"] = opened,
+                ["UserInfo"] = new { name = "Ann Lee", id = "u-1" },
+                ["items"] = new[] { new { Order = new { order_id = "o-t1", product_name = "Mug", color = "red", size = "M", quantity = 1, order_total = 12.5, product_image_url = "https://img.example/mug.jpg" } } },
+                ["replies"] = new object[0]
+            }));
+            _fixture.Run(ReplyToTicket);
+        }
+
+        static void ReplyToTicket()
+        {
+            WishShop wishShop = WishServerFixture.NewShop();
+            var bll = TicketBLL.CreateInstance(new OnlineShop(71, ShopType.Wish, "71"));
+
+            WishTicket ticket = bll.GetAllTicket(0, 20, wishShop).Single(t => t.ID == "t-1");
+            Assert.Equal("o-t1", ticket.OrderID);
+            Assert.True(bll.ReplyTicket(ticket.ID, "It ships today.", wishShop));
+
+            WishTicket replied = bll.GetTicketRetrieve(ticket, wishShop);
+            Assert.Equal("It ships today.", replied.WishTicketRetrieves.Single().Message);
         }
     }
 }
