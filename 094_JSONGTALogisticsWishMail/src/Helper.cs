@@ -13,17 +13,20 @@ namespace JSON.GTA.Logistics.WishMail
     using System.Collections.ObjectModel;
     public static class Helper
     {
-       public static readonly string getPostUri = "https://www.wishpost.cn/api/v2/create_order";
+       // WishPost的地址：appSettings WishMailServiceUri，未设置时为WishPost的地址
+       public static readonly string ServiceUri = System.Configuration.ConfigurationManager.AppSettings["WishMailServiceUri"] ?? "https://www.wishpost.cn/";
 
-       public static readonly string getPostPrintUri = "https://www.wishpost.cn/api/v2/generate_label";
+       public static readonly string getPostUri = ServiceUri + "api/v2/create_order";
 
-       public static readonly string getPostStatus = "https://www.wishpost.cn/api/v3/order_status";
+       public static readonly string getPostPrintUri = ServiceUri + "api/v2/generate_label";
+
+       public static readonly string getPostStatus = ServiceUri + "api/v3/order_status";
 
        public static readonly string getwarehouseUri = JSON.GTA.Utilities.WebUtility.GetApiUri() + "/Data//WishMailWarehouse.xml";
 
-       private const string refreshUrl = " https://www.wishpost.cn/api/v2/oauth/refresh_token";
+       private static readonly string refreshUrl = ServiceUri + "api/v2/oauth/refresh_token";
 
-       private const string accessUrl = "https://www.wishpost.cn/api/v2/oauth/access_token";
+       private static readonly string accessUrl = ServiceUri + "api/v2/oauth/access_token";
 
        private const string redirectUri = "https://www.shipping-portal.example/Login/apilogin.aspx";
 
