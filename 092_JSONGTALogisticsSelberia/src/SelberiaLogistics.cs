@@ -10,7 +10,7 @@ namespace JSON.GTA.Logistics.Selberia
     using System.Net;
     using System.Text;
 
-    public class SelberiaLogistics : ILogistics2, IDisposable
+    public class SelberiaLogistics : ILogistics2, IDisposable, ILogistics5
     {
         public LogisticsCompany Company
         {
@@ -78,6 +78,20 @@ namespace JSON.GTA.Logistics.Selberia
             }
             // Returns false on every path, including after a successful upload.
             return false;
+        }
+
+        /// <summary>
+        /// 一个跟踪号的PDF标签(EPostPdf，签名同打印标签)，工厂的ILogistics5
+        /// </summary>
+        public byte[] GetPdfLabel(LogisticsPacket package, ShopType type)
+        {
+            string[] account = Helper.GetClientAccount();
+            using (WebClient client = new WebClient())
+            {
+                long num = JObject.Parse(Encoding.UTF8.GetString(client.UploadData(Helper.doApp, Encoding.UTF8.GetBytes("{\"RequestName\":\"TimeStamp\"}"))))["ReturnValue"].Value<long>();
+                string md5 = Helper.GenMD5(account[0] + num + account[1], Encoding.UTF8);
+                return client.UploadData(Helper.doApp, Encoding.UTF8.GetBytes("{\"RequestName\":\"EPostPdf\",\"icID\":" + account[0] + ",\"TimeStamp\":" + num + ",\"MD5\":\"" + md5 + "\",\"cqNo\":\"" + package.TrackNumber + "\"}"));
+            }
         }
 
         public LogisticsResult2 QueryLogisticsInfo(LogisticsPackage package, ShopType type)

@@ -68,7 +68,7 @@ namespace JSON.GTA.Logistics.WishMail
                         doc.LoadXml(response);
                         if (doc.GetElementInnerText("status") == "0")
                         {
-                            order.Source.NewLogistics = new LogisticsResult2(doc.GetElementInnerText("barcode"), order.Otype.Name, order.Trade_amount, order.Weight, order.Guid);
+                            order.Source.NewLogistics = new LogisticsResult2(doc.GetElementInnerText("barcode"), order.Otype.Name, order.Single_price * order.Num, order.Weight, order.Guid);
                             order.IsSubmitted = true;
                         }
                         else
