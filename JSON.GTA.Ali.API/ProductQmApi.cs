@@ -30,6 +30,10 @@ namespace JSON.GTA.Ali.API
         List<DRSProduct> Querydsrddisputeproductlist(int pageIndex, int pageSize);
 
         bool OnlineAeProducts(long[] productIds);
+
+        IList<AliProductGroup> GetProductGroupList();
+
+        bool AddProductChildGroup(string name, long parentId);
     }
 
     public partial class ProductQmApi : QmApiBase, IProductAPI
@@ -159,5 +163,25 @@ namespace JSON.GTA.Ali.API
             JObject json = CallProduct("api.onlineAeProduct", Params("productIds", string.Join(";", productIds)));
             return Bool(json, "success");
         }
+
+        /// <summary>
+        /// 店铺的商品分组（一级分组带其子分组）
+        /// </summary>
+        public IList<AliProductGroup> GetProductGroupList()
+        {
+            JObject json = CallProduct("api.getProductGroupList", Params());
+            return Items(json, "target").Select(g => new AliProductGroup(Long(g, "groupId"), Str(g, "groupName"),
+                Items(g, "childGroup").Select(c => new AliProductGroup(Long(c, "groupId"), Str(c, "groupName"), null)).ToList())).ToList();
+        }
+
+        /// <summary>
+        /// 在分组 parentId 下建子分组（parentId 为 0 时建一级分组）
+        /// </summary>
+        public bool AddProductChildGroup(string name, long parentId)
+        {
+            JObject json = CallProduct("api.createProductGroup", Params("name", name, "parentId", parentId));
+            return Bool(json, "success");
+        }
+
     }
 }

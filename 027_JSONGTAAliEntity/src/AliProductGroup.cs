@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 
 namespace JSON.GTA.Ali.Entity
 {
@@ -20,14 +21,14 @@ namespace JSON.GTA.Ali.Entity
         {
             this.Id = id;
             this.Name = name;
-            this.ChildGroups = childGroups;
+            this.ChildGroups = childGroups == null ? null : new ReadOnlyCollection<AliProductGroup>(childGroups);
         }
 
         public long Id { get; set; }
 
         public string Name { get; set; }
 
-        public List<AliProductGroup> ChildGroups { get; set; }
+        public ReadOnlyCollection<AliProductGroup> ChildGroups { get; private set; }
 
         public override string ToString()
         {

@@ -42,6 +42,8 @@ namespace AliExpressServer
             public readonly List<JObject> Orders = new List<JObject>();
             public readonly List<JObject> Products = new List<JObject>();
             public readonly List<JObject> Deliveries = new List<JObject>();
+            public readonly List<JObject> Groups = new List<JObject>();
+            public readonly List<JObject> PromiseTemplates = new List<JObject>();
         }
 
         public AliServer(int port, string appSecret = DefaultAppSecret)
@@ -59,6 +61,9 @@ namespace AliExpressServer
                 { "api.postAeProduct", PostProduct },
                 { "api.editAeProduct", EditProduct },
                 { "api.onlineAeProduct", OnlineProducts },
+                { "api.getProductGroupList", GetProductGroupList },
+                { "api.createProductGroup", CreateProductGroup },
+                { "api.queryPromiseTemplateById", QueryPromiseTemplates },
             };
         }
 
@@ -100,7 +105,8 @@ namespace AliExpressServer
         }
 
         /// <summary>
-        /// Loads shops from a JSON file: {"session":{"orders":[...],"products":[...]},...}.
+        /// Loads shops from a JSON file: {"session":{"orders":[...],"products":[...],"groups":[...],"promiseTemplates":[...]},...}
+        /// (groups as api.getProductGroupList answers them, templates as {"id":..,"name":..}).
         /// </summary>
         public void Load(string file)
         {
@@ -111,6 +117,11 @@ namespace AliExpressServer
                     AddOrder(item.Name, order);
                 foreach (JObject product in (item.Value["products"] as JArray ?? new JArray()).OfType<JObject>())
                     AddProduct(item.Name, product);
+                lock (_sync)
+                {
+                    GetShop(item.Name).Groups.AddRange((item.Value["groups"] as JArray ?? new JArray()).OfType<JObject>());
+                    GetShop(item.Name).PromiseTemplates.AddRange((item.Value["promiseTemplates"] as JArray ?? new JArray()).OfType<JObject>());
+                }
             }
         }
 
@@ -523,6 +534,50 @@ namespace AliExpressServer
                 product["gmtModified"] = ApiTime(DateTime.Now);
             }
             return new JObject { { "success", true }, { "modifyCount", products.Count } };
+        }
+
+        private JObject GetProductGroupList(Shop shop, Dictionary<string, string> parameters)
+        {
+            return new JObject { { "success", true }, { "target", new JArray(shop.Groups.Select(g => g.DeepClone())) } };
+        }
+
+        /// <summary>
+        /// A group under parentId (0: a first-level group); the parent must be a first-level group.
+        /// </summary>
+        private JObject CreateProductGroup(Shop shop, Dictionary<string, string> parameters)
+        {
+            string name = Get(parameters, "name");
+            if (string.IsNullOrWhiteSpace(name))
+                throw new ApiError("isv.missing-parameter:name", "name is required");
+            long parentId = Long(parameters, "parentId");
+            var group = new JObject { { "groupId", Interlocked.Increment(ref _nextId) }, { "groupName", name } };
+            if (parentId == 0)
+            {
+                group["childGroup"] = new JArray();
+                shop.Groups.Add(group);
+            }
+            else
+            {
+                JObject parent = Find(shop.Groups, "groupId", parentId);
+                if (parent == null)
+                    throw new ApiError("isv.group-not-found", "group " + parentId + " not found");
+                if (!(parent["childGroup"] is JArray))
+                    parent["childGroup"] = new JArray();
+                ((JArray)parent["childGroup"]).Add(group);
+            }
+            return new JObject { { "success", true }, { "target", group["groupId"] } };
+        }
+
+        /// <summary>
+        /// templateId -1: every template of the shop; otherwise the one.
+        /// </summary>
+        private JObject QueryPromiseTemplates(Shop shop, Dictionary<string, string> parameters)
+        {
+            long templateId = Long(parameters, "templateId");
+            var templates = shop.PromiseTemplates.Where(p => templateId == -1 || (long)p["id"] == templateId).ToList();
+            if (templateId != -1 && templates.Count == 0)
+                throw new ApiError("isv.template-not-found", "template " + templateId + " not found");
+            return new JObject { { "templateList", new JArray(templates.Select(p => p.DeepClone())) } };
         }
         #endregion
     }
