@@ -32,6 +32,18 @@ namespace JSON.GTA.Ali.BLL
         }
 
         /// <summary>
+        /// 店铺的商品业务对象已经建过
+        /// </summary>
+        public static bool Exetit(OnlineShop shop)
+        {
+            lock (_instances)
+            {
+                Product instance;
+                return _instances.TryGetValue(shop.ShopId, out instance) && instance.CurrentShop == shop;
+            }
+        }
+
+        /// <summary>
         /// 旧平台模块（ONLINE_SHOP）的店铺
         /// </summary>
         public static Product EnsureInstance(ONLINE_SHOP shop)
