@@ -8,7 +8,6 @@ using JSON.GTA.Ebay.Entity;
 using JSON.Libraries.ExcelTemplate;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
-using JSON.GTA.Tracker.AliExpress.API;
 
 namespace JSON.GTA.Ebay.BLL
 {

@@ -44,6 +44,10 @@ namespace eBay.Service.Core.Soap
 
     public class StringCollection : List<string>
     {
+        public string ItemAt(int index)
+        {
+            return this[index];
+        }
     }
 
     public class PaginationType
@@ -58,7 +62,7 @@ namespace eBay.Service.Core.Soap
         public int TotalNumberOfEntries { get; set; }
     }
 
-    public class CategoryType
+    public partial class CategoryType
     {
         public string CategoryID { get; set; }
         public string CategoryName { get; set; }
