@@ -33,7 +33,7 @@ namespace JSON.GTA.Ebay.BLL
             FileLock = BaseBLL.GetCurrentDBLock(currentShop.Nickname);
 
             _categoryAPI = new CategoryAPI(currentShop);
-            _categoryDAL = DALFactory.CategoryDAL(currentShop);
+            _categoryDAL = Ebay.DAL.DALFactory.CategoryDAL((ONLINE_SHOP)currentShop);
             this.Category = new AsyncObservableCollection<EbayCategoryType>(AppContext.asyncOperation.SynchronizationContext);
         }
 

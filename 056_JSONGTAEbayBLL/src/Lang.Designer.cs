@@ -185,5 +185,13 @@ namespace JSON.GTA.Ebay.BLL
         {
             get { return ResourceManager.GetString("UploadPackageSuccess", Culture); }
         }
+
+        /// <summary>
+        /// 服务器未返回数据，请稍后重试。
+        /// </summary>
+        public static string ApiUnknownExceptionMessage
+        {
+            get { return ResourceManager.GetString("ApiUnknownExceptionMessage", Culture); }
+        }
     }
 }

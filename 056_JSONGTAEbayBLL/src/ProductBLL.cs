@@ -46,7 +46,7 @@ namespace JSON.GTA.Ebay.BLL
                 throw new ArgumentNullException("currentShop");
             }
             _productAPI = new ProductAPI(currentShop);
-            _productDAL = DALFactory.ProductDAL( currentShop);
+            _productDAL = Ebay.DAL.DALFactory.ProductDAL((ONLINE_SHOP)currentShop);
             _imageBll = new ImageBLL(currentShop);
             _categoryBLL = CategoryBLL.EnsureInstances(currentShop);
             _imageRootPath = currentShop.GetPlatformImagePath();
