@@ -49,5 +49,21 @@ namespace JSON.GTA.Ebay.BLL
         {
             get { return ResourceManager.GetString("UploadFailed", Culture); }
         }
+
+        /// <summary>
+        /// 商品 {0} 正在销售中，不能重新刊登
+        /// </summary>
+        public static string ProductIsActive
+        {
+            get { return ResourceManager.GetString("ProductIsActive", Culture); }
+        }
+
+        /// <summary>
+        /// 商品 {0} 已经结束，不能再结束
+        /// </summary>
+        public static string ProductNoEnd
+        {
+            get { return ResourceManager.GetString("ProductNoEnd", Culture); }
+        }
     }
 }

@@ -193,5 +193,45 @@ namespace JSON.GTA.Ebay.BLL
         {
             get { return ResourceManager.GetString("ApiUnknownExceptionMessage", Culture); }
         }
+
+        /// <summary>
+        /// 找不到列：{0}
+        /// </summary>
+        public static string NotFoundTheColumn
+        {
+            get { return ResourceManager.GetString("NotFoundTheColumn", Culture); }
+        }
+
+        /// <summary>
+        /// 正在删除，请稍候……
+        /// </summary>
+        public static string WaitDeleteMessage
+        {
+            get { return ResourceManager.GetString("WaitDeleteMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 已保存为“{0}”
+        /// </summary>
+        public static string SuccessSaved
+        {
+            get { return ResourceManager.GetString("SuccessSaved", Culture); }
+        }
+
+        /// <summary>
+        /// 正在加载数据，请稍候……
+        /// </summary>
+        public static string LoadingDatasMessage
+        {
+            get { return ResourceManager.GetString("LoadingDatasMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 正在加载分类……
+        /// </summary>
+        public static string CategoryNotLoadNodeValue
+        {
+            get { return ResourceManager.GetString("CategoryNotLoadNodeValue", Culture); }
+        }
     }
 }

@@ -1,3 +1,4 @@
+using JSON.GTA.BasicLibrary;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -46,7 +47,7 @@ namespace JSON.GTA.Ebay.BLL
                 throw new ArgumentNullException("currentShop");
             }
             _productAPI = new ProductAPI(currentShop);
-            _productDAL = Ebay.DAL.DALFactory.ProductDAL((ONLINE_SHOP)currentShop);
+            _productDAL = Ebay.DAL.DALFactory.ProductDAL((JSON.GTA.Entity.ONLINE_SHOP)currentShop);
             _imageBll = new ImageBLL(currentShop);
             _categoryBLL = CategoryBLL.EnsureInstances(currentShop);
             _imageRootPath = currentShop.GetPlatformImagePath();

@@ -83,7 +83,8 @@ namespace JSON.GTA.Ebay.Entity {
         CustomCode = 13,
         [Display(Name = "多属性")]
         Multiattribute = 14,
-        Variation = Multiattribute
+        Variation = Multiattribute,
+        ItemIsMultiItem = Multiattribute
     }
 
     public enum EbayMeasurementSystemCode {
@@ -529,7 +530,13 @@ namespace JSON.GTA.Ebay.Entity {
         [Display(Name = "草稿")]
         Draft,
         [Display(Name = "回收站")]
-        Delete
+        Delete,
+        Upload = None,
+        Failure = PublishFail,
+        UpdateNotOnLine = Changed,
+        NoRecord = New,
+        DeleteNotOnLine = Delete,
+        SaveSendCopy = Draft
     }
 
     /// <summary>
@@ -551,6 +558,8 @@ namespace JSON.GTA.Ebay.Entity {
         CustomCode,
         Start = Active,
         Close = Ended,
+        InProcess = Active,
+        NotOnline = None,
     }
 
     public enum SelectAttr {
@@ -603,7 +612,8 @@ namespace JSON.GTA.Ebay.Entity {
         Success,
         [Display(Name = "失败")]
         Fail,
-        Fali = Fail
+        Fali = Fail,
+        Fault = Fail
     }
 
     public enum WhetherEnableFunctionsCode {
