@@ -1,13 +1,10 @@
 namespace JSON.GTA.Ebay.ViewModel
 {
     using JSON.GTA.BLL;
-    using JSON.GTA.Common;
     using JSON.GTA.ControlLibrary;
     using JSON.GTA.Ebay.BLL;
-    using JSON.GTA.Ebay.Control;
     using JSON.GTA.Ebay.Entity;
     using JSON.GTA.Entity;
-    using JSON.GTA.Language;
     using JSON.GTA.Security;
     using JSON.GTA.Utilities;
     using System;

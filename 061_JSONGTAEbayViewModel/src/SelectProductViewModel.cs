@@ -1,6 +1,5 @@
 namespace JSON.GTA.Ebay.ViewModel
 {
-    using JSON.GTA.Common;
     using JSON.GTA.Ebay.BLL;
     using JSON.GTA.Ebay.Entity;
     using JSON.GTA.Entity;
@@ -10,8 +9,6 @@ namespace JSON.GTA.Ebay.ViewModel
     using System.Windows.Controls;
     using System.Windows.Ink;
     using System.Windows.Media.Animation;
-    using JSON.GTA.Language;
-    using JSON.GTA.Ebay.Control;
     using System.Collections.Generic;
 
     /// <summary>

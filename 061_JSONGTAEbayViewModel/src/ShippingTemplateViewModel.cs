@@ -7,8 +7,6 @@ namespace JSON.GTA.Ebay.ViewModel
     using System.ComponentModel;
     using System.Linq;
     using System.Windows;
-    using JSON.GTA.Language;
-    using JSON.GTA.Ebay.Control;
     using System.Collections.Generic;
 
     /// <summary>
