@@ -10,6 +10,8 @@ namespace JSON.GTA.Ebay.ViewModel
     using System;
     using System.ComponentModel;
     using System.Windows;
+    using AppContext = JSON.GTA.AppContext;
+    using Lang = JSON.GTA.Ebay.BLL.Lang;
 
     /// <summary>
     /// Loads product and category data for adding a product, and exposes IsLoadData and Message for

@@ -6,6 +6,7 @@ using JSON.GTA.Commands;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Ebay.Entity;
 using JSON.GTA.Entity;
+using SelectImageType = JSON.GTA.Entity.SelectImageType;
 
 namespace JSON.GTA.Ebay.ViewModel
 {
@@ -31,7 +32,7 @@ namespace JSON.GTA.Ebay.ViewModel
         public ProductImagesViewModel(sbyte length, ConfirmDelegate confirmDelegate)
         {
             _confirmDelegate = confirmDelegate;
-            CurrentShop = AppContext.CurrentShop;
+            CurrentShop = (ONLINE_SHOP)AppContext.CurrentShop;
             Items = new ProductImageItem[length];
             for (int i = 0; i < length; i++)
             {

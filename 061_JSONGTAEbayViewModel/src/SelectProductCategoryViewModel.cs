@@ -10,6 +10,8 @@ namespace JSON.GTA.Ebay.ViewModel
     using System;
     using System.ComponentModel;
     using System.Windows;
+    using AppContext = JSON.GTA.AppContext;
+    using Lang = JSON.GTA.Ebay.BLL.Lang;
 
     /// <summary>
     /// Loads the category tree for a product's site and reports progress through IsLoadData and

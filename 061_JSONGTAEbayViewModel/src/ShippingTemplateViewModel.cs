@@ -8,6 +8,7 @@ namespace JSON.GTA.Ebay.ViewModel
     using System.Linq;
     using System.Windows;
     using System.Collections.Generic;
+    using AppContext = JSON.GTA.AppContext;
 
     /// <summary>
     /// Edits one shipping template. It loads the site's eBay details, sorts services into domestic

@@ -70,6 +70,14 @@ namespace JSON.GTA.Commands
         {
             _execute(parameter is T ? (T)parameter : default(T));
         }
+
+        /// <summary>
+        /// 请 WPF 重新询问 CanExecute（CanExecuteChanged 挂在 CommandManager.RequerySuggested 上）
+        /// </summary>
+        public void OnCanExecuteChanged()
+        {
+            CommandManager.InvalidateRequerySuggested();
+        }
     }
 
     /// <summary>

@@ -246,7 +246,9 @@ namespace JSON.GTA.Entity
         /// <summary>
         /// 商品自己的图片
         /// </summary>
-        Product
+        Product,
+        ExternalUrl = Online,
+        ExternalBankUrl = OnlineBank
     }
 
 
