@@ -1,3 +1,4 @@
+using JSON.GTA.BasicLibrary;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -8,7 +9,6 @@ using JSON.GTA.Ebay.Entity;
 using JSON.Libraries.ExcelTemplate;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
-using JSON.GTA.Tracker.AliExpress.API;
 
 namespace JSON.GTA.Ebay.BLL
 {
