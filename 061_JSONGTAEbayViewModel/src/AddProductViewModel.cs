@@ -1,18 +1,17 @@
 namespace JSON.GTA.Ebay.ViewModel
 {
     using JSON.GTA.BLL;
-    using JSON.GTA.Common;
     using JSON.GTA.ControlLibrary;
     using JSON.GTA.Ebay.BLL;
-    using JSON.GTA.Ebay.Control;
     using JSON.GTA.Ebay.Entity;
     using JSON.GTA.Entity;
-    using JSON.GTA.Language;
     using JSON.GTA.Security;
     using JSON.GTA.Utilities;
     using System;
     using System.ComponentModel;
     using System.Windows;
+    using AppContext = JSON.GTA.AppContext;
+    using Lang = JSON.GTA.Ebay.BLL.Lang;
 
     /// <summary>
     /// Loads product and category data for adding a product, and exposes IsLoadData and Message for
