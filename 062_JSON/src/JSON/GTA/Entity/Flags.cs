@@ -250,7 +250,9 @@ namespace JSON.GTA.Entity
         /// <summary>
         /// 全球图片银行
         /// </summary>
-        WordBankProductImage
+        WordBankProductImage,
+        ExternalUrl = Online,
+        ExternalBankUrl = OnlineBank
     }
 
 
