@@ -148,7 +148,7 @@ namespace JSON.GTA.ControlLibrary
                 {
                     instance.ImageUrl = "";
                     instance.Title = smtProductOnlineOrOfflineDetail.ProductId.ToString();
-                    instance.OnlineState = ProductOnlineState.Deleted;
+                    instance.OnlineState = ProductOnlineState.service_delete;
                 }
                 else
                 {
