@@ -42,6 +42,11 @@ namespace AliExpressServer
             public readonly List<JObject> Orders = new List<JObject>();
             public readonly List<JObject> Products = new List<JObject>();
             public readonly List<JObject> Deliveries = new List<JObject>();
+            /// <summary>
+            /// Photo bank groups ({group_id, group_name, parent_id}) and pictures ({iid, display_name, url, group_id, width, height, reference_count, file_size}).
+            /// </summary>
+            public readonly List<JObject> PhotoGroups = new List<JObject>();
+            public readonly List<JObject> Photos = new List<JObject>();
         }
 
         public AliServer(int port, string appSecret = DefaultAppSecret)
@@ -59,6 +64,8 @@ namespace AliExpressServer
                 { "api.postAeProduct", PostProduct },
                 { "api.editAeProduct", EditProduct },
                 { "api.onlineAeProduct", OnlineProducts },
+                { "aliexpress.photobank.listgroup", ListPhotoGroups },
+                { "aliexpress.photobank.listimagepaginatio", ListPhotos },
             };
         }
 
@@ -100,7 +107,7 @@ namespace AliExpressServer
         }
 
         /// <summary>
-        /// Loads shops from a JSON file: {"session":{"orders":[...],"products":[...]},...}.
+        /// Loads shops from a JSON file: {"session":{"orders":[...],"products":[...],"photoGroups":[...],"photos":[...]},...}.
         /// </summary>
         public void Load(string file)
         {
@@ -109,6 +116,11 @@ namespace AliExpressServer
             {
                 foreach (JObject order in (item.Value["orders"] as JArray ?? new JArray()).OfType<JObject>())
                     AddOrder(item.Name, order);
+                lock (_sync)
+                {
+                    GetShop(item.Name).PhotoGroups.AddRange((item.Value["photoGroups"] as JArray ?? new JArray()).OfType<JObject>());
+                    GetShop(item.Name).Photos.AddRange((item.Value["photos"] as JArray ?? new JArray()).OfType<JObject>());
+                }
                 foreach (JObject product in (item.Value["products"] as JArray ?? new JArray()).OfType<JObject>())
                     AddProduct(item.Name, product);
             }
@@ -290,6 +302,31 @@ namespace AliExpressServer
         private static JObject Find(List<JObject> items, string key, long id)
         {
             return items.FirstOrDefault(o => (long?)o[key] == id);
+        }
+        #endregion
+
+        #region photo bank
+        /// <summary>
+        /// The groups under group_id (the top level when it is not given).
+        /// </summary>
+        private JObject ListPhotoGroups(Shop shop, Dictionary<string, string> parameters)
+        {
+            string parent = Get(parameters, "group_id");
+            var groups = shop.PhotoGroups.Where(g => string.IsNullOrEmpty(parent) ? string.IsNullOrEmpty((string)g["parent_id"]) : (string)g["parent_id"] == parent);
+            return new JObject { { "result", new JObject { { "photo_bank_image_group_list", new JArray(groups.Select(g => new JObject { { "group_id", g["group_id"] }, { "group_name", g["group_name"] } })) } } } };
+        }
+
+        /// <summary>
+        /// One page of the pictures of a group (all of them without group_id).
+        /// </summary>
+        private JObject ListPhotos(Shop shop, Dictionary<string, string> parameters)
+        {
+            JObject request = JObject.Parse(Get(parameters, "aeop_image_pagination_request") ?? "{}");
+            string group = (string)request["group_id"];
+            int page = Math.Max(1, (int?)request["current_page"] ?? 1);
+            int pageSize = Math.Max(1, (int?)request["page_size"] ?? 20);
+            var matched = shop.Photos.Where(p => string.IsNullOrEmpty(group) || (string)p["group_id"] == group).ToList();
+            return new JObject { { "result", new JObject { { "total", matched.Count }, { "images", new JArray(matched.Skip((page - 1) * pageSize).Take(pageSize)) } } } };
         }
         #endregion
 
