@@ -7,9 +7,8 @@ namespace JSON.GTA.Ebay.ViewModel
     using System.ComponentModel;
     using System.Linq;
     using System.Windows;
-    using JSON.GTA.Language;
-    using JSON.GTA.Ebay.Control;
     using System.Collections.Generic;
+    using AppContext = JSON.GTA.AppContext;
 
     /// <summary>
     /// Edits one shipping template. It loads the site's eBay details, sorts services into domestic
