@@ -76,5 +76,22 @@ namespace Ali.Tests
 
             Assert.Equal(new[] { "1", "2", "new", "3", "4", "5" }, product.Images.Select(i => i.ImageUri.Replace("https://img.example/", "").Replace(".jpg", "")));
         }
+
+        [Fact]
+        public void TitleEditPutsTextBeforeTheTitleInEveryLanguage()
+        {
+            new JSON.GTA.DAL.DB.Maintainer().CreateOrUpgrade();
+            var product = new AliProduct
+            {
+                SubjectList = new[] { new CommonModel("en_US", "Cotton scarf"), new CommonModel("fr_FR", "Echarpe") }.ToList().AsReadOnly()
+            };
+            var model = new Subject { LocaleType = "-1" };
+            int frontAdd = model.Processors.ToList().FindIndex(p => p is JSON.GTA.Ali.BatchEdit.Processor.FrontAddTextMultilingual);
+
+            Assert.True(RunAction(model, frontAdd, "New ", ref product));
+
+            Assert.Equal("New Cotton scarf", product.SubjectList.Single(s => s.Name == "en_US").Value);
+            Assert.Equal("New Echarpe", product.SubjectList.Single(s => s.Name == "fr_FR").Value);
+        }
     }
 }
