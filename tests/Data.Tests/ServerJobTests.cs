@@ -1,10 +1,7 @@
 using System;
-using System.Configuration;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
-using GtaApiServer;
+using Api.Tests;
 using JSON.GTA;
 using JSON.GTA.API.Contract;
 using JSON.GTA.API.Contract.Entity;
@@ -22,40 +19,12 @@ namespace Data.Tests
     /// </summary>
     public class ServerJobTests : IDisposable
     {
-        private readonly ApiServer _server;
-        private readonly string _uri;
+        private readonly ApiServerFixture _api;
 
         public ServerJobTests()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            _server = new ApiServer(port);
-            _server.RegisterAccount("seller01", "pass-01");
-            _server.Start();
-            _uri = string.Format("http://127.0.0.1:{0}/", port);
-            SetApiUri(_uri);
+            _api = new ApiServerFixture();
             ApiClient.GtaLoginClient(ApiClient.GetLoginMemberInfo()).Login(new GtaLoginReq { Account = "seller01", Password = StringUtility.StringToMD5Hash("pass-01"), Version = "1.0" });
-        }
-
-        /// <summary>
-        /// WebUtility.GetApiUri reads appSettings on each call; Mono keeps the loaded configuration
-        /// past RefreshSection, so its copy is dropped too.
-        /// </summary>
-        private static void SetApiUri(string uri)
-        {
-            var map = new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile };
-            var config = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
-            config.AppSettings.Settings.Remove("ApiUri");
-            config.AppSettings.Settings.Add("ApiUri", uri);
-            config.Save(ConfigurationSaveMode.Modified);
-            ConfigurationManager.RefreshSection("appSettings");
-            var system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
-            var loaded = system == null ? null : system.GetValue(null);
-            var cfg = loaded == null ? null : loaded.GetType().GetField("cfg", BindingFlags.Instance | BindingFlags.NonPublic);
-            if (cfg != null)
-                cfg.SetValue(loaded, null);
         }
 
         /// <summary>
@@ -66,13 +35,13 @@ namespace Data.Tests
             using (var client = new WebClient { Encoding = System.Text.Encoding.UTF8 })
             {
                 client.Headers[HttpRequestHeader.ContentType] = "application/json";
-                Assert.Contains("\"Code\":0", client.UploadString(_uri + "api/Admin/" + method, Newtonsoft.Json.JsonConvert.SerializeObject(args)));
+                Assert.Contains("\"Code\":0", client.UploadString(_api.Uri + "api/Admin/" + method, Newtonsoft.Json.JsonConvert.SerializeObject(args)));
             }
         }
 
         public void Dispose()
         {
-            _server.Dispose();
+            _api.Dispose();
         }
 
         [Fact]
