@@ -1,3 +1,4 @@
+using Data.Tests;
 using System;
 using System.Linq;
 using System.Net;
@@ -114,7 +115,7 @@ namespace DHGate.Tests
         static OrderBLL DownloadOrders(out OnlineShop shop, DHOrderStatus[] statuses)
         {
             typeof(UserInterfaceFactory).GetField("_message", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new Messages());
-            shop = ProgramHost.CreateShop();
+            shop = TestShop.Create();
             var bll = OrderBLL.CreateInstance(shop);
             bll.EndInitialize(bll.BeginInitialize());
             bll.RefreshCountrys();
@@ -215,7 +216,7 @@ namespace DHGate.Tests
 
         static void PlaceOnlineOrder()
         {
-            var bll = OrderBLL.CreateInstance(ProgramHost.CreateShop());
+            var bll = OrderBLL.CreateInstance(TestShop.Create());
             var channel = bll.GetDHChannel().First();
             Assert.Equal("DHLink-Standard", channel.Name);
 

@@ -1,3 +1,4 @@
+using Data.Tests;
 using System.Collections.ObjectModel;
 using System.Linq;
 using JSON.GTA.DHGate.BLL;
@@ -27,7 +28,7 @@ namespace DHGate.Tests
 
         static void MergeAndSplit()
         {
-            var shop = ProgramHost.CreateShop();
+            var shop = TestShop.Create();
             var dal = new OrderDAL((ONLINE_SHOP)shop);
             dal.Insert(new DHInvoice(Order(1001, "Ann")));
             dal.Insert(new DHInvoice(Order(1002, "Ann")));
