@@ -367,28 +367,7 @@ namespace DHGateServer
             bool known;
             lock (_lock)
                 known = _sellers.Values.Any(s => s.OnlineOrders.Any(o => (string)o["trackno"] == number));
-            string text = "BT /F1 18 Tf 40 100 Td (" + number + ") Tj ET";
-            var objects = new[]
-            {
-                "<< /Type /Catalog /Pages 2 0 R >>",
-                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
-                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 283 425] /Contents 4 0 R /Resources << /Font << /F1 5 0 R >> >> >>",
-                "<< /Length " + text.Length + " >>\nstream\n" + text + "\nendstream",
-                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
-            };
-            var pdf = new StringBuilder("%PDF-1.4\n");
-            var offsets = new List<int>();
-            for (int i = 0; i < objects.Length; i++)
-            {
-                offsets.Add(pdf.Length);
-                pdf.AppendFormat("{0} 0 obj\n{1}\nendobj\n", i + 1, objects[i]);
-            }
-            int xref = pdf.Length;
-            pdf.AppendFormat("xref\n0 {0}\n0000000000 65535 f \n", objects.Length + 1);
-            foreach (var offset in offsets)
-                pdf.AppendFormat("{0:D10} 00000 n \n", offset);
-            pdf.AppendFormat("trailer\n<< /Size {0} /Root 1 0 R >>\nstartxref\n{1}\n%%EOF\n", objects.Length + 1, xref);
-            byte[] bytes = Encoding.ASCII.GetBytes(pdf.ToString());
+            byte[] bytes = CarrierServers.Pdf.Create(number);
             try
             {
                 context.Response.StatusCode = known ? 200 : 404;
