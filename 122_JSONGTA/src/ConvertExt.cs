@@ -270,7 +270,7 @@ namespace JSON.GTA
         /// <summary>
         /// 文本（或对象的文本）转为枚举值，不能转换时返回 defaultValue
         /// </summary>
-        public static T ToEmun<T>(this Object value, T defaultValue) where T : struct
+        public static T ToEmun<T>(this Object value, T defaultValue = default(T)) where T : struct
         {
             if (value is T)
             {

@@ -43,18 +43,18 @@ namespace JSON.GTA.Ali.Views
             this.cmbMergeType.ItemsSource = Enum.GetValues(typeof(AutoMergeType));
             // Only WEBSITE and BUYER are offered. A stored value outside these two leaves the
             // combo with no selection, but the value is still saved.
-            this.comPayAmountSubmit.ItemsSource = new[] { PayAmountSubmit.WEBSITE, PayAmountSubmit.BUYER };
+            this.comPayAmountSubmit.ItemsSource = new[] { PayAmountSubmit.All, PayAmountSubmit.Assign };
             this.cbxLogisticsShowType.ItemsSource = new[] { LogisticsShowType.Chinese, LogisticsShowType.ChineseEnglish, LogisticsShowType.ChineseSpanish, LogisticsShowType.ChineseFrench, LogisticsShowType.Custom };
             // The archive list excludes None and One, which matches the replacement the ViewModel
             // constructor makes.
-            this.cbxAutoArchive.ItemsSource = new[] { SeparateOrderTime.Ten, SeparateOrderTime.Eleven, SeparateOrderTime.Three, SeparateOrderTime.Six, SeparateOrderTime.Twelve, SeparateOrderTime.Twenty_four, SeparateOrderTime.Two };
+            this.cbxAutoArchive.ItemsSource = new[] { SeparateOrderTime.Day10, SeparateOrderTime.Month1, SeparateOrderTime.Month3, SeparateOrderTime.Month6, SeparateOrderTime.Year1, SeparateOrderTime.Year2, SeparateOrderTime.Year5 };
             this.cbxOrderPictureSize.ItemsSource = Enum.GetValues(typeof(ProductPictureSize));
             _viewModel = new ViewModel(shop);
             Title = string.Format(Lang.ShopOptionTitleFormat, string.Format("{0}({1})", shop.Nickname, shop.ShopIdentity));
             DataContext = _viewModel;
             // When the declare method is AliOrderThreshold, the pay amount row is disabled. The
             // stored IsPayAmountSubmit and PayAmountSubmitEnum values are still saved unchanged.
-            if (JSON.GTA.BLL.SettingBLL.CreateInstance().DeclareSetter?.DecalreEUWay == DeclareSetterInfo.DecalreTexedType.AliOrderThreshold)
+            if (JSON.GTA.BLL.SettingBLL.CreateInstance().DeclareSetter?.DecalreEUWay == DeclareSetterInfo.DecalreTexedType.SBSNoEU)
             {
                 spPay.IsEnabled = false;
             }
@@ -264,9 +264,9 @@ namespace JSON.GTA.Ali.Views
                 this.AutoSyncProduct = setting.AutoSyncProduct;
                 this.AutoRepeatProduct = setting.AutoRepeatProduct;
                 this.PublishSynchronization = setting.PublishSynchronization;
-                // TortField.Default is shown and later saved as TortField.All, so opening and
+                // TortField.None is shown and later saved as TortField.All, so opening and
                 // confirming the dialog turns Default into All.
-                if (setting.TortFields == TortField.Default)
+                if (setting.TortFields == TortField.None)
                 {
                     this.TortFields = TortField.All;
                 }
@@ -290,8 +290,8 @@ namespace JSON.GTA.Ali.Views
                 this.MergeProduct = setting.MergeProduct;
                 // MergeProduct keeps the stored enum, while IsMergeProduct is what the checkbox
                 // edits and what UpdateShopSetting() saves.
-                this.IsMergeProduct = MergeProduct == MergeProductEnum.WEBSITE ? true : false;
-                if(setting.InfringementOfWord == InfringementOfWordEnum.WEBSITE)
+                this.IsMergeProduct = MergeProduct == MergeProductEnum.MergeProductName ? true : false;
+                if(setting.InfringementOfWord == InfringementOfWordEnum.Server)
                 {
                     this.InfringementOfWordCheck = true;
                 }
@@ -306,9 +306,9 @@ namespace JSON.GTA.Ali.Views
                 this.SelectedLogisticsShowType = setting.LogisticsType;
                 // None and One are not offered in the archive combo box, so they are replaced by
                 // Six to give the combo a valid selection. Saving then stores Six.
-                if (setting.SelectedArchiveTime == SeparateOrderTime.None || setting.SelectedArchiveTime == SeparateOrderTime.One)
+                if (setting.SelectedArchiveTime == SeparateOrderTime.Not || setting.SelectedArchiveTime == SeparateOrderTime.All)
                 {
-                    this.SelectedArchiveTime = SeparateOrderTime.Six;
+                    this.SelectedArchiveTime = SeparateOrderTime.Month6;
                 }
                 else
                 {
@@ -893,9 +893,9 @@ namespace JSON.GTA.Ali.Views
                         // WEBSITE and unchecked to HandNotAllowed. Because of this, any other
                         // stored enum value becomes HandNotAllowed once the constructor runs.
                         if (InfringementOfWordCheck == true)
-                            this.InfringementOfWord = InfringementOfWordEnum.WEBSITE;
+                            this.InfringementOfWord = InfringementOfWordEnum.Server;
                         else
-                            this.InfringementOfWord = InfringementOfWordEnum.HandNotAllowed;
+                            this.InfringementOfWord = InfringementOfWordEnum.Locality;
                     }
                 }
             }
@@ -1349,7 +1349,7 @@ namespace JSON.GTA.Ali.Views
                 {
                     // This cast assumes every Aliwangwang shop carries an AliShopSetting. Any
                     // other setting type throws an InvalidCastException in the worker.
-                    foreach (var shop in AppContext.AssociatedShops.Where(s => s.ShopType == ShopType.Aliwangwang))
+                    foreach (var shop in AppContext.AssociatedShops.Where(s => s.ShopType == ShopType.Ali))
                     {
                         UpdateShopSetting(shop, AllShopProductSettingConsistent, AllShopOrderSettingConsistent);
                     }
@@ -1410,7 +1410,7 @@ namespace JSON.GTA.Ali.Views
                     // The checkbox maps back to the enum here. Checked stores WEBSITE and
                     // unchecked stores SINGLE, so a loaded MergeProduct value other than WEBSITE
                     // is saved back as SINGLE.
-                    setting.MergeProduct = this.IsMergeProduct ? MergeProductEnum.WEBSITE : MergeProductEnum.SINGLE;
+                    setting.MergeProduct = this.IsMergeProduct ? MergeProductEnum.MergeProductName : MergeProductEnum.Nonjoinder;
                     setting.InfringementOfWord = this.InfringementOfWord;
                     setting.ProductSourceViewSetting = this.ProductSourceViewSetting;
 
