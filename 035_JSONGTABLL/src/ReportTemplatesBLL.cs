@@ -17,6 +17,20 @@ namespace JSON.GTA.BLL
         /// </summary>
         public static readonly ReportTemplate Empty = new ReportTemplate { ReportName = "更多模版下载", Location = "more", IsVisible = true };
 
+        public ReportTemplate()
+        { }
+
+        /// <summary>
+        /// 一个指定文件的模版（如采购单的 采购单.frx）
+        /// </summary>
+        public ReportTemplate(string reportFile, string reportName)
+        {
+            ReportFile = reportFile;
+            ReportName = reportName;
+            Location = Path.GetDirectoryName(reportFile);
+            IsVisible = true;
+        }
+
         public string ReportName { get; set; }
 
         public string ReportFile { get; set; }

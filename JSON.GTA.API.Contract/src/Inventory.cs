@@ -468,6 +468,17 @@ namespace JSON.GTA.API.Contract
         public string Remark { get; set; }
     }
 
+    /// <summary>
+    /// 采购单入库时，导入的单价是否覆盖产品原有的采购成本
+    /// </summary>
+    public enum CoverUnitCostType
+    {
+        [Display(Name = "不处理")]
+        NotProcessing = 0,
+        [Display(Name = "覆盖")]
+        Cover = 1,
+    }
+
     public enum InvertoryPurchaseOrderStatus
     {
         No = 0,

@@ -488,6 +488,13 @@ namespace JSON.GTA.API.Contract
     }
 
     /// <summary>
+    /// 物流账户的一条充值/扣款记录（账户信息窗口的记录列表）
+    /// </summary>
+    public class SoldaLioPaymentRecord
+    {
+    }
+
+    /// <summary>
     /// 一条发货记录
     /// </summary>
     public class SubmitDeliveryItem

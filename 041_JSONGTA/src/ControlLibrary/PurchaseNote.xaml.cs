@@ -19,6 +19,7 @@ using JSON.GTA.Excel;
 using System.Linq;
 using JSON.GTA.ControlLibrary.Print;
 using System.Reflection;
+using ContractHelper = JSON.Veltarix.API.Contract.ContractHelper;
 
 namespace JSON.GTA.ControlLibrary
 {

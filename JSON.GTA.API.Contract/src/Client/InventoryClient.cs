@@ -254,12 +254,12 @@ namespace JSON.GTA.API.Contract
             return Invoke<bool>("InsertInvertoryPurchaseOrder", new { order });
         }
 
-        public bool UpdateInvertoryPurchaseOrder(InvertoryPurchaseOrder order, bool isCoverUnitCost)
+        public bool UpdateInvertoryPurchaseOrder(InvertoryPurchaseOrder order, CoverUnitCostType isCoverUnitCost)
         {
             return Invoke<bool>("UpdateInvertoryPurchaseOrder", new { order, isCoverUnitCost });
         }
 
-        public bool ImportInvertoryPurchaseOrder(InvertoryPurchaseOrder order, bool isCoverUnitCost)
+        public bool ImportInvertoryPurchaseOrder(InvertoryPurchaseOrder order, CoverUnitCostType isCoverUnitCost)
         {
             return Invoke<bool>("ImportInvertoryPurchaseOrder", new { order, isCoverUnitCost });
         }
@@ -352,13 +352,15 @@ namespace JSON.GTA.API.Contract
 
         ListResult<VirtualSku> GetPrimarySkus(int pageIndex, int pageSize);
 
+        bool SaveMixSkuInfo(VirtualSku virtualSku, InventoryEntity[] inventorys, bool isReplaceQuantity);
+
         ListResult<InvertoryPurchaseOrder> GetInvertoryPurchaseOrder(int pageIndex, int pageSize, InvertoryPurchaseOrderCondition condition);
 
         bool InsertInvertoryPurchaseOrder(InvertoryPurchaseOrder order);
 
-        bool UpdateInvertoryPurchaseOrder(InvertoryPurchaseOrder order, bool isCoverUnitCost);
+        bool UpdateInvertoryPurchaseOrder(InvertoryPurchaseOrder order, CoverUnitCostType isCoverUnitCost);
 
-        bool ImportInvertoryPurchaseOrder(InvertoryPurchaseOrder order, bool isCoverUnitCost);
+        bool ImportInvertoryPurchaseOrder(InvertoryPurchaseOrder order, CoverUnitCostType isCoverUnitCost);
 
         bool ContinueInvertoryPurchaseOrder(InvertoryPurchaseOrder order);
 
