@@ -262,5 +262,13 @@ namespace JSON.GTA.Ebay.BLL {
                 return ResourceManager.GetString("ValidationFailure", resourceCulture);
             }
         }
+
+        /// <summary>
+        /// 请先授权店铺并下载该站点的基础数据
+        /// </summary>
+        public static string FirstAuthorized
+        {
+            get { return ResourceManager.GetString("FirstAuthorized", resourceCulture); }
+        }
     }
 }

@@ -110,6 +110,14 @@ namespace JSON.GTA.Ebay.BLL
             get { return new OrderFilterConditions { Id = Guid.Empty }; }
         }
 
+        /// <summary>
+        /// 不筛选的那一项（下拉框里的“新增”占位）
+        /// </summary>
+        public bool IsEmpty
+        {
+            get { return Id == Guid.Empty; }
+        }
+
         public override string ToString()
         {
             return FileName;

@@ -575,6 +575,12 @@ namespace JSON.GTA.Ebay.Entity {
         /// 是否显示小图
         /// </summary>
         showSkuImg,
+        /// <summary>
+        /// 产品页的名字：分类特征属性、尚无值的多属性、设置图片的多属性
+        /// </summary>
+        Normal = attr,
+        NoValue = sku_attr,
+        Picture = showSkuImg,
     }
 
     public enum SeverityCodeType {

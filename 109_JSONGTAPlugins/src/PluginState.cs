@@ -13,5 +13,11 @@ namespace JSON.GTA.Plugins
         Installing,
         Installed,
         InstallFail,
+        /// <summary>
+        /// 插件信息（eBay 产品页）的名字：空闲、已安装、失败
+        /// </summary>
+        Free = None,
+        Success = Installed,
+        Fail = Failure,
     }
 }

@@ -402,5 +402,69 @@ namespace JSON.GTA
         {
             get { return ResourceManager.GetString("DownloadOrderTaskTitle", Culture); }
         }
+
+        /// <summary>
+        /// 该属性已存在
+        /// </summary>
+        public static string ExistingAttr
+        {
+            get { return ResourceManager.GetString("ExistingAttr", Culture); }
+        }
+
+        /// <summary>
+        /// 翻译失败
+        /// </summary>
+        public static string TranslateFailMessage
+        {
+            get { return ResourceManager.GetString("TranslateFailMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 正在加载分类……
+        /// </summary>
+        public static string CategoryNotLoadNodeValue
+        {
+            get { return ResourceManager.GetString("CategoryNotLoadNodeValue", Culture); }
+        }
+
+        /// <summary>
+        /// 正在保存并刊登产品，请稍候……
+        /// </summary>
+        public static string ProductSaveAndPublishMessage
+        {
+            get { return ResourceManager.GetString("ProductSaveAndPublishMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 正在同步产品，请稍候……
+        /// </summary>
+        public static string ProductSynchronizationMessage
+        {
+            get { return ResourceManager.GetString("ProductSynchronizationMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 同步产品成功
+        /// </summary>
+        public static string ProductSynchronizationSuccessMessage
+        {
+            get { return ResourceManager.GetString("ProductSynchronizationSuccessMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 同步产品失败：{0}
+        /// </summary>
+        public static string ProductSynchronizationFailFormat
+        {
+            get { return ResourceManager.GetString("ProductSynchronizationFailFormat", Culture); }
+        }
+
+        /// <summary>
+        /// 正在验证产品，请稍候……
+        /// </summary>
+        public static string VerifyItem
+        {
+            get { return ResourceManager.GetString("VerifyItem", Culture); }
+        }
     }
 }

@@ -11,5 +11,6 @@ namespace JSON.GTA.ControlLibrary
         Info,   //信息
         Error,  //错误
         Warning, //警告
+        Success, //成功
     }
 }

@@ -22,5 +22,10 @@ namespace JSON.GTA.ControlLibrary
         {
             ((ToolButton)d).Header = e.NewValue;
         }
+
+        /// <summary>
+        /// 新加入的功能（订单页第三方物流按键由配置项的 IsNew 设置）
+        /// </summary>
+        public bool IsNew { get; set; }
     }
 }

@@ -30,7 +30,7 @@ namespace JSON.GTA.Ebay.Views
         {
             // The BLL is created before InitializeComponent, since InitializeData may need it
             // during construction.
-            _orderBll = OrderBLL.CreateInstance(JSON.GTA.Ebay.AppContext.CurrentShop);
+            _orderBll = OrderBLL.CreateInstance(JSON.GTA.AppContext.CurrentShop);
             InitializeComponent();
 
             if (isEdit)

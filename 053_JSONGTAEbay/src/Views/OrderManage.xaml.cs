@@ -34,6 +34,12 @@ namespace JSON.GTA.Ebay.Views
     using System.Windows.Media.Imaging;
     using System.Windows.Threading;
     using System.Web;
+    using AppContext = JSON.GTA.AppContext;
+    using Category = JSON.GTA.Ebay.BLL.OrderBLL.Category;
+    using Formats = JSON.GTA.Ebay.BLL.Formats;
+    using Hyperlink = System.Windows.Documents.Hyperlink;
+    using Lang = JSON.GTA.Ebay.BLL.Lang;
+    using lang = JSON.GTA.Ebay.lang;
 
     public partial class OrderManage : Page
     {
@@ -392,7 +398,7 @@ namespace JSON.GTA.Ebay.Views
                                     _viewModel.OrderBLL.IsWaiting = true;
                                     _viewModel.OrderBLL.Message = "正在生成" + company.GetDisplayName() + "标签";
                                     var service = LogisticsFactory.Factory.CreateLogistics5(company);
-                                    ThreadProxy.Execute<ILogistics5, LabelType, LogisticsPacket[], ShopType, bool>(LogisticsFactory.Factory.GetLables, service, item.Parameter, packets.ToArray(), ShopType.AliExpress, GetLablesCallBack, checkedInvoice);
+                                    ThreadProxy.Execute<ILogistics5, LabelType, LogisticsPacket[], ShopType, bool>(LogisticsFactory.Factory.GetLables, service, item.Parameter, packets.ToArray(), ShopType.Ali, GetLablesCallBack, checkedInvoice);
                                 }
                                 else
                                 {
@@ -600,7 +606,7 @@ namespace JSON.GTA.Ebay.Views
                 {
                     string confirm = "确定";
                     string cancel = "取消";
-                    MessageBoxHelper.ShowDialogWindow("提示", "标记成功，请到”异常订单“进行查看！", SettingKeys.PackageExceptionShow, new string[] { confirm, cancel }, defaultButton: confirm, cancelButton: cancel, isLinshi: false);
+                    MessageBoxHelper.ShowDialogWindow("提示", "标记成功，请到”异常订单“进行查看！", SettingKeys.PackageExceptionShow, new string[] { confirm, cancel }, defaultButton: confirm, cancelButton: cancel, defaultCheck: false);
                 }
             }
         }
@@ -806,14 +812,14 @@ namespace JSON.GTA.Ebay.Views
                     // template manager.
                     if (template.ReportName == "更多模版下载" && template.Location == "more")
                     {
-                        PrintTemplateOnlineView view = new PrintTemplateOnlineView(ShopType.EBay);
+                        PrintTemplateOnlineView view = new PrintTemplateOnlineView(ShopType.Ebay);
                         view.PrintPreview += PrintTemplates_PrintPreview;
                         view.ShowDialog();
                         return;
                     }
                     else
                     {
-                        var view = new PrintTemplateView(ShopType.EBay, "Orders")
+                        var view = new PrintTemplateView(ShopType.Ebay, "Orders")
                         {
                             Owner = Window.GetWindow(this),
                         };
@@ -913,7 +919,7 @@ namespace JSON.GTA.Ebay.Views
             {
                 ExportSheet[] sheets = new OrderExportBLL().GetSheets();
                 string sPath = Path.Combine(AppContext.CurrentShop.PlatformPath, "ExcelTemplates");
-                var dialog = new ExprotExcelTemplateView(ShopType.EBay, sPath, "*.xml", sheets, onlyAdd: true, allowActual: false) { Owner = Window.GetWindow(this) };
+                var dialog = new ExprotExcelTemplateView(ShopType.Ebay, sPath, "*.xml", sheets, isAdd: true) { Owner = Window.GetWindow(this) };
                 dialog.ShowDialog();
                 if (this.CheckIsSelectItem() && dialog.btSelect == "SaveAndExport")
                 {
@@ -926,7 +932,7 @@ namespace JSON.GTA.Ebay.Views
             else if (header == "更多Excel")
             {
                 ExportSheet[] sheets = new OrderExportBLL().GetSheets();
-                var dialog = new ExportExcelDialog(ShopType.EBay, sheets: sheets, fileName: null, filter: path, template: null, onlyAdd: true, onlyDefined: false, enableDialogDefiniedPath: false);
+                var dialog = new ExportExcelDialog(ShopType.Ebay, sheets: sheets, fileName: null, filter: path, template: null, onlyAdd: true, onlyDefined: false, enableDialogDefiniedPath: false);
                 dialog.ShowDialog();
                 GetExcelTemplate();
                 if (this.CheckIsSelectItem() && dialog.btSelect == "SaveAndExport")
@@ -1119,7 +1125,7 @@ namespace JSON.GTA.Ebay.Views
                     {
                         force = true;
                     }
-                    _viewModel.Download(null, null, new EbayOrderStatusCodeType[] { EbayOrderStatusCodeType.AllAndAvg }, downloadIds.ToArray(), force, null, null);
+                    _viewModel.Download(null, null, new EbayOrderStatusCodeType[] { EbayOrderStatusCodeType.All }, downloadIds.ToArray(), force, null, null);
                 }
                 else
                 {
@@ -1211,7 +1217,7 @@ namespace JSON.GTA.Ebay.Views
             FunctionRecord.Current.Record(GtaFunctions.以Paypal的地址为准);
             if (CheckIsSelectItem())
             {
-                ThreadProxy.Execute<EbayInvoice[], AddressOwnerCode>(_viewModel.OrderBLL.UpdateAddresss, GetSelectItems(), AddressOwnerCode.Paypal, DefaultCallback);
+                ThreadProxy.Execute<EbayInvoice[], AddressOwnerCode>(_viewModel.OrderBLL.UpdateAddresss, GetSelectItems(), AddressOwnerCode.PayPal, DefaultCallback);
             }
         }
 
@@ -1220,7 +1226,7 @@ namespace JSON.GTA.Ebay.Views
             FunctionRecord.Current.Record(GtaFunctions.以Ebay的地址为准);
             if (CheckIsSelectItem())
             {
-                ThreadProxy.Execute<EbayInvoice[], AddressOwnerCode>(_viewModel.OrderBLL.UpdateAddresss, GetSelectItems(), AddressOwnerCode.Ebay, DefaultCallback);
+                ThreadProxy.Execute<EbayInvoice[], AddressOwnerCode>(_viewModel.OrderBLL.UpdateAddresss, GetSelectItems(), AddressOwnerCode.eBay, DefaultCallback);
             }
         }
 

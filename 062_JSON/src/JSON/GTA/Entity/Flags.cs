@@ -73,6 +73,14 @@ namespace JSON.GTA.API.Contract
         /// IOSS 标记（不可手动选择）
         /// </summary>
         IOSS = 6,
+        /// <summary>
+        /// 订单普通标记（订单页的名字）
+        /// </summary>
+        OrderNormal = Normal,
+        /// <summary>
+        /// 订单异常标记（订单页的名字）
+        /// </summary>
+        OrderException = Exception,
     }
 
     /// <summary>
@@ -99,7 +107,11 @@ namespace JSON.GTA.API.Contract
         /// <summary>
         /// 清除所有标记
         /// </summary>
-        CancelAll = 5
+        CancelAll = 5,
+        /// <summary>
+        /// 自定义标记（订单页的名字，打开编辑）
+        /// </summary>
+        Customisation = Edit
 
     }
 
