@@ -17,7 +17,7 @@ namespace DHGateServer
     /// The stand-in DHGate open platform (see Program.cs). Router replies carry the call's fields and
     /// "status":{"code":"00000000","message":"OK"}; a refused call carries the code and message only.
     /// </summary>
-    public sealed class DHGateServer : IDisposable
+    public sealed class DHGateServer : CarrierServers.StandInServer
     {
         private const string TimeFormat = "yyyy-MM-dd HH:mm:ss";
 
@@ -35,12 +35,11 @@ namespace DHGateServer
             public readonly List<JObject> OnlineOrders = new List<JObject>();
         }
 
-        private readonly HttpListener _listener = new HttpListener();
         private readonly object _lock = new object();
         private readonly Dictionary<string, Seller> _sellers = new Dictionary<string, Seller>();
         private readonly Dictionary<string, Seller> _accessTokens = new Dictionary<string, Seller>();
         private readonly Dictionary<string, Seller> _refreshTokens = new Dictionary<string, Seller>();
-        private Thread _thread;
+        private readonly int _port;
 
         /// <summary>
         /// The base data lists (countries, measures, shipping types) every seller sees
@@ -71,15 +70,12 @@ namespace DHGateServer
 
         public DHGateServer(int port)
         {
-            Port = port;
-            _listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", port));
+            _port = port;
         }
 
-        public int Port { get; private set; }
+        public string RouterUri { get { return string.Format("http://127.0.0.1:{0}/dop/router", _port); } }
 
-        public string RouterUri { get { return string.Format("http://127.0.0.1:{0}/dop/router", Port); } }
-
-        public string AuthorizationUri { get { return string.Format("http://127.0.0.1:{0}/dop/oauth2/access_token", Port); } }
+        public string AuthorizationUri { get { return string.Format("http://127.0.0.1:{0}/dop/oauth2/access_token", _port); } }
 
         #region held data (command line, tests)
 
@@ -136,51 +132,16 @@ namespace DHGateServer
 
         public void Start()
         {
-            _listener.Start();
-            _thread = new Thread(Listen) { IsBackground = true, Name = "DHGateServer" };
-            _thread.Start();
+            Start(_port);
         }
 
-        public void Dispose()
-        {
-            try
-            {
-                _listener.Stop();
-                _listener.Close();
-            }
-            catch (ObjectDisposedException)
-            {
-            }
-        }
-
-        private void Listen()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = _listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                ThreadPool.QueueUserWorkItem(_ => Handle(context));
-            }
-        }
-
-        private void Handle(HttpListenerContext context)
+        protected override void Handle(HttpListenerContext context)
         {
             int status = 200;
             JObject reply;
             try
             {
-                string body;
-                using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-                {
-                    body = reader.ReadToEnd();
-                }
+                string body = ReadBody(context);
                 NameValueCollection form = HttpUtility.ParseQueryString(context.Request.Url.Query);
                 // order placement posts "data=" and the JSON as it is; the other calls post a form
                 if (context.Request.HttpMethod == "POST" && form["method"] != null && body.StartsWith("data="))
@@ -219,18 +180,7 @@ namespace DHGateServer
             {
                 reply = Refused("22", ex.Message);
             }
-            try
-            {
-                byte[] bytes = Encoding.UTF8.GetBytes(reply.ToString(Formatting.None));
-                context.Response.StatusCode = status;
-                context.Response.ContentType = "application/json; charset=utf-8";
-                context.Response.ContentLength64 = bytes.Length;
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
-            }
-            catch (Exception)
-            {
-            }
+            Reply(context, reply.ToString(Formatting.None), "application/json", status);
         }
 
         private static JObject Refused(string code, string message)
@@ -330,7 +280,7 @@ namespace DHGateServer
                     var numbers = (JArray)JObject.Parse(form["data"] ?? "{}")["trackingNumbers"] ?? new JArray();
                     return new JObject { ["data"] = new JObject { ["urls"] = new JArray(numbers.Select(n => (string)n)
                         .Where(n => seller.OnlineOrders.Any(o => (string)o["trackno"] == n))
-                        .Select(n => string.Format("http://127.0.0.1:{0}/dop/label/{1}.pdf", Port, n))) } };
+                        .Select(n => string.Format("http://127.0.0.1:{0}/dop/label/{1}.pdf", _port, n))) } };
                 default:
                     throw new RefusedException("3", "不支持的方法 " + form["method"]);
             }
@@ -367,19 +317,7 @@ namespace DHGateServer
             bool known;
             lock (_lock)
                 known = _sellers.Values.Any(s => s.OnlineOrders.Any(o => (string)o["trackno"] == number));
-            byte[] bytes = CarrierServers.Pdf.Create(number);
-            try
-            {
-                context.Response.StatusCode = known ? 200 : 404;
-                context.Response.ContentType = "application/pdf";
-                context.Response.ContentLength64 = known ? bytes.Length : 0;
-                if (known)
-                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
-            }
-            catch (Exception)
-            {
-            }
+            Reply(context, known ? CarrierServers.Pdf.Create(number) : new byte[0], "application/pdf", known ? 200 : 404);
         }
 
         private static JObject Find(Seller seller, string orderNo)

@@ -17,7 +17,7 @@ namespace MagentoServer
     /// faultstring says why (a stale session: "Session expired. Try to relogin.").
     /// Products and orders are held as the elements catalogProductInfo and salesOrderInfo answer.
     /// </summary>
-    public sealed class MagentoServer : IDisposable
+    public sealed class MagentoServer : CarrierServers.StandInServer
     {
         public static readonly XNamespace M = "urn:Magento";
         static readonly XNamespace Soap = "http://schemas.xmlsoap.org/soap/envelope/";
@@ -34,7 +34,7 @@ namespace MagentoServer
             public double Price;
         }
 
-        private readonly HttpListener _listener = new HttpListener();
+        private readonly int _port;
         private readonly object _lock = new object();
         private readonly Dictionary<string, string> _users = new Dictionary<string, string>();
         private readonly HashSet<string> _sessions = new HashSet<string>();
@@ -49,16 +49,13 @@ namespace MagentoServer
 
         public MagentoServer(int port)
         {
-            Port = port;
-            _listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", port));
+            _port = port;
         }
-
-        public int Port { get; private set; }
 
         /// <summary>
         /// The shop's address, as a seller types it when adding the shop
         /// </summary>
-        public string ShopUri { get { return string.Format("http://127.0.0.1:{0}", Port); } }
+        public string ShopUri { get { return string.Format("http://127.0.0.1:{0}", _port); } }
 
         #region held data (command line, tests)
 
@@ -135,37 +132,7 @@ namespace MagentoServer
 
         public void Start()
         {
-            _listener.Start();
-            new Thread(Listen) { IsBackground = true, Name = "MagentoServer" }.Start();
-        }
-
-        public void Dispose()
-        {
-            try
-            {
-                _listener.Stop();
-                _listener.Close();
-            }
-            catch (ObjectDisposedException)
-            {
-            }
-        }
-
-        private void Listen()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = _listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                ThreadPool.QueueUserWorkItem(_ => Handle(context));
-            }
+            Start(_port);
         }
 
         private sealed class FaultException : Exception
@@ -173,7 +140,7 @@ namespace MagentoServer
             public FaultException(string message) : base(message) { }
         }
 
-        private void Handle(HttpListenerContext context)
+        protected override void Handle(HttpListenerContext context)
         {
             int status = 200;
             XElement body;
@@ -182,8 +149,7 @@ namespace MagentoServer
                 if (context.Request.Url.AbsolutePath.TrimEnd('/') != "/index.php/api/v2_soap/index")
                     throw new FaultException("unknown address " + context.Request.Url.AbsolutePath);
                 XElement call;
-                using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-                    call = XDocument.Parse(reader.ReadToEnd()).Root.Element(Soap + "Body").Elements().First();
+                call = XDocument.Parse(ReadBody(context)).Root.Element(Soap + "Body").Elements().First();
                 string operation = call.Name.LocalName;
                 object result;
                 lock (_lock)
@@ -198,19 +164,8 @@ namespace MagentoServer
                 status = 500;
                 body = new XElement(Soap + "Fault", new XElement("faultcode", "s:Client"), new XElement("faultstring", ex.Message));
             }
-            try
-            {
-                var envelope = new XElement(Soap + "Envelope", new XAttribute(XNamespace.Xmlns + "s", Soap), new XElement(Soap + "Body", body));
-                byte[] bytes = Encoding.UTF8.GetBytes(envelope.ToString(SaveOptions.DisableFormatting));
-                context.Response.StatusCode = status;
-                context.Response.ContentType = "text/xml; charset=utf-8";
-                context.Response.ContentLength64 = bytes.Length;
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
-            }
-            catch (Exception)
-            {
-            }
+            var envelope = new XElement(Soap + "Envelope", new XAttribute(XNamespace.Xmlns + "s", Soap), new XElement(Soap + "Body", body));
+            Reply(context, envelope.ToString(SaveOptions.DisableFormatting), "text/xml", status);
         }
 
         /// <summary>
