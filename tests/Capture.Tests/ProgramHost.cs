@@ -15,7 +15,7 @@ namespace Capture.Tests
 
     /// <summary>
     /// Runs test code as the program runs: in an application domain whose entry assembly is this
-    /// test assembly (so AppUtility.ExecPath, where Data/ and the capture box are, is the test output
+    /// test assembly (so AppUtility.ExecPath, where Data/, the capture box and Logistics/ are, is the test output
     /// folder), with the program's appSettings given as key/value pairs (e.g. the stand-in's address), written
     /// into the program's own configuration file meanwhile (under Mono, System.Web's configuration
     /// reads that file again once HttpUtility is used).

@@ -9,6 +9,8 @@ using JSON.GTA.LogisticsFactory;
 using Xunit;
 using Order = JSON.GTA.Logistics.ChinaPostInformation.Order;
 
+using Capture.Tests;
+
 namespace CarriersA.Tests
 {
     /// <summary>

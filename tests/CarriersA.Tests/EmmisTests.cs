@@ -9,6 +9,8 @@ using JSON.GTA.Logistics.Emmis.ViewModel;
 using JSON.GTA.LogisticsFactory;
 using Xunit;
 
+using Capture.Tests;
+
 namespace CarriersA.Tests
 {
     /// <summary>

@@ -3,6 +3,8 @@ using CarrierServers;
 using JSON.GTA.Logistics.Fooing;
 using Xunit;
 
+using Capture.Tests;
+
 namespace CarriersA.Tests
 {
     /// <summary>

@@ -6,6 +6,8 @@ using JSON.GTA.Logistics.EtsExpress;
 using JSON.GTA.LogisticsFactory;
 using Xunit;
 
+using Capture.Tests;
+
 namespace CarriersA.Tests
 {
     /// <summary>

@@ -8,6 +8,8 @@ using JSON.GTA.LogisticsFactory;
 using Qy6 = JSON.GTA.Logistics.Qy6;
 using Xunit;
 
+using Capture.Tests;
+
 namespace CarriersB.Tests
 {
     /// <summary>

@@ -6,6 +6,8 @@ using JSON.GTA.Logistics.ylexp;
 using JSON.GTA.LogisticsFactory;
 using Xunit;
 
+using Capture.Tests;
+
 namespace CarriersB.Tests
 {
     /// <summary>

@@ -7,6 +7,8 @@ using JSON.GTA.LogisticsFactory;
 using Obreza = JSON.GTA.Logistics.Obreza;
 using Xunit;
 
+using Capture.Tests;
+
 namespace CarriersB.Tests
 {
     /// <summary>

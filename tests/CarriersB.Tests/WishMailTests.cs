@@ -7,6 +7,8 @@ using JSON.GTA.Logistics.WishMail;
 using JSON.GTA.LogisticsFactory;
 using Xunit;
 
+using Capture.Tests;
+
 namespace CarriersB.Tests
 {
     /// <summary>

@@ -12,6 +12,8 @@ using JSON.GTA.Logistics;
 using JSON.GTA.LogisticsFactory;
 using Xunit;
 
+using Data.Tests;
+
 namespace Logistics.Tests
 {
     /// <summary>

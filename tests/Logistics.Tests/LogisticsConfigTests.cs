@@ -7,6 +7,8 @@ using JSON.GTA.Logistics;
 using Willv.Logistics.Sdk.Enums;
 using Xunit;
 
+using Data.Tests;
+
 namespace Logistics.Tests
 {
     /// <summary>

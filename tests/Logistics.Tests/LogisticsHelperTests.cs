@@ -10,6 +10,8 @@ using JSON.GTA.IUserInterface;
 using JSON.GTA.Logistics;
 using Xunit;
 
+using Data.Tests;
+
 namespace Logistics.Tests
 {
     public class LogisticsHelperTests

@@ -2,6 +2,8 @@ using System.Linq;
 using JSON.GTA.Logistics;
 using Xunit;
 
+using Data.Tests;
+
 namespace Logistics.Tests
 {
     /// <summary>

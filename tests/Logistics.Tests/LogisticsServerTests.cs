@@ -2,6 +2,8 @@ using System.Configuration;
 using JSON.GTA.Logistics;
 using Xunit;
 
+using Data.Tests;
+
 namespace Logistics.Tests
 {
     [Collection("program settings")]

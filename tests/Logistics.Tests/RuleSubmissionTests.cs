@@ -13,6 +13,8 @@ using JSON.GTA.Logistics;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
+using Data.Tests;
+
 namespace Logistics.Tests
 {
     /// <summary>
