@@ -17,6 +17,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Threading.Tasks;
 using JSON.GTA.LoginCore;
+using Menus = JSON.GTA.API.Contract.NavigationMenus;
 
 namespace JSON.GTA.Ali
 {
@@ -215,17 +216,17 @@ namespace JSON.GTA.Ali
         {
             switch (navigationMenu)
             {
-                case NavigationMenus.MonitorManage:
+                case Menus.MonitorManage:
                     return new ProductsManage(currentShop);
-                case NavigationMenus.MsOrderManage:
+                case Menus.MsOrderManage:
                     return new MSOrderManage(currentShop);
-                case NavigationMenus.MarketingManage:
+                case Menus.MarketingManage:
                     return new MarketingManage(currentShop);
-                case NavigationMenus.IssueManage:
+                case Menus.IssueManage:
                     return new IssueManage();
-                case NavigationMenus.TradeManage:
+                case Menus.TradeManage:
                     return new TradeManage(currentShop);
-                case NavigationMenus.ImageManage:
+                case Menus.ImageManage:
                     return new ImageManage(currentShop, false);
                 default:
                     return null;
@@ -259,26 +260,26 @@ namespace JSON.GTA.Ali
         /// </summary>
         private static readonly NavigationMenus[] _navigationMenus = new NavigationMenus[]
             {
-                NavigationMenus.Logistics,
-                NavigationMenus.MonitorManage,
-                NavigationMenus.MsOrderManage,
-                NavigationMenus.OrderManage,
-                NavigationMenus.MarketingManage,
-                NavigationMenus.IssueManage,
-                NavigationMenus.TradeManage,
-                NavigationMenus.ImageManage
+                Menus.Logistics,
+                Menus.MonitorManage,
+                Menus.MsOrderManage,
+                Menus.OrderManage,
+                Menus.MarketingManage,
+                Menus.IssueManage,
+                Menus.TradeManage,
+                Menus.ImageManage
             };
 
         private static readonly NavigationMenus[] _navigationMenusNoMsOrder = new NavigationMenus[]
             {
-                NavigationMenus.Logistics,
-                NavigationMenus.MonitorManage,
-                NavigationMenus.PurchaseManage,
-                NavigationMenus.OrderManage,
-                NavigationMenus.MarketingManage,
-                NavigationMenus.IssueManage,
-                NavigationMenus.TradeManage,
-                NavigationMenus.ImageManage
+                Menus.Logistics,
+                Menus.MonitorManage,
+                Menus.PurchaseManage,
+                Menus.OrderManage,
+                Menus.MarketingManage,
+                Menus.IssueManage,
+                Menus.TradeManage,
+                Menus.ImageManage
             };
 
         private static void Setting_Execute(OnlineShop shop)
@@ -340,7 +341,7 @@ namespace JSON.GTA.Ali
         /// <returns></returns>
         public IPlatformProduct[] GetProducts(OnlineShop shop)
         {
-            var aliProducts = DALFactory.EnsureInstance.CreateProductDAL(shop).GetProductList(false, null, 0, MarkBLL.Instance.Items.ToArray())?.ToArray();
+            var aliProducts = DAL.DALFactory.EnsureInstance.CreateProductDAL(shop).GetProductList(false, null, 0, MarkBLL.Instance.Items.ToArray())?.ToArray();
 
             var categoryData = ProductCategoryQmApi.CreaceInstance(shop);
             // The category API instance is created before this check, even when there are no
