@@ -27,12 +27,12 @@ namespace JSON.GTA.Ali.Views
         /// <summary>
         /// A new array is built on every read; these four are the states the user can pick from.
         /// </summary>
-        public ProductOnlineState[] OnlineStates=> new[] { ProductOnlineState.InStock, ProductOnlineState.NoStock, ProductOnlineState.Transparency, ProductOnlineState.Violation };
+        public ProductOnlineState[] OnlineStates=> new[] { ProductOnlineState.onSelling, ProductOnlineState.offline, ProductOnlineState.auditing, ProductOnlineState.editingRequired };
         /// <summary>
         /// In stock and out of stock start out selected, so OK works without the user changing
         /// anything.
         /// </summary>
-        private IEnumerable _selectProductStatus = new[] { ProductOnlineState.InStock, ProductOnlineState.NoStock };
+        private IEnumerable _selectProductStatus = new[] { ProductOnlineState.onSelling, ProductOnlineState.offline };
         public IEnumerable SelectProductStatus
         {
             get { return _selectProductStatus; }

@@ -288,7 +288,7 @@ namespace JSON.GTA.Ali.Views
             // Only ids cross to the view model; details are reloaded, with property reading chosen
             // by isLoadProperty.
             return _viewModel.GetSelectedItemsForDatail(items.Select(p => p.ID).ToArray(),
-                    isLoadProperty ? ReadProductPropertyWays.Auto : ReadProductPropertyWays.None, SetLoadProgress).Cast<ICrossPlatform>().ToArray();
+                    isLoadProperty ? ReadProductPropertyWays.All : ReadProductPropertyWays.None, SetLoadProgress).Cast<ICrossPlatform>().ToArray();
         }
 
         private void _textBox_LostFocus(object sender, RoutedEventArgs e)
@@ -304,7 +304,7 @@ namespace JSON.GTA.Ali.Views
             // SelectedValue is boxed GroupId; the pattern only matches when GroupId is a long.
             // IsInitialized skips the change raised while the constructor sets SelectedItem, so
             // the constructor issues the initial search itself.
-            if (sender is ComboBox combo && combo != null && combo.SelectedValue is long value && this.IsInitialized)
+            if (sender is System.Windows.Controls.ComboBox combo && combo != null && combo.SelectedValue is long value && this.IsInitialized)
             {
                 _viewModel.Search(value.ToString(), 20);
             }

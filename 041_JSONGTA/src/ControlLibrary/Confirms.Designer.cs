@@ -108,6 +108,14 @@ namespace JSON.GTA.ControlLibrary
         }
 
         /// <summary>
+        /// 同步店铺产品：是否覆盖本地的修改？
+        /// </summary>
+        public static string DownloadProduct
+        {
+            get { return ResourceManager.GetString("DownloadProduct", Culture); }
+        }
+
+        /// <summary>
         /// 下载“{0}”的产品：是否覆盖本地的修改？
         /// </summary>
         public static string DownloadAssignGroupProduct
