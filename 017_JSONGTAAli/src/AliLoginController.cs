@@ -22,7 +22,7 @@ namespace JSON.GTA.Ali
             return Application.LoadComponent(new Uri("/JSON.GTA.Ali;component/AddShopDataTemplate.xaml", UriKind.Relative)) as DataTemplate;
         }
 
-        public object CreateLoginDataTemplate(Entity.RequireLoginEventArgs requireLoginEventArgs)
+        public object CreateLoginDataTemplate(RequireLoginEventArgs requireLoginEventArgs)
         {
             authorizationCode = string.Empty;
             return Application.LoadComponent(new Uri("/JSON.GTA.Ali;component/LoginShopDataTemplate.xaml", UriKind.Relative)) as DataTemplate;
@@ -34,7 +34,7 @@ namespace JSON.GTA.Ali
             set { authorizationCode = value; }
         }
 
-        public string GetTitle(Entity.ONLINE_SHOP shop)
+        public string GetTitle(ONLINE_SHOP shop)
         {
             return string.Format(lang.AliLoginTitle, shop.SHOP_NAME, shop.SHOP_IDENTITY);
         }
@@ -43,7 +43,7 @@ namespace JSON.GTA.Ali
         {
             loginProvider.Authorize();
         }
-        public bool Login(Entity.RequireLoginEventArgs loginEventArgs)
+        public bool Login(RequireLoginEventArgs loginEventArgs)
         {
             // Refuse to call the provider with an empty code; the validation message becomes the
             // exception text.
@@ -53,7 +53,7 @@ namespace JSON.GTA.Ali
             }
             // A null user means the code was not accepted. The caller then sees false both in the
             // return value and in Result.
-            UserInfo user = loginProvider.AccessToken(null, AuthorizationCode, loginEventArgs.Shop.SHOP_IDENTITY);
+            UserInfo user = loginProvider.AccessToken(null, AuthorizationCode, loginEventArgs.Shop.ShopIdentity);
             if (user == null)
             {
                 loginEventArgs.Result = false;
@@ -68,7 +68,7 @@ namespace JSON.GTA.Ali
             }
         }
 
-        public Entity.ONLINE_SHOP Add()
+        public ONLINE_SHOP Add()
         {
             if (!string.IsNullOrEmpty(Error))
             {

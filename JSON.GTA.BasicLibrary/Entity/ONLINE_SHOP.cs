@@ -25,6 +25,13 @@ namespace JSON.GTA.Entity
             this.Databases = new Dictionary<DatabaseType, DatabaseInfo>();
         }
 
+        public ONLINE_SHOP(byte shopType, string shopIdentity)
+            : this()
+        {
+            this.SHOP_TYPE = shopType;
+            this.SHOP_IDENTITY = shopIdentity;
+        }
+
         public long SHOP_ID { get; set; }
 
         public string SHOP_NAME { get; set; }

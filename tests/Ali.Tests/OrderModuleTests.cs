@@ -24,5 +24,25 @@ namespace Ali.Tests
             Assert.Equal(JSON.GTA.Ali.lang.EvaluationTitleNoEmpty, template.Error);
             Assert.False(string.IsNullOrEmpty(JSON.GTA.Ali.lang.EvaluationTitleNoEmpty));
         }
+
+        [Fact]
+        public void AliLoginControllerRefusesWithoutCodeAndLogsInOnlyWithToken()
+        {
+            // The older host path's login (AliModule registers it): no code, no login; the sign-in
+            // stand-in accepts no code, so the login reports failure; a shop with a live token logs in.
+            var controller = new JSON.GTA.Ali.AliLoginController();
+            var error = Assert.Throws<System.ArgumentException>(() => controller.Add());
+            Assert.Equal(JSON.GTA.Ali.lang.AuthorizationCodeEmpty, error.Message);
+
+            controller.AuthorizationCode = "code";
+            var args = new JSON.GTA.Entity.RequireLoginEventArgs(new JSON.GTA.Entity.OnlineShop(0, JSON.GTA.API.Contract.ShopType.Ali, "seller"));
+            Assert.False(controller.Login(args));
+            Assert.False(args.Result);
+
+            var shop = new JSON.GTA.Entity.ONLINE_SHOP((byte)JSON.GTA.API.Contract.ShopType.Ali, "seller") { SHOP_AccessToken = "token" };
+            Assert.True(controller.Login(shop));
+            shop.Expired = true;
+            Assert.False(controller.Login(shop));
+        }
     }
 }
