@@ -23,6 +23,14 @@ namespace JSON.GTA.Logistics
         /// <returns></returns>
         public WarehouseAddressInfo GetLogisticsSellerAddresses(bool isPickup)
         {
+            return GetLogisticsSellerAddresses(AppContext.CurrentShop, isPickup);
+        }
+
+        /// <summary>
+        /// 店铺的仓库和揽收地址
+        /// </summary>
+        public WarehouseAddressInfo GetLogisticsSellerAddresses(JSON.GTA.Entity.OnlineShop shop, bool isPickup)
+        {
             var apiMothedName = "alibaba.ae.api.getLogisticsSellerAddresses";
             try
             {
@@ -41,7 +49,7 @@ namespace JSON.GTA.Logistics
 
                 // UploadData gets the current shop's session. Its result is parsed as one JSON
                 // object, so a non-object reply fails in DeserializeObject.
-                var result = ApiHelper.UploadData(AppContext.CurrentShop, apiMothedName, dict, 1);
+                var result = ApiHelper.UploadData(shop, apiMothedName, dict, 1);
 
                 WarehouseAddressInfo addressInofOfApi = new WarehouseAddressInfo();
 

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using JSON.GTA.Ali.Views;
 using Xunit;
 
@@ -6,6 +8,7 @@ namespace Ali.Tests
     /// <summary>
     /// The order module's screens (017 JSON.GTA.Ali), through the logic beneath them.
     /// </summary>
+    [Collection("stand-in")]
     public class OrderModuleTests
     {
         [Fact]
@@ -43,6 +46,49 @@ namespace Ali.Tests
             Assert.True(controller.Login(shop));
             shop.Expired = true;
             Assert.False(controller.Login(shop));
+        }
+
+        private static JSON.GTA.Entity.LogisticsRule.LogisticsFreightModeNew Channel(int id, string name, string country, double first, double registered)
+        {
+            var freight = new JSON.GTA.Entity.LogisticsRule.LogisticsFreightModel
+            {
+                SeqId = id,
+                Name = name,
+                LogisticsFreightItems = new[] { new JSON.GTA.Entity.LogisticsRule.LogisticsFreightItemModel { CountryCode = country, StartWeight = 0, EndWeight = 100000, OneWeight = 100000, OneWeightFreight = first, RegisteredFreight = registered } },
+            };
+            return new JSON.GTA.Entity.LogisticsRule.LogisticsFreightModeNew(freight, name, null, id, null, null, id.ToString(), 0);
+        }
+
+        [Fact]
+        public void PreferredChannelIsTheCheapestEnabledRuleForTheCountryAndIsSavedAndCleared()
+        {
+            using (var standIn = new StandIn())
+            {
+                standIn.Server.AddOrder(StandIn.ShopIdentity, SampleData.Order(8201, System.DateTime.Now.AddDays(-1), "buyer1", "US", 501, 12.5, 1));
+                var order = JSON.GTA.Ali.API.OrderQmApi.Current.GetOrderByOrderId(standIn.Shop, 8201);
+                var packet = new JSON.GTA.Ali.Entity.OrderPacketInfo(order) { PackageCode = "8201401" };
+                packet.PacketOrderProductList = order.OrderProducts.Select(p => new JSON.GTA.Ali.Entity.PacketOrderProduct(standIn.Shop, packet, p, p.Quantity)).ToArray();
+                order.OrderPacketInfoList = new[] { packet };
+                var dal = JSON.GTA.Ali.DAL.DALFactory.EnsureInstance.CreateMSOrderDAL();
+                Assert.True(dal.AddOrder(standIn.Shop, order));
+
+                JSON.GTA.BLL.OrderLogisticsRuleBLL.CreateInstances().ChannelRules = new System.Collections.ObjectModel.ObservableCollection<JSON.GTA.Entity.LogisticsRule.LogistucsChannelRuleModel>
+                {
+                    new JSON.GTA.Entity.LogisticsRule.LogistucsChannelRuleModel { SeqId = 1, Priority = 1, IsEnable = true, FreightDatas = new List<JSON.GTA.Entity.LogisticsRule.LogisticsFreightModeNew> { Channel(11, "Post", "US", 10, 2), Channel(12, "UK only", "GB", 1, 0) } },
+                    new JSON.GTA.Entity.LogisticsRule.LogistucsChannelRuleModel { SeqId = 2, Priority = 2, IsEnable = true, FreightDatas = new List<JSON.GTA.Entity.LogisticsRule.LogisticsFreightModeNew> { Channel(21, "Line", "US", 8, 1) } },
+                    new JSON.GTA.Entity.LogisticsRule.LogistucsChannelRuleModel { SeqId = 3, Priority = 0, IsEnable = false, FreightDatas = new List<JSON.GTA.Entity.LogisticsRule.LogisticsFreightModeNew> { Channel(31, "Off", "US", 1, 0) } },
+                };
+
+                JSON.GTA.Ali.BLL.QuickOnlineSubmitBLL.Current.SelectedLogistics(new List<JSON.GTA.Ali.Entity.AliOrder> { order }, true);
+                var stored = dal.GetOrderList(standIn.Shop, new JSON.GTA.API.Contract.MemberMark[0], new JSON.GTA.API.Contract.MemberAliLogisticsWay[0], System.DateTime.Now.AddDays(-30)).Single().OrderPacketInfoList.Single();
+                Assert.Equal("Line", stored.PreferredChannel);
+                Assert.Equal(9.0, stored.EstimateFreight);
+
+                JSON.GTA.Ali.BLL.QuickOnlineSubmitBLL.Current.ClearProferredChannelInfo(order);
+                stored = dal.GetOrderList(standIn.Shop, new JSON.GTA.API.Contract.MemberMark[0], new JSON.GTA.API.Contract.MemberAliLogisticsWay[0], System.DateTime.Now.AddDays(-30)).Single().OrderPacketInfoList.Single();
+                Assert.True(string.IsNullOrEmpty(stored.PreferredChannel));
+                Assert.Equal(0.0, stored.EstimateFreight);
+            }
         }
     }
 }

@@ -55,5 +55,10 @@ namespace JSON.GTA.Entity.Warehouse
         public Address[] PickUpAddress { get; set; }
 
         public Address[] RefundAddress { get; set; }
+
+        /// <summary>
+        /// 取地址失败时接口的错误
+        /// </summary>
+        public string Error { get; set; }
     }
 }
