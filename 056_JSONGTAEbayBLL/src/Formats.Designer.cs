@@ -49,5 +49,21 @@ namespace JSON.GTA.Ebay.BLL
         {
             get { return ResourceManager.GetString("Progress", Culture); }
         }
+
+        /// <summary>
+        /// 所选订单中没有可以用 {0} 打印面单的订单
+        /// </summary>
+        public static string NotUsableOrderForPrintLabels
+        {
+            get { return ResourceManager.GetString("NotUsableOrderForPrintLabels", Culture); }
+        }
+
+        /// <summary>
+        /// 以下包裹的物流信息保存失败：{0}
+        /// </summary>
+        public static string UpdatePackagesFail
+        {
+            get { return ResourceManager.GetString("UpdatePackagesFail", Culture); }
+        }
     }
 }

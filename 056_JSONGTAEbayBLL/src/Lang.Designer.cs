@@ -233,5 +233,29 @@ namespace JSON.GTA.Ebay.BLL
         {
             get { return ResourceManager.GetString("CategoryNotLoadNodeValue", Culture); }
         }
+
+        /// <summary>
+        /// 店铺“{0}”的“{1}”初始化失败：{2}
+        /// </summary>
+        public static string InitializingFailedMessageFormat
+        {
+            get { return ResourceManager.GetString("InitializingFailedMessageFormat", Culture); }
+        }
+
+        /// <summary>
+        /// 是否忽略已合并的订单？
+        /// </summary>
+        public static string WhetherToIgnoreMergedOrders
+        {
+            get { return ResourceManager.GetString("WhetherToIgnoreMergedOrders", Culture); }
+        }
+
+        /// <summary>
+        /// 请先选择订单
+        /// </summary>
+        public static string NotSelectedToOrder
+        {
+            get { return ResourceManager.GetString("NotSelectedToOrder", Culture); }
+        }
     }
 }

@@ -27,7 +27,7 @@ namespace JSON.GTA.Ebay.BLL
         /// <summary>
         /// 常用筛选
         /// </summary>
-        public bool Isoftened { get; set; }
+        public bool? Isoftened { get; set; }
 
         /// <summary>
         /// 订单金额范围

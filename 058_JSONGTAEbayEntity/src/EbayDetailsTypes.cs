@@ -67,6 +67,11 @@ namespace JSON.GTA.Ebay.Entity
         public string Location { get; set; }
 
         public string Region { get; set; }
+
+        /// <summary>
+        /// 在不运送地区窗口（ExcludeCountry）中选中
+        /// </summary>
+        public bool IsSelect { get; set; }
     }
 
     public class EbayShippingCarrierDetailsType

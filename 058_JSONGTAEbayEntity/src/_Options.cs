@@ -161,7 +161,30 @@ namespace JSON.GTA.Ebay.Entity {
         [Display(Name = "待确认的订单")]
         Active = 11,
         [Display(Name = "取消中")]
-        CancelPending = 12
+        CancelPending = 12,
+        // 订单筛选（OrderFilterManager）列出的状态
+        [Display(Name = "待确认")]
+        PendingConfirm = 13,
+        [Display(Name = "已付款")]
+        Paid = 14,
+        [Display(Name = "已发货")]
+        Sent = 15,
+        [Display(Name = "已完成")]
+        Complete = 16,
+        [Display(Name = "已完成付款")]
+        CompletePay = 17,
+        [Display(Name = "未付款")]
+        UnPaid = 18,
+        [Display(Name = "本地已发货")]
+        LocalShipped = 19,
+        [Display(Name = "回收站")]
+        Recycle = 20,
+        [Display(Name = "发货协商中")]
+        SendDiscussing = 21,
+        [Display(Name = "已作废")]
+        Obsolete = 22,
+        [Display(Name = "待删除")]
+        ForDeletion = 23
     }
 
     public enum EbayPackageUploadStatus : byte {
@@ -536,7 +559,8 @@ namespace JSON.GTA.Ebay.Entity {
         UpdateNotOnLine = Changed,
         NoRecord = New,
         DeleteNotOnLine = Delete,
-        SaveSendCopy = Draft
+        SaveSendCopy = Draft,
+        NeverPublished = New
     }
 
     /// <summary>

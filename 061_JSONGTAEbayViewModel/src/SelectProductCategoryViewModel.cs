@@ -43,6 +43,15 @@ namespace JSON.GTA.Ebay.ViewModel
             Initialize(product);
             Load_SelectProductCategory(product);
         }
+
+        /// <summary>
+        /// 在工作线程中加载该店铺、该产品站点的分类（SelectCountry 调用）
+        /// </summary>
+        public void LoadCategory(EbayItemBusinessProduct product, OnlineShop shop)
+        {
+            _categoryBLL = CategoryBLL.EnsureInstances(shop);
+            Load_SelectProductCategory(product);
+        }
      
         /// <summary>
         /// Exceptions from the refresh are swallowed, and IsLoadData is cleared on both paths so

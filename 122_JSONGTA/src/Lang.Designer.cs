@@ -466,5 +466,21 @@ namespace JSON.GTA
         {
             get { return ResourceManager.GetString("VerifyItem", Culture); }
         }
+
+        /// <summary>
+        /// 请选择订单状态
+        /// </summary>
+        public static string MustSelectedOrderStatus
+        {
+            get { return ResourceManager.GetString("MustSelectedOrderStatus", Culture); }
+        }
+
+        /// <summary>
+        /// 请选择标记
+        /// </summary>
+        public static string NotSelectMarkItemsMessage
+        {
+            get { return ResourceManager.GetString("NotSelectMarkItemsMessage", Culture); }
+        }
     }
 }

@@ -1,11 +1,7 @@
-using JSON.GTA.API.Contract.Enums;
-using JSON.GTA.BasicLibrary.Entities;
 using JSON.GTA.Ebay.BLL;
-using JSON.GTA.Ebay.Common;
 using JSON.GTA.Ebay.DAL;
 using JSON.GTA.Ebay.Entity;
 using JSON.GTA.Ebay.ViewModel;
-using JSON.GTA.Logistics.Entity;
 using JSON.GTA.Utilities;
 using System;
 using System.Collections.Generic;

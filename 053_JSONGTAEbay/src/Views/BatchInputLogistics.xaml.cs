@@ -192,7 +192,7 @@ namespace JSON.GTA.Ebay.Views
                     if (InputDialog.ShowInputDialog(string.Format("将报关价值{0}", AdjustHelper.GetAdjustWayTitle(way)), out inputAmount))
                     {
                         foreach (LogisticsInfo i in listView.SelectedItems)
-                            i.Data.TradePrice = AdjustHelper.Calc(i.Data.TradePrice, way, inputAmount);
+                            i.Data.TradePrice = AdjustHelper.Calc(i.Data.TradePrice, way, inputAmount) ?? 0;
                     }
                 }
             }

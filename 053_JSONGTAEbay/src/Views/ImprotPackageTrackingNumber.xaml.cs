@@ -11,7 +11,7 @@ using JSON.GTA.ControlLibrary;
 using JSON.GTA.Ebay.BLL;
 using JSON.GTA.Ebay.ViewModel;
 using JSON.GTA.Utilities;
-using lang = JSON.GTA.Ebay.langs.GlobalHelper;
+using lang = JSON.GTA.Ebay.lang;
 
 namespace JSON.GTA.Ebay.Views
 {

@@ -1,11 +1,8 @@
-using Excel;
-using JSON.Common.Data;
-using JSON.Common.File;
-using JSON.Common.IO;
 using JSON.GTA.API.Contract;
-using JSON.GTA.App;
+using JSON.GTA.Ebay.BLL;
 using JSON.GTA.Ebay.Entity;
 using JSON.GTA.Entity;
+using JSON.GTA.Entity.Filter;
 using JSON.GTA.Logistics;
 using System;
 using System.Collections;

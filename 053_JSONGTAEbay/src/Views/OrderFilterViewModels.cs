@@ -6,6 +6,7 @@ using System.Linq;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
 using JSON.GTA.Entity;
+using JSON.GTA.Entity.Filter;
 using JSON.GTA.Ebay.BLL;
 using JSON.GTA.Ebay.Entity;
 

@@ -28,9 +28,9 @@ namespace JSON.GTA.Ebay.Views
         /// <summary>
         /// 返回选中的标记项列表
         /// </summary>
-        public API.Contract.MemberMark[] GetSelectedMarks()
+        public MemberMark[] GetSelectedMarks()
         {
-            return listBox.SelectedItems.OfType<API.Contract.MemberMark>().ToArray();
+            return listBox.SelectedItems.OfType<MemberMark>().ToArray();
         }
 
         private void OK_Executed(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)

@@ -33,7 +33,7 @@ namespace JSON.GTA.Ebay.Views
 
         public SelectProductCategory(EbayItemBusinessProduct product, bool isAddProduct)
         {
-            this.AddModel = new AddProductViewModel(product,product.CurrentShop);
+            this.AddModel = new AddProductViewModel(product);
             this.isAddProduct = isAddProduct;
             this.NewProduct = product;
 
@@ -246,6 +246,8 @@ namespace JSON.GTA.Ebay.Views
     using System.Windows.Input;
     using System.Windows.Markup;
     using System.Windows.Media;
+    using AppContext = JSON.GTA.AppContext;
+    using lang = JSON.GTA.Ebay.lang;
 
     public partial class SelectShippingType : BaseWindow
     {

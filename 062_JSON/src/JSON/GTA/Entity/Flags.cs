@@ -81,6 +81,14 @@ namespace JSON.GTA.API.Contract
         /// 订单异常标记（订单页的名字）
         /// </summary>
         OrderException = Exception,
+        /// <summary>
+        /// 排序标记（不用于订单）
+        /// </summary>
+        Sort = 7,
+        /// <summary>
+        /// 品牌标记（不用于订单）
+        /// </summary>
+        Brand = 8,
     }
 
     /// <summary>
