@@ -139,11 +139,17 @@ namespace JSON.GTA.Ebay
         }
 
         /// <summary>
-        /// 产品管理与订单管理有页面，其他菜单返回 null
+        /// 订单管理打开订单页，其他菜单返回 null
         /// </summary>
         public Page CreateNewPage(OnlineShop currentShop, NavigationMenus navigationMenu)
         {
-            return null;
+            switch (navigationMenu)
+            {
+                case Menus.OrderManage:
+                    return new OrderManage(currentShop);
+                default:
+                    return null;
+            }
         }
 
         public GtaNotice[] GetLogisticsGetannouncement(OnlineShop currentShop)
