@@ -70,6 +70,16 @@ namespace JSON.GTA.Ali.Entity
         public string ZoningCode { get; set; }
 
 
+        /// <summary>
+        /// 不带分拣信息的物流单（分拣信息打印前另取）
+        /// </summary>
+        public LogisticsInfo(long id, long orderId, LogisticsInfoStatus status,
+            string logisticsWay, string trackingNumber, string lpNumber, string channelCode, double? logisticsFee, long? tradeOrderId,
+            bool printPresorting, string currencyCode)
+            : this(id, orderId, status, logisticsWay, trackingNumber, lpNumber, channelCode, logisticsFee, tradeOrderId, printPresorting, null, null, currencyCode)
+        {
+        }
+
         public LogisticsInfo(long id, long orderId, LogisticsInfoStatus status,
             string logisticsWay, string trackingNumber, string lpNumber, string channelCode, double? logisticsFee, long? tradeOrderId,
             bool printPresorting, string presortingCode, string zoningCode, string logistticsFeeCurrency)

@@ -181,6 +181,14 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// Converts object to Decimal type; defaultValue when the value is null or does not parse.
+        /// </summary>
+        public static Decimal ToDecimal(this Object value, Decimal defaultValue)
+        {
+            return ToDecimal(value) ?? defaultValue;
+        }
+
+        /// <summary>
         /// Converts string to Double type.
         /// </summary>
         /// <param name="value">Specifies the instance hosting the extension method.</param>

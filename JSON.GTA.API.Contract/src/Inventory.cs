@@ -703,6 +703,14 @@ namespace JSON.GTA.API.Contract
         public double? MaxAvgQuantity60 { get; set; }
 
         /// <summary>
+        /// 是否为空条件（Empty 的 Id）
+        /// </summary>
+        public bool IsEmpty
+        {
+            get { return Id == Guid.Empty; }
+        }
+
+        /// <summary>
         /// 空条件（每次取一个新的）
         /// </summary>
         public static FilterInfo Empty

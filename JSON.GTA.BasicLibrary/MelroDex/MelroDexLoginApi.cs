@@ -26,6 +26,14 @@ namespace JSON.GTA.BasicLibrary.MelroDex
     public static class HwApiHelper
     {
         /// <summary>
+        /// 翻译服务的地址（设置 MelroDexApiUri）；没有设置时为 null
+        /// </summary>
+        public static string loginApi
+        {
+            get { return System.Configuration.ConfigurationManager.AppSettings["MelroDexApiUri"]; }
+        }
+
+        /// <summary>
         /// 授权后的令牌；没有授权时为 null
         /// </summary>
         public static string GetHwToken()

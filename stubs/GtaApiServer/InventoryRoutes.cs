@@ -48,9 +48,12 @@ namespace GtaApiServer
             Route("Inventory/GetVirtualSkuList", (s, a) => new JArray(s.Table("virtualSkus").Where(v => Same(v["ProductId"], a["productId"]))));
             Route("Inventory/AddOrUpdateVirtualSku", (s, a) => Save(s.Table("virtualSkus"), a["sku"], "Id") != null);
             Route("Inventory/DelVirtualSku", (s, a) => Delete(s.Table("virtualSkus"), "Id", a["id"]));
-            Route("Inventory/FindMixSkus", (s, a) => new JArray(s.Table("virtualSkus").Where(v => a["id"] != null ? Same(v["Id"], a["id"]) : Same(v["Sku"], a["sku"]))));
-            Route("Inventory/GetPrimarySkus", (s, a) => Page(s.Table("virtualSkus").Where(v => (bool?)v["IsPrimarySku"] == true), a));
-            Route("Inventory/SaveMixSkuInfo", (s, a) => Save(s.Table("virtualSkus"), a["virtualSku"], "Id") != null && a["inventorys"].All(i => Deposit(s, (JObject)i, (bool)a["isReplaceQuantity"])));
+            Route("Inventory/FindMixSkus", (s, a) => new JArray(s.Table("mixSkus").Where(v => a["id"] != null ? Same(v["Id"], a["id"]) : Same(v["Sku"], a["sku"]))));
+            Route("Inventory/GetPrimarySkus", (s, a) => Page(s.Table("products").Where(p => (bool?)p["IsCombinationSku"] != true).Select(p => new JObject
+            {
+                ["Id"] = p["Id"], ["ProductId"] = p["Id"], ["Sku"] = p["Sku"], ["ImageUrl"] = p["ImageUrl"], ["IsPrimarySku"] = true,
+            }), a));
+            Route("Inventory/SaveMixSkuInfo", (s, a) => SaveMix(s, (JObject)a["virtualSku"], a["inventorys"]) && a["inventorys"].Where(i => ((int?)i["Quantity"] ?? 0) != 0).All(i => Deposit(s, (JObject)i, (bool)a["isReplaceQuantity"])));
 
             Route("Inventory/GetInvertoryPurchaseOrder", (s, a) => Page(s.Table("purchaseOrders").Where(o => (int?)a["condition"]?["Status"] == null || (int)a["condition"]["Status"] == 0 || Same(o["Status"], a["condition"]["Status"])), a));
             Route("Inventory/InsertInvertoryPurchaseOrder", (s, a) => Insert(s.Table("purchaseOrders"), Stamp(a["order"], s), "SeqId") != null);
@@ -110,6 +113,54 @@ namespace GtaApiServer
             }
             products.Add(copy);
             return copy;
+        }
+
+        /// <summary>
+        /// Saves a combination code with the products it stands for (one "mixSkus" row per linked
+        /// product, with its ratio). A code of an ordinary product is kept among that product's
+        /// virtual codes; any other code is a combination product of its own.
+        /// </summary>
+        private bool SaveMix(Session s, JObject mix, JToken links)
+        {
+            var sku = mix == null ? null : (string)mix["Sku"];
+            if (string.IsNullOrWhiteSpace(sku))
+                throw new ApiError(1, "商家编码不能为空");
+            var id = (long?)mix["Id"] ?? 0;
+            if (id <= 0)
+                id = NextId();
+            var owner = Find(s.Table("products"), "Id", mix["ProductId"]);
+            var record = (JObject)mix.DeepClone();
+            record["Id"] = id;
+            if (owner != null && (bool?)owner["IsCombinationSku"] != true)
+            {
+                Delete(s.Table("virtualSkus"), "Id", id);
+                s.Table("virtualSkus").Add(record);
+            }
+            else
+            {
+                var existing = ProductBySku(s, sku);
+                var product = SaveProduct(s, new JObject
+                {
+                    ["Sku"] = sku, ["Remark"] = mix["Remark"], ["MoreSku"] = mix["MoreSku"],
+                    ["IsCombinationSku"] = true, ["Quantity"] = existing == null ? 0 : existing["Quantity"],
+                });
+                record["ProductId"] = product["Id"];
+            }
+            Delete(s.Table("mixSkus"), "Id", id);
+            foreach (JObject link in links ?? new JArray())
+            {
+                var info = link["ProductInfo"] as JObject;
+                var linked = (info == null ? null : Find(s.Table("products"), "Id", info["Id"])) ?? ProductBySku(s, (string)link["Sku"]);
+                if (linked == null)
+                    throw new ApiError(1, "库存中没有商家编码：" + link["Sku"]);
+                var row = (JObject)record.DeepClone();
+                row["ProductId"] = linked["Id"];
+                row["ConversionRatio"] = Math.Max(1, (int?)link["ConversionRatio"] ?? 1);
+                row["ImageUrl"] = linked["ImageUrl"];
+                row["IsPrimarySku"] = false;
+                s.Table("mixSkus").Add(row);
+            }
+            return true;
         }
 
         /// <summary>

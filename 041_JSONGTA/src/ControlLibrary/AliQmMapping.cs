@@ -86,7 +86,7 @@ namespace JSON.GTA.ControlLibrary
 
                     lst.Add(new LogisticsInfo(dto.LogisticsOrderId,
                                               dto.TradeOrderId,
-                                              dto.LogisticsStatus.ToEmun(LogisticsInfoStatus.UnKnow),
+                                              dto.LogisticsStatus.ToEmun(LogisticsInfoStatus.unknown),
                                               dto.InternationalLogisticsType,
                                               dto.InternationalLogisticsNum,
                                               dto.OutOrderCode,

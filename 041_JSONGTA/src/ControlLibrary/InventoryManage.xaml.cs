@@ -13,6 +13,7 @@ using JSON.GTA.Controls;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
 using JSON.Libraries.ExcelTemplate;
+using Hyperlink = System.Windows.Documents.Hyperlink;
 
 namespace JSON.GTA.ControlLibrary
 {

@@ -549,6 +549,15 @@ namespace JSON.GTA.ControlLibrary
 
         }
 
+        /// <summary>
+        /// 库存状态：是否正在盘点
+        /// </summary>
+        public void ShowInventoryStockMessage()
+        {
+            IsWaiting = true;
+            ThreadProxy.Execute<bool>(ApiClient.GetInventoryClient().IsCountingInventory, ShowMessageCallback);
+        }
+
         private void ShowMessageCallback(ThreadProxyCallbackResult e)
         {
             IsWaiting = false;
@@ -899,9 +908,9 @@ namespace JSON.GTA.ControlLibrary
                 case InventoryManageExcelExcelImport.ImageUrl:
                     return new ExcelColumn<Product>(column, o => o.ImageUrl);
                 case InventoryManageExcelExcelImport.CreatedTimeUtc:
-                    return new ExcelColumn<Product>(column, o => o.CreatedTimeUtc);
+                    return new ExcelColumn<Product>(column, o => o.CreateTime);
                 case InventoryManageExcelExcelImport.UpdatedTimeUtc:
-                    return new ExcelColumn<Product>(column, o => o.UpdatedTimeUtc);
+                    return new ExcelColumn<Product>(column, o => o.UpdateTime);
                 case InventoryManageExcelExcelImport.DeclaredValue:
                     return new ExcelColumn<Product>(column, o => o.DeclaredValue);
                 case InventoryManageExcelExcelImport.DeclaredValues:
@@ -919,9 +928,9 @@ namespace JSON.GTA.ControlLibrary
                 case InventoryManageExcelExcelImport.Battery:
                     return new ExcelColumn<Product>(column, o => BoolString(o.Battery));
                 case InventoryManageExcelExcelImport.MinStockQuantity:
-                    return new ExcelColumn<Product>(column, o => o.MinStockQuantity);
+                    return new ExcelColumn<Product>(column, o => o.MinQuantity);
                 case InventoryManageExcelExcelImport.MinStockQuantitys:
-                    return new ExcelColumn<Product>(column, o => o.MinStockQuantity);
+                    return new ExcelColumn<Product>(column, o => o.MinQuantity);
                 case InventoryManageExcelExcelImport.UnitCost:
                     return new ExcelColumn<Product>(column, o => o.UnitCost);
                 case InventoryManageExcelExcelImport.UnitCosts:

@@ -352,6 +352,15 @@ namespace JSON.GTA.ControlLibrary
             this.DataContext = _viewModel = new ViewModel(null, null);
         }
 
+        /// <summary>
+        /// 一个产品（或一个商家编码）的进销存记录
+        /// </summary>
+        public InventoryRecord(string sku, long? productId)
+        {
+            this.InitializeComponent();
+            this.DataContext = _viewModel = new ViewModel(sku, productId);
+        }
+
         private void SelectAll_Click(object sender, RoutedEventArgs e)
         {
             if (((CheckBox)sender).IsChecked == true)

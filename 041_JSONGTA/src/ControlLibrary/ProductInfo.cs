@@ -159,7 +159,7 @@ namespace JSON.GTA.ControlLibrary
 
 		public string ProductNameBackup { get; set; }
 		public decimal? ProductDeclareValueBackup { get; set; }
-		public decimal ProductUnitCostBackup { get; set; }
+		public decimal? ProductUnitCostBackup { get; set; }
 		public decimal? ProductWeightBackup { get; set; }
 		public int ProductQuantityBackup { get; set; }
 		public string ProductDeclareCnBackup { get; set; }
