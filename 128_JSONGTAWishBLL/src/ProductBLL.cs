@@ -120,6 +120,20 @@ namespace JSON.GTA.Wish.BLL
         /// <summary>
         /// 批量另存（复制到本账号的产品）
         /// </summary>
+        /// <summary>
+        /// Keeps the products the batch edit changed: each is saved in the store, and one that
+        /// matched its online copy is marked changed.
+        /// </summary>
+        public void BatchUpdateProduct(WishProduct[] products)
+        {
+            foreach (WishProduct product in products)
+            {
+                if (product.ProductLocaStatus == WSProductLocalStatus.None)
+                    product.ProductLocaStatus = WSProductLocalStatus.Changed;
+                SaveProduct(product);
+            }
+        }
+
         public void BatchSaveAs(WishProduct[] products)
         {
             _dal.SaveProducts(products);

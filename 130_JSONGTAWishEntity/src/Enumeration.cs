@@ -1056,6 +1056,17 @@ namespace JSON.GTA.Wish.Entity
         WaitingDelivery = SendOff,
         WaitingToConfirmAfterPush = SendOff,
         ClosedOrder = Finish,
+
+        // 订单处理阶段（126 InvoiceList、PackageList 按此定默认列）：下载的订单不设这些状态，各自有值，不与上面的状态重名
+        PendingPrint = 8,
+        PendingAudit = 9,
+        PendingDeliver = 10,
+        Canceled = 11,
+        PendingMatching = 12,
+        Pending = 13,
+        PendingPacking = 14,
+        HasMatched = 15,
+        AlreadyCheck = 16,
     }
 
     /// <summary>

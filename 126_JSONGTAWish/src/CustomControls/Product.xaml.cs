@@ -16,8 +16,6 @@ using JSON.GTA.Utilities;
 using JSON.GTA.Wish.BLL;
 using JSON.GTA.Wish.Entity;
 using JSON.GTA.Wish.Views;
-using DataFormat = JSON.GTA.Wish.Entity.DataFormat;
-using DbProvider;
 using System.IO;
 using System.Windows.Threading;
 using System.Collections;
@@ -27,7 +25,6 @@ using System.Windows.Documents;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using JSON.GTA.Wish.Controls;
 
 namespace JSON.GTA.Wish.CustomControls
 {

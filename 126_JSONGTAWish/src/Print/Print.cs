@@ -9,6 +9,7 @@ using FastReport;
 using FastReport.Utils;
 using JSON.GTA.Controls;
 using JSON.GTA.Controls.Print;
+using JSON.GTA.BLL;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
 using JSON.GTA.Wish.Entity;

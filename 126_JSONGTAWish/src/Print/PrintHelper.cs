@@ -9,6 +9,7 @@ using System.Windows.Media;
 using JSON.GTA.Controls;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Controls.Print;
+using JSON.GTA.BLL;
 using JSON.GTA.Wish.Views;
 
 namespace JSON.GTA.Wish.Print

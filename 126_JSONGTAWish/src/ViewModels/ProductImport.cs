@@ -1,7 +1,6 @@
 using GTA.Collect.Model;
 using GTA.Collect.Model.CollectBox;
 using JSON.GTA.API.Contract;
-using JSON.GTA.BasicLibrary.ExtensionMethod;
 using JSON.GTA.CaptureData;
 using JSON.GTA.CaptureData.AIMapping;
 using JSON.GTA.ControlLibrary;

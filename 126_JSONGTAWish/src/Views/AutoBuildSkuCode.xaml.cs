@@ -10,7 +10,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.IO;
 using JSON.GTA.ControlLibrary;
-using JSON.GTA.DataTableConverter;
 using JSON.GTA.Entity;
 using JSON.GTA.Wish.Entity;
 

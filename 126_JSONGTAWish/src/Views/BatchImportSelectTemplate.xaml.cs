@@ -1,13 +1,11 @@
 using GTA.Collect.Model;
 using JSON.GTA.BLL;
 using JSON.GTA.CaptureData;
+using CaptureDelegate = JSON.GTA.CaptureData.CaptureDelegate;
 using JSON.GTA.Controls;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
-using JSON.GTA.Entity.Setting;
-using JSON.GTA.JsonEworking;
 using JSON.GTA.Utilities;
-using JSON.GTA.Views;
 using JSON.GTA.Wish.BLL;
 using JSON.GTA.Wish.Entity;
 using System;

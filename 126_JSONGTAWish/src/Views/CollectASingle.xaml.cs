@@ -1,6 +1,5 @@
 using GTA.Collect.Model.CollectBox;
 using JSON.GTA.BLL;
-using JSON.GTA.Comm.Contract;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;

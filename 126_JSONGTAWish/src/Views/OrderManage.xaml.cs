@@ -6,7 +6,6 @@ using JSON.GTA.Controls;
 using JSON.GTA.Entity;
 using JSON.GTA.Excel;
 using JSON.GTA.Logistics;
-using JSON.GTA.PMS;
 using JSON.GTA.Tasks;
 using JSON.GTA.Utilities;
 using JSON.GTA.Wish.BLL;

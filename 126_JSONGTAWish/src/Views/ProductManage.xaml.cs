@@ -7,6 +7,7 @@ using GTA.Collect.Model.CollectBox;
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.BLL;
 using JSON.GTA.CaptureData;
+using CaptureDelegate = JSON.GTA.CaptureData.CaptureDelegate;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.ControlLibrary.Watermark;
 using JSON.GTA.Controls;

@@ -1,7 +1,5 @@
 using JSON.GTA.Wish.Entity;
 using JSON.GTA.BatchEditBase;
-using JSON.GTA.Wish.BatchProcessors;
-using JSON.GTA.Wish.SmallAttachents.WPF_BasicBox;
 
 namespace JSON.GTA.Wish.BatchEdit.Model
 {

@@ -26,7 +26,7 @@ namespace JSON.GTA.Wish.BatchEdit.Model
             // the same argument, so all variants get the same edit.
             foreach (var value_ in value)
             {
-                value_.Price = processor.Process(value_.Price, argument);
+                value_.Price = (double?)processor.Process(value_.Price, argument);
             }
             return  value;
         }

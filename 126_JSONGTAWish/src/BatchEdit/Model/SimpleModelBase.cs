@@ -19,7 +19,7 @@ namespace JSON.GTA.Wish.BatchEdit.Model
         /// </summary>
         protected override T Process(T value, IProcessor processor, object argument)
         {
-            return processor.Process(value, argument);
+            return (T)processor.Process(value, argument);
         }
     }
 }

@@ -39,11 +39,11 @@ namespace JSON.GTA.Wish.BatchEdit.Model
             new BehindRemoveTextProcessor(true),
             new FindAndReplaceTextProcessor(true),
             new ReplaceAllTextProcessor(true),
-            new FirstLetterToUpperTextProcessor(false, FirstLetterToUpperTextProcessor.SubjectHandle.ProductTitle),
-            new FirstLetterToUpperTextProcessor(false, FirstLetterToUpperTextProcessor.SubjectHandle.ProductOptions1),
-            new FirstLetterToUpperTextProcessor(false, FirstLetterToUpperTextProcessor.SubjectHandle.ProductOptions2),
-            new FirstLetterToUpperTextProcessor(false, FirstLetterToUpperTextProcessor.SubjectHandle.ProductOptions3),
-            new FirstLetterToUpperTextProcessor(false, FirstLetterToUpperTextProcessor.SubjectHandle.ProductOptions4)
+            new FirstLetterToUpperTextProcessor(false, FirstLetterToUpperTextProcessor.SubjectHandle.FirstToUpper),
+            new FirstLetterToUpperTextProcessor(false, FirstLetterToUpperTextProcessor.SubjectHandle.FirstToLower),
+            new FirstLetterToUpperTextProcessor(false, FirstLetterToUpperTextProcessor.SubjectHandle.FirstLetterToUpper),
+            new FirstLetterToUpperTextProcessor(false, FirstLetterToUpperTextProcessor.SubjectHandle.ToLower),
+            new FirstLetterToUpperTextProcessor(false, FirstLetterToUpperTextProcessor.SubjectHandle.ToUpper)
         };
 
         public virtual bool IsMultiline
@@ -93,13 +93,13 @@ namespace JSON.GTA.Wish.BatchEdit.Model
         /// </summary>
         public static readonly IProcessor[] ProcessorsForSingle = new IProcessor[]
         {
-            new FrontAddTextProcessor(),
-            new BehindAddTextProcessor(),
-            new FrontRemoveTextProcessor(),
-            new BehindRemoveTextProcessor(),
-            new FindAndReplaceTextProcessor(),
-            new ReplaceAllTextProcessor(),
-            new IncreaseAddTextProcessor()
+            new FrontAddTextProcessor(false),
+            new BehindAddTextProcessor(false),
+            new FrontRemoveTextProcessor(false),
+            new BehindRemoveTextProcessor(false),
+            new FindAndReplaceTextProcessor(false),
+            new ReplaceAllTextProcessor(false),
+            new IncreaseAddTextProcessor(false)
         };
 
         public virtual bool IsMultiline

@@ -1,6 +1,5 @@
 using JSON.GTA.BatchEditBase;
 using JSON.GTA.Wish.BatchEdit.Model;
-using JSON.GTA.Wish.BatchProcessors;
 using JSON.GTA.Wish.Entity;
 using System;
 
@@ -24,7 +23,7 @@ namespace JSON.GTA.Wish.BatchEdit.Model
                 // an ID keep theirs.
                 if (string.IsNullOrWhiteSpace(p.VariantsID))
                 {
-                    p.SKU = processor.Process(p.SKU, argument);
+                    p.SKU = (string)processor.Process(p.SKU, argument);
                 }
             }
             return value;
