@@ -17,6 +17,11 @@ namespace JSON.GTA.Ali.API
         /// 网关回答的错误放在 ErrorMessage（Success 为 false），不抛出。
         /// </summary>
         SellershipmentResponse AliexpressLogisticsOrderShipment(OnlineShop shop, OrderPacketSendInfo item);
+
+        /// <summary>
+        /// 菜鸟物流公告
+        /// </summary>
+        JSON.GTA.API.Contract.Entity.GtaNotice[] GetLogisticsGetannouncement(OnlineShop shop);
     }
 
     public partial class LogisticsQmApi : QmApiBase, ILogisticsApi

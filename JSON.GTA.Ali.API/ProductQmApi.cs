@@ -25,6 +25,11 @@ namespace JSON.GTA.Ali.API
         AliProduct GetProductInfo(long productId, bool isDetail);
 
         /// <summary>
+        /// 线上产品（带详情）
+        /// </summary>
+        AliProduct GetProduct(long productId);
+
+        /// <summary>
         /// 一页 DSR 纠纷率高的产品（pageIndex 从 1 起）；没有更多时为空表
         /// </summary>
         List<DRSProduct> Querydsrddisputeproductlist(int pageIndex, int pageSize);
@@ -149,6 +154,11 @@ namespace JSON.GTA.Ali.API
             return product;
         }
     
+        public AliProduct GetProduct(long productId)
+        {
+            return GetProductInfo(productId, true);
+        }
+
         public List<DRSProduct> Querydsrddisputeproductlist(int pageIndex, int pageSize)
         {
             JObject json = CallProduct("api.querydsrddisputeproductlist", Params("current_page", pageIndex, "page_size", pageSize));

@@ -26,6 +26,11 @@ namespace JSON.GTA.Ali.DAL
             return new ProductDAL(shop);
         }
 
+        public IProductCategoryDAL CreateProductCategoryDAL(JSON.GTA.Entity.OnlineShop shop)
+        {
+            return new ProductCategoryDAL(shop);
+        }
+
         public IMappingDAL CreateMappingDAL()
         {
             return new MappingDAL();

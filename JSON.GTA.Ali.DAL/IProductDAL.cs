@@ -7,7 +7,7 @@ namespace JSON.GTA.Ali.DAL
     /// <summary>
     /// 店铺商品库（Ali.db，033 的 Ali.txt）的存取
     /// </summary>
-    public interface IProductDAL
+    public partial interface IProductDAL
     {
         OnlineShop CurrentShop { get; }
 

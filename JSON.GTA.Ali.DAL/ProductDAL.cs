@@ -9,7 +9,7 @@ namespace JSON.GTA.Ali.DAL
     /// <summary>
     /// 店铺商品库：表 ALI_PRODUCT，PRODUCT_ID 为线上编号，ONLINE_STATE 为 ProductOnlineState
     /// </summary>
-    internal class ProductDAL : IProductDAL
+    internal partial class ProductDAL : IProductDAL
     {
         public ProductDAL(OnlineShop shop)
         {

@@ -218,7 +218,7 @@ namespace JSON.GTA.Ali.BLL
         public AliProductCategory[] GetLocalCategoryKeyWordList(LanguageSwitcher languageSwitcher, string keyword, CategoryType categoryType)
         {
             List<AliProductCategory> source = null;
-            if (categoryType == CategoryType.Platform)
+            if (categoryType == CategoryType.CategoryTree)
                 source = _dal.GetCategoryList(languageSwitcher);
             else
                 source = _proDal.GetCategoryList(languageSwitcher);
@@ -284,7 +284,7 @@ namespace JSON.GTA.Ali.BLL
             {
                 index = cate.EnName.ToLower().IndexOf(cateSearch.keyWrord.ToLower());
             }
-            if (cateSearch.languageSwitcher == Entity.LanguageSwitcher.All)
+            if (cateSearch.languageSwitcher == Entity.LanguageSwitcher.ALL)
             {
                 index = cate.CnName.IndexOf(cateSearch.keyWrord);
                 if (index < 0 && cate.EnName != null)

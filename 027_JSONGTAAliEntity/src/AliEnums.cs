@@ -582,7 +582,7 @@ namespace JSON.GTA.Ali.Entity
     public enum CategoryType
     {
         ShopCategory = 0,
-        AllCategory = 1,
+        CategoryTree = 1,
     }
 
     /// <summary>

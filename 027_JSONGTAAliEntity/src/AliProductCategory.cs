@@ -66,7 +66,7 @@ namespace JSON.GTA.Ali.Entity
         /// <summary>
         /// 子类目
         /// </summary>
-        public List<AliProductCategory> ChildCategories { get; set; }
+        public AliProductCategory[] ChildCategories { get; set; }
 
         /// <summary>
         /// 类目属性的缓存文件

@@ -21,7 +21,7 @@ namespace AliExpressServer
     /// deliveries it holds for each shop (the "session" parameter). Errors come back as
     /// {"error_code":..,"error_message":..}.
     /// </summary>
-    public sealed class AliServer : IDisposable
+    public sealed partial class AliServer : IDisposable
     {
         public const string DefaultAppSecret = "YOUR_APP_SECRET";
         private const string UriPart = "param2/1/aliexpress.open/";
@@ -37,7 +37,7 @@ namespace AliExpressServer
         /// <summary>
         /// One seller's data on the server.
         /// </summary>
-        public class Shop
+        public partial class Shop
         {
             public readonly List<JObject> Orders = new List<JObject>();
             public readonly List<JObject> Products = new List<JObject>();
@@ -72,6 +72,7 @@ namespace AliExpressServer
                 { "aliexpress.photobank.listgroup", ListPhotoGroups },
                 { "aliexpress.photobank.listimagepaginatio", ListPhotos },
             };
+            AddProductRoutes();
         }
 
         public int Port { get; private set; }
@@ -133,6 +134,7 @@ namespace AliExpressServer
                 {
                     GetShop(item.Name).Groups.AddRange((item.Value["groups"] as JArray ?? new JArray()).OfType<JObject>());
                     GetShop(item.Name).PromiseTemplates.AddRange((item.Value["promiseTemplates"] as JArray ?? new JArray()).OfType<JObject>());
+                    LoadProductData(GetShop(item.Name), item.Value);
                 }
             }
         }

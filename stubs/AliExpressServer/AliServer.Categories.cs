@@ -1,0 +1,95 @@
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace AliExpressServer
+{
+    /// <summary>
+    /// Stand-in answers for the AliExpress category calls (part of the AliExpress gateway stand-in):
+    /// the post categories a shop may publish under and each leaf category's attributes.
+    /// </summary>
+    public sealed partial class AliServer
+    {
+        public partial class Shop
+        {
+            /// <summary>
+            /// Post categories ({id, parentId, level, isleaf, names:{zh,en}, features}); parentId 0 is a first-level category.
+            /// </summary>
+            public readonly List<JObject> Categories = new List<JObject>();
+
+            /// <summary>
+            /// Category attributes by category id (each as api.getChildAttributesResultByPostCateIdAndPath answers it).
+            /// </summary>
+            public readonly Dictionary<long, JArray> Attributes = new Dictionary<long, JArray>();
+        }
+
+        private void AddProductRoutes()
+        {
+            _routes["api.getChildrenPostCategoryById"] = GetChildrenPostCategory;
+            _routes["api.getPostCategoryById"] = GetPostCategory;
+            _routes["api.getChildAttributesResultByPostCateIdAndPath"] = GetCategoryAttributes;
+        }
+
+        /// <summary>
+        /// shops.json may hold "categories" (as Shop.Categories) and "attributes" ({"categoryId":[...]}).
+        /// </summary>
+        private static void LoadProductData(Shop shop, JToken item)
+        {
+            shop.Categories.AddRange((item["categories"] as JArray ?? new JArray()).OfType<JObject>());
+            foreach (var attributes in (item["attributes"] as JObject ?? new JObject()).Properties())
+                shop.Attributes[long.Parse(attributes.Name)] = attributes.Value as JArray ?? new JArray();
+        }
+
+        public void AddCategory(string session, JObject category)
+        {
+            lock (_sync)
+                GetShop(session).Categories.Add(category);
+        }
+
+        public void SetAttributes(string session, long categoryId, JArray attributes)
+        {
+            lock (_sync)
+                GetShop(session).Attributes[categoryId] = attributes;
+        }
+
+        private static JObject CategoryAnswer(JObject category)
+        {
+            var answer = (JObject)category.DeepClone();
+            answer.Remove("parentId");
+            return answer;
+        }
+
+        private JObject GetChildrenPostCategory(Shop shop, Dictionary<string, string> parameters)
+        {
+            long cateId = Long(parameters, "cateId");
+            if (cateId != 0 && Find(shop.Categories, "id", cateId) == null)
+                throw new ApiError("isv.category-not-found", "category " + cateId + " not found");
+            var children = shop.Categories.Where(c => (long?)c["parentId"] == cateId).Select(CategoryAnswer);
+            return new JObject { { "success", true }, { "aeopPostCategoryList", new JArray(children) } };
+        }
+
+        private JObject GetPostCategory(Shop shop, Dictionary<string, string> parameters)
+        {
+            long cateId = Long(parameters, "cateId");
+            JObject category = Find(shop.Categories, "id", cateId);
+            if (category == null)
+                throw new ApiError("isv.category-not-found", "category " + cateId + " not found");
+            return new JObject { { "success", true }, { "aeopPostCategoryList", new JArray(CategoryAnswer(category)) } };
+        }
+
+        /// <summary>
+        /// Only a leaf category has attributes; one the server holds none for answers an empty list.
+        /// </summary>
+        private JObject GetCategoryAttributes(Shop shop, Dictionary<string, string> parameters)
+        {
+            long cateId = Long(parameters, "cateId");
+            JObject category = Find(shop.Categories, "id", cateId);
+            if (category == null || !(bool)(category["isleaf"] ?? false))
+                throw new ApiError("isv.category-not-leaf", "category " + cateId + " is not a leaf category");
+            JArray attributes;
+            if (!shop.Attributes.TryGetValue(cateId, out attributes))
+                attributes = new JArray();
+            return new JObject { { "success", true }, { "attributes", attributes.DeepClone() } };
+        }
+    }
+}
