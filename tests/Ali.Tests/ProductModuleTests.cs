@@ -94,4 +94,34 @@ namespace Ali.Tests
             Assert.Equal("New Echarpe", product.SubjectList.Single(s => s.Name == "fr_FR").Value);
         }
     }
+    /// <summary>
+    /// The batch edit's brand model over the category's attributes (021 ProductCategory2BLL, the stand-in's category).
+    /// </summary>
+    [Collection("stand-in")]
+    public class ProductBrandEditTests
+    {
+        [Fact]
+        public void DefaultBrandEditPutsTheCategorysBrandIntoTheProductProperties()
+        {
+            using (var standIn = new StandIn())
+            {
+                standIn.Server.AddCategory(StandIn.ShopIdentity, Newtonsoft.Json.Linq.JObject.Parse("{id:10,parentId:0,level:1,isleaf:false,names:{zh:'服装',en:'Apparel'}}"));
+                standIn.Server.AddCategory(StandIn.ShopIdentity, Newtonsoft.Json.Linq.JObject.Parse("{id:11,parentId:10,level:2,isleaf:true,names:{zh:'围巾',en:'Scarves'}}"));
+                standIn.Server.SetAttributes(StandIn.ShopIdentity, 11, Newtonsoft.Json.Linq.JArray.Parse(@"[
+                    {id:2,names:{zh:'品牌'},required:true,attributeShowTypeValue:'list_box',values:[{id:201,names:{zh:'无',en:'None'}},{id:202,names:{zh:'甲',en:'Acme'}}]}]"));
+                // the product editor has loaded the category's attributes before
+                JSON.GTA.Ali.BLL.ProductCategory2BLL.CreateInstance(standIn.Shop).GetProductAttributes(11, true);
+                var product = new AliProduct { CategoryId = 11 };
+                var model = new BrandModels(standIn.Shop);
+                model.SelectedProcessorIndex = model.Processors.ToList().FindIndex(p => p is JSON.GTA.Ali.BatchEdit.Processor.DefaultBrandFirstItemProcessor);
+                IProcessor processor = model.GetSelectedProcessor();
+
+                Assert.True(model.Process(ref product, model.SelectedProcessorIndex, processor.GetArgument()));
+
+                var brand = Assert.Single(product.PropertyList);
+                Assert.Equal(2, brand.AttrId);
+                Assert.Equal(202, brand.AttrValueId);
+            }
+        }
+    }
 }
