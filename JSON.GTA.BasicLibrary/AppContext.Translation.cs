@@ -2,7 +2,7 @@ using System;
 using System.Net;
 using System.Text;
 using GTA.AliTranslate.Models;
-using JSON.GTA.BasicLibrary.MelroDex;
+using JSON.GTA.BasicLibrary;
 using Newtonsoft.Json;
 
 namespace JSON.GTA

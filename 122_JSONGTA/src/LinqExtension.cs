@@ -16,6 +16,15 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// 按键去重，保留每个键的第一项（次序不变）
+        /// </summary>
+        public static IEnumerable<T> DistinctBy<T, TKey>(this IEnumerable<T> items, Func<T, TKey> keySelector)
+        {
+            var keys = new HashSet<TKey>();
+            return items.Where(item => keys.Add(keySelector(item)));
+        }
+
+        /// <summary>
         /// 两个集合的值相同（不论次序）
         /// </summary>
         public static Boolean IsAssignment<T>(this IEnumerable<T> items, IEnumerable<T> others)

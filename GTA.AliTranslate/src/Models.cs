@@ -65,6 +65,11 @@ namespace GTA.AliTranslate.Models
         /// </summary>
         public long Deposit { get; set; }
 
+        /// <summary>
+        /// 已使用的字符数
+        /// </summary>
+        public long CharactersUsed { get; set; }
+
         public override string ToString()
         {
             return (Deposit / 10000d).ToString("0.0000");

@@ -22,15 +22,18 @@ namespace JSON.GTA.BasicLibrary.MelroDex
             return false;
         }
     }
+}
 
+namespace JSON.GTA.BasicLibrary
+{
     public static class HwApiHelper
     {
         /// <summary>
-        /// 翻译服务的地址（设置 MelroDexApiUri）；没有设置时为 null
+        /// 翻译服务的地址（设置 MelroDexUri）；没有设置时为 null
         /// </summary>
         public static string loginApi
         {
-            get { return System.Configuration.ConfigurationManager.AppSettings["MelroDexApiUri"]; }
+            get { return System.Configuration.ConfigurationManager.AppSettings["MelroDexUri"]; }
         }
 
         /// <summary>

@@ -13,6 +13,7 @@ namespace JSON.GTA.ControlLibrary {
     using global::GTA.AliTranslate.Models.Enums;
     using JSON.GTA.API.Contract;
     using JSON.GTA.BasicLibrary;
+    using JSON.GTA.MelroDexSDK;
     
     
     /// <summary>
@@ -68,7 +69,7 @@ namespace JSON.GTA.ControlLibrary {
                 var month = new DateTime(curttimeday.Year, curttimeday.Month, 1);  //第一天
                 // Fetches every summary entry, then filters by month locally. A fetch failure
                 // after the retries reaches the catch below.
-                var details = ReadData(HwApiHelper.loginApi, AppContext.AccountId);
+                var details = ReadData(HwApiHelper.loginApi, JSON.GTA.AppContext.AccountId);
                 BasketCollection basketCollection = new BasketCollection();
 
                 basketCollection = GetData(details, month);

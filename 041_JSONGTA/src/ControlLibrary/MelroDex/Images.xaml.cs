@@ -117,6 +117,8 @@ namespace JSON.GTA.ControlLibrary.MelroDex
         /// <param name="e"></param>
         private void Image_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
+            // An Image has no double-click event: the style hands on its left-button presses.
+            if (e.ClickCount != 2) return;
             var img = sender as JSON.GTA.Controls.Image;
             // The XAML binds this Tag to the enclosing list box's TargetLang, which identifies the
             // clicked image's group.

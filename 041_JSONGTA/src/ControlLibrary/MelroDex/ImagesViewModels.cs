@@ -727,7 +727,7 @@ namespace JSON.GTA.ControlLibrary.MelroDex
             {
                 foreach (var imagesData in imagesDatas)
                 {
-                    FileType fileType = JSON.GTA.Utilities.FileType.Jpeg;
+                    FileType fileType = JSON.GTA.Utilities.FileType.JPG;
                     var datas = ConverterImage(JSON.GTA.Utilities.ImageUtility.DownloadImage(imagesData.TranslatedImagesUrl), out fileType);
                     // Files are named by the MD5 of their bytes, so identical images map to one
                     // file and a later write overwrites it.
@@ -751,10 +751,10 @@ namespace JSON.GTA.ControlLibrary.MelroDex
 
             // GIF and JPEG are kept as they are; every other detected type is re-encoded as JPEG
             // and reported as JPEG.
-            if (fileType != FileType.Gif && fileType != FileType.Jpeg)
+            if (fileType != FileType.GIF && fileType != FileType.JPG)
             {
-                datas = ImageUtility.ConvertImageFormatTo(datas, FileType.Jpeg);
-                fileType = FileType.Jpeg;
+                datas = ImageUtility.ConvertImageFormatTo(datas, FileType.JPG);
+                fileType = FileType.JPG;
             }
             return datas;
         }

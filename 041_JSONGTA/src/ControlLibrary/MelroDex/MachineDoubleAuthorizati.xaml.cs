@@ -25,7 +25,7 @@ namespace JSON.GTA.ControlLibrary.MelroDex
 
             // AuthMachineapi runs through ThreadProxy with the member id, and CallbackMethod
             // receives the outcome, including any error.
-            ThreadProxy.Execute<int, bool>(BasicLibrary.MelroDex.MelroDexLoginApi.AuthMachineapi, AppContext.OnlineAccount.GetMemberId(), CallbackMethod);
+            ThreadProxy.Execute<int, bool>(new BasicLibrary.MelroDex.MelroDexLoginApi().AuthMachineapi, AppContext.OnlineAccount.GetMemberId(), CallbackMethod);
         }
 
         private void CallbackMethod(ThreadProxyCallbackResult obj)

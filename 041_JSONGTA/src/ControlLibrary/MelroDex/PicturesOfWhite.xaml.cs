@@ -5,6 +5,7 @@ using JSON.GTA.API.Contract;
 using JSON.GTA.Utilities;
 using System.Collections.Generic;
 using JSON.GTA.BasicLibrary;
+using JSON.GTA.MelroDexSDK;
 using System.Linq;
 using System;
 using System.Windows;
@@ -69,7 +70,7 @@ namespace JSON.GTA.ControlLibrary.MelroDex
                 // succeeds, so a failed log keeps the window open.
                 ThreadProxy.Execute<TranslateEnum, int, bool>(
                     MelroDexSDKApi.CreateInstance().LogRecords,
-                    TranslateEnum.白底图翻译, conut,
+                    TranslateEnum.MattingImage, conut,
                     (obj) =>
                     {
                         viewModel.IsWaiting = false;

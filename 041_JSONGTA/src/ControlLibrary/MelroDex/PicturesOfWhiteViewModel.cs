@@ -2,6 +2,8 @@ using GTA.AliTranslate.SdkModel;
 using PicturesOfWhiteEntity = GTA.AliTranslate.SdkModel.PicturesOfWhiteEntity;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BasicLibrary;
+using JSON.GTA.MelroDexSDK;
+using ImageItem = JSON.GTA.Ali.Entity.ImageItem;
 using JSON.GTA.Caching;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;

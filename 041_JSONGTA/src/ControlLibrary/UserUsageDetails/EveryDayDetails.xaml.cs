@@ -32,7 +32,7 @@ namespace JSON.GTA.ControlLibrary.UserUsageDetails
             this._translateEnum = translateEnum;
             this.DataContext = this._viewModel;
             this._viewModel.IsWaiting = true;
-            ThreadProxy.Execute<string,int,TranslateEnum,DateTime>(this.GetList, HwApiHelper.loginApi, AppContext.AccountId, this._translateEnum, dateTime, this.QueryPackageCallback, null);       
+            ThreadProxy.Execute<string,int,TranslateEnum,DateTime>(this.GetList, HwApiHelper.loginApi, JSON.GTA.AppContext.AccountId, this._translateEnum, dateTime, this.QueryPackageCallback, null);       
         }
 
         /// <summary>
