@@ -265,6 +265,14 @@ namespace JSON.GTA.API.Contract
         {
             get { return string.Join(Environment.NewLine, new[] { this["Title"], this["ShortTitle"] }).Trim(); }
         }
+
+        /// <summary>
+        /// 列表、筛选摘要里显示的名称
+        /// </summary>
+        public string DisplayTitle
+        {
+            get { return Title; }
+        }
     }
 
     /// <summary>

@@ -6,6 +6,9 @@ using JSON.GTA.Entity.FilterType;
 using System;
 using System.Linq;
 using System.Windows.Data;
+using AliOrderOnlineStatus = JSON.GTA.Ali.Entity.AliOrderState;
+using AliSendGoodsOperator = JSON.GTA.Ali.Entity.SendGoodsOperator;
+using LogisticsState = JSON.GTA.Ali.Entity.LogisticsState;
 
 
 namespace JSON.GTA.Converter
