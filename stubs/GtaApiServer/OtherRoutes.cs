@@ -87,7 +87,13 @@ namespace GtaApiServer
             Route("Order/GetCustomListByOrderIds", (s, a) => new JArray(s.Table("orderCustoms").Where(o => Same(o["ShopId"], a["shopId"]) && o["OrderIds"].Any(id => a["orderIds"].Any(n => Same(n, id))))));
             Route("Order/GetCustomList", (s, a) => Page(s.Table("orderCustoms").Where(o => Same(o["ShopId"], a["shopId"])), a));
 
-            Route("Prohibited/AddProhibitedWords", (s, a) => { foreach (var w in a["words"]) if (!s.Table("prohibitedWords").Any(p => Same(p["Word"], w))) s.Table("prohibitedWords").Add(new JObject { ["Word"] = w }); return true; });
+            Route("Prohibited/AddProhibitedWords", (s, a) => { foreach (var w in a["words"]) { var p = Find(s.Table("prohibitedWords"), "Word", w); if (p == null) s.Table("prohibitedWords").Add(new JObject { ["Word"] = w, ["CreateTime"] = DateTime.Now }); else p["IsDelete"] = false; } return true; });
+            Route("Prohibited/GetProhibitedWords", (s, a) => new JArray(s.Table((int)a["type"] == 1 ? "stealthWords" : "prohibitedWords")
+                .Where(p => (int)a["type"] == 1 || ((bool?)p["IsDelete"] == true) == ((int)a["type"] == 3))
+                .Where(p => string.IsNullOrEmpty((string)a["search"]) || ((string)p["Word"]).Contains((string)a["search"]))
+                .Select(p => new JObject { ["ProhibitedWord"] = p["Word"], ["IsDelete"] = p["IsDelete"] ?? false })));
+            Route("Prohibited/DeleteProhibitedWords", (s, a) => a["words"].Select(w => Set(s.Table("prohibitedWords"), "Word", w, "IsDelete", true)).ToList().All(ok => ok));
+            Route("Prohibited/RecoverProhibitedWords", (s, a) => a["words"].Select(w => Set(s.Table("prohibitedWords"), "Word", w, "IsDelete", false)).ToList().All(ok => ok));
             Route("Prohibited/GetWhiteWordsByShop", (s, a) => new JArray(s.Table("whiteWords").Where(w => Same(w["ShopId"], a["shopId"]))));
             Route("Prohibited/AddWhiteWord", (s, a) => { foreach (var w in a["words"]) foreach (var word in w["Words"] is JArray ? w["Words"] : new JArray(w["Word"])) s.Table("whiteWords").Add(new JObject { ["ShopId"] = w["ShopId"], ["Word"] = word }); return true; });
             Route("Prohibited/DeleteWhiteWordsByShop", (s, a) => { s.Table("whiteWords").RemoveAll(w => Same(w["ShopId"], a["shopId"])); return true; });

@@ -320,6 +320,30 @@ namespace JSON.GTA.API.Contract.Client
             return Invoke<bool>("AddProhibitedWords", new { words });
         }
 
+        /// <summary>
+        /// 一个分组（违禁词、隐形违禁词、回收站）中含 search 的词
+        /// </summary>
+        public List<ProhibitedWords> GetProhibitedWords(ProhibitedWordsType type, string search)
+        {
+            return Invoke<List<ProhibitedWords>>("GetProhibitedWords", new { type, search });
+        }
+
+        /// <summary>
+        /// 删除（移入回收站）
+        /// </summary>
+        public bool DeleteProhibitedWords(string[] words)
+        {
+            return Invoke<bool>("DeleteProhibitedWords", new { words });
+        }
+
+        /// <summary>
+        /// 从回收站恢复
+        /// </summary>
+        public bool RecoverProhibitedWords(string[] words)
+        {
+            return Invoke<bool>("RecoverProhibitedWords", new { words });
+        }
+
         public List<ShopWhiteWords> GetWhiteWordsByShop(int shopId)
         {
             return Invoke<List<ShopWhiteWords>>("GetWhiteWordsByShop", new { shopId });

@@ -267,6 +267,39 @@ namespace JSON.GTA.API.Contract.Entity
     }
 
     /// <summary>
+    /// 违禁词管理的分组
+    /// </summary>
+    public enum ProhibitedWordsType
+    {
+        /// <summary>
+        /// 违禁词
+        /// </summary>
+        record,
+        /// <summary>
+        /// 检测到的隐形违禁词
+        /// </summary>
+        stealth,
+        whiteList,
+        /// <summary>
+        /// 已删除的违禁词
+        /// </summary>
+        recycleBin,
+    }
+
+    /// <summary>
+    /// 一个违禁词
+    /// </summary>
+    public class ProhibitedWords
+    {
+        public string ProhibitedWord { get; set; }
+
+        /// <summary>
+        /// 已删除（在回收站）
+        /// </summary>
+        public bool IsDelete { get; set; }
+    }
+
+    /// <summary>
     /// 店铺的白名单词
     /// </summary>
     public class ShopWhiteWords
