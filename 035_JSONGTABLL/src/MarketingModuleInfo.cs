@@ -24,12 +24,12 @@ namespace JSON.GTA.BLL
     {
         public readonly MarketingClient _marketingDal;
         public OnlineShop _shop;
-        public readonly string filePath = Path.Combine(AppContext.CurrentShop.PlatformTempPath, "_MarketingImageCach");
+        public readonly string filePath = Path.Combine(AppContext.CurrentShop.GetPlatformTempPath(), "_MarketingImageCach");
         public const string moduleMark = @"//div[@style='margin:0px auto;']";
         public const string moduleMark1 = @"//div[@style='position:relative;margin:0px auto;']";
         public const string moduleMark3 = @"//div[@style='margin:0px auto;position:relative;']";
         public const string moduleMark2 = @"//div";
-        public static string _fileUrl = Path.Combine(AppUtility.ExecPath, "Platforms", ShopType.Aliexpress.ToString(), "Setting", "IsFilerOffline.txt");
+        public static string _fileUrl = Path.Combine(AppUtility.ExecPath, "Platforms", ShopType.Ali.ToString(), "Setting", "IsFilerOffline.txt");
         /// <summary>
         /// The event uses an explicit backing field so that NonSerialized can keep handlers out of
         /// serialized copies.
@@ -1150,6 +1150,23 @@ namespace JSON.GTA.BLL
         /// </summary>
         /// <param name="titleProperties"></param>
         /// <returns></returns>
+        /// <summary>
+        /// 模块的横幅图存到本地（MarketingBannerImg）：已上传的标题图（isDescription 为真时为详情描述的标题图），
+        /// 没有时按标题样式画出
+        /// </summary>
+        public void DownloadMarketingBannerImgNew(MarketingModuleNew module, bool isDescription)
+        {
+            var url = isDescription ? module.DescriptionTitleImage : module.TitleImage;
+            if (!string.IsNullOrWhiteSpace(url))
+            {
+                module.MarketingBannerImg = GetFileName(new Bitmap(GetPictureImage(url)));
+            }
+            else if (module.JsonContent?.TitleProperties != null)
+            {
+                module.MarketingBannerImg = GetTitleImageUrl(module.JsonContent.TitleProperties);
+            }
+        }
+
         public string GetTitleImageUrl(TitleProperties titleProperties, int Width = 920)
         {
             var newHeigth = titleProperties.Properties.Height.ToInt32();

@@ -181,6 +181,14 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// HTML 颜色（#RRGGBB、颜色名）转为 System.Drawing 的颜色
+        /// </summary>
+        public static System.Drawing.Color ToDrawFromHtml(this String htmlColor)
+        {
+            return System.Drawing.ColorTranslator.FromHtml(htmlColor);
+        }
+
+        /// <summary>
         /// Converts object to Decimal type; defaultValue when the value is null or does not parse.
         /// </summary>
         public static Decimal ToDecimal(this Object value, Decimal defaultValue)

@@ -89,7 +89,7 @@ namespace JSON.GTA.API.Contract
 
         public int Id { get; set; }
 
-        public string DataTemplateKey { get; set; }
+        public int DataTemplateKey { get; set; }
 
         public string Content { get; set; }
 
@@ -114,11 +114,14 @@ namespace JSON.GTA.API.Contract
 
         public string DescriptionPreviewImage { get; set; }
 
-        public decimal? Price { get; set; }
+        public double? Price { get; set; }
 
-        public decimal? DiscountPrice { get; set; }
+        public double? DiscountPrice { get; set; }
 
-        public decimal? Discount { get; set; }
+        /// <summary>
+        /// 折扣（百分比）
+        /// </summary>
+        public int? Discount { get; set; }
 
         public bool IsSelected { get; set; }
     }

@@ -452,7 +452,11 @@ namespace JSON.GTA.API.Contract
 
         public bool IsDisplayDiscountPrice { get; set; }
 
-        public bool LoaderRandomProduct { get; set; }
+        /// <summary>
+        /// 每行个数改变时重建“随机选择”选项的回调（编辑窗口设置，不保存）
+        /// </summary>
+        [JsonIgnore]
+        public Action<int> LoaderRandomProduct { get; set; }
 
         public TitleProperties TitleProperties { get; set; }
 

@@ -10,6 +10,7 @@ using JSON.GTA.Controls;
 using JSON.GTA.Utilities;
 using JSON.GTA.Entity;
 using JSON.GTA.API.Contract;
+using ComboBox = System.Windows.Controls.ComboBox;
 
 namespace JSON.GTA.ControlLibrary.MarketingModuleNew
 {

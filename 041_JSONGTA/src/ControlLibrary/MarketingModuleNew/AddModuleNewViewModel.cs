@@ -41,7 +41,7 @@ namespace JSON.GTA.ControlLibrary.MarketingModuleNew
         /// Always resolved under the 阿里国际站 platform path, whichever shop is current. Holds two
         /// lines: group id, then group name.
         /// </summary>
-        private string _fileName = Path.Combine(Path.Combine(OnlineShop.GetPlatformPath(ShopType.阿里国际站), "Setting", "SelectUploadImageGroupNew.txt"));
+        private string _fileName = Path.Combine(Path.Combine(OnlineShop.GetPlatformPath(ShopType.AliInternational), "Setting", "SelectUploadImageGroupNew.txt"));
 
         public event PropertyChangedEventHandler PropertyChanged
         {
@@ -300,7 +300,7 @@ namespace JSON.GTA.ControlLibrary.MarketingModuleNew
         /// </summary>
         public JSON.GTA.API.Contract.MarketingModuleNew Clone(JSON.GTA.API.Contract.MarketingModuleNew marketingModuleNew)
         {
-            if (CurrentShop.ShopType == ShopType.阿里国际站)
+            if (CurrentShop.ShopType == ShopType.AliInternational)
             {
                 return marketingModuleNew.Clone(Currency: "USD");
             }
@@ -368,6 +368,17 @@ namespace JSON.GTA.ControlLibrary.MarketingModuleNew
         /// Hooks LoaderRandomProduct into JsonContent so it can rebuild the random options. It is
         /// skipped when JsonContent is null.
         /// </summary>
+        /// <summary>
+        /// 编辑的模块的产品列表（没有产品时为空列表）
+        /// </summary>
+        public void LoadProduct()
+        {
+            if (this.Marketing.MarketingProduct == null)
+            {
+                this.Marketing.MarketingProduct = new MarketingProductNew[0];
+            }
+        }
+
         public void AddLoaderRandomProduct()
         {
             if (this.Marketing.JsonContent != null)
