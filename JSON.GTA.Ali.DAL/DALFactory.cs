@@ -31,6 +31,16 @@ namespace JSON.GTA.Ali.DAL
             return new ProductCategoryDAL(shop);
         }
 
+        public IProductDetailModuleDAL CreateProductDetailModuleDAL(JSON.GTA.Entity.OnlineShop shop)
+        {
+            return new ProductDetailModuleDAL(shop);
+        }
+
+        public INationQuoteTemplateDAL CreateNationQuoteTemplateDAL()
+        {
+            return new NationQuoteTemplateDAL();
+        }
+
         public IMappingDAL CreateMappingDAL()
         {
             return new MappingDAL();

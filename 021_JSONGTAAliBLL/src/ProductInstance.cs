@@ -32,6 +32,14 @@ namespace JSON.GTA.Ali.BLL
         }
 
         /// <summary>
+        /// 库存扣减方式的可选项（下单减库存、付款减库存）
+        /// </summary>
+        public static IEnumerable<JSON.GTA.Ali.Entity.AliReduceStrategy> ReduceStrategyList
+        {
+            get { return (JSON.GTA.Ali.Entity.AliReduceStrategy[])System.Enum.GetValues(typeof(JSON.GTA.Ali.Entity.AliReduceStrategy)); }
+        }
+
+        /// <summary>
         /// 店铺的商品业务对象已经建过
         /// </summary>
         public static bool Exetit(OnlineShop shop)

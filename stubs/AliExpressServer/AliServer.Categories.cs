@@ -21,6 +21,11 @@ namespace AliExpressServer
             /// Category attributes by category id (each as api.getChildAttributesResultByPostCateIdAndPath answers it).
             /// </summary>
             public readonly Dictionary<long, JArray> Attributes = new Dictionary<long, JArray>();
+
+            /// <summary>
+            /// Product detail modules ({id, name, type: relation|custom, status: tbd|auditing|approved, moduleContents, displayContent}).
+            /// </summary>
+            public readonly List<JObject> DetailModules = new List<JObject>();
         }
 
         private void AddProductRoutes()
@@ -28,13 +33,15 @@ namespace AliExpressServer
             _routes["api.getChildrenPostCategoryById"] = GetChildrenPostCategory;
             _routes["api.getPostCategoryById"] = GetPostCategory;
             _routes["api.getChildAttributesResultByPostCateIdAndPath"] = GetCategoryAttributes;
+            _routes["api.findAeProductDetailModuleListByQurey"] = FindDetailModules;
         }
 
         /// <summary>
-        /// shops.json may hold "categories" (as Shop.Categories) and "attributes" ({"categoryId":[...]}).
+        /// shops.json may hold "categories" (as Shop.Categories), "attributes" ({"categoryId":[...]}) and "detailModules".
         /// </summary>
         private static void LoadProductData(Shop shop, JToken item)
         {
+            shop.DetailModules.AddRange((item["detailModules"] as JArray ?? new JArray()).OfType<JObject>());
             shop.Categories.AddRange((item["categories"] as JArray ?? new JArray()).OfType<JObject>());
             foreach (var attributes in (item["attributes"] as JObject ?? new JObject()).Properties())
                 shop.Attributes[long.Parse(attributes.Name)] = attributes.Value as JArray ?? new JArray();
@@ -90,6 +97,23 @@ namespace AliExpressServer
             if (!shop.Attributes.TryGetValue(cateId, out attributes))
                 attributes = new JArray();
             return new JObject { { "success", true }, { "attributes", attributes.DeepClone() } };
+        }
+
+        /// <summary>
+        /// One page (pageIndex from 1, pageSize) of the shop's detail modules in the status asked for (all when none is given).
+        /// </summary>
+        private JObject FindDetailModules(Shop shop, Dictionary<string, string> parameters)
+        {
+            string status = Get(parameters, "moduleStatus");
+            int pageIndex = (int)System.Math.Max(1, Long(parameters, "pageIndex"));
+            int pageSize = (int)(Long(parameters, "pageSize") > 0 ? Long(parameters, "pageSize") : 20);
+            var modules = shop.DetailModules.Where(m => string.IsNullOrEmpty(status) || (string)m["status"] == status).ToList();
+            return new JObject
+            {
+                { "success", true },
+                { "totalItem", modules.Count },
+                { "aeopDetailModuleList", new JArray(modules.Skip((pageIndex - 1) * pageSize).Take(pageSize).Select(m => m.DeepClone())) },
+            };
         }
     }
 }
