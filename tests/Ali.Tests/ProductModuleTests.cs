@@ -93,7 +93,35 @@ namespace Ali.Tests
             Assert.Equal("New Cotton scarf", product.SubjectList.Single(s => s.Name == "en_US").Value);
             Assert.Equal("New Echarpe", product.SubjectList.Single(s => s.Name == "fr_FR").Value);
         }
+
+        [Fact]
+        public void ReplaceDetailModuleSwapsTheModuleInTheDescription()
+        {
+            var source = new ProductDetailModuleInfo { Id = 1, Name = "Old", Type = ModuleType.Custom };
+            var target = new ProductDetailModuleInfo { Id = 2, Name = "New", Type = ModuleType.Relation };
+            var details = new System.Collections.Generic.List<DeTailLocale>
+            {
+                new DeTailLocale
+                {
+                    LocaleType = Locale.en_US,
+                    WebDetail = new System.Collections.Generic.List<ProductDetailNew>
+                    {
+                        new ProductDetailNewForDynamic { ModuleId = 1, ModuleName = "Old", MarketingType = ModuleType.Custom },
+                        new ProductDetailNewForHtml { Contents = "<p>text</p>" + source.ToHtml() }
+                    }
+                }
+            };
+            var processor = new JSON.GTA.Ali.BatchEdit.Processor.ReplaceProductDetailModuleProcessor();
+
+            processor.Convert(details, Locale.en_US, new JSON.GTA.Ali.BatchEdit.Processor.ReplaceProductDetailModuleProcessor.Info { Source = source, Target = target });
+
+            var module = details[0].WebDetail.OfType<ProductDetailNewForDynamic>().Single();
+            Assert.Equal(2, module.ModuleId);
+            Assert.Equal(ModuleType.Relation, module.MarketingType);
+            Assert.Equal("<p>text</p>" + target.ToHtml(), details[0].WebDetail.OfType<ProductDetailNewForHtml>().Single().Contents);
+        }
     }
+
     /// <summary>
     /// The batch edit's brand model over the category's attributes (021 ProductCategory2BLL, the stand-in's category).
     /// </summary>
