@@ -73,6 +73,7 @@ namespace AliExpressServer
                 { "aliexpress.photobank.listimagepaginatio", ListPhotos },
             };
             AddProductRoutes();
+            AddQimenProductRoutes();
         }
 
         public int Port { get; private set; }
