@@ -1,3 +1,4 @@
+using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.BLL;
 using JSON.GTA.ControlLibrary;
