@@ -148,7 +148,7 @@ namespace JSON.GTA.Ali.BLL
         /// 批量诊断
         /// </summary>
         /// <param name="item"></param>
-        public JSON.GTA.MelroDex.DiagnosisTitle BatchTitleDiagnosis(AliProductItem item)
+        public JSON.GTA.BasicLibrary.MelroDex.Entity.DiagnosisTitle BatchTitleDiagnosis(AliProductItem item)
         {
 
             item.TitleDiagnosis = AlitranslateBLL.CreateInstance().Diagnosistitle(item.Subject, item.CategoryId, LanguagesEnum.en, AppContext.CurrentShop);

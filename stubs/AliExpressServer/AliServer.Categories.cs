@@ -26,6 +26,11 @@ namespace AliExpressServer
             /// Product detail modules ({id, name, type: relation|custom, status: tbd|auditing|approved, moduleContents, displayContent}).
             /// </summary>
             public readonly List<JObject> DetailModules = new List<JObject>();
+
+            /// <summary>
+            /// Freight templates ({templateId, templateName, default}).
+            /// </summary>
+            public readonly List<JObject> FreightTemplates = new List<JObject>();
         }
 
         private void AddProductRoutes()
@@ -34,13 +39,16 @@ namespace AliExpressServer
             _routes["api.getPostCategoryById"] = GetPostCategory;
             _routes["api.getChildAttributesResultByPostCateIdAndPath"] = GetCategoryAttributes;
             _routes["api.findAeProductDetailModuleListByQurey"] = FindDetailModules;
+            _routes["api.listFreightTemplate"] = (shop, parameters) =>
+                new JObject { { "success", true }, { "aeopFreightTemplateDTOList", new JArray(shop.FreightTemplates.Select(t => t.DeepClone())) } };
         }
 
         /// <summary>
-        /// shops.json may hold "categories" (as Shop.Categories), "attributes" ({"categoryId":[...]}) and "detailModules".
+        /// shops.json may hold "categories" (as Shop.Categories), "attributes" ({"categoryId":[...]}) "detailModules" and "freightTemplates".
         /// </summary>
         private static void LoadProductData(Shop shop, JToken item)
         {
+            shop.FreightTemplates.AddRange((item["freightTemplates"] as JArray ?? new JArray()).OfType<JObject>());
             shop.DetailModules.AddRange((item["detailModules"] as JArray ?? new JArray()).OfType<JObject>());
             shop.Categories.AddRange((item["categories"] as JArray ?? new JArray()).OfType<JObject>());
             foreach (var attributes in (item["attributes"] as JObject ?? new JObject()).Properties())

@@ -76,5 +76,25 @@ namespace Ali.Tests
                 Assert.Equal(502, JSON.GTA.Ali.DAL.DALFactory.EnsureInstance.CreateProductDetailModuleDAL(standIn.Shop).GetAllModules().Single().Id);
             }
         }
+
+        [Fact]
+        public void FreightTemplatesAreDownloadedWhenTheStoreHoldsNoneAndKept()
+        {
+            using (var standIn = new StandIn())
+            {
+                var online = standIn.Server.GetShop(StandIn.ShopIdentity).FreightTemplates;
+                online.Add(JObject.Parse("{templateId:1000,templateName:'Shipping Cost Template for New Sellers','default':true}"));
+                online.Add(JObject.Parse("{templateId:7001,templateName:'Free to EU','default':false}"));
+                var bll = FreightTemplateBLL.EnsureInstance(standIn.Shop);
+
+                bll.LoadDatas(false);
+                Assert.Equal(new long[] { 1000, 7001 }, bll.Datas.Select(t => t.ID));
+                Assert.True(bll.Datas[0].IsDefault);
+
+                online.Clear();
+                bll.LoadDatas(false);
+                Assert.Equal("Free to EU", bll.Datas[1].Name);
+            }
+        }
     }
 }
