@@ -139,12 +139,14 @@ namespace JSON.GTA.Ebay
         }
 
         /// <summary>
-        /// 订单管理打开订单页，其他菜单返回 null
+        /// 产品管理与订单管理打开各自的页面，其他菜单返回 null
         /// </summary>
         public Page CreateNewPage(OnlineShop currentShop, NavigationMenus navigationMenu)
         {
             switch (navigationMenu)
             {
+                case Menus.ProductsManage:
+                    return new ProductsManage(currentShop);
                 case Menus.OrderManage:
                     return new OrderManage(currentShop);
                 default:

@@ -273,7 +273,7 @@ namespace JSON.GTA.Ebay.ViewModel
         /// <param name="siteID"></param>
         public void BaseDetails_UpData(int siteID)
         {
-            GTATask task = new GTATask(string.Format(Lang.BaseDetails, siteID), new Action<ONLINE_SHOP, int, GTATask>(this.Refresh), false, false, AppContext.CurrentShop, siteID);
+            GTATask task = new GTATask(string.Format(Lang.BaseDetails, siteID), new Action<OnlineShop, int, GTATask>(this.Refresh), false, false, AppContext.CurrentShop, siteID);
             TaskEngine.AddTask(task);
         }
         /// <summary>
@@ -282,7 +282,7 @@ namespace JSON.GTA.Ebay.ViewModel
         /// <param name="shop"></param>
         /// <param name="i"></param>
         /// <param name="task"></param>
-        private void Refresh(ONLINE_SHOP shop, int i, GTATask task)
+        private void Refresh(OnlineShop shop, int i, GTATask task)
         {
             _eBayBaseDetailsBLL.Refresh(shop, i, false);
         }
@@ -442,7 +442,7 @@ namespace JSON.GTA.Ebay.ViewModel
             var plugin = ShopInteractionPluginHelper.EnsureInstance(viewModel.CurrentShop);
             try
             {
-                plugin.ExcuteInteraction(viewModel.CurrentShop, false);
+                plugin.ExcuteInteraction(viewModel.CurrentShop);
             }
             catch
             {
@@ -520,18 +520,18 @@ namespace JSON.GTA.Ebay.ViewModel
 						// false opens the custom style selection rather than the country choice.
 						site = this.OpenSelectCountry(false);
 						AnyToEbay aliToEbayClass = new AnyToEbay();
-						aliToEbayClass.AliToEbay(openFileDialog.FileName, this.CurrentShop, site);
+						aliToEbayClass.AliToEbay(openFileDialog.FileName, (OnlineShop)this.CurrentShop, site);
 					}
 					else if (shoptype == 2)
 					{
-						EbayProductPacket ep = new EbayProductPacket();
-						ep.Import1(openFileDialog.FileName, this.CurrentShop, 1);
+						EbayProductPacket ep = new EbayProductPacket((OnlineShop)this.CurrentShop);
+						ep.Import(openFileDialog.FileName, null);
 					}
 					else //默认是aliexpress
 					{
 						site = this.OpenSelectCountry(false);
 						AnyToEbay aliToEbayClass = new AnyToEbay();
-						aliToEbayClass.AliToEbay(openFileDialog.FileName, this.CurrentShop, site);
+						aliToEbayClass.AliToEbay(openFileDialog.FileName, (OnlineShop)this.CurrentShop, site);
 					}
 				}
 			}
@@ -601,8 +601,8 @@ namespace JSON.GTA.Ebay.ViewModel
 				//单选时
 				if (dialogResult == true)
 				{
-					EbayProductPacket ep = new EbayProductPacket();
-					ep.Export1(saveFileDialog.FileName, item, viewModel.CurrentShop, 1);
+					EbayProductPacket ep = new EbayProductPacket((OnlineShop)viewModel.CurrentShop);
+					ep.Export(saveFileDialog.FileName, item, null);
 				}
 			}
 			else

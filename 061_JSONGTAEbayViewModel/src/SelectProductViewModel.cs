@@ -283,6 +283,34 @@ namespace JSON.GTA.Ebay.ViewModel
             selectedItem = null;
             return false;
         }
+
+        /// <summary>
+        /// 产品管理的搜索树：全部产品（回收站以外），其下待发布（按本地状态）、线上产品（按线上状态）和回收站；最初选中“全部产品”
+        /// </summary>
+        public static ProductSearchItem CreateNodeList()
+        {
+            var online = new[] { ProductOnLineStatus.None, ProductOnLineStatus.Active, ProductOnLineStatus.Completed, ProductOnLineStatus.Ended };
+            var kept = new[] { ProductLocalStatus.None, ProductLocalStatus.Changed, ProductLocalStatus.New, ProductLocalStatus.PublishFail, ProductLocalStatus.Draft };
+            var root = new ProductSearchItem("全部产品", kept, online, new[]
+            {
+                new ProductSearchItem("待发布产品", new[] { ProductLocalStatus.New, ProductLocalStatus.Changed, ProductLocalStatus.PublishFail, ProductLocalStatus.Draft }, online, new[]
+                {
+                    new ProductSearchItem("新增", new[] { ProductLocalStatus.New }, online),
+                    new ProductSearchItem("修改过", new[] { ProductLocalStatus.Changed }, online),
+                    new ProductSearchItem("发布失败", new[] { ProductLocalStatus.PublishFail }, online),
+                    new ProductSearchItem("草稿", new[] { ProductLocalStatus.Draft }, online),
+                }),
+                new ProductSearchItem("线上产品", kept, new[] { ProductOnLineStatus.Active, ProductOnLineStatus.Completed, ProductOnLineStatus.Ended }, new[]
+                {
+                    new ProductSearchItem("销售中", kept, new[] { ProductOnLineStatus.Active }),
+                    new ProductSearchItem("售罄", kept, new[] { ProductOnLineStatus.Completed }),
+                    new ProductSearchItem("已下架", kept, new[] { ProductOnLineStatus.Ended }),
+                }),
+                new ProductSearchItem("回收站", new[] { ProductLocalStatus.Delete }, online),
+            });
+            root.IsSelected = true;
+            return root;
+        }
         #endregion 公开方法
     }
 }

@@ -482,5 +482,37 @@ namespace JSON.GTA
         {
             get { return ResourceManager.GetString("NotSelectMarkItemsMessage", Culture); }
         }
+
+        /// <summary>
+        /// 同步选中的产品
+        /// </summary>
+        public static string SyncSelectedProducts
+        {
+            get { return ResourceManager.GetString("SyncSelectedProducts", Culture); }
+        }
+
+        /// <summary>
+        /// 更新站点 {0} 的分类与政策
+        /// </summary>
+        public static string BaseDetails
+        {
+            get { return ResourceManager.GetString("BaseDetails", Culture); }
+        }
+
+        /// <summary>
+        /// 下架产品
+        /// </summary>
+        public static string OnlineOfflineProductSearchItemTag
+        {
+            get { return ResourceManager.GetString("OnlineOfflineProductSearchItemTag", Culture); }
+        }
+
+        /// <summary>
+        /// 重新上架产品
+        /// </summary>
+        public static string ProductsListed
+        {
+            get { return ResourceManager.GetString("ProductsListed", Culture); }
+        }
     }
 }
