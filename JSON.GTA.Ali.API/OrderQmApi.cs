@@ -21,7 +21,7 @@ namespace JSON.GTA.Ali.API
         /// <summary>
         /// 按订单号逐个取订单详情；total 为取到的个数。
         /// </summary>
-        AliOrder[] GetOrders(OnlineShop shop, long[] orderIds, AliOrderState[] states, out int total, int page, DateTime? fromDate = null, DateTime? toDate = null, bool isSyncMsgCount = false, bool isLogistics = false, bool isOrderRemark = false);
+        AliOrder[] GetOrders(OnlineShop shop, long[] orderIds, AliOrderState[] states, out int total, int page = 1, DateTime? fromDate = null, DateTime? toDate = null, bool isSyncMsgCount = false, bool isLogistics = false, bool isOrderRemark = false);
 
         AliOrder[] BatchGetOrderByIds(OnlineShop shop, long[] orderIds);
 
@@ -61,7 +61,7 @@ namespace JSON.GTA.Ali.API
             return Items(json, "orderList").Select(o => ParseListOrder(shop, o)).ToArray();
         }
 
-        public AliOrder[] GetOrders(OnlineShop shop, long[] orderIds, AliOrderState[] states, out int total, int page, DateTime? fromDate = null, DateTime? toDate = null, bool isSyncMsgCount = false, bool isLogistics = false, bool isOrderRemark = false)
+        public AliOrder[] GetOrders(OnlineShop shop, long[] orderIds, AliOrderState[] states, out int total, int page = 1, DateTime? fromDate = null, DateTime? toDate = null, bool isSyncMsgCount = false, bool isLogistics = false, bool isOrderRemark = false)
         {
             var result = new List<AliOrder>();
             foreach (long orderId in orderIds ?? new long[0])

@@ -9,7 +9,7 @@ using Newtonsoft.Json;
 
 namespace JSON.GTA.Ali.DAL
 {
-    internal partial class MSOrderDAL
+    public partial class MSOrderDAL
     {
         #region 订单产品
         /// <summary>

@@ -18,7 +18,7 @@ namespace JSON.GTA.Ali.DAL
     /// 包裹挂在 ORDER_AUTOID（合并订单挂在合并订单上），订单产品按平台订单号 ORDER_ID 归属，
     /// 包裹产品以 ORDER_PRODUCT_ID 指向订单产品。
     /// </summary>
-    internal partial class MSOrderDAL : IMSOrderDAL
+    public partial class MSOrderDAL : IMSOrderDAL
     {
         #region 连接
         private static SQLiteConnection Open(OnlineShop shop)

@@ -1,3 +1,4 @@
+using JSON.GTA.BasicLibrary;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,7 +24,7 @@ namespace JSON.GTA.Ali.BLL
         /// Root folder for the file-based filters; the Order and OrderFilterMulti subfolders are
         /// built from it in InitDirectory.
         /// </summary>
-        private readonly string _dirctoryPath = Path.Combine(JSON.GTA.Entity.OnlineShop.GetPlatformPath(ShopType.AliExpress), "Filter");
+        private readonly string _dirctoryPath = Path.Combine(JSON.GTA.Entity.OnlineShop.GetPlatformPath(ShopType.Ali), "Filter");
         /// <summary>
         /// Created eagerly, so the constructor's background load starts when the type is first
         /// touched.

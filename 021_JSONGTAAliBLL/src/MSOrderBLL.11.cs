@@ -1,3 +1,4 @@
+using JSON.GTA.BasicLibrary;
 using JSON.GTA.Ali.DAL;
 using System;
 using System.Collections;
@@ -189,7 +190,7 @@ namespace JSON.GTA.Ali.BLL
                     {
                         // A log entry is written only for orders with a platform order number.
                         // Local-only orders (OrderID 0) are moved without a record.
-                        OperatingRecordBLL.Current.SaveAliOperatingRecord(model.CurrentShop, new OperatingRecordClass[] { new OperatingRecordClass(model.OrderID, DateTime.Now, OperatingRecordEnum.Safeguard, string.Format("从{0}状态移动到{1}", model.LocalState.GetDisplayName(), localState.GetDisplayName())) });
+                        OperatingRecordBLL.Current.SaveAliOperatingRecord(model.CurrentShop, new OperatingRecordClass[] { new OperatingRecordClass(model.OrderID, DateTime.Now, OperatingRecordEnum.ChangeOrderStatus, string.Format("从{0}状态移动到{1}", model.LocalState.GetDisplayName(), localState.GetDisplayName())) });
                     }
                     // Every order is taken out of the in-memory list before the database call. An
                     // order whose shop update fails is not added back here.
@@ -241,15 +242,15 @@ namespace JSON.GTA.Ali.BLL
             // country code other than "TR" and contain no carefree-shipping product. With
             // ignroeMerged set, orders already flagged as merged are also left out.
             AliOrder[] orderList =
-                datas.WhereForThread(item => item.LocalState == AliOrderLocalState.Waitimg && !item.IsMarksContaiException && item.CountryCode != "TR" && !item.OrderProducts.Contains(p => p.IsWuYou == true) && (!ignroeMerged || !item.MergeFlag));
+                datas.WhereForThread(item => item.LocalState == AliOrderLocalState.WaitSend && !item.IsMarksContaiException && item.CountryCode != "TR" && !item.OrderProducts.Contains(p => p.IsWuYou == true) && (!ignroeMerged || !item.MergeFlag));
             // This second query only decides whether to warn. Carefree-shipping orders are already
             // excluded from orderList.
-            AliOrder[] datawithwuyou = datas.WhereForThread(item => item.LocalState == AliOrderLocalState.Waitimg);
+            AliOrder[] datawithwuyou = datas.WhereForThread(item => item.LocalState == AliOrderLocalState.WaitSend);
             if (datawithwuyou != null && datawithwuyou.Contains(item => item.OrderProducts.Contains(p => p.IsWuYou == true)))
             {
                 UserInterfaceFactory.Message.ShowMessage("平台规则，无忧集运订单不允许合并");
             }
-            if (type == EuMergeType.OnlyEurope)
+            if (type == EuMergeType.NotMerge)
             {
                 orderList = orderList.Where(s => !AppContext.EUCountryCode.Contains(s.CountryCode)).ToArray();
             }
@@ -317,7 +318,7 @@ namespace JSON.GTA.Ali.BLL
                     MessageBoxHelper.ShowMessage("平台规则，土耳其与无忧集运订单不允许合并");
                 }
 
-                if (type == EuMergeType.OnlyEurope)
+                if (type == EuMergeType.NotMerge)
                 {
                     orderList = orderList.Where(s => !AppContext.EUCountryCode.Contains(s.CountryCode)).ToArray();
                 }

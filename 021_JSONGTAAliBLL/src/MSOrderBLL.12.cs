@@ -140,7 +140,7 @@ namespace JSON.GTA.Ali.BLL
                     foreach (var item in orderList)
                     {
                         OperatingRecordBLL.Current.SaveAliOperatingRecord(newOrder.CurrentShop,
-                            new OperatingRecordClass(item.OrderID, dt, OperatingRecordEnum.合并订单,
+                            new OperatingRecordClass(item.OrderID, dt, OperatingRecordEnum.MergeTheOrdert,
                             string.Format("订单:{0},合并", String.Join(",", orderList.Select(o => o.OrderID)), item.OrderID)));
                         RemoveOrderForMemory(item);
                     }
@@ -203,7 +203,7 @@ namespace JSON.GTA.Ali.BLL
                     UpdateOrderForMemory(item);
                     AutoMarkTags(item);
                     OperatingRecordBLL.Current.SaveAliOperatingRecord(parentOrder.CurrentShop,
-                       new OperatingRecordClass(item.OrderID, DateTime.Now, OperatingRecordEnum.拆分订单, "拆分订单"));
+                       new OperatingRecordClass(item.OrderID, DateTime.Now, OperatingRecordEnum.SplitTheOrdert, "拆分订单"));
                 }
             }
         }
@@ -347,7 +347,7 @@ namespace JSON.GTA.Ali.BLL
                     {
                         UpdateOrderForMemory(item);
                         OperatingRecordBLL.Current.SaveAliOperatingRecord(parentOrder.CurrentShop,
-                           new OperatingRecordClass(item.OrderID, DateTime.Now, OperatingRecordEnum.拆分订单, "拆分订单"));
+                           new OperatingRecordClass(item.OrderID, DateTime.Now, OperatingRecordEnum.SplitTheOrdert, "拆分订单"));
                     }
                     UpdateOrderForMemory(newOrder);
                 }
@@ -377,7 +377,7 @@ namespace JSON.GTA.Ali.BLL
                     {
                         UpdateOrderForMemory(item);
                         OperatingRecordBLL.Current.SaveAliOperatingRecord(parentOrder.CurrentShop,
-                           new OperatingRecordClass(item.OrderID, DateTime.Now, OperatingRecordEnum.拆分订单, "拆分订单"));
+                           new OperatingRecordClass(item.OrderID, DateTime.Now, OperatingRecordEnum.SplitTheOrdert, "拆分订单"));
                     }
                 }
             }
@@ -399,7 +399,7 @@ namespace JSON.GTA.Ali.BLL
                 {
                     // Candidates are unmerged orders in the 未送货 or 已分配 state, excluding orders
                     // with CountryCode "TR".
-                    var orderLists = item.Value.Where(m => (m.LocalState == AliOrderLocalState.未送货 || m.LocalState == AliOrderLocalState.已分配) && m.CountryCode != "TR" && m.MergeFlag == false).ToArray();
+                    var orderLists = item.Value.Where(m => (m.LocalState == AliOrderLocalState.WaitSend || m.LocalState == AliOrderLocalState.PackDelivery) && m.CountryCode != "TR" && m.MergeFlag == false).ToArray();
                     if (orderLists != null && orderLists.Length != 0)
                     {
                         // Orders count as mergeable only when buyer login, both address lines,

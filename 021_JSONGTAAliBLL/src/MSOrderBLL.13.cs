@@ -29,7 +29,7 @@ namespace JSON.GTA.Ali.BLL
                 {
                     // Only orders in None, WaitingPurchace or Picking state are checked.
                     // MarkZipError checks the state again so it is also correct when called alone.
-                    var orders = item.Value.Where(m => m.LocalState == AliOrderLocalState.None || m.LocalState == AliOrderLocalState.WaitingPurchace || m.LocalState == AliOrderLocalState.Picking).ToArray();
+                    var orders = item.Value.Where(m => m.LocalState == AliOrderLocalState.None || m.LocalState == AliOrderLocalState.WaitSend || m.LocalState == AliOrderLocalState.PackDelivery).ToArray();
                     if (orders != null && orders.Length > 0)
                     {
                         foreach (var order in orders)
@@ -47,7 +47,7 @@ namespace JSON.GTA.Ali.BLL
             // country. This only adds the mark and never removes it.
             if (!string.IsNullOrWhiteSpace(ZipHelper.GetZipErrorMessage(order.CountryCode, order.ZIP)))
             {
-                if (order.LocalState == AliOrderLocalState.WaitingPurchace || order.LocalState == AliOrderLocalState.Picking || order.LocalState == AliOrderLocalState.None)
+                if (order.LocalState == AliOrderLocalState.WaitSend || order.LocalState == AliOrderLocalState.PackDelivery || order.LocalState == AliOrderLocalState.None)
                 {
                     var zipAbnormal = MarkBLL.Instance.Items.FirstOrDefault(m => m.SeqId == 96);
                     OrderAddOrRemoveMark(true, new List<AliOrder>(new List<AliOrder>() { order }), zipAbnormal);
@@ -200,7 +200,7 @@ namespace JSON.GTA.Ali.BLL
             // Relies on enum order: every state at or below WaitingPurchace counts as not yet
             // processed. Brazilian orders with a blank DutyCpf get the mark, which is only added,
             // never removed.
-            var bgs = orders.Where(order => order.LocalState <= AliOrderLocalState.WaitingPurchace && order.CountryCode == "BR" && string.IsNullOrWhiteSpace(order.DutyCpf));
+            var bgs = orders.Where(order => order.LocalState <= AliOrderLocalState.WaitSend && order.CountryCode == "BR" && string.IsNullOrWhiteSpace(order.DutyCpf));
             AddMark(bgs.ToArray(), mark);
         }
 
@@ -212,7 +212,7 @@ namespace JSON.GTA.Ali.BLL
             var mark = MarkBLL.Instance.Items.FirstOrDefault(m => m.SeqId == 196713);
             if (Datas != null)
             {
-                var bgs = Datas.Where(order => order.LocalState <= AliOrderLocalState.WaitingPurchace && order.CountryCode == "BR" && string.IsNullOrWhiteSpace(order.DutyCpf));
+                var bgs = Datas.Where(order => order.LocalState <= AliOrderLocalState.WaitSend && order.CountryCode == "BR" && string.IsNullOrWhiteSpace(order.DutyCpf));
                 AddMark(bgs.ToArray(), mark);
             }
         }
@@ -241,7 +241,7 @@ namespace JSON.GTA.Ali.BLL
                     var selectedShop = (AliShopSetting)item.Key.Setting;
                     if (selectedShop.IsAddressMark)
                     {
-                        var result = item.Value.Where(order => order.LocalState == AliOrderLocalState.None || order.LocalState == AliOrderLocalState.WaitingPurchace || order.LocalState == AliOrderLocalState.Picking).ToArray();
+                        var result = item.Value.Where(order => order.LocalState == AliOrderLocalState.None || order.LocalState == AliOrderLocalState.WaitSend || order.LocalState == AliOrderLocalState.PackDelivery).ToArray();
                         List<AliOrder> finded = new List<AliOrder>();
                         foreach (var source in result)
                         {
@@ -282,7 +282,7 @@ namespace JSON.GTA.Ali.BLL
             // sender-side variant, instead of toggling one mark.
             if (mark.Title == "All")
             {
-                RemoveAllMark(orders, mark.MType == MarkType.Sender ? true : false);
+                RemoveAllMark(orders, mark.MType == MarkType.System ? true : false);
                 return true;
             }
             else

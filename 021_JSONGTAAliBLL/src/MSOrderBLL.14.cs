@@ -1,3 +1,4 @@
+using JSON.GTA.BasicLibrary;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,12 +37,12 @@ namespace JSON.GTA.Ali.BLL
                 {
                     // mark?.ShortTitle tolerates a null mark, but mark.ToString() in the same call
                     // does not, so mark must not be null here.
-                    OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop, new OperatingRecordClass(o,DateTime.Now, OperatingRecordEnum.标记取消标记,string.Format("{2}标记-{0}:{1}", mark?.ShortTitle, mark.ToString(),addstr)));
+                    OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop, new OperatingRecordClass(o,DateTime.Now, OperatingRecordEnum.MarkOrder,string.Format("{2}标记-{0}:{1}", mark?.ShortTitle, mark.ToString(),addstr)));
                 }
             }
             else
             {
-                OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop, new OperatingRecordClass(order.OrderID, DateTime.Now, OperatingRecordEnum.标记取消标记, string.Format("{2}标记-{0}:{1}", mark?.ShortTitle, mark.ToString(), addstr)));
+                OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop, new OperatingRecordClass(order.OrderID, DateTime.Now, OperatingRecordEnum.MarkOrder, string.Format("{2}标记-{0}:{1}", mark?.ShortTitle, mark.ToString(), addstr)));
             }            
         }
 
@@ -115,10 +116,10 @@ namespace JSON.GTA.Ali.BLL
             {
                 if (order.Marks != null)
                 {
-                    var type = MarkType.无;
+                    var type = MarkType.None;
                     if (isException)
                     {
-                        type = MarkType.异常;
+                        type = MarkType.Exception;
                     }
                     var tmpMarks = new System.Collections.Generic.List<MemberMark>(order.Marks);
                     // Only cancellable marks of the chosen type are removed: the exception type
@@ -127,13 +128,13 @@ namespace JSON.GTA.Ali.BLL
                     {
                         if (order.OrderID != 0)
                         {
-                            OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop, new OperatingRecordClass(order.OrderID, DateTime.Now, OperatingRecordEnum.标记取消标记, string.Format("取消所有标记")));
+                            OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop, new OperatingRecordClass(order.OrderID, DateTime.Now, OperatingRecordEnum.MarkOrder, string.Format("取消所有标记")));
                         }
                         else
                         {
                             foreach (var o in order.ChildOrderIds)
                             {
-                                OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop, new OperatingRecordClass(o, DateTime.Now, OperatingRecordEnum.标记取消标记, string.Format("取消所有标记")));
+                                OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop, new OperatingRecordClass(o, DateTime.Now, OperatingRecordEnum.MarkOrder, string.Format("取消所有标记")));
                             }
                         }
                         dict[order.ID] = tmpMarks;

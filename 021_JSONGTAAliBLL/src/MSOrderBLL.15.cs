@@ -1,3 +1,4 @@
+using JSON.GTA.BasicLibrary;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -70,17 +71,17 @@ namespace JSON.GTA.Ali.BLL
 
                     if (IsSubmit)
                     {
-                        OperatingRecordBLL.Current.SaveAliOperatingRecord(item.Key.ShipOrder.CurrentShop, new OperatingRecordClass[] { new OperatingRecordClass(item.Key.ShipOrder.OrderID, DateTime.Now, OperatingRecordEnum.第三方物流, string.Format("包裹:{0}提交第三方物流-{2},运单号:{1}", item.Key.PackageCode, trackingNumber, companyText)) });
+                        OperatingRecordBLL.Current.SaveAliOperatingRecord(item.Key.ShipOrder.CurrentShop, new OperatingRecordClass[] { new OperatingRecordClass(item.Key.ShipOrder.OrderID, DateTime.Now, OperatingRecordEnum.SubmitThirdParty, string.Format("包裹:{0}提交第三方物流-{2},运单号:{1}", item.Key.PackageCode, trackingNumber, companyText)) });
                         //添加提交记录
                         Dictionary<SubmitRecordDataEnum, string> dictionaryObj = new Dictionary<SubmitRecordDataEnum, string>();
-                        dictionaryObj.Add(SubmitRecordDataEnum.物流服务, item.Value.ShippingWay);
+                        dictionaryObj.Add(SubmitRecordDataEnum.LogisticsMode, item.Value.ShippingWay);
                         // A zero declared value or a missing or non-positive weight is left out of
                         // the submit record rather than logged as a value.
                         if (declareValue != 0)
-                            dictionaryObj.Add(SubmitRecordDataEnum.报关金额, declareValue.ToString());
+                            dictionaryObj.Add(SubmitRecordDataEnum.CustomsPrice, declareValue.ToString());
                         if (weight > 0)
-                            dictionaryObj.Add(SubmitRecordDataEnum.包裹重量, weight.ToString());
-                        dictionaryObj.Add(SubmitRecordDataEnum.物流公司, companyText);
+                            dictionaryObj.Add(SubmitRecordDataEnum.CustomsWeight, weight.ToString());
+                        dictionaryObj.Add(SubmitRecordDataEnum.LogisticsCompany, companyText);
                         SubmitRecordBLL.Current.SaveAliSubmitRecord(item.Key.ShipOrder.CurrentShop, new AliSubmitRecord[] { new AliSubmitRecord(item.Key.ShipOrder.OrderID, item.Key.PackageCode, trackingNumber, dictionaryObj, System.DateTime.Now, 0) });
                         //更新包裹上网时间
                         if (item.Key.ShipOrder.ChildOrders.IsEmptyAndGreaterThanZero())
@@ -97,7 +98,7 @@ namespace JSON.GTA.Ali.BLL
                     }
                     else
                     {
-                        OperatingRecordBLL.Current.SaveAliOperatingRecord(item.Key.ShipOrder.CurrentShop, new OperatingRecordClass[] { new OperatingRecordClass(item.Key.ShipOrder.OrderID, DateTime.Now, OperatingRecordEnum.第三方物流, string.Format("包裹:{0}更新第三方物流-{2},运单号:{1}", item.Key.PackageCode, trackingNumber, companyText)) });
+                        OperatingRecordBLL.Current.SaveAliOperatingRecord(item.Key.ShipOrder.CurrentShop, new OperatingRecordClass[] { new OperatingRecordClass(item.Key.ShipOrder.OrderID, DateTime.Now, OperatingRecordEnum.SubmitThirdParty, string.Format("包裹:{0}更新第三方物流-{2},运单号:{1}", item.Key.PackageCode, trackingNumber, companyText)) });
                         //提交记录
                         SubmitRecordBLL.Current.UpdateSubmitRecordPackageID(item.Key.ShipOrder.CurrentShop, item.Key.PackageCode, trackingNumber);
                     }
@@ -225,7 +226,7 @@ namespace JSON.GTA.Ali.BLL
                 {
                     try
                     {
-                        LogisticsResult2 logisticsResult = logistics.QueryLogisticsInfo(new LogisticsPackage(packet.PackageCode, packet.TrackingNumber, packet.PostAccountId, packet.ActualCarrier), ShopType.ali);
+                        LogisticsResult2 logisticsResult = logistics.QueryLogisticsInfo(new LogisticsPackage(packet.PackageCode, packet.TrackingNumber, packet.PostAccountId, packet.ActualCarrier), ShopType.Ali);
                         if (logisticsResult != null)
                         {
                             result.Add(new KeyValuePair<OrderPacketInfo, LogisticsResult2>(packet, logisticsResult));
@@ -254,13 +255,13 @@ namespace JSON.GTA.Ali.BLL
         {
             // By default only packets still waiting for or being shipped are eligible; with the
             // warehouse setting on, every packet not yet sent qualifies.
-            List<OrderPacketInfo> packets = order.OrderPacketInfoList.Where(t => t.SendGoodsOperator == SendGoodsOperator.WaitSellerSend || t.SendGoodsOperator == SendGoodsOperator.InProcess).ToList();
+            List<OrderPacketInfo> packets = order.OrderPacketInfoList.Where(t => t.SendGoodsOperator == SendGoodsOperator.SELLER_SEND_GOODS || t.SendGoodsOperator == SendGoodsOperator.Default).ToList();
             if (order.CurrentShop.Setting != null)
             {
                 AliShopSetting setting = order.CurrentShop.Setting as AliShopSetting;
                 if (setting != null && setting.IsOpenWarehouse == true)
                 {
-                    packets = order.OrderPacketInfoList.Where(t => t.SendGoodsOperator != SendGoodsOperator.Sent).ToList();
+                    packets = order.OrderPacketInfoList.Where(t => t.SendGoodsOperator != SendGoodsOperator.WAREHOUSE_SEND_GOODS).ToList();
                 }
             }
 
@@ -305,7 +306,7 @@ namespace JSON.GTA.Ali.BLL
             // or throws.
             using (ILogistics2 finalLogistics = LogisticsFactory.Factory.CreateLogistics2(company, ""))
             {
-                return finalLogistics.GetPrintLabels(logisticsPackageList, ShopType.ali);
+                return finalLogistics.GetPrintLabels(logisticsPackageList, ShopType.Ali);
             }
         }
         #endregion

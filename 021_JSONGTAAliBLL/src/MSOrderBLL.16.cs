@@ -289,7 +289,7 @@ namespace JSON.GTA.Ali.BLL
                 {
                     this.WaitMessage = "正在删除" + i.ToString() + "个订单...";
                     // Damaged orders (破损订单) are deleted without a deletion record.
-                    bool flag = orders[i].LocalState != AliOrderLocalState.破损订单;
+                    bool flag = orders[i].LocalState != AliOrderLocalState.None;
                     if (flag)
                     {
                         bool mergeFlag = orders[i].MergeFlag;
@@ -362,7 +362,7 @@ namespace JSON.GTA.Ali.BLL
                 bool flag2 = aliOrder != default(AliOrder);
                 if (flag2)
                 {
-                    bool flag3 = aliOrder.LocalState == AliOrderLocalState.新订单;
+                    bool flag3 = aliOrder.LocalState == AliOrderLocalState.WaitSend;
                     if (flag3)
                     {
                         orderPacketInfo = aliOrder.OrderPacketInfoList.FirstOrDefault((OrderPacketInfo s) => s.PackageCode == text);
@@ -548,7 +548,7 @@ namespace JSON.GTA.Ali.BLL
                 }
                 OperatingRecordBLL.Current.SaveAliOperatingRecord(ownPacket.ShipOrder.CurrentShop, new OperatingRecordClass[]
                 {
-                    new OperatingRecordClass(ownPacket.ShipOrder.OrderID, System.DateTime.Now, OperatingRecordEnum.合并订单, string.Format("包裹:{0},合并为包裹:{1}", string.Join(",", (from o in packets
+                    new OperatingRecordClass(ownPacket.ShipOrder.OrderID, System.DateTime.Now, OperatingRecordEnum.MergeTheOrdert, string.Format("包裹:{0},合并为包裹:{1}", string.Join(",", (from o in packets
                     select o.PackageCode)), ownPacket.PackageCode))
                 });
                 // The shop is taken from packets[0], which may not be the surviving packet.
@@ -623,7 +623,7 @@ namespace JSON.GTA.Ali.BLL
             }
             OperatingRecordBLL.Current.SaveAliOperatingRecord(packet.ShipOrder.CurrentShop, new OperatingRecordClass[]
             {
-                new OperatingRecordClass(packet.ShipOrder.OrderID, System.DateTime.Now, OperatingRecordEnum.拆分订单, string.Format("将包裹 {0} 拆分成包裹:{0},{1}", packet.PackageCode, orderPacketInfo.PackageCode))
+                new OperatingRecordClass(packet.ShipOrder.OrderID, System.DateTime.Now, OperatingRecordEnum.SplitTheOrdert, string.Format("将包裹 {0} 拆分成包裹:{0},{1}", packet.PackageCode, orderPacketInfo.PackageCode))
             });
             this._orderDAL.SplitPacket(packet.ShipOrder.CurrentShop, packet, orderPacketInfo);
         }

@@ -42,7 +42,7 @@ namespace JSON.GTA.Ali.BLL
 
             // A null order, a Babelbuy order or one in the Unpacking local state cannot take new
             // products; the thrown exception receives the order, which may be null.
-            if (order == null || order.SendType == SendType.Babelbuy || order.LocalState == AliOrderLocalState.Unpacking)
+            if (order == null || order.SendType == SendType.All || order.LocalState == AliOrderLocalState.SendOff)
                 throw new OrderHadSendException(order);
 
             /*
@@ -731,7 +731,7 @@ namespace JSON.GTA.Ali.BLL
                 SelectedOption = SearchOptionList.FirstOrDefault();
                 Keyword = string.Empty;
                 OrderStatus = AliOrderState.All;
-                DateType = AliOrderDateType.OrderTime;
+                DateType = AliOrderDateType.OrderDate;
                 BeginDate = null;
                 EndDate = null;
                 this.SelectBatchTime = new List<OrderBatchSubmitInfo>();
@@ -740,17 +740,17 @@ namespace JSON.GTA.Ali.BLL
 
             public static readonly AliOrderState[] SearchOrderStatusItems = new AliOrderState[]{
                     AliOrderState.All,
-                    AliOrderState.Wait,
-                    AliOrderState.Issue,
-                    AliOrderState.Recieved,
-                    AliOrderState.Cancel,
-                    AliOrderState.Order,
-                    AliOrderState.XFlag,
-                    AliOrderState.InIssue,
-                    AliOrderState.InFrozen,
-                    AliOrderState.Send,
-                    AliOrderState.BackOut,
-                    AliOrderState.Receipt,
+                    AliOrderState.PLACE_ORDER_SUCCESS,
+                    AliOrderState.RISK_CONTROL,
+                    AliOrderState.IN_CANCEL,
+                    AliOrderState.WAIT_SELLER_SEND_GOODS,
+                    AliOrderState.SELLER_PART_SEND_GOODS,
+                    AliOrderState.WAIT_BUYER_ACCEPT_GOODS,
+                    AliOrderState.FINISH,
+                    AliOrderState.IN_ISSUE,
+                    AliOrderState.IN_FROZEN,
+                    AliOrderState.WAIT_SELLER_EXAMINE_MONEY,
+                    AliOrderState.FUND_PROCESSING,
             };
             public static readonly AliOrderDateType[] SearchDateTypeItems = ((IEnumerable<AliOrderDateType>)Enum.GetValues(typeof(AliOrderDateType))).Cast<AliOrderDateType>().ToArray();
             public static readonly AliOrderProductType[] SearchProductType = ((IEnumerable<AliOrderProductType>)Enum.GetValues(typeof(AliOrderProductType))).Cast<AliOrderProductType>().ToArray();
@@ -818,13 +818,13 @@ namespace JSON.GTA.Ali.BLL
                 {
                     switch (_fDateType)
                     {
-                        case AliOrderDateType.OrderTime:
+                        case AliOrderDateType.OrderDate:
                             result = CompareDate(value.OrderBeginDate);
                             break;
-                        case AliOrderDateType.OrderPayTime:
+                        case AliOrderDateType.PayDate:
                             result = CompareDate(value.OrderPayTime);
                             break;
-                        case AliOrderDateType.SendTime:
+                        case AliOrderDateType.SendDate:
                             result = CompareDate(value.SendGoodsTime);
                             break;
                         case AliOrderDateType.ExpiredDate:
@@ -866,16 +866,16 @@ namespace JSON.GTA.Ali.BLL
             {
                 switch (this.SelectProductType)
                 {
-                    case AliOrderProductType.All:
+                    case AliOrderProductType.ALL:
                         return true;
-                    case AliOrderProductType.Single_Single:
+                    case AliOrderProductType.SingleProduct:
                         // Assumes OrderProducts is not null. Single_Single means one line with a
                         // quantity of exactly 1, and Single_Multiple means one line with a
                         // quantity above 1.
                         return value.OrderProducts.Length == 1 && value.OrderProducts[0].Quantity == 1;
-                    case AliOrderProductType.Single_Multiple:
+                    case AliOrderProductType.SingleProductMoreQuantity:
                         return value.OrderProducts.Length == 1 && value.OrderProducts[0].Quantity > 1;
-                    case AliOrderProductType.Multiple:
+                    case AliOrderProductType.MoreProduct:
                         return value.OrderProducts.Length > 1;
                     default:
                         return true;
@@ -894,7 +894,7 @@ namespace JSON.GTA.Ali.BLL
             {
                 // InIssue and InFrozen match on the order's flags as well as on its state, so an
                 // order can match them while in a different OrderState.
-                return (_fOrderStatus == AliOrderState.All || value.OrderState == _fOrderStatus || (_fOrderStatus == AliOrderState.InIssue && value.InIssue) || (_fOrderStatus == AliOrderState.InFrozen && value.InFrozen));
+                return (_fOrderStatus == AliOrderState.All || value.OrderState == _fOrderStatus || (_fOrderStatus == AliOrderState.IN_ISSUE && value.InIssue) || (_fOrderStatus == AliOrderState.IN_FROZEN && value.InFrozen));
             }
 
             public string Error

@@ -1,3 +1,4 @@
+using JSON.GTA.BasicLibrary;
 using JSON.GTA.Ali.API;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.DAL;
@@ -187,7 +188,7 @@ namespace JSON.GTA.Ali.BLL
                                     OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop,
                                                                                         new OperatingRecordClass(
                                                                                             order.OrderID, DateTime.Now,
-                                                                                            OperatingRecordEnum.预报都成功,
+                                                                                            OperatingRecordEnum.SynchronizationOrder,
                                                                                             string.Format("同步成功")));
 
                                     order.BuyerInfo.AccountLevel =
@@ -210,7 +211,7 @@ namespace JSON.GTA.Ali.BLL
                                 OperatingRecordBLL.Current.SaveAliOperatingRecord(localOrder.CurrentShop,
                                                                                     new OperatingRecordClass(
                                                                                         localOrder.OrderID, DateTime.Now,
-                                                                                        OperatingRecordEnum.预报都成功,
+                                                                                        OperatingRecordEnum.SynchronizationOrder,
                                                                                         string.Format("同步失败-{0}", ex.Message)));
                                 UserInterfaceFactory.Message.ShowMessage(string.Format("同步失败的订单号：{0},失败的原因：{1}", localOrder.OrderID, ex.Message));
                                 Interlocked.Increment(ref _failCount);

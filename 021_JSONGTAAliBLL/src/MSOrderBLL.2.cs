@@ -289,7 +289,7 @@ namespace JSON.GTA.Ali.BLL
                         OperatingRecordBLL.Current.SaveAliOperatingRecord(childOrder.CurrentShop,
                             new OperatingRecordClass(childOrder.OrderID,
                                 DateTime.Now,
-                                OperatingRecordEnum.自提交订单,
+                                OperatingRecordEnum.ExtensionOrderTime,
                                 $"延长买家收货时间成功-{day}天"));
                     }
                 }
@@ -303,7 +303,7 @@ namespace JSON.GTA.Ali.BLL
                     OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop,
                         new OperatingRecordClass(order.OrderID,
                             DateTime.Now,
-                            OperatingRecordEnum.自提交订单,
+                            OperatingRecordEnum.ExtensionOrderTime,
                             $"延长买家收货时间成功-{day}天"));
                 }
             }
@@ -333,7 +333,7 @@ namespace JSON.GTA.Ali.BLL
                         OperatingRecordBLL.Current.SaveAliOperatingRecord(childOrder.CurrentShop,
                             new OperatingRecordClass(childOrder.OrderID,
                                 DateTime.Now,
-                                OperatingRecordEnum.自提交订单,
+                                OperatingRecordEnum.ExtensionOrderTime,
                                 $"延长买家收货时间成功-{day}天"));
                         isSuccess = true;
                     }
@@ -347,7 +347,7 @@ namespace JSON.GTA.Ali.BLL
                     OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop,
                         new OperatingRecordClass(order.OrderID,
                             DateTime.Now,
-                            OperatingRecordEnum.自提交订单,
+                            OperatingRecordEnum.ExtensionOrderTime,
                             $"延长买家收货时间成功-{day}天"));
                     isSuccess = true;
                 }
@@ -376,7 +376,7 @@ namespace JSON.GTA.Ali.BLL
                 OperatingRecordBLL.Current.SaveAliOperatingRecord(shopInfo,
                     new OperatingRecordClass(orderId,
                         DateTime.Now,
-                        OperatingRecordEnum.自提交订单,
+                        OperatingRecordEnum.ExtensionOrderTime,
                         $"延长买家收货时间失败-{ex.Message}"));
                 return false;
             }
@@ -536,7 +536,7 @@ namespace JSON.GTA.Ali.BLL
         public void BatchUpdateProductDeclareInfo(long productID)
         {
             // Only orders containing the product and in the 已下账, 通知配货 or 已发货 states are refreshed.
-            var orders = Datas.Where(o => o.OrderProducts.FirstOrDefault(i => i.ProductID == productID) != null && (o.LocalState == AliOrderLocalState.已下账 || o.LocalState == AliOrderLocalState.通知配货 || o.LocalState == AliOrderLocalState.已发货));
+            var orders = Datas.Where(o => o.OrderProducts.FirstOrDefault(i => i.ProductID == productID) != null && (o.LocalState == AliOrderLocalState.WaitSend || o.LocalState == AliOrderLocalState.PackDelivery || o.LocalState == AliOrderLocalState.SendOff));
             if (orders.IsEmptyAndGreaterThanZero())
                 foreach (var order in orders)
                 {

@@ -1,3 +1,4 @@
+using JSON.GTA.BasicLibrary;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -302,11 +303,11 @@ namespace JSON.GTA.Ali.BLL
             }
             if (succList.Any())
             {
-                UpdateOrderOnlineState(AliOrderState.等待买家收货验货, succList.ToArray());
+                UpdateOrderOnlineState(AliOrderState.WAIT_BUYER_ACCEPT_GOODS, succList.ToArray());
             }
             if (failList.Any())
             {
-                UpdateOrderOnlineState(AliOrderState.等待卖家部分发货, failList.ToArray());
+                UpdateOrderOnlineState(AliOrderState.SELLER_PART_SEND_GOODS, failList.ToArray());
             }
         }
 
@@ -322,9 +323,9 @@ namespace JSON.GTA.Ali.BLL
             {
                 // The local state changes only for the partial-shipment state, and only for a shop
                 // whose database update succeeded.
-                if (_orderDAL.UpdateOrderOnlineState(item.Key, aliOrderState, item.Value.Select(s => s.ID).ToArray()) && aliOrderState == AliOrderState.等待卖家部分发货)
+                if (_orderDAL.UpdateOrderOnlineState(item.Key, aliOrderState, item.Value.Select(s => s.ID).ToArray()) && aliOrderState == AliOrderState.SELLER_PART_SEND_GOODS)
                 {
-                    SetLocalState(item.Value, AliOrderLocalState.等待卖家部分发货);
+                    SetLocalState(item.Value, AliOrderLocalState.WaitSend);
                 }
             }
         }
@@ -412,7 +413,7 @@ namespace JSON.GTA.Ali.BLL
                                 // order, which keeps one record from being assigned to two
                                 // packets.
                                 LogisticsInfo[] arry = logisticList.Where(l =>
-                              (packet.ContainOrders.Keys.Contains(l.OrderId) || packet.TrackingNumber == l.TrackingNumber) && l.Status != LogisticsInfoStatus.Cancel && l.Status != LogisticsInfoStatus.Returned && l.Status != LogisticsInfoStatus.Other && !ids.Contains(l.TrackingNumber)).ToArray();
+                              (packet.ContainOrders.Keys.Contains(l.OrderId) || packet.TrackingNumber == l.TrackingNumber) && l.Status != LogisticsInfoStatus.order_closed && l.Status != LogisticsInfoStatus.warehouse_reject_goods && l.Status != LogisticsInfoStatus.unknown && !ids.Contains(l.TrackingNumber)).ToArray();
                                 if (arry.Length > 0)
                                 {
 

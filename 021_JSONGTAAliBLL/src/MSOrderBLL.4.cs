@@ -1,3 +1,4 @@
+using JSON.GTA.BasicLibrary;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -54,7 +55,7 @@ namespace JSON.GTA.Ali.BLL
                 throw new NotGetTheOrderException(orderId);
 
             // Orders waiting for shipment also load their rules.
-            if (order.OrderState == AliOrderState.plzConfirmGoods)
+            if (order.OrderState == AliOrderState.WAIT_BUYER_ACCEPT_GOODS)
             {
                 GetAliOrderRules(new AliOrder[] { order });
             }
@@ -73,7 +74,7 @@ namespace JSON.GTA.Ali.BLL
             if (order == null)
             {
                 order = GetOrderForOnline(orderId, true);
-                if (order.OrderState == AliOrderState.plzConfirmGoods)
+                if (order.OrderState == AliOrderState.WAIT_BUYER_ACCEPT_GOODS)
                 {
                     SelectedLogistics(new List<AliOrder>() { order });
                 }
@@ -359,9 +360,9 @@ namespace JSON.GTA.Ali.BLL
                     }
                 }
                 //如果已经发货了
-                if (tmpOwn.SendType == SendType.Signed
-                    || tmpOwn.SendType == SendType.Send
-                    || tmpOwn.LocalState == AliOrderLocalState.Shipped)
+                if (tmpOwn.SendType == SendType.All
+                    || tmpOwn.SendType == SendType.Part
+                    || tmpOwn.LocalState == AliOrderLocalState.SendOff)
                 {
                     throw new OrderHadSendException(tmpOwn);
                 }
@@ -372,7 +373,7 @@ namespace JSON.GTA.Ali.BLL
                 }
                 else
                 {
-                    OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop, new OperatingRecordClass(order.OrderID, DateTime.Now, OperatingRecordEnum.RemoveProduct, string.Format("删除产品ID:{0}的产品", orderProduct.ProductID)));
+                    OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop, new OperatingRecordClass(order.OrderID, DateTime.Now, OperatingRecordEnum.UpdateOrderProduct, string.Format("删除产品ID:{0}的产品", orderProduct.ProductID)));
                     //更新订单上的产品
 
                     if (tmpOwn.OrderProducts.Length > 1)

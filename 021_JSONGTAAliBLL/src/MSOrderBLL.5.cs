@@ -1,3 +1,4 @@
+using JSON.GTA.BasicLibrary;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -90,7 +91,7 @@ namespace JSON.GTA.Ali.BLL
             }
             setDeclarePrice(newValue);
             #region 订单同步时，如果是锁定的订单，不改变其本地状态
-            if (newValue.LocalState != AliOrderLocalState.Freeze)
+            if (newValue.LocalState != AliOrderLocalState.None)
             {
                 newValue.LocalState = GetLocalStatus(newValue.OrderState);
             } 
@@ -101,7 +102,7 @@ namespace JSON.GTA.Ali.BLL
             bool exist = _orderDAL.Exist(newValue.CurrentShop, newValue.OrderID);
             if (order == null && exist)
             {
-                if ( isMemory || newValue.LocalState < AliOrderLocalState.WaitDesignatedSend || newValue.InIssue ||
+                if ( isMemory || newValue.LocalState < AliOrderLocalState.WaitSend || newValue.InIssue ||
                     newValue.InFrozen || newValue.OrderBeginDate > _orderDAL.GetLastTimeLoadOrderDate(newValue.CurrentShop))
                 {
                     //获取订单
@@ -135,15 +136,15 @@ namespace JSON.GTA.Ali.BLL
                     if (newValue.OrderProducts!= null)
                     {
                         //因为虚拟订单是通过订单明细的marketCode区分的,所以新增的时候直接修改
-                        var virtualOrderProducts = newValue.OrderProducts.Where(t => t.SendGoodsOperator == SendGoodsOperator.VirtualSend);
+                        var virtualOrderProducts = newValue.OrderProducts.Where(t => t.SendGoodsOperator == SendGoodsOperator.Default);
                         if (virtualOrderProducts != null)
                         {
                             List<AliOrderProduct> cols = virtualOrderProducts.ToList();
                             if (cols != null && cols.Any())
                             {
-                                if (newValue.OrderState == AliOrderState.WaitSellerSend||newValue.OrderState == AliOrderState.SellerPartSend)
+                                if (newValue.OrderState == AliOrderState.WAIT_SELLER_SEND_GOODS||newValue.OrderState == AliOrderState.SELLER_PART_SEND_GOODS)
                                 {
-                                    newValue.LocalState = AliOrderLocalState.Virtual;
+                                    newValue.LocalState = AliOrderLocalState.WaitSend;
                                 }
                             }
                         }
@@ -208,7 +209,7 @@ namespace JSON.GTA.Ali.BLL
                     order.InitOrderAmount = newValue.InitOrderAmount;
                     order.LoanAmount = newValue.LoanAmount;
                     order.LoanStatus = newValue.LoanStatus;
-                    if (newValue.FrozenStatus == FrozenStatus.IsFrozen)
+                    if (newValue.FrozenStatus == FrozenStatus.IN_FROZEN)
                     {
                         if (!((AliShopSetting)newValue.CurrentShop.Setting).IsVisibilityFreezeForWaitSend)
                         {
@@ -216,7 +217,7 @@ namespace JSON.GTA.Ali.BLL
                                                                         newValue.OrderState);
                         }
                     }
-                    else if (newValue.OrderState == AliOrderState.SalesReturn)
+                    else if (newValue.OrderState == AliOrderState.IN_ISSUE)
                     {
                         if (!((AliShopSetting)newValue.CurrentShop.Setting).IsVisibilitySalesReturnForWaitSend)
                         {
@@ -309,7 +310,7 @@ namespace JSON.GTA.Ali.BLL
                         result = order;
                     }
                     //待发货订单的发货错误消息需要去掉，发货或取消后去掉错误消息
-                    if (result.LocalState == AliOrderLocalState.WaitDesignatedSend)
+                    if (result.LocalState == AliOrderLocalState.WaitSend)
                     {
                         foreach (OrderPacketInfo o in result.OrderPacketInfoList)
                         {

@@ -40,7 +40,7 @@ namespace JSON.GTA.Ali.BLL
             // present. Numbering starts at 0 because the list is still empty.
             List<OrderPacketInfo> OrderPacketInfoList = new List<OrderPacketInfo>();
             int packages = OrderPacketInfoList.Count;
-            List<AliOrderProduct> cangkuProductList = newValue.OrderProducts.Where(t => t.SendGoodsOperator == SendGoodsOperator.WarehouseGoods).ToList();
+            List<AliOrderProduct> cangkuProductList = newValue.OrderProducts.Where(t => t.SendGoodsOperator == SendGoodsOperator.WAREHOUSE_SEND_GOODS).ToList();
             if (cangkuProductList != null && cangkuProductList.Any())
             {
                 OrderPacketInfo cangkuPackageInfo = new OrderPacketInfo(newValue);
@@ -56,7 +56,7 @@ namespace JSON.GTA.Ali.BLL
                 }
                 cangkuPackageInfo.PacketOrderProductList = _pop.ToArray();
                 cangkuPackageInfo.EstimateFreight = newValue.EstimateFreight;
-                cangkuPackageInfo.SendGoodsOperator = SendGoodsOperator.WarehouseGoods;
+                cangkuPackageInfo.SendGoodsOperator = SendGoodsOperator.WAREHOUSE_SEND_GOODS;
                 //只有订单产品列表不为空的时候才发订单，这样主要为了避免发订单多生成一次毫无产品的订单
                 if (cangkuPackageInfo.PacketOrderProductList.Any())
                 {
@@ -64,7 +64,7 @@ namespace JSON.GTA.Ali.BLL
                 }
                 packages++;
             }
-            List<AliOrderProduct> huidongProductList = newValue.OrderProducts.Where(t => t.SendGoodsOperator == SendGoodsOperator.SummerGoods).ToList();
+            List<AliOrderProduct> huidongProductList = newValue.OrderProducts.Where(t => t.SendGoodsOperator == SendGoodsOperator.cainiaoInternationalWarehouse).ToList();
             if (huidongProductList != null && huidongProductList.Any())
             {
                 OrderPacketInfo huidongPackage = new OrderPacketInfo(newValue);
@@ -77,7 +77,7 @@ namespace JSON.GTA.Ali.BLL
                 }
                 huidongPackage.PacketOrderProductList = _hebao.ToArray();
                 huidongPackage.EstimateFreight = newValue.EstimateFreight;
-                huidongPackage.SendGoodsOperator = SendGoodsOperator.SummerGoods;
+                huidongPackage.SendGoodsOperator = SendGoodsOperator.cainiaoInternationalWarehouse;
                 //只有订单产品列表不为空的时候才发订单，这样主要为了避免发订单多生成一次毫无产品的订单
                 if (huidongPackage.PacketOrderProductList.Any())
                 {
@@ -87,7 +87,7 @@ namespace JSON.GTA.Ali.BLL
             }
             // Original40PercentGoods products share the OriginalGoods package, and that package is
             // tagged as OriginalGoods.
-            List<AliOrderProduct> originalPurchaseList = newValue.OrderProducts.Where(t => t.SendGoodsOperator == SendGoodsOperator.OriginalGoods || t.SendGoodsOperator == SendGoodsOperator.Original40PercentGoods).ToList();
+            List<AliOrderProduct> originalPurchaseList = newValue.OrderProducts.Where(t => t.SendGoodsOperator == SendGoodsOperator.SELLER_SEND_GOODS || t.SendGoodsOperator == SendGoodsOperator.SELLER_SEND_GOODS).ToList();
             if (originalPurchaseList != null && originalPurchaseList.Any())
             {
                 OrderPacketInfo originalPurchaseInfo = new OrderPacketInfo(newValue);
@@ -100,7 +100,7 @@ namespace JSON.GTA.Ali.BLL
                 }
                 originalPurchaseInfo.PacketOrderProductList = _huan?.ToArray();
                 originalPurchaseInfo.EstimateFreight = newValue.EstimateFreight;
-                originalPurchaseInfo.SendGoodsOperator = SendGoodsOperator.OriginalGoods;
+                originalPurchaseInfo.SendGoodsOperator = SendGoodsOperator.SELLER_SEND_GOODS;
                 //只有订单产品列表不为空的时候才发订单，这样主要为了避免发订单多生成一次毫无产品的订单
                 if (originalPurchaseInfo.PacketOrderProductList.Any())
                 {
@@ -120,16 +120,16 @@ namespace JSON.GTA.Ali.BLL
                     originalPurchaseInfo.PackageCode = newValue.OrderID + ((byte)newValue.CurrentShop.ShopType).ToString() + (packages + 1).ToString("00");
                     originalPurchaseInfo.PreferredChannel = newValue.LogisticsServerName;
                     originalPurchaseInfo.EstimateFreight = newValue.EstimateFreight;
-                    originalPurchaseInfo.SendGoodsOperator = SendGoodsOperator.OriginalGoods;
+                    originalPurchaseInfo.SendGoodsOperator = SendGoodsOperator.SELLER_SEND_GOODS;
                     OrderPacketInfoList.Add(originalPurchaseInfo);
                     packages++;
                 }
             }
             if (OrderPacketInfoList.Any())
             {
-                int outsourceCount = OrderPacketInfoList.Count(n => n.SendGoodsOperator == SendGoodsOperator.OriginalGoods);
-                int warehouseCount = OrderPacketInfoList.Count(n => n.SendGoodsOperator == SendGoodsOperator.SummerGoods);
-                int otherCount = OrderPacketInfoList.Count(n => n.SendGoodsOperator == SendGoodsOperator.WarehouseGoods);
+                int outsourceCount = OrderPacketInfoList.Count(n => n.SendGoodsOperator == SendGoodsOperator.SELLER_SEND_GOODS);
+                int warehouseCount = OrderPacketInfoList.Count(n => n.SendGoodsOperator == SendGoodsOperator.cainiaoInternationalWarehouse);
+                int otherCount = OrderPacketInfoList.Count(n => n.SendGoodsOperator == SendGoodsOperator.WAREHOUSE_SEND_GOODS);
                 // Tracking numbers, logistics and receive status carry over by position only when
                 // every package has one shipping operator. Mixed splits get no carried-over
                 // tracking, because positions may no longer line up.
@@ -180,7 +180,7 @@ namespace JSON.GTA.Ali.BLL
                 {
                     // One product marked as buyer-pays or not-taxed is enough to re-split the
                     // declared values of all products in the order.
-                    if (newValue.OrderProducts.Contains(s => s.AlreadyTaxed == AlreadyTaxedType.BuyerPayTaxes || s.AlreadyTaxed == AlreadyTaxedType.NotTax))
+                    if (newValue.OrderProducts.Contains(s => s.AlreadyTaxed == AlreadyTaxedType.None || s.AlreadyTaxed == AlreadyTaxedType.None))
                     {
                         // 逐一产品判定                                                                                // 只要1种产品售后无关税 则拆分该类型产品的申报价
                         hasCustoms = true;  // 拆分申报价值
@@ -387,7 +387,7 @@ namespace JSON.GTA.Ali.BLL
             if (mark2 != null)
             {
                 var marks = value.Marks;
-                if (value.FrozenStatus == FrozenStatus.Freeze)
+                if (value.FrozenStatus == FrozenStatus.IN_FROZEN)
                 {
                     if (MarkCollection.TryAddMark(ref marks, mark2))
                     {
@@ -423,7 +423,7 @@ namespace JSON.GTA.Ali.BLL
                     _IsFilterWarehouse = ((AliShopSetting)CurrentShop.Setting).IsFilterWarehouse;
                 }
                 //是否要跳过仓库直发的商品
-                if (prd.SendGoodsOperator == SendGoodsOperator.OriginalGoods || prd.SendGoodsOperator == SendGoodsOperator.Original40PercentGoods || !_IsFilterWarehouse)
+                if (prd.SendGoodsOperator == SendGoodsOperator.SELLER_SEND_GOODS || prd.SendGoodsOperator == SendGoodsOperator.SELLER_SEND_GOODS || !_IsFilterWarehouse)
                 {
                     PacketOrderProduct _orderProduct = new PacketOrderProduct(CurrentShop, package, prd, prd.Quantity);
                     items.Add(_orderProduct);
@@ -447,7 +447,7 @@ namespace JSON.GTA.Ali.BLL
             // goods are gathered into one package added last.
             foreach (AliOrderProduct p in newValue.OrderProducts)
             {
-                if (p.SendGoodsOperator != SendGoodsOperator.Original40PercentGoods && p.SendGoodsOperator != SendGoodsOperator.OriginalGoods)
+                if (p.SendGoodsOperator != SendGoodsOperator.SELLER_SEND_GOODS && p.SendGoodsOperator != SendGoodsOperator.SELLER_SEND_GOODS)
                 {
                     OrderPacketInfo pakage = new OrderPacketInfo(newValue);
                     // Only the first package uses the bare order ID. Later ones use packages + 1,
@@ -475,7 +475,7 @@ namespace JSON.GTA.Ali.BLL
                 pakage.PacketOrderProductList = cangkuPacketOrderProductList?.ToArray();
                 pakage.PreferredChannel = newValue.LogisticsServerName;
                 pakage.EstimateFreight = newValue.EstimateFreight;
-                pakage.SendGoodsOperator = SendGoodsOperator.OriginalGoods;
+                pakage.SendGoodsOperator = SendGoodsOperator.SELLER_SEND_GOODS;
                 OrderPacketInfoList.Add(pakage);
             }
             return OrderPacketInfoList?.ToArray();
@@ -492,24 +492,24 @@ namespace JSON.GTA.Ali.BLL
             // orders waiting for the seller to ship are shown as under risk control.
             if (onlineStatus == AliOrderState.WAIT_SELLER_SEND_GOODS && ((AliShopSetting)AppContext.CurrentShop.Setting).IncludeRiskControlForWaitSend)
             {
-                return AliOrderLocalState.风控中;
+                return AliOrderLocalState.None;
             }
             switch (onlineStatus)
             {
-                case AliOrderState.WAIT_BUYER_PAY:
+                case AliOrderState.PLACE_ORDER_SUCCESS:
                 case AliOrderState.WAIT_SELLER_SEND_GOODS:
                 case AliOrderState.FUND_PROCESSING:
-                    return AliOrderLocalState.等待发货;
-                case AliOrderState.WAIT_BUYER_RECEIVE:
+                    return AliOrderLocalState.WaitSend;
+                case AliOrderState.WAIT_BUYER_ACCEPT_GOODS:
                 case AliOrderState.RISK_CONTROL:
-                    return AliOrderLocalState.风控中;
+                    return AliOrderLocalState.None;
                 case AliOrderState.FINISH:
                 // Finished and cancelled orders both map to the normal local state.
-                case AliOrderState.CANCEL:
-                    return AliOrderLocalState.正常订单;
+                case AliOrderState.IN_CANCEL:
+                    return AliOrderLocalState.Finish;
                 // Any platform state not listed keeps the platform-order local state.
                 default:
-                    return AliOrderLocalState.平台订单;
+                    return AliOrderLocalState.None;
             }
         }
         /// <summary>
@@ -537,7 +537,7 @@ namespace JSON.GTA.Ali.BLL
                             {
                                 // Filtering by the waiting-for-receipt state also lets through
                                 // orders in other states when they carry the mark with SeqId 7.
-                                if (localStatus != AliOrderLocalState.等待收货 || order.Marks == null || !order.Marks.Contains(m => m.SeqId == 7))
+                                if (localStatus != AliOrderLocalState.SendOff || order.Marks == null || !order.Marks.Contains(m => m.SeqId == 7))
                                 {
                                     continue;
                                 }

@@ -41,7 +41,7 @@ namespace JSON.GTA.Ali.BLL
                         // accepts an order carrying a mark with SeqId 7. Every other state has to
                         // match exactly, and a null filter skips the check.
                         if (localStatus != null && localStatus != order.LocalState)
-                            if (localStatus != AliOrderLocalState.Local || order.Marks == null || !order.Marks.Contains(m => m.SeqId == 7))
+                            if (localStatus != AliOrderLocalState.WaitSend || order.Marks == null || !order.Marks.Contains(m => m.SeqId == 7))
                                 continue;
 
                         if (order.OrderPacketInfoList != null)
@@ -79,7 +79,7 @@ namespace JSON.GTA.Ali.BLL
                     if (order != null)
                     {
                         if (localStatus != null && localStatus != order.LocalState)
-                            if (localStatus != AliOrderLocalState.Local || order.Marks == null || !order.Marks.Contains(m => m.SeqId == 7))
+                            if (localStatus != AliOrderLocalState.WaitSend || order.Marks == null || !order.Marks.Contains(m => m.SeqId == 7))
                                 continue;
 
                         if (order.OrderPacketInfoList != null)
@@ -113,7 +113,7 @@ namespace JSON.GTA.Ali.BLL
             if (order.MergeFlag)
                 return order.ChildOrders.Contains(o => CanUploadToServer(o));
             else
-                return order.LocalState == AliOrderLocalState.Local || order.LocalState == AliOrderLocalState.UploadFail;
+                return order.LocalState == AliOrderLocalState.WaitSend || order.LocalState == AliOrderLocalState.SendFail;
         }
 
         /// <summary>
@@ -238,7 +238,7 @@ namespace JSON.GTA.Ali.BLL
                             return;
                         }
 
-                        LogisticsHelper.CreateOrders(logistics, ShopType.AliExpress);
+                        LogisticsHelper.CreateOrders(logistics, ShopType.Ali);
 
                         // Only orders that the courier gave new logistics info count as submitted.
                         // Failures are neither applied nor recorded.

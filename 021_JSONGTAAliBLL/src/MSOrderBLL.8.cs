@@ -227,7 +227,7 @@ namespace JSON.GTA.Ali.BLL
                         // per-item values.
                         declareProduct = setter.GetDeclareValue(declareProduct, !isDeclareAll);
                         var products = new List<LogisticsProduct2>();
-                        if (ShopSetting.MergeProduct == MergeProductEnum.Nouse)
+                        if (ShopSetting.MergeProduct == MergeProductEnum.Nonjoinder)
                         {
                             foreach (var item in declareProduct)
                             {
@@ -235,7 +235,7 @@ namespace JSON.GTA.Ali.BLL
                                          , item.Parameter.Product.SkuDisplayText, item.Number, item.Parameter.Product.ShowProductUnit, RateHelper.Current.GetRateConverPrice(item.Parameter.Product.ProductUnitPrice, order.CurrencyCode), item.DeclaredValue, item.DeclaredWeight, item.Parameter.Product.Remark, item.Parameter.Product.ProductSnapUrl, item.Parameter.Product.CustomsCode));
                             }
                         }
-                        else if (ShopSetting.MergeProduct == MergeProductEnum.UseMerge)
+                        else if (ShopSetting.MergeProduct == MergeProductEnum.MergeProductName)
                         {
                             //聚合商品
                             foreach (var gro in declareProduct.GroupBy(g => g.CHDeclareName + g.ENDeclareName))
@@ -353,7 +353,7 @@ namespace JSON.GTA.Ali.BLL
             if (setting != null)
             {
                 //缺省处理手机和电话号
-                if (setting.CallAndPhoneSetting == CallAndPhone.Acquiesce)
+                if (setting.CallAndPhoneSetting == CallAndPhone.MergeProc)
                 {
                     // A number counts only when it is longer than 4 characters, dashes ignored for
                     // the phone. Example: "12-34" has 4 digits and is dropped, while "12-345" is
@@ -373,7 +373,7 @@ namespace JSON.GTA.Ali.BLL
                     mobile = "";
                 }
                 //固定电话手机号
-                if (CallAndPhone.No == setting.CallAndPhoneSetting)
+                if (CallAndPhone.Nonjoinder == setting.CallAndPhoneSetting)
                 {
                     // Here both numbers are always joined, even when one is empty, and the mobile
                     // field is cleared.

@@ -157,8 +157,8 @@ namespace JSON.GTA.Ali.BLL
                                 // when orderId came from the package list.
                                 currentOrder = order.ChildOrders.FirstOrDefault(s => s.OrderID == orderId);
                             }
-                            tempLogisticsOrder.HasSend = currentOrder.OrderState == JSON.GTA.Ali.Entity.AliOrderState.SENDED ||
-                                                         currentOrder.NewOrderOnlineState == JSON.GTA.Ali.Entity.AliOrderState.SENDED;
+                            tempLogisticsOrder.HasSend = currentOrder.OrderState == JSON.GTA.Ali.Entity.AliOrderState.WAIT_BUYER_ACCEPT_GOODS ||
+                                                         currentOrder.NewOrderOnlineState == JSON.GTA.Ali.Entity.AliOrderState.WAIT_BUYER_ACCEPT_GOODS;
                             // A package that already has a tracking number is marked finished, so
                             // it is not submitted again.
                             if (!string.IsNullOrWhiteSpace(package.TrackingNumber))
@@ -356,7 +356,7 @@ namespace JSON.GTA.Ali.BLL
                 products.Add(product);
             }
             //是否合并商品 1不合并，0合并
-            if (setting.MergeProduct == MergeProductEnum.MERGE)
+            if (setting.MergeProduct == MergeProductEnum.MergeProductName)
             {
                 // Merging groups the lines by English declared name. Quantities and total amounts
                 // are summed, weight takes the maximum, and every other field comes from the first

@@ -133,13 +133,13 @@ namespace JSON.GTA.Ali.BLL
                  {
                      // Only orders waiting for the seller to ship, or cash-on-delivery orders, can
                      // be flagged as ready to make.
-                     if (orderList[i].OrderState==AliOrderState.WaitSellerSend|| orderList[i].IsCod)
+                     if (orderList[i].OrderState==AliOrderState.WAIT_SELLER_SEND_GOODS|| orderList[i].IsCod)
                      {
                          foreach (var orderRuleModel in orderRuleOrder)
                          {
                              if (AliOrderFilterHelper.IsMeetConditions(orderList[i], orderRuleModel.OrderFilter))
                              {
-                                 orderList[i].LocalState = AliOrderLocalState.WaitMake;
+                                 orderList[i].LocalState = AliOrderLocalState.WaitSend;
                                  // The first matching order rule is enough; the rest are not
                                  // checked for this order.
                                  break;
@@ -192,7 +192,7 @@ namespace JSON.GTA.Ali.BLL
                                         // All was requested. A locally cancelled order still
                                         // waiting for buyer payment only passes if WaitBuyerPay is
                                         // listed explicitly, even when All is present.
-                                        if ((!orderStates.Contains(AliOrderState.All) || (item.LocalState == AliOrderLocalState.HasCancel && child.OrderState == AliOrderState.WaitBuyerPay)) && !orderStates.Contains(child.OrderState))
+                                        if ((!orderStates.Contains(AliOrderState.All) || (item.LocalState == AliOrderLocalState.None && child.OrderState == AliOrderState.PLACE_ORDER_SUCCESS)) && !orderStates.Contains(child.OrderState))
                                             continue;
                                         // Both date bounds are inclusive, and a null bound leaves
                                         // that side open.
@@ -212,7 +212,7 @@ namespace JSON.GTA.Ali.BLL
                             {
                                 // Same state rule as for merged children, applied to the order
                                 // itself.
-                                if ((!orderStates.Contains(AliOrderState.All) || (item.LocalState == AliOrderLocalState.HasCancel && item.OrderState == AliOrderState.WaitBuyerPay)) && !orderStates.Contains(item.OrderState))
+                                if ((!orderStates.Contains(AliOrderState.All) || (item.LocalState == AliOrderLocalState.None && item.OrderState == AliOrderState.PLACE_ORDER_SUCCESS)) && !orderStates.Contains(item.OrderState))
                                     continue;
                                 if ((!fromDate.HasValue || item.OrderBeginDate >= fromDate.Value) && (!toDate.HasValue || item.OrderBeginDate <= toDate.Value))
                                 {
@@ -235,7 +235,7 @@ namespace JSON.GTA.Ali.BLL
             for (int i = 0; i < datas.Length; i++)
             {
                 // Progress is 1-based, for example 1 of 5 up to 5 of 5.
-                WaitMessage = string.Format(JSON.GTA.Ali.UI.Lang.DownloadOrderProgress,(i+1),datas.Length);
+                WaitMessage = string.Format(Lang.DownloadOrderProgress,(i+1),datas.Length);
                 // The array is updated in place, and the same array is returned. An exception here
                 // leaves earlier entries already replaced.
                 datas[i] = GetOnlineOrder(datas[i]);
@@ -261,14 +261,14 @@ namespace JSON.GTA.Ali.BLL
                         AliOrder[] result = _orderApi.GetOrders(order.CurrentShop, new long[] { oid }, null, out total);
                         if (result.Any())
                         {
-                            OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop, new OperatingRecordClass(oid, DateTime.Now, OperatingRecordEnum.Download2, "同步选中-同步成功"));
+                            OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop, new OperatingRecordClass(oid, DateTime.Now, OperatingRecordEnum.SynchronizationOrder, "同步选中-同步成功"));
                             lastOrder = result.First();
                         }
                         else
                         {
                             // The failure is recorded before the exception is thrown, so the
                             // operating record shows it.
-                            OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop, new OperatingRecordClass(oid, DateTime.Now, OperatingRecordEnum.Download2, "同步选中-同步失败"));
+                            OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop, new OperatingRecordClass(oid, DateTime.Now, OperatingRecordEnum.SynchronizationOrder, "同步选中-同步失败"));
                         }
                         // One missing child aborts the whole merged order. Children handled
                         // earlier stay synced and logged.
@@ -306,12 +306,12 @@ namespace JSON.GTA.Ali.BLL
                 AliOrder[] result = _orderApi.GetOrders(order.CurrentShop, new long[] { order.OrderID }, null, out total);
                 if (result.Any())
                 {
-                    OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop, new OperatingRecordClass(order.OrderID, DateTime.Now, OperatingRecordEnum.Download2, "同步选中-同步成功"));
+                    OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop, new OperatingRecordClass(order.OrderID, DateTime.Now, OperatingRecordEnum.SynchronizationOrder, "同步选中-同步成功"));
                     lastOrder = result.First();
                 }
                 else
                 {
-                    OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop, new OperatingRecordClass(order.OrderID, DateTime.Now, OperatingRecordEnum.Download2, "同步选中-同步失败"));
+                    OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop, new OperatingRecordClass(order.OrderID, DateTime.Now, OperatingRecordEnum.SynchronizationOrder, "同步选中-同步失败"));
                 }
                 if (lastOrder == null)
                     throw new NotGetTheOrderException(order.OrderID);

@@ -402,5 +402,45 @@ namespace JSON.GTA
         {
             get { return ResourceManager.GetString("DownloadOrderTaskTitle", Culture); }
         }
+
+        /// <summary>
+        /// 正在将本地订单信息上传到云服务器({0:0.00}%)……
+        /// </summary>
+        public static string AliOrderUploadForServer
+        {
+            get { return ResourceManager.GetString("AliOrderUploadForServer", Culture); }
+        }
+
+        /// <summary>
+        /// 正在同步第{0}/{1}个订单…
+        /// </summary>
+        public static string DownloadOrderProgress
+        {
+            get { return ResourceManager.GetString("DownloadOrderProgress", Culture); }
+        }
+
+        /// <summary>
+        /// 结束时间必须大于开始时间
+        /// </summary>
+        public static string EndTimeMustBeGreaterThanStartTime
+        {
+            get { return ResourceManager.GetString("EndTimeMustBeGreaterThanStartTime", Culture); }
+        }
+
+        /// <summary>
+        /// 文件已被打开，请关闭后再试
+        /// </summary>
+        public static string FileIsOpen
+        {
+            get { return ResourceManager.GetString("FileIsOpen", Culture); }
+        }
+
+        /// <summary>
+        /// 正在导出订单，请稍候…
+        /// </summary>
+        public static string OrderExporttingWaitMessage
+        {
+            get { return ResourceManager.GetString("OrderExporttingWaitMessage", Culture); }
+        }
     }
 }

@@ -1,3 +1,4 @@
+using JSON.GTA.BasicLibrary;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,3 +1,4 @@
+using JSON.GTA.BasicLibrary;
 using JSON.GTA.Ali.API;
 using JSON.GTA.Ali.BLL.Filters;
 using JSON.GTA.Ali.Entity;
@@ -131,7 +132,7 @@ namespace JSON.GTA.Ali.BLL.DeliveryEvent
                                                 // The package error is cleared only for non-merged
                                                 // orders that have not already failed in an earlier
                                                 // batch, so an earlier failure message is kept.
-                                                if (!deliveryModel.OrderPacket.ShipOrder.MergeFlag && deliveryModel.DeliveryResult != DelivertyStatus.Fail)
+                                                if (!deliveryModel.OrderPacket.ShipOrder.MergeFlag && deliveryModel.DeliveryResult != DelivertyStatus.DelivertyFail)
                                                 {
                                                     deliveryModel.OrderPacket.ErrorMessage = string.Empty; //提交成功，发货错误原因置空
                                                 }
@@ -167,16 +168,16 @@ namespace JSON.GTA.Ali.BLL.DeliveryEvent
                                                     deliveryModel.OrderPacket.IsSubmit = true;
                                                     // A model that has failed in an earlier batch stays
                                                     // Fail even when a later batch succeeds.
-                                                    if (deliveryModel.DeliveryResult != DelivertyStatus.Fail)
+                                                    if (deliveryModel.DeliveryResult != DelivertyStatus.DelivertyFail)
                                                     {
-                                                        deliveryModel.DeliveryResult = DelivertyStatus.Success;
+                                                        deliveryModel.DeliveryResult = DelivertyStatus.DelivertySuccess;
                                                     }
 
                                                     // 如果存在失败的则要标记失败
                                                 }
                                                 else
                                                 {
-                                                    deliveryModel.DeliveryResult = DelivertyStatus.Fail;
+                                                    deliveryModel.DeliveryResult = DelivertyStatus.DelivertyFail;
                                                 }
                                             }
                                             else
@@ -222,7 +223,7 @@ namespace JSON.GTA.Ali.BLL.DeliveryEvent
                                                 }
                                                 deliveryModel.OrderPacket.ErrorMessage = errorMessage;
                                                 deliveryModel.Message = errorMessage;
-                                                deliveryModel.DeliveryResult = DelivertyStatus.Fail;
+                                                deliveryModel.DeliveryResult = DelivertyStatus.DelivertyFail;
                                             }
                                         } while (retry);
                                     }
@@ -230,7 +231,7 @@ namespace JSON.GTA.Ali.BLL.DeliveryEvent
                                     {
                                         deliveryModel.OrderPacket.ErrorMessage = ex.Message;
                                         deliveryModel.Message = ex.Message;
-                                        deliveryModel.DeliveryResult = DelivertyStatus.Fail;
+                                        deliveryModel.DeliveryResult = DelivertyStatus.DelivertyFail;
                                     }
                                 }
                             }
@@ -304,12 +305,12 @@ namespace JSON.GTA.Ali.BLL.DeliveryEvent
 
                 if (currentOrder?.Marks?.Contains(m => m.SeqId == 7) == true)
                 {
-                    deliveryModel.DeliveryResult = DelivertyStatus.Success;
+                    deliveryModel.DeliveryResult = DelivertyStatus.DelivertySuccess;
                 }
                 else
                 {
                     deliveryModel.Message = "温馨提示：已经提交发货的订单不可以再次提交，请检查是否已经提交过，若需要修改发货信息，请用修改发货通知提交！";
-                    deliveryModel.DeliveryResult = DelivertyStatus.Fail;
+                    deliveryModel.DeliveryResult = DelivertyStatus.DelivertyFail;
                 }
             }
             else
@@ -325,8 +326,8 @@ namespace JSON.GTA.Ali.BLL.DeliveryEvent
                         // && binds tighter than ||, so a ContinueSell order qualifies whatever its
                         // NewOrderOnlineState; only WaitBuyerAcceptGoods orders are also checked
                         // against the online state.
-                        if (order.OrderState == AliOrderState.ContinueSell || order.OrderState == AliOrderState.WaitBuyerAcceptGoods
-                            && (order.NewOrderOnlineState == null || order.NewOrderOnlineState == AliOrderState.WaitSellerDelivery || order.NewOrderOnlineState == AliOrderState.ContinueSell))
+                        if (order.OrderState == AliOrderState.SELLER_PART_SEND_GOODS || order.OrderState == AliOrderState.WAIT_BUYER_ACCEPT_GOODS
+                            && (order.NewOrderOnlineState == null || order.NewOrderOnlineState == AliOrderState.WAIT_SELLER_SEND_GOODS || order.NewOrderOnlineState == AliOrderState.SELLER_PART_SEND_GOODS))
                         {
                             #region 如果未提交的产品数大于0
                             var orderProducts = products.Where(s => !s.IsSubmitSuccess && s.OrderID == order.OrderID);
@@ -352,19 +353,19 @@ namespace JSON.GTA.Ali.BLL.DeliveryEvent
                             #endregion
                         }
                         string errorMsg = DisplayHelper.GetDisplayName(order.OrderState);
-                        if (order.OrderState == AliOrderState.ContinueSell || order.OrderState == AliOrderState.WaitBuyerAcceptGoods)
+                        if (order.OrderState == AliOrderState.SELLER_PART_SEND_GOODS || order.OrderState == AliOrderState.WAIT_BUYER_ACCEPT_GOODS)
                         {
                             errorMsg = DisplayHelper.GetDisplayName(order.NewOrderOnlineState);
                         }
                         deliveryModel.Message = string.Format(RSBll.TheStateCannotSellShipment, order.OrderID, errorMsg);
-                        deliveryModel.DeliveryResult = DelivertyStatus.Fail;
+                        deliveryModel.DeliveryResult = DelivertyStatus.DelivertyFail;
                     }
                     #endregion
                 }
                 else
                 {
                     //非合单处理
-                    if (theorder.OrderState == AliOrderState.ContinueSell || theorder.OrderState == AliOrderState.WaitBuyerAcceptGoods && (theorder.NewOrderOnlineState == null || theorder.NewOrderOnlineState == AliOrderState.WaitSellerDelivery || theorder.NewOrderOnlineState == AliOrderState.ContinueSell))
+                    if (theorder.OrderState == AliOrderState.SELLER_PART_SEND_GOODS || theorder.OrderState == AliOrderState.WAIT_BUYER_ACCEPT_GOODS && (theorder.NewOrderOnlineState == null || theorder.NewOrderOnlineState == AliOrderState.WAIT_SELLER_SEND_GOODS || theorder.NewOrderOnlineState == AliOrderState.SELLER_PART_SEND_GOODS))
                     {
                         var otherOrders = products.Where(s => !s.IsSubmitSuccess);
 
@@ -408,12 +409,12 @@ namespace JSON.GTA.Ali.BLL.DeliveryEvent
                     else
                     {
                         string errorMsg = DisplayHelper.GetDisplayName(theorder.OrderState);
-                        if (theorder.OrderState == AliOrderState.ContinueSell || theorder.OrderState == AliOrderState.WaitBuyerAcceptGoods)
+                        if (theorder.OrderState == AliOrderState.SELLER_PART_SEND_GOODS || theorder.OrderState == AliOrderState.WAIT_BUYER_ACCEPT_GOODS)
                         {
                             errorMsg = DisplayHelper.GetDisplayName(theorder.NewOrderOnlineState);
                         }
                         deliveryModel.Message = string.Format(RSBll.TheStateCannotSellShipment, theorder.OrderID, errorMsg);
-                        deliveryModel.DeliveryResult = DelivertyStatus.Fail;
+                        deliveryModel.DeliveryResult = DelivertyStatus.DelivertyFail;
                     }
                 }
             }

@@ -20,7 +20,7 @@ namespace JSON.GTA.Ali.BLL.DeliveryEvent
                 {
                     // Only packages both declared and taken out of stock successfully are
                     // reversed; the query is lazy and is re-run by each use below.
-                    var temp = orders.Where(s => s.DeliveryResult == DelivertyStatus.Success && s.OutInventoryResult == OutInventoryStatus.Success);
+                    var temp = orders.Where(s => s.DeliveryResult == DelivertyStatus.DelivertySuccess && s.OutInventoryResult == OutInventoryStatus.InventotySuccess);
                     if (temp.Any())
                     {
                         // All package codes go in one call, and marks and statuses change only

@@ -29,7 +29,7 @@ namespace JSON.GTA.Ali.BLL.DeliveryEvent
                                 // otherwise the failure text is appended.
                                 if (string.IsNullOrWhiteSpace(order.Message))
                                 {
-                                    records.Add(new OperatingRecordClass(containOrder.Key, DateTime.Now, OperatingRecordEnum.SubmitPack, "包裹号：" + order.OrderPacket.PackageCode + " 申明发货成功"));
+                                    records.Add(new OperatingRecordClass(containOrder.Key, DateTime.Now, OperatingRecordEnum.StatementDelivery, "包裹号：" + order.OrderPacket.PackageCode + " 申明发货成功"));
                                 }
                                 else
                                 {
@@ -38,11 +38,11 @@ namespace JSON.GTA.Ali.BLL.DeliveryEvent
                                         // For merged orders the failure record lists every
                                         // selected order number joined by ";" rather than the
                                         // package code.
-                                        records.Add(new OperatingRecordClass(containOrder.Key, DateTime.Now, OperatingRecordEnum.SubmitPack, "订单号：" + string.Join(";", temp.Select(w => w.Key)) + " 申明发货失败，" + order.Message));
+                                        records.Add(new OperatingRecordClass(containOrder.Key, DateTime.Now, OperatingRecordEnum.StatementDelivery, "订单号：" + string.Join(";", temp.Select(w => w.Key)) + " 申明发货失败，" + order.Message));
                                     }
                                     else
                                     {
-                                        records.Add(new OperatingRecordClass(containOrder.Key, DateTime.Now, OperatingRecordEnum.SubmitPack, "包裹号：" + order.OrderPacket.PackageCode + " 申明发货失败，" + order.Message));
+                                        records.Add(new OperatingRecordClass(containOrder.Key, DateTime.Now, OperatingRecordEnum.StatementDelivery, "包裹号：" + order.OrderPacket.PackageCode + " 申明发货失败，" + order.Message));
                                     }
                                 }
                             }
@@ -54,17 +54,17 @@ namespace JSON.GTA.Ali.BLL.DeliveryEvent
                             // catch below.
                             if (order.OrderPacket.ContainOrders.Any() && string.IsNullOrWhiteSpace(order.Message))
                             {
-                                records.Add(new OperatingRecordClass(order.OrderPacket.ContainOrders.First().Key, DateTime.Now, OperatingRecordEnum.SubmitPack, "包裹号：" + order.OrderPacket.PackageCode + " 申明发货成功"));
+                                records.Add(new OperatingRecordClass(order.OrderPacket.ContainOrders.First().Key, DateTime.Now, OperatingRecordEnum.StatementDelivery, "包裹号：" + order.OrderPacket.PackageCode + " 申明发货成功"));
                             }
                             else
                             {
                                 if (order.ShipOrder.MergeFlag)
                                 {
-                                    records.Add(new OperatingRecordClass(order.OrderPacket.ContainOrders.First().Key, DateTime.Now, OperatingRecordEnum.SubmitPack, "订单号：" + string.Join(";", order.OrderPacket.ContainOrders.Select(w => w.Key)) + " 申明发货失败，" + order.Message));
+                                    records.Add(new OperatingRecordClass(order.OrderPacket.ContainOrders.First().Key, DateTime.Now, OperatingRecordEnum.StatementDelivery, "订单号：" + string.Join(";", order.OrderPacket.ContainOrders.Select(w => w.Key)) + " 申明发货失败，" + order.Message));
                                 }
                                 else
                                 {
-                                    records.Add(new OperatingRecordClass(order.OrderPacket.ContainOrders.First().Key, DateTime.Now, OperatingRecordEnum.SubmitPack, "包裹号：" + order.OrderPacket.PackageCode + " 申明发货失败，" + order.Message));
+                                    records.Add(new OperatingRecordClass(order.OrderPacket.ContainOrders.First().Key, DateTime.Now, OperatingRecordEnum.StatementDelivery, "包裹号：" + order.OrderPacket.PackageCode + " 申明发货失败，" + order.Message));
                                 }
                             }
                         }

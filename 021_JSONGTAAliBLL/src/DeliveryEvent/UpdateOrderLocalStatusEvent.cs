@@ -39,7 +39,7 @@ namespace JSON.GTA.Ali.BLL.DeliveryEvent
 
                 if (failedList.IsEmptyAndGreaterThanZero())
                 {
-                    orderBLL.SetLocalState(failedList, AliOrderLocalState.UploadTrackingNumberFailed);
+                    orderBLL.SetLocalState(failedList, AliOrderLocalState.SendFail);
                 }
                 #endregion
 

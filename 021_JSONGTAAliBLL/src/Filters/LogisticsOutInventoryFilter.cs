@@ -42,7 +42,7 @@ namespace JSON.GTA.Ali.BLL.Filters
                     // sent to stock again, which avoids a second outbound.
                     if (!string.IsNullOrWhiteSpace(item.Message) || (item.ShipOrder.Marks != null && item.ShipOrder.Marks.Contains(c => c.SeqId == (int)MarkEnum.AsyncWuliuSuccess)))
                     {
-                        item.OutInventoryResult = OutInventoryStatus.None;
+                        item.OutInventoryResult = OutInventoryStatus.NotInventoty;
                     }
                     else
                     {
@@ -101,11 +101,11 @@ namespace JSON.GTA.Ali.BLL.Filters
                                 aliDAL.UpdatePackageDeliveryCount(item.ShipOrder.CurrentShop, shipPackage.PackageID, deliveryCount, string.Empty);
                                 shipPackage.DeliveryCount = deliveryCount;
                                 shipPackage.ErrorMessage = string.Empty;
-                                item.OutInventoryResult = OutInventoryStatus.Sucess;
+                                item.OutInventoryResult = OutInventoryStatus.InventotySuccess;
                             }
                             else
                             {
-                                item.OutInventoryResult = OutInventoryStatus.Error;
+                                item.OutInventoryResult = OutInventoryStatus.InventotyFail;
                                 // A false result from the client rejects the item, but unlike the
                                 // exception path below it adds no failure mark.
                                 item.Message = "出库时出现未知错误！";
@@ -121,14 +121,14 @@ namespace JSON.GTA.Ali.BLL.Filters
                             {
                                 orderBLL.AddMark(new AliOrder[] { item.ShipOrder }, marks.ToArray());
                             }
-                            item.OutInventoryResult = OutInventoryStatus.Error;
+                            item.OutInventoryResult = OutInventoryStatus.InventotyFail;
                             item.Message = "出库失败：" + ex.Message;
                         }
                     }
                 }
 
                 // 增加线下物流成功标记，目前仅限出库成功的订单才打标记
-                var successOutInventoryDatas = datas.Where(s => string.IsNullOrWhiteSpace(s.Message) && s.OutInventoryResult == OutInventoryStatus.Sucess);
+                var successOutInventoryDatas = datas.Where(s => string.IsNullOrWhiteSpace(s.Message) && s.OutInventoryResult == OutInventoryStatus.InventotySuccess);
                 // Only items with no message and a successful outbound get the success mark.
                 // Skipped items have status None and are excluded.
                 if (successOutInventoryDatas.Any())

@@ -36,7 +36,7 @@ namespace JSON.GTA.Ali.BLL.Filters
             foreach (var item in data)
             {
                 var shipPackage = item.OrderPacket as OrderPacketInfo;
-                if (shipPackage.SendGoodsOperator == SendGoodsOperator.aliorder || shipPackage.SendGoodsOperator == SendGoodsOperator.cnalisd)
+                if (shipPackage.SendGoodsOperator == SendGoodsOperator.SELLER_SEND_GOODS || shipPackage.SendGoodsOperator == SendGoodsOperator.WAREHOUSE_SEND_GOODS)
                 {
                     filterData.Add(item);
                 }
@@ -45,7 +45,7 @@ namespace JSON.GTA.Ali.BLL.Filters
                 // has that warehouse enabled.
                 if (shopSetting != null 
                     && shopSetting.IsOpenWarehouse 
-                    && shipPackage.SendGoodsOperator == SendGoodsOperator.AowShopHouse)
+                    && shipPackage.SendGoodsOperator == SendGoodsOperator.cainiaoInternationalWarehouse)
                 {
                     filterData.Add(item);
                 }

@@ -1,0 +1,38 @@
+namespace JSON.GTA.Ali.BLL
+{
+    /// <summary>
+    /// 本程序集的格式字符串（Formats.resx）
+    /// </summary>
+    public class Formats
+    {
+        private static global::System.Resources.ResourceManager resourceMan;
+
+        public static global::System.Resources.ResourceManager ResourceManager
+        {
+            get
+            {
+                if (resourceMan == null)
+                    resourceMan = new global::System.Resources.ResourceManager("JSON.GTA.Ali.BLL.Formats", typeof(Formats).Assembly);
+                return resourceMan;
+            }
+        }
+
+        public static global::System.Globalization.CultureInfo Culture { get; set; }
+
+        /// <summary>
+        /// 正在更新物流信息({0:0.00}%)……
+        /// </summary>
+        public static string UpdateLogistics
+        {
+            get { return ResourceManager.GetString("UpdateLogistics", Culture); }
+        }
+
+        /// <summary>
+        /// 日期格式不正确，例如：{0:yyyy-MM-dd HH:mm:ss}
+        /// </summary>
+        public static string InvalidDateTimeFormat
+        {
+            get { return ResourceManager.GetString("InvalidDateTimeFormat", Culture); }
+        }
+    }
+}

@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading;
+using JSON.GTA.Ali.API;
+using JSON.GTA.Ali.DAL;
+using JSON.GTA.Ali.Entity;
+using JSON.GTA.API.Contract;
+using JSON.GTA.BLL;
+using JSON.GTA.Entity;
+using JSON.GTA.Tasks;
+
+namespace JSON.GTA.Ali.BLL
+{
+    /// <summary>
+    /// The multi-shop order BLL's state that its other pieces share (no piece of the first commit
+    /// declares it): the shops it works on, their orders in memory, the order store and the
+    /// gateway clients, and the wait message the order page shows.
+    /// </summary>
+    public partial class MSOrderBLL
+    {
+        private readonly IMSOrderDAL _orderDAL;
+        private readonly IOrderApi _orderApi;
+        private readonly ILogisticsApi _logisticsApi;
+        private readonly OnlineDeliveryBLL onlindDeliveryBLL = new OnlineDeliveryBLL();
+        private readonly Func<List<AliOrder>, bool> _showOrderAddress;
+        private AutoResetEvent autoResetEvent = new AutoResetEvent(true);
+        private AutoResetEvent _synsAutoResetEvent = new AutoResetEvent(true);
+        private GTATask selectedLogisticsTask;
+        private ObservableCollection<AliOrder> _datas = new ObservableCollection<AliOrder>();
+        private string _waitMessage;
+        private bool _isWaiting;
+        private ObservableCollection<ExcelTemplateInfo> _exportSheet;
+
+        /// <summary>
+        /// Orders merged in this session (the last merge's new orders).
+        /// </summary>
+        private readonly List<AliOrder> mergerRecord = new List<AliOrder>();
+
+        /// <summary>
+        /// IOSS tax numbers per shop, given to the logistics orders of EU buyers.
+        /// </summary>
+        public Dictionary<OnlineShop, string> IossTaxs = new Dictionary<OnlineShop, string>();
+
+        private MSOrderBLL(OnlineShop shop, Func<List<AliOrder>, bool> showOrderAddress)
+        {
+            // With a shop, the BLL works on that shop alone; without, on every associated
+            // AliExpress shop.
+            Shops = shop != null
+                ? new[] { shop }
+                : AppContext.AssociatedShops.Where(s => s.ShopType == ShopType.Ali).ToArray();
+            CurrentShop = shop ?? Shops.FirstOrDefault();
+            ShopSetting = (CurrentShop == null ? null : CurrentShop.Setting as AliShopSetting) ?? new AliShopSetting();
+            _showOrderAddress = showOrderAddress ?? (orders => true);
+            _orderDAL = DALFactory.EnsureInstance.CreateMSOrderDAL();
+            _orderApi = OrderQmApi.Current;
+            _logisticsApi = LogisticsQmApi.Current;
+        }
+
+        public static MSOrderBLL CreateInstance(OnlineShop shop)
+        {
+            return new MSOrderBLL(shop, null);
+        }
+
+        public static MSOrderBLL CreateInstance(OnlineShop shop, Func<List<AliOrder>, bool> showOrderAddress)
+        {
+            return new MSOrderBLL(shop, showOrderAddress);
+        }
+
+        /// <summary>
+        /// The shops whose orders this BLL holds.
+        /// </summary>
+        public OnlineShop[] Shops { get; private set; }
+
+        /// <summary>
+        /// The shop given when created (else the first of Shops).
+        /// </summary>
+        public OnlineShop CurrentShop { get; private set; }
+
+        /// <summary>
+        /// The settings of CurrentShop (defaults when there is none).
+        /// </summary>
+        public AliShopSetting ShopSetting { get; private set; }
+
+        /// <summary>
+        /// The orders of all shops in memory.
+        /// </summary>
+        public ObservableCollection<AliOrder> Datas
+        {
+            get { return _datas; }
+            private set
+            {
+                _datas = value;
+                OnPropertyChanged("Datas");
+            }
+        }
+
+        public string WaitMessage
+        {
+            get { return _waitMessage; }
+            set
+            {
+                _waitMessage = value;
+                OnPropertyChanged("WaitMessage");
+            }
+        }
+
+        public bool IsWaiting
+        {
+            get { return _isWaiting; }
+            set
+            {
+                _isWaiting = value;
+                OnPropertyChanged("IsWaiting");
+            }
+        }
+
+        /// <summary>
+        /// Whether the preferred-logistics task is running.
+        /// </summary>
+        public bool IsSelectedLogistics { get; private set; }
+
+        public bool IsLicense => VerifyHelper.VerifyAli(Modules.AliOrder, false, true);
+
+        /// <summary>
+        /// The shop's IOSS tax number (the user's setting).
+        /// </summary>
+        public string GetTax(OnlineShop shop)
+        {
+            return SettingBLL.CreateInstance().GetTax(shop.ShopId);
+        }
+
+        /// <summary>
+        /// The marks an order gets by itself once it is stored, merged or split: those the shop's
+        /// settings turn on (postal code, name, address), then received and the Brazilian CPF.
+        /// </summary>
+        private void AutoMarkTags(AliOrder order)
+        {
+            var setting = (AliShopSetting)order.CurrentShop.Setting;
+            if (setting.IsZipAbnormalMark)
+                MarkZipError(order);
+            if (setting.IsAbnormalNameMark)
+                AbnormalAddressTag(order);
+            if (setting.IsAddressMark)
+                AutoAddressMark(order);
+            AutoMarkDelievered(order);
+            AutoMarkNotDutyCpf(new[] { order });
+        }
+
+        /// <summary>
+        /// Adds the mark to the orders, or takes it off them.
+        /// </summary>
+        public bool OrderAddOrRemoveMark(bool isAdd, List<AliOrder> orders, MemberMark mark)
+        {
+            return isAdd ? AddMark(orders.ToArray(), mark) : RemoveMark(orders.ToArray(), mark);
+        }
+    }
+}
