@@ -305,7 +305,7 @@ namespace JSON.GTA.Ali.Entity
         /// <summary>
         /// 欧盟责任人
         /// </summary>
-        public long? MsrEuId { get; set; }
+        public string MsrEuId { get; set; }
 
         public string MsrEuName { get; set; }
 

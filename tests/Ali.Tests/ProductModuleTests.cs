@@ -120,6 +120,23 @@ namespace Ali.Tests
             Assert.Equal(ModuleType.Relation, module.MarketingType);
             Assert.Equal("<p>text</p>" + target.ToHtml(), details[0].WebDetail.OfType<ProductDetailNewForHtml>().Single().Contents);
         }
+
+        [Fact]
+        public void EuResponsiblePersonEditSetsItOnTheCategorysProductsOnly()
+        {
+            var shop = new JSON.GTA.Entity.OnlineShop(7, JSON.GTA.API.Contract.ShopType.Ali, "cn1");
+            var model = new MsrEuModel(shop);
+            var argument = new JSON.GTA.Ali.BatchEdit.Processor.AlterMsrEuProcessor.Info { CategoryId = 11, MsrEuId = "5001", MsrEuName = "EU Rep" };
+            var inCategory = new AliProduct { CategoryId = 11 };
+            var other = new AliProduct { CategoryId = 12, MsrEuId = "42", MsrEuName = "Other" };
+
+            Assert.True(RunAction(model, 0, argument, ref inCategory));
+            RunAction(model, 0, argument, ref other);
+
+            Assert.Equal("5001", inCategory.MsrEuId);
+            Assert.Equal("EU Rep", inCategory.MsrEuName);
+            Assert.Equal("42", other.MsrEuId);
+        }
     }
 
     /// <summary>

@@ -75,7 +75,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
             {
                 switch (argument.DetailType)
                 {
-                    case DetailType.Web:
+                    case DetailType.WebDetail:
 
                         if (arg.WebDetail.IsEmptyAndGreaterThanZero())
                         {
@@ -119,7 +119,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
                             arg.WebDetail = argument.Datas.ToList();
                         }
                         break;
-                    case DetailType.Mobile:
+                    case DetailType.MobileDetail:
 
                         if (arg.MobileDetail.IsEmptyAndGreaterThanZero())
                         {
@@ -165,10 +165,10 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
                 deTail.LocaleType = argument.LocaleType;
                 switch (argument.DetailType)
                 {
-                    case DetailType.Web:
+                    case DetailType.WebDetail:
                         deTail.WebDetail = argument.Datas.ToList();
                         break;
-                    case DetailType.Mobile:
+                    case DetailType.MobileDetail:
                         deTail.MobileDetail = argument.Datas.ToList();
                         break;
                 }

@@ -153,7 +153,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
                                 this.WaitMessage = "";
                                 if (obj.HasError)
                                 {
-                                    UserInterfaceFactory.Message.ShowMessage(obj.Error.Message);
+                                    JSON.GTA.BasicLibrary.UserInterfaceFactory.Message.ShowMessage(obj.Error.Message);
                                     return;
                                 }
                                 this.Qualifications = obj.Result as CategoryQualification[];

@@ -91,7 +91,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
             /// these names.
             /// </summary>
             private System.Collections.Generic.List<CommonModel> _models = new System.Collections.Generic.List<CommonModel>{ 
-            new CommonModel("1"),new CommonModel("2")};
+            new CommonModel("1", null),new CommonModel("2", null)};
             public System.Collections.Generic.List<CommonModel> Models{
                 get
                 {
@@ -174,7 +174,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
                  {
                      // With no list, an empty "1" placeholder is added before the square so both
                      // slots exist, e.g. Rectangle=false gives ["1" (no value), "2"].
-                     value = new System.Collections.Generic.List<CommonModel>() { new CommonModel( "1" ), square };
+                     value = new System.Collections.Generic.List<CommonModel>() { new CommonModel("1", null), square };
                  }
              }
             return value;
