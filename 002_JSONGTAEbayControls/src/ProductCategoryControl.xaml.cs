@@ -60,9 +60,9 @@ namespace JSON.GTA.Ebay.Controls
             ONLINE_SHOP shop = this.CurrentShop;
             if (shop != null)
             {
-                _productBLL = JSON.GTA.Ebay.BLL.ProductBLL.CreateInstance(shop);
-                _categoryBLL = CategoryBLL.EnsureInstances(shop);
-                _detailsBLL = EbayBaseDetailsBLL.EnsureInstances(shop);
+                _productBLL = JSON.GTA.Ebay.BLL.ProductBLL.CreateInstance((OnlineShop)shop);
+                _categoryBLL = CategoryBLL.EnsureInstances((OnlineShop)shop);
+                _detailsBLL = EbayBaseDetailsBLL.EnsureInstances((OnlineShop)shop);
             }
             else
             {

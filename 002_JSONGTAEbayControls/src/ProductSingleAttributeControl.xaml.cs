@@ -65,7 +65,7 @@ namespace JSON.GTA.Ebay.Controls
             var attrValue = cmb.Items.Cast<EbayValueRecommendationType>().Where(val => val.Value == txt).FirstOrDefault();
             if (attrValue == null)
             {
-                attrValue = new EbayValueRecommendationType() { Value = txt, IsSelect = true, IsCustom = true };
+                attrValue = new EbayValueRecommendationType((EbayNameRecommendationType)cmb.Tag) { Value = txt, IsSelect = true, IsCustom = true };
                 var sc = cmb.Items.Cast<EbayValueRecommendationType>().ToList();
                 sc.Add(attrValue);
                 ((EbayNameRecommendationType)cmb.Tag).ValueRecommendation = sc.ToArray();

@@ -554,5 +554,13 @@ namespace JSON.GTA
         {
             get { return ResourceManager.GetString("ProductsListed", Culture); }
         }
+
+        /// <summary>
+        /// 请先选择站点
+        /// </summary>
+        public static string PleaseSelectSite
+        {
+            get { return ResourceManager.GetString("PleaseSelectSite", Culture); }
+        }
     }
 }
