@@ -317,7 +317,7 @@ namespace JSON.GTA.Ali.Entity
         /// <summary>
         /// 采集时的类目与属性映射
         /// </summary>
-        public object CaptureMappingInfo { get; set; }
+        public MappingModel CaptureMappingInfo { get; set; }
         #endregion
 
         #region 价格与库存

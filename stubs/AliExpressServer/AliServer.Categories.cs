@@ -31,6 +31,11 @@ namespace AliExpressServer
             /// Freight templates ({templateId, templateName, default}).
             /// </summary>
             public readonly List<JObject> FreightTemplates = new List<JObject>();
+
+            /// <summary>
+            /// Cainiao logistics announcements ({anouncement_id, title, content, uri, create_datetime}).
+            /// </summary>
+            public readonly List<JObject> Announcements = new List<JObject>();
         }
 
         private void AddProductRoutes()
@@ -39,15 +44,18 @@ namespace AliExpressServer
             _routes["api.getPostCategoryById"] = GetPostCategory;
             _routes["api.getChildAttributesResultByPostCateIdAndPath"] = GetCategoryAttributes;
             _routes["api.findAeProductDetailModuleListByQurey"] = FindDetailModules;
+            _routes["aliexpress.logistics.redefining.getlogisticsannouncement"] = (shop, parameters) =>
+                new JObject { { "result_success", true }, { "result_list", new JArray(shop.Announcements.Select(a => a.DeepClone())) } };
             _routes["api.listFreightTemplate"] = (shop, parameters) =>
                 new JObject { { "success", true }, { "aeopFreightTemplateDTOList", new JArray(shop.FreightTemplates.Select(t => t.DeepClone())) } };
         }
 
         /// <summary>
-        /// shops.json may hold "categories" (as Shop.Categories), "attributes" ({"categoryId":[...]}) "detailModules" and "freightTemplates".
+        /// shops.json may hold "categories" (as Shop.Categories), "attributes" ({"categoryId":[...]}) "detailModules", "freightTemplates" and "announcements".
         /// </summary>
         private static void LoadProductData(Shop shop, JToken item)
         {
+            shop.Announcements.AddRange((item["announcements"] as JArray ?? new JArray()).OfType<JObject>());
             shop.FreightTemplates.AddRange((item["freightTemplates"] as JArray ?? new JArray()).OfType<JObject>());
             shop.DetailModules.AddRange((item["detailModules"] as JArray ?? new JArray()).OfType<JObject>());
             shop.Categories.AddRange((item["categories"] as JArray ?? new JArray()).OfType<JObject>());
