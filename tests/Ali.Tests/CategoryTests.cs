@@ -62,6 +62,15 @@ namespace Ali.Tests
                 Assert.Equal(10, bll.GetInitialCategoryID(12));
                 Assert.Equal(new long[] { 11, 99 }, bll.GetLocalLeafCategoryListByIds(new long[] { 11, 99 }).Select(c => c.ID));
                 Assert.Equal("Unknown category", bll.GetLocalLeafCategoryListByIds(new long[] { 99 }).Single().EnName);
+
+                // colour pictures: allowed everywhere until the list is loaded, then by the first-level category
+                bll.CategoryIds = null;
+                Assert.True(bll.GetColourAtla(12));
+                Assert.False(bll.GetColourAtla(0));
+                bll.CategoryIds = new long[] { 10 };
+                Assert.True(bll.GetColourAtla(12));
+                bll.CategoryIds = new long[] { 20 };
+                Assert.False(bll.GetColourAtla(12));
             }
         }
 
