@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using JSON.GTA.Ali.Entity;
+using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
 using JSON.GTA.Infrastructure;
 using JSON.GTA.Infrastructure.Events;

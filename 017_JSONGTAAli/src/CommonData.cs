@@ -1,4 +1,4 @@
-using System.Collections.Generic;using JSON.GTA.ComponentModel.Exporter;
+using System.Collections.Generic;using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
 
 namespace JSON.GTA.Ali
