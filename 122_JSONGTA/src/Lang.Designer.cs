@@ -420,6 +420,14 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// 请至少选择一种消息类型
+        /// </summary>
+        public static string ChooseAtLeastOneMessageTypes
+        {
+            get { return ResourceManager.GetString("ChooseAtLeastOneMessageTypes", Culture); }
+        }
+
+        /// <summary>
         /// 结束时间必须大于开始时间
         /// </summary>
         public static string EndTimeMustBeGreaterThanStartTime

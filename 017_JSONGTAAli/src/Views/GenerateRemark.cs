@@ -50,7 +50,7 @@ namespace JSON.GTA.Ali.Views
         /// </summary>
         string GetDatasFile(string typeName)
         {
-            string datasDir = OnlineShop.GetPlatformSettingPath(ShopType.Aliexpress);
+            string datasDir = OnlineShop.GetPlatformSettingPath(ShopType.Ali);
             if (!Directory.Exists(datasDir))
             {
                 Directory.CreateDirectory(datasDir);
