@@ -50,5 +50,13 @@ namespace JSON.GTA.Logistics
         {
             get { return ResourceManager.GetString("GreaterThanZero", Culture); }
         }
+
+        /// <summary>
+        /// 选中的订单中没有可用 {0} 打印面单的订单
+        /// </summary>
+        public static string NotUsableOrderForPrintLabels
+        {
+            get { return ResourceManager.GetString("NotUsableOrderForPrintLabels", Culture); }
+        }
     }
 }

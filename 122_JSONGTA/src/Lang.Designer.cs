@@ -466,5 +466,45 @@ namespace JSON.GTA
         {
             get { return ResourceManager.GetString("VerifyItem", Culture); }
         }
+
+        /// <summary>
+        /// 包裹号重复，是否继续？
+        /// </summary>
+        public static string PackageCodeRepeatMessage
+        {
+            get { return ResourceManager.GetString("PackageCodeRepeatMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 正在保存包裹物流信息（{0}/{1}）……
+        /// </summary>
+        public static string SavingPacketLogisticsMessageFormat
+        {
+            get { return ResourceManager.GetString("SavingPacketLogisticsMessageFormat", Culture); }
+        }
+
+        /// <summary>
+        /// 确定要移除这条运单号吗？
+        /// </summary>
+        public static string RemoveInputTrackingNumberItemConfirmMessage
+        {
+            get { return ResourceManager.GetString("RemoveInputTrackingNumberItemConfirmMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 请输入包裹号
+        /// </summary>
+        public static string PleaseInputPackageID
+        {
+            get { return ResourceManager.GetString("PleaseInputPackageID", Culture); }
+        }
+
+        /// <summary>
+        /// 包裹号输入有误
+        /// </summary>
+        public static string InputPackageIDError
+        {
+            get { return ResourceManager.GetString("InputPackageIDError", Culture); }
+        }
     }
 }

@@ -7,14 +7,11 @@ using JSON.GTA.Wish.BLL;
 using JSON.GTA.Entity;
 using JSON.GTA.Wish.Entity;
 using JSON.GTA.ControlLibrary;
-using JSON.GTA.ControlLibrary.CustomControl;
 using JSON.GTA.Security;
 using JSON.GTA.Tasks;
 using JSON.GTA.BLL;
 using JSON.GTA.Utilities;
-using JSON.GTA.Language;
 using JSON.GTA.Wish.DataConverter;
-using JSON.GTA.Wish.IDataConverter;
 using Microsoft.Win32;
 
 namespace JSON.GTA.Wish.ViewModels

@@ -1,7 +1,6 @@
 using JSON.GTA.Commands;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
-using JSON.GTA.Util;
 using JSON.GTA.Wish.BLL;
 using JSON.GTA.Wish.Entity;
 using System;

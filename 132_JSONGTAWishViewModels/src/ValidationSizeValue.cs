@@ -3,7 +3,6 @@ namespace JSON.GTA.Wish.ViewModels
     using JSON.GTA.Entity;
     using JSON.GTA.Wish.BLL;
     using JSON.GTA.Wish.Entity;
-    using JSON.GTA.Wish.UI.ShopMgt.Commands;
     using System;
     using System.Globalization;
     using System.Linq;

@@ -1,4 +1,3 @@
-using JSON.GTA.Util;
 using JSON.GTA.Wish.BLL;
 using JSON.GTA.Wish.Entity;
 using System;

@@ -106,6 +106,7 @@ namespace JSON.GTA.BatchEditBase
             set
             {
                 _argument = value;
+                _isInitArgument = true;
                 // Change is raised on every set, even when the value is equal.
                 this.OnArgumentChanged();
             }

@@ -6,7 +6,6 @@ using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 using JSON.GTA.Wish.BLL;
 using JSON.GTA.Wish.Entity;
-using JSON.GTA.Wish.Resource;
 using System;
 using System.Collections.Generic;
 using System.IO;

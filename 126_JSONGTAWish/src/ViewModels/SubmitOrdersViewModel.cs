@@ -255,7 +255,7 @@ namespace JSON.GTA.Wish.ViewModels
             }
         }
 
-        public void AddMarks(DataInfo[] markDatas, API.Contract.MemberMark[] marks)
+        public void AddMarks(DataInfo[] markDatas, JSON.GTA.API.Contract.MemberMark[] marks)
         {
             // The array is sized to markDatas, so entries without an invoice leave null slots that
             // are passed on. The count check is false only when markDatas is empty.

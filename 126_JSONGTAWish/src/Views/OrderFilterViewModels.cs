@@ -8,6 +8,7 @@ using JSON.GTA.BLL;
 using JSON.GTA.Entity;
 using JSON.GTA.Wish.BLL;
 using JSON.GTA.Wish.Entity;
+using JSON.GTA.Entity.Filter;
 
 namespace JSON.GTA.Wish.Views
 {
