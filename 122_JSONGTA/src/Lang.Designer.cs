@@ -506,5 +506,53 @@ namespace JSON.GTA
         {
             get { return ResourceManager.GetString("InputPackageIDError", Culture); }
         }
+
+        /// <summary>
+        /// 该运单号或包裹号已在列表中
+        /// </summary>
+        public static string RepeatTrackingNumber
+        {
+            get { return ResourceManager.GetString("RepeatTrackingNumber", Culture); }
+        }
+
+        /// <summary>
+        /// 没有找到对应的包裹
+        /// </summary>
+        public static string NotFoundPackage
+        {
+            get { return ResourceManager.GetString("NotFoundPackage", Culture); }
+        }
+
+        /// <summary>
+        /// 确认
+        /// </summary>
+        public static string ConfirmTitle
+        {
+            get { return ResourceManager.GetString("ConfirmTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 店铺 {0} 的 {1} 初始化失败：{2}
+        /// </summary>
+        public static string InitializingFailedMessageFormat
+        {
+            get { return ResourceManager.GetString("InitializingFailedMessageFormat", Culture); }
+        }
+
+        /// <summary>
+        /// 正在加载订单，请稍候……
+        /// </summary>
+        public static string LoadOrderWaitMessage
+        {
+            get { return ResourceManager.GetString("LoadOrderWaitMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 请先选择订单
+        /// </summary>
+        public static string NotSelectedToOrder
+        {
+            get { return ResourceManager.GetString("NotSelectedToOrder", Culture); }
+        }
     }
 }

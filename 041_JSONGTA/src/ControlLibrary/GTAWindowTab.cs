@@ -67,7 +67,9 @@ namespace JSON.GTA.ControlLibrary
         EfficiencyBoostWindow,
         QueryWindow,
         AdvertisementWindow,
-        MyAssetsWindow
+        MyAssetsWindow,
+        [Display(Name = "Wish订单")]
+        wl_CustomerOrders
 
     }
 }

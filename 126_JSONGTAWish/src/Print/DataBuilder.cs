@@ -183,20 +183,20 @@ namespace JSON.GTA.Wish.Print
 						JSON.GTA.Wish.Entity.WishOrder o4 = o3.Parameter;
 						// The constructor starts the picture download and appends "sku * qty ; "
 						// to localRemark. For example, two orders give "A1 * 2 ; B7 * 1 ; ".
-						var product = new DataBuilder.PrintProduct(package.PackageID, o4, ref localRemark);
-						product.TradeName = o3.ENDeclareName;
-						product.TradeNameCN = o3.CHDeclareName;
-						product.DeclarePrice = o3.DeclaredValue;
-						product.DeclareWeight = o3.DeclaredWeight;
-						product.DeclareNumber = o3.Number;
-						product.InventoryName = o4.InventoryName;
-						product.InventoryPositions = o4.InventoryPositions;
-						product.InventoryProperties = o4.InventoryProperties;
-						product.InventoryRemark = o4.InventoryRemark;
+						var printProduct = new DataBuilder.PrintProduct(package.PackageID, o4, ref localRemark);
+						printProduct.TradeName = o3.ENDeclareName;
+						printProduct.TradeNameCN = o3.CHDeclareName;
+						printProduct.DeclarePrice = o3.DeclaredValue;
+						printProduct.DeclareWeight = o3.DeclaredWeight;
+						printProduct.DeclareNumber = o3.Number;
+						printProduct.InventoryName = o4.InventoryName;
+						printProduct.InventoryPositions = o4.InventoryPositions;
+						printProduct.InventoryProperties = o4.InventoryProperties;
+						printProduct.InventoryRemark = o4.InventoryRemark;
 						// Weight mirrors the declared weight at this point. Weight is not rescaled
 						// below, but DeclareWeight is.
-						product.Weight = product.DeclareWeight;
-						products.Add(product);
+						printProduct.Weight = printProduct.DeclareWeight;
+						products.Add(printProduct);
 						totalDeclarenum += o3.Number;
 						totalDeclarePrice += o3.DeclaredValue;
 						weight += o3.DeclaredWeight;

@@ -11,6 +11,7 @@ using JSON.GTA.ControlLibrary;
 using JSON.GTA.Controls.Print;
 using JSON.GTA.BLL;
 using JSON.GTA.Wish.Views;
+using Image = System.Windows.Controls.Image;
 
 namespace JSON.GTA.Wish.Print
 {

@@ -355,7 +355,7 @@ namespace JSON.GTA.Wish.ViewModels
         {
             // The directory is created on every call, so SaveConfig never fails for a missing
             // folder.
-            string dir = OnlineShop.GetPlatformSettingPath(API.Contract.ShopType.Wish);
+            string dir = OnlineShop.GetPlatformSettingPath(JSON.GTA.API.Contract.ShopType.Wish);
             if (!Directory.Exists(dir))
             {
                 Directory.CreateDirectory(dir);
@@ -388,7 +388,7 @@ namespace JSON.GTA.Wish.ViewModels
                 WishInvoice invoice;
                 // A lookup that finds nothing throws so the catch below turns it into Message. Any
                 // other ScanType leaves both Invoice and Message null.
-                if (ScanType == ScanningType.跟踪号)
+                if (ScanType == ScanningType.运单号)
                 {
                     invoice = OrderBLL.CreateInstance(AppContext.CurrentShop).FindForMemoryInvoiceByTracking(ScanNumber);
                     if (invoice != null)

@@ -21,7 +21,7 @@ namespace JSON.GTA.Wish.Views
         /// </summary>
         private string GetDatasFile(string typeName)
         {
-            var filePath = Path.Combine(GTA.Entity.OnlineShop.GetPlatformPath(API.Contract.ShopType.WISH), "Configuration");
+            var filePath = Path.Combine(GTA.Entity.OnlineShop.GetPlatformPath(JSON.GTA.API.Contract.ShopType.Wish), "Configuration");
             if (!Directory.Exists(filePath))
             {
                 Directory.CreateDirectory(filePath);
@@ -101,23 +101,23 @@ namespace JSON.GTA.Wish.Views
                         // bracketed text, so both must spell the same name.
                         switch (token)
                         {
-                            case lang.productName:
+                            case string t when t == lang.productName:
                                 // A null ProductName throws here.
                                 OnlineRemark = OnlineRemark.Replace("[产品名称]", p.ProductName.Trim());
                                 break;
-                            case lang.productSytle:
+                            case string t when t == lang.productType:
                                 OnlineRemark = OnlineRemark.Replace("[产品样式]", ("颜色:" + p.Color) + (" 大小:" + p.Size));
                                 break;
-                            case lang.sku:
+                            case string t when t == lang.sku:
                                 OnlineRemark = OnlineRemark.Replace("[商家编码]", p.SKU);
                                 break;
-                            case lang.productQuantity:
+                            case string t when t == lang.productQuantity:
                                 OnlineRemark = OnlineRemark.Replace("[产品数量]", p.Quantity.ToString());
                                 break;
-                            case lang.DeclareCnName:
+                            case string t when t == lang.DeclareCnName:
                                 OnlineRemark = OnlineRemark.Replace("[中文品名]", p.DeclareTradeNameCN);
                                 break;
-                            case lang.DeclareEnName:
+                            case string t when t == lang.DeclareEnName:
                                 OnlineRemark = OnlineRemark.Replace("[英文品名]", p.DeclareTradeName);
                                 break;
                         }
