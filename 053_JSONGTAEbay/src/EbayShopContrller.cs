@@ -139,11 +139,19 @@ namespace JSON.GTA.Ebay
         }
 
         /// <summary>
-        /// 产品管理与订单管理有页面，其他菜单返回 null
+        /// 产品管理与订单管理打开各自的页面，其他菜单返回 null
         /// </summary>
         public Page CreateNewPage(OnlineShop currentShop, NavigationMenus navigationMenu)
         {
-            return null;
+            switch (navigationMenu)
+            {
+                case Menus.ProductsManage:
+                    return new ProductsManage(currentShop);
+                case Menus.OrderManage:
+                    return new OrderManage(currentShop);
+                default:
+                    return null;
+            }
         }
 
         public GtaNotice[] GetLogisticsGetannouncement(OnlineShop currentShop)
