@@ -7,6 +7,7 @@ namespace JSON.GTA.Wish.ViewModels
     using System.Globalization;
     using System.Linq;
     using System.Windows.Controls;
+    using AppContext = JSON.GTA.AppContext;
 
     /// <summary>
     /// WPF binding rule that checks a typed size or color against the current shop's product

@@ -113,5 +113,33 @@ namespace Wish.Tests
             Assert.Equal(2, split.Length);
             Assert.All(split, i => Assert.Single(i.OrderList));
         }
+
+        [Fact]
+        public void ScannedTrackingNumberFindsItsPackage()
+        {
+            _fixture.Server.AddMerchant("merchant-scan");
+            _fixture.AddOrder("merchant-scan", "s-1", "CONFIRMED", 1);
+            ProgramHost.Run(ScanPackage, "merchant", "merchant-scan", "token", _fixture.Server.IssueToken("merchant-scan"));
+        }
+
+        static void ScanPackage()
+        {
+            WishShop wishShop;
+            var bll = OpenOrderStore(out wishShop);
+            var invoice = new WishInvoice(new JSON.GTA.Wish.API.OrderAPI().GetOneOrder("s-1", wishShop), wishShop) { TrackingNumber = "LX123456789CN" };
+            DALFactory.CreateOrderDAL(AppContext.AssociatedShops[0]).SaveInvoice(invoice);
+            bll.EndInitialize(bll.BeginInitialize());
+            AppContext.CurrentShop = AppContext.AssociatedShops[0];
+
+            var found = new JSON.GTA.Wish.ViewModels.DataInfo("LX123456789CN", JSON.GTA.Wish.ViewModels.ScanningType.运单号);
+            var missing = new JSON.GTA.Wish.ViewModels.DataInfo("LX000000000CN", JSON.GTA.Wish.ViewModels.ScanningType.运单号);
+            for (int i = 0; i < 100 && (found.Invoice == null || missing.Message == null); i++)
+                System.Threading.Thread.Sleep(50);
+
+            Assert.Equal(new[] { "s-1" }, found.Invoice.OrderList.Select(o => o.OrderID).ToArray());
+            Assert.Null(found.Message);
+            Assert.Null(missing.Invoice);
+            Assert.Equal(JSON.GTA.Lang.NotFoundPackage, missing.Message);
+        }
     }
 }
