@@ -61,4 +61,12 @@ namespace JSON.GTA.Wish.Entity
         public static string VariantsSku { get { return ResourceManager.GetString("VariantsSku"); } }
         public static string WaitUpdatePackage { get { return ResourceManager.GetString("WaitUpdatePackage"); } }
     }
+
+    /// <summary>
+    /// The module's error texts (WishLang.resx).
+    /// </summary>
+    public static class Errors
+    {
+        public static string CheckedOperationStatus { get { return WishLang.ResourceManager.GetString("CheckedOperationStatus"); } }
+    }
 }

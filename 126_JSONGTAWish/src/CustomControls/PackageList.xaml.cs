@@ -13,6 +13,7 @@ using JSON.GTA.Utilities;
 using JSON.GTA.Controls;
 using GTA.Collect.Model;
 using JSON.GTA.BLL;
+using GenerateRemark = JSON.GTA.Wish.Views.GenerateRemark;
 
 namespace JSON.GTA.Wish.CustomControls
 {
