@@ -1,6 +1,7 @@
 // Stand-ins (see PlatformNotInBuildController): the controllers 124's MainWindowViewModel names for
 // the platforms whose modules are not in the first commit.
 using JSON.GTA.Entity;
+using JSON.GTA.API.Contract;
 using JSON.GTA.Platforms;
 
 namespace JSON.GTA.Shopee
@@ -8,6 +9,9 @@ namespace JSON.GTA.Shopee
     public class ShopeeShopContrller : PlatformNotInBuildController
     {
         public static readonly IShopContrller Current = new ShopeeShopContrller();
+
+        /// <summary>添加店铺窗口选的店铺类型（跨境、本土……）</summary>
+        public StoreType SelectStoreType { get; set; }
     }
 }
 
@@ -40,6 +44,9 @@ namespace JSON.GTA.Lazada
     public class LazadaShopContrller : PlatformNotInBuildController
     {
         public static readonly IShopContrller Current = new LazadaShopContrller();
+
+        /// <summary>授权得到的店铺类型（替身未授权：为空）</summary>
+        public StoreType[] ShopTypes { get; private set; }
     }
 }
 

@@ -32,5 +32,10 @@ namespace JSON.GTA.BLL
         /// </summary>
         ScarlettOrder,
         DistributeOrder,
+        /// <summary>
+        /// The modes the system settings offer (SystemSetting's cbxShopModel).
+        /// </summary>
+        Ibox,
+        OpenApp,
     }
 }

@@ -1,8 +1,6 @@
 using Aliyun.OSS;
 using Aliyun.OSS.Common;
 using JSON.GTA.API.Contract;
-using JSON.GTA.QiMenOss;
-using JSON.GTA.Trackers;
 using JSON.GTA.Utilities;
 using Ms.Oss.Sdk;
 using System;

@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using JSON.GTA.Entity;
+using JSON.GTA.Utilities;
 
 namespace JSON.GTA.BLL
 {
     /// <summary>
-    /// 执行群发邮件任务：从任务的当前位置起逐位客户发信，发信账号轮流使用，两封之间等待 IntervalSeconds
+    /// 执行群发邮件任务：从任务的当前位置起逐位客户发信，发信账号轮流使用，两封之间等待 IntervalSeconds。
+    /// 发送中的任务保存在 Data\SendEmailTasks（文件名为 Guid），完成后删除；下次启动时可读回继续
     /// </summary>
     public class SendEmailBLL
     {
@@ -28,6 +32,7 @@ namespace JSON.GTA.BLL
         public void Send(Action<SendEmailTask, bool, bool> progress)
         {
             _task.Status = SendStatus.Sending;
+            Save(_task);
             try
             {
                 var datas = _task.Datas ?? new SendEmailTask.Data[0];
@@ -35,6 +40,7 @@ namespace JSON.GTA.BLL
                 {
                     bool sent = SendOne(datas[i], i);
                     _task.Postion = i + 1;
+                    Save(_task);
                     progress?.Invoke(_task, false, false);
                     if (sent && i + 1 < datas.Length && _task.IntervalSeconds > 0)
                         progress?.Invoke(_task, true, false);
@@ -43,9 +49,11 @@ namespace JSON.GTA.BLL
             catch (Exception)
             {
                 _task.Status = SendStatus.Pause;
+                Save(_task);
                 throw;
             }
             _task.Status = _task.FailCount == 0 ? SendStatus.Complete : SendStatus.Error;
+            DeleteItem(_task);
             progress?.Invoke(_task, false, true);
         }
 
@@ -86,6 +94,57 @@ namespace JSON.GTA.BLL
                     return true;
                 }
             }
+        }
+
+        /// <summary>
+        /// 未完成的任务所在的目录
+        /// </summary>
+        public static string SavePath
+        {
+            get { return Path.Combine(AppUtility.DataPath, "SendEmailTasks"); }
+        }
+
+        private static string GetFileName(SendEmailTask task)
+        {
+            return Path.Combine(SavePath, task.Guid.ToString("N") + ".xml");
+        }
+
+        private static void Save(SendEmailTask task)
+        {
+            Directory.CreateDirectory(SavePath);
+            task.Serialize(GetFileName(task), SerializeType.Xml);
+        }
+
+        /// <summary>
+        /// 读回上次未发送完的任务（读不出的文件跳过）
+        /// </summary>
+        public static SendEmailTask[] ReadUnfinishedTasks()
+        {
+            var tasks = new List<SendEmailTask>();
+            if (Directory.Exists(SavePath))
+            {
+                foreach (var file in Directory.GetFiles(SavePath, "*.xml"))
+                {
+                    try
+                    {
+                        tasks.Add(file.Deserialize<SendEmailTask>(SerializeType.Xml));
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+            }
+            return tasks.ToArray();
+        }
+
+        /// <summary>
+        /// 删除保存的任务
+        /// </summary>
+        public static void DeleteItem(object item)
+        {
+            var fileName = GetFileName((SendEmailTask)item);
+            if (File.Exists(fileName))
+                File.Delete(fileName);
         }
     }
 }

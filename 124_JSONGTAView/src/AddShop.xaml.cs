@@ -19,6 +19,7 @@ using JSON.GTA.Utilities;
 using JSON.GTA.View.ViewModels;
 using System.ComponentModel;
 using JSON.GTA.BLL;
+using JSON.GTA.BasicLibrary;
 
 namespace JSON.GTA.View
 {
@@ -84,10 +85,10 @@ namespace JSON.GTA.View
         {
             if (result.Error != null)
             {
-                if (result.Error is ErrorMsgException && (result.Error as ErrorMsgException).Detail.Type == Modules.ShopSettings)
+                if (result.Error is ErrorMsgException && (result.Error as ErrorMsgException).Detail.Type == ErrorType.ShopSettings)
                 {
                     var buyGuid = ModuleLicense.GetModuleId(Modules.ShopSettings);
-                    if (UserInterfaceFactory.Message.ShowDialogWindow(LangForButton.Buy, "您绑定的网店已超出最大网店数，如需绑定更多网店，请点击购买？", new[] { LangForButton.Buy, LangForButton.Cancel }, LangForButton.Buy, LangForButton.Cancel) == LangForButton.Buy)
+                    if (BasicLibrary.UserInterfaceFactory.Message.ShowDialogWindow(LangForButton.Buy, "您绑定的网店已超出最大网店数，如需绑定更多网店，请点击购买？", new[] { LangForButton.Buy, LangForButton.Cancel }, LangForButton.Buy, LangForButton.Cancel) == LangForButton.Buy)
                     {
                         WebUtility.OpenUrl(WebUtility.GetBuyUri(buyGuid));
                     }
@@ -286,7 +287,7 @@ namespace JSON.GTA.View
 
                 case ShopType.Wish:
                 case ShopType.HaiRen:
-                case ShopType.Alixpress:
+                case ShopType.Ali:
                 case ShopType.DgateShop:
                 case ShopType.AliExpressHosting:
                     // Runs on a worker thread. An error whose message contains "http" is treated
@@ -300,13 +301,13 @@ namespace JSON.GTA.View
                             else
                                 MessageBoxHelper.ShowMessage(obj.Error.Message);
                         }
-                        if (_viewModel.SelectedShopType == ShopType.Alixpress)
+                        if (_viewModel.SelectedShopType == ShopType.Ali)
                         {
                             _stackPanel.Visibility = Visibility.Collapsed;
                         }
                     });
                     break;
-                case ShopType.DHgate:
+                case ShopType.DhGate:
                 case ShopType.Ebay:
                     _Copy.Visibility = Visibility.Visible;
                     SetText(Entity.Authorization.OpenUrl((int)_viewModel.SelectedShopType), false);
@@ -345,7 +346,7 @@ namespace JSON.GTA.View
         {
             switch (_viewModel.SelectedShopType)
             {
-                case ShopType.DHgate:
+                case ShopType.DhGate:
                 case ShopType.Shopee:
                 case ShopType.Lazada:
                 case ShopType.Shopify:
@@ -408,7 +409,7 @@ namespace JSON.GTA.View
             {
                 case ShopType.Wish:
                 case ShopType.HaiRen:
-                case ShopType.Alixpress:
+                case ShopType.Ali:
                 case ShopType.DgateShop:
                     ThreadProxy.Execute(_viewModel.Authorize, _viewModel.SelectedShopContrller, (obj) =>
                     {
@@ -419,7 +420,7 @@ namespace JSON.GTA.View
                             else
                                 MessageBoxHelper.ShowMessage(obj.Error.Message);
                         }
-                        if (_viewModel.SelectedShopType == ShopType.Alixpress)
+                        if (_viewModel.SelectedShopType == ShopType.Ali)
                         {
                             _stackPanel.Visibility = Visibility.Collapsed;
                         }
@@ -435,7 +436,7 @@ namespace JSON.GTA.View
                     }
                     SetText(Entity.Authorization.OpenUrl((int)_viewModel.SelectedShopType, _viewModel.ShopifyShopName), true);
                     break;
-                case ShopType.DHgate:
+                case ShopType.DhGate:
                 case ShopType.Ebay:
                 case ShopType.Lazada:
                     _Copy.Visibility = Visibility.Visible;
@@ -567,13 +568,13 @@ namespace JSON.GTA.View
                     new ShopInfo(){ShopType=ShopType.Wish,IsSelect=false},
                     new ShopInfo(){ShopType=ShopType.Ebay,IsSelect=false},
                     new ShopInfo(){ShopType=ShopType.HaiRen,IsSelect=false},
-                    new ShopInfo(){ShopType=ShopType.DHgate,IsSelect=false},
+                    new ShopInfo(){ShopType=ShopType.DhGate,IsSelect=false},
                     new ShopInfo(){ShopType=ShopType.Shopee,IsSelect=false},
                     new ShopInfo(){ShopType=ShopType.LubanEbay,IsSelect=false},
                     new ShopInfo(){ShopType=ShopType.Shopify,IsSelect=false},
                     new ShopInfo(){ShopType=ShopType.PersonalShopify,IsSelect=false},
                     new ShopInfo(){ShopType=ShopType.Lazada,IsSelect=false},
-                    new ShopInfo(){ShopType=ShopType.Alixpress,IsSelect=false},
+                    new ShopInfo(){ShopType=ShopType.Ali,IsSelect=false},
                     new ShopInfo(){ShopType=ShopType.DgateShop,IsSelect=false},
                     new ShopInfo(){ShopType=ShopType.AliExpressHosting,IsSelect=false},
                 };

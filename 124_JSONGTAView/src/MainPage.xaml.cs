@@ -84,7 +84,7 @@ namespace JSON.GTA.View
                 //未关联店铺 弹出添加店铺 如果不关联则关闭窗口
                 if(AppContext.AssociatedShops.Count == 0)
                 {
-                    AddShop addshop = new AddShop(ShopType.淘宝天猫);
+                    AddShop addshop = new AddShop(ShopType.Ali);
                     addshop.Owner = Window.GetWindow(this);
                     addshop.ShowDialog();
                     if(AppContext.AssociatedShops.Count ==0)
@@ -288,7 +288,7 @@ namespace JSON.GTA.View
             }
                 Image image = (Image)sender;
             ShopType shopType = (ShopType)Enum.Parse(typeof(ShopType), image.Tag.ToString());
-            if (shopType != ShopType.未知)
+            if (shopType != ShopType.None)
             {
                 AddShop addshop = new AddShop(shopType);
                 addshop.ShowDialog();
@@ -403,7 +403,7 @@ namespace JSON.GTA.View
         private GtaNotice[] GetLogisticsGetannouncement()
         {
             // FirstOrDefault may pass null when no such shop is authorized.
-            return AliShopContrller.Current.GetLogisticsGetannouncement(AppContext.AssociatedShops.FirstOrDefault(o => o.ShopType == ShopType.淘宝天猫 && o.Authrized));
+            return AliShopContrller.Current.GetLogisticsGetannouncement(AppContext.AssociatedShops.FirstOrDefault(o => o.ShopType == ShopType.Ali && o.Authrized));
         }
         #endregion 
     }

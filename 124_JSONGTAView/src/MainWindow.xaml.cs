@@ -800,7 +800,7 @@ namespace JSON.GTA.View
 
             foreach (SendEmailTask item in SendEmailBLL.ReadUnfinishedTasks())
             {
-                item.Status = SendStatus.BeginTask;
+                item.Status = SendStatus.Pause;
                 taskDatas.Add(
                     new ControlLibrary.UnfinishedTasks.TaskData(
                         item.TaskTitle, 

@@ -138,7 +138,7 @@ namespace JSON.GTA.View
 
                 LoadDatas();
                 Configurations = Enum.GetValues(typeof(TranslationConfiguration)).OfType<TranslationConfiguration>().ToArray();
-                Configuration = SettingBLL.CreateInstance().GetSetting(SettingKeys.Translation_Configuration).ToEmun(TranslationConfiguration.DefaultValue);
+                Configuration = SettingBLL.CreateInstance().GetSetting(SettingKeys.TranslationConfiguration).ToEmun(TranslationConfiguration.FreeOfCharge);
                 // The account data is refreshed first so that the quota shown is current.
                 AppContext.ReadData();
                 DeposiotCharacter = AppContext.CharactersRemaining;
@@ -375,7 +375,7 @@ namespace JSON.GTA.View
                 try
                 {
                     SaveData();
-                    SettingBLL.CreateInstance().SaveSetting(SettingKeys.Translation_Configuration, Configuration.ToString());
+                    SettingBLL.CreateInstance().SaveSetting(SettingKeys.TranslationConfiguration, Configuration.ToString());
                     SaveDataForBrowser();
                     File.WriteAllText(WindowBackgroundColorPath, Background);
 

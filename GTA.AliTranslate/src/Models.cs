@@ -65,6 +65,11 @@ namespace GTA.AliTranslate.Models
         /// </summary>
         public long Deposit { get; set; }
 
+        /// <summary>
+        /// 已用字符数；服务未给出时为 null
+        /// </summary>
+        public long? CharactersUsed { get; set; }
+
         public override string ToString()
         {
             return (Deposit / 10000d).ToString("0.0000");

@@ -15,6 +15,10 @@ namespace JSON.GTA.API.Contract
         /// 产品在该时间段已有设置，Message 为这些产品的 Id，以逗号分隔
         /// </summary>
         ErrorInsert = 10,
+        /// <summary>
+        /// 绑定的网店超出会员可绑定的数量（模块 ShopSettings 的编号）
+        /// </summary>
+        ShopSettings = 19,
     }
 
     /// <summary>

@@ -1,6 +1,7 @@
 // Stand-in for the MelroDex (translation / image service) account authorization: the service's
 // sign-in is not rebuilt. No member has an authorization state there, and authorizing this machine
-// is refused, so the main window's authorization check (IsAuthorization) answers "not authorized".
+// is refused, so the main window's authorization check (IsAuthorization) answers "not authorized";
+// the paid translation's balance is 0.
 namespace JSON.GTA.BasicLibrary.MelroDex
 {
     public class MelroDexAuthState
@@ -21,10 +22,23 @@ namespace JSON.GTA.BasicLibrary.MelroDex
         {
             return false;
         }
+
+        /// <summary>
+        /// 会员在服务上的高级翻译账户：替身不计费，余额为 0
+        /// </summary>
+        public global::GTA.AliTranslate.Models.UserDepositModel GetDeposit(int memberId)
+        {
+            return new global::GTA.AliTranslate.Models.UserDepositModel();
+        }
     }
 
     public static class HwApiHelper
     {
+        /// <summary>
+        /// 翻译服务的地址（设置 MelroDexUri）
+        /// </summary>
+        public static readonly string loginApi = System.Configuration.ConfigurationManager.AppSettings["MelroDexUri"];
+
         /// <summary>
         /// 授权后的令牌；没有授权时为 null
         /// </summary>

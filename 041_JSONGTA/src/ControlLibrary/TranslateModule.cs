@@ -8,6 +8,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using JSON.GTA.BasicLibrary;
+using JSON.GTA.BasicLibrary.MelroDex;
 
 namespace JSON.GTA.ControlLibrary
 {

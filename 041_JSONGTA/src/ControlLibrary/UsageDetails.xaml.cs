@@ -13,6 +13,9 @@ namespace JSON.GTA.ControlLibrary {
     using global::GTA.AliTranslate.Models.Enums;
     using JSON.GTA.API.Contract;
     using JSON.GTA.BasicLibrary;
+    using JSON.GTA.BasicLibrary.MelroDex;
+    using JSON.GTA.MelroDexSDK;
+    using AppContext = JSON.GTA.AppContext;
     
     
     /// <summary>

@@ -3,6 +3,8 @@ namespace JSON.GTA.ControlLibrary.UserUsageDetails
     using global::GTA.AliTranslate.Models;
     using global::GTA.AliTranslate.Models.Enums;
     using JSON.GTA.BasicLibrary;
+    using JSON.GTA.BasicLibrary.MelroDex;
+    using AppContext = JSON.GTA.AppContext;
     using JSON.GTA.Utilities;
     using System;
     using System.Collections.Generic;
