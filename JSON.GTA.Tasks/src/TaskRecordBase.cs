@@ -9,7 +9,7 @@ namespace JSON.GTA.Tasks
 {
     /// <summary>
     /// 逐行执行的任务记录（如群发留言）：Run 把它加入任务栏，对选中且未完成的行依次执行。
-    /// 执行前后记录以二进制保存在 Data\TaskRecords（文件名为 Id），全部完成后删除；
+    /// 执行前后记录以二进制保存在 Data\TaskRecords（文件名为 Id），选中的行全部完成后删除；
     /// 程序下次启动时 ReadUnfinished 读回未完成的记录，可继续、查看或删除。
     /// </summary>
     [Serializable]
@@ -71,7 +71,7 @@ namespace JSON.GTA.Tasks
         /// </summary>
         public virtual bool CanEdit
         {
-            get { return !IsRunning && Datas.Any(d => !d.IsCompleted); }
+            get { return !IsRunning && Datas.Any(d => d.IsSelected && !d.IsCompleted); }
         }
 
         /// <summary>
@@ -174,7 +174,7 @@ namespace JSON.GTA.Tasks
                     task.Message = Message = string.Format("已执行 {0}/{1}，失败 {2}", i + 1, datas.Length, failed);
                     Save();
                 }
-                if (Datas.All(d => d.IsCompleted))
+                if (Datas.Where(d => d.IsSelected).All(d => d.IsCompleted))
                     Delete();
             }
             finally
