@@ -404,6 +404,46 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// 正在将本地订单信息上传到云服务器({0:0.00}%)……
+        /// </summary>
+        public static string AliOrderUploadForServer
+        {
+            get { return ResourceManager.GetString("AliOrderUploadForServer", Culture); }
+        }
+
+        /// <summary>
+        /// 正在同步第{0}/{1}个订单…
+        /// </summary>
+        public static string DownloadOrderProgress
+        {
+            get { return ResourceManager.GetString("DownloadOrderProgress", Culture); }
+        }
+
+        /// <summary>
+        /// 结束时间必须大于开始时间
+        /// </summary>
+        public static string EndTimeMustBeGreaterThanStartTime
+        {
+            get { return ResourceManager.GetString("EndTimeMustBeGreaterThanStartTime", Culture); }
+        }
+
+        /// <summary>
+        /// 文件已被打开，请关闭后再试
+        /// </summary>
+        public static string FileIsOpen
+        {
+            get { return ResourceManager.GetString("FileIsOpen", Culture); }
+        }
+
+        /// <summary>
+        /// 正在导出订单，请稍候…
+        /// </summary>
+        public static string OrderExporttingWaitMessage
+        {
+            get { return ResourceManager.GetString("OrderExporttingWaitMessage", Culture); }
+        }
+
+        /// <summary>
         /// 该属性已存在
         /// </summary>
         public static string ExistingAttr
@@ -481,6 +521,38 @@ namespace JSON.GTA
         public static string NotSelectMarkItemsMessage
         {
             get { return ResourceManager.GetString("NotSelectMarkItemsMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 同步选中的产品
+        /// </summary>
+        public static string SyncSelectedProducts
+        {
+            get { return ResourceManager.GetString("SyncSelectedProducts", Culture); }
+        }
+
+        /// <summary>
+        /// 更新站点 {0} 的分类与政策
+        /// </summary>
+        public static string BaseDetails
+        {
+            get { return ResourceManager.GetString("BaseDetails", Culture); }
+        }
+
+        /// <summary>
+        /// 下架产品
+        /// </summary>
+        public static string OnlineOfflineProductSearchItemTag
+        {
+            get { return ResourceManager.GetString("OnlineOfflineProductSearchItemTag", Culture); }
+        }
+
+        /// <summary>
+        /// 重新上架产品
+        /// </summary>
+        public static string ProductsListed
+        {
+            get { return ResourceManager.GetString("ProductsListed", Culture); }
         }
     }
 }

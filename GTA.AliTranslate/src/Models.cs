@@ -66,9 +66,9 @@ namespace GTA.AliTranslate.Models
         public long Deposit { get; set; }
 
         /// <summary>
-        /// 已用字符数；服务未给出时为 null
+        /// 已使用的字符数
         /// </summary>
-        public long? CharactersUsed { get; set; }
+        public long CharactersUsed { get; set; }
 
         public override string ToString()
         {

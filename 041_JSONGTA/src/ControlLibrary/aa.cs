@@ -1,21 +1,21 @@
 namespace JSON.GTA.ControlLibrary
 {
     /// <summary>
-    /// 用量明细的一行：字符数、月份、行高（UsageDetails）
+    /// 用量明细按月的一项：用量、月份、行高
     /// </summary>
     public class aa<T1, T2, T3>
     {
-        public aa(T1 item1, T2 item2, T3 item3)
+        public aa(T1 count, T2 time, T3 height)
         {
-            Item1 = item1;
-            Item2 = item2;
-            Item3 = item3;
+            Count = count;
+            Time = time;
+            Height = height;
         }
 
-        public T1 Item1 { get; private set; }
+        public T1 Count { get; private set; }
 
-        public T2 Item2 { get; private set; }
+        public T2 Time { get; private set; }
 
-        public T3 Item3 { get; private set; }
+        public T3 Height { get; private set; }
     }
 }
