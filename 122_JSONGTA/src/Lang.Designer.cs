@@ -516,6 +516,94 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// 包裹号重复，是否继续？
+        /// </summary>
+        public static string PackageCodeRepeatMessage
+        {
+            get { return ResourceManager.GetString("PackageCodeRepeatMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 正在保存包裹物流信息（{0}/{1}）……
+        /// </summary>
+        public static string SavingPacketLogisticsMessageFormat
+        {
+            get { return ResourceManager.GetString("SavingPacketLogisticsMessageFormat", Culture); }
+        }
+
+        /// <summary>
+        /// 确定要移除这条运单号吗？
+        /// </summary>
+        public static string RemoveInputTrackingNumberItemConfirmMessage
+        {
+            get { return ResourceManager.GetString("RemoveInputTrackingNumberItemConfirmMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 请输入包裹号
+        /// </summary>
+        public static string PleaseInputPackageID
+        {
+            get { return ResourceManager.GetString("PleaseInputPackageID", Culture); }
+        }
+
+        /// <summary>
+        /// 包裹号输入有误
+        /// </summary>
+        public static string InputPackageIDError
+        {
+            get { return ResourceManager.GetString("InputPackageIDError", Culture); }
+        }
+
+        /// <summary>
+        /// 该运单号或包裹号已在列表中
+        /// </summary>
+        public static string RepeatTrackingNumber
+        {
+            get { return ResourceManager.GetString("RepeatTrackingNumber", Culture); }
+        }
+
+        /// <summary>
+        /// 没有找到对应的包裹
+        /// </summary>
+        public static string NotFoundPackage
+        {
+            get { return ResourceManager.GetString("NotFoundPackage", Culture); }
+        }
+
+        /// <summary>
+        /// 确认
+        /// </summary>
+        public static string ConfirmTitle
+        {
+            get { return ResourceManager.GetString("ConfirmTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 店铺 {0} 的 {1} 初始化失败：{2}
+        /// </summary>
+        public static string InitializingFailedMessageFormat
+        {
+            get { return ResourceManager.GetString("InitializingFailedMessageFormat", Culture); }
+        }
+
+        /// <summary>
+        /// 正在加载订单，请稍候……
+        /// </summary>
+        public static string LoadOrderWaitMessage
+        {
+            get { return ResourceManager.GetString("LoadOrderWaitMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 请先选择订单
+        /// </summary>
+        public static string NotSelectedToOrder
+        {
+            get { return ResourceManager.GetString("NotSelectedToOrder", Culture); }
+        }
+
+        /// <summary>
         /// 请选择订单状态
         /// </summary>
         public static string MustSelectedOrderStatus
@@ -561,6 +649,14 @@ namespace JSON.GTA
         public static string ProductsListed
         {
             get { return ResourceManager.GetString("ProductsListed", Culture); }
+        }
+
+        /// <summary>
+        /// 请先选择站点
+        /// </summary>
+        public static string PleaseSelectSite
+        {
+            get { return ResourceManager.GetString("PleaseSelectSite", Culture); }
         }
     }
 }
