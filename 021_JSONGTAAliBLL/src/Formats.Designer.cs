@@ -34,5 +34,13 @@ namespace JSON.GTA.Ali.BLL
         {
             get { return ResourceManager.GetString("InvalidDateTimeFormat", Culture); }
         }
+
+        /// <summary>
+        /// 正在刷新产品类目……
+        /// </summary>
+        public static string RefreshProductCategory
+        {
+            get { return ResourceManager.GetString("RefreshProductCategory", Culture); }
+        }
     }
 }

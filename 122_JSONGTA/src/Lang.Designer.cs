@@ -658,5 +658,13 @@ namespace JSON.GTA
         {
             get { return ResourceManager.GetString("PleaseSelectSite", Culture); }
         }
+
+        /// <summary>
+        /// 值不能为空
+        /// </summary>
+        public static string EmptyValueErrorMessage
+        {
+            get { return ResourceManager.GetString("EmptyValueErrorMessage", Culture); }
+        }
     }
 }

@@ -43,13 +43,13 @@ namespace JSON.GTA.Ali.Views
         {
             // Callers read ProcessMode only after DialogResult is true; it stays at its default
             // when the dialog is cancelled.
-            ProcessMode = ProhibitedProcessModes.Skip;
+            ProcessMode = ProhibitedProcessModes.Exception;
             this.DialogResult = true;
         }
 
         private void Continue_Click(object sender, RoutedEventArgs e)
         {
-            ProcessMode = ProhibitedProcessModes.Continue;
+            ProcessMode = ProhibitedProcessModes.Ignore;
             this.DialogResult = true;
         }
 
