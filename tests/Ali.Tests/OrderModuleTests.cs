@@ -90,5 +90,26 @@ namespace Ali.Tests
                 Assert.Equal(0.0, stored.EstimateFreight);
             }
         }
+
+        [Fact]
+        public void ShopLoginAsksForAuthorizationWhenTheShopIsNotAuthorized()
+        {
+            // AliShopContrller.Login(shop) goes through 035 AliShopBLL: an unauthorized shop raises the
+            // program's re-login request, and the login fails when that request is refused.
+            var shop = new JSON.GTA.Entity.OnlineShop(8, JSON.GTA.API.Contract.ShopType.Ali, "seller8");
+            var asked = new List<JSON.GTA.Entity.OnlineShop>();
+            System.EventHandler<JSON.GTA.Entity.RequireLoginEventArgs> refuse = (sender, e) => { asked.Add(e.Shop); e.Result = false; };
+            JSON.GTA.Entity.OnlineShop.RequireLogin += refuse;
+            try
+            {
+                Assert.False(JSON.GTA.BLL.AliShopBLL.Current.Login(shop));
+                Assert.Same(shop, asked.Single());
+                Assert.False(JSON.GTA.BLL.AliShopBLL.Current.Login(null));
+            }
+            finally
+            {
+                JSON.GTA.Entity.OnlineShop.RequireLogin -= refuse;
+            }
+        }
     }
 }
