@@ -22,6 +22,16 @@ namespace JSON.GTA.Ali.API
         /// 菜鸟物流公告
         /// </summary>
         JSON.GTA.API.Contract.Entity.GtaNotice[] GetLogisticsGetannouncement(OnlineShop shop);
+
+        /// <summary>
+        /// 国内物流商（快递公司）列表。
+        /// </summary>
+        List<JSON.GTA.Entity.AliWarehouse.LogisticsCarrierModel> GetLogisticsCarriers(OnlineShop shop, string name);
+
+        /// <summary>
+        /// 订单（或其部分子订单）可选的线上物流服务及试算结果；重量、长宽高可空。
+        /// </summary>
+        List<JSON.GTA.Entity.Warehouse.OnlineLogisticsService> GetOnlineLogisticsServiceListByOrderId(OnlineShop shop, long orderId, double? weight, int? length, int? width, int? height, params long?[] childIds);
     }
 
     public partial class LogisticsQmApi : QmApiBase, ILogisticsApi

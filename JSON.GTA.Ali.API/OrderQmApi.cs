@@ -248,6 +248,7 @@ namespace JSON.GTA.Ali.API
             product.LotNum = json["lotNum"] != null ? Int(json, "lotNum") : 1;
             product.CategoryId = Long(json, "categoryId");
             product.SendGoodsOperator = Enum(json, "sendGoodsOperator", SendGoodsOperator.SELLER_SEND_GOODS);
+            product.IsWuYou = Bool(json, "isWuYou");
             string serviceName = Str(json, "logisticsType");
             if (!string.IsNullOrEmpty(serviceName))
                 product.Logistics = new MemberAliLogisticsWay { ServiceName = serviceName, DisplayName = Str(json, "logisticsServiceName") ?? serviceName };

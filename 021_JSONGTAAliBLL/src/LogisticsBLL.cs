@@ -14,6 +14,7 @@ using System.Linq;
 using System.Threading;
 using JSON.GTA.BLL;
 using JSON.GTA.Entity.Warehouse;
+using JSON.GTA.Entity.AliWarehouse;
 using JSON.Trackers;
 using JSON.Trackers.Entity;
 using JSON.GTA.Logistics;
@@ -204,9 +205,9 @@ namespace JSON.GTA.Ali.BLL
 			// A non-empty list is cached for the process lifetime. An empty result is retried on
 			// every call.
 			if (LogisticsCarriers.Any()) return LogisticsCarriers;
-			// Authorized Taobao shops are tried in order, and the first one that returns a
+			// Authorized AliExpress shops are tried in order, and the first one that returns a
 			// non-null list wins. Exceptions skip to the next shop.
-			foreach (var account in AppContext.AssociatedShops.Where(s => s.ShopType == ShopType.Taobao && s.Authrized))
+			foreach (var account in AppContext.AssociatedShops.Where(s => s.ShopType == ShopType.Ali && s.Authrized))
 			{
 				if (account == null) continue;
 				try
@@ -341,9 +342,9 @@ namespace JSON.GTA.Ali.BLL
 		{
 			get
 			{
-				if (AppContext.CurrentShop.ShopType == ShopType.Taobao)
+				if (AppContext.CurrentShop.ShopType == ShopType.Ali)
 					return AppContext.CurrentShop;
-				return AppContext.AssociatedShops.FirstOrDefault(s => s.IsDisplay && s.Authrized && s.ShopType == ShopType.Taobao);
+				return AppContext.AssociatedShops.FirstOrDefault(s => s.IsDisplay && s.Authrized && s.ShopType == ShopType.Ali);
 			}
 		}
 		public void SetIsShow(MemberAliLogisticsWay item)
@@ -396,7 +397,7 @@ namespace JSON.GTA.Ali.BLL
 		}
 		private string GetLogisticsIsShowPath()
 		{
-			return Path.Combine(OnlineShop.GetPlatformSettingPath(ShopType.Taobao), "ShowLogisticsList.txt");
+			return Path.Combine(OnlineShop.GetPlatformSettingPath(ShopType.Ali), "ShowLogisticsList.txt");
 		}
 		private string GetDefaultLogistics()
 		{
@@ -423,7 +424,7 @@ namespace JSON.GTA.Ali.BLL
 		}
 		private string GetLogisticsIsDefaultPath()
 		{
-			return Path.Combine(OnlineShop.GetPlatformSettingPath(ShopType.Taobao), "DefaultLogisticsList.txt");
+			return Path.Combine(OnlineShop.GetPlatformSettingPath(ShopType.Ali), "DefaultLogisticsList.txt");
 		}
 		private static Hashtable instances = new Hashtable();
 		private void GetAllLogistics()

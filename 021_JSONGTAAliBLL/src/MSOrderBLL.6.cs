@@ -166,17 +166,17 @@ namespace JSON.GTA.Ali.BLL
                 }
             }
             // 根据配置获得设置类型
-            if (texedType == DeclareSetterInfo.DecalreTexedType.NoTax)  // 免征
+            if (texedType == DeclareSetterInfo.DecalreTexedType.TaxUntied)  // 免征
             {
                 hasCustoms = true;      // 功能选无关税需要拆分申报价值
             }
             else if (AppContext.EUCountryCode.Contains(s => s == newValue.CountryCode))  // 国家为20国时
             {
-                if (texedType == DeclareSetterInfo.DecalreTexedType.PlatformSettings)  // 平台设置
+                if (texedType == DeclareSetterInfo.DecalreTexedType.SBSEU)  // 平台设置
                 {
                     hasCustoms = true;  // 跟随平台申报商品
                 }
-                else if (texedType == DeclareSetterInfo.DecalreTexedType.ProductSettings)  // 商品设置
+                else if (texedType == DeclareSetterInfo.DecalreTexedType.FBA)  // 商品设置
                 {
                     // One product marked as buyer-pays or not-taxed is enough to re-split the
                     // declared values of all products in the order.

@@ -51,12 +51,12 @@ namespace JSON.GTA.Ali.BLL
                     var setter = JSON.GTA.BLL.SettingBLL.CreateInstance().GetDeclareSetter(order.CurrentShop);
                     bool isDeclareAll = false;
                     //计算申报值
-                    if ((setter != null && setter.DecalreEUWay == DeclareSetterInfo.DecalreTexedType.All))
+                    if ((setter != null && setter.DecalreEUWay == DeclareSetterInfo.DecalreTexedType.SBSNoEU))
                     {
                         isDeclareAll = true;
                     }
                     //输出欧盟申报
-                    else if (setter != null && setter.DecalreEUWay == DeclareSetterInfo.DecalreTexedType.EU && AppContext.EUCountryCode.Contains(s => s == order.CountryCode))
+                    else if (setter != null && setter.DecalreEUWay == DeclareSetterInfo.DecalreTexedType.SBSEU && AppContext.EUCountryCode.Contains(s => s == order.CountryCode))
                     {
                         isDeclareAll = true;
                     }

@@ -10,6 +10,7 @@ using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
 using JSON.GTA.Entity;
 using JSON.GTA.Tasks;
+using JSON.GTA.Utilities;
 
 namespace JSON.GTA.Ali.BLL
 {
@@ -24,6 +25,7 @@ namespace JSON.GTA.Ali.BLL
         private readonly IOrderApi _orderApi;
         private readonly ILogisticsApi _logisticsApi;
         private readonly OnlineDeliveryBLL onlindDeliveryBLL = new OnlineDeliveryBLL();
+        private readonly OrderRulesBLL orderRule = OrderRulesBLL.Current;
         private readonly Func<List<AliOrder>, bool> _showOrderAddress;
         private AutoResetEvent autoResetEvent = new AutoResetEvent(true);
         private AutoResetEvent _synsAutoResetEvent = new AutoResetEvent(true);
@@ -154,6 +156,55 @@ namespace JSON.GTA.Ali.BLL
         public bool OrderAddOrRemoveMark(bool isAdd, List<AliOrder> orders, MemberMark mark)
         {
             return isAdd ? AddMark(orders.ToArray(), mark) : RemoveMark(orders.ToArray(), mark);
+        }
+            /// <summary>
+        /// An order by its platform number, in any of the shops (FindNotMergeOrder with no shop).
+        /// </summary>
+        private AliOrder FindNotMergeOrder(long orderId)
+        {
+            return FindNotMergeOrder(orderId, null);
+        }
+
+        /// <summary>
+        /// An order by its platform number: from memory, else from the order stores of the shops;
+        /// a child of a merged order in memory gives its merged order.
+        /// </summary>
+        public AliOrder GetOrderForLocal(long orderId)
+        {
+            AliOrder order = Datas == null ? null : Datas.FirstOrDefaultForThread(f => f.OrderID == orderId);
+            if (order == null)
+            {
+                var marks = MarkBLL.Instance.Items.ToArray();
+                var logisticses = LogisticsBLL.EnsureInstance().AllLogisticses.ToArray();
+                foreach (var shop in Shops)
+                {
+                    order = _orderDAL.GetOrder(shop, marks, logisticses, orderId);
+                    if (order != null)
+                        break;
+                }
+            }
+            if (order != null && order.OwnOrder != null && Datas != null)
+            {
+                AliOrder ownerOrder = Datas.FirstOrDefaultForThread(o => o.ID == order.OwnOrder.ID && o.CurrentShop.ShopId == order.CurrentShop.ShopId);
+                if (ownerOrder != null)
+                    order = ownerOrder;
+            }
+            return order;
+        }
+
+        /// <summary>
+        /// The local state after a sync: the old state stays when the platform reports a finished
+        /// order that is already finished or waiting, or a cancelled one that is finished or waiting;
+        /// otherwise the new state wins.
+        /// </summary>
+        private static AliOrderLocalState CheckIsUpdateLocalStatus(AliOrderLocalState oldLocalStatus, AliOrderLocalState newLocalStatus, AliOrderState newOrderStatus)
+        {
+            if (newLocalStatus == oldLocalStatus)
+                return oldLocalStatus;
+            bool oldIsKept = oldLocalStatus == AliOrderLocalState.Finish || oldLocalStatus == AliOrderLocalState.WaitSend;
+            if ((newLocalStatus == AliOrderLocalState.Finish && oldIsKept) || (newOrderStatus == AliOrderState.IN_CANCEL && oldIsKept))
+                return oldLocalStatus;
+            return newLocalStatus;
         }
     }
 }

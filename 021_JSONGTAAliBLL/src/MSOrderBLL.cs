@@ -37,7 +37,7 @@ namespace JSON.GTA.Ali.BLL
          {
              // Rules are loaded once on first use; later calls reuse the cached set.
              if (orderRule.OrderRules == null)
-                 orderRule.RefreshRules();
+                 orderRule.GetOrderRules();
              // Auto rules change the order's content. Order rules only set its local state. Both
              // are limited to enabled Ali rules.
              var autoOrderRule = orderRule.OrderRules?.Where(s => s.OrderFilter.IsEnable && s.OrderFilter.FilterType == FilterType.Auto && s.OrderFilter.ShopType == ShopType.Ali);

@@ -212,11 +212,11 @@ namespace JSON.GTA.Ali.BLL
                     string[] skuids = ruleEvent.Value.Split(',');
                     if (skuids != null && skuids.Any())
                     {
-                        List<Product> products = new List<Product>();
+                        List<JSON.GTA.API.Contract.Product> products = new List<JSON.GTA.API.Contract.Product>();
                         foreach (var pro in skuids)
                         {
                             string[] skuStr = pro.Split('|');
-                            Product product = ApiClient.GetInventoryClient().GetProductBySkuId(int.Parse(skuStr[0]));
+                            JSON.GTA.API.Contract.Product product = ApiClient.GetInventoryClient().GetProductBySkuId(int.Parse(skuStr[0]));
                             // A SKU the inventory service no longer returns is left out of the
                             // rule.
                             if (product != null)
@@ -226,7 +226,7 @@ namespace JSON.GTA.Ali.BLL
                             }
                         }
 
-                        newRule.Products = new ObservableCollection<Product>(products);
+                        newRule.Products = new ObservableCollection<JSON.GTA.API.Contract.Product>(products);
                     }
                 }
             }

@@ -92,6 +92,12 @@ namespace JSON.GTA.Ali.Entity
         /// </summary>
         [DataMember]
         public bool IsCustomOrderPro { get; set; }
+
+        /// <summary>
+        /// 无忧集运的产品（平台规则：不能合并订单）
+        /// </summary>
+        [DataMember]
+        public bool IsWuYou { get; set; }
         /// <summary>
         /// 子订单Id
         /// </summary>

@@ -73,6 +73,7 @@ namespace AliExpressServer
                 { "aliexpress.photobank.listimagepaginatio", ListPhotos },
             };
             AddProductRoutes();
+            AddOrderRoutes();
         }
 
         public int Port { get; private set; }
@@ -135,6 +136,7 @@ namespace AliExpressServer
                     GetShop(item.Name).Groups.AddRange((item.Value["groups"] as JArray ?? new JArray()).OfType<JObject>());
                     GetShop(item.Name).PromiseTemplates.AddRange((item.Value["promiseTemplates"] as JArray ?? new JArray()).OfType<JObject>());
                     LoadProductData(GetShop(item.Name), item.Value);
+                    LoadOrderData(GetShop(item.Name), item.Value);
                 }
             }
         }

@@ -7,7 +7,7 @@ namespace JSON.GTA.Ali.Entity.Filter
     /// <summary>
     /// Evaluates an order against a saved filter through per-field handlers.
     /// </summary>
-    public static class AliOrderFilterHelper
+    public static partial class AliOrderFilterHelper
     {
         #region 筛选条件
         /// <summary>

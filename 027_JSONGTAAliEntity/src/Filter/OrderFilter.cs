@@ -123,6 +123,13 @@ namespace JSON.GTA.Ali.Entity.Filter
         /// 筛选模块，为了筛选不同规则下，取不同的筛选结果
         /// </summary>
         public FilterModuleEnum FilterModule { get; set; }
+
+        /// <summary>
+        /// 过滤器的用途（自动规则、订单规则……）与平台，取自服务器的过滤器
+        /// </summary>
+        public JSON.GTA.API.Contract.Entity.Filter.FilterType FilterType { get; set; }
+
+        public JSON.GTA.API.Contract.ShopType ShopType { get; set; }
         /// <summary>
         /// 创建时间
         /// </summary>
@@ -165,7 +172,7 @@ namespace JSON.GTA.Ali.Entity.Filter
 
             // IsCombination, ChildFilter and FilterModule are not copied, so converted filters are
             // always plain single-level filters.
-            var rule = new OrderFilter() { CreateTime = filter.CreateTime, Id = filter.SeqId, IsEnable = filter.IsEnable, IsOftened = filter.IsOftened, Name = filter.Name, Sort = filter.Sort, UpdateTime = filter.UpdateTime, OrderFilterItems = items.ToArray() };
+            var rule = new OrderFilter() { CreateTime = filter.CreateTime, Id = filter.SeqId, IsEnable = filter.IsEnable, FilterType = filter.FilterType, ShopType = filter.ShopType, IsOftened = filter.IsOftened, Name = filter.Name, Sort = filter.Sort, UpdateTime = filter.UpdateTime, OrderFilterItems = items.ToArray() };
             return rule;
         }
     }

@@ -1,0 +1,82 @@
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace AliExpressServer
+{
+    /// <summary>
+    /// The order side's further answers: the domestic carriers a seller may name and the online
+    /// logistics services an order may ship with (shops.json: "carriers" as
+    /// {company_code, company_name}, "logisticsServices" as the services' fields), and the seller's
+    /// remark on an order (the order's "sellerRemark").
+    /// </summary>
+    public sealed partial class AliServer
+    {
+        public partial class Shop
+        {
+            public readonly List<JObject> Carriers = new List<JObject>();
+            public readonly List<JObject> LogisticsServices = new List<JObject>();
+        }
+
+        private void AddOrderRoutes()
+        {
+            _routes["api.qureyWlbDomesticLogisticsCompany"] = ListCarriers;
+            _routes["api.getOnlineLogisticsServiceListByOrderId"] = ListOrderLogisticsServices;
+            _routes["api.queryOrderRemark"] = QueryOrderRemarks;
+            _routes["api.saveOrderRemark"] = SaveOrderRemark;
+        }
+
+        private static void LoadOrderData(Shop shop, JToken data)
+        {
+            shop.Carriers.AddRange((data["carriers"] as JArray ?? new JArray()).OfType<JObject>());
+            shop.LogisticsServices.AddRange((data["logisticsServices"] as JArray ?? new JArray()).OfType<JObject>());
+        }
+
+        /// <summary>
+        /// The carriers whose name holds "name" (all when it is not given).
+        /// </summary>
+        private JObject ListCarriers(Shop shop, Dictionary<string, string> parameters)
+        {
+            string name = Get(parameters, "name");
+            var carriers = shop.Carriers.Where(c => string.IsNullOrEmpty(name) || ((string)c["company_name"] ?? string.Empty).Contains(name));
+            return new JObject { { "result_list", new JArray(carriers.Select(c => c.DeepClone())) } };
+        }
+
+        /// <summary>
+        /// The services an order of this seller may ship with; an unknown order is refused.
+        /// </summary>
+        private JObject ListOrderLogisticsServices(Shop shop, Dictionary<string, string> parameters)
+        {
+            long orderId = Long(parameters, "orderId");
+            if (Find(shop.Orders, "id", orderId) == null)
+                throw new ApiError("isv.order-not-found", "order " + orderId + " not found");
+            return new JObject { { "result_list", new JArray(shop.LogisticsServices.Select(s => s.DeepClone())) } };
+        }
+    
+        /// <summary>
+        /// The remarks of the orders named (orderIds, comma separated) that have one; an unknown
+        /// order is left out.
+        /// </summary>
+        private JObject QueryOrderRemarks(Shop shop, Dictionary<string, string> parameters)
+        {
+            var ids = (Get(parameters, "orderIds") ?? string.Empty).Split(',').Where(t => t.Length > 0).Select(long.Parse);
+            var list = ids.Select(id => Find(shop.Orders, "id", id))
+                .Where(o => o != null && !string.IsNullOrEmpty((string)o["sellerRemark"]))
+                .Select(o => new JObject { { "order_id", o["id"] }, { "remark", o["sellerRemark"] } });
+            return new JObject { { "result_list", new JArray(list) } };
+        }
+
+        /// <summary>
+        /// Saves the seller's remark on an order; an unknown order is refused.
+        /// </summary>
+        private JObject SaveOrderRemark(Shop shop, Dictionary<string, string> parameters)
+        {
+            long orderId = Long(parameters, "orderId");
+            JObject order = Find(shop.Orders, "id", orderId);
+            if (order == null)
+                throw new ApiError("isv.order-not-found", "order " + orderId + " not found");
+            order["sellerRemark"] = Get(parameters, "remark") ?? string.Empty;
+            return new JObject { { "success", true } };
+        }
+    }
+}
