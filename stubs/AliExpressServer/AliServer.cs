@@ -74,6 +74,7 @@ namespace AliExpressServer
             };
             AddProductRoutes();
             AddOrderRoutes();
+            AddQimenProductRoutes();
         }
 
         public int Port { get; private set; }
