@@ -3,11 +3,11 @@ namespace JSON.GTA.Wish.ViewModels
     using JSON.GTA.Entity;
     using JSON.GTA.Wish.BLL;
     using JSON.GTA.Wish.Entity;
-    using JSON.GTA.Wish.UI.ShopMgt.Commands;
     using System;
     using System.Globalization;
     using System.Linq;
     using System.Windows.Controls;
+    using AppContext = JSON.GTA.AppContext;
 
     /// <summary>
     /// WPF binding rule that checks a typed size or color against the current shop's product
