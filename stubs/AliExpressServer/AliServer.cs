@@ -73,6 +73,7 @@ namespace AliExpressServer
                 { "aliexpress.photobank.listimagepaginatio", ListPhotos },
             };
             AddProductRoutes();
+            AddOrderRoutes();
             AddQimenProductRoutes();
         }
 
@@ -136,6 +137,7 @@ namespace AliExpressServer
                     GetShop(item.Name).Groups.AddRange((item.Value["groups"] as JArray ?? new JArray()).OfType<JObject>());
                     GetShop(item.Name).PromiseTemplates.AddRange((item.Value["promiseTemplates"] as JArray ?? new JArray()).OfType<JObject>());
                     LoadProductData(GetShop(item.Name), item.Value);
+                    LoadOrderData(GetShop(item.Name), item.Value);
                 }
             }
         }
