@@ -10,7 +10,7 @@ namespace JSON.GTA.Ali.API
     /// <summary>
     /// 速卖通物流接口
     /// </summary>
-    public interface ILogisticsApi
+    public partial interface ILogisticsApi
     {
         /// <summary>
         /// 声明发货：包裹的订单（或其部分子订单）以物流服务与运单号发货。

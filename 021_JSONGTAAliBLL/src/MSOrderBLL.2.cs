@@ -1,6 +1,7 @@
 using JSON.GTA.Ali.API;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.Entity;
+using JSON.GTA.API.Contract;
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.BLL;
 using JSON.GTA.ControlLibrary;

@@ -25,6 +25,7 @@ namespace JSON.GTA.Ali.BLL
         private readonly IOrderApi _orderApi;
         private readonly ILogisticsApi _logisticsApi;
         private readonly OnlineDeliveryBLL onlindDeliveryBLL = new OnlineDeliveryBLL();
+        private readonly IAliBuyerLevelDAL _levelDal = DALFactory.EnsureInstance.CreateBuyerLevelDAL();
         private readonly OrderRulesBLL orderRule = OrderRulesBLL.Current;
         private readonly Func<List<AliOrder>, bool> _showOrderAddress;
         private AutoResetEvent autoResetEvent = new AutoResetEvent(true);
@@ -206,5 +207,65 @@ namespace JSON.GTA.Ali.BLL
                 return oldLocalStatus;
             return newLocalStatus;
         }
-    }
+    
+        /// <summary>
+        /// Saves the online deliveries fetched per shop and logs, per delivery, that its tracking
+        /// number was got (the shops' groups that finished before a failure are saved too).
+        /// </summary>
+        private void PackageInfoRecord(Dictionary<OnlineShop, List<AliOnlineDelivery>> deliveries)
+        {
+            foreach (var item in deliveries)
+            {
+                foreach (var delivery in item.Value)
+                {
+                    onlindDeliveryBLL.Save(item.Key, delivery);
+                    OperatingRecordBLL.Current.SaveAliOperatingRecord(item.Key,
+                        new OperatingRecordClass(delivery.TradeOrderId.ToInt64(0), DateTime.Now, OperatingRecordEnum.CreateOnlineShipping,
+                            string.Format("包裹号:{0},获取运单号成功,运单号:{1}", delivery.PacketCode, delivery.TrackingNumber)));
+                }
+            }
+        }
+
+        /// <summary>
+        /// The packet's delivery record with the online logistics order's details: an existing
+        /// record keeps its shipping way, warehouse and seller; a new one takes them from the
+        /// logistics service and the shop's default address.
+        /// </summary>
+        private AliOnlineDelivery UpdatePackage(OrderPacketInfo packet, LogisticsInfo info)
+        {
+            AliOnlineDelivery delivery = onlindDeliveryBLL.Read(packet.ShipOrder.CurrentShop, packet.PackageID);
+            if (delivery == null)
+            {
+                delivery = new AliOnlineDelivery(packet.PackageID);
+                JSON.GTA.Entity.Warehouse.OnlineLogisticsService logistics = BasicDataBLL.OnlineLogistics.FirstOrDefault(s => s.LogisticsServiceId == info.LogisticsType);
+                if (logistics != null)
+                {
+                    delivery.IntlShippingWayName = logistics.LogisticsServiceName;
+                    delivery.IntlWarehouse = logistics.DeliveryAddress;
+                }
+                Addresser defaultAdress = AddresserBLL.EnsureInstance().GetShopDefaultAddress(packet.ShipOrder.CurrentShop);
+                if (defaultAdress != null)
+                {
+                    delivery.Seller = defaultAdress.Name;
+                    delivery.SellerPhone = string.IsNullOrEmpty(defaultAdress.Tel) ? defaultAdress.Mobile : defaultAdress.Tel;
+                }
+            }
+            packet.ShipOrder.SmtIsUpdateSuccess = true;
+            packet.ShipOrder.SmtLogisticsCode = info.LogisticsType;
+            delivery.PacketCode = packet.PackageCode;
+            delivery.TrackingNumber = info.TrackingNumber;
+            delivery.WarehouseOrderId = info.Id;
+            delivery.IntlTrackingNumber = info.TrackingNumber;
+            delivery.IntlShippingWayId = info.LogisticsType;
+            delivery.LPNumber = info.LPNumber;
+            delivery.ChannelCode = info.ChannelCode;
+            delivery.LogisticsFee = info.LogisticsFee;
+            delivery.TradeOrderId = info.TradeOrderId;
+            delivery.PresortingCode = info.PresortingCode;
+            delivery.PrintPresorting = info.PrintPresorting;
+            delivery.ZoningCode = info.ZoningCode;
+            delivery.LogisticsFeeCurrency = info.LogistticsFeeCurrency;
+            return delivery;
+        }
+}
 }

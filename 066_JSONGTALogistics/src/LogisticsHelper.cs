@@ -98,6 +98,38 @@ namespace JSON.GTA.Logistics
             return result;
         }
 
+        /// <summary>
+        /// 让用户把外来的物流方式名（导入表、物流商回执）对应到速卖通的物流方式；上次的对应按服务名存在 AliToNone.json，
+        /// 再次打开时预先选好。取消时返回 null。
+        /// </summary>
+        public static Dictionary<string, MemberAliLogisticsWay> MappingLogisitcs(string[] shippingWays, MemberAliLogisticsWay[] logisticses, bool canCancel = false)
+        {
+            var helper = new LogisticsHelper();
+            var saved = helper.ReadMapping(ShopType.Ali, LogisticsCompany.None);
+            Dictionary<string, MemberAliLogisticsWay> source = null;
+            if (saved != null)
+            {
+                source = new Dictionary<string, MemberAliLogisticsWay>();
+                foreach (var item in saved)
+                {
+                    var way = logisticses.FirstOrDefault(l => l.ServiceName == item.Value);
+                    if (way != null)
+                        source[item.Key] = way;
+                }
+            }
+            var result = UserInterfaceFactory.Common.Mapping(string.Format(Formats.LogisticsWayMappingTitle, DisplayHelper.GetDisplayName(ShopType.Ali), DisplayHelper.GetDisplayName(LogisticsCompany.None)),
+                shippingWays, logisticses, canCancel, source, null, l => l.DisplayName);
+            if (result != null)
+            {
+                var maps = saved ?? new Dictionary<string, string>();
+                foreach (var item in result)
+                    if (item.Value != null)
+                        maps[item.Key] = item.Value.ServiceName;
+                helper.SaveMapping(ShopType.Ali, LogisticsCompany.None, maps);
+            }
+            return result;
+        }
+
         #region 创建物流单号
         /// <summary>
         /// Prefixes the number with one letter per shop type. Example: "10086" for eBay gives

@@ -24,6 +24,7 @@ namespace AliExpressServer
             _routes["api.getOnlineLogisticsServiceListByOrderId"] = ListOrderLogisticsServices;
             _routes["api.queryOrderRemark"] = QueryOrderRemarks;
             _routes["api.saveOrderRemark"] = SaveOrderRemark;
+            _routes["api.batchQueryLogisticsOrderDetail"] = QueryLogisticsOrders;
         }
 
         private static void LoadOrderData(Shop shop, JToken data)
@@ -78,5 +79,22 @@ namespace AliExpressServer
             order["sellerRemark"] = Get(parameters, "remark") ?? string.Empty;
             return new JObject { { "success", true } };
         }
-    }
+    
+        /// <summary>
+        /// The online logistics orders (an order's "logisticsOrders" in shops.json) of the trade
+        /// orders named (tradeOrderIds, comma separated); unknown orders are left out.
+        /// </summary>
+        private JObject QueryLogisticsOrders(Shop shop, Dictionary<string, string> parameters)
+        {
+            var ids = (Get(parameters, "tradeOrderIds") ?? string.Empty).Split(',').Where(t => t.Length > 0).Select(long.Parse);
+            var list = ids.Select(id => Find(shop.Orders, "id", id)).Where(o => o != null)
+                .SelectMany(o => (o["logisticsOrders"] as JArray ?? new JArray()).OfType<JObject>().Select(l =>
+                {
+                    var item = (JObject)l.DeepClone();
+                    item["trade_order_id"] = o["id"];
+                    return item;
+                }));
+            return new JObject { { "result_list", new JArray(list) } };
+        }
+}
 }
