@@ -17,6 +17,8 @@ using JSON.GTA.ControlLibrary;
 using JSON.GTA.Utilities;
 using JSON.GTA.Ebay.Plugins.BatchEdit.Processor;
 
+using JSON.GTA.BatchEditBase;
+using SelectImageType = JSON.GTA.Entity.SelectImageType;
 namespace JSON.GTA.Ebay.Plugins.BatchEdit
 {
     /// <summary>

@@ -1,5 +1,5 @@
 using JSON.GTA.Ebay.Entity;
-using JSON.GTA.Plugins.BatchEditBase;
+using JSON.GTA.BatchEditBase;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;

@@ -2,19 +2,20 @@ using JSON.GTA.ControlLibrary;
 using JSON.GTA.Ebay.Entity;
 using JSON.GTA.Ebay.ViewModel;
 using JSON.GTA.Entity;
-using JSON.GTA.Plugins.BatchEditBase;
+using JSON.GTA.BatchEditBase;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using JSON.GTA.Commands;
 
+using SelectImageType = JSON.GTA.Entity.SelectImageType;
 namespace JSON.GTA.Ebay.Plugins.BatchEdit.Processor
 {
     /// <summary>
     /// Inserts one picture into a listing's picture list at a chosen index.
     /// </summary>
-    class AddImageProcessor : JSON.GTA.Plugins.BatchEditBase.ProcessorBase<EbayItemBusinessProduct, AddImageProcessor.Info>
+    class AddImageProcessor : JSON.GTA.BatchEditBase.ProcessorBase<EbayItemBusinessProduct, AddImageProcessor.Info>
     {
         Func<ONLINE_SHOP, SelectImageType, Uri> _selectImageUrl;
         public AddImageProcessor(ONLINE_SHOP currentShop, Func<ONLINE_SHOP, SelectImageType, Uri> selectImageUrl)

@@ -5,7 +5,7 @@ using JSON.GTA.Ebay.BLL;
 using JSON.GTA.Ebay.Controls;
 using JSON.GTA.Ebay.Entity;
 using JSON.GTA.Exceptions;
-using JSON.GTA.Plugins.BatchEditBase;
+using JSON.GTA.BatchEditBase;
 using JSON.GTA.UserInterfaceFactory;
 
 namespace JSON.GTA.Ebay.Plugins.BatchEdit.Processor

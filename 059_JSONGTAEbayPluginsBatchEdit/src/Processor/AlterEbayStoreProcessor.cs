@@ -1,5 +1,5 @@
 using JSON.GTA.Ebay.BLL;
-using JSON.GTA.Plugins.BatchEditBase;
+using JSON.GTA.BatchEditBase;
 using System;
 using System.ComponentModel;
 using System.Linq;

@@ -1,5 +1,5 @@
 using JSON.GTA.Ebay.BLL;
-using JSON.GTA.Plugins.BatchEditBase;
+using JSON.GTA.BatchEditBase;
 using JSON.GTA.Ebay.Plugins.BatchEdit.Model;
 using JSON.GTA.Entity;
 using JSON.GTA.Ebay.Entity;

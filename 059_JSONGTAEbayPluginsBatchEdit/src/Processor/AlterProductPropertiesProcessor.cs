@@ -4,7 +4,7 @@ using JSON.GTA.Ebay.BLL;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Ebay.Entity;
 using JSON.GTA.Ebay.Plugins.BatchEdit.Model;
-using JSON.GTA.Plugins.BatchEditBase;
+using JSON.GTA.BatchEditBase;
 using JSON.GTA.Entity;
 using JSON.GTA.UserInterfaceFactory;
 using System.Collections.ObjectModel;

@@ -1,7 +1,7 @@
 using JSON.GTA.Entity;
 using JSON.GTA.Ebay.Entity;
 using JSON.GTA.Ebay.BLL;
-using JSON.GTA.Plugins.BatchEditBase;
+using JSON.GTA.BatchEditBase;
 using JSON.GTA.UserInterfaceFactory;
 
 namespace JSON.GTA.Ebay.Plugins.BatchEdit.Processor

@@ -1,4 +1,4 @@
-using JSON.GTA.Plugins.BatchEditBase;
+using JSON.GTA.BatchEditBase;
 using System;
 using System.ComponentModel;
 

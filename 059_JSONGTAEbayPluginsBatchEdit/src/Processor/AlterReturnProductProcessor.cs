@@ -1,7 +1,7 @@
 using JSON.GTA.Ebay.BLL;
 using JSON.GTA.Ebay.Entity;
 using JSON.GTA.Ebay.Plugins.BatchEdit.Model;
-using JSON.GTA.Plugins.BatchEditBase;
+using JSON.GTA.BatchEditBase;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

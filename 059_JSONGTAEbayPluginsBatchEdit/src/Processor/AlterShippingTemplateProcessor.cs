@@ -1,9 +1,8 @@
-using JSON.GTA.ControlLibrary.Controls.Validations;
 using JSON.GTA.Ebay.BLL;
 using JSON.GTA.Ebay.Entity;
 using JSON.GTA.Ebay.ViewModel;
 using JSON.GTA.Entity;
-using JSON.GTA.Plugins.BatchEditBase;
+using JSON.GTA.BatchEditBase;
 using JSON.GTA.Service.Contract;
 using JSON.GTA.Utilities;
 using System;

@@ -1,6 +1,6 @@
 using JSON.GTA.Ebay.BLL;
 using JSON.GTA.Entity;
-using JSON.GTA.Plugins.BatchEditBase;
+using JSON.GTA.BatchEditBase;
 using System;
 using System.ComponentModel;
 using System.Linq;

@@ -1,4 +1,4 @@
-using JSON.GTA.Plugins.BatchEditBase;
+using JSON.GTA.BatchEditBase;
 using JSON.GTA.Utilities;
 using System;
 

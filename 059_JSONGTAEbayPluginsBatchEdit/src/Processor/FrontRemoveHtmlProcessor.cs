@@ -1,4 +1,4 @@
-using JSON.GTA.Plugins.BatchEditBase;
+using JSON.GTA.BatchEditBase;
 
 namespace JSON.GTA.Ebay.Plugins.BatchEdit.Processor
 {

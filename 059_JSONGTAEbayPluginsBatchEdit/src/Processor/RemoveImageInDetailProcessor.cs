@@ -1,5 +1,5 @@
 using HtmlAgilityPack;
-using Models;
+using JSON.GTA.BatchEditBase;
 using System;
 using System.Collections.Generic;
 
@@ -8,7 +8,7 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Processor
     /// <summary>
     /// Removes matching img elements from description HTML.
     /// </summary>
-    class RemoveImageInDetailProcessor : JSON.GTA.Plugins.BatchEditBase.TextProcessorBase<DetailImageInfo>
+    class RemoveImageInDetailProcessor : JSON.GTA.BatchEditBase.TextProcessorBase<DetailImageInfo>
     {
 
         public RemoveImageInDetailProcessor()

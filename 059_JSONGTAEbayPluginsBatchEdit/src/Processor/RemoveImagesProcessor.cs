@@ -1,6 +1,5 @@
-using JSON.GTA.ControlLibrary.Controls.Validations;
 using JSON.GTA.Ebay.Entity;
-using JSON.GTA.Plugins.BatchEditBase;
+using JSON.GTA.BatchEditBase;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;

@@ -2,7 +2,7 @@ using System;
 
 namespace JSON.GTA.Ebay.Plugins.BatchEdit.Processor
 {
-    class ReplaceAllTextProcessor : JSON.GTA.Plugins.BatchEditBase.TextProcessorByString
+    class ReplaceAllTextProcessor : JSON.GTA.BatchEditBase.TextProcessorByString
     {
 
         public ReplaceAllTextProcessor(bool isMultiline)

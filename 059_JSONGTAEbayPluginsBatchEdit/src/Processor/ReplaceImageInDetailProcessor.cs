@@ -1,11 +1,11 @@
 using JSON.GTA.Commands;
 using JSON.GTA.ControlLibrary;
-using JSON.GTA.ControlLibrary.Controls.Validations;
 using JSON.GTA.Entity;
-using JSON.GTA.Plugins.BatchEditBase;
+using JSON.GTA.BatchEditBase;
 using System;
 using System.Text.RegularExpressions;
 
+using SelectImageType = JSON.GTA.Entity.SelectImageType;
 namespace JSON.GTA.Ebay.Plugins.BatchEdit.Processor
 {
     /// <summary>

@@ -1,6 +1,6 @@
 using JSON.GTA.Ebay.Entity;
 
-namespace JSON.GTA.Ebay.BatchEdit.Model
+namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
 {
     /// <summary>
     /// Carries the extras for a single listing. The site stays fixed so the choices can be made per

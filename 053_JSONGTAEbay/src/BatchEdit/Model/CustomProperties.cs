@@ -1,9 +1,8 @@
-using JSON.GTA.BatchEdit.Model;
 using JSON.GTA.Ebay.Entity;
 using JSON.GTA.BatchEditBase;
-using JSON.GTA.Ebay.BatchEdit.Processor;
+using JSON.GTA.Ebay.Plugins.BatchEdit.Processor;
 
-namespace JSON.GTA.Ebay.BatchEdit.Model
+namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
 {
     /// <summary>
     /// Edits item specifics through alter, add and remove operations.

@@ -1,8 +1,7 @@
-using JSON.GTA.BatchEdit.Model;
 using JSON.GTA.Ebay.Entity;
-using JSON.GTA.Ebay.BatchEdit.Processor;
+using JSON.GTA.Ebay.Plugins.BatchEdit.Processor;
 
-namespace JSON.GTA.Ebay.BatchEdit.Model
+namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
 {
     /// <summary>
     /// Edits the description as multiline text, using HTML-aware remove and replace operations.

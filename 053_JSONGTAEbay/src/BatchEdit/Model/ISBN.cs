@@ -1,7 +1,6 @@
-using JSON.GTA.BatchEdit.Model;
 using JSON.GTA.Ebay.Entity;
 
-namespace JSON.GTA.Ebay.BatchEdit.Model
+namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
 {
     /// <summary>
     /// Edits the listing's ISBN as plain text.

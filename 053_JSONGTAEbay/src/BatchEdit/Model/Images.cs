@@ -1,10 +1,9 @@
 using System;
-using JSON.GTA.BatchEdit.Model;
-using JSON.GTA.Ebay.BatchEdit.Processor;
+using JSON.GTA.Ebay.Plugins.BatchEdit.Processor;
 using JSON.GTA.Ebay.Entity;
 using JSON.GTA.Entity;
 
-namespace JSON.GTA.Ebay.BatchEdit.Model
+namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
 {
     /// <summary>
     /// Edits pictures on the whole product, because the processors need the full picture details

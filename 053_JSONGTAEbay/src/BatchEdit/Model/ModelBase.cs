@@ -2,7 +2,7 @@ using System.ComponentModel;
 using JSON.GTA.BatchEditBase;
 using JSON.GTA.Ebay.Entity;
 
-namespace JSON.GTA.Ebay.BatchEdit.Model
+namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
 {
     /// <summary>
     /// 批量编辑模型基类

@@ -1,8 +1,7 @@
 using JSON.GTA.BatchEditBase;
-using JSON.GTA.ControlLibrary.Primitives;
 using JSON.GTA.Ebay.Entity;
 
-namespace JSON.GTA.Ebay.BatchEdit.Model
+namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
 {
     /// <summary>
     /// 批量编辑数字字段模型基类

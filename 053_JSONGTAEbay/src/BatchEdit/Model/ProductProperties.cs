@@ -1,11 +1,11 @@
 using System.Collections.ObjectModel;
 using System.Linq;
 using JSON.GTA.BatchEditBase;
-using JSON.GTA.Ebay.BatchEdit.Processor;
+using JSON.GTA.Ebay.Plugins.BatchEdit.Processor;
 using JSON.GTA.Ebay.Entity;
 using JSON.GTA.Entity;
 
-namespace JSON.GTA.Ebay.BatchEdit.Model
+namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
 {
     /// <summary>
     /// 批量编辑产品属性字段

@@ -1,9 +1,9 @@
 using System;
 using JSON.GTA.BatchEditBase;
-using JSON.GTA.Ebay.BatchEdit.Processor;
+using JSON.GTA.Ebay.Plugins.BatchEdit.Processor;
 using JSON.GTA.Ebay.Entity;
 
-namespace JSON.GTA.Ebay.BatchEdit.Model
+namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
 {
     /// <summary>
     /// 批量编辑发布计时

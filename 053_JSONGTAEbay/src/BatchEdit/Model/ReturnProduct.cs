@@ -1,9 +1,9 @@
 using JSON.GTA.BatchEditBase;
-using JSON.GTA.Ebay.BatchEdit.Processor;
+using JSON.GTA.Ebay.Plugins.BatchEdit.Processor;
 using JSON.GTA.Ebay.Entity;
 using JSON.GTA.Entity;
 
-namespace JSON.GTA.Ebay.BatchEdit.Model
+namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
 {
     /// <summary>
     /// Edits the return policy of each listing through a processor bound to the shop passed in.

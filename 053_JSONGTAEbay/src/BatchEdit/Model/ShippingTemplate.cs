@@ -1,8 +1,8 @@
 using JSON.GTA.BatchEditBase;
-using JSON.GTA.Ebay.BatchEdit.Processor;
+using JSON.GTA.Ebay.Plugins.BatchEdit.Processor;
 using JSON.GTA.Entity;
 
-namespace JSON.GTA.Ebay.BatchEdit.Model
+namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
 {
     /// <summary>
     /// The whole listing is the edited value, so the shipping processor can read and change any

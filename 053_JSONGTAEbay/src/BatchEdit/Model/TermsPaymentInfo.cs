@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 
-namespace JSON.GTA.Ebay.BatchEdit.Model
+namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
 {
     /// <summary>
     /// Editable payment terms that raise change notifications for binding.

@@ -1,6 +1,6 @@
 using JSON.GTA.Ebay.Entity;
 
-namespace JSON.GTA.Ebay.BatchEdit.Model
+namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
 {
     /// <summary>
     /// Bulk text edit of the UPC product code, using the shared text processors.

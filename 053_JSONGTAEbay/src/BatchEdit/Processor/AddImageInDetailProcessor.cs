@@ -3,7 +3,7 @@ using JSON.GTA.Commands;
 using JSON.GTA.Entity;
 using System;
 
-namespace JSON.GTA.Ebay.BatchEdit.Processor
+namespace JSON.GTA.Ebay.Plugins.BatchEdit.Processor
 {
     /// <summary>
     /// 在描述中播入图片的处理器基类。
