@@ -16,7 +16,7 @@ namespace WishServer
     /// The stand-in Wish server (see Program.cs). v3 replies are {"code":0,"message":"","data":...}
     /// with the fields named as the program's MS.Wish.V3 models; v2 replies {"code":0,"data":...}.
     /// </summary>
-    public sealed class WishServer : IDisposable
+    public sealed class WishServer : CarrierServers.StandInServer
     {
         /// <summary>
         /// What the server holds for one merchant (one Wish shop)
@@ -36,23 +36,19 @@ namespace WishServer
             public JArray Attributes = new JArray();
         }
 
-        private readonly HttpListener _listener = new HttpListener();
         private readonly object _lock = new object();
         private readonly Dictionary<string, Merchant> _merchants = new Dictionary<string, Merchant>();
         private readonly Dictionary<string, Merchant> _accessTokens = new Dictionary<string, Merchant>();
         private readonly Dictionary<string, Merchant> _refreshTokens = new Dictionary<string, Merchant>();
         private readonly Dictionary<string, List<JObject>> _files = new Dictionary<string, List<JObject>>();
-        private Thread _thread;
+        private readonly int _port;
 
         public WishServer(int port)
         {
-            Port = port;
-            _listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", port));
+            _port = port;
         }
 
-        public int Port { get; private set; }
-
-        public string BaseUri { get { return string.Format("http://127.0.0.1:{0}", Port); } }
+        public string BaseUri { get { return string.Format("http://127.0.0.1:{0}", _port); } }
 
         #region held data (command line, tests)
 
@@ -118,41 +114,10 @@ namespace WishServer
 
         public void Start()
         {
-            _listener.Start();
-            _thread = new Thread(Listen) { IsBackground = true, Name = "WishServer" };
-            _thread.Start();
+            Start(_port);
         }
 
-        public void Dispose()
-        {
-            try
-            {
-                _listener.Stop();
-                _listener.Close();
-            }
-            catch (ObjectDisposedException)
-            {
-            }
-        }
-
-        private void Listen()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = _listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                ThreadPool.QueueUserWorkItem(_ => Handle(context));
-            }
-        }
-
-        private void Handle(HttpListenerContext context)
+        protected override void Handle(HttpListenerContext context)
         {
             int status = 200;
             string text;
@@ -160,11 +125,7 @@ namespace WishServer
             try
             {
                 string path = context.Request.Url.AbsolutePath.Trim('/');
-                string body;
-                using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-                {
-                    body = reader.ReadToEnd();
-                }
+                string body = ReadBody(context);
                 lock (_lock)
                 {
                     if (path.StartsWith("files/"))
@@ -205,18 +166,7 @@ namespace WishServer
                 status = 400;
                 text = new JObject { ["code"] = 1000, ["message"] = ex.Message, ["data"] = null }.ToString(Formatting.None);
             }
-            try
-            {
-                byte[] bytes = Encoding.UTF8.GetBytes(text);
-                context.Response.StatusCode = status;
-                context.Response.ContentType = contentType + "; charset=utf-8";
-                context.Response.ContentLength64 = bytes.Length;
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
-            }
-            catch (Exception)
-            {
-            }
+            Reply(context, text, contentType, status);
         }
 
         #region OAuth
