@@ -39,6 +39,11 @@ namespace JSON.GTA.Ali.API
         IList<AliProductGroup> GetProductGroupList();
 
         bool AddProductChildGroup(string name, long parentId);
+
+        /// <summary>
+        /// 一页线上商品摘要（state 状态的商品，groupId 不为空时只取该分组的；pageIndex 从 1 起），totalPage 为总页数
+        /// </summary>
+        IList<AliProduct> FindProductList(ProductOnlineState state, long? groupId, int pageIndex, int pageSize, out int totalPage);
     }
 
     public partial class ProductQmApi : QmApiBase, IProductAPI
@@ -193,5 +198,35 @@ namespace JSON.GTA.Ali.API
             return Bool(json, "success");
         }
 
+
+        public IList<AliProduct> FindProductList(ProductOnlineState state, long? groupId, int pageIndex, int pageSize, out int totalPage)
+        {
+            JObject json = CallProduct("api.findProductInfoListQuery", Params("productStatusType", state.ToString(), "groupId", groupId,
+                "currentPage", pageIndex, "pageSize", pageSize));
+            totalPage = Int(json, "totalPage");
+            var products = new List<AliProduct>();
+            foreach (JToken item in (json["aeopAEProductDisplayDTOList"] as JArray) ?? new JArray())
+            {
+                var product = new AliProduct
+                {
+                    ProductId = Long(item, "productId"),
+                    ShopId = CurrentShop.ShopId,
+                    Subject = Str(item, "subject"),
+                    MinPrice = Dbl(item, "productMinPrice"),
+                    MaxPrice = Dbl(item, "productMaxPrice"),
+                    GmtCreate = Time(item, "gmtCreate"),
+                    GmtModified = Time(item, "gmtModified"),
+                    OnlineState = state,
+                };
+                long itemGroupId = Long(item, "groupId");
+                if (itemGroupId > 0)
+                    product.GroupIds = new List<long> { itemGroupId };
+                string images = Str(item, "imageURLs");
+                if (!string.IsNullOrWhiteSpace(images))
+                    product.Images = AliProductImage.Create(images.Split(';'));
+                products.Add(product);
+            }
+            return products;
+        }
     }
 }

@@ -463,7 +463,9 @@ namespace AliExpressServer
             string status = Get(parameters, "productStatusType");
             int page = Math.Max(1, (int)Long(parameters, "currentPage"));
             int pageSize = Math.Max(1, (int)(Long(parameters, "pageSize") == 0 ? 20 : Long(parameters, "pageSize")));
-            var matched = shop.Products.Where(p => string.IsNullOrEmpty(status) || string.Equals((string)p["productStatusType"] ?? "onSelling", status, StringComparison.OrdinalIgnoreCase)).ToList();
+            long groupId = Long(parameters, "groupId");
+            var matched = shop.Products.Where(p => string.IsNullOrEmpty(status) || string.Equals((string)p["productStatusType"] ?? "onSelling", status, StringComparison.OrdinalIgnoreCase))
+                .Where(p => groupId == 0 || (long?)p["groupId"] == groupId).ToList();
             return new JObject
             {
                 { "productCount", matched.Count },
