@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using JSON.GTA.Ali.API;
+using JSON.GTA.Ali.Entity;
+using JSON.GTA.Entity;
+using JSON.GTA.Tasks;
+
+namespace JSON.GTA.Ali.BLL
+{
+    /// <summary>
+    /// 店铺商品的摘要列表、明细读取与从线上同步（Product.cs 至 Product.11 中其余部分仍在构建之外）
+    /// </summary>
+    public partial class Product
+    {
+        /// <summary>
+        /// 同步时每页下载的商品数
+        /// </summary>
+        private const int DownloadPageSize = 50;
+
+        private ObservableCollection<AliProductItem> _summaryProducts;
+
+        /// <summary>
+        /// 店铺的商品摘要（产品列表的数据源），首次读取时从店铺商品库载入；保存、下载后以 InsertOrReplaceForThread 更新
+        /// </summary>
+        public ObservableCollection<AliProductItem> SummaryProducts
+        {
+            get
+            {
+                if (_summaryProducts == null)
+                {
+                    lock (_instances)
+                    {
+                        if (_summaryProducts == null)
+                            _summaryProducts = new ObservableCollection<AliProductItem>(_productDAL.GetProductList(true).Select(ToItem));
+                    }
+                }
+                return _summaryProducts;
+            }
+        }
+
+        /// <summary>
+        /// 店铺的商品业务对象；isRefresh 时重新从商品库载入摘要
+        /// </summary>
+        public static Product EnsureInstance(OnlineShop shop, bool isRefresh)
+        {
+            Product instance = EnsureInstance(shop);
+            if (isRefresh && instance._summaryProducts != null)
+            {
+                var items = instance._productDAL.GetProductList(true).Select(ToItem).ToArray();
+                instance._summaryProducts.ClearForThread();
+                instance._summaryProducts.AddRangeForThread(items);
+            }
+            return instance;
+        }
+
+        private static AliProductItem ToItem(AliProduct product)
+        {
+            var item = new AliProductItem();
+            item.UpdateProperty(product);
+            return item;
+        }
+
+        /// <summary>
+        /// 获取本地ID指定的产品明细数据
+        /// </summary>
+        /// <param name="localIDs">本地ID 集合</param>
+        /// <param name="way">设置获取产品明细的方式；不为 None 时带上类目名</param>
+        /// <returns>产品明细集合</returns>
+        public AliProduct[] GetLocalProductsDetail(int[] localIDs, ReadProductPropertyWays way, Action<int, int> setProgress = null)
+        {
+            // An empty or null ID list returns an empty array, so callers never receive null.
+            if (localIDs == null || localIDs.Length == 0)
+                return new AliProduct[0];
+
+            AliProduct[] products = _productDAL.GetProductList(false, localIDs).ToArray();
+            if (way != ReadProductPropertyWays.None)
+            {
+                var categoryBLL = ProductCategory2BLL.CreateInstance(CurrentShop);
+                for (int i = 0; i < products.Length; i++)
+                {
+                    if (setProgress != null) setProgress(i + 1, products.Length);
+                    if (products[i].CategoryId <= 0) continue;
+                    var category = categoryBLL.GetLocalLeafCategoryById(products[i].CategoryId);
+                    if (category != null)
+                        products[i].CategoryName = category.EnName + "(" + category.CnName + ")";
+                }
+            }
+            return products;
+        }
+
+        /// <summary>
+        /// 同步店铺产品：下载线上 state 状态（为空时全部状态）的产品
+        /// </summary>
+        public void DownloadAll(bool isCover, ProductOnlineState? state, AliProductGroup group, GTATask task)
+        {
+            DownloadAll(isCover, state == null ? null : new[] { state.Value }, group, task);
+        }
+
+        /// <summary>
+        /// 同步店铺产品：下载线上 states 状态（为空时全部状态）、group 分组（为空时全部分组）的产品（带详情）存入店铺商品库，并更新摘要列表
+        /// </summary>
+        /// <param name="isCover">是否覆盖本地的修改</param>
+        public void DownloadAll(bool isCover, ProductOnlineState[] states, AliProductGroup group, GTATask task)
+        {
+            IProductAPI api = ProductQmApi.EnsureInstance(CurrentShop);
+            if (states == null || states.Length == 0)
+                states = (ProductOnlineState[])Enum.GetValues(typeof(ProductOnlineState));
+            long? groupId = group == null ? (long?)null : group.Id;
+            var summaries = new List<AliProduct>();
+            foreach (var state in states)
+            {
+                int totalPage = 1;
+                for (int page = 1; page <= totalPage; page++)
+                {
+                    if (task != null) task.CheckIsPause();
+                    summaries.AddRange(api.FindProductList(state, groupId, page, DownloadPageSize, out totalPage));
+                }
+            }
+            if (task != null) task.Total = (uint)summaries.Count;
+            for (int i = 0; i < summaries.Count; i++)
+            {
+                if (task != null) task.CheckIsPause();
+                AliProduct summary = summaries[i];
+                AliProduct product = api.GetProductInfo(summary.ProductId.Value, true);
+                product.OnlineState = summary.OnlineState;
+                if (product.GroupIds == null || product.GroupIds.Count == 0)
+                    product.GroupIds = summary.GroupIds;
+                if (product.Images == null)
+                    product.Images = summary.Images;
+                product.MinPrice = summary.MinPrice;
+                product.MaxPrice = summary.MaxPrice;
+                int localId = _productDAL.SaveDownloaded(product, isCover);
+                var saved = _productDAL.GetProductList(true, new[] { localId }).FirstOrDefault();
+                if (saved != null)
+                    SummaryProducts.InsertOrReplaceForThread(ToItem(saved), AliProductItem.Compare);
+                if (task != null) task.PercentProgress = (uint)(i + 1);
+            }
+        }
+    }
+}

@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using JSON.GTA.Ali.Entity;
+
+namespace JSON.GTA.Ali.DAL
+{
+    public partial interface IProductDAL
+    {
+        /// <summary>
+        /// 店铺商品库中的商品（ID 为本地编号）：localIds 不为空时只取这些，productId 有值时只取该线上商品；isSummary 时不读详情
+        /// </summary>
+        IList<AliProduct> GetProductList(bool isSummary, int[] localIds = null, long? productId = null);
+
+        /// <summary>
+        /// 保存从线上下载的商品：按线上编号对应本地商品，没有时新增；isCover 为否时本地修改过的商品不被覆盖。返回本地编号
+        /// </summary>
+        int SaveDownloaded(AliProduct product, bool isCover);
+    }
+
+    internal partial class ProductDAL
+    {
+        public IList<AliProduct> GetProductList(bool isSummary, int[] localIds = null, long? productId = null)
+        {
+            var parameters = new Dictionary<string, object>();
+            var where = new List<string>();
+            if (localIds != null)
+            {
+                for (int i = 0; i < localIds.Length; i++)
+                    parameters["id" + i] = localIds[i];
+                where.Add(localIds.Length == 0 ? "0" : "[ID] IN (" + string.Join(",", localIds.Select((id, i) => "@id" + i)) + ")");
+            }
+            if (productId != null)
+            {
+                parameters["PRODUCT_ID"] = productId.Value;
+                where.Add("[PRODUCT_ID] = @PRODUCT_ID");
+            }
+            string sql = "SELECT * FROM [ALI_PRODUCT]" + (where.Count > 0 ? " WHERE " + string.Join(" AND ", where) : "") + " ORDER BY [ID] DESC";
+            using (var connection = Db.Open(CurrentShop.ProductConnectionString, Db.ProductScript))
+            {
+                return Db.Query(connection, sql, parameters).Rows.Cast<DataRow>().Select(r => ReadProduct(r, isSummary)).ToList();
+            }
+        }
+
+        private AliProduct ReadProduct(DataRow row, bool isSummary)
+        {
+            long groupId = Db.Long(row, "GROUP_ID");
+            string images = Db.Str(row, "IMAGES");
+            return new AliProduct
+            {
+                ID = Db.Int(row, "ID"),
+                ProductId = Db.LongN(row, "PRODUCT_ID"),
+                ShopId = CurrentShop.ShopId,
+                Subject = Db.Str(row, "SUBJECT"),
+                CategoryId = Db.Long(row, "CATEGORY_ID"),
+                GroupIds = groupId > 0 ? new List<long> { groupId } : new List<long>(),
+                Images = string.IsNullOrEmpty(images) ? null : AliProductImage.Create(images.Split(';')),
+                ProductPrice = Db.Dbl(row, "PRODUCT_PRICE"),
+                MinPrice = Db.Dbl(row, "MIN_PRICE"),
+                MaxPrice = Db.Dbl(row, "MAX_PRICE"),
+                Detail = isSummary ? null : Db.Str(row, "DETAIL"),
+                Keyword = Db.Str(row, "KEYWORD"),
+                UnitID = Db.Int(row, "PRODUCT_UNIT"),
+                DeliveryTime = Db.Int(row, "DELIVERY_TIME"),
+                FreightTemplateId = Db.Long(row, "TEMPLATE_ID"),
+                PromiseTemplateID = Db.Long(row, "PROMISETEMPLATEID"),
+                GrossWeight = Db.Dbl(row, "GROSS_WEIGHT"),
+                PackageLength = Db.Int(row, "PACKAGE_LENGTH"),
+                PackageWidth = Db.Int(row, "PACKAGE_WIDTH"),
+                PackageHeight = Db.Int(row, "PACKAGE_HEIGHT"),
+                SkuCode = Db.Str(row, "SKU_CODE"),
+                LocalState = Db.Enum(row, "LOCAL_STATE", LocalState.None),
+                OnlineState = Db.LongN(row, "ONLINE_STATE") == null ? (ProductOnlineState?)null : (ProductOnlineState)Db.Long(row, "ONLINE_STATE"),
+                GmtCreate = Db.Date(row, "GMT_CREATE"),
+                UpdateTime = Db.Date(row, "UPDATE_DATE"),
+            };
+        }
+
+        public int SaveDownloaded(AliProduct product, bool isCover)
+        {
+            var values = new Dictionary<string, object>
+            {
+                { "PRODUCT_ID", product.ProductId },
+                { "SUBJECT", product.Subject },
+                { "CATEGORY_ID", product.CategoryId },
+                { "GROUP_ID", product.GroupIds == null || product.GroupIds.Count == 0 ? 0L : product.GroupIds[0] },
+                { "IMAGES", product.Images == null ? null : string.Join(";", product.Images.Where(i => i != null).Select(i => i.ImageUri)) },
+                { "PRODUCT_PRICE", product.ProductPrice },
+                { "MIN_PRICE", product.MinPrice },
+                { "MAX_PRICE", product.MaxPrice },
+                { "DETAIL", product.Detail },
+                { "KEYWORD", product.Keyword },
+                { "PRODUCT_UNIT", product.UnitID },
+                { "DELIVERY_TIME", product.DeliveryTime },
+                { "TEMPLATE_ID", product.FreightTemplateId },
+                { "PROMISETEMPLATEID", product.PromiseTemplateID },
+                { "GROSS_WEIGHT", product.GrossWeight },
+                { "PACKAGE_LENGTH", product.PackageLength },
+                { "PACKAGE_WIDTH", product.PackageWidth },
+                { "PACKAGE_HEIGHT", product.PackageHeight },
+                { "LOCAL_STATE", LocalState.None },
+                { "ONLINE_STATE", product.OnlineState },
+                { "GMT_CREATE", product.GmtCreate },
+                { "UPDATE_DATE", DateTime.Now },
+            };
+            lock (Db.GetLock(CurrentShop.ProductConnectionString))
+            {
+                using (var connection = Db.Open(CurrentShop.ProductConnectionString, Db.ProductScript))
+                {
+                    DataRow row = Db.Query(connection, "SELECT [ID],[LOCAL_STATE] FROM [ALI_PRODUCT] WHERE [PRODUCT_ID] = @PRODUCT_ID", new { PRODUCT_ID = product.ProductId })
+                        .Rows.Cast<DataRow>().FirstOrDefault();
+                    if (row == null)
+                        return (int)Db.InsertRow(connection, "ALI_PRODUCT", values);
+                    int id = Db.Int(row, "ID");
+                    // 本地修改过的商品只在选择覆盖时以线上的替换
+                    if (isCover || Db.Enum(row, "LOCAL_STATE", LocalState.None) != LocalState.Changed)
+                        Db.UpdateRow(connection, "ALI_PRODUCT", values, "[ID] = @ID", new { ID = id });
+                    return id;
+                }
+            }
+        }
+    }
+}
