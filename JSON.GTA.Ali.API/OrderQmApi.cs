@@ -11,7 +11,7 @@ namespace JSON.GTA.Ali.API
     /// <summary>
     /// 订单接口
     /// </summary>
-    public interface IOrderApi
+    public partial interface IOrderApi
     {
         /// <summary>
         /// 按下单时间（isModifiedTime 时按修改时间）和状态查一页订单（每页 50 个）；pageCount 为总页数。

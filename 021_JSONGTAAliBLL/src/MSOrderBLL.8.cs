@@ -181,7 +181,7 @@ namespace JSON.GTA.Ali.BLL
                             // one was already filled.
                             if (string.IsNullOrWhiteSpace(product.Product.CHDeclareName) || string.IsNullOrWhiteSpace(product.Product.ENDeclareName))
                             {
-                                var declare = Entity.Product.GetRefrence(product.Product.ProductID, product.Product.Order.CurrentShop, true);
+                                var declare = Product.GetRefrence(product.Product.ProductID, product.Product.Order.CurrentShop, true);
                                 if (declare != null)
                                 {
                                     eName = setter.GetTradeName(declare.TradeName);

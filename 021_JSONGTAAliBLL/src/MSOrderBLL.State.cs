@@ -25,6 +25,7 @@ namespace JSON.GTA.Ali.BLL
         private readonly IOrderApi _orderApi;
         private readonly ILogisticsApi _logisticsApi;
         private readonly OnlineDeliveryBLL onlindDeliveryBLL = new OnlineDeliveryBLL();
+        private readonly Dictionary<long, AliProductDeclare> _onlineProduct = new Dictionary<long, AliProductDeclare>();
         private readonly IAliBuyerLevelDAL _levelDal = DALFactory.EnsureInstance.CreateBuyerLevelDAL();
         private readonly OrderRulesBLL orderRule = OrderRulesBLL.Current;
         private readonly Func<List<AliOrder>, bool> _showOrderAddress;
@@ -266,6 +267,96 @@ namespace JSON.GTA.Ali.BLL
             delivery.ZoningCode = info.ZoningCode;
             delivery.LogisticsFeeCurrency = info.LogistticsFeeCurrency;
             return delivery;
+        }
+
+        /// <summary>
+        /// The buyer's plain receiver (name, street, phones) of an order that carries an OAID;
+        /// a merged order is asked for by its first child order.
+        /// </summary>
+        public AliOrderReceiveInfo GetOaidAdderess(OnlineShop shop, string oaid, long orderId)
+        {
+            return _orderApi.GetOaidReceiveInfo(shop, oaid, orderId);
+        }
+
+        /// <summary>
+        /// The default declaration of a downloaded order's products (as OrderBLL.SetDeclare, for
+        /// the order's own shop): unless declarations were downloaded with the order, the
+        /// product's reference (cached per product) fills names, value and weight; a value of
+        /// zero falls back to the unit price, blank names to the category's.
+        /// </summary>
+        private void setDeclare(bool isDowDeclare, OnlineShop shop, AliOrder item)
+        {
+            foreach (var itemProduct in item.OrderProducts)
+            {
+                if (!isDowDeclare)
+                {
+                    lock (_onlineProduct)
+                    {
+                        AliProductDeclare productInfo;
+                        if (!_onlineProduct.TryGetValue(itemProduct.ProductID, out productInfo))
+                        {
+                            productInfo = Product.GetRefrence(itemProduct.ProductID, shop, true);
+                            _onlineProduct[itemProduct.ProductID] = productInfo;
+                        }
+                        if (productInfo != null)
+                        {
+                            if (!string.IsNullOrWhiteSpace(productInfo.TradeNameCN))
+                                itemProduct.CHDeclareName = productInfo.TradeNameCN;
+                            if (!string.IsNullOrWhiteSpace(productInfo.TradeName))
+                                itemProduct.ENDeclareName = productInfo.TradeName;
+                            if (productInfo.DeclarePrice.HasValue)
+                                itemProduct.DeclaredValue = (double)productInfo.DeclarePrice.Value;
+                            if (productInfo.DeclareWeight.HasValue)
+                                itemProduct.DeclaredWeight = (double)productInfo.DeclareWeight.Value;
+                        }
+                    }
+                }
+                if (itemProduct.DeclaredValue <= 0)
+                    itemProduct.DeclaredValue = itemProduct.ProductUnitPrice;
+                if (string.IsNullOrWhiteSpace(itemProduct.CHDeclareName) || string.IsNullOrWhiteSpace(itemProduct.ENDeclareName))
+                {
+                    var category = DALFactory.EnsureInstance.CreateProductCategoryDAL(shop).GetCategoryCacheList()
+                        .FirstOrDefault((c) => c.ID == itemProduct.CategoryId);
+                    if (category != null)
+                    {
+                        if (string.IsNullOrWhiteSpace(itemProduct.CHDeclareName))
+                            itemProduct.CHDeclareName = category.CnName;
+                        if (string.IsNullOrWhiteSpace(itemProduct.ENDeclareName))
+                            itemProduct.ENDeclareName = category.EnName;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Refreshes the receiver of each order from the gateway's copy of the order (a merged
+        /// order by its first child) and saves it, so a logistics order is built on the buyer's
+        /// current address. Returns the orders whose address could not be got or has no country
+        /// or street: they are to be synchronised again.
+        /// </summary>
+        public List<AliOrder> UpdateAddress(List<AliOrder> orders)
+        {
+            var fails = new List<AliOrder>();
+            foreach (var order in orders)
+            {
+                try
+                {
+                    long orderId = order.MergeFlag && order.ChildOrderIds != null && order.ChildOrderIds.Length > 0 ? order.ChildOrderIds[0] : order.OrderID;
+                    AliOrder online = _orderApi.GetOrderByOrderId(order.CurrentShop, orderId);
+                    if (online == null || string.IsNullOrWhiteSpace(online.CountryCode) || string.IsNullOrWhiteSpace(online.DetailAddress))
+                    {
+                        fails.Add(order);
+                        continue;
+                    }
+                    _orderDAL.UpdateContact(order.CurrentShop, order, online.ContactName, online.DetailAddress, online.DetailAddress1, online.City, online.Province,
+                        online.Country, online.CountryCode, online.Mobile, online.PhoneCountry, online.PhoneArea, online.PhoneNumber, online.DutyCpf, online.ZIP, online.Oaid);
+                }
+                catch (Exception)
+                {
+                    fails.Add(order);
+                }
+            }
+            return fails;
         }
 }
 }

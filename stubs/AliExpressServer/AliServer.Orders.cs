@@ -25,6 +25,7 @@ namespace AliExpressServer
             _routes["api.queryOrderRemark"] = QueryOrderRemarks;
             _routes["api.saveOrderRemark"] = SaveOrderRemark;
             _routes["api.batchQueryLogisticsOrderDetail"] = QueryLogisticsOrders;
+            _routes["api.queryOaidReceiveInfo"] = QueryOaidReceiveInfo;
         }
 
         private static void LoadOrderData(Shop shop, JToken data)
@@ -95,6 +96,22 @@ namespace AliExpressServer
                     return item;
                 }));
             return new JObject { { "result_list", new JArray(list) } };
+        }
+
+        /// <summary>
+        /// The plain receiver of an order with an OAID (its "receiptAddress"); an unknown order
+        /// or an OAID that is not the order's is refused.
+        /// </summary>
+        private JObject QueryOaidReceiveInfo(Shop shop, Dictionary<string, string> parameters)
+        {
+            long orderId = Long(parameters, "orderId");
+            JObject order = Find(shop.Orders, "id", orderId);
+            if (order == null)
+                throw new ApiError("isv.order-not-found", "order " + orderId + " not found");
+            string oaid = (string)order["oaid"];
+            if (string.IsNullOrEmpty(oaid) || oaid != Get(parameters, "oaid"))
+                throw new ApiError("isv.invalid-oaid", "oaid does not belong to order " + orderId);
+            return new JObject { { "receiptAddress", (order["receiptAddress"] ?? new JObject()).DeepClone() } };
         }
 }
 }
