@@ -140,8 +140,8 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit
                 Products = products;
                 ActionItems = new ObservableCollection<ActionItem>();
                 ActionItems.CollectionChanged += ActionItems_CollectionChanged;
-                categoryBLL = CategoryBLL.EnsureInstances(currentShop);
-                EbayBaseDetailsBLL baseDataBLL = EbayBaseDetailsBLL.EnsureInstances(currentShop);
+                categoryBLL = CategoryBLL.EnsureInstances((OnlineShop)currentShop);
+                EbayBaseDetailsBLL baseDataBLL = EbayBaseDetailsBLL.EnsureInstances((OnlineShop)currentShop);
                 BaseData = baseDataBLL.Data;
                 InitDetail();
                 Models = new IModel[]{

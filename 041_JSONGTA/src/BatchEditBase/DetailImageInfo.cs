@@ -39,6 +39,17 @@ namespace JSON.GTA.BatchEditBase
             Count = count;
         }
 
+        /// <summary>
+        /// An image found in a description whose positions are not counted.
+        /// </summary>
+        public DetailImageInfo(string src, int count)
+        {
+            if (src == null) { throw new ArgumentNullException("src"); }
+            Indexs = new List<int>();
+            Src = src.Trim();
+            Count = count;
+        }
+
         public bool Compare(string value)
         {
             if (value == null) { return false; }

@@ -30,13 +30,13 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
             // instead.
             if (value.Product.ListingType != EbayListingTypeCode.Variation && !String.IsNullOrWhiteSpace(value.Product.SKU))
             {
-                value.Product.SKU = processor.Process(value.Product.SKU, argument);
+                value.Product.SKU = (string)processor.Process(value.Product.SKU, argument);
             }
             else
             {
                 foreach (var item in value.Product.Variation)
                 {
-                    item.SKU = processor.Process(item.SKU, argument);
+                    item.SKU = (string)processor.Process(item.SKU, argument);
                 }
             }
             return value;

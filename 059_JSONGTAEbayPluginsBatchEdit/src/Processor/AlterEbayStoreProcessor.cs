@@ -46,7 +46,7 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Processor
             public Info(JSON.GTA.Entity.ONLINE_SHOP currentShop)
             {
                 _currentShop = currentShop;
-                _storeBLL = StoreBLL.EnsureInstances(currentShop);
+                _storeBLL = StoreBLL.EnsureInstances((JSON.GTA.Entity.OnlineShop)currentShop);
             }
             public event PropertyChangedEventHandler PropertyChanged;
 

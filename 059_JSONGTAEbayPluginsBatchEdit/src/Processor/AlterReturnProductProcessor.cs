@@ -56,7 +56,7 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Processor
             private EbayBaseDetailsBLL _eBayBaseDetailsBLL;
             public Info(JSON.GTA.Entity.ONLINE_SHOP currentShop)
             {
-                _eBayBaseDetailsBLL = EbayBaseDetailsBLL.EnsureInstances(currentShop);
+                _eBayBaseDetailsBLL = EbayBaseDetailsBLL.EnsureInstances((JSON.GTA.Entity.OnlineShop)currentShop);
             }
             public event PropertyChangedEventHandler PropertyChanged;
 

@@ -21,7 +21,7 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Processor
             /// </summary>
             public Info(ONLINE_SHOP currentShop)
             {
-                _productBLL = ProductBLL.CreateInstance(currentShop);
+                _productBLL = ProductBLL.CreateInstance((JSON.GTA.Entity.OnlineShop)currentShop);
             }
 
             #region INotifyPropertyChanged接口实现

@@ -80,7 +80,7 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Processor
             /// </summary>
             public Info(ONLINE_SHOP currentShop)
             {
-                _categoryBLL = CategoryBLL.EnsureInstances(currentShop);
+                _categoryBLL = CategoryBLL.EnsureInstances((JSON.GTA.Entity.OnlineShop)currentShop);
 
             }
             private int? _selectedSiteId;

@@ -19,7 +19,7 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Processor
             this.CurrentShop = currentShop;
             // The details helper is held in a static field, so every instance shares the one last
             // made for any shop.
-            _eBayBaseDetailsBLL = EbayBaseDetailsBLL.EnsureInstances(currentShop);
+            _eBayBaseDetailsBLL = EbayBaseDetailsBLL.EnsureInstances((JSON.GTA.Entity.OnlineShop)currentShop);
         }
 
         public ONLINE_SHOP CurrentShop { get; private set; }
@@ -46,7 +46,7 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Processor
                     _selectedSiteId = value;
                     OnPropertyChanged("SelectedSiteId");
                     //refresh base details of the site
-                    _eBayBaseDetailsBLL.Refresh(this.CurrentShop, (int)SelectedSiteId, false);
+                    _eBayBaseDetailsBLL.Refresh((JSON.GTA.Entity.OnlineShop)this.CurrentShop, (int)SelectedSiteId, false);
                     //get Featureed Listing Details
                     List<FeatureDetailsClass> tempListingFeatureDetails = new List<FeatureDetailsClass>();
                     // Rebuilding the list on each site change drops any earlier feature selection,

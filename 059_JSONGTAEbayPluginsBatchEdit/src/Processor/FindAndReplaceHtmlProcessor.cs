@@ -2,6 +2,7 @@ using JSON.GTA.BatchEditBase;
 using JSON.GTA.Utilities;
 using System;
 
+using JSON.GTA.Ali.BatchEdit;
 namespace JSON.GTA.Ebay.Plugins.BatchEdit.Processor
 {
     internal class FindAndReplaceHtmlProcessor : FindAndReplaceTextProcessor

@@ -1,5 +1,6 @@
 using JSON.GTA.BatchEditBase;
 
+using JSON.GTA.Ali.BatchEdit;
 namespace JSON.GTA.Ebay.Plugins.BatchEdit.Processor
 {
     internal class FrontRemoveHtmlProcessor : FrontRemoveTextProcessor

@@ -119,7 +119,7 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Processor
         {
             if (!string.IsNullOrWhiteSpace(SelectedCategoryId))
             {
-                var best = CategoryBLL.EnsureInstances(CurrentShop);
+                var best = CategoryBLL.EnsureInstances((JSON.GTA.Entity.OnlineShop)CurrentShop);
                 if (best.SpecificsData == null) best.RefreshData(SelectedCategoryId, SelectedSiteId.Value, false);
                 if (best.SpecificsData.Recommendations == null || best.SpecificsData.Recommendations.Length <= 0
                     || best.SpecificsData.Recommendations[0].CategoryID != SelectedCategoryId)

@@ -9,8 +9,8 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
     /// </summary>
     class ChargeService : SimpleModelBase<ChargeServiceInfo>
     {
-        private readonly OnlineShop _currentShop;
-        public ChargeService(OnlineShop currentShop)
+        private readonly ONLINE_SHOP _currentShop;
+        public ChargeService(ONLINE_SHOP currentShop)
         {
             _currentShop = currentShop;
         }

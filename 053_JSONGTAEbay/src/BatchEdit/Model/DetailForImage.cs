@@ -11,14 +11,14 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
     class DetailForImage : Detail
     {
         public const string AddImageInDetailProcessorDataTemplateKey = "AddImageInDetailProcessor";
-        private readonly Func<OnlineShop, SelectImageType, Uri> _selectImageUrl;
-        public DetailForImage(OnlineShop currentShop, Func<OnlineShop, SelectImageType, Uri> selectImageUrl)
+        private readonly Func<ONLINE_SHOP, SelectImageType, Uri> _selectImageUrl;
+        public DetailForImage(ONLINE_SHOP currentShop, Func<ONLINE_SHOP, SelectImageType, Uri> selectImageUrl)
         {
             CurrentShop = currentShop;
             _selectImageUrl = selectImageUrl;
         }
 
-        public OnlineShop CurrentShop { get; private set; }
+        public ONLINE_SHOP CurrentShop { get; private set; }
 
         public override string Title
         {

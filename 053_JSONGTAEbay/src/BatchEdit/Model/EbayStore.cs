@@ -9,8 +9,8 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
     /// </summary>
     class EbayStore : SimpleModelBase<long>
     {
-        private readonly OnlineShop _currentShop;
-        public EbayStore(OnlineShop currentShop)
+        private readonly ONLINE_SHOP _currentShop;
+        public EbayStore(ONLINE_SHOP currentShop)
         {
             _currentShop = currentShop;
         }

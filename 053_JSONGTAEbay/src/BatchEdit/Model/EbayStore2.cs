@@ -10,8 +10,8 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
     /// </summary>
     class EbayStore2 : SimpleModelBase<long>
     {
-        private readonly OnlineShop _currentShop;
-        public EbayStore2(OnlineShop currentShop)
+        private readonly ONLINE_SHOP _currentShop;
+        public EbayStore2(ONLINE_SHOP currentShop)
         {
             _currentShop = currentShop;
         }

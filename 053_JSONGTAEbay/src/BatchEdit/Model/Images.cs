@@ -11,14 +11,14 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
     /// </summary>
     class Images : SimpleModelBase<EbayItemBusinessProduct>
     {
-        private readonly Func<OnlineShop, SelectImageType, Uri> _selectImageUrl;
-        public Images(OnlineShop currentShop, Func<OnlineShop, SelectImageType, Uri> selectImageUrl)
+        private readonly Func<ONLINE_SHOP, SelectImageType, Uri> _selectImageUrl;
+        public Images(ONLINE_SHOP currentShop, Func<ONLINE_SHOP, SelectImageType, Uri> selectImageUrl)
         {
             CurrentShop = currentShop;
             _selectImageUrl = selectImageUrl;
         }
 
-        public OnlineShop CurrentShop { get; private set; }
+        public ONLINE_SHOP CurrentShop { get; private set; }
 
         public override string Title
         {

@@ -14,7 +14,7 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
         /// 使用当前店铺账户配置初始化 JSON.GTA.Ebay.BatchEdit.Model.ProductCategory 类的新实例.
         /// </summary>
         /// <param name="currentShop">当前店铺账户配置</param>
-        public ProductCategory(OnlineShop currentShop)
+        public ProductCategory(ONLINE_SHOP currentShop)
             : base()
         {
             // Unlike ProductProperties, this constructor does not check for null. A null shop is
@@ -22,7 +22,7 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
             _currentShop = currentShop;
         }
 
-        private readonly OnlineShop _currentShop;
+        private readonly ONLINE_SHOP _currentShop;
         /// <summary>
         /// 获取字段标题
         /// </summary>

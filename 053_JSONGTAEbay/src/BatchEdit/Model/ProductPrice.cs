@@ -47,26 +47,26 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
             // listing type not named below is returned unchanged.
             if (value.ListingType == EbayListingTypeCode.Chinese)
             {
-                value.StartPrice = processor.Process(value.StartPrice, argument);
-                value.ReservePrice = processor.Process(value.ReservePrice, argument);
-                value.BuyItNowPrice = processor.Process(value.BuyItNowPrice, argument);
+                value.StartPrice = (double)processor.Process(value.StartPrice, argument);
+                value.ReservePrice = (double)processor.Process(value.ReservePrice, argument);
+                value.BuyItNowPrice = (double)processor.Process(value.BuyItNowPrice, argument);
             }
             else if (value.ListingType == EbayListingTypeCode.FixedPriceItem)
             {
-                value.StartPrice = processor.Process(value.StartPrice, argument);
+                value.StartPrice = (double)processor.Process(value.StartPrice, argument);
                 // Best offer prices are edited only when positive, so a zero or unset offer price
                 // stays zero instead of becoming, say, zero plus 5.
                 if (value.BestOfferAutoAcceptPrice > 0)
-                    value.BestOfferAutoAcceptPrice = processor.Process(value.BestOfferAutoAcceptPrice, argument);
+                    value.BestOfferAutoAcceptPrice = (double)processor.Process(value.BestOfferAutoAcceptPrice, argument);
                 if (value.MinimumBestOfferPrice > 0)
-                    value.MinimumBestOfferPrice = processor.Process(value.MinimumBestOfferPrice, argument);
+                    value.MinimumBestOfferPrice = (double)processor.Process(value.MinimumBestOfferPrice, argument);
             }
             else if (value.ListingType == EbayListingTypeCode.Variation)
             {
                 // Only variation prices change here. This loop throws if Variation is null.
                 foreach (var item in value.Variation)
                 {
-                    item.StatrPrice = processor.Process(item.StatrPrice, argument);
+                    item.StatrPrice = (double)processor.Process(item.StatrPrice, argument);
                 }
             }
             // The same instance is changed in place and returned, so the edit is visible through

@@ -16,7 +16,7 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
         /// 使用当前店铺账户配置初始化 JSON.GTA.Ebay.BatchEdit.Model.ProductProperties 类的新实例.
         /// </summary>
         /// <param name="currentShop">当前店铺账户配置</param>
-        public ProductProperties(OnlineShop currentShop)
+        public ProductProperties(ONLINE_SHOP currentShop)
             : base()
         {
             // A null shop is rejected here rather than later inside the processor.
@@ -25,7 +25,7 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
             _currentShop = currentShop;
         }
 
-        private readonly OnlineShop _currentShop;
+        private readonly ONLINE_SHOP _currentShop;
         /// <summary>
         /// 获取字段标题
         /// </summary>

@@ -14,13 +14,13 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
         /// 使用当前店铺账户配置初始化 JSON.GTA.Ebay.BatchEdit.Model.PublishedSite 类的新实例.
         /// </summary>
         /// <param name="currentShop">当前店铺账户配置</param>
-        public PublishedSite(OnlineShop currentShop)
+        public PublishedSite(ONLINE_SHOP currentShop)
             : base()
         {
             _currentShop = currentShop;
         }
 
-        private readonly OnlineShop _currentShop;
+        private readonly ONLINE_SHOP _currentShop;
         /// <summary>
         /// 获取字段标题
         /// </summary>

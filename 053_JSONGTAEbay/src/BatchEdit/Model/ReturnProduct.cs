@@ -10,9 +10,9 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
     /// </summary>
     class ReturnProduct : SimpleModelBase<ReturnProductInfo>
     {
-        private OnlineShop _currentShop;
+        private ONLINE_SHOP _currentShop;
 
-        public ReturnProduct(OnlineShop currentShop)
+        public ReturnProduct(ONLINE_SHOP currentShop)
         {
             _currentShop = currentShop;
         }

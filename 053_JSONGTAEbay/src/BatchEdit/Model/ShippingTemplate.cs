@@ -10,12 +10,12 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
     /// </summary>
     class ShippingTemplate : SimpleModelBase<Ebay.Entity.EbayItemBusinessProduct>
     {
-        public ShippingTemplate(OnlineShop currentShop)
+        public ShippingTemplate(ONLINE_SHOP currentShop)
         {
             CurrentShop = currentShop;
         }
 
-        public OnlineShop CurrentShop { get; private set; }
+        public ONLINE_SHOP CurrentShop { get; private set; }
 
         public override string Title
         {

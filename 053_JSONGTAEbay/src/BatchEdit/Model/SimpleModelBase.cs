@@ -45,7 +45,7 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
         {
             // The processor receives the value and argument unchanged. Any conversion of the
             // argument is left to the processor.
-            return processor.Process(value, argument);
+            return (T)processor.Process(value, argument);
         }
     }
 }

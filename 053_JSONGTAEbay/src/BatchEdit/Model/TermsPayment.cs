@@ -10,9 +10,9 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Model
     /// </summary>
     class TermsPayment : SimpleModelBase<TermsPaymentInfo>
     {
-        private OnlineShop _currentShop;
+        private ONLINE_SHOP _currentShop;
 
-        public TermsPayment(OnlineShop currentShop)
+        public TermsPayment(ONLINE_SHOP currentShop)
         {
             _currentShop = currentShop;
         }

@@ -14,7 +14,7 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Processor
         /// Image picker for the given shop and source. A null result means nothing was picked, and
         /// Argument is left as it was.
         /// </summary>
-        private readonly Func<OnlineShop, SelectImageType, Uri> _selectImageUrl;
+        private readonly Func<ONLINE_SHOP, SelectImageType, Uri> _selectImageUrl;
 
         /// <summary>
         /// 构造一个<see cref="AddImageInDetailProcessor"/>类的新实例。
@@ -22,7 +22,7 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Processor
         /// <param name="currentShop"></param>
         /// <param name="selectImageUrl">图片选择服务。</param>
         /// <exception cref="ArgumentNullException"><paramref name="selectImageUrl" />是<c>null</c>。</exception>
-        public AddImageInDetailProcessor(OnlineShop currentShop, Func<OnlineShop, SelectImageType, Uri> selectImageUrl)
+        public AddImageInDetailProcessor(ONLINE_SHOP currentShop, Func<ONLINE_SHOP, SelectImageType, Uri> selectImageUrl)
             : base(true)
         {
             if (selectImageUrl == null) { throw new ArgumentNullException("selectImageUrl"); }
@@ -32,7 +32,7 @@ namespace JSON.GTA.Ebay.Plugins.BatchEdit.Processor
             CurrentShop = currentShop;
         }
 
-        public OnlineShop CurrentShop { get; private set; }
+        public ONLINE_SHOP CurrentShop { get; private set; }
 
         /// <summary>
         /// 处理字符串。
