@@ -49,6 +49,8 @@ namespace ControlLibrary.Tests
         {
             BannedWordViewModel vm = null;
             Task.Run(() => vm = new BannedWordViewModel()).Wait();
+            // the first load runs in the background: a late one would overwrite the list read after the add
+            WaitFor(() => vm.Words != null);
 
             Task.Run(() => vm.BatchAdd(true, new[] { "禁词甲", "禁词乙" })).Wait();
             WaitFor(() => Shows(vm, "禁词甲") && Shows(vm, "禁词乙"));
