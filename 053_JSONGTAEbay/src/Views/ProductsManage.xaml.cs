@@ -146,6 +146,36 @@ namespace JSON.GTA.Ebay.Views
                 _viewModel.DeleteProductData(GetSelectedItems(), true);
         }
 
+        /// <summary>
+        /// 批量编辑选中的产品：经插件 BatchEditHelper 打开批量编辑窗口，编辑后的产品已存入本地
+        /// </summary>
+        private void BatchEdit_Click(object sender, RoutedEventArgs e)
+        {
+            if (!CheckIsSelected())
+                return;
+            try
+            {
+                var products = _viewModel.ProductBLL.GetProduct(GetSelectedItems());
+                if (Plugins.BatchEditHelper.EnsureInstance(_currentShop).ExcuteBatchEdit(products, SelectImageUrl))
+                    ShowProducts();
+            }
+            catch (Exception ex)
+            {
+                MessageBoxHelper.ShowMessage(ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// 批量编辑的选图：本地图片经文件对话框选取；其他来源本页不提供（null 即未选）
+        /// </summary>
+        private static Uri SelectImageUrl(ONLINE_SHOP shop, JSON.GTA.Entity.SelectImageType type)
+        {
+            if (type != JSON.GTA.Entity.SelectImageType.Local)
+                return null;
+            var dialog = new Microsoft.Win32.OpenFileDialog { Filter = "*.jpg;*.jpeg;*.png;*.gif;*.bmp|*.jpg;*.jpeg;*.png;*.gif;*.bmp" };
+            return dialog.ShowDialog() == true ? new Uri(dialog.FileName) : null;
+        }
+
         private void Import_Click(object sender, RoutedEventArgs e)
         {
             _viewModel.ImportData();
