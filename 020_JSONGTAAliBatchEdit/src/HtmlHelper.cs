@@ -9,7 +9,7 @@ namespace JSON.GTA.Ali.BatchEdit
     /// <summary>
     /// Html显示帮助类
     /// </summary>
-    static class HtmlHelper
+    public static class HtmlHelper
     {
         /// <summary>
         /// 格式化Html
