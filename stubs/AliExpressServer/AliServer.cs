@@ -21,17 +21,16 @@ namespace AliExpressServer
     /// deliveries it holds for each shop (the "session" parameter). Errors come back as
     /// {"error_code":..,"error_message":..}.
     /// </summary>
-    public sealed partial class AliServer : IDisposable
+    public sealed partial class AliServer : CarrierServers.StandInServer
     {
         public const string DefaultAppSecret = "YOUR_APP_SECRET";
         private const string UriPart = "param2/1/aliexpress.open/";
 
-        private readonly HttpListener _listener = new HttpListener();
+        private readonly int _port;
         private readonly Dictionary<string, Func<Shop, Dictionary<string, string>, JObject>> _routes;
         private readonly Dictionary<string, Shop> _shops = new Dictionary<string, Shop>(StringComparer.OrdinalIgnoreCase);
         private readonly object _sync = new object();
         private readonly string _appSecret;
-        private Thread _thread;
         private long _nextId = 1000000001L;
 
         /// <summary>
@@ -53,9 +52,8 @@ namespace AliExpressServer
 
         public AliServer(int port, string appSecret = DefaultAppSecret)
         {
-            Port = port;
+            _port = port;
             _appSecret = appSecret ?? DefaultAppSecret;
-            _listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", port));
             _routes = new Dictionary<string, Func<Shop, Dictionary<string, string>, JObject>>(StringComparer.OrdinalIgnoreCase)
             {
                 { "api.findOrderListQuery", FindOrderList },
@@ -76,8 +74,6 @@ namespace AliExpressServer
             AddOrderRoutes();
             AddQimenProductRoutes();
         }
-
-        public int Port { get; private set; }
 
         /// <summary>
         /// Requests the server has answered, newest last (api name and parameters), for inspection.
@@ -144,49 +140,10 @@ namespace AliExpressServer
 
         public void Start()
         {
-            _listener.Start();
-            _thread = new Thread(Listen) { IsBackground = true, Name = "AliExpressServer" };
-            _thread.Start();
+            Start(_port);
         }
 
-        public void Dispose()
-        {
-            try
-            {
-                _listener.Stop();
-                _listener.Close();
-            }
-            catch (ObjectDisposedException)
-            {
-            }
-        }
-
-        private void Listen()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = _listener.GetContext();
-                }
-                catch (HttpListenerException)
-                {
-                    return;
-                }
-                catch (ObjectDisposedException)
-                {
-                    return;
-                }
-                catch (InvalidOperationException)
-                {
-                    return;
-                }
-                ThreadPool.QueueUserWorkItem(_ => Handle(context));
-            }
-        }
-
-        private void Handle(HttpListenerContext context)
+        protected override void Handle(HttpListenerContext context)
         {
             JObject reply;
             int status = 200;
@@ -204,18 +161,7 @@ namespace AliExpressServer
                 status = 500;
                 reply = new JObject { { "error_code", "isp.unknown-error" }, { "error_message", ex.Message } };
             }
-            try
-            {
-                byte[] data = Encoding.UTF8.GetBytes(reply.ToString(Formatting.None));
-                context.Response.StatusCode = status;
-                context.Response.ContentType = "application/json; charset=utf-8";
-                context.Response.ContentLength64 = data.Length;
-                context.Response.OutputStream.Write(data, 0, data.Length);
-                context.Response.OutputStream.Close();
-            }
-            catch (HttpListenerException)
-            {
-            }
+            Reply(context, reply.ToString(Formatting.None), "application/json", status);
         }
 
         private class ApiError : Exception

@@ -8,7 +8,7 @@ using System.Threading;
 namespace CarrierServers
 {
     /// <summary>
-    /// Shared by the carrier stand-in servers of stubs/CarrierServers and the DHGate, Magento and Wish stand-ins (those servers can't
+    /// Shared by the carrier stand-in servers of stubs/CarrierServers and the AliExpress, DHGate, Magento and Wish stand-ins (those servers can't
     /// be had): a small HTTP server on 127.0.0.1 that hands every request to its family's Handle.
     /// </summary>
     public abstract class StandInServer : IDisposable
