@@ -26,7 +26,6 @@ namespace AliExpressServer
         public const string DefaultAppSecret = "YOUR_APP_SECRET";
         private const string UriPart = "param2/1/aliexpress.open/";
 
-        private readonly int _port;
         private readonly Dictionary<string, Func<Shop, Dictionary<string, string>, JObject>> _routes;
         private readonly Dictionary<string, Shop> _shops = new Dictionary<string, Shop>(StringComparer.OrdinalIgnoreCase);
         private readonly object _sync = new object();
@@ -51,8 +50,8 @@ namespace AliExpressServer
         }
 
         public AliServer(int port, string appSecret = DefaultAppSecret)
+            : base(port)
         {
-            _port = port;
             _appSecret = appSecret ?? DefaultAppSecret;
             _routes = new Dictionary<string, Func<Shop, Dictionary<string, string>, JObject>>(StringComparer.OrdinalIgnoreCase)
             {
@@ -136,11 +135,6 @@ namespace AliExpressServer
                     LoadOrderData(GetShop(item.Name), item.Value);
                 }
             }
-        }
-
-        public void Start()
-        {
-            Start(_port);
         }
 
         protected override void Handle(HttpListenerContext context)

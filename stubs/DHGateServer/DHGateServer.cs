@@ -39,7 +39,6 @@ namespace DHGateServer
         private readonly Dictionary<string, Seller> _sellers = new Dictionary<string, Seller>();
         private readonly Dictionary<string, Seller> _accessTokens = new Dictionary<string, Seller>();
         private readonly Dictionary<string, Seller> _refreshTokens = new Dictionary<string, Seller>();
-        private readonly int _port;
 
         /// <summary>
         /// The base data lists (countries, measures, shipping types) every seller sees
@@ -69,13 +68,13 @@ namespace DHGateServer
         };
 
         public DHGateServer(int port)
+            : base(port)
         {
-            _port = port;
         }
 
-        public string RouterUri { get { return string.Format("http://127.0.0.1:{0}/dop/router", _port); } }
+        public string RouterUri { get { return string.Format("http://127.0.0.1:{0}/dop/router", Port); } }
 
-        public string AuthorizationUri { get { return string.Format("http://127.0.0.1:{0}/dop/oauth2/access_token", _port); } }
+        public string AuthorizationUri { get { return string.Format("http://127.0.0.1:{0}/dop/oauth2/access_token", Port); } }
 
         #region held data (command line, tests)
 
@@ -129,11 +128,6 @@ namespace DHGateServer
         }
 
         #endregion
-
-        public void Start()
-        {
-            Start(_port);
-        }
 
         protected override void Handle(HttpListenerContext context)
         {
@@ -280,7 +274,7 @@ namespace DHGateServer
                     var numbers = (JArray)JObject.Parse(form["data"] ?? "{}")["trackingNumbers"] ?? new JArray();
                     return new JObject { ["data"] = new JObject { ["urls"] = new JArray(numbers.Select(n => (string)n)
                         .Where(n => seller.OnlineOrders.Any(o => (string)o["trackno"] == n))
-                        .Select(n => string.Format("http://127.0.0.1:{0}/dop/label/{1}.pdf", _port, n))) } };
+                        .Select(n => string.Format("http://127.0.0.1:{0}/dop/label/{1}.pdf", Port, n))) } };
                 default:
                     throw new RefusedException("3", "不支持的方法 " + form["method"]);
             }

@@ -34,7 +34,6 @@ namespace MagentoServer
             public double Price;
         }
 
-        private readonly int _port;
         private readonly object _lock = new object();
         private readonly Dictionary<string, string> _users = new Dictionary<string, string>();
         private readonly HashSet<string> _sessions = new HashSet<string>();
@@ -48,14 +47,14 @@ namespace MagentoServer
         private int _nextIncrement = 100000001;
 
         public MagentoServer(int port)
+            : base(port)
         {
-            _port = port;
         }
 
         /// <summary>
         /// The shop's address, as a seller types it when adding the shop
         /// </summary>
-        public string ShopUri { get { return string.Format("http://127.0.0.1:{0}", _port); } }
+        public string ShopUri { get { return string.Format("http://127.0.0.1:{0}", Port); } }
 
         #region held data (command line, tests)
 
@@ -129,11 +128,6 @@ namespace MagentoServer
         }
 
         #endregion
-
-        public void Start()
-        {
-            Start(_port);
-        }
 
         private sealed class FaultException : Exception
         {

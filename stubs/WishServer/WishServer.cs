@@ -41,14 +41,13 @@ namespace WishServer
         private readonly Dictionary<string, Merchant> _accessTokens = new Dictionary<string, Merchant>();
         private readonly Dictionary<string, Merchant> _refreshTokens = new Dictionary<string, Merchant>();
         private readonly Dictionary<string, List<JObject>> _files = new Dictionary<string, List<JObject>>();
-        private readonly int _port;
 
         public WishServer(int port)
+            : base(port)
         {
-            _port = port;
         }
 
-        public string BaseUri { get { return string.Format("http://127.0.0.1:{0}", _port); } }
+        public string BaseUri { get { return string.Format("http://127.0.0.1:{0}", Port); } }
 
         #region held data (command line, tests)
 
@@ -111,11 +110,6 @@ namespace WishServer
         }
 
         #endregion
-
-        public void Start()
-        {
-            Start(_port);
-        }
 
         protected override void Handle(HttpListenerContext context)
         {

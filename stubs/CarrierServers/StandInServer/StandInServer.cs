@@ -15,6 +15,18 @@ namespace CarrierServers
     {
         private readonly HttpListener _listener = new HttpListener();
 
+        protected StandInServer()
+        {
+        }
+
+        /// <summary>
+        /// A server that listens on port once started (Start()).
+        /// </summary>
+        protected StandInServer(int port)
+        {
+            Port = port;
+        }
+
         public int Port { get; private set; }
 
         /// <summary>
@@ -32,6 +44,11 @@ namespace CarrierServers
             _listener.Start();
             new Thread(Serve) { IsBackground = true }.Start();
             return this;
+        }
+
+        public StandInServer Start()
+        {
+            return Start(Port);
         }
 
         private void Serve()
