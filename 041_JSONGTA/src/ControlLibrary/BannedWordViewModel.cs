@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
 using JSON.GTA.API.Contract.Entity;
 using JSON.GTA.Utilities;
@@ -10,22 +9,10 @@ namespace JSON.GTA.ControlLibrary
     /// 违禁词管理（BannedWordManager）：按分组列出违禁词、隐形违禁词、回收站中的词和各店铺的白名单，
     /// 并加入、删除、恢复违禁词
     /// </summary>
-    public class BannedWordViewModel : INotifyPropertyChanged
+    public class BannedWordViewModel : ProcessViewModelBase
     {
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        protected virtual void OnPropertyChanged(string propertyName)
-        {
-            if (PropertyChanged != null)
-            {
-                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
-            }
-        }
-
         private ProhibitedWordsType _selectGroup;
         private string _search;
-        private bool _isWaiting;
-        private string _waitMessage;
         private List<ProhibitedWords> _words;
         private List<ShopWhiteWords> _whiteWords;
 
@@ -57,32 +44,6 @@ namespace JSON.GTA.ControlLibrary
                 {
                     _search = value;
                     OnPropertyChanged("Search");
-                }
-            }
-        }
-
-        public bool IsWaiting
-        {
-            get { return _isWaiting; }
-            set
-            {
-                if (_isWaiting != value)
-                {
-                    _isWaiting = value;
-                    OnPropertyChanged("IsWaiting");
-                }
-            }
-        }
-
-        public string WaitMessage
-        {
-            get { return _waitMessage; }
-            set
-            {
-                if (_waitMessage != value)
-                {
-                    _waitMessage = value;
-                    OnPropertyChanged("WaitMessage");
                 }
             }
         }
