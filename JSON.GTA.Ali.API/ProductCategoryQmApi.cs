@@ -70,18 +70,6 @@ namespace JSON.GTA.Ali.API
             }
         }
 
-        private JObject CallCategory(string apiName, Dictionary<string, string> parameters)
-        {
-            try
-            {
-                return Call(CurrentShop, apiName, parameters);
-            }
-            catch (ApiException ex)
-            {
-                throw new AliApiException(apiName, string.Empty, ex.Message);
-            }
-        }
-
         private static Dictionary<string, string> Names(JToken token)
         {
             var names = new Dictionary<string, string>();
@@ -111,7 +99,7 @@ namespace JSON.GTA.Ali.API
 
         public AliProductCategory[] GetCategoryTreeListById(bool isPost, long cateId)
         {
-            JObject json = CallCategory("api.getChildrenPostCategoryById", Params("cateId", cateId));
+            JObject json = CallAli(CurrentShop, "api.getChildrenPostCategoryById", Params("cateId", cateId));
             return Items(json, "aeopPostCategoryList").Select(c =>
             {
                 var category = ToCategory(c);
@@ -122,7 +110,7 @@ namespace JSON.GTA.Ali.API
 
         public AliProductCategory GetPostCategoryById(long cateId)
         {
-            JObject json = CallCategory("api.getPostCategoryById", Params("cateId", cateId));
+            JObject json = CallAli(CurrentShop, "api.getPostCategoryById", Params("cateId", cateId));
             return Items(json, "aeopPostCategoryList").Select(ToCategory).FirstOrDefault();
         }
 
@@ -135,7 +123,7 @@ namespace JSON.GTA.Ali.API
                 json = JObject.Parse(File.ReadAllText(file));
             if (json == null)
             {
-                json = CallCategory("api.getChildAttributesResultByPostCateIdAndPath", Params("cateId", cateId,
+                json = CallAli(CurrentShop, "api.getChildAttributesResultByPostCateIdAndPath", Params("cateId", cateId,
                     "parentAttrvalueList", cached ? null : string.Join(";", parentAttrValueList.Select(p => p.Key + "=" + p.Value))));
                 if (cached)
                 {
@@ -186,7 +174,7 @@ namespace JSON.GTA.Ali.API
 
         public CategoryQualification[] CategoryQualificationsList(long cateId)
         {
-            JObject json = CallCategory("aliexpress.category.qualifications.list", Params("category_id", cateId));
+            JObject json = CallAli(CurrentShop, "aliexpress.category.qualifications.list", Params("category_id", cateId));
             return Items(json, "qualifications").Select(q => new CategoryQualification
             {
                 Key = Str(q, "key"),
@@ -199,7 +187,7 @@ namespace JSON.GTA.Ali.API
 
         public ProductMsrEuInfo GetMsrEuInfos(long cateId, bool isRefresh)
         {
-            JObject json = CallCategory("aliexpress.category.eu.responsible.persons.list", Params("category_id", cateId));
+            JObject json = CallAli(CurrentShop, "aliexpress.category.eu.responsible.persons.list", Params("category_id", cateId));
             return new ProductMsrEuInfo(cateId)
             {
                 Support = Bool(json, "support"),
@@ -209,19 +197,19 @@ namespace JSON.GTA.Ali.API
 
         public List<AliProductCategory> CategoryForecast(string subject, string imageUrl)
         {
-            JObject json = CallCategory("aliexpress.category.tree.forecast", Params("subject", subject, "image_url", imageUrl));
+            JObject json = CallAli(CurrentShop, "aliexpress.category.tree.forecast", Params("subject", subject, "image_url", imageUrl));
             return Items(json, "categories").Select(ToCategory).ToList();
         }
 
         public ReadOnlyCollection<CarCascadeData> CarmodelFindListByProductId(long productId)
         {
-            JObject json = CallCategory("aliexpress.carmodel.findlistbyproductid", Params("product_id", productId));
+            JObject json = CallAli(CurrentShop, "aliexpress.carmodel.findlistbyproductid", Params("product_id", productId));
             return new ReadOnlyCollection<CarCascadeData>(Items(json, "car_models").Select(c => c.ToObject<CarCascadeData>()).ToList());
         }
 
         public bool CarmodelUpdateProductCarInfo(long? productId, string[] addAfIds, string[] deleteAfIds)
         {
-            JObject json = CallCategory("aliexpress.carmodel.updateproductcarinfo", Params("product_id", productId,
+            JObject json = CallAli(CurrentShop, "aliexpress.carmodel.updateproductcarinfo", Params("product_id", productId,
                 "add_af_ids", addAfIds == null ? null : string.Join(",", addAfIds),
                 "delete_af_ids", deleteAfIds == null ? null : string.Join(",", deleteAfIds)));
             return Bool(json, "success");

@@ -68,18 +68,6 @@ namespace JSON.GTA.Ali.API
             }
         }
 
-        private JObject CallProduct(string apiName, Dictionary<string, string> parameters)
-        {
-            try
-            {
-                return Call(CurrentShop, apiName, parameters);
-            }
-            catch (ApiException ex)
-            {
-                throw new AliApiException(apiName, string.Empty, ex.Message);
-            }
-        }
-
         public bool PublishNew(AliProduct product, bool isMultilin)
         {
             bool isEdit = product.ProductId.HasValue && product.ProductId.Value > 0;
@@ -114,7 +102,7 @@ namespace JSON.GTA.Ali.API
                 "groupIds", product.GroupIds == null || product.GroupIds.Count == 0 ? null : product.GroupIds,
                 "currencyCode", product.Currency,
                 "aeopAeProductSKUs", skus);
-            JObject json = CallProduct(isEdit ? "api.editAeProduct" : "api.postAeProduct", parameters);
+            JObject json = CallAli(CurrentShop, isEdit ? "api.editAeProduct" : "api.postAeProduct", parameters);
             bool success = Bool(json, "success");
             if (success && !isEdit)
                 product.ProductId = Long(json, "productId");
@@ -123,7 +111,7 @@ namespace JSON.GTA.Ali.API
 
         public AliProduct GetProductInfo(long productId, bool isDetail)
         {
-            JObject json = CallProduct("api.findAeProductById", Params("productId", productId));
+            JObject json = CallAli(CurrentShop, "api.findAeProductById", Params("productId", productId));
             var product = new AliProduct
             {
                 ProductId = Long(json, "productId"),
@@ -166,7 +154,7 @@ namespace JSON.GTA.Ali.API
 
         public List<DRSProduct> Querydsrddisputeproductlist(int pageIndex, int pageSize)
         {
-            JObject json = CallProduct("api.querydsrddisputeproductlist", Params("current_page", pageIndex, "page_size", pageSize));
+            JObject json = CallAli(CurrentShop, "api.querydsrddisputeproductlist", Params("current_page", pageIndex, "page_size", pageSize));
             return Items(json, "product_list").Select(p => p.ToObject<DRSProduct>()).ToList();
         }
     
@@ -175,7 +163,7 @@ namespace JSON.GTA.Ali.API
         /// </summary>
         public bool OnlineAeProducts(long[] productIds)
         {
-            JObject json = CallProduct("api.onlineAeProduct", Params("productIds", string.Join(";", productIds)));
+            JObject json = CallAli(CurrentShop, "api.onlineAeProduct", Params("productIds", string.Join(";", productIds)));
             return Bool(json, "success");
         }
 
@@ -184,7 +172,7 @@ namespace JSON.GTA.Ali.API
         /// </summary>
         public IList<AliProductGroup> GetProductGroupList()
         {
-            JObject json = CallProduct("api.getProductGroupList", Params());
+            JObject json = CallAli(CurrentShop, "api.getProductGroupList", Params());
             return Items(json, "target").Select(g => new AliProductGroup(Long(g, "groupId"), Str(g, "groupName"),
                 Items(g, "childGroup").Select(c => new AliProductGroup(Long(c, "groupId"), Str(c, "groupName"), null)).ToList())).ToList();
         }
@@ -194,14 +182,14 @@ namespace JSON.GTA.Ali.API
         /// </summary>
         public bool AddProductChildGroup(string name, long parentId)
         {
-            JObject json = CallProduct("api.createProductGroup", Params("name", name, "parentId", parentId));
+            JObject json = CallAli(CurrentShop, "api.createProductGroup", Params("name", name, "parentId", parentId));
             return Bool(json, "success");
         }
 
 
         public IList<AliProduct> FindProductList(ProductOnlineState state, long? groupId, int pageIndex, int pageSize, out int totalPage)
         {
-            JObject json = CallProduct("api.findProductInfoListQuery", Params("productStatusType", state.ToString(), "groupId", groupId,
+            JObject json = CallAli(CurrentShop, "api.findProductInfoListQuery", Params("productStatusType", state.ToString(), "groupId", groupId,
                 "currentPage", pageIndex, "pageSize", pageSize));
             totalPage = Int(json, "totalPage");
             var products = new List<AliProduct>();

@@ -37,6 +37,21 @@ namespace JSON.GTA.Ali.API
             return response.Json ?? new JObject();
         }
 
+        /// <summary>
+        /// As Call, with a refusal thrown as AliApiException (the product and category callers catch that)
+        /// </summary>
+        protected static JObject CallAli(OnlineShop shop, string apiName, IDictionary<string, string> parameters)
+        {
+            try
+            {
+                return Call(shop, apiName, parameters);
+            }
+            catch (ApiException ex)
+            {
+                throw new AliApiException(apiName, string.Empty, ex.Message);
+            }
+        }
+
         protected static Dictionary<string, string> Params(params object[] pairs)
         {
             var result = new Dictionary<string, string>();
