@@ -12,6 +12,11 @@ namespace JSON.GTA.BLL
     public class VerifyHelper
     {
         /// <summary>
+        /// Wish 模块（132 ProductManageViewModel.GetVerify）
+        /// </summary>
+        public const Modules WishModuleId = Modules.Wish;
+
+        /// <summary>
         /// Cached licences are kept for the process lifetime. Only licences found to exist with at
         /// least 15 days left are stored.
         /// </summary>

@@ -666,5 +666,13 @@ namespace JSON.GTA
         {
             get { return ResourceManager.GetString("EmptyValueErrorMessage", Culture); }
         }
+
+        /// <summary>
+        /// 同步所有产品{0}
+        /// </summary>
+        public static string SyncAllProducts
+        {
+            get { return ResourceManager.GetString("SyncAllProducts", Culture); }
+        }
     }
 }

@@ -13,7 +13,7 @@ namespace JSON.GTA.Wish.BLL
     /// <summary>
     /// 产品管理：本地产品库（IProductDAL）与线上产品（ProductAPI）之间的保存、发布、更新、下载；每个店铺一个实例
     /// </summary>
-    public class ProductBLL : BaseBLL
+    public partial class ProductBLL : BaseBLL
     {
         private static readonly Dictionary<OnlineShop, ProductBLL> _instances = new Dictionary<OnlineShop, ProductBLL>();
 

@@ -32,7 +32,7 @@ namespace JSON.GTA.Wish.BLL
         private const string separate = "|*|";
         private const string end = "|*end*|";
 
-        public void Export1(string savePath, IList<IPlatformProduct> products, OnlineShop shop, int hh)
+        public void Export1(string savePath, IList<IPlatformProduct> products, OnlineShop shop, int hh = 0)
         {
             TaskEngine.AddTask(new GTATask("产品数据导出", new Action<string, IList<IPlatformProduct>, OnlineShop, int, GTATask>(Export), true, true, new object[] { savePath, products, shop, hh }));
         }

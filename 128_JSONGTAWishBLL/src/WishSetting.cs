@@ -50,5 +50,15 @@ namespace JSON.GTA.Wish.BLL
         }
 
         public bool AllShopForOrder { get; set; }
+
+        /// <summary>
+        /// 关联的速卖通店铺（产品图片放在它的图片银行），0 为未关联
+        /// </summary>
+        public int ImgShopId { get; set; }
+
+        /// <summary>
+        /// 图片银行中存放图片的分组
+        /// </summary>
+        public string ImgGroupName { get; set; }
     }
 }

@@ -1,4 +1,3 @@
-using Ali = JSON.GTA.Ali.Entity;
 using JSON.GTA.Wish.BLL;
 using JSON.GTA.Wish.Entity;
 using JSON.GTA.Entity;
@@ -14,6 +13,8 @@ using System.Windows.Threading;
 
 namespace JSON.GTA.Wish.DataConverter
 {
+    using Ali = JSON.GTA.Ali.Entity;
+
     public class AliToWish : IShopInteraction
     {
         /// <summary>
@@ -71,7 +72,7 @@ namespace JSON.GTA.Wish.DataConverter
                 if (task != null)
                 {
                     task.CheckIsPause();
-                    task.Title = String.Format(WSInteractionLang.ShopInteraction, fromShop.SHOP_NAME, AppContext.CurrentShop.SHOP_NAME);
+                    task.Title = String.Format(WSInteractionLang.ShopInteraction, fromShop.SHOP_NAME, AppContext.CurrentShop.Nickname);
                 }
 
                 IList<Ali.AliProduct> aliCollection = new List<Ali.AliProduct>();
@@ -227,7 +228,7 @@ namespace JSON.GTA.Wish.DataConverter
                         if (task != null)
                         {
                             task.CheckIsPause();
-                            task.Title = String.Format(WSInteractionLang.ShopInteraction, fromShop.SHOP_NAME, AppContext.CurrentShop.SHOP_NAME);
+                            task.Title = String.Format(WSInteractionLang.ShopInteraction, fromShop.SHOP_NAME, AppContext.CurrentShop.Nickname);
                             task.Message = String.Format(WSInteractionLang.ShopInteractionProductName, aliProduct.Subject, index, failureCount);
                         }
                         // Only the mapping entries for this product's category apply to its prices
@@ -237,9 +238,9 @@ namespace JSON.GTA.Wish.DataConverter
                         if (aliProduct.Images != null)
                         {
                             // Extra images are joined with "|". The main image is kept separately.
-                            product.ExtraImage = string.Join("|", aliProduct.Images.Select(i => i.ImageUri));
+                            product.ExtraImage = WishProductImage.Create(aliProduct.Images.Select(i => i.ImageUri));
                         }
-                        product.MainImage = aliProduct.Image;
+                        product.MainImage = WishProductImage.Create(aliProduct.Image);
                         product.Name = ReplaceString(aliProduct.Subject);
                         if (!string.IsNullOrWhiteSpace(aliProduct.SkuCode))
                         {
@@ -435,7 +436,7 @@ namespace JSON.GTA.Wish.DataConverter
                         if (task != null)
                         {
                             task.CheckIsPause();
-                            task.Title = String.Format(WSInteractionLang.ShopInteraction, fromShop.SHOP_NAME, AppContext.CurrentShop.SHOP_NAME);
+                            task.Title = String.Format(WSInteractionLang.ShopInteraction, fromShop.SHOP_NAME, AppContext.CurrentShop.Nickname);
                             task.Message = String.Format(WSInteractionLang.ShopInteractionProductName, product.Name, index, failureCount);
                         }
                     }
@@ -451,15 +452,15 @@ namespace JSON.GTA.Wish.DataConverter
                             if (task != null)
                             {
                                 task.CheckIsPause();
-                                task.Title = String.Format(WSInteractionLang.ShopInteraction, fromShop.SHOP_NAME, AppContext.CurrentShop.SHOP_NAME);
+                                task.Title = String.Format(WSInteractionLang.ShopInteraction, fromShop.SHOP_NAME, AppContext.CurrentShop.Nickname);
                                 task.Message = String.Format(WSInteractionLang.ShopInteractionProductName, aliProduct.Subject, index, failureCount);
                             }
                             WishProduct product = new WishProduct();
                             if (aliProduct.Images != null)
                             {
-                                product.ExtraImage = String.Join("|", aliProduct.Images.Select(i => i.ImageUri));
+                                product.ExtraImage = WishProductImage.Create(aliProduct.Images.Select(i => i.ImageUri));
                             }
-                            product.MainImage = aliProduct.Image;
+                            product.MainImage = WishProductImage.Create(aliProduct.Image);
                             product.Name = aliProduct.Subject;
                             if (!string.IsNullOrWhiteSpace(aliProduct.SkuCode))
                             {
@@ -515,7 +516,7 @@ namespace JSON.GTA.Wish.DataConverter
                             if (task != null)
                             {
                                 task.CheckIsPause();
-                                task.Title = String.Format(WSInteractionLang.ShopInteraction, fromShop.SHOP_NAME, AppContext.CurrentShop.SHOP_NAME);
+                                task.Title = String.Format(WSInteractionLang.ShopInteraction, fromShop.SHOP_NAME, AppContext.CurrentShop.Nickname);
                                 task.Message = String.Format(WSInteractionLang.ShopInteractionProductName, product.Name, index, failureCount);
 
                             }
@@ -526,7 +527,7 @@ namespace JSON.GTA.Wish.DataConverter
                 if (task != null)
                 {
                     task.CheckIsPause();
-                    task.Title = String.Format(WSInteractionLang.ShopInteractionEnd, fromShop.SHOP_NAME, AppContext.CurrentShop.SHOP_NAME);
+                    task.Title = String.Format(WSInteractionLang.ShopInteractionEnd, fromShop.SHOP_NAME, AppContext.CurrentShop.Nickname);
                     task.Message = String.Format(WSInteractionLang.ShopInteractionComplete, index, failureCount);
                 }
             }
@@ -605,17 +606,17 @@ namespace JSON.GTA.Wish.DataConverter
                         switch (operation)
                         {
                             case JSON.GTA.Wish.DataConverter.PriceOperation.Average:
-                                price = Math.Round(p.Average(p1 => p1.Price), 2);
+                                price = Math.Round(p.Average(p1 => p1.Price).GetValueOrDefault(), 2);
                                 variant.Price = price;
                                 list.Add(variant);
                                 break;
                             case JSON.GTA.Wish.DataConverter.PriceOperation.Max:
-                                price = Math.Round(p.Max(p1 => p1.Price), 2);
+                                price = Math.Round(p.Max(p1 => p1.Price).GetValueOrDefault(), 2);
                                 variant.Price = price;
                                 list.Add(variant);
                                 break;
                             case JSON.GTA.Wish.DataConverter.PriceOperation.Min:
-                                price = Math.Round(p.Min(p1 => p1.Price), 2);
+                                price = Math.Round(p.Min(p1 => p1.Price).GetValueOrDefault(), 2);
                                 variant.Price = price;
                                 list.Add(variant);
                                 break;

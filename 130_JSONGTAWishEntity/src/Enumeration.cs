@@ -1120,6 +1120,16 @@ namespace JSON.GTA.Wish.Entity
         /// 全部
         /// </summary>
         [Display(Name="全部")]
-        All
+        All,
+
+        // 同一状态的其它名称（129 AliToWish, 132 ProductManageViewModel/ProductViewModel, 126 产品页）
+        NONE_PUSH = New,
+        Add = New,
+        Created = New,
+        Normal = Changed,
+        Saved = Changed,
+        ImplantUpload = PartialSuccess,
+        UploadFailed = PublishFail,
+        Both = None,
     }
 }

@@ -13,6 +13,8 @@ using JSON.GTA.BLL;
 using JSON.GTA.Utilities;
 using JSON.GTA.Wish.DataConverter;
 using Microsoft.Win32;
+using JSON.GTA.API.Contract;
+using VerifyHelper = JSON.GTA.BLL.VerifyHelper;
 
 namespace JSON.GTA.Wish.ViewModels
 {
@@ -23,9 +25,9 @@ namespace JSON.GTA.Wish.ViewModels
         public EventHandler SelectedSearchItemChanged;
 
         bool _isInitialize;
-        ONLINE_SHOP _currentShop;
+        public OnlineShop _currentShop;
 
-        public ProductManageViewModel(ONLINE_SHOP currentShop)
+        public ProductManageViewModel(OnlineShop currentShop)
         {
             // Counting stays off until ProductInitialize has loaded the products, so selecting the
             // first node below does not run ReCount against empty data.
@@ -427,9 +429,9 @@ namespace JSON.GTA.Wish.ViewModels
         /// <summary>
         /// 上传图片到图片目录。
         /// </summary>
-        public ONLINE_SHOP[] UploadPictures()
+        public OnlineShop[] UploadPictures()
         {
-            List<ONLINE_SHOP> temp = new List<ONLINE_SHOP>();
+            List<OnlineShop> temp = new List<OnlineShop>();
             foreach (var item in AppContext.AssociatedShops)
             {
                 if (item.ShopType == ShopType.Ali)
@@ -469,7 +471,7 @@ namespace JSON.GTA.Wish.ViewModels
             {
                 WishProductsPacket packet = new WishProductsPacket();
                 // The import runs as a background task for the chosen file and the current shop.
-                GTATask task = new GTATask("产品数据包导入", new Action<String, ONLINE_SHOP, GTATask>(packet.Import), true, true, new Object[] { openfile.FileName, _currentShop });
+                GTATask task = new GTATask("产品数据包导入", new Action<String, OnlineShop, WishShop[], GTATask>(packet.Import), true, true, new Object[] { openfile.FileName, _currentShop, null });
                 TaskEngine.AddTask(task);
             }
         }

@@ -18,7 +18,7 @@ namespace JSON.GTA.Wish.DataConverter
         /// Brings the given cross-platform product data from fromShop into this shop, with progress
         /// tracked by task.
         /// </summary>
-        void ImportProduct(ICrossPlatform[] ProductData, OnlineShop fromShop, GTATask task);
+        void ImportProduct(ICrossPlatform[] ProductData, ONLINE_SHOP fromShop, GTATask task);
 
     }
 

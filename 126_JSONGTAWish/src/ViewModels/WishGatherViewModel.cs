@@ -13,6 +13,8 @@ using JSON.GTA.ControlLibrary;
 
 namespace JSON.GTA.Wish.ViewModels
 {
+    using UserInterfaceFactory = JSON.GTA.BasicLibrary.UserInterfaceFactory;
+
     public class WishGatherViewModel : INotifyPropertyChanged
     {
         /// <summary>
