@@ -99,6 +99,12 @@ namespace JSON.GTA.View
             base.DialogResult = false;
         }
 
+        private void Authorize_Executed(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
+        {
+            this.SetIsShowProgressBar(true);
+            ThreadProxy.Execute(this._loginController.Authorize, AuthorizeCallback);
+        }
+
         private void AuthorizeCallback(ThreadProxyCallbackResult obj)
         {
             this.SetIsShowProgressBar(false);

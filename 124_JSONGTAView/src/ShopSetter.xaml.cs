@@ -13,9 +13,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using JSON.GTA.API.Contract.Enum;
-using JSON.GTA.Jumia.Api.Request;
-using JSON.GTA.API.Contract.Chain;
-using JSON.GTA.ChoiceTools;
+using ImageButton = JSON.GTA.ControlLibrary.ImageButton;
 
 namespace JSON.GTA.View
 {
@@ -790,9 +788,9 @@ namespace JSON.GTA.View
             // earlier DataInfo is dropped.
             Datas = new System.Collections.ObjectModel.ObservableCollection<DataInfo>();
 
-            for (var i = 0; i < AppContext.AssociatedShops1.Count(); i++)
+            for (var i = 0; i < AppContext.AssociatedShops.Count(); i++)
             {
-                Datas.AddForThread(new DataInfo(AppContext.AssociatedShops1[i]));
+                Datas.AddForThread(new DataInfo(AppContext.AssociatedShops[i]));
             }
         }
 
