@@ -58,7 +58,7 @@ namespace JSON.GTA.Ali.DAL
         /// <summary>
         /// 标签存为 "SeqId:yyyyMMddHHmmss" 以逗号分隔。
         /// </summary>
-        internal static string MarksToString(IEnumerable<MemberMark> marks)
+        public static string MarksToString(IEnumerable<MemberMark> marks)
         {
             if (marks == null)
                 return string.Empty;
@@ -66,7 +66,7 @@ namespace JSON.GTA.Ali.DAL
                 m.MarkDateTime.HasValue ? m.SeqId + ":" + m.MarkDateTime.Value.ToString("yyyyMMddHHmmss") : m.SeqId.ToString()));
         }
 
-        internal static MarkCollection ParseMarks(string text, MemberMark[] marks)
+        public static MarkCollection ParseMarks(string text, MemberMark[] marks)
         {
             var list = new List<MemberMark>();
             if (!string.IsNullOrWhiteSpace(text) && marks != null)

@@ -27,6 +27,8 @@ namespace JSON.GTA.Ali.BLL
         private readonly OnlineDeliveryBLL onlindDeliveryBLL = new OnlineDeliveryBLL();
         private readonly Dictionary<long, AliProductDeclare> _onlineProduct = new Dictionary<long, AliProductDeclare>();
         private readonly IAliBuyerLevelDAL _levelDal = DALFactory.EnsureInstance.CreateBuyerLevelDAL();
+        /// <summary>订单归档（.18 的下载跳过已归档的订单）</summary>
+        internal readonly OrderArchiveBLL orderArchiveBLL = OrderArchiveBLL.Current;
         private readonly OrderRulesBLL orderRule = OrderRulesBLL.Current;
         private readonly Func<List<AliOrder>, bool> _showOrderAddress;
         private AutoResetEvent autoResetEvent = new AutoResetEvent(true);

@@ -298,14 +298,14 @@ namespace JSON.GTA.Ali.BLL
         private static void setOrderInfo(OnlineShop currentShop, AliOrderTemp orderTemp, AliOrder order)
         {
             var aliLogisticsWays= LogisticsBLL.EnsureInstance().AllLogisticses.ToArray();
-            order.ID = orderTemp.SeqId;
+            order.ID = (int)orderTemp.SeqId;
             order.OrderID = orderTemp.OrderID;
             order.MergeFlag = orderTemp.MergeFlag;
             // The stored integer codes are cast straight to the enums, so stored values must match
             // the current enum numbering.
             order.LocalState = (AliOrderLocalState)(int)orderTemp.LocalState;
             order.Marks = new MarkCollection(
-                ContractHelper.GetMarks(orderTemp.ExceptionInfo, MarkBLL.Instance.Items.ToArray()));
+                MSOrderDAL.ParseMarks(orderTemp.ExceptionInfo, MarkBLL.Instance.Items.ToArray()));
             order.ProductAmount = orderTemp.ProductAmount;
             order.ShippingCost = orderTemp.ShippingCost;
             order.EstimateFreight = orderTemp.EstimateFreight;
@@ -341,14 +341,14 @@ namespace JSON.GTA.Ali.BLL
             order.InitOrderAmount = orderTemp.InitOrderAmount;
             order.FrozenStatus =(FrozenStatus)(int) orderTemp.FrozenStatus;
             order.IssueStatus = (IssueStatus)(int)orderTemp.IssueStatus;
-            order.FundStatus = (MoneyState)(int)orderTemp.FundStatus;
+            order.FundStatus = ((MoneyState)orderTemp.FundStatus).ToString();
             order.SellerOperatorLoginId = orderTemp.SellerOperatorLoginId;
             order.SellerOperator = orderTemp.SellerOperator;
             order.SendGoodsTime = orderTemp.SendGoodsTime;
             order.GmtTradeEnd = orderTemp.GmtTradeEnd;
             order.OrderGmtReceived = orderTemp.OrderGmtReceived;
             order.OrderReceivedStatus = orderTemp.OrderReceivedStatus;
-            order.LoanStatus = (MoneyState)(int)orderTemp.LoanStatus;
+            order.LoanStatus = ((MoneyState)orderTemp.LoanStatus).ToString();
             order.LocalRemark = orderTemp.LocalRemark;
             order.PhoneCountry = orderTemp.PhoneCountry;
             order.PhoneArea = orderTemp.PhoneArea;
@@ -380,8 +380,8 @@ namespace JSON.GTA.Ali.BLL
                     orderpro.ProductUnit = item.ProductUnit;
                     orderpro.OrderSortId = item.OrderSort;
                     orderpro.Tags = item.Tag;
-                    orderpro.SendGoodsOperator = item.SendGoodsOperator.ToEmun(SendGoodsOperator.用户线上发货);
-                    orderpro.AlreadyTaxed = item.AlreadyTaxed.ToEmun(AlreadyTaxedType.未完税);
+                    orderpro.SendGoodsOperator = item.SendGoodsOperator.ToEmun(SendGoodsOperator.SELLER_SEND_GOODS);
+                    orderpro.AlreadyTaxed = item.AlreadyTaxed.ToEmun(AlreadyTaxedType.None);
 
 
                     var logisitcsWay = item.LogisticsName;
@@ -770,12 +770,12 @@ namespace JSON.GTA.Ali.BLL
                 orderTemp.DetailAddress = order.DetailAddress;
                 orderTemp.DetailAddress1 = order.DetailAddress1;
                 orderTemp.EscrowFee = order.EscrowFee;
-                orderTemp.ExceptionInfo = ContractHelper.marksJion(order.Marks?.ToArray());
+                orderTemp.ExceptionInfo = MSOrderDAL.MarksToString(order.Marks);
                 orderTemp.EstimateFreight = order.EstimateFreight;
                 orderTemp.ExpiredDate = order.ExpiredDate;
                 orderTemp.Fax = order.Fax;
                 orderTemp.FrozenStatus =(byte)order.FrozenStatus;
-                orderTemp.FundStatus =(int)order.FundStatus;
+                orderTemp.FundStatus =(int)order.FundStatus.ToEmun<MoneyState>();
                 orderTemp.GmtTradeEnd = order.GmtTradeEnd;
                 orderTemp.IBAN = order.IBAN;
                 orderTemp.InitOrderAmount = order.InitOrderAmount;
@@ -783,8 +783,8 @@ namespace JSON.GTA.Ali.BLL
                 orderTemp.IsException = order.IsMarksContaiException;
                 orderTemp.IssueStatus =(byte)order.IssueStatus;
                 orderTemp.LoanAmount = order.LoanAmount;
-                orderTemp.LoanStatus = (int)order.LoanStatus;
-                orderTemp.LoanTime = order.LoanTime;
+                orderTemp.LoanStatus = (int)order.LoanStatus.ToEmun<MoneyState>();
+                orderTemp.LoanTime = order.LoanTime ?? default(DateTime);
                 orderTemp.LocalRemark = order.LocalRemark;
                 orderTemp.LocalState = (int)order.LocalState;
                 orderTemp.MergeFlag = order.MergeFlag;
@@ -845,7 +845,7 @@ namespace JSON.GTA.Ali.BLL
             var list = _archiveDAL.GetAllArchiveTable();
             if (list.IsEmptyAndGreaterThanZero())
             {
-                var years = list.Where(s => s.Type == ArchiveDbType.Real).Select(s => s.Year).OrderByDescending(s=>s).ToList();
+                var years = list.Where(s => s.Type == ArchiveDbType.ArchiveOrder).Select(s => s.Year).OrderByDescending(s=>s).ToList();
                 if (years.Remove(0))
                 {
                     years.Insert(0, 0);

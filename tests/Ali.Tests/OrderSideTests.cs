@@ -43,5 +43,44 @@ namespace Ali.Tests
             // A country without a known form is not checked.
             Assert.Equal(string.Empty, ZipHelper.GetZipErrorMessage("XX", "anything"));
         }
+
+        [Fact]
+        public void ArchivedOrderLeavesTheStoreAndIsFoundAndReadBackFromTheArchive()
+        {
+            using (var standIn = new StandIn())
+            {
+                var orderId = 8300000000L + DateTime.Now.Ticks % 100000;
+                standIn.Server.AddOrder(StandIn.ShopIdentity, SampleData.Order(orderId, new DateTime(2025, 3, 4), "archived buyer", "DE", 503, 20.0, 2));
+                var order = OrderQmApi.Current.GetOrderByOrderId(standIn.Shop, orderId);
+                var dal = JSON.GTA.Ali.DAL.DALFactory.EnsureInstance.CreateMSOrderDAL();
+                Assert.True(dal.AddOrder(standIn.Shop, order));
+                JSON.GTA.AppContext.SetAccount(new JSON.GTA.API.Contract.MemberInfo(1, "seller", "password", new System.Collections.Generic.List<JSON.GTA.API.Contract.ShopInfo>()) { Marks = new System.Collections.ObjectModel.ReadOnlyCollection<JSON.GTA.API.Contract.MemberMark>(new JSON.GTA.API.Contract.MemberMark[0]), AliLogisticsWays = new System.Collections.ObjectModel.ReadOnlyCollection<JSON.GTA.API.Contract.MemberAliLogisticsWay>(new JSON.GTA.API.Contract.MemberAliLogisticsWay[0]) }, null, new[] { standIn.Shop });
+                try
+                {
+                    OrderArchiveBLL.Current.OrderArchive(new[] { order });
+
+                    Assert.Empty(dal.GetOrderList(standIn.Shop, new JSON.GTA.API.Contract.MemberMark[0], new JSON.GTA.API.Contract.MemberAliLogisticsWay[0], new DateTime(2000, 1, 1)).Where(o => o.OrderID == orderId));
+                    Assert.Contains(2025, OrderArchiveBLL.Current.GetAllYear());
+                    int total;
+                    var found = OrderArchiveBLL.Current.QueryArchiveOrders(new JSON.GTA.Ali.Entity.AliOrderArchiveSeach { Year = 2025, CountryCode = "DE", OrderIds = new[] { orderId }, ShopIds = new System.Collections.Generic.List<int> { standIn.Shop.ShopId } }, 1, 10, out total);
+                    Assert.Equal(1, total);
+                    Assert.Same(standIn.Shop, found.Single().CurrentShop);
+                    Assert.Equal(0, OrderArchiveBLL.Current.QueryArchiveOrders(new JSON.GTA.Ali.Entity.AliOrderArchiveSeach { Year = 2024, OrderIds = new[] { orderId } }, 1, 10, out total).Count);
+
+                    var back = OrderArchiveBLL.Current.GetOrderByOrderId(2025, found.Single());
+                    Assert.Equal(orderId, back.OrderID);
+                    Assert.True(back.IsArchive);
+                    Assert.Equal(order.PayAmount, back.PayAmount);
+                    Assert.Equal(order.OrderProducts.Length, back.OrderProducts.Length);
+
+                    OrderArchiveBLL.Current.DeleteArchiveOrder(2025, orderId, standIn.Shop.ShopId);
+                    Assert.Empty(OrderArchiveBLL.Current.QueryArchiveOrders(new JSON.GTA.Ali.Entity.AliOrderArchiveSeach { OrderIds = new[] { orderId } }, 1, 10, out total));
+                }
+                finally
+                {
+                    JSON.GTA.AppContext.SetAccount(null, null, null);
+                }
+            }
+        }
     }
 }
