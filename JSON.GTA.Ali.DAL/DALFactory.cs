@@ -46,6 +46,11 @@ namespace JSON.GTA.Ali.DAL
             return new MappingDAL();
         }
 
+        public IMarketingDAL CreateMarketingDAL(JSON.GTA.Entity.OnlineShop shop)
+        {
+            return new MarketingDAL(shop);
+        }
+
         public IOnlineDeliveryDAL CreateOnlineDeliveryDAL()
         {
             return new OnlineDeliveryDAL();

@@ -168,7 +168,7 @@ namespace JSON.GTA.API.Contract
     /// 导航菜单（会员权限按位组合）
     /// </summary>
     [Flags]
-    public enum NavigationMenus
+    public enum NavigationMenus : long
     {
         None = 0,
         [Display(Name = "首页")]
@@ -217,6 +217,23 @@ namespace JSON.GTA.API.Contract
         WishProductManage = 1 << 27,
         WishOrderManage = 1 << 28,
         WishFinance = 1 << 29,
+        // the AliExpress shop's pages (017 AliShopContrller)
+        [Display(Name = "物流管理")]
+        Logistics = 1L << 30,
+        [Display(Name = "产品管理")]
+        MonitorManage = 1L << 31,
+        [Display(Name = "订单管理")]
+        MsOrderManage = 1L << 32,
+        [Display(Name = "采购管理")]
+        PurchaseManage = 1L << 33,
+        [Display(Name = "营销活动")]
+        MarketingManage = 1L << 34,
+        [Display(Name = "纠纷管理")]
+        IssueManage = 1L << 35,
+        [Display(Name = "交易管理")]
+        TradeManage = 1L << 36,
+        [Display(Name = "图片银行")]
+        ImageManage = 1L << 37,
         FirstPage = Start,
         All = ~None,
     }

@@ -71,6 +71,7 @@ namespace AliExpressServer
             };
             AddProductRoutes();
             AddOrderRoutes();
+            AddMarketingRoutes();
             AddQimenProductRoutes();
         }
 
@@ -133,6 +134,7 @@ namespace AliExpressServer
                     GetShop(item.Name).PromiseTemplates.AddRange((item.Value["promiseTemplates"] as JArray ?? new JArray()).OfType<JObject>());
                     LoadProductData(GetShop(item.Name), item.Value);
                     LoadOrderData(GetShop(item.Name), item.Value);
+                    LoadMarketingData(GetShop(item.Name), item.Value);
                 }
             }
         }

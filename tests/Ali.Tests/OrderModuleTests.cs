@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.Views;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Ali.Tests
@@ -109,6 +112,44 @@ namespace Ali.Tests
             finally
             {
                 JSON.GTA.Entity.OnlineShop.RequireLogin -= refuse;
+            }
+        }
+
+        [Fact]
+        public void MarketingPromotionsAreDownloadedFilteredByStatusCleanedOfOfflineProductsAndRestocked()
+        {
+            // MarketingManage: "下载活动" (MarketingBLL.Download), the status tabs (Filter),
+            // "删除已下架产品" (DeletePromotionProducts) and "批量补库存" (BatchRestock, only SKUs with own stock when HasSell)
+            using (var standIn = new StandIn())
+            {
+                var sku = new JObject { { "aeopSKUProperty", new JArray() }, { "ipmSkuStock", 5 } };
+                standIn.Server.AddProduct(StandIn.ShopIdentity, new JObject { { "productId", 11L }, { "subject", "on sale" }, { "aeopAeProductSKUs", new JArray(sku) } });
+                standIn.Server.AddProduct(StandIn.ShopIdentity, new JObject { { "productId", 12L }, { "subject", "offline" }, { "productStatusType", "offline" } });
+                JObject online = new JObject
+                {
+                    { "promotion_id", 500L }, { "promotion_name", "winter" }, { "promotion_type", 1 },
+                    { "start_time", DateTime.Now.AddDays(-1).ToString("yyyyMMddHHmmss") }, { "end_time", DateTime.Now.AddDays(3).ToString("yyyyMMddHHmmss") },
+                    { "products", JArray.Parse("[{product_id:11,discount:10,skus:[{sku_id:'11',sku_attr:'',promotion_stock:2}]},{product_id:12,discount:10,skus:[{sku_id:'12',sku_attr:'x',promotion_stock:2}]}]") },
+                };
+                standIn.Server.GetShop(StandIn.ShopIdentity).Promotions.Add(online);
+
+                var bll = JSON.GTA.Ali.BLL.MarketingBLL.EnsureInstance(standIn.Shop);
+                bll.Download(new[] { PromotionType.ProductDiscount });
+                var promotion = bll.Promotions.Single();
+                Assert.Equal(PromotionStatus.Ongoing, promotion.Status);
+                Assert.Equal(2, promotion.ProductCount);
+                Assert.Equal(1, bll.Categories.Single(c => c.Status == PromotionStatus.Ongoing).Count);
+                bll.SelectedCategory = bll.Categories.Single(c => c.Status == PromotionStatus.Finished);
+                Assert.False(bll.Filter(promotion));
+
+                bll.DeletePromotionProducts(new[] { promotion });
+                Assert.Equal(new[] { 11L }, online["products"].Select(p => (long)p["product_id"]));
+                Assert.Equal(1, promotion.ProductCount);
+
+                bll.HasSell = true;
+                bll.BatchRestock(new[] { promotion }, 10);
+                Assert.Equal(12, (int)online["products"][0]["skus"][0]["promotion_stock"]);
+                Assert.Throws<ArgumentException>(() => { long? id; bll.Create("late", DateTime.Now, DateTime.Now.AddHours(-1), false, null, out id); });
             }
         }
     }

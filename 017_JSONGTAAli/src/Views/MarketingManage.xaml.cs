@@ -206,7 +206,7 @@ namespace JSON.GTA.Ali.Views
                 // Only single-item shop discount promotions can be restocked. Other selected
                 // promotions are dropped without warning.
                 IEnumerable<MarketingPromotion> promotions = this.listView.SelectedItems.Cast<MarketingPromotion>()
-                    .Where(p => p.MarketingType == PromotionType.店铺单品折扣);
+                    .Where(p => p.MarketingType == PromotionType.ProductDiscount);
                 
                 if (!promotions.Any())
                 {
