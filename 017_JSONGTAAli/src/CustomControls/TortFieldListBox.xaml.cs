@@ -1,6 +1,6 @@
 namespace JSON.GTA.Ali.CustomControls
 {
-    using JSON.GTA.Entity;
+    using JSON.GTA.Ali.Entity;
     using System.Windows;
     using System.Windows.Controls;
 
@@ -18,7 +18,7 @@ namespace JSON.GTA.Ali.CustomControls
         {
             this.InitializeComponent();
 
-            _tortFields = new TortField[] { TortField.Property, TortField.PatentType, TortField.TrademarkType, TortField.CopyrightType };
+            _tortFields = new TortField[] { TortField.Subject, TortField.Property, TortField.SkuProperty, TortField.Description };
             this.listBox.ItemsSource = _tortFields;
         }
 

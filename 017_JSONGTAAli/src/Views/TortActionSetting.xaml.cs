@@ -19,7 +19,7 @@ namespace JSON.GTA.Ali.Views
             InitializeComponent();
             this.DataContext = _viewModels = new TortActionSettingsViewModels(_shop);
             cmbType.ItemsSource = Enum.GetValues(typeof(TortActionType));
-            _detectionTypes = new DetectionType[] { DetectionType.Sku, DetectionType.ProductInfo };
+            _detectionTypes = new DetectionType[] { DetectionType.My, DetectionType.Smt };
             listBox.ItemsSource = _detectionTypes;
             if (!_isSelfChanged)
             {
@@ -69,7 +69,7 @@ namespace JSON.GTA.Ali.Views
         /// </summary>
         private void cmbType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (_viewModels.SelectTortActionType == TortActionType.UnDetection)
+            if (_viewModels.SelectTortActionType == TortActionType.NoCheck)
             {
                 listBox.IsEnabled = false;
                 tortList.IsEnabled = false;

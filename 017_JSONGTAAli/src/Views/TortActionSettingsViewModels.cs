@@ -169,7 +169,7 @@ namespace JSON.GTA.Ali.Views
 
         public bool Update()
         {
-            if (SelectTortActionType != TortActionType.UnDetection && !DetectionTypes.IsEmptyAndGreaterThanZero())
+            if (SelectTortActionType != TortActionType.NoCheck && !DetectionTypes.IsEmptyAndGreaterThanZero())
             {
                 MessageBoxHelper.ShowMessage("至少选择一组检测的侵权词");
                 return false;
