@@ -15,6 +15,8 @@ using JSON.GTA.Ali.DAL;
 using GTA.Collect.Model;
 using JSON.GTA.Ali.CaptureData;
 using JSON.GTA.Ali.BLL;
+using JSON.GTA.PMS.IConvert;
+using Product = JSON.GTA.Ali.BLL.Product;
 
 namespace JSON.GTA.Ali.ViewModels
 {
