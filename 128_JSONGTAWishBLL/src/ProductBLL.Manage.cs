@@ -34,12 +34,6 @@ namespace JSON.GTA.Wish.BLL
             return _dal.GetOneProduct(product);
         }
 
-        private void EnsureDatas()
-        {
-            if (Datas == null)
-                GetAllProduct();
-        }
-
         /// <summary>
         /// Downloads every product of the shops (the merchant's bulk product job), shop by shop.
         /// A product already held (same online id) is replaced only when isConver; with a start
@@ -47,7 +41,6 @@ namespace JSON.GTA.Wish.BLL
         /// </summary>
         public void DownloadProduct(WishShop[] shops, string title, bool isConver, DateTime? startTime, GTATask task)
         {
-            EnsureDatas();
             foreach (WishShop shop in shops ?? new WishShop[0])
             {
                 if (task != null)
@@ -64,24 +57,24 @@ namespace JSON.GTA.Wish.BLL
                         task.CheckIsPause();
                     Thread.Sleep(3000);
                 }
+                WishProduct[] held = _dal.GetAllProduct(new[] { shop }, false);
                 foreach (WishProduct product in _api.GetProducts(fileUrls ?? new string[0], shop))
                 {
                     if (startTime.HasValue && product.UpdateTime < startTime.Value)
                         continue;
-                    SaveOnline(product, shop, isConver);
+                    SaveOnline(product, shop, held.FirstOrDefault(p => p.ProductID == product.ProductID), isConver);
                 }
             }
         }
 
         /// <summary>
-        /// Keeps an online product: a new one is added, one held already is replaced (its local
-        /// number kept) only when isReplace.
+        /// Keeps an online product: a new one is added, one held already (local) is replaced (its
+        /// local number kept) only when isReplace.
         /// </summary>
-        private bool SaveOnline(WishProduct product, WishShop shop, bool isReplace)
+        private bool SaveOnline(WishProduct product, WishShop shop, WishProduct local, bool isReplace)
         {
             product.Shop = shop;
             product.ProductLocaStatus = WSProductLocalStatus.None;
-            WishProduct local = Datas.FirstOrDefaultForThread(p => p.ProductID == product.ProductID && p.Shop != null && p.Shop.ShopSeqID == shop.ShopSeqID);
             if (local != null)
             {
                 if (!isReplace)
@@ -194,7 +187,6 @@ namespace JSON.GTA.Wish.BLL
             foreach (WishProductVariants variant in product.Variants ?? new WishProductVariants[0])
                 variant.VariantsID = null;
             product.ProductLocaStatus = WSProductLocalStatus.New;
-            EnsureDatas();
             return SaveProduct(product);
         }
 

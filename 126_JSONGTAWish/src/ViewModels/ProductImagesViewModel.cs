@@ -2,6 +2,7 @@ using JSON.GTA.Commands;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 using JSON.GTA.Wish.Entity;
+using SelectImageType = JSON.GTA.Entity.SelectImageType;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -258,7 +259,7 @@ namespace JSON.GTA.Wish.ViewModels
         {
             // Null comes back when nothing handles SelectImages or the handler cancels. AddImages
             // then does nothing.
-            AddImages(param, param.OnSelectImages(SelectImageType.LocalFile));
+            AddImages(param, param.OnSelectImages(SelectImageType.Local));
         }
 
         private static void SelectOnlineImage_Executed(ProductImagesViewModel param)

@@ -49,7 +49,7 @@ namespace JSON.GTA.Wish.ViewModels
                         // product still gets an entry.
                         if (string.IsNullOrWhiteSpace(key))
                             key = Guid.NewGuid().ToString().Replace("-", "").Trim();
-                        WishProduct product = ProductConvert.Convert((IPlatformProduct)products[i], ShopType.Wish) as WishProduct;
+                        WishProduct product = ProductConvert.Convert(products[i], ShopType.Wish) as WishProduct;
 
                         // Category and attribute mapping runs only when the source shop type
                         // differs from the first target shop's type. captureProducts is indexed in

@@ -1,4 +1,3 @@
-using JSON.GTA.API.Contract.ResultModel;
 using JSON.GTA.BLL;
 using JSON.GTA.Commands;
 using JSON.GTA.ComponentModel;
@@ -16,9 +15,6 @@ using JSON.GTA.BasicLibrary;
 using System.Windows;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
-using JSON.GTA.Wish.Entity.TemplateModel;
-using JSON.GTA.Wish.Share.Common;
-using JSON.GTA.Extension;
 
 namespace JSON.GTA.Wish.ViewModels
 {

@@ -1,8 +1,6 @@
 using JSON.GTA.BLL;
-using JSON.GTA.CommonLibrary;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
-using JSON.GTA.ExceptionProcessor;
 using JSON.GTA.Wish.BLL;
 using System;
 using System.ComponentModel;
@@ -11,8 +9,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Microsoft.Win32;
-using JSON.GTA.Language;
-using JSON.GTA.Wish.BLL.Services;
 using System.Text.RegularExpressions;
 
 namespace JSON.GTA.Wish.Views
