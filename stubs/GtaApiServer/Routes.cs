@@ -76,6 +76,8 @@ namespace GtaApiServer
             Route("Common/RecordSubmitLogisticsItems", (s, a) => Add(s.Table("logisticsItems"), a));
             Route("GtaNotice/GetList", (s, a) => new JArray(Global("notices").Where(n => Same(n["NoticeType"], a["noticeType"])).OrderByDescending(n => (long)n["Id"]).Take((int)a["size"])));
             Route("GtaNotice/Get", (s, a) => Find(Global("notices"), "Id", a["id"]));
+            Route("TrendingSearch/GetHotWords", (s, a) => new JArray(Global("hotWords").Where(w => Same(w["CategoryId"], a["categoryId"]))));
+            Route("TrendingSearch/GetSoarWords", (s, a) => new JArray(Global("soarWords").Where(w => Same(w["CategoryId"], a["categoryId"]))));
             Route("Module/Query", (s, a) => All(Global("modules")));
             Route("Module/GetPackages", (s, a) => new JArray(Global("modulePackages").Where(p => Same(p["ModuleId"], a["moduleId"]))));
             Route("Module/CreateQrCode", (s, a) => { throw new ApiError(402, "支付服务不可用"); });
@@ -102,6 +104,7 @@ namespace GtaApiServer
             // Set by tests or an operator only: notices, licences and purchases stay absent otherwise
             Public("Admin/AddNotice", (s, a) => Insert(Global("notices"), Stamp(a["notice"], null), "Id"));
             Public("Admin/AddChinaPostNumbers", (s, a) => a["numbers"].All(n => Add(Global("chinaPostNumbers"), new JObject { ["AccountId"] = a["accountId"], ["NumberType"] = a["numberType"], ["Number"] = n, ["IsUsed"] = false, ["CreateTime"] = DateTime.Now })));
+            Public("Admin/AddTrendingWords", (s, a) => a["words"].All(w => Add(Global((string)a["kind"]), w)));
             Public("Admin/SetLicense", (s, a) => SetLicense(a));
             Public("Admin/SetPurchase", (s, a) => { Global("purchases").RemoveAll(p => Same(p["ShopIdentity"], a["shopIdentity"])); return Add(Global("purchases"), new JObject { ["ShopIdentity"] = a["shopIdentity"], ["Purchased"] = a["purchased"] }); });
         }

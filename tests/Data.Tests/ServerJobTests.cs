@@ -100,5 +100,20 @@ namespace Data.Tests
             Admin("SetLicense", new { account = "seller01", module = (int)Modules.DHgate, licenseResult = (int)ModuleLicenseResult.Exist, licenseValue = 30 });
             Assert.True(VerifyHelper.Verify(Modules.DHgate, false, false));
         }
-    }
+    
+        [Fact]
+        public void AProductCategorysHotAndSoaringWordsComeFromTheServer()
+        {
+            Admin("AddTrendingWords", new { kind = "hotWords", words = new object[] { new { CategoryId = 200, Keyword = "dress", SearchCnt = 1200, Languages = "EN" }, new { CategoryId = 300, Keyword = "phone", SearchCnt = 80, Languages = "EN" } } });
+            Admin("AddTrendingWords", new { kind = "soarWords", words = new object[] { new { CategoryId = 200, Keyword = "vestido", SearchCnt = 300, Languages = "ES" } } });
+
+            var bll = TrendingSearchBLL.CreateInstance();
+
+            var hot = Assert.Single(bll.GetHotWords(200));
+            Assert.Equal("dress", hot.Keyword);
+            Assert.Equal(1200, hot.SearchCnt);
+            Assert.Equal("ES", Assert.Single(bll.GetSoarWords(200)).Languages);
+            Assert.Empty(bll.GetSoarWords(300));
+        }
+}
 }
