@@ -57,6 +57,7 @@ namespace JSON.GTA
         public static LogisticsFreightClient GetLogisticsFreightClient() { return new LogisticsFreightClient(_member); }
         public static MarketingClient GetMarketingClient() { return new MarketingClient(_member); }
         public static ProductClient GetProductClient() { return new ProductClient(_member); }
+        public static global::GTA.Collect.Model.SizeTempalte.SizeTemplateClient GetSizeTemplateClient() { return new global::GTA.Collect.Model.SizeTempalte.SizeTemplateClient(_member); }
         public static OrderClient GetOrderClient() { return new OrderClient(_member); }
         public static TradeClient GetTradeClient() { return new TradeClient(_member); }
         public static ProhibitedClient GetProhibitedClient() { return new ProhibitedClient(_member); }

@@ -76,6 +76,10 @@ namespace GtaApiServer
             Route("Common/RecordSubmitLogisticsItems", (s, a) => Add(s.Table("logisticsItems"), a));
             Route("GtaNotice/GetList", (s, a) => new JArray(Global("notices").Where(n => Same(n["NoticeType"], a["noticeType"])).OrderByDescending(n => (long)n["Id"]).Take((int)a["size"])));
             Route("GtaNotice/Get", (s, a) => Find(Global("notices"), "Id", a["id"]));
+            Route("SizeTemplate/GetList", (s, a) => new JArray(s.Table("sizeTemplates").Select(t => new JObject { ["TemplateId"] = t["TemplateId"], ["TemplateName"] = t["TemplateName"], ["TemplateStyle"] = t["TemplateStyle"], ["UpdateTime"] = t["UpdateTime"] })));
+            Route("SizeTemplate/GetById", (s, a) => Find(s.Table("sizeTemplates"), "TemplateId", a["templateId"]));
+            Route("SizeTemplate/Save", (s, a) => Save(s.Table("sizeTemplates"), Stamp(a["template"], s), "TemplateId"));
+            Route("SizeTemplate/Delete", (s, a) => Delete(s.Table("sizeTemplates"), "TemplateId", a["templateId"]));
             Route("TrendingSearch/GetHotWords", (s, a) => new JArray(Global("hotWords").Where(w => Same(w["CategoryId"], a["categoryId"]))));
             Route("TrendingSearch/GetSoarWords", (s, a) => new JArray(Global("soarWords").Where(w => Same(w["CategoryId"], a["categoryId"]))));
             Route("Module/Query", (s, a) => All(Global("modules")));

@@ -26,6 +26,11 @@ namespace JSON.GTA.Utilities
             Start(method, new object[0], callback, userState);
         }
 
+        public static void Execute<TResult>(Func<TResult> method, Action<ThreadProxyCallbackResult<TResult>> callback, object userState = null)
+        {
+            Start(method, new object[0], callback == null ? null : new Action<ThreadProxyCallbackResult>(result => callback(new ThreadProxyCallbackResult<TResult>(result))), userState);
+        }
+
         public static void Execute<T1>(Action<T1> method, T1 arg1, Action<ThreadProxyCallbackResult> callback = null, object userState = null)
         {
             Start(method, new object[] { arg1 }, callback, userState);

@@ -20,6 +20,16 @@ namespace JSON.GTA.Utilities
         }
 
         /// <summary>
+        /// 同一结果的另一视图（ThreadProxyCallbackResult&lt;T&gt;）
+        /// </summary>
+        protected ThreadProxyCallbackResult(ThreadProxyCallbackResult other)
+        {
+            Tag = other.Tag;
+            Result = other.Result;
+            Error = other.Error;
+        }
+
+        /// <summary>
         /// 方法的返回值（无返回值或出错时为 null）
         /// </summary>
         public object Result { get; private set; }
@@ -64,6 +74,22 @@ namespace JSON.GTA.Utilities
         public bool HasException
         {
             get { return HasError; }
+        }
+    }
+
+    /// <summary>
+    /// 有类型的结果：Result 为方法的返回值（T），用于 ThreadProxy.Execute(Func&lt;T&gt;, Action&lt;ThreadProxyCallbackResult&lt;T&gt;&gt;)
+    /// </summary>
+    public class ThreadProxyCallbackResult<T> : ThreadProxyCallbackResult
+    {
+        public ThreadProxyCallbackResult(ThreadProxyCallbackResult result)
+            : base(result)
+        {
+        }
+
+        public new T Result
+        {
+            get { return base.Result == null ? default(T) : (T)base.Result; }
         }
     }
 }
