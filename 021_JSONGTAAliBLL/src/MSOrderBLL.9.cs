@@ -5,6 +5,7 @@ using JSON.GTA.BasicLibrary;
 using JSON.GTA.BLL;
 using JSON.GTA.Caching;
 using JSON.GTA.Entity;
+using JSON.GTA.Entity.Warehouse;
 using JSON.GTA.Logistics;
 using JSON.GTA.Utilities;
 using JSON.Libraries.ExcelTemplate;

@@ -9,7 +9,7 @@ namespace JSON.GTA.Logistics
     /// <summary>
     /// 物流服务商统一订单接口
     /// </summary>
-    public class LogisticsOrderInfo : IDataErrorInfo, INotifyPropertyChanged
+    public partial class LogisticsOrderInfo : IDataErrorInfo, INotifyPropertyChanged
     {
         /// <summary>
         /// 下单时间

@@ -8,7 +8,7 @@ namespace JSON.GTA.Logistics
     /// <summary>
     /// 需申报的类
     /// </summary>
-    public class LogisticsOrderProduct : INotifyPropertyChanged, ICloneable, IDataErrorInfo
+    public partial class LogisticsOrderProduct : INotifyPropertyChanged, ICloneable, IDataErrorInfo
     {
         /// <summary>
         /// The handler is kept in a private field behind explicit add/remove accessors so that it
@@ -39,7 +39,8 @@ namespace JSON.GTA.Logistics
         {
             // ProductId and OrderId are set only here, so a copy must go through this constructor
             // to keep them.
-            ProductId = productId;
+            long id;
+            ProductId = long.TryParse(productId, out id) ? id : 0;
             OrderId = orderId;
             // New items start as Exclusive rather than the enum's default value.
             BatteryIncludeType = BatteryIncludeType.Exclusive;
@@ -71,7 +72,7 @@ namespace JSON.GTA.Logistics
         /// <summary>
         /// 获取产品Id
         /// </summary>
-        public string ProductId { get; private set; }
+        public long ProductId { get; set; }
 
         /// <summary>
         /// 获取或设置订单Id

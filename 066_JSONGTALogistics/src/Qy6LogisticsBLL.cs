@@ -388,7 +388,7 @@ namespace JSON.GTA.Logistics
                     WriteElementExt(xmlTextWriter, "goods_qty", "xsi", "type", "xsd:string", product.Quantity.ToString());
                     WriteElementExt(xmlTextWriter, "goods_price", "xsi", "type", "xsd:string", product.DeclareValue.ToString());
                     WriteElementExt(xmlTextWriter, "TransactionID", "xsi", "type", "xsd:string", GetUrlEncodeStr(product.SkuCode));
-                    WriteElementExt(xmlTextWriter, "item_no", "xsi", "type", "xsd:string", product.ProductId);
+                    WriteElementExt(xmlTextWriter, "item_no", "xsi", "type", "xsd:string", product.ProductId.ToString());
                     WriteElementExt(xmlTextWriter, "goods_img", "xsi", "type", "xsd:string", product.ImageUri);
                     xmlTextWriter.WriteEndElement();
                     #endregion

@@ -85,7 +85,7 @@ namespace JSON.GTA.Logistics
                 trackingProduct.DeclareNameCn = item.TradeNameCn;
                 trackingProduct.DeclareNameEn = item.TradeNameEn;
                 trackingProduct.CustomsCode = item.HSCode;
-                trackingProduct.ProductId = item.ProductId;
+                trackingProduct.ProductId = item.ProductId.ToString();
                 trackingProduct.ProductImageUri = item.ImageUri;
                 trackingProduct.Properties = item.SkuProperties;
                 trackingProduct.Quantity = item.Quantity;

@@ -43,6 +43,37 @@ namespace JSON.GTA.Entity
 
         public bool IsDefault { get; set; }
 
+        #region 收件人（提交线上物流的包裹）
+        /// <summary>
+        /// 邮编（Zip）
+        /// </summary>
+        public string Postcode { get { return Zip; } set { Zip = value; } }
+
+        /// <summary>
+        /// 电话（Tel）
+        /// </summary>
+        public string Phone { get { return Tel; } set { Tel = value; } }
+
+        /// <summary>
+        /// 街道地址（Street）
+        /// </summary>
+        public string StreetAddress { get { return Street; } set { Street = value; } }
+
+        public string StreetAddress2 { get; set; }
+
+        public string CountryName { get; set; }
+
+        /// <summary>
+        /// 手机的国家区号
+        /// </summary>
+        public string PhoneCountry { get; set; }
+
+        /// <summary>
+        /// 平台加密的收件人标识（有它时收件人信息由平台解出）
+        /// </summary>
+        public string Oaid { get; set; }
+        #endregion
+
         /// <summary>
         /// 第一个不合格字段的提示；都合格时为空
         /// </summary>

@@ -72,6 +72,7 @@ namespace AliExpressServer
             AddProductRoutes();
             AddOrderRoutes();
             AddQimenProductRoutes();
+            AddLogisticsRoutes();
         }
 
         /// <summary>

@@ -43,6 +43,14 @@ namespace JSON.GTA.Entity.Warehouse
         /// 平台要求卖家补全这个地址
         /// </summary>
         public bool IsNeedToUpdate { get; set; }
+
+        /// <summary>
+        /// 电话，没有电话时手机
+        /// </summary>
+        public string GetPhoneOrMobile()
+        {
+            return string.IsNullOrWhiteSpace(Phone) ? Mobile : Phone;
+        }
     }
 
     /// <summary>

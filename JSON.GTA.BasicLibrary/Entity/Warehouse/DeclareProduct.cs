@@ -211,6 +211,36 @@ namespace JSON.GTA.Entity.Warehouse
         /// <summary>
         /// Occurs when a property value changes.
         /// </summary>
+        /// <summary>
+        /// 子订单Id
+        /// </summary>
+        [DataMember]
+        public long ChildId { get; set; }
+
+        [DataMember]
+        public string ImageUrl { get; set; }
+
+        [DataMember]
+        public string StoreCode { get; set; }
+
+        /// <summary>
+        /// 含液体
+        /// </summary>
+        [DataMember]
+        public bool IsAneroidMarkup { get; set; }
+
+        /// <summary>
+        /// 纯电池
+        /// </summary>
+        [DataMember]
+        public bool IsOnlyBattery { get; set; }
+
+        /// <summary>
+        /// 易碎
+        /// </summary>
+        [DataMember]
+        public bool IsBreakable { get; set; }
+
         public event PropertyChangedEventHandler PropertyChanged
         {
             add { this._propertyChanged += value; }

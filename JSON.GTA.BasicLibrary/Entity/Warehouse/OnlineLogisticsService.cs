@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 namespace JSON.GTA.Entity.Warehouse
 {
     /// <summary>
@@ -61,6 +63,32 @@ namespace JSON.GTA.Entity.Warehouse
         public override string ToString()
         {
             return Name;
+        }
+
+        /// <summary>
+        /// “其他”：国内段物流公司不在列表中，名字由卖家填写
+        /// </summary>
+        public const long OtherId = -10000;
+
+        private static WlbDomesticLogistics[] _known = new WlbDomesticLogistics[0];
+
+        /// <summary>
+        /// 记下平台最近一次给出的国内段物流公司（查询国内快递公司时）
+        /// </summary>
+        public static void Remember(IEnumerable<WlbDomesticLogistics> companies)
+        {
+            _known = (companies ?? new WlbDomesticLogistics[0]).Where(c => c != null && c.Id != OtherId).ToArray();
+        }
+
+        /// <summary>
+        /// 已知的国内段物流公司；includeOther 时末尾加“其他”
+        /// </summary>
+        public static WlbDomesticLogistics[] CreateDomesticLogistics(bool includeOther)
+        {
+            var result = _known.ToList();
+            if (includeOther)
+                result.Add(new WlbDomesticLogistics(OtherId, "其他", "OTHER"));
+            return result.ToArray();
         }
     }
 }

@@ -1,0 +1,302 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Linq;
+using JSON.GTA.API.Contract.Entity.Filter;
+
+namespace JSON.GTA.Entity.Warehouse
+{
+    /// <summary>
+    /// 线上发货（菜鸟仓）提交单：一个订单包裹，选定线上物流服务、国内段、发货/揽收/退货地址、收件人与申报商品后
+    /// 提交为平台的线上物流订单。
+    /// </summary>
+    public class WarehouseOrder : INotifyPropertyChanged
+    {
+        /// <param name="tradeOrderId">投保的那笔订单（合并订单取金额最高的一笔）</param>
+        /// <param name="packageId">包裹的本地编号</param>
+        /// <param name="shop">包裹所属店铺</param>
+        /// <param name="packetLogisticsNames">包裹可选的物流服务名称</param>
+        /// <param name="packetCode">包裹编号</param>
+        /// <param name="packetAmount">包裹金额</param>
+        /// <param name="riskRate">收货国家的风险等级（可空）</param>
+        /// <param name="currencyCode">订单币种</param>
+        /// <param name="buyerSelectLogistics">买家选择的物流服务</param>
+        public WarehouseOrder(long tradeOrderId, long packageId, OnlineShop shop, string packetLogisticsNames, string packetCode,
+            double packetAmount, LogisticsRiskRate riskRate, string currencyCode, List<string> buyerSelectLogistics)
+        {
+            this.TradeOrderId = tradeOrderId;
+            this.PackageId = packageId;
+            this.CurrentShop = shop;
+            this.PacketLogisticsNames = packetLogisticsNames;
+            this.PacketCode = packetCode;
+            this.PacketAmount = packetAmount;
+            this.RiskRate = riskRate;
+            this.CurrencyCode = currencyCode;
+            this.BuyerSelectLogistics = buyerSelectLogistics ?? new List<string>();
+            this.DeclareProducts = new ObservableCollection<DeclareProduct>();
+            this.IsRefund = UndeliverableDecision.Return;
+        }
+
+        #region 包裹
+        public long TradeOrderId { get; private set; }
+
+        public long PackageId { get; private set; }
+
+        public OnlineShop CurrentShop { get; private set; }
+
+        public string PacketLogisticsNames { get; private set; }
+
+        public string PacketCode { get; private set; }
+
+        public double PacketAmount { get; private set; }
+
+        public LogisticsRiskRate RiskRate { get; private set; }
+
+        public string CurrencyCode { get; private set; }
+
+        public List<string> BuyerSelectLogistics { get; private set; }
+
+        /// <summary>
+        /// 本批中的序号
+        /// </summary>
+        public int Index { get { return _index; } set { Set(ref _index, value, "Index"); } }
+        private int _index;
+
+        private bool _isSelected;
+        public bool IsSelected { get { return _isSelected; } set { Set(ref _isSelected, value, "IsSelected"); } }
+
+        public string Hint { get; set; }
+
+        public string Remark { get { return _remark; } set { Set(ref _remark, value, "Remark"); } }
+        private string _remark;
+        #endregion
+
+        #region 线上物流服务与国内段
+        private string _warehouseCarrierService;
+
+        /// <summary>
+        /// 选定的线上物流服务代码
+        /// </summary>
+        public string WarehouseCarrierService
+        {
+            get { return _warehouseCarrierService; }
+            set { Set(ref _warehouseCarrierService, value, "WarehouseCarrierService"); }
+        }
+
+        private PickupType _pickupType;
+
+        /// <summary>
+        /// 国内段的交货方式（自送、上门揽收 ...）
+        /// </summary>
+        public PickupType PickupType
+        {
+            get { return _pickupType; }
+            set { Set(ref _pickupType, value, "PickupType"); }
+        }
+
+        /// <summary>
+        /// 上门揽收（交货方式不是自送）
+        /// </summary>
+        public bool GetIsPickup()
+        {
+            return this.PickupType != PickupType.DropOff;
+        }
+
+        private UndeliverableDecision _isRefund;
+
+        /// <summary>
+        /// 无法投递时的处理
+        /// </summary>
+        public UndeliverableDecision IsRefund
+        {
+            get { return _isRefund; }
+            set { Set(ref _isRefund, value, "IsRefund"); }
+        }
+
+        private long _domesticLogisticsCompanyId = -1;
+
+        /// <summary>
+        /// 国内段物流公司；-1 时用 DomesticLogisticsCompany 的名字
+        /// </summary>
+        public long DomesticLogisticsCompanyId
+        {
+            get { return _domesticLogisticsCompanyId; }
+            set { Set(ref _domesticLogisticsCompanyId, value, "DomesticLogisticsCompanyId"); }
+        }
+
+        private string _domesticLogisticsCompany;
+
+        public string DomesticLogisticsCompany
+        {
+            get { return _domesticLogisticsCompany; }
+            set { Set(ref _domesticLogisticsCompany, value, "DomesticLogisticsCompany"); }
+        }
+
+        private string _domesticTrackingNo;
+
+        public string DomesticTrackingNo
+        {
+            get { return _domesticTrackingNo; }
+            set { Set(ref _domesticTrackingNo, value, "DomesticTrackingNo"); }
+        }
+        #endregion
+
+        #region 地址
+        private WarehouseAddressInfo _warehouseAddress;
+
+        /// <summary>
+        /// 店铺在平台登记的发货、揽收、退货地址；换店铺地址时默认地址随之选定
+        /// </summary>
+        public WarehouseAddressInfo WarehouseAddress
+        {
+            get { return _warehouseAddress; }
+            set
+            {
+                Set(ref _warehouseAddress, value, "WarehouseAddress");
+                if (value != null)
+                {
+                    this.SendAddress = Default(value.SenderAddreaa);
+                    this.PickupAddress = Default(value.PickUpAddress);
+                    this.RefundAddress = Default(value.RefundAddress);
+                }
+            }
+        }
+
+        private static Address Default(Address[] addresses)
+        {
+            if (addresses == null || addresses.Length == 0)
+                return null;
+            return addresses.FirstOrDefault(a => a.IsDefault) ?? addresses[0];
+        }
+
+        private Address _sendAddress;
+        public Address SendAddress { get { return _sendAddress; } set { Set(ref _sendAddress, value, "SendAddress"); } }
+
+        private Address _pickupAddress;
+        public Address PickupAddress { get { return _pickupAddress; } set { Set(ref _pickupAddress, value, "PickupAddress"); } }
+
+        private Address _refundAddress;
+        public Address RefundAddress { get { return _refundAddress; } set { Set(ref _refundAddress, value, "RefundAddress"); } }
+
+        private Address _receiver;
+
+        /// <summary>
+        /// 收件人
+        /// </summary>
+        public Address Receiver { get { return _receiver; } set { Set(ref _receiver, value, "Receiver"); } }
+
+        /// <summary>
+        /// 收件人可以修改
+        /// </summary>
+        public bool IsEditorConsignee { get; set; }
+
+        public string TaxId { get; set; }
+
+        /// <summary>
+        /// IOSS 税号
+        /// </summary>
+        public string IossTexed { get; set; }
+        #endregion
+
+        #region 申报
+        private ObservableCollection<DeclareProduct> _declareProducts;
+
+        public ObservableCollection<DeclareProduct> DeclareProducts
+        {
+            get { return _declareProducts; }
+            set
+            {
+                Set(ref _declareProducts, value, "DeclareProducts");
+                OnPropertyChanged("DeclareTotalAmount");
+                OnPropertyChanged("TotalWeight");
+            }
+        }
+
+        /// <summary>
+        /// 申报总金额（单价 × 数量之和）
+        /// </summary>
+        public double DeclareTotalAmount
+        {
+            get { return DeclareProducts == null ? 0 : Math.Round(DeclareProducts.Sum(p => p.ProductDeclareAmount * p.ProductNum), 2); }
+        }
+
+        /// <summary>
+        /// 申报总重量（单重 × 数量之和）
+        /// </summary>
+        public double TotalWeight
+        {
+            get { return DeclareProducts == null ? 0 : Math.Round(DeclareProducts.Sum(p => p.ProductWeight * p.ProductNum), 3); }
+        }
+        #endregion
+
+        #region 提交
+        private WarehouseSubmitStatus _submitStatus;
+
+        public WarehouseSubmitStatus SubmitStatus
+        {
+            get { return _submitStatus; }
+            set { Set(ref _submitStatus, value, "SubmitStatus"); }
+        }
+
+        private bool _submitted;
+
+        /// <summary>
+        /// 已提交（已有线上物流订单或运单号）
+        /// </summary>
+        public bool Submitted
+        {
+            get { return _submitted; }
+            set
+            {
+                Set(ref _submitted, value, "Submitted");
+                OnPropertyChanged("CanSubmit");
+            }
+        }
+
+        /// <summary>
+        /// 未提交且选了线上物流服务
+        /// </summary>
+        public bool CanSubmit
+        {
+            get { return !this.Submitted && !string.IsNullOrWhiteSpace(this.WarehouseCarrierService); }
+        }
+
+        private string _message;
+
+        /// <summary>
+        /// 提交的结果说明（失败原因）
+        /// </summary>
+        public string Message { get { return _message; } set { Set(ref _message, value, "Message"); } }
+
+        /// <summary>
+        /// 平台的线上物流订单号
+        /// </summary>
+        public long WarehouseOrderId { get; set; }
+
+        /// <summary>
+        /// 包裹原有的运单号（订单已发货时）
+        /// </summary>
+        public string OldTrackNumber { get; set; }
+        #endregion
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected void OnPropertyChanged(string propertyName)
+        {
+            var handler = this.PropertyChanged;
+            if (handler != null)
+                handler(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        private void Set<T>(ref T field, T value, string propertyName)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value))
+                return;
+            field = value;
+            OnPropertyChanged(propertyName);
+            if (propertyName == "WarehouseCarrierService")
+                OnPropertyChanged("CanSubmit");
+        }
+    }
+}
