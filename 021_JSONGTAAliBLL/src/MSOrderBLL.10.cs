@@ -117,23 +117,23 @@ namespace JSON.GTA.Ali.BLL
                         OperatingRecordBLL.Current.SaveAliOperatingRecord(
                             item.Key.ShipOrder.CurrentShop,
                            new[]{
-                                new OperatingRecordClass(item.Key.ContainOrders.Keys.First(), DateTime.Now, OperatingRecordEnum.SubmitLogistics, string.Format("包裹:{0}提交物流-{2},运单号:{1}", item.Key.PackageCode, pacakgeID, thirdpartyLogistics))
+                                new OperatingRecordClass(item.Key.ContainOrders.Keys.First(), DateTime.Now, OperatingRecordEnum.NewLogisticsSubmit, string.Format("包裹:{0}提交物流-{2},运单号:{1}", item.Key.PackageCode, pacakgeID, thirdpartyLogistics))
                             });
 
                         Dictionary<SubmitRecordDataEnum, string> dictProperty = new Dictionary<SubmitRecordDataEnum, string>();
 
-                        dictProperty.Add(SubmitRecordDataEnum.LogisticType, item.Value.ChannelName);
+                        dictProperty.Add(SubmitRecordDataEnum.LogisticsMode, item.Value.ChannelName);
                         // A zero declare value and a weight that is zero, negative or missing are
                         // left out of the submit record.
                         if (declareValue != 0)
                         {
-                            dictProperty.Add(SubmitRecordDataEnum.DeclareValue, declareValue.ToString());
+                            dictProperty.Add(SubmitRecordDataEnum.CustomsPrice, declareValue.ToString());
                         }
                         if (wight > 0)
                         {
-                            dictProperty.Add(SubmitRecordDataEnum.Weight, wight.ToString());
+                            dictProperty.Add(SubmitRecordDataEnum.CustomsWeight, wight.ToString());
                         }
-                        dictProperty.Add(SubmitRecordDataEnum.ThirdpartyLogistics, thirdpartyLogistics);
+                        dictProperty.Add(SubmitRecordDataEnum.LogisticsCompany, thirdpartyLogistics);
 
                         SubmitRecordBLL.Current.SaveAliSubmitRecord(item.Key.ShipOrder.CurrentShop,
                             new[] { 
@@ -145,7 +145,7 @@ namespace JSON.GTA.Ali.BLL
                         OperatingRecordBLL.Current.SaveAliOperatingRecord(
                             item.Key.ShipOrder.CurrentShop,
                            new[]{
-                                new OperatingRecordClass(item.Key.ContainOrders.Keys.First(), DateTime.Now, OperatingRecordEnum.GetLogisticsInfo, string.Format("包裹:{0}获取物流信息-{2},运单号:{1}", item.Key.PackageCode, pacakgeID, thirdpartyLogistics))
+                                new OperatingRecordClass(item.Key.ContainOrders.Keys.First(), DateTime.Now, OperatingRecordEnum.NewLogisticsQurey, string.Format("包裹:{0}获取物流信息-{2},运单号:{1}", item.Key.PackageCode, pacakgeID, thirdpartyLogistics))
                             });
                         //更新其包裹号
                         SubmitRecordBLL.Current.UpdateSubmitRecordPackageID(
@@ -336,7 +336,7 @@ namespace JSON.GTA.Ali.BLL
 
             // First throws if the channel code matches no online logistics service, so every
             // result passed here needs a known ChnanelCode.
-            OnlineLogisticsService onlineLogistic = BasicDataBLL.OnlineLogistics.First(s => s.LogisticsServiceId == intlShippingWayId);
+            var onlineLogistic = BasicDataBLL.OnlineLogistics.First(s => s.LogisticsServiceId == intlShippingWayId);
             string logisticsServiceName = onlineLogistic.LogisticsServiceName;
             string intlTrackingWebSite = onlineLogistic.DeliveryAddress;
 

@@ -245,11 +245,11 @@ namespace JSON.GTA.Ali.BLL
             // The EU setting SENDED covers every country, and TAIL covers only EU destinations.
             // Otherwise mark 268362 or the shop's per-country pay-amount rule decides. When
             // isDeclParice is true, the reference DeclarePrice is never applied.
-            if (declareSetting != null && declareSetting.DecalreEUWay == DeclareSetterInfo.DecalreTexedType.SENDED)
+            if (declareSetting != null && declareSetting.DecalreEUWay == DeclareSetterInfo.DecalreTexedType.SBSNoEU)
             {
                 isDeclParice = true;
             }
-            else if (declareSetting != null && declareSetting.DecalreEUWay == DeclareSetterInfo.DecalreTexedType.TAIL && AppContext.EUCountryCode.Contains(s=>s== package.ShipOrder.CountryCode))
+            else if (declareSetting != null && declareSetting.DecalreEUWay == DeclareSetterInfo.DecalreTexedType.SBSEU && AppContext.EUCountryCode.Contains(s=>s== package.ShipOrder.CountryCode))
             {
                 isDeclParice = true;
             }

@@ -29,6 +29,25 @@ namespace JSON.GTA.Ali.BLL
         private readonly IAliBuyerLevelDAL _levelDal = DALFactory.EnsureInstance.CreateBuyerLevelDAL();
         /// <summary>订单归档（.18 的下载跳过已归档的订单）</summary>
         internal readonly OrderArchiveBLL orderArchiveBLL = OrderArchiveBLL.Current;
+
+        /// <summary>
+        /// 速卖通线上发货的物流公司编号（066 LogisticsCompany.SmtOnlineDelivery）：.10 只为这家公司的
+        /// 提交结果记下线上发货信息。
+        /// </summary>
+        private const long MaxPageCount = (long)JSON.GTA.Logistics.LogisticsCompany.SmtOnlineDelivery;
+
+        /// <summary>
+        /// 线上物流服务（按目的国）对应的系统物流方式；本地没有时按服务名新建一条（不加入列表），
+        /// 服务或国家不认识时为 null。（017 的提交视图模型各有一份同样的方法。）
+        /// </summary>
+        private static MemberAliLogisticsWay GetLogisitcsWay(string logisticsService, string countryCode)
+        {
+            string serviceName = BasicDataBLL.GetServiceName(logisticsService, countryCode);
+            if (string.IsNullOrWhiteSpace(serviceName))
+                return null;
+            return LogisticsBLL.EnsureInstance().AllLogisticses.FirstOrDefault(o => o.IsSystem && o.ServiceName == serviceName)
+                ?? new MemberAliLogisticsWay { ServiceName = serviceName, IsSystem = true, DisplayName = serviceName };
+        }
         private readonly OrderRulesBLL orderRule = OrderRulesBLL.Current;
         private readonly Func<List<AliOrder>, bool> _showOrderAddress;
         private AutoResetEvent autoResetEvent = new AutoResetEvent(true);

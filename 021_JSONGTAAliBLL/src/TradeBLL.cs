@@ -14,6 +14,7 @@ using JSON.GTA.Excel;
 using JSON.GTA.Entity;
 using System.Collections;
 using JSON.GTA.BLL;
+using JSON.GTA.BasicLibrary;
 using NPOI.SS.UserModel;
 
 namespace JSON.GTA.Ali.BLL
@@ -424,7 +425,7 @@ namespace JSON.GTA.Ali.BLL
         /// <returns></returns>
         public bool AddGroups(SmtBuyerGroup smtBuyerGroup)
         {
-            return _client.AddGroup(smtBuyerGroup);
+            return _client.AddGroup(smtBuyerGroup) > 0;
         }
 
 

@@ -906,6 +906,16 @@ namespace JSON.GTA.Ali.Entity
             return false;
         }
 
+        /// <summary>
+        /// 申报时使用美元（不按实付金额申报时，申报产品的币种为 USD）
+        /// </summary>
+        public bool IsUseUsdCode { get; set; }
+
+        /// <summary>
+        /// 申报币种为美元的产品照此申报（币种写为 USD）
+        /// </summary>
+        public bool IsReplace { get; set; }
+
         //是否使用最低价
         bool _IsMinPrice = true;
         public bool IsMinPrice

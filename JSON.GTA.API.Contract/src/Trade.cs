@@ -27,6 +27,25 @@ namespace JSON.GTA.API.Contract
         /// 分组名称（本地由 GroupIds 填写）
         /// </summary>
         public string GroupNames { get; set; }
+
+        /// <summary>
+        /// 最近一笔订单与买家的交易统计（买家导出的列）
+        /// </summary>
+        public long LastOrderId { get; set; }
+
+        public DateTime? LastGmtCreate { get; set; }
+
+        public double TotalAmount { get; set; }
+
+        public int TotalCount { get; set; }
+
+        public double PayAmount { get; set; }
+
+        public int PayCount { get; set; }
+
+        public double IssueAmount { get; set; }
+
+        public int IssueCount { get; set; }
     }
 
     public class SmtBuyerGroup
@@ -56,6 +75,14 @@ namespace JSON.GTA.API.Contract
         Score = 1,
         OrderCount = 2,
         LastOrderTime = 3,
+    }
+
+    /// <summary>
+    /// 买家列表的过滤字段（021 TradeBLL.FilterField：改变时重新加载买家列表）
+    /// </summary>
+    public enum FilterFidldForBuyer
+    {
+        NONE = 0,
     }
 
     public enum SmtOrderAnalyzeKinds

@@ -16,6 +16,16 @@ namespace AliExpressServer
         {
             public readonly List<JObject> Carriers = new List<JObject>();
             public readonly List<JObject> LogisticsServices = new List<JObject>();
+            public readonly Dictionary<string, string> BuyerLevels = new Dictionary<string, string>();
+        }
+
+        /// <summary>
+        /// A buyer's account level at the platform (shops.json: "buyerLevels" as {loginId: level}).
+        /// </summary>
+        public void SetBuyerLevel(string session, string loginId, string level)
+        {
+            lock (_sync)
+                GetShop(session).BuyerLevels[loginId] = level;
         }
 
         private void AddOrderRoutes()
@@ -26,12 +36,15 @@ namespace AliExpressServer
             _routes["api.saveOrderRemark"] = SaveOrderRemark;
             _routes["api.batchQueryLogisticsOrderDetail"] = QueryLogisticsOrders;
             _routes["api.queryOaidReceiveInfo"] = QueryOaidReceiveInfo;
+            _routes["api.queryAccountLevel"] = QueryAccountLevel;
         }
 
         private static void LoadOrderData(Shop shop, JToken data)
         {
             shop.Carriers.AddRange((data["carriers"] as JArray ?? new JArray()).OfType<JObject>());
             shop.LogisticsServices.AddRange((data["logisticsServices"] as JArray ?? new JArray()).OfType<JObject>());
+            foreach (var level in (data["buyerLevels"] as JObject ?? new JObject()).Properties())
+                shop.BuyerLevels[level.Name] = (string)level.Value;
         }
 
         /// <summary>
@@ -112,6 +125,21 @@ namespace AliExpressServer
             if (string.IsNullOrEmpty(oaid) || oaid != Get(parameters, "oaid"))
                 throw new ApiError("isv.invalid-oaid", "oaid does not belong to order " + orderId);
             return new JObject { { "receiptAddress", (order["receiptAddress"] ?? new JObject()).DeepClone() } };
+        }
+
+        /// <summary>
+        /// The account level of each buyer named (loginIds, comma separated), in their order; a
+        /// buyer without one gets none.
+        /// </summary>
+        private JObject QueryAccountLevel(Shop shop, Dictionary<string, string> parameters)
+        {
+            var ids = (Get(parameters, "loginIds") ?? string.Empty).Split(',').Where(t => t.Length > 0);
+            var list = ids.Select(id =>
+            {
+                string level;
+                return new JObject { { "loginId", id }, { "accountLevel", shop.BuyerLevels.TryGetValue(id, out level) ? level : null } };
+            });
+            return new JObject { { "result", new JArray(list) } };
         }
 }
 }

@@ -82,5 +82,26 @@ namespace Ali.Tests
                 }
             }
         }
+
+        [Fact]
+        public void TradePageReadsBuyerLevelsAndTradeOrdersFromTheGateway()
+        {
+            // TradeBLL (the buyer page) asks through TradeAPI; its constructor needs the program's
+            // folders (AppUtility), so the test calls the API it hands on to.
+            using (var standIn = new StandIn())
+            {
+                standIn.Server.SetBuyerLevel(StandIn.ShopIdentity, "levelbuyer", "A2");
+                var trade = new TradeAPI(standIn.Shop);
+                Assert.Equal("A2", trade.QueryAccountLevel("levelbuyer"));
+                Assert.Null(trade.QueryAccountLevel("nobody"));
+
+                standIn.Server.AddOrder(StandIn.ShopIdentity, SampleData.Order(8401, new DateTime(2025, 5, 6), "trade buyer", "FR", 504, 7.5, 3));
+                var order = trade.FindOrderById(8401);
+                Assert.Equal(8401, order.OrderId);
+                Assert.Equal("FR", order.BuyerCountry);
+                Assert.Equal(3, order.TradeProdcuts.Single().Quantity);
+                Assert.Same(standIn.Shop, order.CurrentShop);
+            }
+        }
     }
 }
