@@ -960,6 +960,19 @@ namespace JSON.GTA.Wish.Entity
         CONFIRMED = APPROVED,
         FULFILLED = SHIPPED,
         AWAITING_RESTOCK = REFUNDED,
+        // 订单页下载的状态（126 OrderManage：待发货、待审核、需复核）
+        PendingFulfillment = APPROVED,
+        PendingApproval = PENDING,
+        RequiresReview = REQUIRE_REVIEW,
+        // 订单筛选的状态条件（126 OrderFilterManager），无对应的线上状态
+        [Display(Name = "未拉取")]
+        NotPulled = 100,
+        [Display(Name = "未取消")]
+        NotCancelled = 101,
+        [Display(Name = "未发货")]
+        NotShipped = 102,
+        [Display(Name = "未妥投")]
+        NotDelivered = 103,
     }
 
     /// <summary>
@@ -1056,6 +1069,9 @@ namespace JSON.GTA.Wish.Entity
         WaitingDelivery = SendOff,
         WaitingToConfirmAfterPush = SendOff,
         ClosedOrder = Finish,
+        // 订单页的已发货、已完成分组（126 OrderManage：按月加载已发货与已完成的订单）
+        OnShipping = SendOff,
+        Delay = Finish,
 
         // 订单处理阶段（126 InvoiceList、PackageList 按此定默认列）：下载的订单不设这些状态，各自有值，不与上面的状态重名
         PendingPrint = 8,

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using JSON.GTA.API.Contract;
+using JSON.GTA.Entity.Filter;
 
 namespace JSON.GTA.Wish.Entity
 {
@@ -41,6 +42,26 @@ namespace JSON.GTA.Wish.Entity
         public string[] ProductSkuCodeList { get; set; }
 
         /// <summary>
+        /// 产品属性条件（126 OrderFilterViewModels）：订单产品的颜色、尺寸含有其中一组的全部属性时匹配。
+        /// 保存时以文本（ProductProperties）写入。
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public OrderProductPropertyCollection[] ProductPropertyList { get; set; }
+
+        public string[] ProductProperties
+        {
+            get { return ProductPropertyList == null ? null : ProductPropertyList.Select(p => p.ToString()).ToArray(); }
+            set
+            {
+                ProductPropertyList = value == null ? null : value.Select(v =>
+                {
+                    OrderProductPropertyCollection collection;
+                    return OrderProductPropertyCollection.TryCreate(v, out collection) ? collection : null;
+                }).Where(c => c != null).ToArray();
+            }
+        }
+
+        /// <summary>
         /// MarkIdList 为线上标记的 SeqId（否则为本地的 LocalSeqId）
         /// </summary>
         public bool isOnlineMark { get; set; }
@@ -52,7 +73,7 @@ namespace JSON.GTA.Wish.Entity
             get
             {
                 return MinPrice <= 0 && MaxPrice <= 0 && MinShippingCost == null && MaxShippingCost == null && IsWishExpress == null && AdvancedLogistics == null
-                    && IsNullOrEmpty(CountryCodes) && IsNullOrEmpty(OrderOnlineStatus) && IsNullOrEmpty(ProductSkuCodeList) && IsNullOrEmpty(MarkIdList);
+                    && IsNullOrEmpty(CountryCodes) && IsNullOrEmpty(OrderOnlineStatus) && IsNullOrEmpty(ProductSkuCodeList) && IsNullOrEmpty(ProductPropertyList) && IsNullOrEmpty(MarkIdList);
             }
         }
 
@@ -89,6 +110,12 @@ namespace JSON.GTA.Wish.Entity
             if (!IsNullOrEmpty(filter.OrderOnlineStatus) && !orders.Any(o => filter.OrderOnlineStatus.Contains(o.OnlineState)))
                 return false;
             if (!IsNullOrEmpty(filter.ProductSkuCodeList) && !orders.Any(o => filter.ProductSkuCodeList.Contains(o.SKU, StringComparer.OrdinalIgnoreCase)))
+                return false;
+            if (!IsNullOrEmpty(filter.ProductPropertyList) && !orders.Any(o => filter.ProductPropertyList.Any(c => c.Compare(new[]
+                {
+                    new System.Collections.Generic.KeyValuePair<string, string>("Color", o.Color),
+                    new System.Collections.Generic.KeyValuePair<string, string>("Size", o.Size),
+                }))))
                 return false;
             if (!IsNullOrEmpty(filter.MarkIdList) && (marks == null || !marks.Any(m => filter.MarkIdList.Contains(filter.isOnlineMark ? m.SeqId : m.LocalSeqId))))
                 return false;

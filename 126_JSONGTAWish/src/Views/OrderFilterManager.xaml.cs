@@ -1,6 +1,7 @@
 using JSON.GTA.API.Contract;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Wish.Entity;
+using JSON.GTA.Entity.Filter;
 using System;
 using System.Linq;
 using System.Windows;

@@ -30,6 +30,11 @@ using System.Windows.Input;
 
 namespace JSON.GTA.Wish.Views
 {
+    using Hyperlink = System.Windows.Documents.Hyperlink;
+    using LogisticsInfo = JSON.GTA.Wish.ViewModels.LogisticsInfo;
+    using OrderFilterConditions = JSON.GTA.Wish.Entity.OrderFilterConditions;
+    using UserInterfaceFactory = JSON.GTA.BasicLibrary.UserInterfaceFactory;
+
     /// <summary>
     /// OrderManage.xaml 的交互逻辑
     /// </summary>

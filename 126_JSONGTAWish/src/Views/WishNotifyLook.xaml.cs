@@ -112,7 +112,7 @@ namespace JSON.GTA.Wish.Views
             if (hyperlink != null)
             {
                 var notify = hyperlink.Tag as WishNotify;
-                if (_viewModels.SelectNotifyType == NotifyType.Changed)
+                if (_viewModels.SelectNotifyType == NotifyType.Infractions)
                 {
                     Uri uri;
                     if (Uri.TryCreate(notify.Url, UriKind.Absolute, out uri) && IsWebUri(uri))
@@ -151,7 +151,7 @@ namespace JSON.GTA.Wish.Views
             ShopBLL = ShopBLL.CreateInstance(AppContext.CurrentShop);
 
             this.SelectShop = this.ShopBLL.EnableShop.FirstOrDefault();
-            SelectNotifyType = NotifyType.Pending;
+            SelectNotifyType = NotifyType.Notify;
         }
 
         public void initLoad()
@@ -270,7 +270,7 @@ namespace JSON.GTA.Wish.Views
                         CurrentPage = 0;
                         this.initLoad();
                     }
-                    if (this.SelectNotifyType == NotifyType.Pending || this.SelectNotifyType == NotifyType.Changed)
+                    if (this.SelectNotifyType == NotifyType.Notify || this.SelectNotifyType == NotifyType.Infractions)
                         Paging = System.Windows.Visibility.Visible;
                     else
                         Paging = System.Windows.Visibility.Collapsed;

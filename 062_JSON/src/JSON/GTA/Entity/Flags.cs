@@ -89,6 +89,14 @@ namespace JSON.GTA.API.Contract
         /// 品牌标记（不用于订单）
         /// </summary>
         Brand = 8,
+        /// <summary>
+        /// 地址标记（126 SelectMarks：只在列出全部时列出）
+        /// </summary>
+        Address = 9,
+        /// <summary>
+        /// 其它（126 SelectMarks：不列出）
+        /// </summary>
+        Other = 10,
     }
 
     /// <summary>
@@ -119,7 +127,11 @@ namespace JSON.GTA.API.Contract
         /// <summary>
         /// 自定义标记（订单页的名字，打开编辑）
         /// </summary>
-        Customisation = Edit
+        Customisation = Edit,
+        /// <summary>
+        /// 打开标记管理（126 OrderManage 的标记菜单项）
+        /// </summary>
+        Sort = 6
 
     }
 
