@@ -65,5 +65,21 @@ namespace JSON.GTA.Ebay.BLL
         {
             get { return ResourceManager.GetString("ProductNoEnd", Culture); }
         }
+
+        /// <summary>
+        /// 请检查订单的状态：该订单现在不能进行此操作
+        /// </summary>
+        public static string CheckedOperationStatus
+        {
+            get { return ResourceManager.GetString("CheckedOperationStatus", Culture); }
+        }
+
+        /// <summary>
+        /// 订单已拆分成多个包裹，不能再修改订单商品
+        /// </summary>
+        public static string PackageSpitNotEditOrderProduct
+        {
+            get { return ResourceManager.GetString("PackageSpitNotEditOrderProduct", Culture); }
+        }
     }
 }

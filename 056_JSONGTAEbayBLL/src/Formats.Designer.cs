@@ -65,5 +65,13 @@ namespace JSON.GTA.Ebay.BLL
         {
             get { return ResourceManager.GetString("UpdatePackagesFail", Culture); }
         }
+
+        /// <summary>
+        /// 包裹 {0} 的{1}更新失败：{2}
+        /// </summary>
+        public static string UpdatedPackageFailedField
+        {
+            get { return ResourceManager.GetString("UpdatedPackageFailedField", Culture); }
+        }
     }
 }

@@ -18,5 +18,13 @@ namespace JSON.GTA.Ebay.Entity
         /// 默认账户
         /// </summary>
         public bool IsDefault { get; set; }
+
+        /// <summary>
+        /// 一份副本（修改窗口改它，取消时原来的不变）
+        /// </summary>
+        public static PaypalEmailInfo Copy(PaypalEmailInfo source)
+        {
+            return source == null ? null : (PaypalEmailInfo)source.MemberwiseClone();
+        }
     }
 }

@@ -605,6 +605,8 @@ namespace JSON.GTA.Ebay.Entity {
         Normal = attr,
         NoValue = sku_attr,
         Picture = showSkuImg,
+        Variation = sku_attr,
+        Picturer = showSkuImg,
     }
 
     public enum SeverityCodeType {
@@ -643,7 +645,8 @@ namespace JSON.GTA.Ebay.Entity {
         [Display(Name = "失败")]
         Fail,
         Fali = Fail,
-        Fault = Fail
+        Fault = Fail,
+        Failed = Fail
     }
 
     public enum WhetherEnableFunctionsCode {

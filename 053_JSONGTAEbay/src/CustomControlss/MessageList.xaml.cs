@@ -47,7 +47,7 @@ namespace JSON.GTA.Ebay.CustomControlss
         {
             Paragraph pg1 = new Paragraph(new Run(string.Format("产品编号：{0}\r\n产品标题：{1}\r\n发布状态：", product.ItemID, product.Title)));
             pg1.LineHeight = 1;
-            Run run1 = new Run(JSON.GTA.Utilities.DisplayHelper.GetDisplayName(product.UploadMessage));
+            Run run1 = new Run(DisplayHelper.GetDisplayName(product.UploadMessage));
             run1.FontWeight = FontWeights.Bold;
             if (product.UploadMessage == UploadMessageType.Success)
             {
@@ -71,7 +71,7 @@ namespace JSON.GTA.Ebay.CustomControlss
                 foreach (EbayErrorMessage msg in product.Errors)
                 {
                     Run run = new Run(string.Format("错误编号：{0}                      错误级别：",msg.ErrorCode));
-                    Run run2 = new Run(JSON.GTA.Utilities.DisplayHelper.GetDisplayName(msg.SeverityCode));
+                    Run run2 = new Run(DisplayHelper.GetDisplayName(msg.SeverityCode));
                     run2.FontWeight = FontWeights.Bold;
                     if (msg.SeverityCode == SeverityCodeType.Error)
                     {

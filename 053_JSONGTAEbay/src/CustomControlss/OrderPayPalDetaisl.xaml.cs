@@ -7,6 +7,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
+using Formats = JSON.GTA.Ebay.BLL.Formats;
 
 namespace JSON.GTA.Ebay.CustomControlss
 {

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
+using Errors = JSON.GTA.Ebay.BLL.Errors;
 
 namespace JSON.GTA.Ebay.CustomControlss
 {

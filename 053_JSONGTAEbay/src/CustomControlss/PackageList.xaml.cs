@@ -91,7 +91,7 @@ namespace JSON.GTA.Ebay.CustomControlss
         {
             // Split, merge, logistics entry and upload are allowed only while the invoice's local
             // status is Confirmed.
-            if (Invoice.LocalStatus == EbayOrderLoaclStatusCode.Confirmed)
+            if (Invoice.LocalStatus == EbayOrderLoaclStatusCode.WaitSend)
             {
                 Hyperlink link = (Hyperlink)sender;
                 SpiltPackage spiltPackage = new SpiltPackage(OrderBLL, Invoice, (EbayPackage)link.Tag) { Owner = Window.GetWindow(this) };
@@ -105,7 +105,7 @@ namespace JSON.GTA.Ebay.CustomControlss
 
         private void MergerPackage_Click(object sender, RoutedEventArgs e)
         {
-            if (Invoice.LocalStatus == EbayOrderLoaclStatusCode.Confirmed)
+            if (Invoice.LocalStatus == EbayOrderLoaclStatusCode.WaitSend)
             {
                 // A merge needs at least two selected packages and the user's confirmation.
                 if (CheckIsSelect(2) && MessageBoxHelper.Confirm(Confirms.MergerSelectedPackages))
@@ -163,7 +163,7 @@ namespace JSON.GTA.Ebay.CustomControlss
 
         private void FillLogistics_Click(object sender, RoutedEventArgs e)
         {
-            if (Invoice.LocalStatus == EbayOrderLoaclStatusCode.Confirmed)
+            if (Invoice.LocalStatus == EbayOrderLoaclStatusCode.WaitSend)
             {
                 // The hyperlink's Tag is bound to its row, so it carries that row's EbayPackage.
                 EbayPackage package = (EbayPackage)((Hyperlink)sender).Tag;
@@ -177,7 +177,7 @@ namespace JSON.GTA.Ebay.CustomControlss
 
         private void UploadLogistics_Click(object sender, RoutedEventArgs e)
         {
-            if (Invoice.LocalStatus == EbayOrderLoaclStatusCode.Confirmed)
+            if (Invoice.LocalStatus == EbayOrderLoaclStatusCode.WaitSend)
             {
                 // Needs at least one selected package and a confirmation before the shipments are
                 // submitted.

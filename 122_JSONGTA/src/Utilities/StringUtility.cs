@@ -93,7 +93,7 @@ namespace JSON.GTA.Utilities
         /// <summary>
         /// 忽略空白比较两个字符串（null 与空白相等）
         /// </summary>
-        public static int CompareIgnoreSpace(string a, string b)
+        public static int CompareIgnoreSpace(this string a, string b)
         {
             return string.CompareOrdinal(RemoveSpace(a), RemoveSpace(b));
         }
