@@ -77,6 +77,11 @@ namespace JSON.Trackers.Entity
 
         public string Description { get; private set; }
 
+        /// <summary>
+        /// 事件说明（物流追踪窗口读这个名字）
+        /// </summary>
+        public string Message { get { return Description; } }
+
         public override string ToString()
         {
             return Time.ToString("yyyy-MM-dd HH:mm:ss") + " " + Description;
