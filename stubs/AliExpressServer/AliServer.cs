@@ -73,6 +73,7 @@ namespace AliExpressServer
             AddOrderRoutes();
             AddMarketingRoutes();
             AddQimenProductRoutes();
+            AddLogisticsRoutes();
         }
 
         /// <summary>
