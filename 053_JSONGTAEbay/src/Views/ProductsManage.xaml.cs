@@ -136,8 +136,12 @@ namespace JSON.GTA.Ebay.Views
 
         private void Offline_Click(object sender, RoutedEventArgs e)
         {
-            if (CheckIsSelected() && MessageBoxHelper.Confirm("确定下架选中的产品？"))
-                _viewModel.BatchOffline(GetSelectedItems(), EbayEndingReason.NotAvailable);
+            // 下架原因由 ProductDiscontinued 选择
+            if (!CheckIsSelected())
+                return;
+            var discontinued = new ProductDiscontinued { Owner = Window.GetWindow(this) };
+            if (discontinued.ShowDialog() == true)
+                _viewModel.BatchOffline(GetSelectedItems(), discontinued.EndingReason);
         }
 
         private void Delete_Click(object sender, RoutedEventArgs e)
