@@ -18,6 +18,12 @@ namespace JSON.GTA.Ali.API
         /// 仓库支持的国内快递公司（国内段）
         /// </summary>
         List<JSON.GTA.Entity.Warehouse.WlbDomesticLogistics> QureyWlbDomesticLogisticsCompany(OnlineShop shop);
+
+        /// <summary>
+        /// 为一个包裹创建线上物流订单（线上发货）：选定的物流服务、国内段、地址、收件人与申报商品。
+        /// 平台拒绝时 Success 为 false，原因在 ErrorMessage（不抛出）。
+        /// </summary>
+        BatchCreatewarehouseorder CreateWarehouseOrder(OnlineShop shop, JSON.GTA.Entity.Warehouse.WarehouseOrder order);
     }
 
     public partial class LogisticsQmApi
@@ -41,6 +47,81 @@ namespace JSON.GTA.Ali.API
             JObject json = Call(shop, "api.qureyWlbDomesticLogisticsCompany", Params());
             return Items(json, "result_list").Select(c => new JSON.GTA.Entity.Warehouse.WlbDomesticLogistics(
                 Long(c, "company_id"), Str(c, "company_name"), Str(c, "company_code"))).ToList();
+        }
+
+        public BatchCreatewarehouseorder CreateWarehouseOrder(OnlineShop shop, JSON.GTA.Entity.Warehouse.WarehouseOrder order)
+        {
+            var result = new BatchCreatewarehouseorder { OnlineShop = shop, OrderId = order.TradeOrderId, PackageId = order.PacketCode };
+            var products = new JArray((order.DeclareProducts ?? new System.Collections.ObjectModel.ObservableCollection<JSON.GTA.Entity.Warehouse.DeclareProduct>()).Select(p => new JObject
+            {
+                { "productId", p.ProductId },
+                { "childOrderId", p.ChildId },
+                { "categoryCnDesc", p.CategoryCnDesc },
+                { "categoryEnDesc", p.CategoryEnDesc },
+                { "productNum", p.ProductNum },
+                { "productDeclareAmount", p.ProductDeclareAmount },
+                { "productWeight", p.ProductWeight },
+                { "hsCode", p.HsCode },
+                { "isContainsBattery", p.IsContainsBattery ? 1 : 0 },
+                { "isOnlyBattery", p.IsOnlyBattery ? 1 : 0 },
+                { "isAneroidMarkup", p.IsAneroidMarkup ? 1 : 0 },
+                { "isBreakable", p.IsBreakable ? 1 : 0 },
+            }));
+            var addresses = new JObject
+            {
+                { "receiver", AddressJson(order.Receiver) },
+                { "sender", AddressJson(order.SendAddress) },
+                { "refund", AddressJson(order.RefundAddress) },
+            };
+            if (order.GetIsPickup())
+                addresses["pickup"] = AddressJson(order.PickupAddress);
+            try
+            {
+                JObject json = Call(shop, "api.createWarehouseOrder", Params(
+                    "tradeOrderId", order.TradeOrderId,
+                    "tradeOrderFrom", "ESCROW",
+                    "warehouseCarrierService", order.WarehouseCarrierService,
+                    "domesticLogisticsCompanyId", order.DomesticLogisticsCompanyId,
+                    "domesticLogisticsCompany", order.DomesticLogisticsCompany,
+                    "domesticTrackingNo", order.DomesticTrackingNo,
+                    "undeliverableDecision", (int)order.IsRefund,
+                    "pickupType", (int)order.PickupType,
+                    "declareProductDTOs", products,
+                    "addressDTOs", addresses));
+                result.Success = Bool(json, "success");
+                result.WarehouseOrderId = Long(json, "warehouse_order_id");
+                result.OutOrderId = Str(json, "out_order_id");
+                result.ErrorCode = Str(json, "error_code");
+                result.ErrorMessage = result.Success ? null : Str(json, "error_desc");
+            }
+            catch (JSON.GTA.Exceptions.ApiException ex)
+            {
+                result.Success = false;
+                result.ErrorMessage = ex.Message;
+            }
+            return result;
+        }
+
+        private static JToken AddressJson(JSON.GTA.Entity.Warehouse.Address address)
+        {
+            if (address == null)
+                return null;
+            return new JObject
+            {
+                { "addressId", address.AddressId },
+                { "name", address.Name },
+                { "country", address.Country },
+                { "province", address.Province },
+                { "city", address.City },
+                { "county", address.County },
+                { "streetAddress", address.StreetAddress },
+                { "postcode", address.Postcode },
+                { "phone", address.Phone },
+                { "mobile", address.Mobile },
+                { "email", address.Email },
+                { "fax", address.Fax },
+                { "trademanageId", address.TrademanageId },
+            };
         }
     }
 }

@@ -16,7 +16,7 @@ namespace JSON.GTA.Ali.BLL
     /// 线上发货：订单包裹的优选物流渠道（按账号的物流渠道规则与运费模板算出最便宜的渠道），
     /// 卖家的发货/揽收地址，收件人电话的合并
     /// </summary>
-    public class QuickOnlineSubmitBLL
+    public partial class QuickOnlineSubmitBLL
     {
         private static readonly QuickOnlineSubmitBLL _current = new QuickOnlineSubmitBLL();
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Newtonsoft.Json.Linq;
 
 namespace AliExpressServer
@@ -8,13 +9,16 @@ namespace AliExpressServer
     /// Online logistics (the platform's warehouse orders): one logistics order looked up by its id
     /// (onlineLogisticsId) or an order's logistics orders (orderId), from the orders'
     /// "logisticsOrders" ({logistics_order_id, logistics_status, international_logistics_type,
-    /// international_logistics_num, lp_number, channel_code ...}).
+    /// international_logistics_num, lp_number, channel_code ...}); a package's logistics order created
+    /// (api.createWarehouseOrder) for one of the seller's online services ("logisticsServices"), waiting
+    /// for the warehouse, without a tracking number until one is given to it.
     /// </summary>
     public sealed partial class AliServer
     {
         private void AddLogisticsRoutes()
         {
             _routes["api.getOnlineLogisticsInfo"] = GetOnlineLogisticsInfo;
+            _routes["api.createWarehouseOrder"] = CreateWarehouseOrder;
         }
 
         private IEnumerable<JObject> LogisticsOrders(Shop shop)
@@ -33,6 +37,51 @@ namespace AliExpressServer
             long orderId = Long(parameters, "orderId");
             var list = LogisticsOrders(shop).Where(l => id > 0 ? (long?)l["logistics_order_id"] == id : (long?)l["trade_order_id"] == orderId);
             return new JObject { { "result_list", new JArray(list) } };
+        }
+
+        private JObject CreateWarehouseOrder(Shop shop, Dictionary<string, string> parameters)
+        {
+            long orderId = Long(parameters, "tradeOrderId");
+            JObject order = Find(shop.Orders, "id", orderId);
+            if (order == null)
+                throw new ApiError("isv.order-not-found", "order " + orderId + " not found");
+            string serviceId = Get(parameters, "warehouseCarrierService");
+            JObject service = shop.LogisticsServices.FirstOrDefault(s => (string)s["logistics_service_id"] == serviceId);
+            if (service == null)
+                throw new ApiError("isv.invalid-logistics-service", "logistics service " + serviceId + " is not available");
+            JArray products = ParseJson(Get(parameters, "declareProductDTOs")) as JArray;
+            if (products == null || products.Count == 0)
+                throw new ApiError("isv.declare-product-required", "declareProductDTOs is required");
+            JObject addresses = ParseJson(Get(parameters, "addressDTOs")) as JObject;
+            if (addresses == null || !(addresses["receiver"] is JObject) || !(addresses["sender"] is JObject))
+                throw new ApiError("isv.address-required", "receiver and sender addresses are required");
+
+            long id = Interlocked.Increment(ref _nextId);
+            var logisticsOrder = new JObject
+            {
+                { "logistics_order_id", id },
+                { "logistics_status", "wait_warehouse_receive_goods" },
+                { "international_logistics_type", service["logistics_service_name"] },
+                { "international_logistics_num", string.Empty },
+                { "lp_number", "LP" + id },
+                { "channel_code", serviceId },
+                { "declareProducts", products },
+                { "addresses", addresses },
+            };
+            lock (_sync)
+            {
+                if (!(order["logisticsOrders"] is JArray))
+                    order["logisticsOrders"] = new JArray();
+                ((JArray)order["logisticsOrders"]).Add(logisticsOrder);
+            }
+            return new JObject { { "success", true }, { "warehouse_order_id", id }, { "out_order_id", "LP" + id } };
+        }
+
+        private static JToken ParseJson(string text)
+        {
+            if (string.IsNullOrWhiteSpace(text))
+                return null;
+            try { return JToken.Parse(text); } catch (Newtonsoft.Json.JsonException) { return null; }
         }
     }
 }

@@ -1,5 +1,7 @@
 using System;
+using JSON.GTA.Ali.BLL;
 using JSON.GTA.Entity;
+using JSON.GTA.Entity.Warehouse;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using LogisticsBLL = JSON.GTA.LogisticsNew.BLL.LogisticsBLL;
@@ -45,6 +47,46 @@ namespace Ali.Tests
                 int calls = standIn.Server.Calls.Count;
                 Assert.False(bll.Refresh(new LogisticsQureyInfo { Shop = standIn.Shop, PackageId = "y" }).IsSuccess);
                 Assert.Equal(calls, standIn.Server.Calls.Count);
+            }
+        }
+
+        [Fact]
+        public void PackageSubmittedToOnlineLogisticsGetsItsLogisticsOrderAndLaterItsTrackingNumber()
+        {
+            using (var standIn = new StandIn())
+            {
+                var order = SampleData.Order(8311, DateTime.Now.AddDays(-1), "buyer1", "US", 501, 12.5, 1);
+                standIn.Server.AddOrder(StandIn.ShopIdentity, order);
+                standIn.Server.GetShop(StandIn.ShopIdentity).LogisticsServices.Add(new JObject { { "logistics_service_id", "CAINIAO_STANDARD" }, { "logistics_service_name", "Cainiao Standard" } });
+                var package = new WarehouseOrder(8311, 1, standIn.Shop, "Cainiao Standard", "8311-1", 12.5, null, "USD", null)
+                {
+                    WarehouseCarrierService = "CAINIAO_STANDARD",
+                    Receiver = new Address { Name = "John", Country = "US", StreetAddress = "1 Main St" },
+                    WarehouseAddress = new WarehouseAddressInfo { SenderAddreaa = new[] { new Address { AddressId = 11, Name = "Seller" } } },
+                };
+                package.DeclareProducts.Add(new DeclareProduct(501, true) { CategoryCnDesc = "玩具", CategoryEnDesc = "toy", ProductNum = 1, ProductDeclareAmount = 5, ProductWeight = 0.2 });
+
+                var submitted = QuickOnlineSubmitBLL.Current.SubmitPacket(package);
+                Assert.True(submitted.Success, submitted.ErrorMessage);
+                Assert.True(package.WarehouseOrderId > 0);
+                Assert.Equal(package.WarehouseOrderId, submitted.WarehouseOrderId);
+
+                // the warehouse has not given a tracking number yet; then it has
+                var query = new LogisticsQureyInfo { Shop = standIn.Shop, PackageId = "8311-1", LogisticsInnerNo = package.WarehouseOrderId.ToString() };
+                Assert.False(LogisticsBLL.CreateInstance().Refresh(query).IsSuccess);
+                order["logisticsOrders"][0]["international_logistics_num"] = "LP99";
+                Assert.Equal("LP99", LogisticsBLL.CreateInstance().Refresh(query).TrackingNo);
+
+                // a service the seller can't ship with, or no declared goods: refused, nothing created
+                var refused = new WarehouseOrder(8311, 2, standIn.Shop, "x", "8311-2", 1, null, "USD", null) { WarehouseCarrierService = "NOPE", Receiver = package.Receiver, WarehouseAddress = package.WarehouseAddress };
+                refused.DeclareProducts.Add(package.DeclareProducts[0]);
+                var result = QuickOnlineSubmitBLL.Current.SubmitPacket(refused);
+                Assert.False(result.Success);
+                Assert.NotEmpty(result.ErrorMessage);
+                refused.WarehouseCarrierService = "CAINIAO_STANDARD";
+                refused.DeclareProducts.Clear();
+                Assert.False(QuickOnlineSubmitBLL.Current.SubmitPacket(refused).Success);
+                Assert.Single((JArray)order["logisticsOrders"]);
             }
         }
     }

@@ -254,12 +254,15 @@ namespace JSON.GTA.Entity.Warehouse
             }
         }
 
+        private bool _canSubmit = true;
+
         /// <summary>
-        /// 未提交且选了线上物流服务
+        /// 可以提交（提交成功后为 false，失败后重新可提交）
         /// </summary>
         public bool CanSubmit
         {
-            get { return !this.Submitted && !string.IsNullOrWhiteSpace(this.WarehouseCarrierService); }
+            get { return _canSubmit && !this.Submitted; }
+            set { Set(ref _canSubmit, value, "CanSubmit"); }
         }
 
         private string _message;
@@ -278,6 +281,21 @@ namespace JSON.GTA.Entity.Warehouse
         /// 包裹原有的运单号（订单已发货时）
         /// </summary>
         public string OldTrackNumber { get; set; }
+
+        /// <summary>
+        /// 平台线上物流订单的外部单号（LP 号）
+        /// </summary>
+        public string OutOrderId { get; set; }
+
+        /// <summary>
+        /// 选定的是专线物流服务（运单号格式不同）
+        /// </summary>
+        public bool IsExpressLogisticsService { get; set; }
+
+        /// <summary>
+        /// 选定的服务不是中国邮政（可选无法投递时的处理）
+        /// </summary>
+        public bool NoChinaPost { get; set; }
         #endregion
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -295,8 +313,6 @@ namespace JSON.GTA.Entity.Warehouse
                 return;
             field = value;
             OnPropertyChanged(propertyName);
-            if (propertyName == "WarehouseCarrierService")
-                OnPropertyChanged("CanSubmit");
         }
     }
 }
