@@ -40,6 +40,8 @@ namespace GtaApiServer
             Route("LogisticsAccounts/GetAccounts", (s, a) => new JArray(s.Table("postAccounts").Where(x => Same(x["LogistCompanyId"], a["logistCompanyId"]))));
             Route("LogisticsAccounts/DeleteAccount", (s, a) => Delete(s.Table("postAccounts"), "SeqId", a["seqId"]));
             Route("LogisticsFreight/GetList", (s, a) => All(s.Table("freights")));
+            Route("LogisticsFreight/Save", (s, a) => Save(s.Table("freights"), a["freight"], "SeqId"));
+            Route("LogisticsFreight/Delete", (s, a) => Delete(s.Table("freights"), "SeqId", a["seqId"]));
 
             Route("Marketing/GetModuleStyleList", (s, a) => All(Global("moduleStyles")));
             Route("Marketing/UpdateModuleStyleCount", (s, a) => { var style = Find(Global("moduleStyles"), "DataTemplateKey", a["styleKey"]); if (style == null) return false; style["UseCount"] = ((int?)style["UseCount"] ?? 0) + 1; return true; });

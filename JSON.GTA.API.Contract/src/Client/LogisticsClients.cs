@@ -217,5 +217,18 @@ namespace JSON.GTA.API.Contract.Client
         {
             return Invoke<List<LogisticsFreightInfo>>("GetList");
         }
+
+        /// <summary>
+        /// 新增（SeqId 为 0）或修改一个运费模板；返回它的 SeqId
+        /// </summary>
+        public int Save(LogisticsFreightInfo freight)
+        {
+            return Invoke<int>("Save", new { freight });
+        }
+
+        public bool Delete(int seqId)
+        {
+            return Invoke<bool>("Delete", new { seqId });
+        }
     }
 }
