@@ -25,13 +25,14 @@ namespace Wish.Tests
         [Fact]
         public void SelectedColumnsOfInvoicesAndTheirOrdersAreWrittenToTheWorkbook()
         {
-            _fixture.AddOrder(WishServerFixture.MerchantId, "x-1", "CONFIRMED", 1);
-            _fixture.Run(Export);
+            _fixture.Server.AddMerchant("merchant-export");
+            _fixture.AddOrder("merchant-export", "x-1", "CONFIRMED", 1);
+            ProgramHost.Run(Export, "token", _fixture.Server.IssueToken("merchant-export"));
         }
 
         static void Export()
         {
-            WishShop wishShop = WishServerFixture.NewShop();
+            var wishShop = new WishShop { ShopSeqID = 1, ShopName = "wish-export", ShopMerchantId = "merchant-export", ShopToken = ProgramHost.Arg("token"), IsEnable = true };
             var invoice = new WishInvoice(new JSON.GTA.Wish.API.OrderAPI().GetOneOrder("x-1", wishShop), wishShop) { TrackingNumber = "LX9" };
             var bll = new OrderExportBLL();
             ExportSheet[] sheets = bll.GetSheets();
