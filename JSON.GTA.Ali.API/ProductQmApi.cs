@@ -11,7 +11,7 @@ namespace JSON.GTA.Ali.API
     /// <summary>
     /// 速卖通产品接口（一个店铺一个实例）
     /// </summary>
-    public interface IProductAPI
+    public partial interface IProductAPI
     {
         /// <summary>
         /// 发布产品：没有产品编号时新发布（成功后产品得到编号），有编号时编辑线上产品。

@@ -58,5 +58,10 @@ namespace JSON.GTA.Ali.API
         public string LimitStoreProductNumber { get; set; }
 
         public string AuthStoreProductNumber { get; set; }
+
+        /// <summary>
+        /// 在线的产品数
+        /// </summary>
+        public string OnlineStoreProductNumber { get; set; }
     }
 }

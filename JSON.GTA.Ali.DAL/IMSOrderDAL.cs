@@ -10,7 +10,7 @@ namespace JSON.GTA.Ali.DAL
     /// 速卖通订单数据访问：每个店铺一个订单库（OnlineShop.OrderConnectionString），
     /// 所有方法都以店铺为第一个参数。
     /// </summary>
-    public interface IMSOrderDAL
+    public partial interface IMSOrderDAL
     {
         #region 订单
         bool AddOrder(OnlineShop shop, AliOrder order);

@@ -45,6 +45,22 @@ namespace JSON.GTA.Ali.DAL
 
         private AliProduct ReadProduct(DataRow row, bool isSummary)
         {
+            // 整件保存过的商品从 DATA 列读出，本地编号、状态与标记以列为准
+            string data = Db.Has(row, "DATA") ? Db.Str(row, "DATA") : null;
+            if (!string.IsNullOrEmpty(data))
+            {
+                AliProduct whole = FromJson<AliProduct>(data);
+                whole.ID = Db.Int(row, "ID");
+                whole.ShopId = CurrentShop.ShopId;
+                whole.LocalState = Db.Enum(row, "LOCAL_STATE", LocalState.None);
+                whole.OnlineState = Db.LongN(row, "ONLINE_STATE") == null ? (ProductOnlineState?)null : (ProductOnlineState)Db.Long(row, "ONLINE_STATE");
+                string marks = Db.Str(row, "MARKS");
+                if (!string.IsNullOrEmpty(marks))
+                    whole.Marks = new JSON.GTA.API.Contract.MarkCollection(FromJson<JSON.GTA.API.Contract.MemberMark[]>(marks));
+                if (isSummary)
+                    whole.Detail = null;
+                return whole;
+            }
             long groupId = Db.Long(row, "GROUP_ID");
             string images = Db.Str(row, "IMAGES");
             return new AliProduct
@@ -103,6 +119,7 @@ namespace JSON.GTA.Ali.DAL
                 { "ONLINE_STATE", product.OnlineState },
                 { "GMT_CREATE", product.GmtCreate },
                 { "UPDATE_DATE", DateTime.Now },
+                { "DATA", ToJson(product) },
             };
             lock (Db.GetLock(CurrentShop.ProductConnectionString))
             {

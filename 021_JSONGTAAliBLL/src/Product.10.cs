@@ -20,7 +20,7 @@ namespace JSON.GTA.Ali.BLL
 {
     public partial class Product : BaseBll
     {
-        string UploadTempImage(string imageURL, long? productId, long index, string fileName, string imageKey, bool isUpToOss, string folder, bool isUploadWebImgByOss, OssBucketName bucketName)
+        string UploadTempImage(string imageURL, long? productId, long index, string fileName, string imageKey, bool isUpToOss = false, string folder = "", bool isUploadWebImgByOss = true, OssBucketName bucketName = OssBucketName.aliexpressbusiness)
         {
             // A stored record for this key is reused only if its URL still resolves; otherwise the
             // record is dropped so a fresh upload replaces it.
@@ -98,12 +98,12 @@ namespace JSON.GTA.Ali.BLL
             {
                 // A full photo bank is thrown as its own exception type so that callers can stop
                 // the whole batch instead of moving on to the next image.
-                case UploadImageStatus.PhotobankFull:
+                case UploadImageStatus.NOCAPACITY:
                     throw new ImageBankFullException(result.PhotobankTotalSize, result.PhotobankUsedSize);
-                case UploadImageStatus.Success:
+                case UploadImageStatus.SUCCESS:
                 // An image that already exists in the bank counts as success, and the bank URL
                 // replaces the caller's URL.
-                case UploadImageStatus.Exist:
+                case UploadImageStatus.DUPLICATE:
                     imageURL = result.PhotobankUrl;
                     return true;
                 default:
@@ -161,7 +161,7 @@ namespace JSON.GTA.Ali.BLL
         /// </summary> 
         /// <param name="product"></param>
         /// <param name="imageDicy"></param>
-        public void UploadDetailSourceListImages(AliProduct product, Dictionary<string, string> imageDicy, OssBucketName bucketName, bool isUpToOss = false, string folder = "", bool isUploadWebImgByOss = true)
+        public void UploadDetailSourceListImages(AliProduct product, Dictionary<string, string> imageDicy, OssBucketName bucketName = OssBucketName.aliexpressbusiness, bool isUpToOss = false, string folder = "", bool isUploadWebImgByOss = true)
         {
             // Walks every locale's mobile and web description modules and replaces image URLs with
             // uploaded ones. imageDicy maps an image key to its uploaded URL and is shared with
@@ -610,7 +610,7 @@ namespace JSON.GTA.Ali.BLL
         /// </summary>
         /// <param name="product"></param>
         /// <param name="imageDicy"></param>        
-        private void UploadSkuImages(AliProduct product, Dictionary<string, string> imageDicy, OssBucketName bucketName, bool isUpToOss = false, string folder = "", bool isUploadWebImgByOss = true)
+        private void UploadSkuImages(AliProduct product, Dictionary<string, string> imageDicy = null, OssBucketName bucketName = OssBucketName.aliexpressbusiness, bool isUpToOss = false, string folder = "", bool isUploadWebImgByOss = true)
         {
             try
             {

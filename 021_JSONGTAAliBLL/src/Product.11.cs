@@ -239,7 +239,7 @@ namespace JSON.GTA.Ali.BLL
         /// <summary>
         /// 上传新图片
         /// </summary>
-        private void UploadProductImages(AliProduct product, Dictionary<string, string> imageDicy, OssBucketName bucketName, bool isUpToOss = false, string folder = "", bool isUploadWebImgByOss = true)
+        private void UploadProductImages(AliProduct product, Dictionary<string, string> imageDicy = null, OssBucketName bucketName = OssBucketName.aliexpressbusiness, bool isUpToOss = false, string folder = "", bool isUploadWebImgByOss = true)
         {
             try
             {
@@ -339,9 +339,9 @@ namespace JSON.GTA.Ali.BLL
                         }
                         skuPropertys.Add(new SkuPriceProperty()
                         {
-                            Price = RateHelper.Current.GetRateConverPrice(pmsSkuPriceProperty.Price, pmsProduct.Currency, "USD", false),
+                            Price = (double)RateHelper.Current.GetRateConverPrice(pmsSkuPriceProperty.Price, pmsProduct.Currency, "USD", false),
                             StoreCode = pmsSkuPriceProperty.StoreCode,
-                            Stock = pmsSkuPriceProperty.Stock ?? 0,
+                            Stock = pmsSkuPriceProperty.Stock,
                             SkuPropertyList = tmpPropertys.ToArray()
                         });
                     }
@@ -378,16 +378,16 @@ namespace JSON.GTA.Ali.BLL
 
                 var shouldCaptureProduct = new CaptureProduct
                 {
-                    CaptureType = ImportType.API,
-                    CaptureUrlType = AppContext.ShopTypeToPlatFormType(pmsProduct.ImportSoure),
-                    PackageHeigth = pmsProduct.PackageHeight,
-                    PackageLength = pmsProduct.PackageLength,
-                    PackageWidth = pmsProduct.PackageWidth,
-                    ProductWeight = pmsProduct.PackageWeight,
+                    CaptureType = global::GTA.Collect.Model.Enum.ImportType.Import,
+                    CaptureUrlType = ShopTypeToPlatFormType(pmsProduct.ImportSoure),
+                    PackageHeigth = Convert.ToDouble(pmsProduct.PackageHeight),
+                    PackageLength = Convert.ToDouble(pmsProduct.PackageLength),
+                    PackageWidth = Convert.ToDouble(pmsProduct.PackageWidth),
+                    ProductWeight = Convert.ToDouble(pmsProduct.PackageWeight),
                     CaptureUrl = "",
                     ProductDeteil = pmsProduct.Detail,
                     ProductImg = pmsProduct.Images ?? new string[0],
-                    ProductPrice = RateHelper.Current.GetRateConverPrice(pmsProduct.Price.GetValueOrDefault(), pmsProduct.Currency, "USD", false),
+                    ProductPrice = (double)RateHelper.Current.GetRateConverPrice(pmsProduct.Price.GetValueOrDefault(), pmsProduct.Currency, "USD", false),
                     Subject = pmsProduct.Subject,
                     PriceSkuList = skuPropertys.ToArray(),
                     CagegoryProperty = cagegoryProperty.ToArray(),

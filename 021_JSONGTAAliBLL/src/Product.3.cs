@@ -32,12 +32,12 @@ namespace JSON.GTA.Ali.BLL
                 if (downLoadImageWay == null) { downLoadImageWay = new DownLoadWatermark[1]; }
                 // Regional prices are checked only in new-quote mode or with a template
                 // configuration. Any row error aborts the save before anything is written.
-                if (product.SelectNationalQuoteType == NationalQuoteType.NewNationalQuote || product.NationalQuoteConfiguration?.ConfigurationType == NationalQuoteConfigurationType.TemplateConfiguration)
+                if (product.SelectNationalQuoteType == NationalQuoteType.New || product.NationalQuoteConfiguration?.ConfigurationType == NationalQuoteConfigurationType.TemplateConfiguration)
                 {
                     if (product.NationalQuoteConfiguration?.NewNationalQuotes1 != null && product.NationalQuoteConfiguration.NewNationalQuotes1.Any())
                     {
                         List<string> errorCollection = new List<string>();
-                        if (product.SelectNationalQuoteType == NationalQuoteType.NewNationalQuote)
+                        if (product.SelectNationalQuoteType == NationalQuoteType.New)
                         {
                             foreach (var item in product.NationalQuoteConfiguration.NewNationalQuotes)
                             {
@@ -66,7 +66,7 @@ namespace JSON.GTA.Ali.BLL
                     }
                 }
 
-                product.SelectSubjectLang = Locale.ZH_CN;
+                product.SelectSubjectLang = Locale.en_US;
                 #region 清理未开启的主题语言和详描语言
 
                 if (product.SubjectList != null && product.SubjectList.Any())  //清理未启用的主题语言
@@ -137,22 +137,22 @@ namespace JSON.GTA.Ali.BLL
                 {
                     // A local edit of an online product that is Normal becomes Unsaved. Synced
                     // items keep their state, and so do items with changeState false.
-                    if (product.ProductId != null && product.LocalState == LocalState.Normal && !isFromSync)
+                    if (product.ProductId != null && product.LocalState == LocalState.None && !isFromSync)
                     {
                         if (product.ProductId != null && changeState)
                         {
-                            product.LocalState = LocalState.Unsaved;
+                            product.LocalState = LocalState.Changed;
                         }
                     }
-                    else if (product.ProductId != null && product.LocalState == LocalState.ToPost && changeState)
+                    else if (product.ProductId != null && product.LocalState == LocalState.Other && changeState)
                     {
-                        product.LocalState = LocalState.Unsaved;
+                        product.LocalState = LocalState.Changed;
                     }
-                    else if (product.ProductId == null && product.LocalState == LocalState.ToPost && changeState)
+                    else if (product.ProductId == null && product.LocalState == LocalState.Other && changeState)
                     {
                         // A product with no online id cannot be posted again, so ToPost falls back
                         // to Normal.
-                        product.LocalState = LocalState.Normal;
+                        product.LocalState = LocalState.None;
                     }
 
 
@@ -292,7 +292,7 @@ namespace JSON.GTA.Ali.BLL
                         int ProductIdentifyCount = 0; 
                         // Only the diagnosis refresh for this product is used here. The counters
                         // are discarded.
-                        retrieveProduct(AliDiagnosisType.All, ref FregintTotalCount,ref NoPassedTotalCount,ref NoRemindTotalCount,ref PassedTotalCount,ref FrequentOperationCount,ref ProductIdentifyCount, product);
+                        retrieveProduct(AliDiagnosisType.RetrieveProduct, ref FregintTotalCount,ref NoPassedTotalCount,ref NoRemindTotalCount,ref PassedTotalCount,ref FrequentOperationCount,ref ProductIdentifyCount, product);
                     }
                 }
 
@@ -322,7 +322,7 @@ namespace JSON.GTA.Ali.BLL
             {
                 // Titles are grouped after trimming, and the comparison is case-sensitive. Deleted
                 // items and items with an empty title are ignored.
-                var _grous = _aliProductItems.Where(m => !string.IsNullOrWhiteSpace(m.Subject) && m.LocalState != LocalState.Deleted)
+                var _grous = _aliProductItems.Where(m => !string.IsNullOrWhiteSpace(m.Subject) && m.LocalState != LocalState.Delete)
                                              .GroupBy(m => m.Subject.Trim())
                                              .Where(m => m.Count() > 1);
                 if (_grous != null && _grous.Count() > 0)
@@ -348,7 +348,7 @@ namespace JSON.GTA.Ali.BLL
                         foreach (var aliProduct in queue)
                         {
                             var marks = JSON.GTA.BLL.MarkBLL.Instance.Items.ToArray()
-                                .FirstOrDefault(m => m.MType == MarkType.Text && m.SeqId == 8);
+                                .FirstOrDefault(m => m.MType == MarkType.ProductMark && m.SeqId == 8);
 
                             var oldMarks = new List<JSON.GTA.API.Contract.MemberMark>();
                             if (aliProduct.Marks != null)

@@ -642,7 +642,7 @@ namespace JSON.GTA.Ali.BLL
 
             // The copy is marked LocalLatest, so it is treated as a new local product and not as
             // the online original.
-            newProduct.LocalState = LocalState.LocalLatest;
+            newProduct.LocalState = LocalState.Draft;
 
             newProduct.Subject = sourceProduct.Subject;
             newProduct.SubjectList = sourceProduct.SubjectList;
@@ -834,7 +834,7 @@ namespace JSON.GTA.Ali.BLL
                 // cleared as well.
                 foreach (var item in newProduct.SubjectList)
                 {
-                    if (item.Name != Locale.zh.ToString())
+                    if (item.Name != Locale.en_US.ToString())
                     {
                         item.Value = "";
                     }
@@ -849,7 +849,7 @@ namespace JSON.GTA.Ali.BLL
                 {
                     // Localized web and mobile details are dropped, and only the default-locale
                     // detail is kept. This also changes the source's shared entries.
-                    if (item.LocaleType != LocaleType.webDefault)
+                    if (item.LocaleType != Locale.en_US)
                     {
                         item.WebDetail = null;
                         item.MobileDetail = null;
@@ -926,7 +926,7 @@ namespace JSON.GTA.Ali.BLL
                         SummaryProducts.RemoveForThread(items[i]);
                         // A soft delete keeps the item but marks it Deleted and moves it to the
                         // top of the list. Duplicate detection is rerun after each item.
-                        items[i].LocalState = LocalState.Deleted;
+                        items[i].LocalState = LocalState.Delete;
                         SummaryProducts.InsertForThread(0, items[i]);
                         SelectRepeatProducts();
                     }
@@ -1031,7 +1031,7 @@ namespace JSON.GTA.Ali.BLL
             // The summary row is built from the product in memory before the save. The list shows
             // LocalModified even if the database write below returns false.
             AliProductItem item = new AliProductItem();
-            product.LocalState = LocalState.LocalModified;
+            product.LocalState = LocalState.Changed;
             item.UpdateProperty(product);
             SummaryProducts.InsertOrReplaceForThread(item,
                 (m, s) => AliProductItem.Compare(m, s));

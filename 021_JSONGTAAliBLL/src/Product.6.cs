@@ -11,6 +11,7 @@ using JSON.GTA.Entity;
 using JSON.GTA.Tasks;
 using JSON.GTA.API.Contract;
 using System.Collections.ObjectModel;
+using GTA.Collect.Model.CollectBox;
 using System.Threading;
 
 namespace JSON.GTA.Ali.BLL
@@ -33,7 +34,7 @@ namespace JSON.GTA.Ali.BLL
 
             // With NONE the products come back unbound: attribute metadata and category names stay
             // unset.
-            if (way != ReadProductPropertyWays.NONE)
+            if (way != ReadProductPropertyWays.None)
             {
                 // This cache lives for one call only. It saves refetching attributes when several
                 // products share a category.
@@ -145,7 +146,7 @@ namespace JSON.GTA.Ali.BLL
                                         // Without RECUR_MODE the parent path is built but no
                                         // sub-attributes are fetched, so only first-level
                                         // properties are bound.
-                                        if (way == ReadProductPropertyWays.RECUR_MODE)
+                                        if (way == ReadProductPropertyWays.All)
                                         {
                                             var subAttrs = CategoryBLL.GetProductAttributes(categoryId,
                                                 tmpParentAttrValueList,
@@ -460,7 +461,7 @@ namespace JSON.GTA.Ali.BLL
                 {
                     // Only SERVICE-type marks are removed. Other mark types survive in the saved
                     // list.
-                    var type = MarkType.SERVICE;
+                    var type = MarkType.System;
                     var ms = new List<MemberMark>(product.Marks);
                     var result = ms.RemoveAll(tmp => tmp.MType == type);
 

@@ -44,7 +44,7 @@ namespace JSON.GTA.Ali.BLL
                 // error, so saving it creates a new local draft instead of overwriting the source.
                 products[0].ID = this.GetNextProductLoaclId();//获取下一个本地ID                    
                 products[0].ProductId = null;
-                products[0].LocalState = LocalState.Normal;
+                products[0].LocalState = LocalState.None;
                 products[0].OnlineState = null;
                 products[0].IsTaobao = false;
                 products[0].Diagnosis = null;
@@ -483,10 +483,10 @@ namespace JSON.GTA.Ali.BLL
                     }
                     #endregion
                     // The product is marked modified before saving even if no image changed.
-                    realNameProductByID.LocalState = LocalState.Modified;
+                    realNameProductByID.LocalState = LocalState.Changed;
                     // With an empty downLoads array the save is skipped and the product is counted
                     // as failed.
-                    if (downLoads.IsEmptyAndGreaterThanZero() && base.EnsureLocalLatest(realNameProductByID, false, true, false))
+                    if (downLoads.IsEmptyAndGreaterThanZero() && EnsureLocalLatest(realNameProductByID, false, true, false))
                     {
                         successd++;
                     }
@@ -514,7 +514,7 @@ namespace JSON.GTA.Ali.BLL
         {
             try
             {
-                List<VideoInfo> list = _productDAL.GetVideoList(onlineShop);
+                List<JSON.GTA.Entity.VideoInfo> list = _productDAL.GetVideoList(onlineShop);
                 _videoBLL.SanycVideo(list, onlineShop.ShopId);
                 return true;
             }

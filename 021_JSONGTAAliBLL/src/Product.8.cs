@@ -35,19 +35,19 @@ namespace JSON.GTA.Ali.BLL
             // is set to CheckItem and any line is marked as VAT-paid, or when the shop setting
             // asks for the pay amount to be converted for this country.
             bool isNecessary = false;
-            if (setter.DecalreEUWay == JSON.GTA.Entity.DeclareSetterInfo.DecalreTexedType.All)
+            if (setter.DecalreEUWay == JSON.GTA.Entity.DeclareSetterInfo.DecalreTexedType.SBSNoEU)
             {
                 isNecessary = true;
             }
             else if (AppContext.EUCountryCode.Contains(s => s == order.CountryCode))
             {
-                if (setter.DecalreEUWay == JSON.GTA.Entity.DeclareSetterInfo.DecalreTexedType.None)
+                if (setter.DecalreEUWay == JSON.GTA.Entity.DeclareSetterInfo.DecalreTexedType.SBSEU)
                 {
                     isNecessary = true;
                 }
-                else if (setter.DecalreEUWay == JSON.GTA.Entity.DeclareSetterInfo.DecalreTexedType.CheckItem)
+                else if (setter.DecalreEUWay == JSON.GTA.Entity.DeclareSetterInfo.DecalreTexedType.FBA)
                 {
-                    if (order.OrderProducts.Contains(s => s.AlreadyTaxed == AlreadyTaxedType.PayVatAndClear || s.AlreadyTaxed == AlreadyTaxedType.PayVat))
+                    if (order.OrderProducts.Contains(s => s.AlreadyTaxed == AlreadyTaxedType.I_TAXED || s.AlreadyTaxed == AlreadyTaxedType.U_TAXED))
                         isNecessary = true;
                 }
             }
@@ -97,7 +97,7 @@ namespace JSON.GTA.Ali.BLL
                     itemProduct.CustomsCode = devlare.HsCode;
                     // With platform read, the customs code from the declaration replaces the
                     // HsCode set just above, and the inventory fields are filled as well.
-                    if (setter.DecalreReadWay == DeclareSetterInfo.DecalreReadType.PlatformRead)
+                    if (setter.DecalreReadWay == DeclareSetterInfo.DecalreReadType.Inventory)
                     {
                         itemProduct.CustomsCode = devlare.CustomsCode;
                         itemProduct.InventoryName = devlare.InventoryName;
@@ -135,7 +135,7 @@ namespace JSON.GTA.Ali.BLL
                 {
                     arg2.Message = "正在诊断标题:" + item.Subject;
                 }
-                item.TitleDiagnosis = AlitranslateBLL.CreateInstance().Diagnosistitle(item.Subject, item.CategoryId, LanguagesEnum.en, AppContext.CurrentShop);
+                item.TitleDiagnosis = AlitranslateBLL.CreateInstance().Diagnosistitle(item.Subject, item.CategoryId, LanguagesEnum.English, AppContext.CurrentShop);
                 SummaryProducts.InsertOrReplaceForThread(item, AliProductItem.Compare);
                 this._productDAL.UpdateTitleDiagnosis(item.ID, item.TitleDiagnosis);
             }
@@ -151,7 +151,7 @@ namespace JSON.GTA.Ali.BLL
         public JSON.GTA.BasicLibrary.MelroDex.Entity.DiagnosisTitle BatchTitleDiagnosis(AliProductItem item)
         {
 
-            item.TitleDiagnosis = AlitranslateBLL.CreateInstance().Diagnosistitle(item.Subject, item.CategoryId, LanguagesEnum.en, AppContext.CurrentShop);
+            item.TitleDiagnosis = AlitranslateBLL.CreateInstance().Diagnosistitle(item.Subject, item.CategoryId, LanguagesEnum.English, AppContext.CurrentShop);
             SummaryProducts.InsertOrReplaceForThread(item, AliProductItem.Compare);
             this._productDAL.UpdateTitleDiagnosis(item.ID, item.TitleDiagnosis);
             return item.TitleDiagnosis;
@@ -221,7 +221,7 @@ namespace JSON.GTA.Ali.BLL
                         var index = 0;
                         foreach (var qualification in product.QualificationStruct)
                         {
-                            if (qualification.Type == CategoryQualificationsType.Picture)
+                            if (qualification.Type == CategoryQualificationsType.image)
                             {
                                 if (!string.IsNullOrWhiteSpace(qualification.Value))
                                 {
@@ -320,7 +320,7 @@ namespace JSON.GTA.Ali.BLL
                         if (!saveGroupStatus && !saveSizeStatus)
                         {
                             product.ErrorMessage += "发布产品成功，但分组和尺寸模版更新失败";
-                            product.LocalState = LocalState.Unsucceed;
+                            product.LocalState = LocalState.PublishFail;
 
                         }
                         else
@@ -328,19 +328,19 @@ namespace JSON.GTA.Ali.BLL
                             if (!saveGroupStatus)
                             {
                                 product.ErrorMessage += RSBll.PublishProductSuccessButGroupFail;
-                                product.LocalState = LocalState.Unsucceed;
+                                product.LocalState = LocalState.PublishFail;
                             }
                             else if (!saveSizeStatus)
                             {
                                 product.ErrorMessage += "发布产品成功，但尺寸模版更新失败";
-                                product.LocalState = LocalState.Unsucceed;
+                                product.LocalState = LocalState.PublishFail;
                             }
                             else
                             {
                                 // The message is cleared only when both groups and the size chart
                                 // saved.
                                 product.ErrorMessage = string.Empty;
-                                product.LocalState = LocalState.Comitted;
+                                product.LocalState = LocalState.None;
                             }
                         }
                         if (!string.IsNullOrEmpty(product.VideoUrl))
@@ -383,14 +383,14 @@ namespace JSON.GTA.Ali.BLL
                         {
                             // When the product is already Unsucceed, the marketing message is
                             // appended to the earlier errors rather than replacing them.
-                            if (product.LocalState == LocalState.Unsucceed)
+                            if (product.LocalState == LocalState.PublishFail)
                             {
                                 product.ErrorMessage = product.ErrorMessage
                                                        + Environment.NewLine + mesErr;
                             }
                             else
                             {
-                                product.LocalState = LocalState.Unsucceed;
+                                product.LocalState = LocalState.PublishFail;
                                 product.ErrorMessage = mesErr;
                             }
                         }
@@ -411,14 +411,14 @@ namespace JSON.GTA.Ali.BLL
                     }
                     else
                     {
-                        product.LocalState = LocalState.Unsucceed;
+                        product.LocalState = LocalState.PublishFail;
                         product.ErrorMessage = RSBll.PublishProductFail;
                     }
-                    return product.LocalState != LocalState.Unsucceed;
+                    return product.LocalState != LocalState.PublishFail;
                 }
                 catch (Exception ex)
                 {
-                    product.LocalState = LocalState.Unsucceed;
+                    product.LocalState = LocalState.PublishFail;
                     product.ErrorMessage = ex.Message;
                     // A currency mismatch is retried at most once, and only when the callback
                     // returns true. Any other error, or a second mismatch, is rethrown with the
@@ -541,7 +541,7 @@ namespace JSON.GTA.Ali.BLL
         {
             // With a locale set, both the titles and the detail descriptions must include it.
             // These throw at once instead of adding to the error builder.
-            if (product.Locale != LanguagesEnum.None)
+            if (Enum.IsDefined(typeof(Locale), product.Locale))
             {
                 if (!product.SubjectList.Contains(o => o.Name == product.Locale.ToString()))
                 {

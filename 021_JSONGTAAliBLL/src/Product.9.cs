@@ -16,6 +16,7 @@ using System.Windows.Threading;
 using JSON.GTA.BLL;
 using JSON.GTA.ValidateHandler;
 using JSON.GTA.Caching;
+using JSON.GTA.BasicLibrary;
 
 namespace JSON.GTA.Ali.BLL
 {
@@ -86,7 +87,7 @@ namespace JSON.GTA.Ali.BLL
                     // With ClearWordNotifyMessage, the prohibited words are stripped from the
                     // product and its error is cleared instead of being reported. The break then
                     // ends the loop over the remaining products.
-                    if (ShopSetting.SelectTortActionType == TortActionType.ClearWordNotifyMessage)
+                    if (ShopSetting.SelectTortActionType == TortActionType.Filtration)
                     {
                         this.ClearWord(item, ex);
                         item.ErrorMessage = String.Empty;
@@ -407,10 +408,10 @@ namespace JSON.GTA.Ali.BLL
                         // Only choice-type and multi-text attributes that hold a value and report
                         // an error are added.
                         msgs.AddRange(basicAttributes
-                            .Where(s => (s.AttributeShowTypeValue == AliProductAttributeShowTypes.CheckBox
-                            || s.AttributeShowTypeValue == AliProductAttributeShowTypes.DropDown
-                            || s.AttributeShowTypeValue == AliProductAttributeShowTypes.ListBox
-                            || s.AttributeShowTypeValue == AliProductAttributeShowTypes.MultipleTextBox)
+                            .Where(s => (s.AttributeShowTypeValue == AliProductAttributeShowTypes.check_box
+                            || s.AttributeShowTypeValue == AliProductAttributeShowTypes.list_box
+                            || s.AttributeShowTypeValue == AliProductAttributeShowTypes.list_box
+                            || s.AttributeShowTypeValue == AliProductAttributeShowTypes.input_string)
                             && s.Read().Any() && !string.IsNullOrWhiteSpace(s.Error))
                             .Select(s => s.Error));
 
@@ -455,7 +456,7 @@ namespace JSON.GTA.Ali.BLL
                     {
                         switch (basicAttribute.AttributeShowTypeValue)
                         {
-                            case AliProductAttributeShowTypes.DropDown:
+                            case AliProductAttributeShowTypes.list_box:
 
                                 // DropDown attributes are handled as
                                 // AliProductAttribute2ForListBox.
@@ -472,7 +473,7 @@ namespace JSON.GTA.Ali.BLL
                                 }
 
                                 break;
-                            case AliProductAttributeShowTypes.GroupTable:
+                            case AliProductAttributeShowTypes.group_table:
                                 var linksAttr = (AliProductAttribute2ForGroupTable)basicAttribute;
                                 if (linksAttr.SelectedItems != null)
                                 {
@@ -519,11 +520,11 @@ namespace JSON.GTA.Ali.BLL
 
             // TortFields is a flag set, so system and SKU attributes can each be included
             // independently.
-            if ((ShopSetting.TortFields & ProductTortFields.SystemAttribute) > 0)
+            if ((ShopSetting.TortFields & TortField.Property) > 0)
             {
                 this.getPropertyList(propertyList, customPropertyList, productProperties);
             }
-            if ((ShopSetting.TortFields & ProductTortFields.SkuAttribute) > 0)
+            if ((ShopSetting.TortFields & TortField.SkuProperty) > 0)
             {
                 this.getSkuPropertyList(skuProperty, productProperties);
             }

@@ -63,34 +63,6 @@ namespace JSON.GTA.Ali.BLL
         }
 
         /// <summary>
-        /// 获取本地ID指定的产品明细数据
-        /// </summary>
-        /// <param name="localIDs">本地ID 集合</param>
-        /// <param name="way">设置获取产品明细的方式；不为 None 时带上类目名</param>
-        /// <returns>产品明细集合</returns>
-        public AliProduct[] GetLocalProductsDetail(int[] localIDs, ReadProductPropertyWays way, Action<int, int> setProgress = null)
-        {
-            // An empty or null ID list returns an empty array, so callers never receive null.
-            if (localIDs == null || localIDs.Length == 0)
-                return new AliProduct[0];
-
-            AliProduct[] products = _productDAL.GetProductList(false, localIDs).ToArray();
-            if (way != ReadProductPropertyWays.None)
-            {
-                var categoryBLL = ProductCategory2BLL.CreateInstance(CurrentShop);
-                for (int i = 0; i < products.Length; i++)
-                {
-                    if (setProgress != null) setProgress(i + 1, products.Length);
-                    if (products[i].CategoryId <= 0) continue;
-                    var category = categoryBLL.GetLocalLeafCategoryById(products[i].CategoryId);
-                    if (category != null)
-                        products[i].CategoryName = category.EnName + "(" + category.CnName + ")";
-                }
-            }
-            return products;
-        }
-
-        /// <summary>
         /// 同步店铺产品：下载线上 states 状态（为空时全部状态）、group 分组（为空时全部分组）的产品（带详情）存入店铺商品库，并更新摘要列表
         /// </summary>
         /// <param name="isCover">是否覆盖本地的修改</param>

@@ -35,12 +35,12 @@ namespace JSON.GTA.Ali.BLL
             // Only one detail locale, EnUs, is built, and it is the only entry placed in
             // DetailSourceList.
             DeTailLocale dTailM = new DeTailLocale();
-            dTailM.LocaleType = Locale.EnUs;
+            dTailM.LocaleType = Locale.en_US;
             dTailM.WebDetail = new List<ProductDetailNew>();
             // The marketing-module content processing runs only when the ships-from setting is
             // Chinese. A missing or unparsable setting counts as Chinese, because Chinese is the
             // fallback passed to ToEmun.
-            if (SettingBLL.CreateInstance().GetSetting(SettingKeys.SmtShipsFromSet).ToEmun(ShipsFromEnum.Chinese) == ShipsFromEnum.Chinese)
+            if (SettingBLL.CreateInstance().GetSetting(SettingKeys.SmtShipsFromSet).ToEmun(ShipsFromEnum.China) == ShipsFromEnum.China)
             {
                 var marketingModule = MarketingModuleBLL.CreateInstances(CurrentShop);
                 pro.ProductDeteil = marketingModule.ReaderAllConten(pro.ProductDeteil);
@@ -88,17 +88,15 @@ namespace JSON.GTA.Ali.BLL
                         var showType = attr.AttributeShowTypeValue;
                         switch (showType)
                         {
-                            case AliProductAttributeShowTypes.CheckBox:
-                            case AliProductAttributeShowTypes.RadioBox:
-                            case AliProductAttributeShowTypes.MultiCheckBox:
+                            case AliProductAttributeShowTypes.check_box:
+                            case AliProductAttributeShowTypes.radio:
                                 // A value name matches when it equals either the Chinese or the
                                 // English name of a value. If nothing matches, the ID stays 0,
                                 // which sends control on to the comma-split and free-text branches
                                 // below.
                                 attrValueId = ((AliProductAttribute2ForCheckBox)attr).Values.FirstOrDefault(o => o?.Names?.NameCn == item.PropertyValueName || o?.Names?.NameEn == item.PropertyValueName)?.Id ?? 0;
                                 break;
-                            case AliProductAttributeShowTypes.ListBox:
-                            case AliProductAttributeShowTypes.DropDownBox:
+                            case AliProductAttributeShowTypes.list_box:
                                 if (attr is AliProductAttribute2ForListBox)
                                     attrValueId = ((AliProductAttribute2ForListBox)attr).Values.FirstOrDefault(o => o?.Names?.NameCn == item.PropertyValueName || o?.Names?.NameEn == item.PropertyValueName)?.Id ?? 0;
                                 else if (attr is AliProductAttribute2ForSku)
@@ -115,13 +113,11 @@ namespace JSON.GTA.Ali.BLL
                             {
                                 switch (showType)
                                 {
-                                    case AliProductAttributeShowTypes.CheckBox:
-                                    case AliProductAttributeShowTypes.RadioBox:
-                                    case AliProductAttributeShowTypes.MultiCheckBox:
+                                    case AliProductAttributeShowTypes.check_box:
+                                    case AliProductAttributeShowTypes.radio:
                                         attrValueId = ((AliProductAttribute2ForCheckBox)attr).Values.FirstOrDefault(o => o?.Names?.NameCn == propertyValueName || o?.Names?.NameEn == propertyValueName)?.Id ?? 0;
                                         break;
-                                    case AliProductAttributeShowTypes.ListBox:
-                                    case AliProductAttributeShowTypes.DropDownBox:
+                                    case AliProductAttributeShowTypes.list_box:
                                         if (attr is AliProductAttribute2ForListBox)
                                             attrValueId = ((AliProductAttribute2ForListBox)attr).Values.FirstOrDefault(o => o?.Names?.NameCn == propertyValueName || o?.Names?.NameEn == propertyValueName)?.Id ?? 0;
                                         else if (attr is AliProductAttribute2ForSku)
@@ -134,7 +130,7 @@ namespace JSON.GTA.Ali.BLL
                                 }
                             }
                         }
-                        else if (!string.IsNullOrWhiteSpace(item.PropertyValueName) && showType == AliProductAttributeShowTypes.InputBox)
+                        else if (!string.IsNullOrWhiteSpace(item.PropertyValueName) && showType == AliProductAttributeShowTypes.input)
                         {
                             attrs.Add(new AliProductProperty(attr.Id, item.PropertyValueName));
                         }
@@ -162,13 +158,11 @@ namespace JSON.GTA.Ali.BLL
                             {
                                 switch (tAttr.AttributeShowTypeValue)
                                 {
-                                    case AliProductAttributeShowTypes.CheckBox:
-                                    case AliProductAttributeShowTypes.RadioBox:
-                                    case AliProductAttributeShowTypes.MultiCheckBox:
+                                    case AliProductAttributeShowTypes.check_box:
+                                    case AliProductAttributeShowTypes.radio:
                                         attrValueId = ((AliProductAttribute2ForCheckBox)tAttr).Values.FirstOrDefault(o => o?.Names?.NameCn == attrValue || o?.Names?.NameEn == attrValue)?.Id ?? 0;
                                         break;
-                                    case AliProductAttributeShowTypes.ListBox:
-                                    case AliProductAttributeShowTypes.DropDownBox:
+                                    case AliProductAttributeShowTypes.list_box:
                                         attrValueId = ((AliProductAttribute2ForListBox)tAttr).Values.FirstOrDefault(o => o?.Names?.NameCn == attrValue || o?.Names?.NameEn == attrValue)?.Id ?? 0;
                                         break;
                                 }
@@ -189,7 +183,7 @@ namespace JSON.GTA.Ali.BLL
                 foreach (var priceSku in pro.PriceSkuList)
                 {
                     var sku = new List<AliProductSkuProperty>();
-                    var spainValue = SettingBLL.CreateInstance().GetSetting(SettingKeys.SmtSpainSkuIdToAfricaFromRussia).ToEmun(ShipsFromEnum.Chinese);
+                    var spainValue = SettingBLL.CreateInstance().GetSetting(SettingKeys.SmtSpainSkuIdToAfricaFromRussia).ToEmun(ShipsFromEnum.China);
                     foreach (var item in priceSku.SkuPropertyList)
                     {
                         // Property 200007763 is skipped unless the Spain SKU setting is Russia.

@@ -18,6 +18,7 @@ namespace JSON.GTA.Ali.BLL
         {
             CurrentShop = shop;
             _productDAL = DALFactory.EnsureInstance.CreateProductDAL(shop);
+            _webClient.Skipped += _webClient_Skipped;
         }
 
         public static Product EnsureInstance(OnlineShop shop)

@@ -58,7 +58,7 @@ namespace JSON.GTA.Ali.BLL
 
 
                         continue;
-                    case ProhibitedKind.ProductProperty:
+                    case ProhibitedKind.ProductProperties:
                         if (product.PropertyList != null)
                         {
                             // Work on a copy, because the loop below walks the original list while
@@ -131,7 +131,7 @@ namespace JSON.GTA.Ali.BLL
                             product.SkuPropertyList = new ReadOnlyCollection<AliProductSkuProperty>(newskuPropertyList);
                         }
                         continue;
-                    case ProhibitedKind.ProductDescription:
+                    case ProhibitedKind.Detail:
                         // Removes the prohibited word from the description text of every locale in
                         // DetailSourceList.
                         DeTailLocale.Replace(product.DetailSourceList, proh.PrimaryWord, string.Empty, RegexOptions.IgnoreCase);
@@ -156,22 +156,22 @@ namespace JSON.GTA.Ali.BLL
 
         private void FindAeProductProhibitedWords(long categoryId, string subject, string[] productProperties, string detail)
         {
-            // With TortActionType.None, neither the local check nor the service check runs, and
+            // With TortActionType.NoCheck, neither the local check nor the service check runs, and
             // nothing is ever thrown.
-            if (ShopSetting.SelectTortActionType == TortActionType.None)
+            if (ShopSetting.SelectTortActionType == TortActionType.NoCheck)
             {
                 return;
             }
 
             List<ProhibitedInfo> aliProhibitedInfos = new List<ProhibitedInfo>();
 
-            if (ShopSetting.DetectionTypes?.Contains(Entity.DetectionType.Local) == true)
+            if (ShopSetting.DetectionTypes?.Contains(Entity.DetectionType.My) == true)
             {
                 aliProhibitedInfos = Localprohibitedwords(subject, productProperties, detail);
             }
 
             ProhibitedInfo[] serviceProhibitedInfos = new ProhibitedInfo[] { };
-            if (ShopSetting.DetectionTypes?.Contains(Entity.DetectionType.ApiService) == true)
+            if (ShopSetting.DetectionTypes?.Contains(Entity.DetectionType.Smt) == true)
             {
                 serviceProhibitedInfos = _productAPI.FindAeProductProhibitedWords(categoryId, subject, productProperties, detail);
             }
@@ -199,7 +199,7 @@ namespace JSON.GTA.Ali.BLL
         public void GetWhiteWords()
         {
             // The white list is loaded for the current shop only.
-            var words = API.ApiClient.GetProhibitedClient().GetWhiteWordsByShop(base.CurrentShop.ShopId);
+            var words = JSON.GTA.ApiClient.GetProhibitedClient().GetWhiteWordsByShop(base.CurrentShop.ShopId);
             WhiteWords = words.Select(s => s.Word).ToArray();
             //获取共享的黑白名单
             var cs = JSON.GTA.BLL.SettingBLL.CreateInstance();
@@ -291,7 +291,7 @@ namespace JSON.GTA.Ali.BLL
             {
                 // Only fields not already Done are gathered into the list of fields still to be
                 // read from the database.
-                var fieldNames = item.Results.Where(r => r.Status != SubmitStatus.Done).Select(r => r.Field).ToArray();
+                var fieldNames = item.Results.Where(r => r.Status != SubmitStatus.Success).Select(r => r.Field).ToArray();
                 if (fieldNames.Length > 0)
                 {
                     List<JSON.GTA.Ali.Entity.Field> fields = new List<JSON.GTA.Ali.Entity.Field>(fieldNames);
@@ -309,7 +309,7 @@ namespace JSON.GTA.Ali.BLL
                                 // currency differs from the shop currency.
                                 if (item.Product.Currency != base.CurrentShop.Currency)
                                 {
-                                    submitResult.Status = SubmitStatus.Failure;
+                                    submitResult.Status = SubmitStatus.Fail;
                                     submitResult.Message = "当前产品货币单位与店铺单位不一致";
                                     continue;
                                 }
@@ -332,12 +332,12 @@ namespace JSON.GTA.Ali.BLL
                                 if (_productAPI.EditProductAttr(item.Product, submitResult.Field))
                                 {
                                     submitResult.Message = string.Empty;
-                                    submitResult.Status = SubmitStatus.Done;
+                                    submitResult.Status = SubmitStatus.Success;
                                     bIsSubmited = true;
                                 }
                                 else
                                 {
-                                    submitResult.Status = SubmitStatus.Failure;
+                                    submitResult.Status = SubmitStatus.Fail;
                                     submitResult.Message = Lang.ApiUnknownExceptionMessage;
                                 }
                                 //更新类目属性，则先获取并修改SKU价格
@@ -377,12 +377,12 @@ namespace JSON.GTA.Ali.BLL
                                     if (_productAPI.EditSKUStocks(item.Product.ProductId.Value, skuOptions.ToArray()))
                                     {
                                         submitResult.Message = string.Empty;
-                                        submitResult.Status = SubmitStatus.Done;
+                                        submitResult.Status = SubmitStatus.Success;
                                         bIsSubmited = true;
                                     }
                                     else
                                     {
-                                        submitResult.Status = SubmitStatus.Failure;
+                                        submitResult.Status = SubmitStatus.Fail;
                                         submitResult.Message = Lang.ApiUnknownExceptionMessage;
                                     }
                                 }
@@ -401,12 +401,12 @@ namespace JSON.GTA.Ali.BLL
                                     if (isSkuPrice)
                                     {
                                         submitResult.Message = string.Empty;
-                                        submitResult.Status = SubmitStatus.Done;
+                                        submitResult.Status = SubmitStatus.Success;
                                         bIsSubmited = true;
                                     }
                                     else
                                     {
-                                        submitResult.Status = SubmitStatus.Failure;
+                                        submitResult.Status = SubmitStatus.Fail;
                                         submitResult.Message = Lang.ApiUnknownExceptionMessage;
                                     }
                                 }
@@ -414,7 +414,7 @@ namespace JSON.GTA.Ali.BLL
                         }
                         catch (Exception ex)
                         {
-                            submitResult.Status = SubmitStatus.Failure;
+                            submitResult.Status = SubmitStatus.Fail;
                             submitResult.Message = ex.Message;
                         }
                     }
@@ -437,13 +437,13 @@ namespace JSON.GTA.Ali.BLL
                                     {
                                         if (item.Product.Currency != base.CurrentShop.Currency)
                                         {
-                                            submitResult.Status = SubmitStatus.Failure;
+                                            submitResult.Status = SubmitStatus.Fail;
                                             submitResult.Message = "当前产品货币单位与店铺单位不一致";
                                         }
                                     }
                                     else
                                     {
-                                        if (submitResult.Status != SubmitStatus.Done)
+                                        if (submitResult.Status != SubmitStatus.Success)
                                         {
                                             try
                                             {
@@ -469,13 +469,13 @@ namespace JSON.GTA.Ali.BLL
                                                     if (!ids.Any())
                                                     {
                                                         submitResult.Message = Lang.MustSelectAGroup;
-                                                        submitResult.Status = SubmitStatus.Failure;
+                                                        submitResult.Status = SubmitStatus.Fail;
                                                     }
                                                     else
                                                     {
                                                         _productAPI.SetProductGroupIds(item.Product.ProductId.Value, new ReadOnlyCollection<long>(ids));
                                                         submitResult.Message = string.Empty;
-                                                        submitResult.Status = SubmitStatus.Done;
+                                                        submitResult.Status = SubmitStatus.Success;
                                                         bIsSubmited = true;
                                                     }
                                                 }
@@ -490,14 +490,14 @@ namespace JSON.GTA.Ali.BLL
                                                         if (_productAPI.EditSizeChartId(item.Product.ProductId.Value, sizeChartId))
                                                         {
                                                             submitResult.Message = string.Empty;
-                                                            submitResult.Status = SubmitStatus.Done;
+                                                            submitResult.Status = SubmitStatus.Success;
                                                             bIsSubmited = true;
                                                             // Skips the failure handling below once the size
                                                             // chart is accepted.
                                                             continue;
                                                         }
                                                     }
-                                                    submitResult.Status = SubmitStatus.Failure;
+                                                    submitResult.Status = SubmitStatus.Fail;
                                                     if (sizeChartId <= 0)
                                                         submitResult.Message = "选择尺码模版后再发布";
                                                     else
@@ -536,12 +536,12 @@ namespace JSON.GTA.Ali.BLL
                                                     if (submitErrors.IsEmptyAndGreaterThanZero())
                                                     {
                                                         submitResult.Message = string.Join("\r\n", submitErrors);
-                                                        submitResult.Status = SubmitStatus.Failure;
+                                                        submitResult.Status = SubmitStatus.Fail;
                                                     }
                                                     else
                                                     {
                                                         submitResult.Message = string.Empty;
-                                                        submitResult.Status = SubmitStatus.Done;
+                                                        submitResult.Status = SubmitStatus.Success;
                                                         bIsSubmited = true;
                                                     }
                                                 }
@@ -579,12 +579,12 @@ namespace JSON.GTA.Ali.BLL
                                                     if (submitErrors.IsEmptyAndGreaterThanZero())
                                                     {
                                                         submitResult.Message = string.Join("\r\n", submitErrors);
-                                                        submitResult.Status = SubmitStatus.Failure;
+                                                        submitResult.Status = SubmitStatus.Fail;
                                                     }
                                                     else
                                                     {
                                                         submitResult.Message = string.Empty;
-                                                        submitResult.Status = SubmitStatus.Done;
+                                                        submitResult.Status = SubmitStatus.Success;
                                                         bIsSubmited = true;
                                                     }
                                                 }
@@ -635,17 +635,17 @@ namespace JSON.GTA.Ali.BLL
                                                                 // A failure to link marketing products is ignored,
                                                                 // so it never fails an edit that has already
                                                                 // succeeded.
-                                                                Marketing.Api.MarketingModuleBLL.CreateInstances(base.CurrentShop).AddProductRelation(item.Product);/*关联营销产品分类*/
+                                                                MarketingModuleBLL.CreateInstances(base.CurrentShop).AddProductRelation(item.Product);/*关联营销产品分类*/
                                                             }
                                                             catch { }
                                                         }
                                                         submitResult.Message = string.Empty;
-                                                        submitResult.Status = SubmitStatus.Done;
+                                                        submitResult.Status = SubmitStatus.Success;
                                                         bIsSubmited = true;
                                                     }
                                                     else
                                                     {
-                                                        submitResult.Status = SubmitStatus.Failure;
+                                                        submitResult.Status = SubmitStatus.Fail;
                                                         submitResult.Message = Lang.ApiUnknownExceptionMessage;
                                                     }
 
@@ -653,7 +653,7 @@ namespace JSON.GTA.Ali.BLL
                                             }
                                             catch (Exception ex)
                                             {
-                                                submitResult.Status = SubmitStatus.Failure;
+                                                submitResult.Status = SubmitStatus.Fail;
                                                 submitResult.Message = ex.Message;
                                             }
                                         }

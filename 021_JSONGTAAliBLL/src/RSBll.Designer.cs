@@ -3,7 +3,7 @@ namespace JSON.GTA.Ali.BLL
     /// <summary>
     /// 本程序集的文字（RSBll.resx）
     /// </summary>
-    public class RSBll
+    public partial class RSBll
     {
         private static global::System.Resources.ResourceManager resourceMan;
 

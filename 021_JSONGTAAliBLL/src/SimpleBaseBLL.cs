@@ -56,11 +56,11 @@ namespace JSON.GTA.Ali.BLL
         }
 
         /// <summary>
-        /// 在后台载入（同 LoadDatas(false)），完成后发出 DatasChanged
+        /// 在后台载入（同 LoadDatas(isForce)），完成后发出 DatasChanged
         /// </summary>
-        public void AsyncLoadDatas()
+        public void AsyncLoadDatas(bool isForce = false)
         {
-            System.Threading.Tasks.Task.Run(() => LoadDatas(false));
+            System.Threading.Tasks.Task.Run(() => LoadDatas(isForce));
         }
 
         protected abstract IList<T> GetLocalDatas();

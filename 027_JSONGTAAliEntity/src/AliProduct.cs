@@ -221,7 +221,7 @@ namespace JSON.GTA.Ali.Entity
         /// <summary>
         /// 标题诊断结果
         /// </summary>
-        public string TitleDiagnosis { get; set; }
+        public JSON.GTA.BasicLibrary.MelroDex.Entity.DiagnosisTitle TitleDiagnosis { get; set; }
 
         public string Diagnosis { get; set; }
 

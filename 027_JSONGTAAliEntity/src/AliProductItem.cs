@@ -13,7 +13,7 @@ namespace JSON.GTA.Ali.Entity
     {
         private bool _isSelected;
         private string _errorMessage;
-        private string _titleDiagnosis;
+        private JSON.GTA.BasicLibrary.MelroDex.Entity.DiagnosisTitle _titleDiagnosis;
         private ReadOnlyCollection<CommonModel> _marketImages;
         private MarkCollection _marks;
 
@@ -109,7 +109,7 @@ namespace JSON.GTA.Ali.Entity
             }
         }
 
-        public string TitleDiagnosis
+        public JSON.GTA.BasicLibrary.MelroDex.Entity.DiagnosisTitle TitleDiagnosis
         {
             get { return this._titleDiagnosis; }
             set

@@ -22,6 +22,18 @@ namespace JSON.GTA.Ali.Entity
        /// 绝对定价
        /// </summary>
       [Display(Name="直接报价")]
-        Absolute=2
+        Absolute=2,
+       /// <summary>
+       /// 按单个规格属性定价（021 Product 的区域报价）
+       /// </summary>
+        Single=3,
+       /// <summary>
+       /// 按多个规格属性定价
+       /// </summary>
+        Multiple=4,
+       /// <summary>
+       /// 按区域报价模板定价
+       /// </summary>
+        TemplateConfiguration=5
     }
 }

@@ -44,6 +44,14 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// 为某地址设置 Cookie（Set-Cookie 形式，多个以逗号分隔）
+        /// </summary>
+        public void SetCookies(string url, string cookies)
+        {
+            _cookies.SetCookies(new Uri(url), cookies);
+        }
+
+        /// <summary>
         /// 下载网页文本（UTF-8）；被转到登录或验证页而处理者处理了时重发一次
         /// </summary>
         public string DownlaodString(string url, bool isPost)

@@ -20,6 +20,14 @@ namespace JSON.GTA
         public static global::System.Globalization.CultureInfo Culture { get; set; }
 
         /// <summary>
+        /// 请至少选择一个分组
+        /// </summary>
+        public static string MustSelectAGroup
+        {
+            get { return ResourceManager.GetString("MustSelectAGroup", Culture); }
+        }
+
+        /// <summary>
         /// 将清除店铺的授权信息，清除后需要重新授权。
         /// </summary>
         public static string ClearTokenInfo

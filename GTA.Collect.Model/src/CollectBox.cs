@@ -44,6 +44,21 @@ namespace GTA.Collect.Model.CollectBox
         public string ProductDeteil { get; set; }
 
         /// <summary>
+        /// 手机端描述（021 Product 转为速卖通产品时读）
+        /// </summary>
+        public string ProductMobileDeteil { get; set; }
+
+        /// <summary>
+        /// 视频地址
+        /// </summary>
+        public string VideoUrl { get; set; }
+
+        /// <summary>
+        /// 活动价（采集设置取活动价时用）
+        /// </summary>
+        public double ActivityPrice { get; set; }
+
+        /// <summary>
         /// 详细描述中的图片
         /// </summary>
         public string[] DeteilImage { get; set; }
@@ -197,6 +212,16 @@ namespace GTA.Collect.Model.CollectBox
         public ProductProperty[] SkuPropertyList { get; set; }
 
         public double Price { get; set; }
+
+        /// <summary>
+        /// 活动价
+        /// </summary>
+        public double ActivityPrice { get; set; }
+
+        /// <summary>
+        /// 库存
+        /// </summary>
+        public int Stock { get; set; }
 
         public string StoreCode { get; set; }
     }

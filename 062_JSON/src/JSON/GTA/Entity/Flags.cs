@@ -231,6 +231,14 @@ namespace JSON.GTA.API.Contract
         MercadoLibre = 39,
         [Display(Name = "婴贝Wish")]
         YingbeiWish = 40,
+        /// <summary>
+        /// 商品导入的来源平台（PMS 商品的 ImportSoure）
+        /// </summary>
+        ZhenDao = 41,
+        /// <summary>
+        /// 商品导入的来源平台（PMS 商品的 ImportSoure）
+        /// </summary>
+        Gome = 42,
     }
 }
 

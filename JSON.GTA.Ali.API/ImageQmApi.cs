@@ -1,0 +1,138 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using JSON.GTA.Ali.Entity;
+using JSON.GTA.Entity;
+using Newtonsoft.Json.Linq;
+
+namespace JSON.GTA.Ali.API
+{
+    /// <summary>
+    /// 图片银行与临时图片的接口（021 Product、ImageBLL 经它上传、查询图片）
+    /// </summary>
+    public interface IImageAPI
+    {
+        OnlineShop CurrentShop { get; }
+
+        /// <summary>
+        /// 上传图片到图片银行（groupName 为图片名，groupId 为分组）
+        /// </summary>
+        UploadImageResult UploadImage(string imageURL, string imageName, long? groupId = null);
+
+        /// <summary>
+        /// 上传临时图片，返回其地址
+        /// </summary>
+        string UploadTempImage(string imageURL, string fileName);
+
+        /// <summary>
+        /// 上传图片到云存储（OSS，Ms.Oss.Sdk 的图片空间，以会员编号分目录），返回其键；isUploadWebImgByOss 为否时网络图片不上传，原样返回
+        /// </summary>
+        string UploadImageByOss(string imageURL, string folder, bool isUploadWebImgByOss, OssBucketName bucketName);
+
+        /// <summary>
+        /// 这些地址中已在图片银行的那些
+        /// </summary>
+        string[] QueryPhotoBankImageByPaths(string[] paths);
+
+        /// <summary>
+        /// 图片银行的容量与已用（字节）
+        /// </summary>
+        bool GetPhotoBankInfo(out long capacity, out long used);
+    }
+
+    public class ImageQmApi : QmApiBase, IImageAPI
+    {
+        private static readonly Dictionary<long, ImageQmApi> _instances = new Dictionary<long, ImageQmApi>();
+
+        private ImageQmApi(OnlineShop shop)
+        {
+            CurrentShop = shop;
+        }
+
+        public OnlineShop CurrentShop { get; private set; }
+
+        public static IImageAPI EnsureInstance(OnlineShop shop)
+        {
+            lock (_instances)
+            {
+                ImageQmApi instance;
+                if (!_instances.TryGetValue(shop.ShopId, out instance) || instance.CurrentShop != shop)
+                    _instances[shop.ShopId] = instance = new ImageQmApi(shop);
+                return instance;
+            }
+        }
+
+        /// <summary>
+        /// 本地文件或网络图片的内容
+        /// </summary>
+        private static byte[] ReadImage(string imageURL)
+        {
+            if (File.Exists(imageURL))
+                return File.ReadAllBytes(imageURL);
+            using (var client = new WebClient())
+                return client.DownloadData(imageURL);
+        }
+
+        private static string FileName(string imageURL, string name)
+        {
+            string extension = Path.GetExtension(imageURL.Split('?')[0]);
+            if (string.IsNullOrEmpty(extension))
+                extension = ".jpg";
+            return (string.IsNullOrWhiteSpace(name) ? Path.GetFileNameWithoutExtension(imageURL.Split('?')[0]) : name) + extension;
+        }
+
+        public UploadImageResult UploadImage(string imageURL, string imageName, long? groupId = null)
+        {
+            JObject json = CallAli(CurrentShop, "api.uploadImage", Params("fileName", FileName(imageURL, imageName), "groupId", groupId,
+                "imageBytes", Convert.ToBase64String(ReadImage(imageURL))));
+            return new UploadImageResult
+            {
+                Status = Enum(json, "status", UploadImageStatus.EXCEPTION),
+                PhotobankUrl = Str(json, "photobankUrl"),
+                PhotobankTotalSize = Dbl(json, "photobankTotalSize"),
+                PhotobankUsedSize = Dbl(json, "photobankUsedSize"),
+            };
+        }
+
+        public string UploadTempImage(string imageURL, string fileName)
+        {
+            JObject json = CallAli(CurrentShop, "api.uploadTempImage", Params("srcFileName", FileName(imageURL, fileName),
+                "fileData", Convert.ToBase64String(ReadImage(imageURL))));
+            return Str(json, "url");
+        }
+
+        public string UploadImageByOss(string imageURL, string folder, bool isUploadWebImgByOss, OssBucketName bucketName)
+        {
+            if (!File.Exists(imageURL) && !isUploadWebImgByOss)
+                return imageURL;
+            byte[] data = ReadImage(imageURL);
+            string key;
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+                key = BitConverter.ToString(md5.ComputeHash(data)).Replace("-", "").ToLowerInvariant() + Path.GetExtension(FileName(imageURL, null));
+            if (!string.IsNullOrWhiteSpace(folder))
+                key = folder.Trim('/') + "/" + key;
+            var request = new Ms.Oss.Sdk.OssPutObjectRequest { FileName = key, UserId = AppContext.OnlineAccount.GetMemberId().ToString(), bys = data };
+            if (!Ms.Oss.Sdk.OssTool.OssPutObject(request))
+                throw new JSON.GTA.Exceptions.ApiException("上传图片到云存储失败：" + imageURL);
+            return request.UserId + "/" + key;
+        }
+
+        public string[] QueryPhotoBankImageByPaths(string[] paths)
+        {
+            if (paths == null || paths.Length == 0)
+                return new string[0];
+            JObject json = CallAli(CurrentShop, "api.queryPhotoBankImageByPaths", Params("paths", string.Join(";", paths)));
+            return ((json["paths"] as JArray) ?? new JArray()).Select(p => p.ToString()).ToArray();
+        }
+
+        public bool GetPhotoBankInfo(out long capacity, out long used)
+        {
+            JObject json = CallAli(CurrentShop, "api.getPhotoBankInfo", null);
+            capacity = Long(json, "capacity");
+            used = Long(json, "useage");
+            return json["capacity"] != null;
+        }
+    }
+}
