@@ -109,7 +109,45 @@ namespace JSON.GTA.Ali.DAL
             TypeNameHandling = TypeNameHandling.Auto,
             ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
             ObjectCreationHandling = ObjectCreationHandling.Replace,
+            ContractResolver = new EntityContractResolver(),
         };
+
+        /// <summary>
+        /// 实体多以非公开的构造函数与私有的 set 建立：读回时也用它们
+        /// </summary>
+        private class EntityContractResolver : Newtonsoft.Json.Serialization.DefaultContractResolver
+        {
+            protected override Newtonsoft.Json.Serialization.JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                var contract = base.CreateObjectContract(objectType);
+                if (contract.DefaultCreator == null && contract.OverrideCreator == null && contract.CreatorParameters.Count == 0)
+                {
+                    var constructor = objectType.GetConstructors(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                        .OrderBy(c => c.GetParameters().Length).FirstOrDefault();
+                    if (constructor != null && constructor.GetParameters().Length == 0)
+                    {
+                        contract.DefaultCreator = () => constructor.Invoke(null);
+                        contract.DefaultCreatorNonPublic = true;
+                    }
+                    else if (constructor != null)
+                    {
+                        contract.OverrideCreator = args => constructor.Invoke(args);
+                        foreach (var parameter in CreateConstructorParameters(constructor, contract.Properties))
+                            contract.CreatorParameters.Add(parameter);
+                    }
+                }
+                return contract;
+            }
+
+            protected override Newtonsoft.Json.Serialization.JsonProperty CreateProperty(System.Reflection.MemberInfo member, MemberSerialization memberSerialization)
+            {
+                var property = base.CreateProperty(member, memberSerialization);
+                var info = member as System.Reflection.PropertyInfo;
+                if (!property.Writable && info != null && info.GetSetMethod(true) != null)
+                    property.Writable = true;
+                return property;
+            }
+        }
 
         private static string ToJson(object value)
         {
