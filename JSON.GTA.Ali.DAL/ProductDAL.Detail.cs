@@ -143,7 +143,10 @@ namespace JSON.GTA.Ali.DAL
             {
                 var property = base.CreateProperty(member, memberSerialization);
                 var info = member as System.Reflection.PropertyInfo;
-                if (!property.Writable && info != null && info.GetSetMethod(true) != null)
+                // 只读的（算出的，如 IDataErrorInfo.Error）不存
+                if (info != null && info.GetSetMethod(true) == null)
+                    property.Ignored = true;
+                else if (!property.Writable && info != null)
                     property.Writable = true;
                 return property;
             }

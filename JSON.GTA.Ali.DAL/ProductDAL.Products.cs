@@ -14,6 +14,11 @@ namespace JSON.GTA.Ali.DAL
         IList<AliProduct> GetProductList(bool isSummary, int[] localIds = null, long? productId = null);
 
         /// <summary>
+        /// 同上（productId 为 0 时不限线上编号）；商品的标记换为程序标记（marks）中编号相同的那些
+        /// </summary>
+        IList<AliProduct> GetProductList(bool isSummary, int[] localIds, long productId, JSON.GTA.API.Contract.MemberMark[] marks);
+
+        /// <summary>
         /// 保存从线上下载的商品：按线上编号对应本地商品，没有时新增；isCover 为否时本地修改过的商品不被覆盖。返回本地编号
         /// </summary>
         int SaveDownloaded(AliProduct product, bool isCover);
@@ -41,6 +46,18 @@ namespace JSON.GTA.Ali.DAL
             {
                 return Db.Query(connection, sql, parameters).Rows.Cast<DataRow>().Select(r => ReadProduct(r, isSummary)).ToList();
             }
+        }
+
+        public IList<AliProduct> GetProductList(bool isSummary, int[] localIds, long productId, JSON.GTA.API.Contract.MemberMark[] marks)
+        {
+            IList<AliProduct> products = GetProductList(isSummary, localIds, productId > 0 ? productId : (long?)null);
+            if (marks != null)
+            {
+                foreach (var product in products.Where(p => p.Marks != null && p.Marks.Count > 0))
+                    product.Marks = new JSON.GTA.API.Contract.MarkCollection(product.Marks
+                        .Select(m => marks.FirstOrDefault(k => k.SeqId == m.SeqId)).Where(m => m != null).ToArray());
+            }
+            return products;
         }
 
         private AliProduct ReadProduct(DataRow row, bool isSummary)

@@ -18,6 +18,7 @@ using System.Drawing.Imaging;
 using System.Data;
 using System.IO;
 using JSON.GTA.Tasks;
+using JSON.GTA.BasicLibrary;
 using JSON.GTA.ControlLibrary;
 using PDO = JSON.GTA.Entity;
 using System.Web;
@@ -577,7 +578,7 @@ namespace JSON.GTA.Ali.BLL
         {
             if (imageGroup == null)
             {
-                return _imageAPI.ListImagePagination(ImageLocationType.All, null, pageIndex, pageSize, out totalCount);
+                return _imageAPI.ListImagePagination(ImageLocationType.allGroup, null, pageIndex, pageSize, out totalCount);
             }
 
             else
@@ -586,10 +587,10 @@ namespace JSON.GTA.Ali.BLL
                 // location, and any other id lists that group on the marketplace.
                 if (imageGroup?.GroupId == 0)
                 {
-                    return _imageAPI.ListImagePagination(ImageLocationType.OnLocal, null, pageIndex, pageSize, out totalCount);
+                    return _imageAPI.ListImagePagination(ImageLocationType.unGroup, null, pageIndex, pageSize, out totalCount);
                 }
                 else
-                    return _imageAPI.ListImagePagination(ImageLocationType.OnAlibaba, imageGroup.GroupId, pageIndex, pageSize, out totalCount);
+                    return _imageAPI.ListImagePagination(ImageLocationType.subGroup, imageGroup.GroupId, pageIndex, pageSize, out totalCount);
             }
 
         }

@@ -78,7 +78,7 @@ namespace JSON.GTA.Ali.BLL
         /// </summary>
         public override string UploadImage(string previewImage, string ModuleName, long? imageGroupId, bool isDel)
         {
-            UploadImageResult result = ImageQmApi.EnsureInstance(_shop).UploadImage(previewImage, ModuleName, imageGroupId);
+            UploadImageResult result = ImageQmAPI.Current(_shop).UploadImage(previewImage, ModuleName, imageGroupId);
             if (result.Status == UploadImageStatus.NOCAPACITY)
                 throw new JSON.GTA.Ali.Exceptions.ImageBankFullException(result.PhotobankTotalSize, result.PhotobankUsedSize);
             if (result.Status != UploadImageStatus.SUCCESS && result.Status != UploadImageStatus.DUPLICATE)

@@ -90,7 +90,7 @@ namespace JSON.GTA.Ali.BLL
 
         private IImageAPI _imageAPI
         {
-            get { return ImageQmApi.EnsureInstance(CurrentShop); }
+            get { return ImageQmAPI.Current(CurrentShop); }
         }
 
         public ProductCategory2BLL CategoryBLL

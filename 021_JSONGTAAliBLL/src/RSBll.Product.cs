@@ -6,6 +6,14 @@ namespace JSON.GTA.Ali.BLL
     public partial class RSBll
     {
         /// <summary>
+        /// 正在载入图片：{0}%
+        /// </summary>
+        public static string LoadData
+        {
+            get { return ResourceManager.GetString("LoadData", Culture); }
+        }
+
+        /// <summary>
         /// 上传描述图片失败
         /// </summary>
         public static string UploadDescImageFail

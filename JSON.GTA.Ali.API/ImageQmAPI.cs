@@ -40,26 +40,41 @@ namespace JSON.GTA.Ali.API
         /// 图片银行的容量与已用（字节）
         /// </summary>
         bool GetPhotoBankInfo(out long capacity, out long used);
+
+        /// <summary>
+        /// 图片银行的分组（parentId 为空时为一级分组）
+        /// </summary>
+        AliImageGroup2[] ListGroup(long? parentId = null);
+
+        /// <summary>
+        /// 一页图片（pageIndex 从 1 起）：allGroup 全部，unGroup 未分组，subGroup 该分组的
+        /// </summary>
+        AliImage2[] ListImagePagination(ImageLocationType locationType, long? groupId, int pageIndex, int pageSize, out int totalCount);
+
+        /// <summary>
+        /// 删除图片银行中未被引用的图片
+        /// </summary>
+        bool DelUnUsePhoto(long imageId);
     }
 
-    public class ImageQmApi : QmApiBase, IImageAPI
+    public class ImageQmAPI : QmApiBase, IImageAPI
     {
-        private static readonly Dictionary<long, ImageQmApi> _instances = new Dictionary<long, ImageQmApi>();
+        private static readonly Dictionary<long, ImageQmAPI> _instances = new Dictionary<long, ImageQmAPI>();
 
-        private ImageQmApi(OnlineShop shop)
+        private ImageQmAPI(OnlineShop shop)
         {
             CurrentShop = shop;
         }
 
         public OnlineShop CurrentShop { get; private set; }
 
-        public static IImageAPI EnsureInstance(OnlineShop shop)
+        public static IImageAPI Current(OnlineShop shop)
         {
             lock (_instances)
             {
-                ImageQmApi instance;
+                ImageQmAPI instance;
                 if (!_instances.TryGetValue(shop.ShopId, out instance) || instance.CurrentShop != shop)
-                    _instances[shop.ShopId] = instance = new ImageQmApi(shop);
+                    _instances[shop.ShopId] = instance = new ImageQmAPI(shop);
                 return instance;
             }
         }
@@ -133,6 +148,30 @@ namespace JSON.GTA.Ali.API
             capacity = Long(json, "capacity");
             used = Long(json, "useage");
             return json["capacity"] != null;
+        }
+    
+
+        public AliImageGroup2[] ListGroup(long? parentId = null)
+        {
+            JObject json = CallAli(CurrentShop, "aliexpress.photobank.listgroup", Params("group_id", parentId));
+            return Items(json["result"], "photo_bank_image_group_list").Select(g => new AliImageGroup2(Long(g, "group_id"), Str(g, "group_name"))).ToArray();
+        }
+
+        public AliImage2[] ListImagePagination(ImageLocationType locationType, long? groupId, int pageIndex, int pageSize, out int totalCount)
+        {
+            var request = new JObject { { "location_type", locationType.ToString() }, { "current_page", pageIndex }, { "page_size", pageSize } };
+            if (groupId != null)
+                request["group_id"] = groupId.Value.ToString();
+            JObject json = CallAli(CurrentShop, "aliexpress.photobank.listimagepaginatio", Params("aeop_image_pagination_request", request));
+            JToken result = json["result"];
+            totalCount = Int(result, "total");
+            return Items(result, "images").Select(i => new AliImage2(Long(i, "iid"), Str(i, "display_name"), Str(i, "url"), Long(i, "group_id"),
+                Int(i, "width"), Int(i, "height"), Int(i, "reference_count"), Long(i, "file_size"))).ToArray();
+        }
+
+        public bool DelUnUsePhoto(long imageId)
+        {
+            return Bool(CallAli(CurrentShop, "api.delUnUsePhoto", Params("imageRepositoryId", imageId)), "success");
         }
     }
 }
