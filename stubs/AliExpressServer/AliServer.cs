@@ -71,7 +71,9 @@ namespace AliExpressServer
             };
             AddProductRoutes();
             AddOrderRoutes();
+            AddMarketingRoutes();
             AddQimenProductRoutes();
+            AddLogisticsRoutes();
         }
 
         /// <summary>
@@ -133,6 +135,7 @@ namespace AliExpressServer
                     GetShop(item.Name).PromiseTemplates.AddRange((item.Value["promiseTemplates"] as JArray ?? new JArray()).OfType<JObject>());
                     LoadProductData(GetShop(item.Name), item.Value);
                     LoadOrderData(GetShop(item.Name), item.Value);
+                    LoadMarketingData(GetShop(item.Name), item.Value);
                 }
             }
         }
