@@ -121,6 +121,8 @@ namespace JSON.GTA.Entity.Filter
         DistributionErp = 1L << 38,
         MercadoLibre = 1L << 39,
         YingbeiWish = 1L << 40,
+        ZhenDao = 1L << 41,
+        Gome = 1L << 42,
     }
 
     [AttributeUsage(AttributeTargets.Field)]
