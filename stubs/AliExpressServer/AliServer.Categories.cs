@@ -48,10 +48,11 @@ namespace AliExpressServer
                 new JObject { { "result_success", true }, { "result_list", new JArray(shop.Announcements.Select(a => a.DeepClone())) } };
             _routes["api.listFreightTemplate"] = (shop, parameters) =>
                 new JObject { { "success", true }, { "aeopFreightTemplateDTOList", new JArray(shop.FreightTemplates.Select(t => t.DeepClone())) } };
+            AddProductEditRoutes();
         }
 
         /// <summary>
-        /// shops.json may hold "categories" (as Shop.Categories), "attributes" ({"categoryId":[...]}) "detailModules", "freightTemplates" and "announcements".
+        /// shops.json may hold "categories" (as Shop.Categories), "attributes" ({"categoryId":[...]}) "detailModules", "freightTemplates", "announcements", "sizeCharts" and "photoCapacity".
         /// </summary>
         private static void LoadProductData(Shop shop, JToken item)
         {
@@ -59,6 +60,9 @@ namespace AliExpressServer
             shop.FreightTemplates.AddRange((item["freightTemplates"] as JArray ?? new JArray()).OfType<JObject>());
             shop.DetailModules.AddRange((item["detailModules"] as JArray ?? new JArray()).OfType<JObject>());
             shop.Categories.AddRange((item["categories"] as JArray ?? new JArray()).OfType<JObject>());
+            shop.SizeCharts.AddRange((item["sizeCharts"] as JArray ?? new JArray()).OfType<JObject>());
+            if (item["photoCapacity"] != null)
+                shop.PhotoCapacity = (long)item["photoCapacity"];
             foreach (var attributes in (item["attributes"] as JObject ?? new JObject()).Properties())
                 shop.Attributes[long.Parse(attributes.Name)] = attributes.Value as JArray ?? new JArray();
         }

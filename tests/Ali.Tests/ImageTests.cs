@@ -37,5 +37,29 @@ namespace Ali.Tests
                 Assert.Equal(new[] { "red", "blue", "green" }, stored.Select(i => i.DisplayName).ToArray());
             }
         }
+    
+
+        [Fact]
+        public void APictureGoesIntoThePhotoBankOnceAndAFullBankStopsTheUpload()
+        {
+            using (var standIn = new StandIn())
+            {
+                string picture = Path.Combine(standIn.Folder, "red.jpg");
+                File.WriteAllBytes(picture, new byte[] { 1, 2, 3, 4 });
+                var bll = Product.EnsureInstance(standIn.Shop, false);
+
+                string first = picture, second = picture;
+                Assert.True(bll.TryUploadImage(ref first, null));
+                Assert.True(bll.TryUploadImage(ref second, null));
+
+                Assert.StartsWith("https://", first);
+                Assert.Equal(first, second);
+                Assert.Single(standIn.Server.GetShop(StandIn.ShopIdentity).Photos);
+                standIn.Server.GetShop(StandIn.ShopIdentity).PhotoCapacity = 5;
+                File.WriteAllBytes(picture, new byte[] { 5, 6 });
+                string third = picture;
+                Assert.Throws<JSON.GTA.Ali.Exceptions.ImageBankFullException>(() => bll.TryUploadImage(ref third, null));
+            }
+        }
     }
 }
