@@ -27,7 +27,7 @@ namespace JSON.GTA.Ali.API
         string UploadTempImage(string imageURL, string fileName);
 
         /// <summary>
-        /// 上传图片到云存储（OSS，Ms.Oss.Sdk 的图片空间，以会员编号分目录），返回其键；isUploadWebImgByOss 为否时网络图片不上传，原样返回
+        /// 上传图片到云存储（035 OfflineApiHelper：bucketName 空间，以内容的 MD5 为名），返回其地址；isUploadWebImgByOss 为否时网络图片不上传，原样返回
         /// </summary>
         string UploadImageByOss(string imageURL, string folder, bool isUploadWebImgByOss, OssBucketName bucketName);
 
@@ -120,18 +120,20 @@ namespace JSON.GTA.Ali.API
 
         public string UploadImageByOss(string imageURL, string folder, bool isUploadWebImgByOss, OssBucketName bucketName)
         {
-            if (!File.Exists(imageURL) && !isUploadWebImgByOss)
+            if (File.Exists(imageURL))
+                return JSON.GTA.BLL.OfflineApiHelper.UploadImageByOss(imageURL, bucketName);
+            if (!isUploadWebImgByOss)
                 return imageURL;
-            byte[] data = ReadImage(imageURL);
-            string key;
-            using (var md5 = System.Security.Cryptography.MD5.Create())
-                key = BitConverter.ToString(md5.ComputeHash(data)).Replace("-", "").ToLowerInvariant() + Path.GetExtension(FileName(imageURL, null));
-            if (!string.IsNullOrWhiteSpace(folder))
-                key = folder.Trim('/') + "/" + key;
-            var request = new Ms.Oss.Sdk.OssPutObjectRequest { FileName = key, UserId = AppContext.OnlineAccount.GetMemberId().ToString(), bys = data };
-            if (!Ms.Oss.Sdk.OssTool.OssPutObject(request))
-                throw new JSON.GTA.Exceptions.ApiException("上传图片到云存储失败：" + imageURL);
-            return request.UserId + "/" + key;
+            string temp = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + Path.GetExtension(FileName(imageURL, null)));
+            File.WriteAllBytes(temp, ReadImage(imageURL));
+            try
+            {
+                return JSON.GTA.BLL.OfflineApiHelper.UploadImageByOss(temp, bucketName);
+            }
+            finally
+            {
+                File.Delete(temp);
+            }
         }
 
         public string[] QueryPhotoBankImageByPaths(string[] paths)
