@@ -46,6 +46,11 @@ namespace JSON.GTA.Ali.DAL
             return new MappingDAL();
         }
 
+        public IIssueDAL CreateIssueDAL()
+        {
+            return new IssueDAL(JSON.GTA.Entity.DatabaseInfo.IssueDB.ConnectionString);
+        }
+
         public IMarketingDAL CreateMarketingDAL(JSON.GTA.Entity.OnlineShop shop)
         {
             return new MarketingDAL(shop);

@@ -72,6 +72,7 @@ namespace AliExpressServer
             AddProductRoutes();
             AddOrderRoutes();
             AddMarketingRoutes();
+            AddIssueRoutes();
             AddQimenProductRoutes();
         }
 
@@ -135,6 +136,7 @@ namespace AliExpressServer
                     LoadProductData(GetShop(item.Name), item.Value);
                     LoadOrderData(GetShop(item.Name), item.Value);
                     LoadMarketingData(GetShop(item.Name), item.Value);
+                    LoadIssueData(GetShop(item.Name), item.Value);
                 }
             }
         }

@@ -152,5 +152,55 @@ namespace Ali.Tests
                 Assert.Throws<ArgumentException>(() => { long? id; bll.Create("late", DateTime.Now, DateTime.Now.AddHours(-1), false, null, out id); });
             }
         }
+
+        [Fact]
+        public void IssuesAreDownloadedWithTheirDetailKeepTheirLocalMarksAndAreDeleted()
+        {
+            // IssueManage: "全部下载" (IssueOrderBLL.DownloadIssueInfoList over the shops and statuses chosen),
+            // marks (AddMark), a later download keeps them, "删除" (DeleteIssue), and agreeing to the buyer's solution
+            using (var standIn = new StandIn())
+            {
+                new JSON.GTA.DAL.DB.Maintainer().CreateOrUpgrade();
+                JSON.GTA.DAL.DB.Maintainer.UserDBCreateOrUpgrade();
+                var mark = new JSON.GTA.API.Contract.MemberMark { SeqId = 5, Title = "urgent" };
+                JSON.GTA.AppContext.SetAccount(new JSON.GTA.API.Contract.MemberInfo(1, "seller", "password", new List<JSON.GTA.API.Contract.ShopInfo>())
+                    { Marks = new System.Collections.ObjectModel.ReadOnlyCollection<JSON.GTA.API.Contract.MemberMark>(new[] { mark }) }, null, new[] { standIn.Shop });
+                try
+                {
+                    standIn.Server.GetShop(StandIn.ShopIdentity).Issues.Add(JObject.Parse(
+                        "{id:9001,parent_order_id:77,order_id:7701,issue_status:'PROCESSING',gmt_create:'20261201101010000-0800',buyer_login_id:'b1',buyer_name:'Ann'," +
+                        "product_name:'cup',refund_money_max:{amount:12.5,currency_code:'USD'},buyer_solution_list:[{id:31,content:'refund',status:'wait'}]}"));
+                    standIn.Server.GetShop(StandIn.ShopIdentity).Issues.Add(JObject.Parse("{id:9002,issue_status:'FINISH',buyer_login_id:'b2'}"));
+                    var bll = JSON.GTA.Ali.BLL.IssueOrderBLL.CreateInstance();
+                    foreach (var old in bll.BeginInitialize())
+                        bll.DeleteIssue(old);
+                    var errors = new List<string>();
+                    bll.DownloadIssueInfoList(new[] { standIn.Shop }, new[] { AliIssueStatusEnum.PROCESSING }, null, null, errors.Add, null);
+
+                    var issue = bll.Items.Single();
+                    Assert.Empty(errors);
+                    Assert.Equal("Ann", issue.BuyerName);
+                    Assert.Equal(12.5, issue.LimitRefundAmount);
+                    Assert.Equal(31, issue.BuyerSolutionList.Single().Id);
+                    Assert.True(bll.AddMark(new[] { issue }, new[] { mark }));
+                    bll.UpdateLocalRemark(issue.IssueID, "call back");
+
+                    bll.DownloadIssueInfoList(new[] { standIn.Shop }, new[] { AliIssueStatusEnum.PROCESSING }, null, null, errors.Add, null);
+                    var stored = bll.BeginInitialize().Single();
+                    Assert.Equal(5, stored.Marks.Single().SeqId);
+                    Assert.Equal("call back", stored.LocalRemake);
+
+                    Assert.True(bll.AcceptIssue(issue.IssueID, issue.BuyerID, null, 31, standIn.Shop));
+                    Assert.Equal("SELLER_ACCEPT_ISSUE", (string)standIn.Server.GetShop(StandIn.ShopIdentity).Issues[0]["issue_status"]);
+                    bll.DeleteIssue(issue);
+                    Assert.Empty(bll.Items);
+                    Assert.Empty(bll.BeginInitialize());
+                }
+                finally
+                {
+                    JSON.GTA.AppContext.SetAccount(null, null, null);
+                }
+            }
+        }
     }
 }
