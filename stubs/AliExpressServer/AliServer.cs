@@ -74,6 +74,7 @@ namespace AliExpressServer
             AddMarketingRoutes();
             AddIssueRoutes();
             AddQimenProductRoutes();
+            AddLogisticsRoutes();
         }
 
         /// <summary>
