@@ -9,6 +9,8 @@ namespace JSON.GTA.Ali.Entity
       [Display(Name="同步所有状态（建议使用）")]
         All=0,
      [Display(Name="已结束订单")]
-        Finsh=1
+        Finsh=1,
+     [Display(Name="资金未到账订单")]
+        FundsAlwaited=2
     }
 }

@@ -37,5 +37,9 @@ namespace JSON.GTA.BLL
         /// </summary>
         Ibox,
         OpenApp,
+        /// <summary>
+        /// The web mode: the order download works on the current shop only (017 MsHighSpeedDownloadOrder).
+        /// </summary>
+        Web,
     }
 }

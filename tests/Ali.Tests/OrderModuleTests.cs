@@ -171,6 +171,9 @@ namespace Ali.Tests
                         "{id:9001,parent_order_id:77,order_id:7701,issue_status:'PROCESSING',gmt_create:'20261201101010000-0800',buyer_login_id:'b1',buyer_name:'Ann'," +
                         "product_name:'cup',refund_money_max:{amount:12.5,currency_code:'USD'},buyer_solution_list:[{id:31,content:'refund',status:'wait'}]}"));
                     standIn.Server.GetShop(StandIn.ShopIdentity).Issues.Add(JObject.Parse("{id:9002,issue_status:'FINISH',buyer_login_id:'b2'}"));
+                    // the program's marks (MarkBLL) are read once per run: another test may have read them first
+                    if (!JSON.GTA.BLL.MarkBLL.Instance.Items.Any(m => m.SeqId == mark.SeqId))
+                        JSON.GTA.BLL.MarkBLL.Instance.Items.Add(mark);
                     var bll = JSON.GTA.Ali.BLL.IssueOrderBLL.CreateInstance();
                     foreach (var old in bll.BeginInitialize())
                         bll.DeleteIssue(old);

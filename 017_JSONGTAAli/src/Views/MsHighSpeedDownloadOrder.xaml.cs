@@ -12,6 +12,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using ComboBox = System.Windows.Controls.ComboBox;
 
 namespace JSON.GTA.Ali.Views
 {
@@ -60,11 +61,11 @@ namespace JSON.GTA.Ali.Views
                 downloadShop.ItemsSource = orderBLL.Shops;
             }
             this.cmbTimeType.ItemsSource = new[] { 
-                DownloadDateTimeRangKind.Yesterday, 
-                DownloadDateTimeRangKind.Three, 
-                DownloadDateTimeRangKind.Weeaday, 
-                DownloadDateTimeRangKind.Month,
-                DownloadDateTimeRangKind.Other
+                DownloadDateTimeRangKind.ADays, 
+                DownloadDateTimeRangKind.ThreeDays, 
+                DownloadDateTimeRangKind.AWeek, 
+                DownloadDateTimeRangKind.AMonths,
+                DownloadDateTimeRangKind.Custom
             };
             // The check boxes bind IsInventory and IsOrderRemark to the saved settings object.
             this.DataContext = MSHighSpeedDownloadOrderSetting.Current;
@@ -90,11 +91,11 @@ namespace JSON.GTA.Ali.Views
             Setting = setting;
             OK.Content = "确定";
             this.cmbTimeType.ItemsSource = new[] { 
-            DownloadDateTimeRangKind.Yesterday, 
-            DownloadDateTimeRangKind.Three, 
-            DownloadDateTimeRangKind.Weeaday, 
-            DownloadDateTimeRangKind.Month,
-            DownloadDateTimeRangKind.Other
+            DownloadDateTimeRangKind.ADays, 
+            DownloadDateTimeRangKind.ThreeDays, 
+            DownloadDateTimeRangKind.AWeek, 
+            DownloadDateTimeRangKind.AMonths,
+            DownloadDateTimeRangKind.Custom
         };
             this.Shops = this.AliShops;
             this.downloadShop.ItemsSource = this.AliShops;
@@ -123,11 +124,11 @@ namespace JSON.GTA.Ali.Views
             // NotSet leaves the preset box hidden. Setting SelectedItem raises
             // cmbTimeType_SelectionChanged, so the picker dates are assigned after it and restored
             // only for Other.
-            if (Setting.DateTimeRangKind != DownloadDateTimeRangKind.NotSet)
+            if (Setting.DateTimeRangKind != DownloadDateTimeRangKind.None)
             {
                 this.cmbTimeType.SelectedItem = Setting.DateTimeRangKind;
                 this.cmbTimeType.Visibility = Visibility.Visible;
-                if (Setting.DateTimeRangKind == DownloadDateTimeRangKind.Other)
+                if (Setting.DateTimeRangKind == DownloadDateTimeRangKind.Custom)
                 {
                     startTime.SelectedDateTime = Setting.StartCreateDate;
                     endTime.SelectedDateTime = Setting.EndCreateDate;
@@ -165,7 +166,7 @@ namespace JSON.GTA.Ali.Views
                 List<OnlineShop> shops = new List<OnlineShop>();
                 foreach (OnlineShop shop in AppContext.AssociatedShops)
                 {
-                    if (shop.ShopType == ShopType.AliExpress && shop.IsDisplay)
+                    if (shop.ShopType == ShopType.Ali && shop.IsDisplay)
                     {
                         shops.Add(shop);
                     }
@@ -182,7 +183,7 @@ namespace JSON.GTA.Ali.Views
             {
                 // Only FundsAlwaited maps to a real state. Any other value returns one element
                 // holding the enum's default value.
-                if (MSHighSpeedDownloadOrderSetting.Current.StatusType == DownloadOrderTypeKind.FundsAlwaited) return new AliOrderState[] { AliOrderState.pendingReview };
+                if (MSHighSpeedDownloadOrderSetting.Current.StatusType == DownloadOrderTypeKind.FundsAlwaited) return new AliOrderState[] { AliOrderState.RISK_CONTROL };
                 return new AliOrderState[1];
             }
         }
@@ -209,7 +210,7 @@ namespace JSON.GTA.Ali.Views
                 // value is used, which was computed when the preset was picked: choosing Three at
                 // 14:00 gives a start 72 hours before 14:00, whenever OK is clicked.
                 var type = cmbTimeType.SelectedItem as DownloadDateTimeRangKind?;
-                if (type!=null&& type == DownloadDateTimeRangKind.Other)
+                if (type!=null&& type == DownloadDateTimeRangKind.Custom)
                 {
                     if (startTime.SelectedDateTime != null)
                     {
@@ -332,11 +333,11 @@ namespace JSON.GTA.Ali.Views
                     // While the default item is selected, its value decides the range and the
                     // custom dates are not copied. The else branch runs only after a preset has
                     // cleared it.
-                    if (rbnHignOrder.SelectedItem != null) Setting.DateTimeRangKind = rbnHignOrder.SelectedItem.ToEmun(DownloadDateTimeRangKind.NotSet);
+                    if (rbnHignOrder.SelectedItem != null) Setting.DateTimeRangKind = rbnHignOrder.SelectedItem.ToEmun(DownloadDateTimeRangKind.None);
                     else if (cmbTimeType.SelectedItem != null)
                     {
-                        Setting.DateTimeRangKind = cmbTimeType.SelectedItem.ToEmun(DownloadDateTimeRangKind.NotSet);
-                        if (Setting.DateTimeRangKind == DownloadDateTimeRangKind.Other)
+                        Setting.DateTimeRangKind = cmbTimeType.SelectedItem.ToEmun(DownloadDateTimeRangKind.None);
+                        if (Setting.DateTimeRangKind == DownloadDateTimeRangKind.Custom)
                         {
                             Setting.StartCreateDate = startTime.SelectedDateTime;
                             Setting.EndCreateDate = endTime.SelectedDateTime;
@@ -359,7 +360,7 @@ namespace JSON.GTA.Ali.Views
 
         private void Hyperlink_Click(object sender, RoutedEventArgs e)
         {
-            ChannelRule view = new ChannelRule(ShopType.AliExpress, null, false, null);
+            ChannelRule view = new ChannelRule(ShopType.Ali, null, false, null);
             view.ShowDialog();
         }
 
@@ -389,11 +390,11 @@ namespace JSON.GTA.Ali.Views
                     // Each preset clears the default item so that OK_Click reads cmbTimeType
                     // instead. The index -1 this raises is ignored by the guard in
                     // rbnHignOrder_SelectionChanged, so the preset is not wiped.
-                    case DownloadDateTimeRangKind.Yesterday: rbnHignOrder.SelectedIndex = -1; datePart.Visibility = Visibility.Collapsed; StartCreateDate = DateTime.Now.AddDays(-1); EndCreateDate = null; break;
-                    case DownloadDateTimeRangKind.Three: rbnHignOrder.SelectedIndex = -1; datePart.Visibility = Visibility.Collapsed; StartCreateDate = DateTime.Now.AddDays(-3); EndCreateDate = null; break;
-                    case DownloadDateTimeRangKind.Weeaday: rbnHignOrder.SelectedIndex = -1; datePart.Visibility = Visibility.Collapsed; StartCreateDate = DateTime.Now.AddDays(-7); EndCreateDate = null; break;
-                    case DownloadDateTimeRangKind.Month: rbnHignOrder.SelectedIndex = -1; datePart.Visibility = Visibility.Collapsed; StartCreateDate = DateTime.Now.AddDays(-30); EndCreateDate = null; break;
-                    case DownloadDateTimeRangKind.Other: rbnHignOrder.SelectedIndex = -1; datePart.Visibility = Visibility.Visible; StartCreateDate = startTime.SelectedDateTime; EndCreateDate = endTime.SelectedDateTime; break;
+                    case DownloadDateTimeRangKind.ADays: rbnHignOrder.SelectedIndex = -1; datePart.Visibility = Visibility.Collapsed; StartCreateDate = DateTime.Now.AddDays(-1); EndCreateDate = null; break;
+                    case DownloadDateTimeRangKind.ThreeDays: rbnHignOrder.SelectedIndex = -1; datePart.Visibility = Visibility.Collapsed; StartCreateDate = DateTime.Now.AddDays(-3); EndCreateDate = null; break;
+                    case DownloadDateTimeRangKind.AWeek: rbnHignOrder.SelectedIndex = -1; datePart.Visibility = Visibility.Collapsed; StartCreateDate = DateTime.Now.AddDays(-7); EndCreateDate = null; break;
+                    case DownloadDateTimeRangKind.AMonths: rbnHignOrder.SelectedIndex = -1; datePart.Visibility = Visibility.Collapsed; StartCreateDate = DateTime.Now.AddDays(-30); EndCreateDate = null; break;
+                    case DownloadDateTimeRangKind.Custom: rbnHignOrder.SelectedIndex = -1; datePart.Visibility = Visibility.Visible; StartCreateDate = startTime.SelectedDateTime; EndCreateDate = endTime.SelectedDateTime; break;
                 }
 
         }
@@ -417,7 +418,7 @@ namespace JSON.GTA.Ali.Views
             else
             {
                 cmbTimeType.Visibility = Visibility.Visible;
-                if (cmbTimeType.SelectedItem != null && (DownloadDateTimeRangKind)cmbTimeType.SelectedItem == DownloadDateTimeRangKind.Other)
+                if (cmbTimeType.SelectedItem != null && (DownloadDateTimeRangKind)cmbTimeType.SelectedItem == DownloadDateTimeRangKind.Custom)
                 {
                     datePart.Visibility = Visibility.Visible;
                 }
@@ -493,7 +494,7 @@ namespace JSON.GTA.Ali.Views
 
         private void CreateExamine_Click(object sender, RoutedEventArgs e)
         {
-            AddExamineRule examine = new AddExamineRule(ShopType.AliExpress, null, false);
+            AddExamineRule examine = new AddExamineRule(ShopType.Ali, null, false);
             examine.ShowDialog();
         }
     }
@@ -539,9 +540,9 @@ namespace JSON.GTA.Ali.Views
         /// </summary>
         private MSHighSpeedDownloadOrderSetting()
         {
-            DateTimeRangKind = DownloadDateTimeRangKind.NotSet;
+            DateTimeRangKind = DownloadDateTimeRangKind.None;
             ShopIds = new int[] { AppContext.CurrentShop.ShopId };
-            StatusType = DownloadOrderTypeKind.NotSet;
+            StatusType = DownloadOrderTypeKind.All;
             IsOrderRemark = false;
         }
 
