@@ -24,6 +24,11 @@ namespace JSON.GTA.Ali.API
         /// 平台拒绝时 Success 为 false，原因在 ErrorMessage（不抛出）。
         /// </summary>
         BatchCreatewarehouseorder CreateWarehouseOrder(OnlineShop shop, JSON.GTA.Entity.Warehouse.WarehouseOrder order);
+
+        /// <summary>
+        /// 线上物流包裹的面单（一个 PDF，按运单号）；平台不认识的运单号抛 ApiException
+        /// </summary>
+        byte[] GetPrintInfos(OnlineShop shop, string[] trackingNumbers);
     }
 
     public partial class LogisticsQmApi
@@ -100,6 +105,16 @@ namespace JSON.GTA.Ali.API
                 result.ErrorMessage = ex.Message;
             }
             return result;
+        }
+
+        public byte[] GetPrintInfos(OnlineShop shop, string[] trackingNumbers)
+        {
+            var queries = new JArray((trackingNumbers ?? new string[0]).Select(n => new JObject { { "internationalLogisticsId", n } }));
+            JObject json = Call(shop, "api.getPrintInfos", Params("warehouseOrderQueryDTOs", queries));
+            string body = Str(json, "body");
+            if (string.IsNullOrEmpty(body))
+                throw new JSON.GTA.Exceptions.ApiException("没有一个有效的物流单号");
+            return System.Convert.FromBase64String(body);
         }
 
         private static JToken AddressJson(JSON.GTA.Entity.Warehouse.Address address)

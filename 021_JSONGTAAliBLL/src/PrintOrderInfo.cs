@@ -51,7 +51,7 @@ namespace JSON.GTA.Ali.BLL
     /// One package to print a label for: the shop, the channel and numbers the label is fetched
     /// by, and the order printed with it.
     /// </summary>
-    public class PrintManagerModel
+    public class PrintManagerModel : JSON.GTA.LogisticsNew.BLL.IPrintModel
     {
         public int LogisticsServiceId { get; set; }
         public string RefreshNo { get; set; }

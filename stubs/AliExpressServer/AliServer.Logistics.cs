@@ -19,6 +19,7 @@ namespace AliExpressServer
         {
             _routes["api.getOnlineLogisticsInfo"] = GetOnlineLogisticsInfo;
             _routes["api.createWarehouseOrder"] = CreateWarehouseOrder;
+            _routes["api.getPrintInfos"] = GetPrintInfos;
         }
 
         private IEnumerable<JObject> LogisticsOrders(Shop shop)
@@ -75,6 +76,38 @@ namespace AliExpressServer
                 ((JArray)order["logisticsOrders"]).Add(logisticsOrder);
             }
             return new JObject { { "success", true }, { "warehouse_order_id", id }, { "out_order_id", "LP" + id } };
+        }
+
+        /// <summary>
+        /// The labels of the logistics orders whose tracking numbers are named
+        /// (warehouseOrderQueryDTOs: [{"internationalLogisticsId"}]): one PDF, a page each, as base64
+        /// "body"; a number that is no logistics order's is refused.
+        /// </summary>
+        private JObject GetPrintInfos(Shop shop, Dictionary<string, string> parameters)
+        {
+            var numbers = (ParseJson(Get(parameters, "warehouseOrderQueryDTOs")) as JArray ?? new JArray())
+                .Select(q => (string)q["internationalLogisticsId"]).Where(n => !string.IsNullOrEmpty(n)).ToList();
+            if (numbers.Count == 0)
+                throw new ApiError("isv.tracking-number-required", "internationalLogisticsId is required");
+            var orders = LogisticsOrders(shop).ToList();
+            using (var stream = new System.IO.MemoryStream())
+            {
+                var document = new iTextSharp.text.Document(iTextSharp.text.PageSize.A6);
+                iTextSharp.text.pdf.PdfWriter.GetInstance(document, stream);
+                document.Open();
+                foreach (string number in numbers)
+                {
+                    JObject logisticsOrder = orders.FirstOrDefault(l => (string)l["international_logistics_num"] == number);
+                    if (logisticsOrder == null)
+                        throw new ApiError("isv.tracking-number-not-found", "tracking number " + number + " not found");
+                    document.NewPage();
+                    document.Add(new iTextSharp.text.Paragraph((string)logisticsOrder["international_logistics_type"] ?? string.Empty));
+                    document.Add(new iTextSharp.text.Paragraph(number));
+                    document.Add(new iTextSharp.text.Paragraph("Order " + (string)logisticsOrder["trade_order_id"]));
+                }
+                document.Close();
+                return new JObject { { "body", System.Convert.ToBase64String(stream.ToArray()) } };
+            }
         }
 
         private static JToken ParseJson(string text)

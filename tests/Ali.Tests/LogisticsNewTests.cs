@@ -89,5 +89,47 @@ namespace Ali.Tests
                 Assert.Single((JArray)order["logisticsOrders"]);
             }
         }
+
+        [Fact]
+        public void LabelsOfThePackagesAreMergedIntoOnePdfAndAnUnknownNumberIsReportedByPackage()
+        {
+            using (var standIn = new StandIn())
+            {
+                var order = SampleData.Order(8321, DateTime.Now.AddDays(-1), "buyer1", "US", 501, 12.5, 1);
+                order["logisticsOrders"] = new JArray
+                {
+                    new JObject { { "logistics_order_id", 7101 }, { "international_logistics_type", "Cainiao Standard" }, { "international_logistics_num", "LP1" } },
+                    new JObject { { "logistics_order_id", 7102 }, { "international_logistics_type", "Cainiao Standard" }, { "international_logistics_num", "LP2" } },
+                };
+                standIn.Server.AddOrder(StandIn.ShopIdentity, order);
+                var bll = LogisticsBLL.CreateInstance();
+                bll.PrintFolder = standIn.Folder;
+                var messages = new System.Collections.Generic.List<string>();
+                bll.PrintWaitMessage = messages.Add;
+                try
+                {
+                    System.Collections.Generic.Dictionary<string, string> failures;
+                    string file = bll.Print(new[]
+                    {
+                        new PrintManagerModel { Shop = standIn.Shop, PackageId = "8321-1", PrintNo = "LP1" },
+                        new PrintManagerModel { Shop = standIn.Shop, PackageId = "8321-9", PrintNo = "NOPE" },
+                        new PrintManagerModel { Shop = standIn.Shop, PackageId = "8321-2", PrintNo = "LP2" },
+                    }, out failures);
+
+                    Assert.True(System.IO.File.Exists(file));
+                    using (var reader = new iTextSharp.text.pdf.PdfReader(file))
+                        Assert.Equal(2, reader.NumberOfPages);
+                    Assert.Equal("8321-9", Assert.Single(failures).Key);
+                    Assert.NotEmpty(messages);
+
+                    // nothing to print: no file
+                    Assert.Null(bll.Print(new[] { new PrintManagerModel { Shop = standIn.Shop, PackageId = "x", PrintNo = "NOPE" } }, out failures));
+                }
+                finally
+                {
+                    bll.PrintWaitMessage = null;
+                }
+            }
+        }
     }
 }
