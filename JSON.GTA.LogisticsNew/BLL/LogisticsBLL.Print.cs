@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using JSON.GTA;
 using JSON.GTA.Entity;
 using JSON.GTA.Exceptions;
 using JSON.GTA.Logistics;
@@ -70,6 +71,19 @@ namespace JSON.GTA.LogisticsNew.BLL
             string file = Path.Combine(PrintFolder, DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".pdf");
             LogisticsClientHelper.JointBytes(labels, file);
             return file;
+        }
+
+        /// <summary>
+        /// 第三方物流商（物流 SDK 的物流公司）包裹的面单：本程序不带这些物流商的接口组件，每个包裹都记为失败
+        /// （包裹号 → 组件未找到），不生成文件。
+        /// </summary>
+        public string NewPrint(IEnumerable<IPrintModel> models, Willv.Logistics.Sdk.Enums.LogisticsCompanyEnum company, out Dictionary<string, string> failures, int labelId, int shippingLabelId)
+        {
+            failures = new Dictionary<string, string>();
+            string message = string.Format("未找到物流商“{0}”的接口组件", company.GetDescription());
+            foreach (IPrintModel model in models ?? new IPrintModel[0])
+                failures[model.PackageId] = message;
+            return null;
         }
 
         private void OnPrintWaitMessage(string message)
