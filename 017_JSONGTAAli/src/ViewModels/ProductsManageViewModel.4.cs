@@ -1,6 +1,5 @@
 using JSON.GTA.Ali.API;
 using JSON.GTA.Ali.BLL;
-using JSON.GTA.Ali.Commands;
 using JSON.GTA.Ali.Controls;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.Entity;
@@ -9,7 +8,6 @@ using JSON.GTA.BLL;
 using JSON.GTA.Caching;
 using JSON.GTA.Commands;
 using JSON.GTA.ControlLibrary.MarketingModuleNew;
-using JSON.GTA.Controls;
 using JSON.GTA.Entity;
 using JSON.GTA.Tasks;
 using JSON.Translators;

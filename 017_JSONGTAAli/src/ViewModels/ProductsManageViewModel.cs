@@ -23,7 +23,6 @@ using System.ComponentModel;
 using System.Data;
 using System.Dynamic;
 using System.Windows;
-using WinForms = Willv.Logistics.Sdk.Common;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 

@@ -3,6 +3,7 @@ using JSON.GTA.Ali.Controls;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.API.Contract;
 using JSON.GTA.ControlLibrary;
+using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
 using System;
 using System.ComponentModel;

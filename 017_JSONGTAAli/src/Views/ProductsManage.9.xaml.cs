@@ -1,6 +1,6 @@
 namespace JSON.GTA.Ali.Views
 {
-    using GTA.AliTranslate.SdkModel;
+    using global::GTA.AliTranslate.SdkModel;
     using JSON.GTA.Ali;
     using JSON.GTA.Ali.API;
     using JSON.GTA.Ali.BLL;

@@ -13,6 +13,7 @@ namespace JSON.GTA.Ali.Views
     using JSON.GTA.Ali.ViewModels;
     using JSON.GTA.BLL;
     using JSON.GTA.CaptureData;
+    using CaptureDelegate = JSON.GTA.CaptureData.CaptureDelegate;
     using JSON.GTA.Caching;
     using JSON.GTA.ComponentModel;
     using JSON.GTA.Controls;

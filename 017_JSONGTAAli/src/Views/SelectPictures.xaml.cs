@@ -462,17 +462,17 @@ namespace JSON.GTA.Ali.Views
                     it.UriSource = uri;
 
                 }
-                if (imageResult.Status == UploadImageStatus.Ok)
+                if (imageResult.Status == UploadImageStatus.SUCCESS)
                 {
                     it.Title = "上传成功";
                     it.Messages = "图片上传成功！";
                 }
-                else if (imageResult.Status == UploadImageStatus.OutOfSpace)
+                else if (imageResult.Status == UploadImageStatus.NOCAPACITY)
                 {
                     it.Title = "空间不足";
                     it.Messages = "速卖通服务器图片银行分配的空间不足";
                 }
-                else if (imageResult.Status == UploadImageStatus.Duplicated)
+                else if (imageResult.Status == UploadImageStatus.DUPLICATE)
                 {
                     it.Title = "重复上传";
                     it.Messages = "图片重复上传，速卖通服务器已存在此图片";

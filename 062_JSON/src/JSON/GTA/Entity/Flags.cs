@@ -272,7 +272,11 @@ namespace JSON.GTA.Entity
         /// </summary>
         WordBankProductImage,
         ExternalUrl = Online,
-        ExternalBankUrl = OnlineBank
+        ExternalBankUrl = OnlineBank,
+        /// <summary>
+        /// 浏览图片银行（ImageManage.NewSelectOnlineImages）
+        /// </summary>
+        BrowserImage = OnlineBank
     }
 
 
