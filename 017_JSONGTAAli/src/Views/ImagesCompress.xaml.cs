@@ -10,6 +10,7 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using JSON.GTA.BLL;
 using JSON.GTA.Entity;
+using JSON.GTA.BasicLibrary;
 
 namespace JSON.GTA.Ali.Views
 {

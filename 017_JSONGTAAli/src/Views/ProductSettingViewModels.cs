@@ -3,6 +3,7 @@ using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.BLL;
 using JSON.GTA.Entity;
+using JSON.GTA.API.Contract;
 using JSON.GTA.ControlLibrary;
 using System;
 
@@ -192,7 +193,7 @@ namespace JSON.GTA.Ali.Views
                 {
                     foreach (var shop in AppContext.AssociatedShops)
                     {
-                        if (shop.ShopType == ShopType.Ali1688)
+                        if (shop.ShopType == ShopType.Ali)
                         {
                             Update(shop);
                         }
