@@ -38,7 +38,7 @@ namespace JSON.GTA.Ali.Views
             }
             else
             {
-                cmbProType.SelectedItem = ProfitType.成本价;
+                cmbProType.SelectedItem = ProfitType.成本利润;
             }
             if (!string.IsNullOrWhiteSpace(estimaTypeValue))
             {
@@ -46,7 +46,7 @@ namespace JSON.GTA.Ali.Views
             }
             else
             {
-                cmbEstimaType.SelectedItem = EstimateType.固定;
+                cmbEstimaType.SelectedItem = EstimateType.固定运费;
             }
             _productItems = productItems;
             _isSku = isSku;
@@ -71,19 +71,19 @@ namespace JSON.GTA.Ali.Views
             SettingBLL.CreateInstance().SaveSetting(SettingKeys.BatchEstimateProType, proType.ToString());
             SettingBLL.CreateInstance().SaveSetting(SettingKeys.BatchEstimateEstimaType, estimaType.ToString());
             var selectEstimateType = SelectEstimateType.cost_fixed;
-            if (proType == ProfitType.成本价 && estimaType == EstimateType.固定)
+            if (proType == ProfitType.成本利润 && estimaType == EstimateType.固定运费)
             {
                 selectEstimateType = SelectEstimateType.cost_fixed;
             }
-            if (proType == ProfitType.成本价 && estimaType == EstimateType.临时)
+            if (proType == ProfitType.成本利润 && estimaType == EstimateType.运费模板)
             {
                 selectEstimateType = SelectEstimateType.cost_temp;
             }
-            if (proType == ProfitType.预测销售价 && estimaType == EstimateType.固定)
+            if (proType == ProfitType.销售利润 && estimaType == EstimateType.固定运费)
             {
                 selectEstimateType = SelectEstimateType.sell_fixed;
             }
-            if (proType == ProfitType.预测销售价 && estimaType == EstimateType.临时)
+            if (proType == ProfitType.销售利润 && estimaType == EstimateType.运费模板)
             {
                 selectEstimateType = SelectEstimateType.sell_temp;
             }
