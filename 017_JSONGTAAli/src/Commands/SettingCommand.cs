@@ -36,7 +36,7 @@ namespace JSON.GTA.Ali.Commands
             ONLINE_SHOP shop = parameter as ONLINE_SHOP;
             if (shop != null)
             {
-                Views.ShopOption shopOption = new Views.ShopOption(shop);
+                Views.ShopOption shopOption = new Views.ShopOption((OnlineShop)shop);
                 // The dialog is modal, so Execute returns only after it closes.
                 shopOption.ShowDialog();
                 shopOption = null;

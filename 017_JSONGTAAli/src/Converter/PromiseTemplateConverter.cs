@@ -24,7 +24,7 @@ namespace JSON.GTA.Ali.Converter
         {
             // Names are only looked up when the value is a boxed long and the current shop is an
             // AliExpress shop; everything else shows empty.
-            if (value is long && AppContext.CurrentShop.ShopType == ShopType.AliExpress)
+            if (value is long && AppContext.CurrentShop.ShopType == ShopType.Ali)
             {
                 var source = PromiseTemplateBLL.EnsureInstance(AppContext.CurrentShop);
                 if (source.Datas != null)

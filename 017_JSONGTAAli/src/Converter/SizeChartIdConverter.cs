@@ -22,7 +22,7 @@ namespace JSON.GTA.Ali.Converter
             {
                 // Only AliExpress shops get a lookup; others, and non-long value[1], give an empty
                 // string.
-                if (AppContext.CurrentShop.ShopType == ShopType.AliExpress)
+                if (AppContext.CurrentShop.ShopType == ShopType.Ali)
                 {
                     var datapath = ProductSizeChart.GetDataPath(AppContext.CurrentShop, (value[1].ToString()));
                     if (File.Exists(datapath))

@@ -17,7 +17,7 @@ namespace JSON.GTA.Ali.Views
             InitializeComponent();
             // Lists every Ali shop and preselects the current shop; when the current shop is not
             // Ali, nothing is preselected.
-            var shops = AppContext.AssociatedShops.WhereForThread(s => s.ShopType == ShopType.Ali_IAlibaba);
+            var shops = AppContext.AssociatedShops.WhereForThread(s => s.ShopType == ShopType.Ali);
             this.downloadShop.ItemsSource = shops;
             this.downloadShop.SelectedItem = shops.FirstOrDefault(m => m.ShopId == AppContext.CurrentShop.ShopId);
         }

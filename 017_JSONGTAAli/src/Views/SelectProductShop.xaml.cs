@@ -24,7 +24,7 @@ namespace JSON.GTA.Ali.Views
             InitializeComponent();            
             selectedShops = new List<OnlineShop>();
             //获取当前系统 所授权的速卖通店铺，排除掉当前登录的店铺
-            downloadShop.ItemsSource = AppContext.AssociatedShops.Where(s => (s.ShopType == JSON.GTA.API.Contract.ShopType.ALi_Express && s.Authrized && s != shop));
+            downloadShop.ItemsSource = AppContext.AssociatedShops.Where(s => (s.ShopType == JSON.GTA.API.Contract.ShopType.Ali && s.Authrized && s != shop));
             // The saved selection is kept per shop, in that shop's database folder.
             config = Path.Combine(shop.GetShopDBPath(false), "SelectShopCofig.txt");
             //读取店铺同步配置

@@ -57,7 +57,7 @@ namespace JSON.GTA.Ali.Views
 
         public SelectShopsViewModel()
         {
-            this.Shops = new ObservableCollection<OnlineShop>(AppContext.AssociatedShops.Where(i=>i.ShopType==ShopType.Ali_IAlibaba));
+            this.Shops = new ObservableCollection<OnlineShop>(AppContext.AssociatedShops.Where(i=>i.ShopType==ShopType.Ali));
         }
     }
 }
