@@ -243,6 +243,14 @@ namespace JSON.GTA.API.Contract
         MercadoLibre = 39,
         [Display(Name = "婴贝Wish")]
         YingbeiWish = 40,
+        /// <summary>
+        /// 商品导入的来源平台（PMS 商品的 ImportSoure）
+        /// </summary>
+        ZhenDao = 41,
+        /// <summary>
+        /// 商品导入的来源平台（PMS 商品的 ImportSoure）
+        /// </summary>
+        Gome = 42,
     }
 }
 
@@ -284,7 +292,11 @@ namespace JSON.GTA.Entity
         /// </summary>
         WordBankProductImage,
         ExternalUrl = Online,
-        ExternalBankUrl = OnlineBank
+        ExternalBankUrl = OnlineBank,
+        /// <summary>
+        /// 浏览图片银行（ImageManage.NewSelectOnlineImages）
+        /// </summary>
+        BrowserImage = OnlineBank
     }
 
 
