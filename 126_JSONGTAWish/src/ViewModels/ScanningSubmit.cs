@@ -229,7 +229,7 @@ namespace JSON.GTA.Wish.ViewModels
                     // A lookup runs when the number is non-blank and ScanningOrderType is not
                     // None, or when ScanningOrderType is not ByMerchantOrderId and no package id
                     // is set.
-                    if ((!string.IsNullOrWhiteSpace(_trackingNumber) && Setting.ScanningOrderType != ScanningOrder.None) || (Setting.ScanningOrderType != ScanningOrder.ByMerchantOrderId && string.IsNullOrWhiteSpace(PackageId)))
+                    if ((!string.IsNullOrWhiteSpace(_trackingNumber) && Setting.ScanningOrderType != ScanningOrder.ManuallyEnter) || (Setting.ScanningOrderType != ScanningOrder.packAndWeigth && string.IsNullOrWhiteSpace(PackageId)))
                     {
                         // A tracking scan never replaces an invoice that is already loaded. In
                         // that case only the field is overwritten.
@@ -652,8 +652,8 @@ namespace JSON.GTA.Wish.ViewModels
 
                 // Saving succeeds only if the parcel is already out of the warehouse, or picked up
                 // with a shipping provider set. Any other state asks for logistics details.
-                if (Invoice.LogisticsState == LogisticsState.AlreadyOutOfWarehouse ||
-                    (Invoice.LogisticsState == LogisticsState.PickedUp && !string.IsNullOrWhiteSpace(Invoice.ShippingProvider)))
+                if (Invoice.LogisticsState == LogisticsState.All ||
+                    (Invoice.LogisticsState == LogisticsState.PartInput && !string.IsNullOrWhiteSpace(Invoice.ShippingProvider)))
                 {
                     return true;
                 }

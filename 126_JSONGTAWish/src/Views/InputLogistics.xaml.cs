@@ -42,7 +42,7 @@ namespace JSON.GTA.Wish.Views
             cmbScanningOrder.ItemsSource = Enum.GetValues(typeof(ScanningOrder));
             // Empty templates are left out, so only usable ones can be chosen. The print path
             // looks a template up by name in this list.
-            ReportTemplates = JSON.GTA.BLL.ReportTemplatesBLL.EnsureInstance(API.Contract.ShopType.Wish, "Orders").ReportTemplates.Where(r => !r.IsEmpty).ToList();
+            ReportTemplates = JSON.GTA.BLL.ReportTemplatesBLL.EnsureInstance(JSON.GTA.API.Contract.ShopType.Wish, "Orders").ReportTemplates.Where(r => !r.IsEmpty).ToList();
             this.cmbReportTemplates.ItemsSource = ReportTemplates;
             this.cmbPrinterName.ItemsSource = System.Drawing.Printing.PrinterSettings.InstalledPrinters;
             this.cmbLogisticsService.ItemsSource = ShippingTypeBLL.Instance.ShowDatas;
@@ -79,7 +79,7 @@ namespace JSON.GTA.Wish.Views
             // In these two orders, Enter in the tracking box moves focus on to the next field.
             // Marking the key handled also keeps Enter from reaching the default Save-and-continue
             // button too early.
-            if (_viewModel.Setting.ScanningOrderType == Entity.ScanningOrder.PackageID_PackageNo_Weight || _viewModel.Setting.ScanningOrderType == Entity.ScanningOrder.TrackingNumberNo_Weight)
+            if (_viewModel.Setting.ScanningOrderType == Entity.ScanningOrder.packAndTrackAndWeigth || _viewModel.Setting.ScanningOrderType == Entity.ScanningOrder.TrackingNumber)
             {
                 if (e.Key == Key.Return)
                 {
@@ -87,7 +87,7 @@ namespace JSON.GTA.Wish.Views
                     trackingNumber.MoveFocus(new System.Windows.Input.TraversalRequest(FocusNavigationDirection.Next));
                 }
             }
-            else if (_viewModel.Setting.ScanningOrderType == Entity.ScanningOrder.TrackingNumberNo)
+            else if (_viewModel.Setting.ScanningOrderType == Entity.ScanningOrder.OnlyTracking)
             {
                 if (e.Key == Key.Return)
                 {
@@ -374,7 +374,7 @@ namespace JSON.GTA.Wish.Views
                 this.weight.IsEnabled = true;
                 // Every fixed scanning order locks the manual fields. Only packageId,
                 // trackingNumber and weight are switched per order below.
-                if (_viewModel.Setting.ScanningOrderType != Entity.ScanningOrder.Custom)
+                if (_viewModel.Setting.ScanningOrderType != Entity.ScanningOrder.ManuallyEnter)
                 {
                     this.logisticsRemark.IsEnabled = false;
                     this.logisticses.IsEnabled = false;
@@ -390,7 +390,7 @@ namespace JSON.GTA.Wish.Views
                     // the fields in the order they are scanned.
                     switch (_viewModel.Setting.ScanningOrderType)
                     {
-                        case Entity.ScanningOrder.TrackingNumberNo:
+                        case Entity.ScanningOrder.OnlyTracking:
                             this.trackingNumber.IsEnabled = true;
                             this.weight.IsEnabled = false;
                             this.packageId.IsEnabled = false;
@@ -399,7 +399,7 @@ namespace JSON.GTA.Wish.Views
                             this.trackingNumber.Focus();
                             break;
 
-                        case Entity.ScanningOrder.TrackingNumberNo_Weight:
+                        case Entity.ScanningOrder.TrackingNumber:
                             this.packageId.IsEnabled = false;
                             this.trackingNumber.IsEnabled = true;
                             this.weight.IsEnabled = true;
@@ -410,7 +410,7 @@ namespace JSON.GTA.Wish.Views
                             this.saveAndContinue.TabIndex = 2;
                             break;
 
-                        case Entity.ScanningOrder.PackageID_PackageNo:
+                        case Entity.ScanningOrder.packAndWeigth:
                             this.packageId.IsEnabled = true;
                             this.trackingNumber.IsEnabled = false;
                             this.weight.IsEnabled = true;
@@ -421,7 +421,7 @@ namespace JSON.GTA.Wish.Views
                             this.saveAndContinue.TabIndex = 2;
                             break;
 
-                        case Entity.ScanningOrder.PackageID_TrackingNumberNo:
+                        case Entity.ScanningOrder.packAndTrack:
                             this.packageId.IsEnabled = true;
                             this.trackingNumber.IsEnabled = true;
                             this.weight.IsEnabled = false;
@@ -432,7 +432,7 @@ namespace JSON.GTA.Wish.Views
                             this.saveAndContinue.TabIndex = 2;
                             break;
 
-                        case Entity.ScanningOrder.PackageID_PackageNo_Weight:
+                        case Entity.ScanningOrder.packAndTrackAndWeigth:
                             this.packageId.IsEnabled = true;
                             this.trackingNumber.IsEnabled = true;
                             this.weight.IsEnabled = true;
