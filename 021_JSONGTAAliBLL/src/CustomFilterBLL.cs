@@ -469,7 +469,7 @@ namespace JSON.GTA.Ali.BLL
                             childFilter.Add(orderfilter);
                         }
                     }
-                    multifilterconditions.OrderFilterMulti = new ObservableCollection<JSON.GTA.Ali.Entity.OrderFilter>(childFilter);
+                    multifilterconditions.OrderFilterMulti = new List<JSON.GTA.Ali.Entity.OrderFilter>(childFilter);
                 }
             }
             _list.AddRange(orderFilterConditionsList);
@@ -498,9 +498,9 @@ namespace JSON.GTA.Ali.BLL
         {
             // For NORSALIOException a non-empty Description is preferred to Message; otherwise Message
             // is used.
-            if (ex is Exceptions.NORSALIOException)
+            if (ex is JSON.GTA.Exceptions.NORSALIOException)
             {
-                string description = (ex as Exceptions.NORSALIOException).Description;
+                string description = (ex as JSON.GTA.Exceptions.NORSALIOException).Description;
                 if (string.IsNullOrEmpty(description))
                 {
                     return ex.Message;
