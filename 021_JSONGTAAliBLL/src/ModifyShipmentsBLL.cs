@@ -1,6 +1,7 @@
 using JSON.GTA.Ali.API;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.API.Contract;
+using JSON.GTA.BasicLibrary;
 using JSON.GTA.Utilities;
 using System;
 using System.Collections.Generic;
@@ -352,7 +353,7 @@ namespace JSON.GTA.Ali.BLL
                                 // already been applied remotely. Success and error count calls,
                                 // not rows, so a row split into three successful chunks adds 3 to
                                 // success.
-                                if (logisticsQmApi.NewUpdateShipment(item.OnlineShop, item.OrderId, item.OldLogisticsService.ServiceName, item.OldTrackingNumber, item.NewLogisticsService, item.NewTrackingNumber, SendType.PacketUpdate, item.Description, item.Order.HBAUPEXPRESS(),item.ActualCarrierCode, childIDs.ToArray(),item.TrackingWebSite))
+                                if (logisticsQmApi.NewUpdateShipment(item.OnlineShop, item.OrderId, item.OldLogisticsService.ServiceName, item.OldTrackingNumber, item.NewLogisticsService, item.NewTrackingNumber, SendType.Part, item.Description, item.Order.HBAUPEXPRESS(),item.ActualCarrierCode, childIDs.ToArray(),item.TrackingWebSite))
                                 {
                                     // Each order is returned once, even when several of its rows
                                     // succeed.

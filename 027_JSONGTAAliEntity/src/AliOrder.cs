@@ -818,6 +818,14 @@ namespace JSON.GTA.Ali.Entity
             this.OnPropertyChanged("StoreCodes");
         }
 
+        /// <summary>
+        /// 订单中有产品带 HBA_UP_EXPRESS 标签（发货时要告诉平台）
+        /// </summary>
+        public bool HBAUPEXPRESS()
+        {
+            return (this.OrderProducts ?? new AliOrderProduct[0]).Any(p => p.Tags != null && p.Tags.Any(t => t != null && t.Contains("HBA_UP_EXPRESS")));
+        }
+
         public void IsAEPlusConvert()
         {
             this.IsAEPlus = (this.OrderProducts ?? new AliOrderProduct[0]).Any(p => p.Tags != null && p.Tags.Length > 0);

@@ -37,6 +37,7 @@ namespace AliExpressServer
             _routes["api.batchQueryLogisticsOrderDetail"] = QueryLogisticsOrders;
             _routes["api.queryOaidReceiveInfo"] = QueryOaidReceiveInfo;
             _routes["api.queryAccountLevel"] = QueryAccountLevel;
+            _routes["api.sellerModifiedShipment"] = SellerModifiedShipment;
         }
 
         private static void LoadOrderData(Shop shop, JToken data)
@@ -125,6 +126,29 @@ namespace AliExpressServer
             if (string.IsNullOrEmpty(oaid) || oaid != Get(parameters, "oaid"))
                 throw new ApiError("isv.invalid-oaid", "oaid does not belong to order " + orderId);
             return new JObject { { "receiptAddress", (order["receiptAddress"] ?? new JObject()).DeepClone() } };
+        }
+
+        /// <summary>
+        /// Changes a declared shipment: the order's delivery with the old service and number gets
+        /// the new ones; an unknown order, or an old shipment the order doesn't have, is refused.
+        /// </summary>
+        private JObject SellerModifiedShipment(Shop shop, Dictionary<string, string> parameters)
+        {
+            long orderId = Long(parameters, "outRef");
+            if (Find(shop.Orders, "id", orderId) == null)
+                throw new ApiError("isv.order-not-found", "order " + orderId + " not found");
+            string newServiceName = Get(parameters, "newServiceName");
+            string newLogisticsNo = Get(parameters, "newLogisticsNo");
+            if (string.IsNullOrWhiteSpace(newServiceName) || string.IsNullOrWhiteSpace(newLogisticsNo))
+                throw new ApiError("isv.missing-parameter:newLogisticsNo", "新的物流服务与运单号不能为空");
+            JObject delivery = shop.Deliveries.FirstOrDefault(d => (long)d["orderId"] == orderId
+                && (string)d["serviceName"] == Get(parameters, "oldServiceName") && (string)d["logisticsNo"] == Get(parameters, "oldLogisticsNo"));
+            if (delivery == null)
+                throw new ApiError("isv.shipment-not-found", "原发货信息不存在");
+            delivery["serviceName"] = newServiceName;
+            delivery["logisticsNo"] = newLogisticsNo;
+            delivery["description"] = Get(parameters, "description");
+            return new JObject { { "success", true } };
         }
 
         /// <summary>

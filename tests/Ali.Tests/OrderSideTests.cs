@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using JSON.GTA.Ali.API;
 using JSON.GTA.Ali.BLL;
+using JSON.GTA.Ali.Entity;
 using JSON.GTA.Exceptions;
 using Xunit;
 
@@ -101,6 +102,30 @@ namespace Ali.Tests
                 Assert.Equal("FR", order.BuyerCountry);
                 Assert.Equal(3, order.TradeProdcuts.Single().Quantity);
                 Assert.Same(standIn.Shop, order.CurrentShop);
+            }
+        }
+
+        [Fact]
+        public void DeclaredShipmentIsReadBackAndChangedToTheNewNumberAndAnUnknownOldOneIsRefused()
+        {
+            // ModifyShipmentsBLL lists an order's declared shipments and submits each change.
+            using (var standIn = new StandIn())
+            {
+                standIn.Server.AddOrder(StandIn.ShopIdentity, SampleData.Order(8501, DateTime.Now.AddDays(-1), "ship buyer", "US", 505, 4.0, 1));
+                var order = OrderQmApi.Current.GetOrderByOrderId(standIn.Shop, 8501);
+                var send = new OrderPacketSendInfo(order, 1, "850101") { LogisticsServiceName = "CAINIAO_STANDARD", LogisticsTracking = "LP001CN", OrderSubs = new System.Collections.Generic.List<OrderSubList> { new OrderSubList { OrderSubIndex = 1, SendType = SendType.All } } };
+                Assert.True(LogisticsQmApi.Current.AliexpressLogisticsOrderShipment(standIn.Shop, send).Success);
+
+                var declared = OrderQmApi.Current.GetOrderTackingInfoByOrderId(standIn.Shop, 8501).Single();
+                Assert.Equal("LP001CN", declared.TrackingNumber);
+                Assert.Equal("CAINIAO_STANDARD", declared.LogisticsService.ServiceName);
+
+                Assert.True(LogisticsQmApi.Current.NewUpdateShipment(standIn.Shop, 8501, "CAINIAO_STANDARD", "LP001CN", "EMS", "EE002CN", SendType.Part, "wrong label", order.HBAUPEXPRESS(), null, order.OrderProducts, null));
+                declared = OrderQmApi.Current.GetOrderTackingInfoByOrderId(standIn.Shop, 8501).Single();
+                Assert.Equal("EE002CN", declared.TrackingNumber);
+                Assert.Equal("EMS", declared.LogisticsService.ServiceName);
+
+                Assert.Throws<ApiException>(() => LogisticsQmApi.Current.NewUpdateShipment(standIn.Shop, 8501, "CAINIAO_STANDARD", "LP001CN", "EMS", "EE003CN", SendType.Part, null, false, null, null, null));
             }
         }
     }
