@@ -69,6 +69,8 @@ namespace JSON.GTA.Ali.DAL
         bool UpdateOrderMsgCount(OnlineShop shop, long orderId, int msgCount, int msgReadCount);
         bool UpdateBuyer(OnlineShop shop, BuyerPersonInfo buyer);
         bool SetBuyerGroup(OnlineShop shop, string loginId, long groupId);
+        /// <summary>店铺的买家（买家管理），各自带上所在的分组（不在分组里的为“未分组”）</summary>
+        IList<BuyerPersonInfo> GetBuyers(OnlineShop shop);
         #endregion
 
         #region 删除记录、归档

@@ -291,6 +291,22 @@ namespace JSON.GTA.Ali.DAL
         {
             return Write(shop, (c, t) => Db.Execute(c, "UPDATE ALI_BUYER_PERSONINFO SET GroupId=@groupId WHERE LOGINID=@loginId", new { groupId, loginId }, t) > 0);
         }
+
+        public IList<BuyerPersonInfo> GetBuyers(OnlineShop shop)
+        {
+            var groups = BuyerGroupDAL.CreateInstance(shop).Datas;
+            using (var connection = Open(shop))
+            {
+                DataTable table = Db.Query(connection, "SELECT * FROM ALI_BUYER_PERSONINFO ORDER BY LOGINID");
+                return table.Rows.Cast<DataRow>().Select(row =>
+                {
+                    var buyer = ReadBuyer(shop, row);
+                    long groupId = Db.Has(row, "GroupId") ? Db.Int(row, "GroupId") : 0;
+                    buyer.Group = groups.FirstOrDefault(g => g.GroupId == groupId && groupId > 0) ?? AliBuyerGroup.Ungrouped;
+                    return buyer;
+                }).ToList();
+            }
+        }
         #endregion
 
         #region 删除记录、归档

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using JSON.GTA.BLL;
+using JSON.GTA.BasicLibrary;
 using JSON.GTA.Entity;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.DAL;
@@ -40,7 +41,7 @@ namespace JSON.GTA.Ali.BLL
             CurrentShop = currentShop;
             _messageBLL = new Message2BLL();
             _dal = DALFactory.EnsureInstance.CreateMSOrderDAL();
-            _buyerGroupDAL = DALFactory.EnsureInstance.CreateBuyerGroupDAL;
+            _buyerGroupDAL = BuyerGroupDAL.CreateInstance(currentShop);
             levelDal = DALFactory.EnsureInstance.CreateBuyerLevelDAL();
             LoadDatas();
         }
@@ -122,6 +123,15 @@ namespace JSON.GTA.Ali.BLL
         }
 
         #region
+        /// <summary>
+        /// 在后台读出店铺的买家，读完由 LoadDatasCallback 发布到 Items。
+        /// </summary>
+        private void LoadDatas()
+        {
+            IsWaiting = true;
+            ThreadProxy.Execute<IEnumerable<BuyerPersonInfo>>(() => _dal.GetBuyers(CurrentShop), LoadDatasCallback);
+        }
+
         /// <summary>
         /// Runs when buyer loading ends. It attaches a country to each buyer, publishes Items, then
         /// starts automatic grouping in the background for buyers whose current group is an auto

@@ -71,7 +71,7 @@ namespace JSON.GTA.Ali.BLL
 		/// </summary>
 		public MsgDetailResult[] QueryOrderMsgList(OnlineShop currentShop, long orderId)
 		{
-			return QueryMsgDetailList(currentShop, orderId.ToString(), MsgSources.DX_XUNIMIAO_2);
+			return QueryMsgDetailList(currentShop, orderId.ToString(), MsgSources.OrderMsg);
 		}
 
 		/// <summary>
@@ -96,7 +96,7 @@ namespace JSON.GTA.Ali.BLL
 			{
 				// Only order messages whose TypeId equals this order count toward the order; the
 				// buyer count below takes every message.
-				int orderMsgCount = result.Where(o => o.MessageType == MsgTypes.ORDER_MSG && o.TypeId == order.OrderID).Count();
+				int orderMsgCount = result.Where(o => o.MessageType == MsgTypes.Order && o.TypeId == order.OrderID).Count();
 				//更新订单消息总数，及已读数量
 				DALFactory.EnsureInstance.CreateMSOrderDAL()
 					.UpdateOrderMsgCount(order.CurrentShop, order.OrderID, orderMsgCount, orderMsgCount);
@@ -156,12 +156,12 @@ namespace JSON.GTA.Ali.BLL
 		/// </summary>
 		public bool AddMsg(OnlineShop currentShop, string channelId, string buyerId, string content, MsgSources msgSources, string imageUrl, string externId, bool isProcessed = false)
 		{
-			MsgTypes msgType = MsgTypes.SHOP_MSG;
+			MsgTypes msgType = MsgTypes.Store;
 			// Only order-channel sources with an external id send an order message; any other case
 			// sends a shop message and clears externId so no order link is passed.
-			if (msgSources == MsgSources.DX_XUNIMIAO_2 && !string.IsNullOrEmpty(externId))
+			if (msgSources == MsgSources.OrderMsg && !string.IsNullOrEmpty(externId))
 			{
-				msgType = MsgTypes.ORDER_MSG;
+				msgType = MsgTypes.Order;
 			}
 			else
 			{

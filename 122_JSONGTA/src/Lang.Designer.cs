@@ -436,6 +436,30 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// 站内信
+        /// </summary>
+        public static string AliMsgSourcesMsgCenter
+        {
+            get { return ResourceManager.GetString("AliMsgSourcesMsgCenter", Culture); }
+        }
+
+        /// <summary>
+        /// 正在同步{0}，第{1}/{2}个…
+        /// </summary>
+        public static string SynchronizeProgress
+        {
+            get { return ResourceManager.GetString("SynchronizeProgress", Culture); }
+        }
+
+        /// <summary>
+        /// 正在标记{0}，第{1}/{2}个…
+        /// </summary>
+        public static string MarkProgress
+        {
+            get { return ResourceManager.GetString("MarkProgress", Culture); }
+        }
+
+        /// <summary>
         /// 结束时间必须大于开始时间
         /// </summary>
         public static string EndTimeMustBeGreaterThanStartTime

@@ -38,6 +38,7 @@ namespace AliExpressServer
             _routes["api.queryOaidReceiveInfo"] = QueryOaidReceiveInfo;
             _routes["api.queryAccountLevel"] = QueryAccountLevel;
             _routes["api.sellerModifiedShipment"] = SellerModifiedShipment;
+            AddMessageRoutes();
         }
 
         private static void LoadOrderData(Shop shop, JToken data)
@@ -46,6 +47,7 @@ namespace AliExpressServer
             shop.LogisticsServices.AddRange((data["logisticsServices"] as JArray ?? new JArray()).OfType<JObject>());
             foreach (var level in (data["buyerLevels"] as JObject ?? new JObject()).Properties())
                 shop.BuyerLevels[level.Name] = (string)level.Value;
+            LoadMessageData(shop, data);
         }
 
         /// <summary>

@@ -55,6 +55,8 @@ namespace Ali.Tests
                 var order = OrderQmApi.Current.GetOrderByOrderId(standIn.Shop, orderId);
                 var dal = JSON.GTA.Ali.DAL.DALFactory.EnsureInstance.CreateMSOrderDAL();
                 Assert.True(dal.AddOrder(standIn.Shop, order));
+                // the common store (built-in logistics ways) as the program's start makes it
+                new JSON.GTA.DAL.DB.AliCommon().CreateOrUpgrade();
                 JSON.GTA.AppContext.SetAccount(new JSON.GTA.API.Contract.MemberInfo(1, "seller", "password", new System.Collections.Generic.List<JSON.GTA.API.Contract.ShopInfo>()) { Marks = new System.Collections.ObjectModel.ReadOnlyCollection<JSON.GTA.API.Contract.MemberMark>(new JSON.GTA.API.Contract.MemberMark[0]), AliLogisticsWays = new System.Collections.ObjectModel.ReadOnlyCollection<JSON.GTA.API.Contract.MemberAliLogisticsWay>(new JSON.GTA.API.Contract.MemberAliLogisticsWay[0]) }, null, new[] { standIn.Shop });
                 try
                 {
@@ -126,6 +128,37 @@ namespace Ali.Tests
                 Assert.Equal("EMS", declared.LogisticsService.ServiceName);
 
                 Assert.Throws<ApiException>(() => LogisticsQmApi.Current.NewUpdateShipment(standIn.Shop, 8501, "CAINIAO_STANDARD", "LP001CN", "EMS", "EE003CN", SendType.Part, null, false, null, null, null));
+            }
+        }
+
+        [Fact]
+        public void OrderMessageIsSentAndCountedOnTheOrderAndItsBuyerInTheStore()
+        {
+            // The order page's "send message" and message-count refresh (Message2BLL).
+            using (var standIn = new StandIn())
+            {
+                standIn.Server.AddOrder(StandIn.ShopIdentity, SampleData.Order(8601, DateTime.Now.AddDays(-1), "msgbuyer", "US", 506, 3.0, 1));
+                var order = OrderQmApi.Current.GetOrderByOrderId(standIn.Shop, 8601);
+                var dal = JSON.GTA.Ali.DAL.DALFactory.EnsureInstance.CreateMSOrderDAL();
+                Assert.True(dal.AddOrder(standIn.Shop, order));
+
+                Assert.True(Message2BLL.Current.AddMsg(standIn.Shop, null, "msgbuyer", "Your parcel ships today", MsgSources.OrderMsg, null, "8601"));
+                Assert.True(Message2BLL.Current.AddMsg(standIn.Shop, null, "msgbuyer", "Thanks for visiting", MsgSources.MsgCenter, null, "8601"));
+                Assert.Throws<ApiException>(() => Message2BLL.Current.AddMsg(standIn.Shop, null, "msgbuyer", " ", MsgSources.MsgCenter, null, null));
+
+                var orderMessages = Message2BLL.Current.QueryOrderMsgList(standIn.Shop, 8601);
+                Assert.Equal("Your parcel ships today", orderMessages.Single().Content);
+                Assert.Equal(MsgTypes.Order, orderMessages.Single().MessageType);
+
+                Message2BLL.Current.UpdateOrderMsgCount(order);
+                Assert.Equal(1, order.MsgCount);
+                Assert.Equal(2, order.BuyerInfo.MsgCount);
+                var stored = dal.GetOrderList(standIn.Shop, new JSON.GTA.API.Contract.MemberMark[0], new JSON.GTA.API.Contract.MemberAliLogisticsWay[0], DateTime.Now.AddDays(-30)).Single(o => o.OrderID == 8601);
+                Assert.Equal(1, stored.MsgCount);
+                Assert.Equal(2, stored.BuyerInfo.MsgCount);
+
+                Assert.True(Message2BLL.Current.UpdateMsgRead(standIn.Shop, orderMessages.Single().ChannelId, MsgSources.MsgCenter));
+                Assert.False(Message2BLL.Current.UpdateMsgRead(standIn.Shop, "no-such-channel", MsgSources.MsgCenter));
             }
         }
     }
