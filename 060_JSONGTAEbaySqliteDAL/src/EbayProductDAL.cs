@@ -346,7 +346,7 @@ namespace JSON.GTA.Ebay.SqliteDAL
             sb.Append("select last_insert_rowid() from EbayItemBusinessProduct;");
             param = new[]
                         {
-                            new SQLiteParameter("@ProLoadSeqID", DbType.Int32){Value = item.ProLoadSeqID},
+                            new SQLiteParameter("@ProLoadSeqID", DbType.Int32){Value = item.ProLoadSeqID > 0 ? (object)item.ProLoadSeqID : DBNull.Value},
                             new SQLiteParameter("@ItemName",DbType.String,80){Value =item.ItemName},
                             new SQLiteParameter("@ItemID",DbType.String,38){Value =item.ItemID},
                             new SQLiteParameter("@Title",DbType.String,80){Value =item.Title},
@@ -2491,7 +2491,7 @@ namespace JSON.GTA.Ebay.SqliteDAL
                 var param = new[]
                                 {
                                     new SQLiteParameter("@TemplateSeqID", DbType.Int32)
-                                        {Value = shippingTemplate.TemplateSeqID},
+                                        {Value = shippingTemplate.TemplateSeqID > 0 ? (object)shippingTemplate.TemplateSeqID : DBNull.Value},
                                     new SQLiteParameter("@TemplateName", DbType.String)
                                         {Value = shippingTemplate.TemplateName},
                                     new SQLiteParameter("@SiteId", DbType.Int32)
@@ -2602,7 +2602,7 @@ namespace JSON.GTA.Ebay.SqliteDAL
                 var param = new[]
                                 {
                                     new SQLiteParameter("@SeqID", DbType.Int32)
-                                        {Value = shippingServiceTemplate.SeqID},
+                                        {Value = shippingServiceTemplate.SeqID > 0 ? (object)shippingServiceTemplate.SeqID : DBNull.Value},
                                     new SQLiteParameter("@TemplateSeqID", DbType.Int32) {Value = seqID},
                                     new SQLiteParameter("@ExpeditedService", DbType.Boolean)
                                         {
@@ -2678,7 +2678,7 @@ namespace JSON.GTA.Ebay.SqliteDAL
                 var param = new[]
                                 {
                                     new SQLiteParameter("@SeqID", DbType.Int32)
-                                        {Value = internationalShippingServiceTemplate.SeqID},
+                                        {Value = internationalShippingServiceTemplate.SeqID > 0 ? (object)internationalShippingServiceTemplate.SeqID : DBNull.Value},
                                     new SQLiteParameter("@TemplateSeqID", DbType.Int32) {Value = seqID},
                                     new SQLiteParameter("@ImportCharge", DbType.Double)
                                         {Value = internationalShippingServiceTemplate.ImportCharge},
