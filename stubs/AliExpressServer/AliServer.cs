@@ -72,6 +72,7 @@ namespace AliExpressServer
             AddProductRoutes();
             AddOrderRoutes();
             AddMarketingRoutes();
+            AddIssueRoutes();
             AddQimenProductRoutes();
             AddLogisticsRoutes();
         }
@@ -136,6 +137,7 @@ namespace AliExpressServer
                     LoadProductData(GetShop(item.Name), item.Value);
                     LoadOrderData(GetShop(item.Name), item.Value);
                     LoadMarketingData(GetShop(item.Name), item.Value);
+                    LoadIssueData(GetShop(item.Name), item.Value);
                 }
             }
         }
