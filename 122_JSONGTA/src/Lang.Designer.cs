@@ -20,6 +20,14 @@ namespace JSON.GTA
         public static global::System.Globalization.CultureInfo Culture { get; set; }
 
         /// <summary>
+        /// 请至少选择一个分组
+        /// </summary>
+        public static string MustSelectAGroup
+        {
+            get { return ResourceManager.GetString("MustSelectAGroup", Culture); }
+        }
+
+        /// <summary>
         /// 将清除店铺的授权信息，清除后需要重新授权。
         /// </summary>
         public static string ClearTokenInfo
@@ -425,6 +433,30 @@ namespace JSON.GTA
         public static string ChooseAtLeastOneMessageTypes
         {
             get { return ResourceManager.GetString("ChooseAtLeastOneMessageTypes", Culture); }
+        }
+
+        /// <summary>
+        /// 站内信
+        /// </summary>
+        public static string AliMsgSourcesMsgCenter
+        {
+            get { return ResourceManager.GetString("AliMsgSourcesMsgCenter", Culture); }
+        }
+
+        /// <summary>
+        /// 正在同步{0}，第{1}/{2}个…
+        /// </summary>
+        public static string SynchronizeProgress
+        {
+            get { return ResourceManager.GetString("SynchronizeProgress", Culture); }
+        }
+
+        /// <summary>
+        /// 正在标记{0}，第{1}/{2}个…
+        /// </summary>
+        public static string MarkProgress
+        {
+            get { return ResourceManager.GetString("MarkProgress", Culture); }
         }
 
         /// <summary>
