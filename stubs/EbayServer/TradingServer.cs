@@ -183,6 +183,8 @@ namespace EbayServer
                     return Success(call, _shippingServices.Select(s => new XElement(s)));
                 case "GetSellerList":
                     return GetSellerList(request);
+                case "GetMyeBaySelling":
+                    return GetMyeBaySelling(request);
                 case "UploadSiteHostedPictures":
                     return Success(call, new XElement("SiteHostedPictureDetails",
                         new XElement("PictureName", (string)request.Element("PictureName")),
@@ -297,6 +299,22 @@ namespace EbayServer
             return Success("GetSellerList",
                 new XElement("PaginationResult", new XElement("TotalNumberOfPages", (list.Count + perPage - 1) / perPage), new XElement("TotalNumberOfEntries", list.Count)),
                 new XElement("ItemArray", list.Skip((pageNumber - 1) * perPage).Take(perPage).Select(i => new XElement(i))));
+        }
+
+        /// <summary>
+        /// My eBay selling: the active listings, a page at a time, with what is left of each.
+        /// </summary>
+        XElement GetMyeBaySelling(XElement request)
+        {
+            var page = request.Element("ActiveList")?.Element("Pagination");
+            int perPage = Math.Max(1, (int?)page?.Element("EntriesPerPage") ?? 100);
+            int pageNumber = Math.Max(1, (int?)page?.Element("PageNumber") ?? 1);
+            var list = _items.Values.Where(i => (string)i.Element("SellingStatus")?.Element("ListingStatus") == "Active").ToList();
+            return Success("GetMyeBaySelling", new XElement("ActiveList",
+                new XElement("ItemArray", list.Skip((pageNumber - 1) * perPage).Take(perPage).Select(i => new XElement("Item",
+                    i.Element("ItemID"), i.Element("Title"), i.Element("SKU"),
+                    new XElement("QuantityAvailable", ((int?)i.Element("Quantity") ?? 0) - ((int?)i.Element("SellingStatus")?.Element("QuantitySold") ?? 0))))),
+                new XElement("PaginationResult", new XElement("TotalNumberOfPages", (list.Count + perPage - 1) / perPage), new XElement("TotalNumberOfEntries", list.Count))));
         }
 
         /// <summary>

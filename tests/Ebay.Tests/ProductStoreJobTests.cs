@@ -37,8 +37,10 @@ namespace Ebay.Tests
                 server.AddListing(Fixtures.Listing());
                 var bll = ProductBLL.CreateInstance(shop);
                 bll.BeginInitialize(); // the page loads the store first
-                bll.DownloadProduct(DateTime.Now.AddDays(-30), DateTime.Now, false, true, 0, null);
-                // a second download covers the stored listing instead of adding it again
+                // the listings on sale, as the page downloads them
+                bll.DownloadProduct(DateTime.Now.AddDays(-30), DateTime.Now, true, true, 0, null);
+                Assert.Equal(10, Assert.Single(bll.Data).QuantityAvailable);
+                // all listings of a period: the stored one is covered, not added again
                 bll.DownloadProduct(DateTime.Now.AddDays(-30), DateTime.Now, false, true, 0, null);
 
                 bll.BeginInitialize();
