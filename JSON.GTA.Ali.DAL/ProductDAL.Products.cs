@@ -14,6 +14,11 @@ namespace JSON.GTA.Ali.DAL
         IList<AliProduct> GetProductList(bool isSummary, int[] localIds = null, long? productId = null);
 
         /// <summary>
+        /// 同上（productId 为 0 时不限线上编号）；商品的标记换为程序标记（marks）中编号相同的那些
+        /// </summary>
+        IList<AliProduct> GetProductList(bool isSummary, int[] localIds, long productId, JSON.GTA.API.Contract.MemberMark[] marks);
+
+        /// <summary>
         /// 保存从线上下载的商品：按线上编号对应本地商品，没有时新增；isCover 为否时本地修改过的商品不被覆盖。返回本地编号
         /// </summary>
         int SaveDownloaded(AliProduct product, bool isCover);
@@ -43,8 +48,36 @@ namespace JSON.GTA.Ali.DAL
             }
         }
 
+        public IList<AliProduct> GetProductList(bool isSummary, int[] localIds, long productId, JSON.GTA.API.Contract.MemberMark[] marks)
+        {
+            IList<AliProduct> products = GetProductList(isSummary, localIds, productId > 0 ? productId : (long?)null);
+            if (marks != null)
+            {
+                foreach (var product in products.Where(p => p.Marks != null && p.Marks.Count > 0))
+                    product.Marks = new JSON.GTA.API.Contract.MarkCollection(product.Marks
+                        .Select(m => marks.FirstOrDefault(k => k.SeqId == m.SeqId)).Where(m => m != null).ToArray());
+            }
+            return products;
+        }
+
         private AliProduct ReadProduct(DataRow row, bool isSummary)
         {
+            // 整件保存过的商品从 DATA 列读出，本地编号、状态与标记以列为准
+            string data = Db.Has(row, "DATA") ? Db.Str(row, "DATA") : null;
+            if (!string.IsNullOrEmpty(data))
+            {
+                AliProduct whole = FromJson<AliProduct>(data);
+                whole.ID = Db.Int(row, "ID");
+                whole.ShopId = CurrentShop.ShopId;
+                whole.LocalState = Db.Enum(row, "LOCAL_STATE", LocalState.None);
+                whole.OnlineState = Db.LongN(row, "ONLINE_STATE") == null ? (ProductOnlineState?)null : (ProductOnlineState)Db.Long(row, "ONLINE_STATE");
+                string marks = Db.Str(row, "MARKS");
+                if (!string.IsNullOrEmpty(marks))
+                    whole.Marks = new JSON.GTA.API.Contract.MarkCollection(FromJson<JSON.GTA.API.Contract.MemberMark[]>(marks));
+                if (isSummary)
+                    whole.Detail = null;
+                return whole;
+            }
             long groupId = Db.Long(row, "GROUP_ID");
             string images = Db.Str(row, "IMAGES");
             return new AliProduct
@@ -103,6 +136,7 @@ namespace JSON.GTA.Ali.DAL
                 { "ONLINE_STATE", product.OnlineState },
                 { "GMT_CREATE", product.GmtCreate },
                 { "UPDATE_DATE", DateTime.Now },
+                { "DATA", ToJson(product) },
             };
             lock (Db.GetLock(CurrentShop.ProductConnectionString))
             {
