@@ -229,5 +229,14 @@ namespace JSON.GTA.Ali.Converter {
                 return ResourceManager.GetString("UnPrintedText", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   查找类似 折后价： 的本地化字符串。
+        /// </summary>
+        internal static string ProductDiscountPriceTitle {
+            get {
+                return ResourceManager.GetString("ProductDiscountPriceTitle", resourceCulture);
+            }
+        }
     }
 }

@@ -1,6 +1,7 @@
 using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
 using JSON.GTA.ControlLibrary;
+using JSON.GTA.Entity;
 using JSON.GTA.Entity.Filter;
 using JSON.GTA.Utilities;
 using System;

@@ -10,6 +10,7 @@ using JSON.GTA.Ali.BLL;
 using JSON.GTA.BLL;
 using HtmlAgilityPack;
 using JSON.GTA.API.Contract;
+using Product = JSON.GTA.Ali.BLL.Product;
 namespace JSON.GTA.Ali.Views
 {
     /// <summary>
