@@ -112,32 +112,11 @@ namespace JSON.GTA.Ali.DAL
 
         public int SaveDownloaded(AliProduct product, bool isCover)
         {
-            var values = new Dictionary<string, object>
-            {
-                { "PRODUCT_ID", product.ProductId },
-                { "SUBJECT", product.Subject },
-                { "CATEGORY_ID", product.CategoryId },
-                { "GROUP_ID", product.GroupIds == null || product.GroupIds.Count == 0 ? 0L : product.GroupIds[0] },
-                { "IMAGES", product.Images == null ? null : string.Join(";", product.Images.Where(i => i != null).Select(i => i.ImageUri)) },
-                { "PRODUCT_PRICE", product.ProductPrice },
-                { "MIN_PRICE", product.MinPrice },
-                { "MAX_PRICE", product.MaxPrice },
-                { "DETAIL", product.Detail },
-                { "KEYWORD", product.Keyword },
-                { "PRODUCT_UNIT", product.UnitID },
-                { "DELIVERY_TIME", product.DeliveryTime },
-                { "TEMPLATE_ID", product.FreightTemplateId },
-                { "PROMISETEMPLATEID", product.PromiseTemplateID },
-                { "GROSS_WEIGHT", product.GrossWeight },
-                { "PACKAGE_LENGTH", product.PackageLength },
-                { "PACKAGE_WIDTH", product.PackageWidth },
-                { "PACKAGE_HEIGHT", product.PackageHeight },
-                { "LOCAL_STATE", LocalState.None },
-                { "ONLINE_STATE", product.OnlineState },
-                { "GMT_CREATE", product.GmtCreate },
-                { "UPDATE_DATE", DateTime.Now },
-                { "DATA", ToJson(product) },
-            };
+            var values = Columns(product);
+            values["LOCAL_STATE"] = LocalState.None;
+            // 下载的商品不带本地的 SKU 编码、错误信息和标记
+            foreach (var local in new[] { "SKU_CODE", "ERROR_MESSAGE", "MARKS" })
+                values.Remove(local);
             lock (Db.GetLock(CurrentShop.ProductConnectionString))
             {
                 using (var connection = Db.Open(CurrentShop.ProductConnectionString, Db.ProductScript))
