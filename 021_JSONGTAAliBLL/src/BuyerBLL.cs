@@ -126,7 +126,7 @@ namespace JSON.GTA.Ali.BLL
         /// <summary>
         /// 在后台读出店铺的买家，读完由 LoadDatasCallback 发布到 Items。
         /// </summary>
-        private void LoadDatas()
+        public void LoadDatas()
         {
             IsWaiting = true;
             ThreadProxy.Execute<IEnumerable<BuyerPersonInfo>>(() => _dal.GetBuyers(CurrentShop), LoadDatasCallback);

@@ -1,5 +1,5 @@
 namespace JSON.GTA.Ali.Views {
-    using GTA.Collect.Model;
+    using AppContext = JSON.GTA.AppContext;
     using HtmlAgilityPack;
     using JSON.DataTableConverter;
     using JSON.GTA.Ali.API;

@@ -15,6 +15,7 @@ using System.Windows.Input;
 
 namespace JSON.GTA.Ali.Views
 {
+    using TradeOrder = JSON.GTA.Ali.Entity.TradeOrder;
     /// <summary>
     /// TradeDetails.xaml 的交互逻辑
     /// </summary>
@@ -98,7 +99,7 @@ namespace JSON.GTA.Ali.Views
                 var logisticsList = new List<Ali.Entity.TradeLogistics>();
                 try
                 {
-                    if (this.Buyer != null && !this.Buyer.BuyerLoginId.IsNullOrWhiteSpace())
+                    if (this.Buyer != null && !string.IsNullOrWhiteSpace(this.Buyer.BuyerLoginId))
                     {
                         var orders = ApiClient.GetTradeClient().GetOrderList2(this.CurrentShop.ShopId, this.Buyer.BuyerLoginId);
                         var total = orders.Count();
@@ -118,7 +119,7 @@ namespace JSON.GTA.Ali.Views
                                 // Pay amount and currency come from the summary list rather than
                                 // from the detailed order, so they overwrite whatever the detailed
                                 // record holds.
-                                order.PayAmount = item.PayAmount;
+                                order.PayAmount = (double)item.PayAmount;
                                 order.Currency = item.Currency;
                                 orderList.Add(order);
                                 if (order.TradeProdcuts != null) productList.AddRange(order.TradeProdcuts);

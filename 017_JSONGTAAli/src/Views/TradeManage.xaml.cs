@@ -22,6 +22,8 @@ using System.Windows.Input;
 
 namespace JSON.GTA.Ali.Views
 {
+    using API = JSON.GTA.API;
+    using Controls = JSON.GTA.Controls;
     public partial class TradeManage : Page
     {
         #region Variables
@@ -202,7 +204,7 @@ namespace JSON.GTA.Ali.Views
                 // are joined one per line.
                 if (ClipboardUtility.SetText(string.Join(Environment.NewLine, items.Select(i => i.BuyerLoginId))))
                 {
-                    JSON.GTA.ControlLibrary.MessageBoxHelper.ShowMessage(JSON.GTA.Controls.Lang.CopySucceed);
+                    JSON.GTA.ControlLibrary.MessageBoxHelper.ShowMessage(lang.CopySucceedMessage);
                 }
             }
         }
@@ -214,7 +216,7 @@ namespace JSON.GTA.Ali.Views
                 var items = listView.GetSelectedItems<SmtBuyer2>();
                 if (ClipboardUtility.SetText(string.Join(Environment.NewLine, items.Select(i => i.LastOrderId))))
                 {
-                    JSON.GTA.ControlLibrary.MessageBoxHelper.ShowMessage(JSON.GTA.Controls.Lang.CopySucceed);
+                    JSON.GTA.ControlLibrary.MessageBoxHelper.ShowMessage(lang.CopySucceedMessage);
                 }
             }
         }
@@ -229,7 +231,7 @@ namespace JSON.GTA.Ali.Views
                 var items = listView.GetSelectedItems<SmtBuyer2>();
                 if (ClipboardUtility.SetText(string.Join(Environment.NewLine, items.Select(i => i.BuyerName))))
                 {
-                    JSON.GTA.ControlLibrary.MessageBoxHelper.ShowMessage(JSON.GTA.Controls.Lang.CopySucceed);
+                    JSON.GTA.ControlLibrary.MessageBoxHelper.ShowMessage(lang.CopySucceedMessage);
                 }
             }
         }
@@ -243,7 +245,7 @@ namespace JSON.GTA.Ali.Views
                 var items = listView.GetSelectedItems<SmtBuyer2>();
                 if (ClipboardUtility.SetText(string.Join(Environment.NewLine, items.Select(i => i.BuyerEmail))))
                 {
-                    JSON.GTA.ControlLibrary.MessageBoxHelper.ShowMessage(JSON.GTA.Controls.Lang.CopySucceed);
+                    JSON.GTA.ControlLibrary.MessageBoxHelper.ShowMessage(lang.CopySucceedMessage);
                 }
             }
         }
@@ -341,7 +343,7 @@ namespace JSON.GTA.Ali.Views
             {
                 string exceTemplatelPath = Path.Combine(AppContext.CurrentShop.PlatformPath, "ExcelTemplates", "Trade");
                 var sheets = new[] { new ExportSheet(ExportDataSource.物流, new List<ExportColumn>(ExportColumn.CreateItems(Enum.GetValues(typeof(BuyerMsgColumn)).Cast<BuyerMsgColumn>().ToArray()).ToArray())) };
-                ExportExcelDialog exportSelector = new ExportExcelDialog(ShopType.阿里, sheets, null, exceTemplatelPath, "", false, false, false);
+                ExportExcelDialog exportSelector = new ExportExcelDialog(ShopType.Ali, sheets, null, exceTemplatelPath, "", false, false, false);
                 exportSelector.ShowDialog();
                 string saveFilePath;
 

@@ -22,6 +22,14 @@ namespace JSON.GTA
         /// </summary>
         public void Record(Enum function)
         {
+            Record(function, null);
+        }
+
+        /// <summary>
+        /// 记一次功能的使用，使用时间为 time（为空时取当前时间）
+        /// </summary>
+        public void Record(Enum function, DateTime? time)
+        {
             if (function == null)
                 return;
             try
@@ -31,7 +39,7 @@ namespace JSON.GTA
                     "UPDATE FunctionRecord SET Count = Count + 1, LastTime = @LastTime WHERE FunctionType = @FunctionType AND FunctionId = @FunctionId;",
                     new SQLiteParameter("@FunctionType", function.GetType().FullName),
                     new SQLiteParameter("@FunctionId", Convert.ToInt64(function)),
-                    new SQLiteParameter("@LastTime", DateTime.Now));
+                    new SQLiteParameter("@LastTime", time ?? DateTime.Now));
             }
             catch (Exception ex)
             {
