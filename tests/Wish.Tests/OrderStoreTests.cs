@@ -6,6 +6,7 @@ using System.Linq;
 using AppContext = JSON.GTA.AppContext;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
+using JSON.GTA.BasicLibrary;
 using JSON.GTA.DAL.DB;
 using JSON.GTA.Entity;
 using JSON.GTA.Tasks;
@@ -140,6 +141,66 @@ namespace Wish.Tests
             Assert.Null(found.Message);
             Assert.Null(missing.Invoice);
             Assert.Equal(JSON.GTA.Lang.NotFoundPackage, missing.Message);
+        }
+
+        [Fact]
+        public void ImportedTrackingNumbersReachTheStore()
+        {
+            _fixture.Server.AddMerchant("merchant-import");
+            _fixture.AddOrder("merchant-import", "i-1", "CONFIRMED", 1);
+            ProgramHost.Run(ImportTrackingNumbers, "merchant", "merchant-import", "token", _fixture.Server.IssueToken("merchant-import"));
+        }
+
+        /// <summary>
+        /// A sheet row (package id, tracking number, shipping way, weight) read into a
+        /// LogisticsInfo as ImprotPackageTrackingNumber reads it, then saved by the batch window's
+        /// view model that the order page opens with the import's result.
+        /// </summary>
+        static void ImportTrackingNumbers()
+        {
+            WishShop wishShop;
+            var bll = OpenOrderStore(out wishShop);
+            var invoice = new WishInvoice(new JSON.GTA.Wish.API.OrderAPI().GetOneOrder("i-1", wishShop), wishShop);
+            DALFactory.CreateOrderDAL(AppContext.AssociatedShops[0]).SaveInvoice(invoice);
+            bll.EndInitialize(bll.BeginInitialize());
+            AppContext.CurrentShop = AppContext.AssociatedShops[0];
+            // the seller answers yes when the store's logistics differ from the marketplace's
+            typeof(UserInterfaceFactory).GetField("_message", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, new Confirming());
+
+            var row = new JSON.GTA.Wish.ViewModels.LogisticsInfo();
+            row.PackageId = invoice.PackageID;
+            row.TrackingNumber = "RR987654321CN";
+            row.ShippingType = "ChinaAirPost";
+            row.GrossWeight = 0.25;
+            Assert.NotNull(row.Invoice);
+            var model = new JSON.GTA.Wish.ViewModels.BatchInputLogisticsViewModels(new[] { row });
+            var saved = new System.Threading.ManualResetEvent(false);
+            model.SaveFinish += (sender, e) => saved.Set();
+
+            model.SaveLogistics();
+
+            Assert.True(saved.WaitOne(10000));
+            WishInvoice stored = OrderBLL.CreateInstance(AppContext.AssociatedShops[0]).BeginInitialize().Single();
+            Assert.Equal("RR987654321CN", stored.TrackingNumber);
+            Assert.Equal("ChinaAirPost", stored.ShippingProvider);
+            Assert.Equal(0.25, stored.Weight);
+        }
+
+        class Confirming : MarshalByRefObject, JSON.GTA.IUserInterface.IMessage
+        {
+            public void ShowMessage(string message) { throw new InvalidOperationException(message); }
+            public void ShowMessage(Exception ex) { throw ex; }
+            public void ShowErrorMessage(string message) { throw new InvalidOperationException(message); }
+            public void ShowMessage(string title, string message) { throw new InvalidOperationException(message); }
+            public void ShowDialogMessage(string message) { }
+            public void ShowDialogMessage(string title, string message) { }
+            public bool Confirm(string title, string message) { return true; }
+            public bool Confirm(string message) { return true; }
+            public bool ConfirmYesNo(string title, string message) { return true; }
+            public bool ConfirmYesNo(string message) { return true; }
+            public bool? ConfirmYesNoCancel(string title, string message) { return true; }
+            public bool? ConfirmYesNoCancel(string message) { return true; }
+            public string ShowDialogWindow(string title, string message, string[] buttons, string defaultButton, string cancelButton) { return defaultButton; }
         }
     }
 }
