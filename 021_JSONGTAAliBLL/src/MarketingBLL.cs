@@ -17,7 +17,7 @@ namespace JSON.GTA.Ali.BLL
     /// 店铺营销活动的业务处理（营销活动管理界面的数据源）：本地保存的活动按状态分类，
     /// 从线上下载活动、新建活动、删除活动中已下架的商品、给单品折扣活动补库存，以及收藏的营销产品模板。
     /// </summary>
-    public class MarketingBLL : INotifyPropertyChanged
+    public class MarketingBLL : JSON.GTA.ControlLibrary.ProcessViewModelBase
     {
         private static readonly Dictionary<long, MarketingBLL> _instances = new Dictionary<long, MarketingBLL>();
 
@@ -25,8 +25,6 @@ namespace JSON.GTA.Ali.BLL
         private readonly IMarketingDAL _dal;
         private readonly string _templatePath;
         private Category _selectedCategory;
-        private bool _isWaiting;
-        private string _waitMessage;
         private bool _hasSell;
 
         private MarketingBLL(OnlineShop shop)
@@ -62,15 +60,6 @@ namespace JSON.GTA.Ali.BLL
 
         #region 属性
 
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        protected virtual void OnPropertyChanged(string propertyName)
-        {
-            var handler = PropertyChanged;
-            if (handler != null)
-                handler(this, new PropertyChangedEventArgs(propertyName));
-        }
-
         public event EventHandler<ChangedEventArgs<Category>> SelectedCategoryChanged;
 
         /// <summary>
@@ -104,32 +93,6 @@ namespace JSON.GTA.Ali.BLL
         /// 收藏的营销产品模板
         /// </summary>
         public ObservableCollection<PromotionProductTemplate> MarketTemps { get; private set; }
-
-        public bool IsWaiting
-        {
-            get { return _isWaiting; }
-            set
-            {
-                if (_isWaiting != value)
-                {
-                    _isWaiting = value;
-                    OnPropertyChanged("IsWaiting");
-                }
-            }
-        }
-
-        public string WaitMessage
-        {
-            get { return _waitMessage; }
-            set
-            {
-                if (_waitMessage != value)
-                {
-                    _waitMessage = value;
-                    OnPropertyChanged("WaitMessage");
-                }
-            }
-        }
 
         /// <summary>
         /// 只给商品自身有库存的 SKU 设置活动库存（其余 SKU 的活动库存为 0）

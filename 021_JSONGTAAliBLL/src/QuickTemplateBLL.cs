@@ -17,7 +17,7 @@ namespace JSON.GTA.Ali.BLL
     /// 线上发货的快速模板：风险国家表（平台目录下 RiskRates.json：[{"CountryCode","CountryName","Level"}]，
     /// 第一次用到时读出），账号的自定义运费模板（程序服务器的 LogisticsFreight）。
     /// </summary>
-    public partial class QuickTemplateBLL : INotifyPropertyChanged
+    public partial class QuickTemplateBLL : JSON.GTA.ControlLibrary.ProcessViewModelBase
     {
         private static readonly Lazy<QuickTemplateBLL> _instance = new Lazy<QuickTemplateBLL>(() => new QuickTemplateBLL());
 
@@ -112,40 +112,5 @@ namespace JSON.GTA.Ali.BLL
             return true;
         }
         #endregion
-
-        #region 等待
-        private bool _isWaiting;
-
-        public bool IsWaiting
-        {
-            get { return _isWaiting; }
-            set
-            {
-                _isWaiting = value;
-                OnPropertyChanged("IsWaiting");
-            }
-        }
-
-        private string _waitMessage;
-
-        public string WaitMessage
-        {
-            get { return _waitMessage; }
-            set
-            {
-                _waitMessage = value;
-                OnPropertyChanged("WaitMessage");
-            }
-        }
-        #endregion
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        protected void OnPropertyChanged(string propertyName)
-        {
-            var handler = this.PropertyChanged;
-            if (handler != null)
-                handler(this, new PropertyChangedEventArgs(propertyName));
-        }
     }
 }

@@ -9,7 +9,7 @@ namespace JSON.GTA.ControlLibrary
     /// <summary>
     /// 添加、编辑或复制一个尺码模板（EditSizeTemplate）：尺码表按行编辑，格之间用 Tab 或逗号分开，首行为表头
     /// </summary>
-    public class SizeTemplateViewModel : INotifyPropertyChanged
+    public class SizeTemplateViewModel : ProcessViewModelBase
     {
         public SizeTemplateViewModel(SizeTemplateListModel sizeTemplate = null, bool isCopy = false)
         {
@@ -103,41 +103,6 @@ namespace JSON.GTA.ControlLibrary
         {
             SizeTemplateInfo.TemplateId = ApiClient.GetSizeTemplateClient().Save(SizeTemplateInfo);
             return SizeTemplateInfo.TemplateId > 0;
-        }
-
-        private bool _isWaiting;
-        public bool IsWaiting
-        {
-            get { return _isWaiting; }
-            set
-            {
-                if (_isWaiting != value)
-                {
-                    _isWaiting = value;
-                    OnPropertyChanged("IsWaiting");
-                }
-            }
-        }
-
-        private string _waitMessage;
-        public string WaitMessage
-        {
-            get { return _waitMessage; }
-            set
-            {
-                if (_waitMessage != value)
-                {
-                    _waitMessage = value;
-                    OnPropertyChanged("WaitMessage");
-                }
-            }
-        }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        protected void OnPropertyChanged(string propertyName)
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }
