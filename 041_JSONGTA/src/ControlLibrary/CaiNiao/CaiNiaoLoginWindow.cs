@@ -93,7 +93,7 @@ namespace JSON.GTA.ControlLibrary.CaiNiao
             }
             else
             {
-                MessageBoxHelper.ShowMessage(JSON.GTA.ControlLibrary.Lang.LoginFailMessage);
+                MessageBoxHelper.ShowMessage(JSON.GTA.Lang.LoginFailMessage);
             }
         }
 

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using JSON.GTA.BLL;
 using JSON.GTA.Utilities;
 using JSON.GTA.Entity.CaiNiao;
+using UserInterfaceFactory = JSON.GTA.BasicLibrary.UserInterfaceFactory;
 
 namespace JSON.GTA.ControlLibrary.CaiNiao
 {

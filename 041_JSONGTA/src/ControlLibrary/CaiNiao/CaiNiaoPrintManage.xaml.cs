@@ -7,6 +7,7 @@ using System.Windows.Documents;
 using System.Diagnostics;
 using JSON.GTA.API.Contract;
 using JSON.GTA.Entity.CaiNiao;
+using UserInterfaceFactory = JSON.GTA.BasicLibrary.UserInterfaceFactory;
 using JSON.GTA.Entity;
 using JSON.GTA.BLL;
 using JSON.GTA.Utilities;
