@@ -228,6 +228,14 @@ namespace JSON.GTA.Entity.CaiNiao
         /// </summary>
         public string OrderId { get; private set; }
 
+        /// <summary>
+        /// 订单号：扫描打印时按它查找订单（MSOrderManage.ShowPrintPrompt），即 OrderId
+        /// </summary>
+        public string JosOrderNo
+        {
+            get { return OrderId; }
+        }
+
         public string ShopIdentity { get; private set; }
 
         public string ShopName { get; private set; }
