@@ -15,11 +15,10 @@ namespace EbayServer
     /// <summary>
     /// The eBay trading API and PayPal NVP stand-in, holding the seller's orders and listings in memory.
     /// </summary>
-    public class TradingServer : IDisposable
+    public class TradingServer : CarrierServers.StandInServer
     {
         public static readonly XNamespace Ns = "urn:ebay:apis:eBLBaseComponents";
 
-        readonly HttpListener _listener = new HttpListener();
         readonly string _token;
         readonly List<XElement> _orders = new List<XElement>();
         readonly Dictionary<string, XElement> _items = new Dictionary<string, XElement>();
@@ -29,29 +28,15 @@ namespace EbayServer
         int _nextPicture = 1;
 
         public TradingServer(int port, string token)
+            : base(port)
         {
-            Port = port;
             _token = token;
-            _listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", port));
         }
-
-        public int Port { get; private set; }
 
         /// <summary>
         /// The seller token the server accepts.
         /// </summary>
         public string Token { get { return _token; } }
-
-        public void Start()
-        {
-            _listener.Start();
-            new Thread(Listen) { IsBackground = true }.Start();
-        }
-
-        public void Dispose()
-        {
-            try { _listener.Close(); } catch (ObjectDisposedException) { }
-        }
 
         /// <summary>
         /// Holds an order (a GetOrders &lt;Order&gt; element, with or without the eBay namespace).
@@ -105,22 +90,9 @@ namespace EbayServer
             }
         }
 
-        void Listen()
+        protected override void Handle(HttpListenerContext context)
         {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = _listener.GetContext(); }
-                catch (Exception) { return; }
-                ThreadPool.QueueUserWorkItem(_ => Answer(context));
-            }
-        }
-
-        void Answer(HttpListenerContext context)
-        {
-            string body;
-            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-                body = reader.ReadToEnd();
+            string body = ReadBody(context);
             string reply, type = "text/xml";
             try
             {
@@ -144,11 +116,7 @@ namespace EbayServer
             {
                 reply = Failure("Request", "10007", ex.Message).ToString();
             }
-            byte[] bytes = Encoding.UTF8.GetBytes(reply);
-            context.Response.ContentType = type;
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
+            Reply(context, reply, type);
         }
 
         XElement Trading(string call, XElement request)

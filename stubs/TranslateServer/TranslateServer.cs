@@ -1,27 +1,22 @@
 // Stand-in for the Google (translate_a/t) and Youdao (translate) translation servers, which can't
-// be had here: an HttpListener on 127.0.0.1 that answers the form posts of 112's providers in the
+// be had here: a StandInServer on 127.0.0.1 that answers the form posts of 112's providers in the
 // reply shapes they read, translating each line by a glossary (longest phrase first; words it
 // doesn't know pass unchanged).
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using System.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace TranslateServer
 {
-    public sealed class TranslateServer : IDisposable
+    public sealed class TranslateServer : CarrierServers.StandInServer
     {
-        private readonly HttpListener _listener = new HttpListener();
         private readonly KeyValuePair<string, string>[] _glossary;
-        private readonly Thread _thread;
 
         /// <summary>
         /// glossary: source phrase → its translation (one language pair, as a test needs it)
@@ -29,21 +24,15 @@ namespace TranslateServer
         public TranslateServer(IDictionary<string, string> glossary)
         {
             _glossary = glossary.OrderByDescending(p => p.Key.Length).ToArray();
-            Port = FreePort();
-            _listener.Prefixes.Add(Uri);
-            _listener.Start();
-            _thread = new Thread(Serve) { IsBackground = true };
-            _thread.Start();
+            Start(FreePort());
         }
-
-        public int Port { get; private set; }
 
         /// <summary>
         /// The base address to give the program (setting TranslateServerUri).
         /// </summary>
         public string Uri
         {
-            get { return "http://127.0.0.1:" + Port + "/"; }
+            get { return Address; }
         }
 
         /// <summary>
@@ -51,64 +40,21 @@ namespace TranslateServer
         /// </summary>
         public List<string> Requests = new List<string>();
 
-        private static int FreePort()
+        protected override void Handle(HttpListenerContext context)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
-        private void Serve()
-        {
-            while (_listener.IsListening)
+            NameValueCollection form = HttpUtility.ParseQueryString(ReadBody(context), Encoding.UTF8);
+            string path = context.Request.Url.AbsolutePath;
+            if (path.EndsWith("/translate_a/t"))
             {
-                HttpListenerContext context;
-                try
-                {
-                    context = _listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                try
-                {
-                    string body;
-                    using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-                    {
-                        body = reader.ReadToEnd();
-                    }
-                    NameValueCollection form = HttpUtility.ParseQueryString(body, Encoding.UTF8);
-                    string path = context.Request.Url.AbsolutePath;
-                    string reply;
-                    if (path.EndsWith("/translate_a/t"))
-                    {
-                        reply = Google(form);
-                    }
-                    else if (path.EndsWith("/translate"))
-                    {
-                        reply = Youdao(form);
-                    }
-                    else
-                    {
-                        context.Response.StatusCode = 404;
-                        reply = "";
-                    }
-                    byte[] bytes = Encoding.UTF8.GetBytes(reply);
-                    context.Response.ContentType = "text/plain; charset=utf-8";
-                    context.Response.ContentLength64 = bytes.Length;
-                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                }
-                catch (Exception)
-                {
-                    context.Response.StatusCode = 500;
-                }
-                finally
-                {
-                    context.Response.Close();
-                }
+                Reply(context, Google(form), "text/plain");
+            }
+            else if (path.EndsWith("/translate"))
+            {
+                Reply(context, Youdao(form), "text/plain");
+            }
+            else
+            {
+                Reply(context, "", "text/plain", 404);
             }
         }
 
@@ -158,12 +104,6 @@ namespace TranslateServer
                 }
             }
             return result.ToString();
-        }
-
-        public void Dispose()
-        {
-            _listener.Stop();
-            _listener.Close();
         }
     }
 }
