@@ -167,6 +167,15 @@ namespace JSON.GTA.BLL
             AsyncTranslate(text, isHtml, LanguagesEnum.Auto, LanguagesEnum.English, callback);
         }
 
+        /// <summary>
+        /// 同上，带调用方的状态（126 Wish 采集导入的翻译按钮）
+        /// </summary>
+        public void AsyncTranslate(string text, bool isHtml, Action<bool, string> callback, object userState)
+        {
+            ThreadProxy.Execute(() => isHtml ? TranslateForHtml(text, LanguagesEnum.Auto, LanguagesEnum.English) : Translate(text, LanguagesEnum.Auto, LanguagesEnum.English),
+                result => callback?.Invoke(!result.HasError, result.HasError ? result.Error.Message : result.Result as string), userState);
+        }
+
         public void AsyncTranslate(string text, LanguagesEnum SourceLang, LanguagesEnum TargetLang, Action<bool, string> callback)
         {
             AsyncTranslate(text, false, SourceLang, TargetLang, callback);

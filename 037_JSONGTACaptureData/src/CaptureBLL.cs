@@ -19,6 +19,26 @@ namespace JSON.GTA.CaptureData.Bll
     {
         private static ICaptureData[] _engines;
         private readonly ProductDAL _dal = new ProductDAL();
+        private OnlineShop _currentShop;
+
+        /// <summary>
+        /// 导入到该店铺的采集箱操作（UploadImportRecord 记在这个店铺名下）
+        /// </summary>
+        public static CaptureBLL CreateInstance(OnlineShop currentShop)
+        {
+            return new CaptureBLL { _currentShop = currentShop };
+        }
+
+        /// <summary>
+        /// 记下这些采集箱商品（ProductLocalId）已导入当前店铺（采集箱列表的 已导入）
+        /// </summary>
+        public void UploadImportRecord(int[] productLocalIds)
+        {
+            foreach (int localId in productLocalIds)
+            {
+                _dal.AddProductToAliShop(new CaptureProduct { ProductLocalId = localId }, _currentShop);
+            }
+        }
 
         /// <summary>
         /// 采集插件

@@ -243,8 +243,21 @@ namespace JSON.GTA.Wish.BLL
         public OnlineShop ImgShop
         {
             get { return _imgShop; }
-            set { if (_imgShop != value) { _imgShop = value; OnPropertyChanged("ImgShop"); } }
+            set
+            {
+                if (_imgShop != value)
+                {
+                    _imgShop = value;
+                    ImgBLL = value == null ? null : new JSON.GTA.Ali.BLL.ImageBLL(value);
+                    OnPropertyChanged("ImgShop");
+                }
+            }
         }
+
+        /// <summary>
+        /// 关联店铺的图片银行（021 ImageBLL）；没有关联店铺时为 null
+        /// </summary>
+        public JSON.GTA.Ali.BLL.ImageBLL ImgBLL { get; set; }
 
         private string _groupName;
         /// <summary>

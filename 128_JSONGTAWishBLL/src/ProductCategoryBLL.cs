@@ -269,7 +269,7 @@ namespace JSON.GTA.Wish.BLL
         /// <param name="categoryId"></param>
         /// <param name="isRefresh"></param>
         /// <returns></returns>
-        public ProductAttr[] GetCategoryAttrs(long categoryId, bool isRefresh)
+        public ProductAttr[] GetCategoryAttrs(long categoryId, bool isRefresh = false)
         {
             WishShop shop = this.shopBLL.EnableShop?.FirstOrDefault(s => !s.ShopToken.IsEmpty());
 

@@ -1147,5 +1147,11 @@ namespace JSON.GTA.Wish.Entity
         ImplantUpload = PartialSuccess,
         UploadFailed = PublishFail,
         Both = None,
+        // 126 产品编辑（未发布的存为上架，已发布的存为修改）、采集导入
+        Upload = New,
+        Modified = Changed,
+        Native = New,
+        审核通过待发布 = New,
+        编辑中 = Draft,
     }
 }

@@ -50,6 +50,13 @@ namespace JSON.GTA.Wish.Entity{
 		TextBox = FREE_TEXT,
 		SuggestBox = SINGLE_SELECTION,
 		MultiSelect = MULTI_SELECTION,
+		// 同一输入方式的其它名称（126 产品编辑、采集导入）
+		ShortText = FREE_TEXT,
+		Input = FREE_TEXT,
+		SingleSelection = SINGLE_SELECTION,
+		Select = SINGLE_SELECTION,
+		MuileSelection = MULTI_SELECTION,
+		MultipleSelect = MULTI_SELECTION,
 	}
 
 	public enum DataType
@@ -173,6 +180,9 @@ namespace JSON.GTA.Wish.Entity{
 		New = NEW,
 		Used = USED,
 		Refurbished = REFURBISHED,
+		// 126 产品编辑的新旧程度选项
+		Brand_New = NEW,
+		Like_New = USED,
 	}
 
 	/// <summary>
@@ -238,6 +248,13 @@ namespace JSON.GTA.Wish.Entity{
 		LithiumBattery = HAS_BATTERY,
 		Liquid = HAS_LIQUID,
 		Powder = HAS_POWDER,
+		// 126 报关信息的限运标签
+		[System.ComponentModel.DataAnnotations.Display(Name="高压")]
+		High_Voltage = 6,
+		[System.ComponentModel.DataAnnotations.Display(Name="含磁")]
+		Magnetic = 7,
+		[System.ComponentModel.DataAnnotations.Display(Name="尖锐物品")]
+		Sharp = 8,
 	}
 
 	/// <summary>

@@ -551,6 +551,40 @@ namespace JSON.GTA.Wish.Entity
         }
 
         /// <summary>
+        /// 按变体属性（如变体模板的 Color、尺码）生成变体：颜色值与其它属性值的每种组合一个变体；
+        /// 已有相同颜色、尺码的变体保留，其余旧变体去掉
+        /// </summary>
+        public void VariationsComputing(WishVariantsAttr[] attrs)
+        {
+            VariantsAttrs = attrs;
+            var colors = new string[] { null };
+            var sizes = new string[] { null };
+            foreach (var attr in attrs ?? new WishVariantsAttr[0])
+            {
+                if (attr == null || attr.AttrValues == null || attr.AttrValues.Length == 0)
+                    continue;
+                if (attr.AttrName == "Color" || attr.AttrName == "颜色")
+                    colors = attr.AttrValues;
+                else
+                    sizes = attr.AttrValues;
+            }
+            var variants = new List<WishProductVariants>();
+            foreach (var color in colors)
+            {
+                foreach (var size in sizes)
+                {
+                    if (color == null && size == null)
+                        continue;
+                    var old = Variants == null ? null : Variants.FirstOrDefault(v =>
+                        string.Equals(v.Color, color, StringComparison.CurrentCultureIgnoreCase)
+                        && string.Equals(v.Size, size, StringComparison.CurrentCultureIgnoreCase));
+                    variants.Add(old ?? new WishProductVariants(this) { isNew = true, Color = color, Size = size });
+                }
+            }
+            Variants = variants.ToArray();
+        }
+
+        /// <summary>
         /// Deep copy. Images, video, shipping prices, first-mile rows, warehouses and variants are
         /// cloned. CaptureMappingInfo, Attributes and Shop are shared by reference with the source.
         /// </summary>

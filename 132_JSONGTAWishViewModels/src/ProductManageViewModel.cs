@@ -397,6 +397,58 @@ namespace JSON.GTA.Wish.ViewModels
         }
 
         /// <summary>
+        /// 批量另存到所选店铺：每个产品、每个店铺一份新产品；没选店铺时存为不指定店铺的产品
+        /// </summary>
+        public void BatchSaveAs(WishProduct[] products, WishShop[] shops)
+        {
+            if (shops == null || shops.Length == 0)
+            {
+                BatchSaveAs(products);
+                return;
+            }
+            try
+            {
+                IsWaiting = true;
+                var tempProducts = products.SelectMany(p => shops.Select(shop =>
+                {
+                    WishProduct copyProduct = ClearProductID(p);
+                    copyProduct.Shop = shop;
+                    return copyProduct;
+                })).ToArray();
+                if (tempProducts.Length > 0)
+                {
+                    ProBLL.BatchSaveAs(tempProducts);
+                }
+            }
+            finally
+            {
+                IsWaiting = false;
+            }
+        }
+
+        /// <summary>
+        /// 把选中产品的网络图片下载到本地（后台任务）
+        /// </summary>
+        public void BatchDownloadImages(WishProduct[] products)
+        {
+            if (IsThereSelected(products) && MessageBoxHelper.Confirm("确定将选中产品的网络图片下载到本地（如果配置了自动加水印，下载的图片将会加水印）？"))
+            {
+                TaskEngine.AddTask(new GTATask("下载产品网络图片", new Action<WishProduct[], GTATask>(this.batchDownloadImages), true, true, products));
+            }
+        }
+
+        private void batchDownloadImages(WishProduct[] datas, GTATask task)
+        {
+            for (int i = 0; i < datas.Length; i++)
+            {
+                task.CheckIsPause();
+                task.Message = string.Format("正在下载第 {0}/{1} 个产品的网络图片…", i + 1, datas.Length);
+                ProBLL.GetOneProduct(datas[i], true);
+            }
+            task.Message = string.Format("已经下载完成 {0} 个产品的网络图片", datas.Length);
+        }
+
+        /// <summary>
         /// 清除产品中自己的ID
         /// </summary>
         /// <param name="Product">产品</param>

@@ -70,6 +70,16 @@ namespace GTA.Collect.Model.CollectBox
         public string Productmorekeyword2 { get; set; }
 
         /// <summary>
+        /// 父 SKU（导入 Wish 时为产品的 ParentSku）
+        /// </summary>
+        public string ParentSku { get; set; }
+
+        /// <summary>
+        /// 标签，逗号分隔（导入 Wish 时为产品的 Tags）
+        /// </summary>
+        public string Tags { get; set; }
+
+        /// <summary>
         /// 商品主图
         /// </summary>
         public string[] ProductImg { get; set; }

@@ -9,6 +9,28 @@ namespace JSON.GTA.ControlLibrary
     /// </summary>
     public static class ControlExpand
     {
+        /// <summary>
+        /// 可视树中（深度优先）第一个名为 childName 的 T 类型子元素；没有时为 null（模板里的命名元素没有字段，按名字找）
+        /// </summary>
+        public static T FindFirstVisualChild<T>(this DependencyObject obj, string childName) where T : FrameworkElement
+        {
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(obj); i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(obj, i);
+                T element = child as T;
+                if (element != null && element.Name == childName)
+                {
+                    return element;
+                }
+                element = FindFirstVisualChild<T>(child, childName);
+                if (element != null)
+                {
+                    return element;
+                }
+            }
+            return null;
+        }
+
         public static bool IsExistChildNode(this DependencyObject d, DependencyObject child)
         {
             for (DependencyObject obj2 = child; obj2 != null; obj2 = GetParent(obj2))

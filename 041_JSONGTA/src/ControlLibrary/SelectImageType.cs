@@ -17,6 +17,10 @@ namespace JSON.GTA.ControlLibrary
 
         OnlineBank = 2,
 
-        OnlineBankNoPoroductImage = 3
+        OnlineBankNoPoroductImage = 3,
+
+        // 同一来源的其它名称（126 Wish 采集导入的添加图片：本地图片、按关键字在线搜图）
+        LocalImage = Local,
+        KeyWordSearch = Online
     }
 }

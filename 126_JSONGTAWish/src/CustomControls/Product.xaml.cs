@@ -25,6 +25,8 @@ using System.Windows.Documents;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using SearchOption = System.IO.SearchOption;
+using SelectImageType = JSON.GTA.Entity.SelectImageType;
 
 namespace JSON.GTA.Wish.CustomControls
 {
@@ -327,7 +329,7 @@ namespace JSON.GTA.Wish.CustomControls
 
         private void BtnReset_Click(object sender, RoutedEventArgs e)
         {
-            if (MessageBoxHelper.ConfirmYesNo(JSON.GTA.Wish.Wish.lang.DetermineReset, Window.GetWindow(this)))
+            if (MessageBoxHelper.ConfirmYesNo(JSON.GTA.Wish.lang.DetermineReset, Window.GetWindow(this)))
             {
                 ThreadProxy.Execute<WishProduct, WishProduct>(proViewModel.Reset, proViewModel.Product, ResetCallback);
             }
@@ -413,10 +415,10 @@ namespace JSON.GTA.Wish.CustomControls
             }
             else
             {
-                MessageBoxHelper.ShowMessage(JSON.GTA.Wish.Wish.lang.PublishedAttrNotDeleted);
+                MessageBoxHelper.ShowMessage(JSON.GTA.Wish.lang.PublishedAttrNotDeleted);
                 return;
             }
-            if (MessageBoxHelper.ConfirmYesNo(JSON.GTA.Wish.Wish.lang.SureDelete, null))
+            if (MessageBoxHelper.ConfirmYesNo(JSON.GTA.Wish.lang.SureDelete, null))
                 proViewModel.DelVariants(variants);
         }
 
@@ -526,7 +528,7 @@ namespace JSON.GTA.Wish.CustomControls
             }
             else
             {
-                UserInterfaceFactory.Message.ShowMessage("可修改规格为空");
+                JSON.GTA.BasicLibrary.UserInterfaceFactory.Message.ShowMessage("可修改规格为空");
             }
 
 
@@ -654,7 +656,7 @@ namespace JSON.GTA.Wish.CustomControls
             try
             {
                 string name = string.Empty;
-                FunctionRecord.Current.Record(JSON.GTA.Wish.Entity.GtaFunctions.Wish_SaveTransport);
+                FunctionRecord.Current.Record(GtaFunctions.Wish_SaveTransport);
                 if (InputDialog.ShowInputDialog("请输入产品模板名称", ref name))
                 {
                     SaveTheTemplate(name, proViewModel.Product.WarehouseToShippings.FirstOrDefault().ShippingDetails);
@@ -895,7 +897,7 @@ namespace JSON.GTA.Wish.CustomControls
                     return proViewModel.BindingPictureControl.Where(o => !string.IsNullOrWhiteSpace(o.ImageUri)).Select(o => o.ImageUri).ToArray();
                 }
                 return new string[] { };
-            }, proViewModel.ProductBLL.CurrentShop, 0, SelectImageType.Network, isAloneAdd: true);
+            }, proViewModel.ProductBLL.CurrentShop, 0, SelectImageType.Network, isImmobilization: true);
             if (imageDialog.ShowDialog() == true)
             {
                 e.Images = imageDialog.ImageUrls;
@@ -1018,7 +1020,7 @@ namespace JSON.GTA.Wish.CustomControls
                 textBox.IsEnabled = false;
 
                 TranslatorBLL dataTranslator = new TranslatorBLL();
-                dataTranslator.AsyncTranslate(textBox.Text, LanguagesEnum.En, LanguagesEnum.zhCN, (isSuccess, result) =>
+                dataTranslator.AsyncTranslate(textBox.Text, LanguagesEnum.English, LanguagesEnum.Chinese, (isSuccess, result) =>
                 {
                     if (isSuccess)
                     {
@@ -1083,12 +1085,12 @@ namespace JSON.GTA.Wish.CustomControls
         {
             if (proViewModel.Product.Variants.Count() == 0)
             {
-                UserInterfaceFactory.Message.ShowMessage("规格为空");
+                JSON.GTA.BasicLibrary.UserInterfaceFactory.Message.ShowMessage("规格为空");
                 return;
             }
             if (!proViewModel.BindingPictureControl.Where(o => !string.IsNullOrWhiteSpace(o.ImageUri)).IsEmptyAndGreaterThanZero())
             {
-                UserInterfaceFactory.Message.ShowMessage("主图和附图为空,sku图需来自主图和附图");
+                JSON.GTA.BasicLibrary.UserInterfaceFactory.Message.ShowMessage("主图和附图为空,sku图需来自主图和附图");
                 return;
             }
             var imageDialog = new NewAddImages(() =>
@@ -1098,7 +1100,7 @@ namespace JSON.GTA.Wish.CustomControls
                     return proViewModel.BindingPictureControl.Where(o => !string.IsNullOrWhiteSpace(o.ImageUri)).Select(o => o.ImageUri).ToArray();
                 }
                 return new string[] { };
-            }, proViewModel.ProductBLL.CurrentShop, proViewModel.Product.Variants.Count(), isAloneAdd: true);
+            }, proViewModel.ProductBLL.CurrentShop, proViewModel.Product.Variants.Count(), isImmobilization: true);
             if (imageDialog.ShowDialog() == true)
             {
                 if (imageDialog.ImageUrls.IsEmptyAndGreaterThanZero())
@@ -1450,7 +1452,7 @@ namespace JSON.GTA.Wish.CustomControls
         {
             if (!proViewModel.BindingPictureControl.Where(o => !string.IsNullOrWhiteSpace(o.ImageUri)).IsEmptyAndGreaterThanZero())
             {
-                UserInterfaceFactory.Message.ShowMessage("主图和附图为空,sku图需来自主图和附图");
+                JSON.GTA.BasicLibrary.UserInterfaceFactory.Message.ShowMessage("主图和附图为空,sku图需来自主图和附图");
                 return;
             }
             var imageDialog = new NewAddImages(() =>
@@ -1460,7 +1462,7 @@ namespace JSON.GTA.Wish.CustomControls
                     return proViewModel.BindingPictureControl.Where(o => !string.IsNullOrWhiteSpace(o.ImageUri)).Select(o => o.ImageUri).ToArray();
                 }
                 return new string[] { };
-            }, proViewModel.ProductBLL.CurrentShop, 1, isAloneAdd: true);
+            }, proViewModel.ProductBLL.CurrentShop, 1, isImmobilization: true);
             if (imageDialog.ShowDialog() == true)
             {
                 (((sender as Border).Tag) as WishProductVariants).MainImage = imageFirst(proViewModel.BindingPictureControl, imageDialog.ImageUrls.FirstOrDefault())?.Copy();

@@ -2,6 +2,7 @@ using GTA.Collect.Model;
 using GTA.Collect.Model.CollectBox;
 using JSON.GTA.API.Contract;
 using JSON.GTA.CaptureData;
+using JSON.GTA.CaptureData.Bll;
 using JSON.GTA.CaptureData.AIMapping;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;

@@ -23,7 +23,7 @@ namespace JSON.GTA.Wish.ViewModels
         /// <summary>
         /// One rate file in the platform settings folder is shared by every product editor.
         /// </summary>
-        static string _customRateUrl = Path.Combine(OnlineShop.GetPlatformSettingPath(API.Contract.ShopType.Wish), "CustomRate.txt");
+        static string _customRateUrl = Path.Combine(OnlineShop.GetPlatformSettingPath(JSON.GTA.API.Contract.ShopType.Wish), "CustomRate.txt");
 
         static ProductViewModel()
         {

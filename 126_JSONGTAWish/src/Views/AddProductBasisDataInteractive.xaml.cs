@@ -6,6 +6,7 @@ using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 using JSON.GTA.Wish.BLL;
 using JSON.GTA.Wish.Entity;
+using ComboBox = System.Windows.Controls.ComboBox;
 
 namespace JSON.GTA.Wish.Views
 {

@@ -18,6 +18,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
+using ComboBox = System.Windows.Controls.ComboBox;
 
 namespace JSON.GTA.Wish.Views
 {
@@ -39,7 +40,7 @@ namespace JSON.GTA.Wish.Views
         /// <param name="capturePro">抓取信息</param>
         /// <param name="onlineShop">上传店铺</param>
         /// <param name="detailTemplates">保存详情模版委托</param>
-        public BatchImportSelectTemplate(global::GTA.Collect.Model.CollectBox.CaptureProduct[] capturePro, OnlineShop onlineShop, CaptureDelegate.CallBackDetailTemplates detailTemplates)
+        public BatchImportSelectTemplate(global::GTA.Collect.Model.CollectBox.CaptureProduct[] capturePro, OnlineShop onlineShop, CaptureDelegate.CallBackDetailTemplates detailTemplates = null)
         {
             this.InitializeComponent();
             this.DataContext = this.viewModel = new BatchImportSelectTemplateViewModel(capturePro, onlineShop);

@@ -1,6 +1,7 @@
 using GTA.Collect.Model.CollectBox;
 using JSON.GTA.API.Contract;
 using JSON.GTA.CaptureData;
+using JSON.GTA.CaptureData.Bll;
 using JSON.GTA.CaptureData.AIMapping;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
@@ -582,7 +583,7 @@ namespace JSON.GTA.Wish.Views
                 }
 
                 WaitMessage = string.Format("正在保存第{0}个产品到新增!", (i + 1));
-                Products[i].CaptureMappingInfo = MappingManager.GetMapping(new MappingModel() { SourceProductInfo = OldProducts[i], TargePlatFormType = PlatFormType.wish, TargetSite = ShopSite.tw });
+                Products[i].CaptureMappingInfo = MappingManager.GetMapping(new MappingModel() { SourceProductInfo = OldProducts[i], TargePlatFormType = global::GTA.Collect.Model.PlatFormType.Wish, TargetSite = ShopSite.tw });
                 if (bll.SaveProduct(Products[i], false))
                 {
                     captureBLL.UploadImportRecord(new int[] { OldProducts[i].ProductLocalId });

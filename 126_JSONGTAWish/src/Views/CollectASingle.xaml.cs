@@ -13,7 +13,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
 using ImageButton = JSON.GTA.ControlLibrary.ImageButton;
-using ImageButtonType = JSON.GTA.Entity.SelectImageType;
+using ImageButtonType = JSON.GTA.ControlLibrary.SelectImageType;
 
 namespace JSON.GTA.Wish.Views
 {
@@ -24,7 +24,7 @@ namespace JSON.GTA.Wish.Views
     {
         private CollectASingleViewModel viewModel;
         private int currentVisibilityLayer;
-        public CollectASingle(CaptureProduct capturePro, OnlineShop onlineShop, CaptureData.CaptureDelegate.CallBackDetailTemplates detailTemplates)
+        public CollectASingle(CaptureProduct capturePro, OnlineShop onlineShop, CaptureData.CaptureDelegate.CallBackDetailTemplates detailTemplates = null)
         {
             InitializeComponent();
             DataContext = viewModel = new CollectASingleViewModel(capturePro, onlineShop);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using JSON.GTA.BLL;
 using JSON.GTA.CaptureData;
+using JSON.GTA.CaptureData.Bll;
 using JSON.GTA.CaptureData.AIMapping;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
@@ -15,6 +16,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using JSON.GTA.API.Contract;
 using CaptureProduct = GTA.Collect.Model.CollectBox.CaptureProduct;
+using Wish_Currency = JSON.GTA.Wish.Entity.WishCurrencyCodeEnumeration;
 
 namespace JSON.GTA.Wish.Views
 {
@@ -433,7 +435,7 @@ namespace JSON.GTA.Wish.Views
             Product.CaptureMappingInfo = MappingManager.GetMapping(new MappingModel
             {
                 SourceProductInfo = OldProduct,
-                TargePlatFormType = global::GTA.Collect.Model.PlatFormType.阿里巴巴,
+                TargePlatFormType = global::GTA.Collect.Model.PlatFormType.Alibaba,
                 TargetSite = ShopSite.WishCN
             });
             bll.SaveProduct(Product, false);

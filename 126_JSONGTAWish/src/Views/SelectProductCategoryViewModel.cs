@@ -7,6 +7,7 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Text;
+using Formats = JSON.GTA.Ali.BLL.Formats;
 
 namespace JSON.GTA.Wish.Views
 {

@@ -296,7 +296,11 @@ namespace JSON.GTA.Entity
         /// <summary>
         /// 浏览图片银行（ImageManage.NewSelectOnlineImages）
         /// </summary>
-        BrowserImage = OnlineBank
+        BrowserImage = OnlineBank,
+        /// <summary>
+        /// 网络图片链接（126 Wish 产品编辑）
+        /// </summary>
+        Network = Online
     }
 
 
