@@ -17,6 +17,19 @@ namespace JSON.GTA.Ali.Entity
         /// 自定义属性
         /// </summary>
         [Display(Name = "自定义属性")]
-        CustomProperties = 1
+        CustomProperties = 1,
+
+        /// <summary>
+        /// 目的国模板
+        /// </summary>
+        目的国模板 = 2,
+
+        // 调用方所用的名字
+        SystemTemplate = SysProperty,
+        SysPropertyTemplate = SysProperty,
+        系统属性 = SysProperty,
+        CustomTemplate = CustomProperties,
+        CustomAttr = CustomProperties,
+        自定义属性 = CustomProperties
     }
 }

@@ -20,8 +20,6 @@ using JSON.GTA.Ali.Views;
 using System.Windows.Input;
 using System.Windows.Controls.Primitives;
 using JSON.GTA.API.Contract;
-using static JSON.GTA.UIData.Contract.Products;
-using FastReport;
 
 namespace JSON.GTA.Ali.Controls
 {

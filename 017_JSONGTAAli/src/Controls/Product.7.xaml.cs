@@ -10,6 +10,7 @@ using JSON.GTA.ControlLibrary.MarketingModuleNew;
 using JSON.GTA.DetailsTemplate;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
+using TemplateType = JSON.GTA.DetailsTemplate.TemplateType;
 using JSON.Trackers;
 using Newtonsoft.Json;
 using System;

@@ -11,6 +11,7 @@ using JSON.GTA.Commands;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
+using TemplateType = JSON.GTA.Ali.Entity.TemplateType;
 using JSON.GTA.Caching;
 using System.Text.RegularExpressions;
 

@@ -7,6 +7,7 @@ using System.Windows;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Controls;
 using JSON.GTA.Ali.Entity;
+using JSON.GTA.BasicLibrary.MelroDex.Entity;
 using JSON.GTA.Ali.Views;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;

@@ -18,13 +18,8 @@ using JSON.GTA.Entity;
 using JSON.GTA.Logistics;
 using JSON.GTA.Utilities;
 using Newtonsoft.Json.Linq;
-using CompareAttribute = JSON.GTA.Ali.Entity.CompareAttribute;
-using CompareAttributeField = JSON.GTA.Ali.Entity.CompareAttributeField;
-using CustomAttribute = JSON.GTA.Ali.Entity.CustomAttribute;
 using Encoder = System.Drawing.Imaging.Encoder;
 using FileAccess = System.IO.FileAccess;
-using FileExt = JSON.GTA.Ali.API.FileExt;
-using ProductAttribute = JSON.GTA.Ali.Entity.ProductAttribute;
 using Product = JSON.GTA.Ali.BLL.Product;
 
 namespace JSON.GTA.Ali.ViewModels

@@ -11,7 +11,6 @@ using JSON.GTA.ControlLibrary;
 using JSON.GTA.ControlLibrary.MelroDex;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
-using JSON.GTA.ViewModel;
 using JSON.Translators;
 using Newtonsoft.Json.Linq;
 using System;
