@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using JSON.GTA.ControlLibrary;
+using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
 using JSON.GTA.Security;
 using JSON.GTA.Utilities;

@@ -1,3 +1,4 @@
+using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
 using JSON.GTA.Infrastructure;
 using JSON.GTA.Tasks;

@@ -66,11 +66,19 @@ namespace JSON.GTA.Wish.BLL
         public WishProductVariants[] GetVariantsByVarSKU(string[] skus)
         {
             var wanted = new HashSet<string>((skus ?? new string[0]).Where(s => !string.IsNullOrWhiteSpace(s)));
-            var products = _dal.GetAllProduct(_shopBLL.EnableShop.ToArray());
+            var products = _dal.GetAllProduct(EnabledShops);
             return products.Where(p => p.Variants != null)
                 .SelectMany(p => p.Variants)
                 .Where(v => wanted.Contains(v.SKU))
                 .ToArray();
+        }
+
+        /// <summary>
+        /// 启用的账号（账号列表还没读时为空）
+        /// </summary>
+        private WishShop[] EnabledShops
+        {
+            get { return _shopBLL.EnableShop == null ? new WishShop[0] : _shopBLL.EnableShop.ToArray(); }
         }
 
         private ObservableCollection<ProductCategory> _usedProductCategoryList;
@@ -83,7 +91,7 @@ namespace JSON.GTA.Wish.BLL
             {
                 if (_usedProductCategoryList == null)
                 {
-                    var products = Datas != null ? Datas.ToArray() : _dal.GetAllProduct(_shopBLL.EnableShop.ToArray());
+                    var products = Datas != null ? Datas.ToArray() : _dal.GetAllProduct(EnabledShops);
                     _usedProductCategoryList = new ObservableCollection<ProductCategory>(products
                         .Where(p => p.CategoryId > 0)
                         .GroupBy(p => p.CategoryId)

@@ -19,7 +19,7 @@ namespace JSON.GTA.Wish.BLL
     /// Per-shop business object for bound shops; one instance exists per ShopId, created only
     /// through CreateInstance, and it exposes list properties for binding.
     /// </summary>
-    public class ShopBLL : INotifyPropertyChanged
+    public class ShopBLL : INotifyPropertyChanged, IShopAuth
     {
         private static readonly LoginAPI _loginAPI = new LoginAPI();
 
@@ -148,6 +148,25 @@ namespace JSON.GTA.Wish.BLL
         }
 
      
+
+        /// <summary>
+        /// 旧的平台入口（IntoPlatformCommand）登录店铺：店铺的 Token 仍有效且属于本店
+        /// </summary>
+        bool IShopAuth.Login(ONLINE_SHOP shop)
+        {
+            if (shop == null || string.IsNullOrWhiteSpace(shop.SHOP_AccessToken))
+                return false;
+            var wishShop = new WishShop { ShopToken = shop.SHOP_AccessToken };
+            try
+            {
+                return ValidationToken(wishShop) && wishShop.ShopMerchantId == shop.SHOP_IDENTITY;
+            }
+            catch (Exception)
+            {
+                // 服务器拒绝了 Token（失效或不认识）
+                return false;
+            }
+        }
 
         public bool ValidationToken(WishShop shop)
         {

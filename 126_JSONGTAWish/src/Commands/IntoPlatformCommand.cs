@@ -138,7 +138,7 @@ namespace JSON.GTA.Wish.Commands
 
             if (shop.ShopAuth == null)
             {
-                shop.ShopAuth = ShopBLL.CreateInstance(shop);
+                shop.ShopAuth = ShopBLL.CreateInstance((OnlineShop)shop);
             }
 
             if (shop.Currency == null)

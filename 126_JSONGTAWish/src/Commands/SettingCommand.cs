@@ -41,7 +41,7 @@ namespace JSON.GTA.Wish.Commands
             ONLINE_SHOP shop = parameter as ONLINE_SHOP;
             if (shop != null)
             {
-                ShopOption shopOption = new ShopOption(shop);
+                ShopOption shopOption = new ShopOption((OnlineShop)shop);
                 // ShowDialog blocks until the settings window closes.
                 shopOption.ShowDialog();
                 shopOption = null;

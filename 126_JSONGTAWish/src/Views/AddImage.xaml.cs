@@ -26,7 +26,7 @@ namespace JSON.GTA.Wish.Views
         public AddImage(ONLINE_SHOP currentShop)
         {
             IsChanged = false;
-            _proBLL = ProductBLL.CreateInstances(currentShop);
+            _proBLL = ProductBLL.CreateInstances((OnlineShop)currentShop);
             InitializeComponent();
         }
 

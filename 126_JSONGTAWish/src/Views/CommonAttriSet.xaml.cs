@@ -146,7 +146,7 @@ namespace JSON.GTA.Wish.Views
 
         private void ChkAttr_Click(object sender, RoutedEventArgs e)
         {
-            var chb = CommonMethods.FindFirstVisualChild<CheckBox>(valuesItems, "chbSelectAll");
+            var chb = ControlExpand.FindFirstVisualChild<CheckBox>(valuesItems, "chbSelectAll");
             this.IsSelectedAll(chb);
         }
 
