@@ -18,6 +18,8 @@ using System.Drawing.Printing;
 using INotifyPropertyChanged = System.ComponentModel.INotifyPropertyChanged;
 using PropertyChangedEventHandler = System.ComponentModel.PropertyChangedEventHandler;
 using IDataErrorInfo = System.ComponentModel.IDataErrorInfo;
+using LogisticsBLL = JSON.GTA.Ali.BLL.LogisticsBLL;
+using LogisticsCarrierModel = JSON.GTA.Entity.AliWarehouse.LogisticsCarrierModel;
 
 namespace JSON.GTA.Ali.ViewModels {
   public class MSScanningEditorLogistics : INotifyPropertyChanged, IDataErrorInfo {

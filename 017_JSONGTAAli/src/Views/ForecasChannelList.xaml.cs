@@ -5,6 +5,7 @@ using System.Windows.Data;
 using System.Windows.Controls;
 using JSON.GTA.Entity.Warehouse;
 using JSON.GTA.BLL;
+using ForecastCompanyConfig = JSON.GTA.LogisticsNew.Model.ForecastCompanyConfig;
 
 namespace JSON.GTA.Ali.Views
 {

@@ -11,6 +11,8 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Markup;
+using ForecastCompanyConfig = JSON.GTA.LogisticsNew.Model.ForecastCompanyConfig;
+using ForecastSupportConfig = JSON.GTA.LogisticsNew.Model.ForecastSupportConfig;
 
 namespace JSON.GTA.Ali.Views
 {

@@ -11,7 +11,7 @@ using JSON.GTA.Ali.Views.OverseaLocation;
 using JSON.GTA.Entity.Warehouse;
 using JSON.GTA.BLL;
 using System.Windows;
-using GtaFunctions = JSON.GTA.Entity.Infrastructure.Security.GtaFunctions;
+using GtaFunctions = JSON.GTA.Entity.GtaFunctions;
 using JSON.GTA.Utilities;
 using JSON.Translators;
 using JSON.GTA.API.Contract;

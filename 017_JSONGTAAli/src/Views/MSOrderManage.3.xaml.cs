@@ -18,6 +18,7 @@ using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 using JSON.GTA.Tasks;
 using JSON.GTA.Utilities;
+using LogisticsOrderInfo = JSON.GTA.Logistics.LogisticsOrderInfo;
 
 namespace JSON.GTA.Ali.Views
 {

@@ -20,6 +20,8 @@ using JSON.GTA.Entity;
 using JSON.GTA.Entity.Filter;
 using JSON.GTA.Tasks;
 using JSON.GTA.Utilities;
+using FilterEventArgs = System.Windows.Data.FilterEventArgs;
+using ComboBox = System.Windows.Controls.ComboBox;
 
 namespace JSON.GTA.Ali.Views
 {

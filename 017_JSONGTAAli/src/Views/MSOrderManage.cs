@@ -30,7 +30,8 @@ using JSON.GTA.Utilities;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SuperSocket.ClientEngine;
-using ConvertExt = JSON.GTA.Utilities.ConvertExt;
+using ConvertExt = JSON.GTA.ConvertExt;
+using GTAKeyHookNode = JSON.GTA.ControlLibrary.GTAKeyHookNode;
 
 namespace JSON.GTA.Ali.Views
 {

@@ -93,7 +93,7 @@ namespace JSON.GTA.Ali.Views
         //物流策略
         private void Hyperlink_Click(object sender, RoutedEventArgs e)
         {
-            (new ChannelRule(ShopType.Ali_IAlibaba, null, false, null)).ShowDialog();
+            (new ChannelRule(ShopType.Ali, null, false, null)).ShowDialog();
         }
         //搜索
         private void Search_Click(object sender, RoutedEventArgs e)
@@ -146,7 +146,7 @@ namespace JSON.GTA.Ali.Views
 
         private void CreateExamine_Click(object sender, RoutedEventArgs e)
         {
-            AddExamineRule addExamine = new AddExamineRule(ShopType.Ali_IAlibaba, null, false);
+            AddExamineRule addExamine = new AddExamineRule(ShopType.Ali, null, false);
             addExamine.ShowDialog();
         }
     }

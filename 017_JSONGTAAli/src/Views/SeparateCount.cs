@@ -17,9 +17,13 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using Hyperlink = System.Windows.Documents.Hyperlink;
+using LogisticsBLL = JSON.GTA.Ali.BLL.LogisticsBLL;
 
 namespace JSON.GTA.Ali.Views
 {
+    using DALFactory = JSON.GTA.Ali.DAL.DALFactory;
+
     public partial class SeparateCount : BaseWindow
     {
         #region 构造函数

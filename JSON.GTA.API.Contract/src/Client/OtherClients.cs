@@ -369,9 +369,9 @@ namespace JSON.GTA.API.Contract.Client
             : base("SkuPairing", member)
         { }
 
-        public PlusResponse<List<SaveResult>> AddResponse(AddNewRequest request)
+        public PlusResponse AddResponse(AddNewRequest request)
         {
-            return Invoke<PlusResponse<List<SaveResult>>>("Add", new { request });
+            return Invoke<PlusResponse>("Add", new { request });
         }
 
         public PlusResponse<List<SkuPairingModel>> ExportAnyAll(ExportAnyAllRequest request)

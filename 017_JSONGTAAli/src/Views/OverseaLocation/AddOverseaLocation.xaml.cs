@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using JSON.GTA.ControlLibrary;
+using Willv.Logistics.Sdk.Enums;
 
 namespace JSON.GTA.Ali.Views.OverseaLocation
 {

@@ -4,6 +4,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
+using Willv.Logistics.Sdk.Enums;
 
 namespace JSON.GTA.Ali.Views.OverseaLocation
 {

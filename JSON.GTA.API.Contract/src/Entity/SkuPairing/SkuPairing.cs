@@ -16,6 +16,13 @@ namespace JSON.GTA.API.Contract.Entity.SkuPairing
     }
 
     /// <summary>
+    /// 保存配对的应答：Data 为各行的保存结果（017 OverseaLocation 的窗口读它）
+    /// </summary>
+    public class PlusResponse : PlusResponse<List<SaveResult>>
+    {
+    }
+
+    /// <summary>
     /// 产品 SKU 与海外仓 SKU 的一条配对
     /// </summary>
     public class SkuPairingSave
