@@ -19,5 +19,9 @@ namespace JSON.GTA.Ali.Entity
     	    /// 禁运
     	    /// </summary>
     		Exception=2,
+    	    /// <summary>
+    	    /// 过滤（去掉违禁词后发布）
+    	    /// </summary>
+    		Filter=3,
     	}
 }

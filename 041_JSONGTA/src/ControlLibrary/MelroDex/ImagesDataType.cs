@@ -11,5 +11,7 @@ namespace JSON.GTA.ControlLibrary.MelroDex
         Translate,
         [Display(Name = "原图")]
         Initial,
+        [Display(Name = "主图")]
+        Main,
     }
 }
