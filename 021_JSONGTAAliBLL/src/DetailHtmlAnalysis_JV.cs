@@ -30,7 +30,7 @@ namespace JSON.GTA.Ali.BLL
         /// next text. With imgMinWidth and imgHeight both 0 no image is downloaded. An empty or
         /// childless document yields an empty array.
         /// </summary>
-        public static MobileDetail[] GetMobileDetails(string detail, DetailExtractType extractType, int imgMinWidth = 0, int imgHeight=0,bool isFiltration=false)
+        public static MobileDetail[] GetMobileDetails(string detail, DetailExtractType extractType = DetailExtractType.ImageAndText, int imgMinWidth = 0, int imgHeight=0,bool isFiltration=false)
         {
             HtmlDocument document = new HtmlDocument();
             document.LoadHtml(detail);

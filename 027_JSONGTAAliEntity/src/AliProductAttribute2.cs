@@ -28,6 +28,14 @@ namespace JSON.GTA.Ali.Entity
         public long Id { get; private set; }
 
         /// <summary>
+        /// 属性ID（017 ProductsManageViewModel 以这个名字读 Id）
+        /// </summary>
+        public long AttributeId
+        {
+            get { return Id; }
+        }
+
+        /// <summary>
         /// 属性名称
         /// </summary>
         public AliNames2 Names { get; private set; }

@@ -150,6 +150,23 @@ namespace JSON.GTA.Excel
         public ChildType ChildObj { get; set; }
 
         /// <summary>
+        /// 导出模板（017 ProductsManage.SetTemplate 读的 xml）给这一列的提示、格式、列宽、行高、对齐与换行
+        /// </summary>
+        public string Tooltip { get; set; }
+
+        public string Format { get; set; }
+
+        public int Width { get; set; }
+
+        public int Height { get; set; }
+
+        public NPOI.SS.UserModel.HorizontalAlignment Alignment { get; set; }
+
+        public NPOI.SS.UserModel.VerticalAlignment VerticalAlignment { get; set; }
+
+        public bool WrapText { get; set; }
+
+        /// <summary>
         /// 按字段枚举成员上的 ExportColumn 标记建列；没有标记的成员不成列
         /// </summary>
         public static ExportColumn[] CreateItems<T>(T[] fields) where T : struct

@@ -24,7 +24,7 @@ namespace JSON.GTA.Excel
 
         public ExportDataSource DataSouece { get; private set; }
 
-        public ExportColumn[] Columns { get; set; }
+        public ExportColumnList Columns { get; set; }
 
         public ExportColumn[] SelectedColumns
         {
@@ -140,6 +140,32 @@ namespace JSON.GTA.Excel
                 new XAttribute("DataSource", sheet.DataSouece),
                 sheet.SelectedColumns.Select(c => new XElement("Column", new XAttribute("Title", c.Title ?? string.Empty)))))))
                 .Save(path);
+        }
+    }
+
+    /// <summary>
+    /// 工作表的列：可按位置插入列（017 ProductsManageViewModel 导出时插入更多的自定义名称列），
+    /// 与 ExportColumn[] 相互转换，原来按数组读写 Columns 的代码照旧
+    /// </summary>
+    public class ExportColumnList : List<ExportColumn>
+    {
+        public ExportColumnList(IEnumerable<ExportColumn> columns) : base(columns ?? new ExportColumn[0])
+        {
+        }
+
+        public int Length
+        {
+            get { return Count; }
+        }
+
+        public static implicit operator ExportColumnList(ExportColumn[] columns)
+        {
+            return columns == null ? null : new ExportColumnList(columns);
+        }
+
+        public static implicit operator ExportColumn[](ExportColumnList columns)
+        {
+            return columns == null ? null : columns.ToArray();
         }
     }
 }

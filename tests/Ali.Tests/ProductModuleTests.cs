@@ -169,4 +169,46 @@ namespace Ali.Tests
             }
         }
     }
+
+    /// <summary>
+    /// The product page's certification window (017 Authentication): its view model groups the
+    /// selected products by category and keeps the categories whose attributes hold "认证".
+    /// </summary>
+    [Collection("stand-in")]
+    public class ProductCertificationTests
+    {
+        [Fact]
+        public void CertificationRowsAreTheCategoriesWithTheAttributeTheRestIsUnsupported()
+        {
+            using (var standIn = new StandIn())
+            {
+                standIn.Server.AddCategory(StandIn.ShopIdentity, Newtonsoft.Json.Linq.JObject.Parse("{id:20,parentId:0,level:1,isleaf:false,names:{zh:'玩具',en:'Toys'}}"));
+                standIn.Server.AddCategory(StandIn.ShopIdentity, Newtonsoft.Json.Linq.JObject.Parse("{id:21,parentId:20,level:2,isleaf:true,names:{zh:'积木',en:'Blocks'}}"));
+                standIn.Server.AddCategory(StandIn.ShopIdentity, Newtonsoft.Json.Linq.JObject.Parse("{id:22,parentId:20,level:2,isleaf:true,names:{zh:'玩偶',en:'Dolls'}}"));
+                standIn.Server.SetAttributes(StandIn.ShopIdentity, 21, Newtonsoft.Json.Linq.JArray.Parse(@"[
+                    {id:348,names:{zh:'认证'},attributeShowTypeValue:'check_box',values:[{id:1,names:{zh:'CE',en:'CE'}}]}]"));
+                standIn.Server.SetAttributes(StandIn.ShopIdentity, 22, Newtonsoft.Json.Linq.JArray.Parse(@"[
+                    {id:2,names:{zh:'品牌'},attributeShowTypeValue:'list_box',values:[{id:201,names:{zh:'无',en:'None'}}]}]"));
+                var items = new[]
+                {
+                    new AliProductItem { ID = 1, CategoryId = 21 },
+                    new AliProductItem { ID = 2, CategoryId = 21 },
+                    new AliProductItem { ID = 3, CategoryId = 0 },
+                    new AliProductItem { ID = 4, CategoryId = 22 },
+                };
+                // the window's view model loads the rows in the background as it is made
+                var viewModel = new JSON.GTA.Ali.Views.AuthenticationViewModels(items, standIn.Shop);
+                for (int i = 0; i < 200 && viewModel.IsWaiting; i++)
+                    System.Threading.Thread.Sleep(50);
+
+                Assert.False(viewModel.IsWaiting);
+                var row = Assert.Single(viewModel.Data);
+
+                Assert.Equal(21, row.CategoryID);
+                Assert.Equal(new[] { 1, 2 }, row.ProductIDs);
+                Assert.Equal(348, row.BasicAttribute.Id);
+                Assert.Equal(new[] { 3, 4 }, viewModel.NonsupportProduct);
+            }
+        }
+    }
 }
