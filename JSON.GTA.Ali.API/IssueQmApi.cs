@@ -26,6 +26,16 @@ namespace JSON.GTA.Ali.API
         /// 同意买家或平台的方案
         /// </summary>
         bool AcceptSolution(OnlineShop shop, long issueId, string buyerId, long solutionId);
+
+        /// <summary>
+        /// 拒绝对方方案并给出卖家方案（买家或平台的方案 Id 为 buyerSolutionId），或修改卖家自己的方案（sellerSolutionId）
+        /// </summary>
+        bool SaveSolution(OnlineShop shop, long issueId, string buyerId, long? buyerSolutionId, long? sellerSolutionId, double refundAmount, string currencyCode, string content, AliIssueSolutionType solutionType, long? returnAddressId);
+
+        /// <summary>
+        /// 上传纠纷证据图片
+        /// </summary>
+        bool UploadImage(OnlineShop shop, long issueId, string buyerId, byte[] image, string extension);
     }
 
     public class IssueQmApi : QmApiBase, IIssueAPI
@@ -80,12 +90,12 @@ namespace JSON.GTA.Ali.API
             issue.AfterSaleWarranty = Bool(json, "after_sale_warranty");
             issue.BuyerReturnLogisticsCompany = Str(json, "buyer_return_logistics_company");
             issue.BuyerReturnLogisticsLpNo = Str(json, "buyer_return_no");
-            issue.BuyerSolutionList = Solutions(issue, json, "buyer_solution_list");
-            issue.SellerSolutionList = Solutions(issue, json, "seller_solution_list");
-            issue.PlatformSolutionList = Solutions(issue, json, "platform_solution_list");
+            issue.BuyerSolutionList = Solutions(issue, json, "buyer_solution_list", MenberType.buyer);
+            issue.SellerSolutionList = Solutions(issue, json, "seller_solution_list", MenberType.seller);
+            issue.PlatformSolutionList = Solutions(issue, json, "platform_solution_list", MenberType.platform);
         }
 
-        private static AliIssueProcessDTO[] Solutions(AliIssueInfo issue, JToken json, string name)
+        private static AliIssueProcessDTO[] Solutions(AliIssueInfo issue, JToken json, string name, MenberType owner)
         {
             return Items(json, name).Select(s => new AliIssueProcessDTO(issue)
             {
@@ -96,12 +106,38 @@ namespace JSON.GTA.Ali.API
                 SolutionType = Str(s, "solution_type"),
                 Status = Str(s, "status"),
                 IsDefault = Bool(s, "is_default"),
+                SolutionOwner = owner,
+                RefundMoney = new AliIssueMoney(Money(s, "refund_money"), MoneyCurrency(s, "refund_money")),
             }).ToArray();
         }
 
         public bool AcceptSolution(OnlineShop shop, long issueId, string buyerId, long solutionId)
         {
             JObject json = CallAli(shop, "aliexpress.issue.solution.agree", Params("issue_id", issueId, "buyer_login_id", buyerId, "solution_id", solutionId));
+            return Bool(json, "success");
+        }
+
+        public bool SaveSolution(OnlineShop shop, long issueId, string buyerId, long? buyerSolutionId, long? sellerSolutionId, double refundAmount, string currencyCode, string content, AliIssueSolutionType solutionType, long? returnAddressId)
+        {
+            var parameters = Params("issue_id", issueId, "buyer_login_id", buyerId, "refund_amount", refundAmount, "refund_amount_currency", currencyCode,
+                "solution_context", content, "add_solution_type", solutionType.ToString());
+            if (buyerSolutionId.HasValue)
+            {
+                parameters["buyer_solution_id"] = buyerSolutionId.Value.ToString();
+                parameters["add_seller_solution"] = "true";
+            }
+            if (sellerSolutionId.HasValue)
+                parameters["modify_seller_solution_id"] = sellerSolutionId.Value.ToString();
+            if (returnAddressId.HasValue)
+                parameters["return_good_address_id"] = returnAddressId.Value.ToString();
+            JObject json = CallAli(shop, "aliexpress.issue.solution.save", parameters);
+            return Bool(json, "success");
+        }
+
+        public bool UploadImage(OnlineShop shop, long issueId, string buyerId, byte[] image, string extension)
+        {
+            JObject json = CallAli(shop, "aliexpress.issue.image.upload", Params("issue_id", issueId, "buyer_login_id", buyerId,
+                "image_bytes", Convert.ToBase64String(image), "extension", extension));
             return Bool(json, "success");
         }
     }

@@ -171,6 +171,44 @@ namespace JSON.GTA.Ali.BLL
             return IssueQmApi.Current.AcceptSolution(shop, issueId, buyerId, solutionId);
         }
 
+        /// <summary>
+        /// 拒绝对方方案、给出卖家方案：isBuyer 时 returnId 是买家或平台方案的 Id，否则修改卖家方案 disputeplanid；
+        /// 退货退款时带上退货地址
+        /// </summary>
+        public bool SolutionSave(OnlineShop shop, bool isBuyer, string buyerId, long issueId, long? returnId, long? disputeplanid, double refundMoney,
+            string currencyCode, string detail, AliIssueSolutionType solutionType, long? buyerAddressId)
+        {
+            if (string.IsNullOrWhiteSpace(detail))
+                throw new ArgumentException("请填写方案说明");
+            return IssueQmApi.Current.SaveSolution(shop, issueId, buyerId, isBuyer ? returnId : null, isBuyer ? null : disputeplanid,
+                refundMoney, currencyCode, detail, solutionType, solutionType == AliIssueSolutionType.return_and_refund ? buyerAddressId : null);
+        }
+
+        /// <summary>
+        /// 上传纠纷证据图片（本地文件或网络图片的地址）
+        /// </summary>
+        public bool UploadIssueImage(long issueId, string buyerId, string imageUrl, OnlineShop shop)
+        {
+            if (string.IsNullOrWhiteSpace(imageUrl))
+                throw new ArgumentException("请选择图片");
+            var uri = new Uri(imageUrl);
+            byte[] image;
+            if (uri.IsFile)
+                image = File.ReadAllBytes(uri.LocalPath);
+            else
+                using (var client = new System.Net.WebClient())
+                    image = client.DownloadData(uri);
+            return IssueQmApi.Current.UploadImage(shop, issueId, buyerId, image, Path.GetExtension(uri.AbsolutePath).TrimStart('.'));
+        }
+
+        /// <summary>
+        /// 店铺的发货、揽收、退货地址
+        /// </summary>
+        public JSON.GTA.Entity.Warehouse.WarehouseAddressInfo GetLogisticsSellerAddresses(OnlineShop shop)
+        {
+            return QuickOnlineSubmitBLL.Current.GetLogisticsSellerAddresses(shop);
+        }
+
         public void UpdateLocalRemark(long issueId, string remark)
         {
             _dal.UpdateLocalRemark(issueId, remark);

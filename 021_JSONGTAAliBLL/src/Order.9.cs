@@ -11,6 +11,7 @@ using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.Exceptions;
 using JSON.GTA.BLL;
 using JSON.GTA.Entity;
+using JSON.GTA.Entity.CaiNiao;
 
 namespace JSON.GTA.Ali.BLL
 {

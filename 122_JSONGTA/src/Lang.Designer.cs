@@ -706,5 +706,78 @@ namespace JSON.GTA
         {
             get { return ResourceManager.GetString("SyncAllProducts", Culture); }
         }
+    
+
+        /// <summary>
+        /// 全部纠纷
+        /// </summary>
+        public static string AllIssueOrder
+        {
+            get { return ResourceManager.GetString("AllIssueOrder", Culture); }
+        }
+
+        /// <summary>
+        /// 等待卖家收货
+        /// </summary>
+        public static string WAITSELLERRECEIVEGOODS
+        {
+            get { return ResourceManager.GetString("WAITSELLERRECEIVEGOODS", Culture); }
+        }
+
+        /// <summary>
+        /// 等待卖家确认
+        /// </summary>
+        public static string WAITSELLERCONFIRMREFUND
+        {
+            get { return ResourceManager.GetString("WAITSELLERCONFIRMREFUND", Culture); }
+        }
+
+        /// <summary>
+        /// 纠纷已取消
+        /// </summary>
+        public static string CANCELEDISSUE
+        {
+            get { return ResourceManager.GetString("CANCELEDISSUE", Culture); }
+        }
+
+        /// <summary>
+        /// 正在下载纠纷
+        /// </summary>
+        public static string DownloadIssueing
+        {
+            get { return ResourceManager.GetString("DownloadIssueing", Culture); }
+        }
+
+        /// <summary>
+        /// 正在删除纠纷 {0}/{1}
+        /// </summary>
+        public static string DeleteIssueInfo
+        {
+            get { return ResourceManager.GetString("DeleteIssueInfo", Culture); }
+        }
+
+        /// <summary>
+        /// 正在删除纠纷...
+        /// </summary>
+        public static string DeleteIssueInfoing
+        {
+            get { return ResourceManager.GetString("DeleteIssueInfoing", Culture); }
+        }
+
+        /// <summary>
+        /// 请输入{0}，多个用逗号隔开
+        /// </summary>
+        public static string SearchMessage
+        {
+            get { return ResourceManager.GetString("SearchMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 读取纠纷失败：{0}
+        /// </summary>
+        public static string InitializingIssueMessageFormat
+        {
+            get { return ResourceManager.GetString("InitializingIssueMessageFormat", Culture); }
+        }
     }
 }

@@ -28,6 +28,8 @@ namespace AliExpressServer
             _routes["aliexpress.issue.issuelist.get"] = ListIssues;
             _routes["aliexpress.issue.detail.get"] = IssueDetail;
             _routes["aliexpress.issue.solution.agree"] = AgreeSolution;
+            _routes["aliexpress.issue.solution.save"] = SaveSolution;
+            _routes["aliexpress.issue.image.upload"] = UploadIssueImage;
         }
 
         private static void LoadIssueData(Shop shop, JToken data)
@@ -71,6 +73,69 @@ namespace AliExpressServer
                 throw new ApiError("isv.solution-not-found", "solution " + solutionId + " not found");
             solution["status"] = "agreed";
             issue["issue_status"] = "SELLER_ACCEPT_ISSUE";
+            return new JObject { { "success", true } };
+        }
+
+        /// <summary>
+        /// The seller refuses a buyer's or the platform's solution with one of its own (buyer_solution_id), or changes
+        /// its own (modify_seller_solution_id). The refund may not exceed refund_money_max; a return needs an address.
+        /// </summary>
+        private JObject SaveSolution(Shop shop, Dictionary<string, string> parameters)
+        {
+            JObject issue = FindIssue(shop, parameters);
+            double amount = double.Parse(Get(parameters, "refund_amount") ?? "0", System.Globalization.CultureInfo.InvariantCulture);
+            double max = issue["refund_money_max"] is JObject m ? (double?)m["amount"] ?? 0 : (double?)issue["refund_money_max"] ?? 0;
+            if (amount < 0 || amount > max)
+                throw new ApiError("isv.refund-amount-invalid", "refund amount " + amount + " is not within 0.." + max);
+            string type = Get(parameters, "add_solution_type");
+            if (type == "return_and_refund" && Long(parameters, "return_good_address_id") == 0)
+                throw new ApiError("isv.return-address-required", "a return needs the seller's return address");
+            var sellers = issue["seller_solution_list"] as JArray;
+            if (sellers == null)
+                issue["seller_solution_list"] = sellers = new JArray();
+            JObject solution;
+            long modifyId = Long(parameters, "modify_seller_solution_id");
+            if (modifyId != 0)
+            {
+                solution = sellers.OfType<JObject>().FirstOrDefault(s => (long?)s["id"] == modifyId);
+                if (solution == null)
+                    throw new ApiError("isv.solution-not-found", "solution " + modifyId + " not found");
+            }
+            else
+            {
+                long buyerSolutionId = Long(parameters, "buyer_solution_id");
+                JObject refused = new[] { "buyer_solution_list", "platform_solution_list" }
+                    .SelectMany(n => (issue[n] as JArray ?? new JArray()).OfType<JObject>())
+                    .FirstOrDefault(s => (long?)s["id"] == buyerSolutionId);
+                if (refused == null)
+                    throw new ApiError("isv.solution-not-found", "solution " + buyerSolutionId + " not found");
+                refused["status"] = "refused";
+                long id = shop.Issues.SelectMany(i => new[] { "buyer_solution_list", "seller_solution_list", "platform_solution_list" }
+                    .SelectMany(n => (i[n] as JArray ?? new JArray()).OfType<JObject>())).Select(s => (long?)s["id"] ?? 0).DefaultIfEmpty(0).Max() + 1;
+                solution = new JObject { { "id", id }, { "status", "wait_buyer_accept" } };
+                sellers.Add(solution);
+            }
+            solution["solution_type"] = type;
+            solution["content"] = Get(parameters, "solution_context");
+            solution["refund_money"] = new JObject { { "amount", amount }, { "currency_code", Get(parameters, "refund_amount_currency") } };
+            solution["return_good_address_id"] = Long(parameters, "return_good_address_id");
+            issue["issue_status"] = "SELLER_REFUSE_REFUND";
+            return new JObject { { "success", true } };
+        }
+
+        /// <summary>
+        /// Keeps the evidence image's size and extension on the dispute ("evidence_images").
+        /// </summary>
+        private JObject UploadIssueImage(Shop shop, Dictionary<string, string> parameters)
+        {
+            JObject issue = FindIssue(shop, parameters);
+            byte[] image = Convert.FromBase64String(Get(parameters, "image_bytes") ?? string.Empty);
+            if (image.Length == 0)
+                throw new ApiError("isv.image-empty", "no image");
+            var images = issue["evidence_images"] as JArray;
+            if (images == null)
+                issue["evidence_images"] = images = new JArray();
+            images.Add(new JObject { { "size", image.Length }, { "extension", Get(parameters, "extension") } });
             return new JObject { { "success", true } };
         }
     }

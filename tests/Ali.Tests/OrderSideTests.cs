@@ -161,5 +161,47 @@ namespace Ali.Tests
                 Assert.False(Message2BLL.Current.UpdateMsgRead(standIn.Shop, "no-such-channel", MsgSources.MsgCenter));
             }
         }
+    
+
+        [Fact]
+        public void RefusedDisputeGetsTheSellersSolutionAndEvidenceAndAnOverLimitRefundIsRefused()
+        {
+            // IssueBatchRefused: "提交" saves the seller's solution against the buyer's (IssueOrderBLL.SolutionSave), then uploads the evidence images
+            using (var standIn = new StandIn())
+            {
+                var online = Newtonsoft.Json.Linq.JObject.Parse("{id:9101,issue_status:'WAIT_SELLER_CONFIRM_REFUND',buyer_login_id:'b1'," +
+                    "refund_money_max:{amount:12.5,currency_code:'USD'},buyer_solution_list:[{id:41,content:'refund all',status:'wait'}]}");
+                standIn.Server.GetShop(StandIn.ShopIdentity).Issues.Add(online);
+                var bll = IssueOrderBLL.CreateInstance();
+
+                Assert.ThrowsAny<Exception>(() => bll.SolutionSave(standIn.Shop, true, "b1", 9101, 41, null, 20, "USD", "too much", AliIssueSolutionType.refund, null));
+                Assert.ThrowsAny<Exception>(() => bll.SolutionSave(standIn.Shop, true, "b1", 9101, 41, null, 5, "USD", "return it", AliIssueSolutionType.return_and_refund, null));
+                Assert.True(bll.SolutionSave(standIn.Shop, true, "b1", 9101, 41, null, 5, "USD", "half back", AliIssueSolutionType.refund, 77));
+
+                Assert.Equal("SELLER_REFUSE_REFUND", (string)online["issue_status"]);
+                Assert.Equal("refused", (string)online["buyer_solution_list"][0]["status"]);
+                var seller = online["seller_solution_list"].Single();
+                Assert.Equal("refund", (string)seller["solution_type"]);
+                Assert.Equal(5.0, (double)seller["refund_money"]["amount"]);
+                Assert.Equal(0L, (long)seller["return_good_address_id"]);
+
+                string file = System.IO.Path.GetTempFileName() + ".jpg";
+                System.IO.File.WriteAllBytes(file, new byte[] { 1, 2, 3 });
+                try
+                {
+                    Assert.True(bll.UploadIssueImage(9101, "b1", new Uri(file).AbsoluteUri, standIn.Shop));
+                    Assert.Equal(3, (int)online["evidence_images"].Single()["size"]);
+                }
+                finally
+                {
+                    System.IO.File.Delete(file);
+                }
+
+                var issue = new AliIssueInfo(standIn.Shop) { IssueID = 9101, BuyerID = "b1" };
+                IssueQmApi.Current.FillIssueDetail(issue);
+                Assert.Equal(MenberType.seller, issue.SellerSolutionList.Single().SolutionOwner);
+                Assert.Equal(5.0, issue.SellerSolutionList.Single().RefundMoney.Amount);
+            }
+        }
     }
 }

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using JSON.GTA.Ali.Entity;
+using JSON.GTA.Entity;
 using JSON.GTA.BLL;
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.ControlLibrary;
@@ -298,7 +299,7 @@ namespace JSON.GTA.Ali.CustomControls
 
         private void Translate(AliIssueInfo[] SelectedItems)
         {
-            TranslatorBLL translatorBLL = new TranslatorBLL(AppContext.CurrentShop, null);
+            TranslatorBLL translatorBLL = new TranslatorBLL(AppContext.CurrentShop, 0);
             foreach (var item in SelectedItems)
             {
                 // Each item takes its own translation call, and the result overwrites the item's

@@ -214,11 +214,11 @@ namespace JSON.GTA.Ali.ViewModels
                             SkuProperties = info.SkuProperties?.Replace("\r\n", " "),
                             #endregion
                             SolutionOwner = processDTO.SolutionOwner,
-                            SolutionPlanType = processDTO.SolutionType.ToEmun<AliIssueSolutionType>(AliIssueSolutionType.UnKown),//方案确定类型
-                            SolutionType = AliIssueSolutionType.Refund,//默认退款方案
+                            SolutionPlanType = processDTO.SolutionType.ToEmun<AliIssueSolutionType>(AliIssueSolutionType.none),//方案确定类型
+                            SolutionType = AliIssueSolutionType.refund,//默认退款方案
                             Content = processDTO.Content,//留言
                             CurrencyCode = processDTO.RefundMoney.CurrencyCode,//币种
-                            AliIssueSolutionTypes = new AliIssueSolutionType[] { AliIssueSolutionType.Refund, AliIssueSolutionType.ReturnAndRefund },
+                            AliIssueSolutionTypes = new AliIssueSolutionType[] { AliIssueSolutionType.refund, AliIssueSolutionType.return_and_refund },
                             SubmitStatus = WarehouseSubmitStatus.Waiting,
                             IssuesEvidenceImages = new ObservableCollection<EvidenceImages>(),
                             SellerAddress = dics.ContainsKey(info.CurrentShop) ? dics[info.CurrentShop] : new WarehouseAddressInfo(),
@@ -376,18 +376,18 @@ namespace JSON.GTA.Ali.ViewModels
                 var disputeplanid = default(long?);
                 // Proposals from the buyer or platform are sent as returnId. Seller proposals are
                 // sent as disputeplanid with isBuyer false.
-                if (issue.SolutionOwner != MenberType.Seller)
+                if (issue.SolutionOwner != MenberType.seller)
                 {
                     returnId = issue.PlanId;
                 }
-                if (issue.SolutionOwner == MenberType.Seller)
+                if (issue.SolutionOwner == MenberType.seller)
                 {
                     isBuyer = false;
                     disputeplanid = issue.PlanId;
                 }
                 long? buyerAddressId = default(long?);
                 // A buyer address id is sent only for return-and-refund; plain refund passes null.
-                if (issue.SolutionType == AliIssueSolutionType.ReturnAndRefund)
+                if (issue.SolutionType == AliIssueSolutionType.return_and_refund)
                 {
                     buyerAddressId = issue.Address.AddressId;
                 }
@@ -466,7 +466,7 @@ namespace JSON.GTA.Ali.ViewModels
                 {
                     foreach (var info in currentInfos)
                     {
-                        if (issue.SolutionOwner == MenberType.Buyer)
+                        if (issue.SolutionOwner == MenberType.buyer)
                         {
                             if (info.BuyerSolutionList != null && info.BuyerSolutionList.Any())
                             {
@@ -476,7 +476,7 @@ namespace JSON.GTA.Ali.ViewModels
                                 }
                             }
                         }
-                        else if (issue.SolutionOwner == MenberType.PlatForm)
+                        else if (issue.SolutionOwner == MenberType.platform)
                         {
                             if (info.PlatformSolutionList != null && info.PlatformSolutionList.Any())
                             {
@@ -486,7 +486,7 @@ namespace JSON.GTA.Ali.ViewModels
                                 }
                             }
                         }
-                        else if (issue.SolutionOwner == MenberType.Seller)
+                        else if (issue.SolutionOwner == MenberType.seller)
                         {
                             if (info.SellerSolutionList != null && info.SellerSolutionList.Any())
                             {
@@ -577,10 +577,10 @@ namespace JSON.GTA.Ali.ViewModels
                                 item.Detail = string.Empty;
                                 break;
                             case "refund":
-                                item.SolutionType = AliIssueSolutionType.Refund;
+                                item.SolutionType = AliIssueSolutionType.refund;
                                 break;
                             case "return_and_refund":
-                                item.SolutionType = AliIssueSolutionType.ReturnAndRefund;
+                                item.SolutionType = AliIssueSolutionType.return_and_refund;
                                 break;
                         }
                         index = index + 1;

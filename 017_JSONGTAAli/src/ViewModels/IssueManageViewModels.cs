@@ -51,7 +51,7 @@ namespace JSON.GTA.Ali.ViewModels
             Categories = IssueCategory.CreateCategory();
             SelectedCategory = Categories.First(c => c.CategoryName == CategoryName.WAIT_SELLER_CONFIRM_REFUND);
             // Only shops of the Aliexpress type are offered.
-            Shops = new ObservableCollection<OnlineShop>(AppContext.AssociatedShops.WhereForThread(s => s.ShopType == ShopType.Aliexpress));
+            Shops = new ObservableCollection<OnlineShop>(AppContext.AssociatedShops.WhereForThread(s => s.ShopType == ShopType.Ali));
             filterBll = Entity.IssueFilterBLL.Create();
             filterBll.FilterConditionsChanged += FilterBll_FilterConditionsChanged;
             SelectFilterItem = filterBll.Filters.FirstOrDefault();

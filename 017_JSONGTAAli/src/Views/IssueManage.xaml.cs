@@ -15,6 +15,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using JSON.GTA.Ali.Entity;
+using JSON.GTA.Entity;
 using JSON.GTA.BLL;
 using JSON.GTA.Controls;
 
@@ -35,7 +36,7 @@ namespace JSON.GTA.Ali.Views
             DataContext = _viewModel = IssueManageViewModels.CreateInstance();
             initialize();
             //物流类型 => 自仓
-            if (GTASetting.Current.AliShopModelValue == AliShopModelType.Self)
+            if (GTASetting.Current.AliShopModelValue == AliShopModelType.Single)
             {
                 // In self-warehouse mode the order BLL is bound to the current shop. Otherwise it
                 // is created with no shop.
@@ -52,16 +53,16 @@ namespace JSON.GTA.Ali.Views
             SelectedCategoryChanged();
             
             //添加快捷键
-            KeyHookBLL.Current.Addkey(GTAWindowTab.QualityTest, "Categoryleft", "纠纷状态向左", "Category+");
-            KeyHookBLL.Current.Addkey(GTAWindowTab.QualityTest, "CategoryRight", "纠纷状态向右", "Category-");
+            KeyHookBLL.Current.Addkey(GTAWindowTab.Dispute, "Categoryleft", "纠纷状态向左", "Category+");
+            KeyHookBLL.Current.Addkey(GTAWindowTab.Dispute, "CategoryRight", "纠纷状态向右", "Category-");
             foreach (var c in _viewModel.Categories)
-                KeyHookBLL.Current.Addkey(GTAWindowTab.QualityTest, c, "切换纠纷状态->" + c.Title, "Category" + c.CategoryName.ToString());
+                KeyHookBLL.Current.Addkey(GTAWindowTab.Dispute, c, "切换纠纷状态->" + c.Title, "Category" + c.CategoryName.ToString());
 
             foreach (IssueFilter filter in _viewModel.filterBll.Filters)
             {
                 // Empty filters get no shortcut key.
                 if (!filter.IsEmpty)
-                    KeyHookBLL.Current.Addkey(GTAWindowTab.QualityTest, filter, "自定义快捷搜索->" + filter.FilterName, filter.Id.ToString());
+                    KeyHookBLL.Current.Addkey(GTAWindowTab.Dispute, filter, "自定义快捷搜索->" + filter.FilterName, filter.Id.ToString());
             }
 
             // Every hotkey on the page, including marks, filters and categories, comes through
@@ -75,7 +76,7 @@ namespace JSON.GTA.Ali.Views
             var mk = sender.Sender as MarkItem;
             if (mk != null)
             {
-                if (mk.Type == MarkItemType.Group)
+                if (mk.Type == MarkItemType.Value)
                     OnMark(mk.Value);
                 else
                     OnMark(mk);
@@ -488,9 +489,9 @@ namespace JSON.GTA.Ali.Views
         {
             // NotMarked opens the mark management dialog and returns before the selection check,
             // so it works with nothing selected.
-            if (mark.Type == MarkItemType.NotMarked)
+            if (mark.Type == MarkItemType.Edit)
             {
-                MarkView.ShowDialog(Window.GetWindow(this), MarkType.Issue);
+                MarkView.ShowDialog(Window.GetWindow(this), MarkType.Normal);
                 return;
             }
             if (CheckIsSelect())
@@ -506,11 +507,11 @@ namespace JSON.GTA.Ali.Views
                 {
                     switch (_mark.Type)
                     {
-                        case MarkItemType.SystemMarked:
+                        case MarkItemType.Mark:
                             return new object[] { _viewModel._issueBll.AddMark(_items, new[] { _mark.Parent.Value }), _items };
-                        case MarkItemType.CreateMark:
+                        case MarkItemType.Cancel:
                             return new object[] { _viewModel._issueBll.RemoveMark(_items, _mark.Parent.Value), _items };
-                        case MarkItemType.RemoveMark:
+                        case MarkItemType.CancelAll:
                             return new object[] { _viewModel._issueBll.RemoveAllMark(_items), _items };
                         default:
                             return new object[] { false, _items };

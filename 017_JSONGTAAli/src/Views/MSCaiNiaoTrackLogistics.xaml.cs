@@ -601,7 +601,7 @@ namespace JSON.GTA.Ali.Views
 
         private void NormalMark_Click(object sender, RoutedEventArgs e)
         {
-            this.OnMark(e.OriginalSource, false, MarkType.Remarks);
+            this.OnMark(e.OriginalSource, false, MarkType.Normal);
         }
 
         private void OnMark(object originalSource, bool isException, MarkType markType)
@@ -611,7 +611,7 @@ namespace JSON.GTA.Ali.Views
             MarkItem mark = (originalSource as FrameworkElement).Tag as MarkItem;
             // The Settings entry only opens the mark editor. It does not need a selection and must
             // be checked before the selection check.
-            if (mark.Type == MarkItemType.Settings)
+            if (mark.Type == MarkItemType.Edit)
             {
                 MarkView.ShowDialog(Window.GetWindow(this), markType);
                 return;
@@ -632,13 +632,13 @@ namespace JSON.GTA.Ali.Views
                 {
                     switch (_mark.Type)
                     {
-                        case MarkItemType.Add:
+                        case MarkItemType.Mark:
                             return new object[] { this._viewModel.OrderBLL.AddMark(_items, new MemberMark[] { _mark.Parent.Value }), _items };
 
                         case MarkItemType.Cancel:
                             return new object[] { this._viewModel.OrderBLL.RemoveMark(_items, _mark.Parent.Value), _items };
 
-                        case MarkItemType.ClearAll:
+                        case MarkItemType.CancelAll:
                             return new object[] { this._viewModel.OrderBLL.RemoveAllMark(_items, _isException), _items };
                     }
                     return new object[] { false, _items };

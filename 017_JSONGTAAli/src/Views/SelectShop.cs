@@ -26,7 +26,7 @@ namespace JSON.GTA.Ali.Views
         public SelectShop(IssueManageViewModels viewModels)
         {
             this.InitializeComponent();
-            issueStatus.ItemsSource = new ObservableCollection<AliIssueStatusEnum>() { AliIssueStatusEnum.MerchantWaitingResponse, AliIssueStatusEnum.BuyerWaitingResponse, AliIssueStatusEnum.RESPONESETIMEOUT };
+            issueStatus.ItemsSource = new ObservableCollection<AliIssueStatusEnum>() { AliIssueStatusEnum.WAIT_SELLER_CONFIRM_REFUND, AliIssueStatusEnum.SELLER_REFUSE_REFUND, AliIssueStatusEnum.SELLER_RESPONSE_ISSUE_TIMEOUT };
             this.DataContext = viewModels;
             ReadConfig();
         }
@@ -104,7 +104,7 @@ namespace JSON.GTA.Ali.Views
                             {
                                 // Only Aliexpress shops whose id text matches a saved id are
                                 // restored; ids of shops no longer associated are dropped.
-                                this.downloadShop.SelectedItems = AppContext.AssociatedShops.WhereForThread(s => s.ShopType == ShopType.Aliexpress && shops.Contains(s.ShopId.ToString()));
+                                this.downloadShop.SelectedItems = AppContext.AssociatedShops.WhereForThread(s => s.ShopType == ShopType.Ali && shops.Contains(s.ShopId.ToString()));
                             }
                             // When none of the saved shops still exist, the current shop is
                             // selected so the list is never left empty.
@@ -122,7 +122,7 @@ namespace JSON.GTA.Ali.Views
                             if (b != null && b.Any())
                             {
                                 foreach (var item in b)
-                                    list.Add(item.ToEmun<JSON.GTA.Ali.Entity.AliIssueStatusEnum>(AliIssueStatusEnum.MerchantWaitingResponse));
+                                    list.Add(item.ToEmun<JSON.GTA.Ali.Entity.AliIssueStatusEnum>(AliIssueStatusEnum.WAIT_SELLER_CONFIRM_REFUND));
                                 this.issueStatus.SelectedItems = list.Distinct().ToArray();
                             }
                         }
@@ -131,7 +131,7 @@ namespace JSON.GTA.Ali.Views
             }
             catch (Exception)
             {
-                this.issueStatus.SelectedItem = AliIssueStatusEnum.MerchantWaitingResponse;
+                this.issueStatus.SelectedItem = AliIssueStatusEnum.WAIT_SELLER_CONFIRM_REFUND;
                 this.downloadShop.SelectedItem = AppContext.CurrentShop;
                 File.Delete(issueSettes);
             }
