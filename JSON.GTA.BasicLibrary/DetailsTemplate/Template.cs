@@ -36,6 +36,21 @@ namespace JSON.GTA.DetailsTemplate
         public abstract string ConvertHtml();
 
         /// <summary>
+        /// 保存前的检查：模块缺少的内容，没有则为空（详描模板编辑窗口逐个显示）
+        /// </summary>
+        public virtual string Error()
+        {
+            return string.Empty;
+        }
+
+        /// <summary>
+        /// 编辑窗口中排出本模块的元素（FrameworkElement；选中模块时滚动到它），不保存。类型写作 object，
+        /// 没有 WPF 的地方（Mono）也能载入模块
+        /// </summary>
+        [JsonIgnore]
+        public object Element { get; set; }
+
+        /// <summary>
         /// 复制出一个同类模块
         /// </summary>
         public Template Clone()

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Net;
 
 namespace JSON.GTA.DetailsTemplate
@@ -9,6 +10,11 @@ namespace JSON.GTA.DetailsTemplate
         public override TemplateType Type { get { return TemplateType.Html; } }
 
         public string Content { get { return _content; } set { Set(ref _content, value, "Content"); } }
+
+        public override string Error()
+        {
+            return string.IsNullOrWhiteSpace(Content) ? "富文本模块的内容不能为空" : string.Empty;
+        }
 
         public override string ConvertHtml()
         {
@@ -47,6 +53,11 @@ namespace JSON.GTA.DetailsTemplate
 
         public ProdocutDetailNewStyle ContentStyle { get; set; }
 
+        public override string Error()
+        {
+            return string.IsNullOrWhiteSpace(ContentTitle) && string.IsNullOrWhiteSpace(Content) ? "文字模块的标题和内容不能都为空" : string.Empty;
+        }
+
         public override string ConvertHtml()
         {
             return "<div class=\"detailmodule_text\">" + TextHtml(ContentTitle, TitleStyle, Content, ContentStyle) + "</div>";
@@ -69,6 +80,11 @@ namespace JSON.GTA.DetailsTemplate
 
         public TemplateImageItem[] ImageUrls { get { return _imageUrls; } set { Set(ref _imageUrls, value, "ImageUrls"); } }
 
+        public override string Error()
+        {
+            return ImageUrls == null || !ImageUrls.Any(i => !string.IsNullOrWhiteSpace(i.ImgUrl)) ? "图片模块至少要有一张图片" : string.Empty;
+        }
+
         public override string ConvertHtml()
         {
             return "<div class=\"detailmodule_image\">" + ImagesHtml(ImageUrls, IsHasMargin) + "</div>";
@@ -89,6 +105,11 @@ namespace JSON.GTA.DetailsTemplate
 
         public TemplateImageItem[] ImageUrls { get { return _imageUrls; } set { Set(ref _imageUrls, value, "ImageUrls"); } }
 
+        public override string Error()
+        {
+            return ImageUrls == null || !ImageUrls.Any(i => !string.IsNullOrWhiteSpace(i.ImgUrl)) ? "图文模块至少要有一张图片" : string.Empty;
+        }
+
         public override string ConvertHtml()
         {
             return "<div class=\"detailmodule_text_image\">" + TemplateText.TextHtml(ContentTitle, null, Content, null) + ImagesHtml(ImageUrls, IsHasMargin) + "</div>";
@@ -102,6 +123,11 @@ namespace JSON.GTA.DetailsTemplate
         public override TemplateType Type { get { return TemplateType.SizeImage; } }
 
         public string ImageUrl { get { return _imageUrl; } set { Set(ref _imageUrl, value, "ImageUrl"); } }
+
+        public override string Error()
+        {
+            return string.IsNullOrWhiteSpace(ImageUrl) ? "尺码表模块没有选择尺码表图片" : string.Empty;
+        }
 
         public override string ConvertHtml()
         {

@@ -50,6 +50,20 @@ namespace JSON.GTA.ControlLibrary
         }
 
         /// <summary>
+        /// 无边框窗体（WindowStyle.None）按住内容空白处可拖动窗体；拖动窗体内的元素时设为 false
+        /// </summary>
+        public bool IsDragMove { get; set; } = true;
+
+        protected override void OnMouseLeftButtonDown(System.Windows.Input.MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonDown(e);
+            if (IsDragMove && WindowStyle == WindowStyle.None && e.ButtonState == System.Windows.Input.MouseButtonState.Pressed)
+            {
+                DragMove();
+            }
+        }
+
+        /// <summary>
         /// 设置进度条是否显示
         /// </summary>
         public void SetIsShowProgressBar(bool isShow)

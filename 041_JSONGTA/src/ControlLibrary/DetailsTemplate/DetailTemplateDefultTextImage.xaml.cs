@@ -6,6 +6,7 @@ using JSON.GTA.WatermarkTemplate;
 using JSON.GTA.Utilities;
 using JSON.GTA.DetailsTemplate;
 using JSON.GTA.ControlLibrary.Watermark;
+using WatermarkType = JSON.GTA.WatermarkTemplate.WatermarkType;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -707,7 +708,7 @@ namespace JSON.GTA.ControlLibrary.DetailsTemplate
 
                         // The id is compared as text, the same form saved from the menu, and only
                         // text-type watermarks match.
-                        WatermarlTemplat watermarkeTemplate = WatermarkTemplateDatasBLL.EnsureInstance().WatermarlTemplatDatas.FirstOrDefault(o => o.Id.ToString() == DefaultSelectWatermark && o.WatermarkType == WatermarkType.TextWaterMark);
+                        WatermarlTemplat watermarkeTemplate = WatermarkTemplateDatasBLL.EnsureInstance().WatermarlTemplatDatas.FirstOrDefault(o => o.Id.ToString() == DefaultSelectWatermark && o.WatermarkType == WatermarkType.CaiNiao);
                         // The index counts only images with an address, so file prefixes stay
                         // consecutive. For example, selected [a, blank, b] give PImg1_ and PImg2_.
                         int index = 0;

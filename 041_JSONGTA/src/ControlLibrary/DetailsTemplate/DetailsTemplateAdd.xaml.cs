@@ -21,6 +21,8 @@ using Point = System.Windows.Point;
 
 namespace JSON.GTA.ControlLibrary.DetailsTemplate
 {
+    using TemplateType = JSON.GTA.DetailsTemplate.TemplateType;
+
     public partial class DetailsTemplateAdd : BaseWindow
     {
         /// <summary>
@@ -367,7 +369,7 @@ namespace JSON.GTA.ControlLibrary.DetailsTemplate
             // Confirmation is asked only when the page already has blocks. Applying a template
             // replaces the blocks but keeps Data, so the name and Id stay and saving still writes
             // to the record this window was opened with.
-            if (viewModel.Templates.Count == 0 || JSON.GTA.Utilities.MessageBoxHelper.ConfirmYesNo("引用模板将会清空原有页面内容，确定引用吗?"))
+            if (viewModel.Templates.Count == 0 || MessageBoxHelper.ConfirmYesNo("引用模板将会清空原有页面内容，确定引用吗?"))
             {
                 var TemplateData = (sender as Button).Tag as GtaTemplateInfo;
                 var data = JSON.GTA.DetailsTemplate.Template.ToJsonData(TemplateData.TemContext);
@@ -521,7 +523,7 @@ namespace JSON.GTA.ControlLibrary.DetailsTemplate
                 // the block's top within the scrolled content. With the offset at 300 and the
                 // block 120 below the visible top, target.Y is 420, and scrolling there brings the
                 // block to the top. Element must already have been set by _grid_SizeChanged.
-                Point target = selected.Element.TransformToVisual(_ScrollViewer).Transform(offsetPoint);
+                Point target = ((FrameworkElement)selected.Element).TransformToVisual(_ScrollViewer).Transform(offsetPoint);
                 _ScrollViewer.ScrollToVerticalOffset(target.Y);
             }
         }
@@ -798,7 +800,7 @@ namespace JSON.GTA.ControlLibrary.DetailsTemplate
                     Data=batchEditTemplateInfo;
                     if (!string.IsNullOrWhiteSpace(batchEditTemplateInfo.TemContext))
                     {
-                        var data = Template.ToJsonData(batchEditTemplateInfo.TemContext);
+                        var data = JSON.GTA.DetailsTemplate.Template.ToJsonData(batchEditTemplateInfo.TemContext);
                         Templates.AddRangeForThread(data);
                     }
                 }

@@ -15,6 +15,8 @@ using JSON.GTA.DetailsTemplate;
 
 namespace JSON.GTA.ControlLibrary.DetailsTemplate
 {
+    using TemplateType = JSON.GTA.DetailsTemplate.TemplateType;
+
     /// <summary>
     /// DetailsTemplateManage.xaml 的交互逻辑
     /// </summary>

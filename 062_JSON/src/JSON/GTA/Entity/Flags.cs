@@ -251,6 +251,10 @@ namespace JSON.GTA.API.Contract
         /// 商品导入的来源平台（PMS 商品的 ImportSoure）
         /// </summary>
         Gome = 42,
+        /// <summary>
+        /// 详描模板里翻译图片时的平台（041 DetailTemplateDefultTextImage）
+        /// </summary>
+        XY = 43,
     }
 }
 
