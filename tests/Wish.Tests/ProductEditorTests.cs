@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
+using GTA.Collect.Model;
+using GTA.Collect.Model.CollectBox;
 using JSON.GTA.API.Contract;
+using JSON.GTA.CaptureData.Bll;
 using JSON.GTA.DAL.DB;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
@@ -151,6 +154,60 @@ namespace Wish.Tests
             Assert.True(auth.Login(new ONLINE_SHOP((byte)ShopType.Wish, WishServerFixture.MerchantId) { SHOP_AccessToken = token }));
             Assert.False(auth.Login(new ONLINE_SHOP((byte)ShopType.Wish, "another-merchant") { SHOP_AccessToken = token }));
             Assert.False(auth.Login(new ONLINE_SHOP((byte)ShopType.Wish, WishServerFixture.MerchantId) { SHOP_AccessToken = "unknown" }));
+        }
+            [Fact]
+        public void CaptureBoxProductImportedIntoAShopIsMarkedForThatShopOnly()
+        {
+            ProgramHost.Run(ImportRecord);
+        }
+
+        static void ImportRecord()
+        {
+            var wish = new OnlineShop(86, ShopType.Wish, "86");
+            var box = new CaptureBLL();
+            Assert.True(box.DAL.CaptureProductManipulateType(new CaptureProduct
+            {
+                ProductID = "7700", CaptureUrlType = PlatFormType.AliExpress, CaptureUrl = "https://www.aliexpress.com/item/7700.html",
+                Subject = "Wool hat", ProductPrice = 4, ProductImg = new[] { "http://img.example/h.jpg" },
+            }));
+            int localId = box.GetProducts(null, null, wish).Single(p => p.Subject == "Wool hat").ProductLocalId;
+
+            CaptureBLL.CreateInstance(wish).UploadImportRecord(new[] { localId });
+
+            Assert.Equal("已导入", box.GetProducts(null, null, wish).Single(p => p.ProductLocalId == localId).IsImport);
+            Assert.Equal("未导入", box.GetProducts(null, null, new OnlineShop(87, ShopType.Wish, "87")).Single(p => p.ProductLocalId == localId).IsImport);
+        }
+
+        [Fact]
+        public void BatchSaveAsMakesANewProductPerSelectedProductAndShop()
+        {
+            _fixture.Run(SaveAs);
+        }
+
+        static void SaveAs()
+        {
+            WishServerFixture.SignIn();
+            Maintainer.UserDBCreateOrUpgrade();
+            new Maintainer().CreateOrUpgrade();
+            var shop = new OnlineShop(88, ShopType.Wish, "88") { Nickname = "wish-saveas", Setting = new ShopSetting() };
+            new Maintainer().CreateOrUpgrade(shop);
+            JSON.GTA.AppContext.SetAccount(new MemberInfo(1, "seller01", "pass-01", new List<ShopInfo>()) { Marks = new System.Collections.ObjectModel.ReadOnlyCollection<MemberMark>(new MemberMark[0]) }, null, new[] { shop });
+            JSON.GTA.AppContext.CurrentShop = shop;
+            WishShop first = WishServerFixture.NewShop();
+            var second = new WishShop { ShopSeqID = 2, ShopName = "wish-02", ShopMerchantId = "merchant-02", ShopToken = "t2", IsEnable = true };
+            var product = new WishProduct { Shop = first, ProductID = "P-1", Name = "Bag", Description = "Bag", Currency = "USD", MainImage = WishProductImage.Create("https://img.example/bag.jpg") };
+            product.Variants[0].SKU = "BAG-1";
+            product.Variants[0].Price = 8;
+            product.Variants[0].VariantsID = "V-1";
+
+            new JSON.GTA.Wish.ViewModels.ProductManageViewModel(shop).BatchSaveAs(new[] { product }, new[] { first, second });
+
+            var dal = DALFactory.CreateProductDAL(shop);
+            WishProduct[] copies = dal.GetAllProduct(new[] { first, second }, false);
+            Assert.Equal(2, copies.Length);
+            Assert.All(copies, c => Assert.True(string.IsNullOrEmpty(c.ProductID) && string.IsNullOrEmpty(c.Variants[0].VariantsID)));
+            Assert.Equal(new[] { 1, 2 }, copies.Select(c => c.Shop.ShopSeqID).OrderBy(i => i));
+            Assert.Equal("P-1", product.ProductID);
         }
     }
 }
