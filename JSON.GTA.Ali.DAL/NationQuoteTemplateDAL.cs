@@ -17,6 +17,11 @@ namespace JSON.GTA.Ali.DAL
         /// 没有 SeqId 的新建（随后带上 SeqId），有的改写
         /// </summary>
         bool SaveOrUpdate(NewNationQuoteTemplate template);
+
+        /// <summary>
+        /// 删除该编号的模板
+        /// </summary>
+        bool Delete(int seqId);
     }
 
     internal class NationQuoteTemplateDAL : INationQuoteTemplateDAL
@@ -61,6 +66,15 @@ namespace JSON.GTA.Ali.DAL
                     template.SeqId = (int)Db.InsertRow(connection, "AliNationalQuoteTemplate", values);
                     return true;
                 }
+            }
+        }
+
+        public bool Delete(int seqId)
+        {
+            lock (Db.GetLock(ConnectionString))
+            {
+                using (var connection = Db.Open(ConnectionString, null))
+                    return Db.Execute(connection, "DELETE FROM [AliNationalQuoteTemplate] WHERE [SeqId] = @SeqId", new { SeqId = seqId }) > 0;
             }
         }
     }

@@ -32,7 +32,7 @@ namespace JSON.GTA.Ali.DAL
 
         bool SaveNationalQuoteConfiguration(int localId, NationalQuoteConfiguration configuration, NationalQuoteType type);
 
-        bool SaveProductBusinessInfo(AliProductItem product, ProductBusinessInfo info);
+        bool SaveProductBusinessInfo(AliProductItem product, AliProEverydayBusinessInfo[] info);
 
         List<string> GetCustomPropertyNameListByLocalIds(int[] localIds);
 
@@ -275,7 +275,7 @@ namespace JSON.GTA.Ali.DAL
             });
         }
 
-        public bool SaveProductBusinessInfo(AliProductItem product, ProductBusinessInfo info)
+        public bool SaveProductBusinessInfo(AliProductItem product, AliProEverydayBusinessInfo[] info)
         {
             return Write(connection => Db.Execute(connection, "UPDATE [ALI_PRODUCT] SET [BUSINESS_INFO] = @INFO WHERE [ID] = @ID",
                 new Dictionary<string, object> { { "INFO", ToJson(info) }, { "ID", product.ID } }) > 0);

@@ -74,6 +74,7 @@ namespace JSON.GTA.Ali.DAL
                 string marks = Db.Str(row, "MARKS");
                 if (!string.IsNullOrEmpty(marks))
                     whole.Marks = new JSON.GTA.API.Contract.MarkCollection(FromJson<JSON.GTA.API.Contract.MemberMark[]>(marks));
+                whole.ProductBusinessInfo = FromJson<AliProEverydayBusinessInfo[]>(Db.Str(row, "BUSINESS_INFO"));
                 if (isSummary)
                     whole.Detail = null;
                 return whole;
@@ -107,6 +108,7 @@ namespace JSON.GTA.Ali.DAL
                 OnlineState = Db.LongN(row, "ONLINE_STATE") == null ? (ProductOnlineState?)null : (ProductOnlineState)Db.Long(row, "ONLINE_STATE"),
                 GmtCreate = Db.Date(row, "GMT_CREATE"),
                 UpdateTime = Db.Date(row, "UPDATE_DATE"),
+                ProductBusinessInfo = FromJson<AliProEverydayBusinessInfo[]>(Db.Str(row, "BUSINESS_INFO")),
             };
         }
 

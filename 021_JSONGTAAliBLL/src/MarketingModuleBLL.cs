@@ -182,5 +182,46 @@ namespace JSON.GTA.Ali.BLL
             if (marketings != null && !marketings.Contains(marketing))
                 marketings.Add(marketing);
         }
+
+        /// <summary>
+        /// 关联产品（已发布的）转为营销模块的产品；marketingId 为已有模块时，模块中已有的产品保持其价格设置
+        /// </summary>
+        public MarketingProduct[] ConvterToMarketingProduct(AliProductItem[] items, long marketingId = 0)
+        {
+            if (items == null)
+                return null;
+            MarketingProduct[] existing = marketingId > 0 ? GetMarketingModuleDetail(marketingId)?.Products : null;
+            return items.Where(i => i.ProductId != null).Select(i =>
+                existing?.FirstOrDefault(p => p.ProductID == i.ProductId.Value) ?? new MarketingProduct
+                {
+                    ProductID = i.ProductId.Value,
+                    Title = i.Subject,
+                    ImageUrl = i.Image,
+                    Price = (decimal)i.MaxPrice,
+                    MinPrice = (decimal)i.MinPrice,
+                }).ToArray();
+        }
+
+        /// <summary>
+        /// 插入详描的关联产品：每行 columns 个产品，图片与标题链接到产品页，价格为自定义价或最低价
+        /// </summary>
+        public string CreateProductHtml(MarketingProduct[] products, int columns)
+        {
+            int imgWidth = (945 - columns * 45) / columns;
+            var html = new System.Text.StringBuilder();
+            html.Append("<div style='height:auto;clear:both;padding:5px 0px 5px 5px;overflow:visible;max-width:960px; display: inline-block;'>");
+            foreach (var product in products ?? new MarketingProduct[0])
+            {
+                string url = string.Format("http://www.aliexpress.com/item/anywhere/{0}.html", product.ProductID);
+                decimal? price = product.IsCustomPrice ? product.Price : (product.MinPrice ?? product.Price);
+                html.AppendFormat("<div style='border:1.0px solid #dedede;vertical-align:top;text-align:left;color:#666666;width:{0}px;padding:10.0px 15.0px;margin:10.0px 10.0px 0 0;word-break: break-all;display:inline-block;float:left;max-width:945px'>", imgWidth);
+                html.AppendFormat("<a href='{0}'> <img src='{1}' style='vertical-align:middle;width:{2}px;height:{2}px;border:0 none;' alt='{3}'/></a>", url, product.ImageUrl, imgWidth, product.Title);
+                html.AppendFormat("<span style='display:block;line-height:14.0px;height:28.0px;width:100.0%;overflow:hidden;margin:4.0px 0;font-size:11.0px;'> <a href='{0}'>{1}</a> </span> ", url, product.Title);
+                html.AppendFormat("<span style='color:#999999;font-size:12.0px;line-height:1;'><span style='color:#bd1a1d;font-style:normal;font-weight:700;'>USD {0}</span></span>", price);
+                html.Append("</div>");
+            }
+            html.Append("</div>");
+            return html.ToString();
+        }
     }
 }

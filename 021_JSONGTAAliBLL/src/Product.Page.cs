@@ -167,6 +167,42 @@ namespace JSON.GTA.Ali.BLL
         }
 
         /// <summary>
+        /// 产品编辑用新版（多语种标题与详描）的界面：旧版的编辑器不在本程序中，切换到新版后不能切回（017 ProductsManage.3 CutNewUI）
+        /// </summary>
+        public bool IsNewUI
+        {
+            get { return true; }
+        }
+
+        /// <summary>
+        /// 编辑器的“同步”：从线上下载该产品存入店铺商品库（覆盖本地）并返回
+        /// </summary>
+        public AliProduct DownloadSingle(long productId)
+        {
+            return DownloadOnlineProduct(productId, true);
+        }
+
+        /// <summary>
+        /// 在售、下架产品的线上编辑稿（带详情，不存入本地；本地编号由调用方填上）
+        /// </summary>
+        public AliProduct GetDraftProductDetail(long productId)
+        {
+            AliProduct product = _productAPI.GetProductInfo(productId, true);
+            if (product == null)
+                throw new Exception(string.Format("线上没有编号为 {0} 的产品", productId));
+            return product;
+        }
+
+        /// <summary>
+        /// 发布后同步线上数据：这些产品从线上重新下载存入店铺商品库
+        /// </summary>
+        public void UpdateAuditingProducts(long[] productIds)
+        {
+            foreach (long productId in productIds ?? new long[0])
+                DownloadOnlineProduct(productId, true);
+        }
+
+        /// <summary>
         /// 下载线上产品（带详情）存入店铺商品库，更新列表中的一行；返回存入后的产品
         /// </summary>
         private AliProduct DownloadOnlineProduct(long productId, bool isCover)

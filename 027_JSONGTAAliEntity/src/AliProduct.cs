@@ -223,7 +223,7 @@ namespace JSON.GTA.Ali.Entity
         /// </summary>
         public JSON.GTA.BasicLibrary.MelroDex.Entity.DiagnosisTitle TitleDiagnosis { get; set; }
 
-        public string Diagnosis { get; set; }
+        public AliDiagnosis Diagnosis { get; set; }
 
         public string DiagnosisName { get; set; }
 
@@ -554,9 +554,9 @@ namespace JSON.GTA.Ali.Entity
         public AliProductRefrence ProductRefrence { get; set; }
 
         /// <summary>
-        /// 商品的经营数据
+        /// 商品的经营数据（每天一项）
         /// </summary>
-        public ProductBusinessInfo ProductBusinessInfo { get; set; }
+        public AliProEverydayBusinessInfo[] ProductBusinessInfo { get; set; }
         #endregion
 
         /// <summary>

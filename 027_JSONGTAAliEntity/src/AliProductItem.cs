@@ -87,7 +87,12 @@ namespace JSON.GTA.Ali.Entity
 
         public AliProductSource[] SourceList { get; set; }
 
-        public ProductBusinessInfo ProductBusinessInfo { get; set; }
+        public AliProEverydayBusinessInfo[] ProductBusinessInfo { get; set; }
+
+        /// <summary>
+        /// 产品诊断（主图质量、属性缺失等）
+        /// </summary>
+        public AliDiagnosis Diagnosis { get; set; }
 
         public MarkCollection Marks
         {
@@ -162,6 +167,7 @@ namespace JSON.GTA.Ali.Entity
             this.Marks = product.Marks;
             this.ErrorMessage = product.ErrorMessage;
             this.TitleDiagnosis = product.TitleDiagnosis;
+            this.Diagnosis = product.Diagnosis;
             this.OnPropertyChanged(string.Empty);
         }
 
