@@ -36,6 +36,11 @@ namespace JSON.GTA.Ali.API
 
         bool OnlineAeProducts(long[] productIds);
 
+        /// <summary>
+        /// 商品下架
+        /// </summary>
+        bool OfflineAeProducts(long[] productIds);
+
         IList<AliProductGroup> GetProductGroupList();
 
         bool AddProductChildGroup(string name, long parentId);
@@ -164,6 +169,15 @@ namespace JSON.GTA.Ali.API
         public bool OnlineAeProducts(long[] productIds)
         {
             JObject json = CallAli(CurrentShop, "api.onlineAeProduct", Params("productIds", string.Join(";", productIds)));
+            return Bool(json, "success");
+        }
+
+        /// <summary>
+        /// 商品下架（编号以分号分隔）
+        /// </summary>
+        public bool OfflineAeProducts(long[] productIds)
+        {
+            JObject json = CallAli(CurrentShop, "api.offlineAeProduct", Params("productIds", string.Join(";", productIds)));
             return Bool(json, "success");
         }
 

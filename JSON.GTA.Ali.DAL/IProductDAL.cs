@@ -17,6 +17,11 @@ namespace JSON.GTA.Ali.DAL
         void OnlineAeProducts(long[] productIds);
 
         /// <summary>
+        /// 线上编号为这些的本地商品记为已下架
+        /// </summary>
+        void OfflineAeProducts(long[] productIds);
+
+        /// <summary>
         /// 商品分组（一级分组带其子分组）
         /// </summary>
         IList<AliProductGroup> ReadAllGroup();

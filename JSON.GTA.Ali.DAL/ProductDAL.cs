@@ -22,9 +22,19 @@ namespace JSON.GTA.Ali.DAL
 
         public void OnlineAeProducts(long[] productIds)
         {
+            SetOnlineState(productIds, ProductOnlineState.onSelling);
+        }
+
+        public void OfflineAeProducts(long[] productIds)
+        {
+            SetOnlineState(productIds, ProductOnlineState.offline);
+        }
+
+        private void SetOnlineState(long[] productIds, ProductOnlineState state)
+        {
             if (productIds == null || productIds.Length == 0)
                 return;
-            var parameters = new Dictionary<string, object> { { "ONLINE_STATE", ProductOnlineState.onSelling } };
+            var parameters = new Dictionary<string, object> { { "ONLINE_STATE", state } };
             for (int i = 0; i < productIds.Length; i++)
                 parameters["p" + i] = productIds[i];
             string sql = string.Format("UPDATE [ALI_PRODUCT] SET [ONLINE_STATE] = @ONLINE_STATE WHERE [PRODUCT_ID] IN ({0})",

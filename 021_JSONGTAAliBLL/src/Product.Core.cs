@@ -63,6 +63,14 @@ namespace JSON.GTA.Ali.BLL
         }
 
         /// <summary>
+        /// 同步店铺产品：下载线上 state 状态（为空时全部状态）的产品
+        /// </summary>
+        public void DownloadAll(bool isCover, ProductOnlineState? state, AliProductGroup group, GTATask task)
+        {
+            DownloadAll(isCover, state == null ? null : new[] { state.Value }, group, task);
+        }
+
+        /// <summary>
         /// 同步店铺产品：下载线上 states 状态（为空时全部状态）、group 分组（为空时全部分组）的产品（带详情）存入店铺商品库，并更新摘要列表
         /// </summary>
         /// <param name="isCover">是否覆盖本地的修改</param>

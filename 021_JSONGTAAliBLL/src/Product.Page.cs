@@ -203,6 +203,24 @@ namespace JSON.GTA.Ali.BLL
         }
 
         /// <summary>
+        /// 下架这些线上商品，并在本地记为已下架（列表中的行随之更新）
+        /// </summary>
+        public void OfflineAeProducts(long[] productIds)
+        {
+            if (productIds == null || productIds.Length == 0)
+                return;
+            if (!_productAPI.OfflineAeProducts(productIds))
+                return;
+            _productDAL.OfflineAeProducts(productIds);
+            foreach (long productId in productIds)
+            {
+                AliProduct saved = _productDAL.GetProductList(true, null, productId).FirstOrDefault();
+                if (saved != null)
+                    SummaryProducts.InsertOrReplaceForThread(ToItem(saved), AliProductItem.Compare);
+            }
+        }
+
+        /// <summary>
         /// 下载线上产品（带详情）存入店铺商品库，更新列表中的一行；返回存入后的产品
         /// </summary>
         private AliProduct DownloadOnlineProduct(long productId, bool isCover)

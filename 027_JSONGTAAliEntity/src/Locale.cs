@@ -108,6 +108,18 @@ namespace JSON.GTA.Ali.Entity
         /// 波兰语
         /// </summary>
         [Display(Name = "波兰语")]
-        pl_PL = 16
+        pl_PL = 16,
+
+        /// <summary>
+        /// 无（语种设置中不列出）
+        /// </summary>
+        [Display(Name = "无")]
+        None = -1,
+
+        /// <summary>
+        /// 不翻译（多语种匹配的设置中表示只用英语、不翻译）
+        /// </summary>
+        [Display(Name = "不翻译")]
+        NoTranslation = -2
     }
 }

@@ -63,6 +63,7 @@ namespace AliExpressServer
                 { "api.postAeProduct", PostProduct },
                 { "api.editAeProduct", EditProduct },
                 { "api.onlineAeProduct", OnlineProducts },
+                { "api.offlineAeProduct", (shop, parameters) => SetProductsStatus(shop, parameters, "offline") },
                 { "api.getProductGroupList", GetProductGroupList },
                 { "api.createProductGroup", CreateProductGroup },
                 { "api.queryPromiseTemplateById", QueryPromiseTemplates },
@@ -505,6 +506,14 @@ namespace AliExpressServer
         /// </summary>
         private JObject OnlineProducts(Shop shop, Dictionary<string, string> parameters)
         {
+            return SetProductsStatus(shop, parameters, "onSelling");
+        }
+
+        /// <summary>
+        /// Puts the listed products (productIds, ';'-separated) on sale or takes them offline; an unknown id fails the whole call.
+        /// </summary>
+        private JObject SetProductsStatus(Shop shop, Dictionary<string, string> parameters, string status)
+        {
             string ids = Get(parameters, "productIds");
             if (string.IsNullOrWhiteSpace(ids))
                 throw new ApiError("isv.missing-parameter:productIds", "productIds is required");
@@ -519,7 +528,7 @@ namespace AliExpressServer
             }
             foreach (JObject product in products)
             {
-                product["productStatusType"] = "onSelling";
+                product["productStatusType"] = status;
                 product["gmtModified"] = ApiTime(DateTime.Now);
             }
             return new JObject { { "success", true }, { "modifyCount", products.Count } };

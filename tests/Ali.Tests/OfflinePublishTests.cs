@@ -23,7 +23,7 @@ namespace Ali.Tests
                 standIn.Server.AddProduct(StandIn.ShopIdentity, JObject.Parse("{productId:501,subject:'Scarf',productStatusType:'onSelling',categoryId:11}"));
                 standIn.Server.AddProduct(StandIn.ShopIdentity, JObject.Parse("{productId:502,subject:'Hat',productStatusType:'onSelling',categoryId:11}"));
                 var bll = Product.EnsureInstance(standIn.Shop, false);
-                bll.DownloadAll(true, null, null, null);
+                bll.DownloadAll(true, default(ProductOnlineState[]), null, null);
                 var products = bll.SummaryProducts.OrderBy(p => p.ProductId).Select(p => bll.GetLocalProductById(p.ID)).ToArray();
                 DateTime time = DateTime.Now.AddDays(1);
 

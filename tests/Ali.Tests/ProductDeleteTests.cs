@@ -21,7 +21,7 @@ namespace Ali.Tests
                 standIn.Server.AddProduct(StandIn.ShopIdentity, JObject.Parse("{productId:401,subject:'Scarf',productStatusType:'onSelling',categoryId:11}"));
                 standIn.Server.AddProduct(StandIn.ShopIdentity, JObject.Parse("{productId:402,subject:'Hat',productStatusType:'onSelling',categoryId:11}"));
                 var bll = Product.EnsureInstance(standIn.Shop, false);
-                bll.DownloadAll(true, null, null, null);
+                bll.DownloadAll(true, default(ProductOnlineState[]), null, null);
                 AliProductItem scarf = bll.SummaryProducts.Single(p => p.ProductId == 401);
                 AliProductItem hat = bll.SummaryProducts.Single(p => p.ProductId == 402);
 

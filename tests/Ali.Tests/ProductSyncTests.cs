@@ -35,7 +35,7 @@ namespace Ali.Tests
 
                 bll.DownloadAll(true, new[] { ProductOnlineState.onSelling }, new AliProductGroup(5, "winter", null), null);
                 Assert.Equal(new long?[] { 101 }, bll.SummaryProducts.Select(p => p.ProductId).ToArray());
-                bll.DownloadAll(false, null, null, null);
+                bll.DownloadAll(false, default(ProductOnlineState[]), null, null);
 
                 Assert.Equal(new long?[] { 101, 102, 103 }, bll.SummaryProducts.Select(p => p.ProductId).OrderBy(p => p).ToArray());
                 var scarf = bll.SummaryProducts.Single(p => p.ProductId == 101);
