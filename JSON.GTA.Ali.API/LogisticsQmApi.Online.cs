@@ -29,6 +29,11 @@ namespace JSON.GTA.Ali.API
         /// 线上物流包裹的面单（一个 PDF，按运单号）；平台不认识的运单号抛 ApiException
         /// </summary>
         byte[] GetPrintInfos(OnlineShop shop, string[] trackingNumbers);
+
+        /// <summary>
+        /// 线上物流包裹面单的下载地址（每个运单号一条；平台取不到时该条带 ErrorMsg）
+        /// </summary>
+        AliOrderPrintData[] LogisticsGetprintinfosByteOss(OnlineShop shop, params string[] trackingNumbers);
     }
 
     public partial class LogisticsQmApi
@@ -115,6 +120,19 @@ namespace JSON.GTA.Ali.API
             if (string.IsNullOrEmpty(body))
                 throw new JSON.GTA.Exceptions.ApiException("没有一个有效的物流单号");
             return System.Convert.FromBase64String(body);
+        }
+
+        public AliOrderPrintData[] LogisticsGetprintinfosByteOss(OnlineShop shop, params string[] trackingNumbers)
+        {
+            var queries = new JArray((trackingNumbers ?? new string[0]).Select(n => new JObject { { "internationalLogisticsId", n } }));
+            JObject json = Call(shop, "api.getPrintInfosOss", Params("warehouseOrderQueryDTOs", queries));
+            return Items(json, "result_list").Select(p => new AliOrderPrintData
+            {
+                TrackingNo = Str(p, "international_logistics_id"),
+                Url = Str(p, "url"),
+                OssUrl = Str(p, "oss_url"),
+                ErrorMsg = Str(p, "error_msg"),
+            }).ToArray();
         }
 
         private static JToken AddressJson(JSON.GTA.Entity.Warehouse.Address address)

@@ -17,5 +17,15 @@ namespace JSON.GTA.Ali.DAL
         /// 没有记录时为 null
         /// </summary>
         AliOnlineDelivery Read(OnlineShop shop, long packageId);
+
+        /// <summary>
+        /// 包裹的线上发货记录改为包裹当前的运单号；没有记录时不变
+        /// </summary>
+        bool Update(OnlineShop shop, OrderPacketInfo package);
+
+        /// <summary>
+        /// 有线上发货记录的包裹，申报价值取记录中申报商品的合计（单价×数量）；返回同一列表
+        /// </summary>
+        List<AliOrder> SetPackageDeclareValue(OnlineShop shop, List<AliOrder> orders);
     }
 }

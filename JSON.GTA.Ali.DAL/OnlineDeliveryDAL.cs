@@ -53,6 +53,45 @@ namespace JSON.GTA.Ali.DAL
             }
         }
 
+        public bool Update(OnlineShop shop, OrderPacketInfo package)
+        {
+            if (shop == null)
+                throw new ArgumentNullException("shop");
+            if (package == null)
+                throw new ArgumentNullException("package");
+            lock (Db.GetLock(shop.OrderConnectionString))
+            {
+                using (var connection = Db.Open(shop.OrderConnectionString, Db.OrderScript))
+                    return Db.Execute(connection, "UPDATE [AliOnlineDelivery2] SET [IntlTrackingNumber] = @Number WHERE [PackerId] = @PackerId",
+                        new { Number = package.TrackingNumber, PackerId = package.PackageID }) > 0;
+            }
+        }
+
+        public List<AliOrder> SetPackageDeclareValue(OnlineShop shop, List<AliOrder> orders)
+        {
+            if (shop == null)
+                throw new ArgumentNullException("shop");
+            if (orders == null || orders.Count == 0)
+                return orders;
+            var declares = new Dictionary<long, DeclareProduct[]>();
+            using (var connection = Db.Open(shop.OrderConnectionString, Db.OrderScript))
+            {
+                DataTable table = Db.Query(connection, "SELECT [PackerId], [DeclareDetails] FROM [AliOnlineDelivery2] WHERE [DeclareDetails] IS NOT NULL", null);
+                foreach (DataRow row in table.Rows)
+                    declares[Convert.ToInt64(row["PackerId"])] = DeclareProduct.Deserialize(Convert.ToString(row["DeclareDetails"]));
+            }
+            foreach (var order in orders.Concat(orders.Where(o => o.ChildOrders != null).SelectMany(o => o.ChildOrders)))
+            {
+                foreach (var package in order.OrderPacketInfoList ?? new OrderPacketInfo[0])
+                {
+                    DeclareProduct[] products;
+                    if (declares.TryGetValue(package.PackageID, out products) && products != null && products.Length > 0)
+                        package.DeclareValue = products.Sum(p => p.ProductDeclareAmount * p.ProductNum);
+                }
+            }
+            return orders;
+        }
+
         private static Dictionary<string, object> ToRow(AliOnlineDelivery value)
         {
             return new Dictionary<string, object>

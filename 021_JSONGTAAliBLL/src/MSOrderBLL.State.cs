@@ -83,6 +83,22 @@ namespace JSON.GTA.Ali.BLL
             _logisticsApi = LogisticsQmApi.Current;
         }
 
+        /// <summary>
+        /// The shipment's tracking events at the platform (MSCaiNiaoTrackLogistics, TrackLogistics).
+        /// </summary>
+        public LogisticsTrackingResult[] QueryTrackingResult(OnlineShop shop, string serviceName, string trackingNumber, string countryCode, long orderId)
+        {
+            return _logisticsApi.QueryTrackingResult(shop, serviceName, trackingNumber, countryCode, orderId);
+        }
+
+        /// <summary>
+        /// Over every associated AliExpress shop.
+        /// </summary>
+        public static MSOrderBLL CreateInstance()
+        {
+            return new MSOrderBLL(null, null);
+        }
+
         public static MSOrderBLL CreateInstance(OnlineShop shop)
         {
             return new MSOrderBLL(shop, null);

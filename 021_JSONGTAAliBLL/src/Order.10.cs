@@ -176,11 +176,11 @@ namespace JSON.GTA.Ali.BLL
                                 item.DeliveryCount = count;
                                 item.ErrorMessage = string.Empty;
                                 z++;
-                                SetSubmitResultStatus(orderList[i], submitResult, SubmitStatus.已提交);
+                                SetSubmitResultStatus(orderList[i], submitResult, SubmitStatus.Success);
                             }
                             else
                             {
-                                SetSubmitResultStatus(orderList[i], submitResult, SubmitStatus.提交失败, message);
+                                SetSubmitResultStatus(orderList[i], submitResult, SubmitStatus.Fail, message);
                                 throw new Exception(message + "时出现未知错误。");
                             }
                         }
@@ -197,7 +197,7 @@ namespace JSON.GTA.Ali.BLL
 
                             item.ErrorMessage = "[" + message + "] " + ex.Message;
                             _orderDAL.UpdateOrderPacketErrorMessage(CurrentShop, item);
-                            SetSubmitResultStatus(orderList[i], submitResult, SubmitStatus.提交失败, item.ErrorMessage);
+                            SetSubmitResultStatus(orderList[i], submitResult, SubmitStatus.Fail, item.ErrorMessage);
                         }
                     }
 
@@ -229,9 +229,9 @@ namespace JSON.GTA.Ali.BLL
             bool isNeedSubmit = true;
             foreach (var itemResult in result)
             {
-                if (itemResult.Field.MutilFunctionFieldType == MutilFunctionFieldType.SmtOrder || itemResult.Field.MutilFunctionFieldType == MutilFunctionFieldType.上网发货)
+                if (itemResult.Field.MutilFunctionFieldType == MutilFunctionFieldType.SubmitSmt || itemResult.Field.MutilFunctionFieldType == MutilFunctionFieldType.Delivery)
                 {
-                    if (itemResult.Status == SubmitStatus.提交失败)
+                    if (itemResult.Status == SubmitStatus.Fail)
                     {
                         if (itemResult.Field.MutilFunctionFieldType != submitResult.Field.MutilFunctionFieldType)
                         {
@@ -290,13 +290,13 @@ namespace JSON.GTA.Ali.BLL
                     // By default only packages that just need a tracking number or need no action
                     // are sent; for a shop with its warehouse switched on, every package except
                     // overseas-purchase ones is sent.
-                    var packageList = orderList[i].OrderPacketInfoList.Where(t => t.SendGoodsOperator == SendGoodsOperator.只需关联单号 || t.SendGoodsOperator == SendGoodsOperator.无需操作 ).ToList();
+                    var packageList = orderList[i].OrderPacketInfoList.Where(t => t.SendGoodsOperator == SendGoodsOperator.SELLER_SEND_GOODS || t.SendGoodsOperator == SendGoodsOperator.Default ).ToList();
                     if (orderList[i].CurrentShop.Setting != null)
                     {
                         var hzShopSetting = orderList[i].CurrentShop.Setting as AliShopSetting;
                         if (hzShopSetting != null && hzShopSetting.IsOpenWarehouse)
                         {
-                            packageList = orderList[i].OrderPacketInfoList.Where(t =>  t.SendGoodsOperator != SendGoodsOperator.海外代购).ToList();
+                            packageList = orderList[i].OrderPacketInfoList.Where(t =>  t.SendGoodsOperator != SendGoodsOperator.cainiaoInternationalWarehouse).ToList();
                         }
                     }
                     foreach (var item in packageList)
@@ -347,7 +347,7 @@ namespace JSON.GTA.Ali.BLL
                                 item.DeliveryCount = count;
                                 item.ErrorMessage = string.Empty;
                                 //保存预报成功或发货成功的货件
-                                OperatingRecordBLL.Current.SaveAliOperatingRecord(orderList[i].CurrentShop, new OperatingRecordClass(orderList[i].OrderID, DateTime.Now, OperatingRecordEnum.Add, "操作预报采购成功"));
+                                OperatingRecordBLL.Current.SaveAliOperatingRecord(orderList[i].CurrentShop, new OperatingRecordClass(orderList[i].OrderID, DateTime.Now, OperatingRecordEnum.Inventory, "操作预报采购成功"));
                                 successCount++;
                                 z++;
                             }
@@ -618,7 +618,7 @@ namespace JSON.GTA.Ali.BLL
             }
             var customer = new Customer
             {
-                EShopType = ShopType.Alibaba.ToString(),
+                EShopType = ShopType.Ali.ToString(),
                 CustomerOnlineId = order.BuyerInfo.LoginId,
                 CustomerName = order.BuyerInfo.Name,
                 Phone = order.PhoneNumber,

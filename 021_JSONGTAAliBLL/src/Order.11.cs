@@ -195,7 +195,7 @@ namespace JSON.GTA.Ali.BLL
         private void AutoMergeOrder()
         {
             var markForMergeMark = JSON.GTA.BLL.MarkBLL.Instance.Items.FirstOrDefault(m => m.SeqId == (int)EnumMark.AutoMerge);
-            var results = from p in Items.WhereForThread<AliOrder>(item => (item.LocalState == AliOrderLocalState.Deliverd || item.LocalState == AliOrderLocalState.DeliverdPart) && !item.MergeFlag)
+            var results = from p in Items.WhereForThread<AliOrder>(item => (item.LocalState == AliOrderLocalState.WaitSend || item.LocalState == AliOrderLocalState.PackDelivery) && !item.MergeFlag)
                           group p by new { p.BuyerInfo.LoginId, p.DetailAddress, p.DetailAddress1, p.City, p.Province, p.Country, p.ContactName, p.Oaid }
                               into g
                               select new { g.Key, g };
@@ -214,7 +214,7 @@ namespace JSON.GTA.Ali.BLL
         /// </summary>
         private void AutoMarkZipOrder()
         {
-            var results = Items.WhereForThread<AliOrder>(item => item.LocalState == AliOrderLocalState.Deliverd || item.LocalState == AliOrderLocalState.NotDeliverd || item.LocalState == AliOrderLocalState.DeliverdPart);
+            var results = Items.WhereForThread<AliOrder>(item => item.LocalState == AliOrderLocalState.WaitSend || item.LocalState == AliOrderLocalState.None || item.LocalState == AliOrderLocalState.PackDelivery);
 
             foreach (var item in results)
             {
@@ -346,7 +346,7 @@ namespace JSON.GTA.Ali.BLL
         private void AutoAddressMark()
         {
             var markForZipErr = JSON.GTA.BLL.MarkBLL.Instance.Items.FirstOrDefault(m => m.SeqId == (int)EnumMark.AutoAddressMark);
-            var nonExchangeOrder = this.Items.WhereForThread<AliOrder>(item => item.LocalState == AliOrderLocalState.Deliverd || item.LocalState == AliOrderLocalState.DeliverdPart || item.LocalState == AliOrderLocalState.NotDeliverd);
+            var nonExchangeOrder = this.Items.WhereForThread<AliOrder>(item => item.LocalState == AliOrderLocalState.WaitSend || item.LocalState == AliOrderLocalState.PackDelivery || item.LocalState == AliOrderLocalState.None);
             List<AliOrder> orders = new List<AliOrder>();
             foreach (AliOrder order in nonExchangeOrder)
             {
@@ -393,7 +393,7 @@ namespace JSON.GTA.Ali.BLL
         /// <returns>布尔类型，true表示成功，false失败</returns>
         public bool UpdateBuyerBlackListCount(string loginId, int reportTotalCount)
         {
-            return this._orderDAL.UpdateBuyerBlackListCount(this.CurrentShop, loginId, reportTotalCount);
+            return this._orderDAL.UpdateBuyerBlackListCount(this.CurrentShop, loginId, reportTotalCount) > 0;
         }
         #endregion
 

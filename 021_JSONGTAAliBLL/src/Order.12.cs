@@ -14,6 +14,7 @@ using JSON.GTA.Ali.DAL;
 using JSON.GTA.Logistics;
 using JSON.Libraries.ExcelTemplate;
 using JSON.GTA.API.Contract;
+using UserInterfaceFactory = JSON.GTA.BasicLibrary.UserInterfaceFactory;
 
 namespace JSON.GTA.Ali.BLL
 {
@@ -42,7 +43,7 @@ namespace JSON.GTA.Ali.BLL
                             _orderBLL.SetDeclare(IsInventory,item);
                             GetAliOrderRules(new AliOrder[] { item });
                             #region 操作记录
-                            OperatingRecordBLL.Current.SaveAliOperatingRecord(item.CurrentShop, new OperatingRecordClass[]{new OperatingRecordClass(item.OrderID,DateTime.Now,OperatingRecordEnum.Tongbu,"同步成功")});
+                            OperatingRecordBLL.Current.SaveAliOperatingRecord(item.CurrentShop, new OperatingRecordClass[]{new OperatingRecordClass(item.OrderID,DateTime.Now,OperatingRecordEnum.SynchronizationOrder,"同步成功")});
                             #endregion
                             SuccessOrder.Add(_orderBLL.EnsureLocalForSync(item, false));
                             System.Threading.Interlocked.Increment(ref _succeedCount);
@@ -50,7 +51,7 @@ namespace JSON.GTA.Ali.BLL
                         catch (Exception ex)
                         {
                             #region 操作记录
-                            OperatingRecordBLL.Current.SaveAliOperatingRecord(item.CurrentShop, new OperatingRecordClass[]{new OperatingRecordClass(item.OrderID,DateTime.Now,OperatingRecordEnum.Tongbu,string.Format("同步失败-{0}",ex.Message))});
+                            OperatingRecordBLL.Current.SaveAliOperatingRecord(item.CurrentShop, new OperatingRecordClass[]{new OperatingRecordClass(item.OrderID,DateTime.Now,OperatingRecordEnum.SynchronizationOrder,string.Format("同步失败-{0}",ex.Message))});
                             #endregion
                             UserInterfaceFactory.Message.ShowMessage(string.Format("同步失败的订单号：{0},失败的原因：{1}", item.OrderID, ex.Message));
 
@@ -133,7 +134,7 @@ namespace JSON.GTA.Ali.BLL
                             {
                                 // Only orders awaiting shipment or awaiting receipt get logistics
                                 // assigned.
-                                var topPicAndCustomMarksOrders = SuccessOrder.Where(m => m.OrderState == AliOrderState.等待发货 || m.OrderState == AliOrderState.等待收货);
+                                var topPicAndCustomMarksOrders = SuccessOrder.Where(m => m.OrderState == AliOrderState.WAIT_SELLER_SEND_GOODS || m.OrderState == AliOrderState.WAIT_BUYER_ACCEPT_GOODS);
                                 if (topPicAndCustomMarksOrders != null && topPicAndCustomMarksOrders.Count() > 0)
                                 {
                                     _orderBLL.SelectedLogistics(topPicAndCustomMarksOrders.ToList());

@@ -5,6 +5,7 @@ using JSON.GTA.Ali.API;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.API.Contract;
+using UserInterfaceFactory = JSON.GTA.BasicLibrary.UserInterfaceFactory;
 using JSON.GTA.BLL;
 
 namespace JSON.GTA.Ali.BLL
@@ -40,7 +41,7 @@ namespace JSON.GTA.Ali.BLL
                 //如果订单是交易失败或者交易完成并且已经有回款说明是已经终结的订单
                 //如果已终结的订单没有本地订单，那么不需要更新物流信息，但需要判断是否是争议和冻结的订单，
                 //如果争议和冻结的订单只要判断最近一次的同步时间大于本地数据库的最后一次同步时间那么就表示是一个在同步时间内登陆过的订单或者是一个新订单
-                if (isMemory || newValue.LocalState < AliOrderLocalState.等待发货 || newValue.InIssue || newValue.InFrozen || newValue.OrderBeginDate > this._orderDAL.GetLastTimeLoadOrderDate(CurrentShop))
+                if (isMemory || newValue.LocalState < AliOrderLocalState.WaitSend || newValue.InIssue || newValue.InFrozen || newValue.OrderBeginDate > this._orderDAL.GetLastTimeLoadOrderDate(CurrentShop))
                 {
                     // Memory syncs, orders before 等待发货, disputed or frozen orders, and orders that
                     // began after the last load take the full path with the stored copy.
@@ -103,7 +104,7 @@ namespace JSON.GTA.Ali.BLL
                         // This is always 0 here, so the first package built gets suffix 01.
                         int id = orderPacketInfos.Count;
 
-                        List<AliOrderProduct> preferenceCargoProducts = newValue.OrderProducts.Where(t=> t.SendGoodsOperator == SendGoodsOperator.perferece_merchant).ToList();
+                        List<AliOrderProduct> preferenceCargoProducts = newValue.OrderProducts.Where(t=> t.SendGoodsOperator == SendGoodsOperator.WAREHOUSE_SEND_GOODS).ToList();
                         if (preferenceCargoProducts != null && preferenceCargoProducts.Any())
                         {
                             OrderPacketInfo orderPacketInfo = new OrderPacketInfo(newValue);
@@ -121,7 +122,7 @@ namespace JSON.GTA.Ali.BLL
 
                             orderPacketInfo.PacketOrderProductList = productList.ToArray();
                             orderPacketInfo.EstimateFreight = newValue.EstimateFreight;
-                            orderPacketInfo.SendGoodsOperator = SendGoodsOperator.perferece_merchant;
+                            orderPacketInfo.SendGoodsOperator = SendGoodsOperator.WAREHOUSE_SEND_GOODS;
                             // A package is kept only if it holds products. id still advances, so a
                             // skipped package leaves a gap in the suffixes.
                             if (orderPacketInfo.PacketOrderProductList.Any())
@@ -132,7 +133,7 @@ namespace JSON.GTA.Ali.BLL
                             id++;
                         }
 
-                        List<AliOrderProduct> aliCargoProducts = newValue.OrderProducts.Where(t => t.SendGoodsOperator == SendGoodsOperator.ali_direct).ToList();
+                        List<AliOrderProduct> aliCargoProducts = newValue.OrderProducts.Where(t => t.SendGoodsOperator == SendGoodsOperator.cainiaoInternationalWarehouse).ToList();
                         if (aliCargoProducts != null && aliCargoProducts.Any())
                         {
                             OrderPacketInfo orderPacketInfo = new OrderPacketInfo(newValue);
@@ -147,7 +148,7 @@ namespace JSON.GTA.Ali.BLL
 
                             orderPacketInfo.PacketOrderProductList = productList.ToArray();
                             orderPacketInfo.EstimateFreight = newValue.EstimateFreight;
-                            orderPacketInfo.SendGoodsOperator = SendGoodsOperator.ali_direct;
+                            orderPacketInfo.SendGoodsOperator = SendGoodsOperator.cainiaoInternationalWarehouse;
                             if (orderPacketInfo.PacketOrderProductList.Any())
                             {
                                 orderPacketInfos.Add(orderPacketInfo);
@@ -158,7 +159,7 @@ namespace JSON.GTA.Ali.BLL
 
                         // Products with unknown fulfilment are grouped with merchant-sent ones and
                         // stored as merchant_send_goods.
-                        List<AliOrderProduct> unknowCargoProducts = newValue.OrderProducts.Where(t => t.SendGoodsOperator == SendGoodsOperator.unknow || t.SendGoodsOperator == SendGoodsOperator.merchant_send_goods).ToList();
+                        List<AliOrderProduct> unknowCargoProducts = newValue.OrderProducts.Where(t => t.SendGoodsOperator == SendGoodsOperator.Default || t.SendGoodsOperator == SendGoodsOperator.SELLER_SEND_GOODS).ToList();
                         if (unknowCargoProducts != null && unknowCargoProducts.Any())
                         {
                             OrderPacketInfo orderPacketInfo = new OrderPacketInfo(newValue);
@@ -173,7 +174,7 @@ namespace JSON.GTA.Ali.BLL
 
                             orderPacketInfo.PacketOrderProductList = productList?.ToArray();
                             orderPacketInfo.EstimateFreight = newValue.EstimateFreight;
-                            orderPacketInfo.SendGoodsOperator = SendGoodsOperator.merchant_send_goods;
+                            orderPacketInfo.SendGoodsOperator = SendGoodsOperator.SELLER_SEND_GOODS;
                             if (orderPacketInfo.PacketOrderProductList.Any())
                             {
                                 orderPacketInfos.Add(orderPacketInfo);
@@ -196,7 +197,7 @@ namespace JSON.GTA.Ali.BLL
                                 orderPacketInfo.PackageCode = newValue.OrderID + ((byte)newValue.CurrentShop.ShopType).ToString() + (id + 1).ToString("00");
                                 orderPacketInfo.PreferredChannel = newValue.LogisticsServerName;
                                 orderPacketInfo.EstimateFreight = newValue.EstimateFreight;
-                                orderPacketInfo.SendGoodsOperator = SendGoodsOperator.merchant_send_goods;
+                                orderPacketInfo.SendGoodsOperator = SendGoodsOperator.SELLER_SEND_GOODS;
                                 orderPacketInfos.Add(orderPacketInfo);
                                 id++;
                             }
@@ -204,9 +205,9 @@ namespace JSON.GTA.Ali.BLL
 
                         if (orderPacketInfos.Any())
                         {
-                            var shipOrderCount = orderPacketInfos.Count(n => n.SendGoodsOperator == SendGoodsOperator.merchant_send_goods);
-                            var aliSendOrderCount = orderPacketInfos.Count(n => n.SendGoodsOperator == SendGoodsOperator.ali_direct);
-                            var storeSendOrderCount = orderPacketInfos.Count(n => n.SendGoodsOperator == SendGoodsOperator.perferece_merchant);
+                            var shipOrderCount = orderPacketInfos.Count(n => n.SendGoodsOperator == SendGoodsOperator.SELLER_SEND_GOODS);
+                            var aliSendOrderCount = orderPacketInfos.Count(n => n.SendGoodsOperator == SendGoodsOperator.cainiaoInternationalWarehouse);
+                            var storeSendOrderCount = orderPacketInfos.Count(n => n.SendGoodsOperator == SendGoodsOperator.WAREHOUSE_SEND_GOODS);
 
                             // Tracking numbers are copied by position only when every package has
                             // the same fulfilment type. With mixed types, the position of a remote
@@ -487,7 +488,7 @@ namespace JSON.GTA.Ali.BLL
                 // oldValue != null makes every update of an existing order refresh the memory
                 // cache. New orders refresh it only when still active, marked with an exception,
                 // disputed, frozen, or newer than the last load.
-                if (isMemory || localOrder.LocalState < AliOrderLocalState.等待发货 || localOrder.IsMarksContaiException || oldValue != null || newValue.InIssue || newValue.InFrozen || localOrder.OrderBeginDate > this._orderDAL.GetLastTimeLoadOrderDate(CurrentShop))//如果是已终结的订单，只需要更新订单的基本信息到内存就可以。
+                if (isMemory || localOrder.LocalState < AliOrderLocalState.WaitSend || localOrder.IsMarksContaiException || oldValue != null || newValue.InIssue || newValue.InFrozen || localOrder.OrderBeginDate > this._orderDAL.GetLastTimeLoadOrderDate(CurrentShop))//如果是已终结的订单，只需要更新订单的基本信息到内存就可以。
                 {
                     this.UpdateOrderForMemory(localOrder);
                 }
@@ -516,14 +517,14 @@ namespace JSON.GTA.Ali.BLL
                 //如果资金状态是待发货就不判断订单状态（虽然有些是多次反复修改地址的订单，但仍然要算作正常订单）
                 //如果资金状态不是上面两种的话，那么如果订单状态是交易取消那么本地的状态就只能是取消中和退货退款中
                 if ((
-                    newLocalStatus == AliOrderLocalState.正常订单 
-                    && (oldLocalStatus == AliOrderLocalState.正常订单
-                        || oldLocalStatus == AliOrderLocalState.部分发货
-                        || oldLocalStatus == AliOrderLocalState.等待发货))
+                    newLocalStatus == AliOrderLocalState.WaitSend 
+                    && (oldLocalStatus == AliOrderLocalState.WaitSend
+                        || oldLocalStatus == AliOrderLocalState.PackDelivery
+                        || oldLocalStatus == AliOrderLocalState.WaitSend))
                     ||
-                    (newOrderStatus == AliOrderState.交易取消 
-                    && (oldLocalStatus == AliOrderLocalState.正常订单 
-                        || oldLocalStatus == AliOrderLocalState.部分发货)))
+                    (newOrderStatus == AliOrderState.IN_CANCEL 
+                    && (oldLocalStatus == AliOrderLocalState.WaitSend 
+                        || oldLocalStatus == AliOrderLocalState.PackDelivery)))
                 {
                     return oldLocalStatus;
                 }

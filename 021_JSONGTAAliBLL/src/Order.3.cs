@@ -33,11 +33,11 @@ namespace JSON.GTA.Ali.BLL
         {
             // Each mark is looked up by SeqId; when its definition isn't configured, that mark is
             // left as it is on the order.
-            var abnormal = MarkBLL.Instance.Items.FirstOrDefault(i => i.SeqId == (int)BasicLibrary.EnumMarkList.Abnormal);
+            var abnormal = MarkBLL.Instance.Items.FirstOrDefault(i => i.SeqId == (int)AliOrder.SystemMark.异常预警);
             if (abnormal != null)
             {
                 var marks = value.Marks;
-                if (value.OrderState == AliOrderState.ABNORMAL)
+                if (value.OrderState == AliOrderState.FUND_PROCESSING)
                 {
                     // Marks is written back only when TryAddMark or TryCancelMark reports a
                     // change.
@@ -56,7 +56,7 @@ namespace JSON.GTA.Ali.BLL
             }
 
 
-            var toBeManyPiece = MarkBLL.Instance.Items.FirstOrDefault(i => i.SeqId == (int)BasicLibrary.EnumMarkList.ToBeManyPiece);
+            var toBeManyPiece = MarkBLL.Instance.Items.FirstOrDefault(i => i.SeqId == (int)AliOrder.SystemMark.争议中);
             if (toBeManyPiece != null)
             {
                 // Marks are re-read here so the change made by the block above is kept.
@@ -77,12 +77,12 @@ namespace JSON.GTA.Ali.BLL
                 }
             }
 
-            var frozenStatus = MarkBLL.Instance.Items.FirstOrDefault(i => i.SeqId == (int)BasicLibrary.EnumMarkList.FrozenStatus);
+            var frozenStatus = MarkBLL.Instance.Items.FirstOrDefault(i => i.SeqId == (int)AliOrder.SystemMark.冻结中);
             if (frozenStatus != null)
             {
                 var marks = value.Marks;
                 // Any frozen status other than None adds the mark.
-                if (value.FrozenStatus == FrozenStatus.None)
+                if (value.FrozenStatus == FrozenStatus.NO_FROZEN)
                 {
                     if (MarkCollection.TryCancelMark(ref marks, frozenStatus))
                     {
@@ -185,7 +185,7 @@ namespace JSON.GTA.Ali.BLL
                 // Products shipped by the merchant are always included; others only when the
                 // shop's IsFilterWarehouse is off.
                 bool isFilterWarehouse = ((AliShopSetting)CurrentShop.Setting).IsFilterWarehouse;
-                if (item.SendGoodsOperator == SendGoodsOperator.Merchant || !isFilterWarehouse)
+                if (item.SendGoodsOperator == SendGoodsOperator.SELLER_SEND_GOODS || !isFilterWarehouse)
                 {
                     PacketOrderProduct packetOrderProduct = new PacketOrderProduct(CurrentShop, package, item, item.Quantity);
                     result.Add(packetOrderProduct);
@@ -209,7 +209,7 @@ namespace JSON.GTA.Ali.BLL
             List<PacketOrderProduct> alsoPackage = new List<PacketOrderProduct>();
             foreach (var item in newValue.OrderProducts)
             {
-                if (item.SendGoodsOperator != SendGoodsOperator.Factory && item.SendGoodsOperator != SendGoodsOperator.Merchant)
+                if (item.SendGoodsOperator != SendGoodsOperator.WAREHOUSE_SEND_GOODS && item.SendGoodsOperator != SendGoodsOperator.SELLER_SEND_GOODS)
                 {
                     // The first package takes the bare OrderID; later ones append the shop-type
                     // byte and a two-digit index from 02. OrderID 555 with shop type 3 gives
@@ -241,7 +241,7 @@ namespace JSON.GTA.Ali.BLL
                 package.PacketOrderProductList = (alsoPackage != null) ? alsoPackage.ToArray() : null;
                 package.PreferredChannel = newValue.LogisticsServerName;
                 package.EstimateFreight = newValue.EstimateFreight;
-                package.SendGoodsOperator = SendGoodsOperator.Merchant;
+                package.SendGoodsOperator = SendGoodsOperator.SELLER_SEND_GOODS;
                 packageList.Add(package);
             }
 
@@ -254,23 +254,23 @@ namespace JSON.GTA.Ali.BLL
             // WAIT_SELLER_SEND_GOODS to Normal.
             if (onlineStatus == AliOrderState.WAIT_SELLER_SEND_GOODS && ((AliShopSetting)CurrentShop.Setting).IncludeRiskControlForWaitSend)
             {
-                return AliOrderLocalState.Risk;
+                return AliOrderLocalState.None;
             }
             switch (onlineStatus)
             {
-                case AliOrderState.TRADE_FINISHED:
+                case AliOrderState.PLACE_ORDER_SUCCESS:
                 case AliOrderState.WAIT_SELLER_SEND_GOODS:
-                case AliOrderState.WAIT_BUYER_CONFIRM_GOODS:
-                    return AliOrderLocalState.Normal;
-                case AliOrderState.TRADE_BUYER_SIGNED:
-                case AliOrderState.POD_SIGNED:
-                    return AliOrderLocalState.Risk;
-                case AliOrderState.TAOBAO_TRADE_CANCELED:
-                case AliOrderState.TAOBAO_TRADE_CLOSED://淘宝将非支付的订单关闭，同时交易关闭
-                    return AliOrderLocalState.Cancel;
+                case AliOrderState.FUND_PROCESSING:
+                    return AliOrderLocalState.WaitSend;
+                case AliOrderState.WAIT_BUYER_ACCEPT_GOODS:
+                case AliOrderState.RISK_CONTROL:
+                    return AliOrderLocalState.None;
+                case AliOrderState.FINISH:
+                case AliOrderState.IN_CANCEL://淘宝将非支付的订单关闭，同时交易关闭
+                    return AliOrderLocalState.Finish;
                 // Any state not listed above, ABNORMAL among them, maps to Unknown.
                 default:
-                    return AliOrderLocalState.Unknown;
+                    return AliOrderLocalState.None;
             }
         }
 
@@ -531,7 +531,7 @@ namespace JSON.GTA.Ali.BLL
         {
             var fields = new List<FieldMappingInfo<OrderPacketInfo>>();
 
-            fields.Add(new OrderFields.PackageCodeFieldMapping());
+            fields.Add(new Entity.OrderFields.PackageCodeFieldMapping());
 
             return fields;
         }

@@ -127,7 +127,7 @@ namespace JSON.GTA.Ali.BLL
                         DateTime dt = DateTime.Now;
                         // The delivery time goes to the order's own shop instance, and the
                         // in-memory time is set only once that write succeeds.
-                        if (this.EnsureInstance(order.CurrentShop).UpdatePackageLogisticsDeliveryTime(packetId, DateTime.Now))
+                        if (EnsureInstance(order.CurrentShop).UpdatePackageLogisticsDeliveryTime(packetId, DateTime.Now))
                         {
                             packet.LogisticsOnlineDeliveryTime = dt;
                             return true;
@@ -408,7 +408,7 @@ namespace JSON.GTA.Ali.BLL
 
             // The change is logged before the database write, and it lists every code, including
             // the main one.
-            OperatingRecordBLL.Current.SaveAliOperatingRecord(mainPacket.ShipOrder.CurrentShop, new OperatingRecordClass(mainPacket.ShipOrder.OrderID, DateTime.Now, OperatingRecordEnum.UpdatePackage, string.Format("包裹:{0},合并为包裹:{1}", string.Join(",", packets.Select(o => o.PackageCode)), mainPacket.PackageCode)));
+            OperatingRecordBLL.Current.SaveAliOperatingRecord(mainPacket.ShipOrder.CurrentShop, new OperatingRecordClass(mainPacket.ShipOrder.OrderID, DateTime.Now, OperatingRecordEnum.MergeTheParcel, string.Format("包裹:{0},合并为包裹:{1}", string.Join(",", packets.Select(o => o.PackageCode)), mainPacket.PackageCode)));
             _orderDAL.DeletePacketAndAddNewOrderPacket(CurrentShop, needConcatPackets.Select(s => s.PackageID).ToArray(), mainPacket);
             return mainPacket;
         }
@@ -470,7 +470,7 @@ namespace JSON.GTA.Ali.BLL
                 tmpPacket.ThirdpartyLogistics = packet.ThirdpartyLogistics;
                 tmpPacket.TrackingNumber = packet.TrackingNumber;
             }
-            OperatingRecordBLL.Current.SaveAliOperatingRecord(packet.ShipOrder.CurrentShop, new OperatingRecordClass(packet.ShipOrder.OrderID, DateTime.Now, OperatingRecordEnum.SplitPackages, string.Format("将包裹 {0} 拆分成包裹:{0},{1}", packet.PackageCode, tmpPacket.PackageCode)));
+            OperatingRecordBLL.Current.SaveAliOperatingRecord(packet.ShipOrder.CurrentShop, new OperatingRecordClass(packet.ShipOrder.OrderID, DateTime.Now, OperatingRecordEnum.SplitTheParcel, string.Format("将包裹 {0} 拆分成包裹:{0},{1}", packet.PackageCode, tmpPacket.PackageCode)));
             _orderDAL.SplitPacket(CurrentShop, packet, tmpPacket);
         }
         /// <summary>
@@ -502,7 +502,7 @@ namespace JSON.GTA.Ali.BLL
             AliOrder owner = order;
             // A null order is still passed to the exception. Orders already sent or cancelled
             // cannot take new products.
-            if (order == null || order.SendType == SendType.HadSend || order.LocalState == AliOrderLocalState.Cancel)
+            if (order == null || order.SendType == SendType.All || order.LocalState == AliOrderLocalState.Finish)
             {
                 throw new OrderHadSendException(order);
             }

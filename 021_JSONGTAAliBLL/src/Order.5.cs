@@ -300,7 +300,7 @@ namespace JSON.GTA.Ali.BLL
                     }
                 }
 
-                if (order2.SendType == SendType.PartSend || order2.SendType == SendType.AllSend || order2.LocalState == AliOrderLocalState.Done)
+                if (order2.SendType == SendType.Part || order2.SendType == SendType.All || order2.LocalState == AliOrderLocalState.Finish)
                 {
                     throw new OrderHadSendException(order2);
                 }
@@ -419,7 +419,7 @@ namespace JSON.GTA.Ali.BLL
             // order.
             for (var i = orders.Length - 1; i >= 0; i--)
             {
-                if (orders[i].LocalState != AliOrderLocalState.Done)
+                if (orders[i].LocalState != AliOrderLocalState.Finish)
                 {
                     if (orders[i].MergeFlag)
                     {
@@ -468,7 +468,7 @@ namespace JSON.GTA.Ali.BLL
                         OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop,
                                                                           new OperatingRecordClass(order.OrderID,
                                                                                                    DateTime.Now,
-                                                                                                   OperatingRecordEnum.ModifyInfo,
+                                                                                                   OperatingRecordEnum.MarkOrder,
                                                                                                    string.Format("添加标记-{0}:{1}",
                                                                                                                  mark.ShortTitle,
                                                                                                                  mark.ToString())));
@@ -495,7 +495,7 @@ namespace JSON.GTA.Ali.BLL
                     OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop,
                                                                       new OperatingRecordClass(order.OrderID,
                                                                                                DateTime.Now,
-                                                                                               OperatingRecordEnum.ModifyInfo,
+                                                                                               OperatingRecordEnum.MarkOrder,
                                                                                                string.Format("添加标记-{0}:{1}",
                                                                                                              memberMarks.FirstOrDefault()?.ShortTitle,
                                                                                                              memberMarks.FirstOrDefault()?.ToString())));
@@ -525,7 +525,7 @@ namespace JSON.GTA.Ali.BLL
                 // The audit record is written for every order, even when it has no such mark and
                 // nothing changes.
                 OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop,
-                                                                  new OperatingRecordClass(order.OrderID, DateTime.Now, OperatingRecordEnum.ModifyInfo,
+                                                                  new OperatingRecordClass(order.OrderID, DateTime.Now, OperatingRecordEnum.MarkOrder,
                                                                                            string.Format("取消标记-{0}:{1}", mark.ShortTitle, mark.ToString())));
 
                 if (order.Marks == null)
@@ -623,7 +623,7 @@ namespace JSON.GTA.Ali.BLL
             foreach (var order in orders)
             {
                 OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop,
-                                                                  new OperatingRecordClass(order.OrderID, DateTime.Now, OperatingRecordEnum.ModifyInfo,
+                                                                  new OperatingRecordClass(order.OrderID, DateTime.Now, OperatingRecordEnum.MarkOrder,
                                                                                            string.Format("取消所有标记")));
                 if (order.Marks == null)
                 {

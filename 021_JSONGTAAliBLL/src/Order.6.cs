@@ -116,7 +116,7 @@ namespace JSON.GTA.Ali.BLL
                                 // PLACE_ORDER_SUCCESS; otherwise the order's own state must be in
                                 // orderStates. For a merged order the CANCELED check uses the
                                 // parent's local state with the child's order state.
-                                if (orderStates.Contains(AliOrderState.NOT_PAYMENT) && (o.LocalState != AliOrderLocalState.CANCELED || c.OrderState != AliOrderState.PLACE_ORDER_SUCCESS) || orderStates.Contains(c.OrderState))
+                                if (orderStates.Contains(AliOrderState.PLACE_ORDER_SUCCESS) && (o.LocalState != AliOrderLocalState.Finish || c.OrderState != AliOrderState.PLACE_ORDER_SUCCESS) || orderStates.Contains(c.OrderState))
                                 {
                                     // Both date bounds are inclusive and either may be null to
                                     // leave that side open.
@@ -129,7 +129,7 @@ namespace JSON.GTA.Ali.BLL
                             }
                         }
                     }
-                    else if (orderStates.Contains(AliOrderState.NOT_PAYMENT) && (o.LocalState != AliOrderLocalState.CANCELED || o.OrderState != AliOrderState.PLACE_ORDER_SUCCESS) || orderStates.Contains(o.OrderState))
+                    else if (orderStates.Contains(AliOrderState.PLACE_ORDER_SUCCESS) && (o.LocalState != AliOrderLocalState.Finish || o.OrderState != AliOrderState.PLACE_ORDER_SUCCESS) || orderStates.Contains(o.OrderState))
                     {
                         if ((!fromDate.HasValue || o.OrderBeginDate >= fromDate.Value) &&
                         (!toDate.HasValue || o.OrderBeginDate <= toDate.Value))
@@ -336,7 +336,7 @@ namespace JSON.GTA.Ali.BLL
             {
                 // Only NORMAL and ARCHIVE orders go up in the normal upload; other local states
                 // are kept local.
-                return order.LocalState == AliOrderLocalState.ARCHIVE || order.LocalState == AliOrderLocalState.NORMAL;
+                return order.LocalState == AliOrderLocalState.Finish || order.LocalState == AliOrderLocalState.SendOff;
             }
         }
 
@@ -358,7 +358,7 @@ namespace JSON.GTA.Ali.BLL
             }
             else
             {
-                return order.LocalState == AliOrderLocalState.DISPUTES;
+                return order.LocalState == AliOrderLocalState.None;
             }
         }
 

@@ -50,7 +50,7 @@ namespace JSON.GTA.Ali.BLL
                     // The third argument true routes these results through the submit branch,
                     // which writes a submit record for each package.
                     UpdateLogisticsInfos(results
-                        .Select(d => new KeyValuePair<OrderPacketInfo, LogisticsResult2>(d.Source, d.NewLogistics)).ToList(), company, true);
+                        .Select(d => new KeyValuePair<OrderPacketInfo, LogisticsResult2>((OrderPacketInfo)d.Source, d.NewLogistics)).ToList(), company, true);
 
                     //保存订单提交到物流公司-记录
                     ApiClient.GetCommonClient().RecordSubmitLogisticsItems(CurrentShop.ShopId, company.ToString(), results.Select(o => o.Number).ToArray());
@@ -185,24 +185,24 @@ namespace JSON.GTA.Ali.BLL
                     {
                         //保存操作记录
                         OperatingRecordBLL.Current.SaveAliOperatingRecord(r.Key.ShipOrder.CurrentShop, new OperatingRecordClass[]{
-                                        new OperatingRecordClass(r.Key.ShipOrder.OrderID, DateTime.Now, OperatingRecordEnum.RemindShipment,
+                                        new OperatingRecordClass(r.Key.ShipOrder.OrderID, DateTime.Now, OperatingRecordEnum.SubmitThirdParty,
                                             string.Format("包裹:{0}提交第三方物流-{2}，运单号:{1}", r.Key.PackageCode, trackingNumber, logisticsCompanyName))
                                     });
 
                         //保存提交记录
                         var submitRecordData = new Dictionary<SubmitRecordDataEnum, string>();
-						submitRecordData.Add(SubmitRecordDataEnum.ShippingMethod, r.Value.ShippingWay);
+						submitRecordData.Add(SubmitRecordDataEnum.LogisticsMode, r.Value.ShippingWay);
 						// A declare value of zero and a weight that is null or not positive are
 						// left out of the submit record instead of being stored as 0.
 						if (declareValue != 0)
 						{
-							submitRecordData.Add(SubmitRecordDataEnum.DeclareValue, declareValue.ToString());
+							submitRecordData.Add(SubmitRecordDataEnum.CustomsPrice, declareValue.ToString());
 						}
 						if (weight > 0)
 						{
-							submitRecordData.Add(SubmitRecordDataEnum.Weight, weight.ToString());
+							submitRecordData.Add(SubmitRecordDataEnum.CustomsWeight, weight.ToString());
 						}
-                        submitRecordData.Add(SubmitRecordDataEnum.LogisticsCompanyID, logisticsCompanyName);
+                        submitRecordData.Add(SubmitRecordDataEnum.LogisticsCompany, logisticsCompanyName);
                         SubmitRecordBLL.Current.SaveAliSubmitRecord(r.Key.ShipOrder.CurrentShop, new AliSubmitRecord[]{
                                         new AliSubmitRecord(r.Key.ShipOrder.OrderID, r.Key.PackageCode, trackingNumber, submitRecordData, DateTime.Now, 0L)
                                     });
@@ -210,7 +210,7 @@ namespace JSON.GTA.Ali.BLL
                     else
                     {
                         //保存操作记录
-                        OperatingRecordBLL.Current.SaveAliOperatingRecord(r.Key.ShipOrder.CurrentShop, new OperatingRecordClass[] { new OperatingRecordClass(r.Key.ShipOrder.OrderID, DateTime.Now, OperatingRecordEnum.RemindShipment, string.Format("包裹:{0}更新第三方物流-{2}，运单号:{1}",r.Key.PackageCode, trackingNumber, logisticsCompanyName)) });
+                        OperatingRecordBLL.Current.SaveAliOperatingRecord(r.Key.ShipOrder.CurrentShop, new OperatingRecordClass[] { new OperatingRecordClass(r.Key.ShipOrder.OrderID, DateTime.Now, OperatingRecordEnum.SubmitThirdParty, string.Format("包裹:{0}更新第三方物流-{2}，运单号:{1}",r.Key.PackageCode, trackingNumber, logisticsCompanyName)) });
 
                         //更新订单包裹信息-物流公司
                         SubmitRecordBLL.Current.UpdateSubmitRecordPackageID(r.Key.ShipOrder.CurrentShop, r.Key.PackageCode, trackingNumber);
@@ -231,7 +231,7 @@ namespace JSON.GTA.Ali.BLL
                 setMessage(string.Format(Formats.UpdateLogistics, index * 100d / orders.Length));
                 // By default only CopeWith and Clean packages are queried. With the warehouse
                 // enabled, this is widened to every package except Left.
-                var orderPacketList = order.OrderPacketInfoList.Where(t => t.SendGoodsOperator == SendGoodsOperator.CopeWith || t.SendGoodsOperator == SendGoodsOperator.Clean).ToList();
+                var orderPacketList = order.OrderPacketInfoList.Where(t => t.SendGoodsOperator == SendGoodsOperator.SELLER_SEND_GOODS || t.SendGoodsOperator == SendGoodsOperator.Default).ToList();
 
                 //判断发货仓是否启用
                 if (order.CurrentShop.Setting != null)
@@ -239,7 +239,7 @@ namespace JSON.GTA.Ali.BLL
                     var shopset = order.CurrentShop.Setting as AliShopSetting;
                     if (shopset != null && shopset.IsOpenWarehouse)
                     {
-                        orderPacketList = order.OrderPacketInfoList.Where(t => t.SendGoodsOperator != SendGoodsOperator.Left).ToList();
+                        orderPacketList = order.OrderPacketInfoList.Where(t => t.SendGoodsOperator != SendGoodsOperator.cainiaoInternationalWarehouse).ToList();
                     }
                 }
 

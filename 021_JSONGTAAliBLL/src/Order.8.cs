@@ -32,7 +32,7 @@ namespace JSON.GTA.Ali.BLL
             {
                 // By default only packets the buyer accepted or did not accept are shipped; every
                 // other state is left out.
-                var orderPacket = order.OrderPacketInfoList.Where(t => t.SendGoodsOperator == SendGoodsOperator.BuyerAccept || t.SendGoodsOperator == SendGoodsOperator.NoBuyerAccept)?.ToList();
+                var orderPacket = order.OrderPacketInfoList.Where(t => t.SendGoodsOperator == SendGoodsOperator.SELLER_SEND_GOODS || t.SendGoodsOperator == SendGoodsOperator.Default)?.ToList();
                 if (order.CurrentShop.Setting != null)
                 {
                     if (order.CurrentShop.Setting is AliShopSetting setting)
@@ -41,7 +41,7 @@ namespace JSON.GTA.Ali.BLL
                         // taken, replacing the default choice above.
                         if (setting.IsOpenWarehouse)
                         {
-                            orderPacket = order.OrderPacketInfoList.Where(t =>t.SendGoodsOperator != SendGoodsOperator.Cancel).ToList();
+                            orderPacket = order.OrderPacketInfoList.Where(t =>t.SendGoodsOperator != SendGoodsOperator.cainiaoInternationalWarehouse).ToList();
                         }
                     }
                 }
@@ -119,13 +119,13 @@ namespace JSON.GTA.Ali.BLL
                     var aliSetting = (CurrentShop.Setting as AliShopSetting);
                     foreach (var item in list)
                     {
-                        if (aliSetting.MergeProduct == MergeProductEnum.NotMerge)
+                        if (aliSetting.MergeProduct == MergeProductEnum.Nonjoinder)
                         {
                             products.Add(new LogisticsProduct2(item.Parameter.Product.ProductID.ToString(), item.Parameter.Product.OrderID.ToString(), item.Parameter.Product.ProductName, item.Parameter.Product.ProductImageUrlFor200,
                                                  item.CHDeclareName, item.ENDeclareName, item.Parameter.StoreCode, item.Parameter.Product.SkuDisplayText, item.Number, item.Parameter.Product.ShowProductUnit, item.Parameter.Product.ProductUnitPrice,
-                                                 item.DeclaredValue, item.DeclaredWeight, item.Parameter.Product.Remark, item.Parameter.Product.ProductSnapUrl));
+                                                 item.DeclaredValue, item.DeclaredWeight, item.Parameter.Product.Remark, item.Parameter.Product.ProductSnapUrl, item.Parameter.Product.CustomsCode));
                         }
-                        else if (aliSetting.MergeProduct == MergeProductEnum.Merge)
+                        else if (aliSetting.MergeProduct == MergeProductEnum.MergeProductName)
                         {
                             // Items with the same Chinese and English declare names are merged
                             // into one line: SKU codes are joined with ';' and quantities added,
@@ -147,7 +147,7 @@ namespace JSON.GTA.Ali.BLL
                             {
                                 products.Add(new LogisticsProduct2(item.Parameter.Product.ProductID.ToString(), item.Parameter.Product.OrderID.ToString(), item.Parameter.Product.ProductName, item.Parameter.Product.ProductImageUrlFor200,
                                                  item.CHDeclareName, item.ENDeclareName, item.Parameter.StoreCode, item.Parameter.Product.SkuDisplayText, item.Number, item.Parameter.Product.ShowProductUnit, item.Parameter.Product.ProductUnitPrice,
-                                                 item.DeclaredValue, item.DeclaredWeight, item.Parameter.Product.Remark, item.Parameter.Product.ProductSnapUrl));
+                                                 item.DeclaredValue, item.DeclaredWeight, item.Parameter.Product.Remark, item.Parameter.Product.ProductSnapUrl, item.Parameter.Product.CustomsCode));
                             }
                         }
                     }
@@ -426,12 +426,12 @@ namespace JSON.GTA.Ali.BLL
         {
             // Only this shop's orders that are not already merged, are waiting to ship and have no
             // manual change are candidates.
-            var alls = Items.WhereForThread(o => o.ShopID == CurrentShop.ShopID && string.IsNullOrWhiteSpace(o.MergeParentOrderId)
-                && (o.OrderState == OrderState.WaitSellerSend || o.OrderState == OrderState.WaitShipConfirm)
-                && string.IsNullOrWhiteSpace(o.ManualChange));
+            var alls = Items.WhereForThread(o => o.CurrentShop.ShopId == CurrentShop.ShopId && !o.MergeFlag
+                && (o.OrderState == AliOrderState.WAIT_SELLER_SEND_GOODS || o.OrderState == AliOrderState.SELLER_PART_SEND_GOODS)
+                && !o.IsMarksContaiException);
             // Orders are grouped on the full buyer identity and address, so every one of these
             // fields must match exactly, including nulls and spacing, for two orders to merge.
-            var grous = alls.GroupBy(o => new { o.VATNumber, o.DutyCpf, o.ZIP, o.ContactName, o.Address, o.PersonalIDCode, o.DetailAddress, o.Mobile, o.Tel })
+            var grous = alls.GroupBy(o => new { o.DutyCpf, o.ZIP, o.ContactName, o.Address, o.DetailAddress, o.Mobile, o.Tel })
                 .Select(o => new { Group = o.Key, g = o });
             foreach (var group in grous)
             {

@@ -153,7 +153,7 @@ namespace JSON.GTA.Ali.BLL
                         // One log entry is written per source order, all with the same timestamp.
                         // The text lists every merged OrderID joined by commas.
                         OperatingRecordBLL.Current.SaveAliOperatingRecord(_mergeOrder.CurrentShop,
-                        new OperatingRecordClass(item.OrderID, currentTime, OperatingRecordEnum.Merger, string.Format("订单:{0},合并", string.Join<long>(",", orderList.Select(o => o.OrderID)), item.OrderID)));
+                        new OperatingRecordClass(item.OrderID, currentTime, OperatingRecordEnum.MergeTheOrdert, string.Format("订单:{0},合并", string.Join<long>(",", orderList.Select(o => o.OrderID)), item.OrderID)));
                         Items.RemoveForThread(item);
                     }
                     // The source orders are removed before the merged order is added, so the list
@@ -209,7 +209,7 @@ namespace JSON.GTA.Ali.BLL
                 foreach (AliOrder childOrder in parentOrder.ChildOrders)
                 {
                     Items.AddForThread(childOrder);
-                    OperatingRecordBLL.Current.SaveAliOperatingRecord(parentOrder.CurrentShop, new OperatingRecordClass(childOrder.OrderID, DateTime.Now, OperatingRecordEnum.Split, "拆分订单"));
+                    OperatingRecordBLL.Current.SaveAliOperatingRecord(parentOrder.CurrentShop, new OperatingRecordClass(childOrder.OrderID, DateTime.Now, OperatingRecordEnum.SplitTheOrdert, "拆分订单"));
                 }
             }
         }
@@ -221,7 +221,7 @@ namespace JSON.GTA.Ali.BLL
         /// <returns></returns>
         public byte[] GetPrintLabelsForOnline(params string[] trackingNumberList)
         {
-            return _logisticsApi.GetPrintByteInfos(CurrentShop, trackingNumberList);
+            return _logisticsApi.GetPrintInfos(CurrentShop, trackingNumberList);
         }
 
         public AliOrderPrintData[] GetPrintLabelsForOnlineOss(params string[] trackingNumberList)
@@ -280,7 +280,7 @@ namespace JSON.GTA.Ali.BLL
                             if (downLoad == 1)
                             {
                                 downLoad++;
-                                byte[] pdf = _logisticsApi.GetPrintByteInfos(CurrentShop, new string[] { rs.TrackingNo });
+                                byte[] pdf = _logisticsApi.GetPrintInfos(CurrentShop, new string[] { rs.TrackingNo });
                                 if (pdf != null)
                                 {
                                     return pdf;
@@ -560,7 +560,7 @@ namespace JSON.GTA.Ali.BLL
                     if (ExtendsBuyerAcceptGoodsTime(childOrder.OrderID, day))
                     {
                         OperatingRecordBLL.Current.SaveAliOperatingRecord(childOrder.CurrentShop,
-                        new OperatingRecordClass(childOrder.OrderID, DateTime.Now, OperatingRecordEnum.Delay, string.Format("延长买家收货时间成功-{0}天", day)));
+                        new OperatingRecordClass(childOrder.OrderID, DateTime.Now, OperatingRecordEnum.ExtensionOrderTime, string.Format("延长买家收货时间成功-{0}天", day)));
                         flag = true;
                     }
 
@@ -571,7 +571,7 @@ namespace JSON.GTA.Ali.BLL
                 if (ExtendsBuyerAcceptGoodsTime(order.OrderID, day))
                 {
                     OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop,
-                        new OperatingRecordClass(order.OrderID, DateTime.Now, OperatingRecordEnum.Delay, string.Format("延长买家收货时间成功-{0}天", day)));
+                        new OperatingRecordClass(order.OrderID, DateTime.Now, OperatingRecordEnum.ExtensionOrderTime, string.Format("延长买家收货时间成功-{0}天", day)));
                     flag = true;
                 }
             }
@@ -591,7 +591,7 @@ namespace JSON.GTA.Ali.BLL
             catch (Exception ex)
             {
                 OperatingRecordBLL.Current.SaveAliOperatingRecord(CurrentShop,
-                    new OperatingRecordClass(orderId, DateTime.Now, OperatingRecordEnum.Delay, string.Format("延长买家收货时间失败-{0}", ex.Message)));
+                    new OperatingRecordClass(orderId, DateTime.Now, OperatingRecordEnum.ExtensionOrderTime, string.Format("延长买家收货时间失败-{0}", ex.Message)));
                 return false;
             }
         }
@@ -616,7 +616,7 @@ namespace JSON.GTA.Ali.BLL
                     item.TrackingNumber = string.Empty;
                 }
                 OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop,
-                new OperatingRecordClass(order.OrderID, DateTime.Now, OperatingRecordEnum.ReCreateOrderNo, string.Format("由{0}重建为{1}{2}",
+                new OperatingRecordClass(order.OrderID, DateTime.Now, OperatingRecordEnum.CreateNewPackageCode, string.Format("由{0}重建为{1}{2}",
                                         oldPackageCode, newPackageCode, isRemoveTrackingNumber == true ? ",并且清空运单号" : ".")));
             }
             // All packages are saved in one update after the loop. The log entries above are

@@ -48,13 +48,13 @@ namespace JSON.GTA.Ali.BLL
                     if (orders.Any())
                     {
                         OperatingRecordBLL.Current.SaveAliOperatingRecord(CurrentShop, new OperatingRecordClass[]
-                    { new OperatingRecordClass(orderid, DateTime.Now,OperatingRecordEnum.QuickSubmit,string.Format("同步选中-同步成功"))});
+                    { new OperatingRecordClass(orderid, DateTime.Now,OperatingRecordEnum.SynchronizationOrder,string.Format("同步选中-同步成功"))});
                         onlineorder = orders.First();
                     }
                     else
                     {
                         OperatingRecordBLL.Current.SaveAliOperatingRecord(CurrentShop, new OperatingRecordClass[]
-                    { new OperatingRecordClass(orderid, DateTime.Now,OperatingRecordEnum.QuickSubmit,string.Format("同步选中-同步失败"))});
+                    { new OperatingRecordClass(orderid, DateTime.Now,OperatingRecordEnum.SynchronizationOrder,string.Format("同步选中-同步失败"))});
                     }
                     // The failure is recorded before the throw. Children already saved earlier in
                     // this loop stay saved.
@@ -65,17 +65,17 @@ namespace JSON.GTA.Ali.BLL
                     }
                     EnsureLocalForSync(onlineorder);
                 }
-                if (CurrentShop.Setting.IsZipAbnormalMark)
+                if (((AliShopSetting)CurrentShop.Setting).IsZipAbnormalMark)
                 {
                     //炸弹
                     MarkZipError(order);
                 }
-                if (CurrentShop.Setting.IsAbnormalNameMark)
+                if (((AliShopSetting)CurrentShop.Setting).IsAbnormalNameMark)
                 {
                     AbnormalAddressTag(order);
                 }
 
-                if (CurrentShop.Setting.IsAddressMark)
+                if (((AliShopSetting)CurrentShop.Setting).IsAddressMark)
                 {
                     //打标签
                     AutoAddressMark(order);
@@ -99,13 +99,13 @@ namespace JSON.GTA.Ali.BLL
                 if (orders.Any())
                 {
                     OperatingRecordBLL.Current.SaveAliOperatingRecord(CurrentShop, new OperatingRecordClass[]
-                    { new OperatingRecordClass(order.OrderID, DateTime.Now,OperatingRecordEnum.QuickSubmit,string.Format("同步选中-同步成功"))});
+                    { new OperatingRecordClass(order.OrderID, DateTime.Now,OperatingRecordEnum.SynchronizationOrder,string.Format("同步选中-同步成功"))});
                     onlineorder = orders.First();
                 }
                 else
                 {
                     OperatingRecordBLL.Current.SaveAliOperatingRecord(CurrentShop, new OperatingRecordClass[]
-                    { new OperatingRecordClass(order.OrderID, DateTime.Now,OperatingRecordEnum.QuickSubmit,string.Format("同步选中-同步失败"))});
+                    { new OperatingRecordClass(order.OrderID, DateTime.Now,OperatingRecordEnum.SynchronizationOrder,string.Format("同步选中-同步失败"))});
                 }
                 if (onlineorder == null) // 没有找到订单
                 {
@@ -115,17 +115,17 @@ namespace JSON.GTA.Ali.BLL
                 // The refreshed copy is returned, but the marks below are applied to the order
                 // passed in.
                 var updatedorder = EnsureLocalForSync(onlineorder);
-                if (CurrentShop.Setting.IsZipAbnormalMark)
+                if (((AliShopSetting)CurrentShop.Setting).IsZipAbnormalMark)
                 {
                     //炸弹
                     MarkZipError(order);
                 }
-                if (CurrentShop.Setting.IsAbnormalNameMark)
+                if (((AliShopSetting)CurrentShop.Setting).IsAbnormalNameMark)
                 {
                     AbnormalAddressTag(order);
                 }
 
-                if (CurrentShop.Setting.IsAddressMark)
+                if (((AliShopSetting)CurrentShop.Setting).IsAddressMark)
                 {
                     //打标签
                     AutoAddressMark(order);
@@ -143,9 +143,9 @@ namespace JSON.GTA.Ali.BLL
             {
                 // The mark is only added here, never removed. Orders outside these three local
                 // states are left untouched.
-                if (order.LocalState == AliOrderLocalState.WaitPreferOrderChannel ||
-                        order.LocalState == AliOrderLocalState.FinishPreferOrderChannel ||
-                        order.LocalState == AliOrderLocalState.PickedSendQueue)
+                if (order.LocalState == AliOrderLocalState.WaitSend ||
+                        order.LocalState == AliOrderLocalState.PackDelivery ||
+                        order.LocalState == AliOrderLocalState.None)
                 {
                     // If no mark has this SeqId, mark is null and OrderAddOrRemoveMark does
                     // nothing.
@@ -200,19 +200,19 @@ namespace JSON.GTA.Ali.BLL
 
                 // Marking runs after the download so it sees the orders just saved. Each step is
                 // switched on by its own shop setting.
-                if (CurrentShop.Setting.IsMergeableMark)
+                if (((AliShopSetting)CurrentShop.Setting).IsMergeableMark)
                 {
                     AutoMergeOrder();
                 }
-                if (CurrentShop.Setting.IsZipAbnormalMark)
+                if (((AliShopSetting)CurrentShop.Setting).IsZipAbnormalMark)
                 {
                     AutoMarkZipOrder();
                 }
-                if (CurrentShop.Setting.IsAbnormalNameMark)
+                if (((AliShopSetting)CurrentShop.Setting).IsAbnormalNameMark)
                 {
                     AbnormalAddressTag();
                 }
-                if (CurrentShop.Setting.IsAddressMark)
+                if (((AliShopSetting)CurrentShop.Setting).IsAddressMark)
                 {
                     AutoAddressMark();
                 }
@@ -259,7 +259,7 @@ namespace JSON.GTA.Ali.BLL
                 //这样就不会丢单。，注：即时上次订单已完成也没有关系。
                 toDate = toDate ?? DateTime.Now;
                 //目前只有完成和待配货是从修改时间查询，其他状态是动态数据。
-                var orderIds = FindOrderIds(CurrentShop);
+                var orderIds = FindOrderIds(fromDate, toDate, orderStates);
 
                 var isFromDate = fromDate.HasValue;
                 task.Message = "正在同步" + CurrentShop.Nickname + "订单数据...";
@@ -271,9 +271,9 @@ namespace JSON.GTA.Ali.BLL
                 foreach (var stateItem in orderStates)
                 {
                     //根据状态查询订单数据，因为已完成：是最大的数据量和需要time 统计时间，所以需要用2个不同的时间查询先把allmodifiedtime代替他，根据不同的状态来查询
-                    if (stateItem == AliOrderState.AllComplete && !isFromDate) fromDate = allmodifiedtime;
+                    if (stateItem == AliOrderState.FINISH && !isFromDate) fromDate = allmodifiedtime;
 
-                    if (stateItem == AliOrderState.WaitPrepareGoodsConfirm && !isFromDate) fromDate = finshmodifiedtime; //使用完成的修改时间查询
+                    if (stateItem == AliOrderState.WAIT_SELLER_SEND_GOODS && !isFromDate) fromDate = finshmodifiedtime; //使用完成的修改时间查询
 
                     // queryCount starts at 1 so the first page is always fetched. GetOrderList
                     // then sets it through the out parameter, and paging stops once pageNumber
@@ -297,19 +297,19 @@ namespace JSON.GTA.Ali.BLL
                 downlaodTaskInfo.ListDownloadCompleted = true;
                 downlaodTaskInfo.DownlaodCompleted();
 
-                if (CurrentShop.Setting.IsMergeableMark)
+                if (((AliShopSetting)CurrentShop.Setting).IsMergeableMark)
                 {
                     AutoMergeOrder();
                 }
-                if (CurrentShop.Setting.IsZipAbnormalMark)
+                if (((AliShopSetting)CurrentShop.Setting).IsZipAbnormalMark)
                 {
                     AutoMarkZipOrder();
                 }
-                if (CurrentShop.Setting.IsAbnormalNameMark)
+                if (((AliShopSetting)CurrentShop.Setting).IsAbnormalNameMark)
                 {
                     AbnormalAddressTag();
                 }
-                if (CurrentShop.Setting.IsAddressMark)
+                if (((AliShopSetting)CurrentShop.Setting).IsAddressMark)
                 {
                     AutoAddressMark();
                 }
@@ -336,7 +336,7 @@ namespace JSON.GTA.Ali.BLL
             int queryCount = 1;
             for (int pageNumber = 1; pageNumber <= queryCount; pageNumber++)
             {
-                var onlineorders = OrderApi.GetOrderList(shop, DateTime.Now.AddDays(-179), DateTime.Now, AliOrderState.WaitSellerSendGood, out queryCount, pageNumber, false);
+                var onlineorders = OrderApi.GetOrderList(shop, DateTime.Now.AddDays(-179), DateTime.Now, AliOrderState.WAIT_SELLER_SEND_GOODS, out queryCount, pageNumber, false);
                 if (onlineorders != null && onlineorders.Any())
                 {
                     // allOrders is replaced on every page that returns orders, not appended to.
@@ -524,8 +524,8 @@ namespace JSON.GTA.Ali.BLL
                 var zipingo = !string.IsNullOrWhiteSpace(ZipHelper.GetZipErrorMessage(order.CountryCode, order.ZIP)); //是否存在邮编异常
                 // Only the two preferred-channel states with a bad postcode keep the mark. Any
                 // other state, including PickedSendQueue, has it removed.
-                var ismark = (localState == AliOrderLocalState.WaitPreferOrderChannel ||
-                                localState == AliOrderLocalState.FinishPreferOrderChannel) && zipingo;
+                var ismark = (localState == AliOrderLocalState.WaitSend ||
+                                localState == AliOrderLocalState.PackDelivery) && zipingo;
 
                 OrderAddOrRemoveMark(ismark, new[] { order }.ToList(), mark);
             }
@@ -652,7 +652,7 @@ namespace JSON.GTA.Ali.BLL
                                 {
                                     warning.Add(item, RSBll.OrderNotPay);
                                 }
-                                if (item.OrderState == AliOrderState.AllNotComplete)
+                                if (item.OrderState == AliOrderState.RISK_CONTROL)
                                 {
                                     warning.Add(item, RSBll.OrderFundNotInto);
                                 }

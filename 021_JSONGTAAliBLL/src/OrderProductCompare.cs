@@ -28,16 +28,22 @@ namespace JSON.GTA.Ali.BLL
     }
 
     /// <summary>
-    /// Arrays that the order pieces grow and shrink by one item (a package list).
+    /// Arrays that the order pieces grow and shrink by one item (a package list), and a product matched
+    /// through a comparer.
     /// </summary>
     internal static class ArrayHelper
     {
-        public static T[] Add<T>(T[] items, T item)
+        public static T[] Add<T>(this T[] items, T item)
         {
             return (items ?? new T[0]).Concat(new[] { item }).ToArray();
         }
 
-        public static T[] Remove<T>(T[] items, T item)
+        public static bool Equals<S, T>(this S source, T target, IComparer<S, T> comparer)
+        {
+            return comparer.Compare(source, target);
+        }
+
+        public static T[] Remove<T>(this T[] items, T item)
         {
             return (items ?? new T[0]).Where(i => !Equals(i, item)).ToArray();
         }

@@ -20,6 +20,9 @@ namespace AliExpressServer
             _routes["api.getOnlineLogisticsInfo"] = GetOnlineLogisticsInfo;
             _routes["api.createWarehouseOrder"] = CreateWarehouseOrder;
             _routes["api.getPrintInfos"] = GetPrintInfos;
+            _routes["api.getPrintInfosOss"] = GetPrintInfosOss;
+            _routes["aliexpress.logistics.redefining.querytrackingresult"] = QueryTrackingResult;
+            _routes["api.queryLogisticsInfo"] = QueryLogisticsInfo;
         }
 
         private IEnumerable<JObject> LogisticsOrders(Shop shop)
@@ -108,6 +111,50 @@ namespace AliExpressServer
                 document.Close();
                 return new JObject { { "body", System.Convert.ToBase64String(stream.ToArray()) } };
             }
+        }
+
+        /// <summary>
+        /// The labels' download addresses: the stand-in keeps no file store, so a known number gets an entry without
+        /// an address (the program then asks api.getPrintInfos for the PDF itself) and an unknown one an error.
+        /// </summary>
+        private JObject GetPrintInfosOss(Shop shop, Dictionary<string, string> parameters)
+        {
+            var orders = LogisticsOrders(shop).ToList();
+            var list = (ParseJson(Get(parameters, "warehouseOrderQueryDTOs")) as JArray ?? new JArray())
+                .Select(q => (string)q["internationalLogisticsId"]).Where(n => !string.IsNullOrEmpty(n))
+                .Select(n => orders.Any(l => (string)l["international_logistics_num"] == n)
+                    ? new JObject { { "international_logistics_id", n } }
+                    : new JObject { { "international_logistics_id", n }, { "error_msg", "tracking number " + n + " not found" } });
+            return new JObject { { "result_list", new JArray(list) } };
+        }
+
+        /// <summary>
+        /// A shipment's tracking events: the logistics order with this tracking number (logistics_no) of the order
+        /// (out_ref) and its "tracking_events" ({event_date, event_desc, signed}); none for a number it does not know.
+        /// </summary>
+        private JObject QueryTrackingResult(Shop shop, Dictionary<string, string> parameters)
+        {
+            string number = Get(parameters, "logistics_no");
+            long orderId = Long(parameters, "out_ref");
+            JObject logisticsOrder = LogisticsOrders(shop).FirstOrDefault(l => (string)l["international_logistics_num"] == number
+                && (orderId == 0 || (long?)l["trade_order_id"] == orderId));
+            var events = logisticsOrder == null ? new JArray() : (JArray)(logisticsOrder["tracking_events"] ?? new JArray()).DeepClone();
+            return new JObject { { "details", events }, { "result_success", logisticsOrder != null } };
+        }
+
+        /// <summary>
+        /// The shop's logistics orders counted by logistics service, with their fees added up.
+        /// </summary>
+        private JObject QueryLogisticsInfo(Shop shop, Dictionary<string, string> parameters)
+        {
+            var list = LogisticsOrders(shop).GroupBy(l => (string)l["international_logistics_type"] ?? string.Empty)
+                .Select(g => new JObject
+                {
+                    { "international_logistics_type", g.Key },
+                    { "total_qty", g.Count() },
+                    { "total_freight", g.Sum(l => l["logistics_fee"] is JObject fee ? (double?)fee["amount"] ?? 0 : (double?)l["logistics_fee"] ?? 0) },
+                });
+            return new JObject { { "result_list", new JArray(list) } };
         }
 
         private static JToken ParseJson(string text)

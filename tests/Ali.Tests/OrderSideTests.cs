@@ -203,5 +203,42 @@ namespace Ali.Tests
                 Assert.Equal(5.0, issue.SellerSolutionList.Single().RefundMoney.Amount);
             }
         }
+    
+
+        [Fact]
+        public void DisputesOrderIsReadFromThePlatformAndItsShipmentsTrackingEventsComeInOrder()
+        {
+            // IssueManageViewModels.GetConnectionAliOrder (Order.GetOnlineOrderForIssue) and "追踪信息" (MSOrderBLL.QueryTrackingResult over ILogisticsApi)
+            using (var standIn = new StandIn())
+            {
+                var online = SampleData.Order(8401, DateTime.Now.AddDays(-3), "buyer1", "US", 501, 12.5, 1);
+                online["logisticsOrders"] = new Newtonsoft.Json.Linq.JArray
+                {
+                    new Newtonsoft.Json.Linq.JObject { { "logistics_order_id", 7101 }, { "international_logistics_type", "Cainiao Standard" }, { "international_logistics_num", "LP777" },
+                        { "tracking_events", Newtonsoft.Json.Linq.JArray.Parse("[{event_date:'2026-12-05 10:00:00',event_desc:'arrived',signed:true},{event_date:'2026-12-01 08:00:00',event_desc:'accepted'}]") } },
+                };
+                standIn.Server.AddOrder(StandIn.ShopIdentity, online);
+                new JSON.GTA.DAL.DB.Maintainer().CreateOrUpgrade();
+                JSON.GTA.DAL.DB.Maintainer.UserDBCreateOrUpgrade();
+                new JSON.GTA.DAL.DB.AliCommon().CreateOrUpgrade();
+                JSON.GTA.AppContext.SetAccount(new JSON.GTA.API.Contract.MemberInfo(1, "seller", "password", new System.Collections.Generic.List<JSON.GTA.API.Contract.ShopInfo>()) { Marks = new System.Collections.ObjectModel.ReadOnlyCollection<JSON.GTA.API.Contract.MemberMark>(new JSON.GTA.API.Contract.MemberMark[0]), AliLogisticsWays = new System.Collections.ObjectModel.ReadOnlyCollection<JSON.GTA.API.Contract.MemberAliLogisticsWay>(new JSON.GTA.API.Contract.MemberAliLogisticsWay[0]) }, null, new[] { standIn.Shop });
+                try
+                {
+                var order = Order.EnsureInstance(standIn.Shop).GetOnlineOrderForIssue(8401);
+                Assert.Equal(8401, order.OrderID);
+                Assert.Equal("buyer1", order.BuyerInfo.LoginId);
+                Assert.Throws<ApiException>(() => Order.EnsureInstance(standIn.Shop).GetOnlineOrderForIssue(8499));
+
+                var events = LogisticsQmApi.Current.QueryTrackingResult(standIn.Shop, "CAINIAO_STANDARD", "LP777", "US", 8401);
+                Assert.Equal(new[] { "accepted", "arrived" }, events.Select(e => e.EventDesc).ToArray());
+                Assert.Equal(JSON.GTA.Entity.LogisticsTrackingStatus.Delivery, events.Last().Status);
+                Assert.Empty(LogisticsQmApi.Current.QueryTrackingResult(standIn.Shop, "CAINIAO_STANDARD", "LP000", "US", 8401));
+                }
+                finally
+                {
+                    JSON.GTA.AppContext.SetAccount(null, null, null);
+                }
+            }
+        }
     }
 }

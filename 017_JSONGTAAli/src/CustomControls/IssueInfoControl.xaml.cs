@@ -1,5 +1,6 @@
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
+using JSON.GTA.Entity;
 using JSON.GTA.Ali.Views;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Utilities;
@@ -340,15 +341,15 @@ namespace JSON.GTA.Ali.CustomControls
                     {
                         if (type.IsSelected)
                         {
-                            if (type.IssueMenberType == MenberType.Buyer && IssueOrder.BuyerSolutionList != null)
+                            if (type.IssueMenberType == MenberType.buyer && IssueOrder.BuyerSolutionList != null)
                             {
                                 items.AddRange(IssueOrder.BuyerSolutionList);
                             }
-                            if (type.IssueMenberType == MenberType.Seller && IssueOrder.SellerSolutionList != null)
+                            if (type.IssueMenberType == MenberType.seller && IssueOrder.SellerSolutionList != null)
                             {
                                 items.AddRange(IssueOrder.SellerSolutionList);
                             }
-                            if (type.IssueMenberType == MenberType.Platform && IssueOrder.PlatformSolutionList != null)
+                            if (type.IssueMenberType == MenberType.platform && IssueOrder.PlatformSolutionList != null)
                             {
                                 items.AddRange(IssueOrder.PlatformSolutionList);
                             }

@@ -252,7 +252,7 @@ namespace JSON.GTA.Ali.ViewModels
         /// The in-memory order list is checked first. The online lookup is used only when Items is
         /// null or holds no order with this ID.
         /// </summary>
-        public Entity.AliOrder GetConnectionAliOrder(Order orderBLL, long orderId)
+        public Entity.AliOrder GetConnectionAliOrder(BLL.Order orderBLL, long orderId)
         {
             if (orderBLL.Items != null)
             {

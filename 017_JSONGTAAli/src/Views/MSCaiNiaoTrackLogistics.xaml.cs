@@ -361,7 +361,7 @@ namespace JSON.GTA.Ali.Views
                     // several categories. Any exception here is swallowed, which leaves e.Accepted
                     // at whatever the FilterEventArgs started with. That covers the case where
                     // SelectedCategory is still null.
-                    e.Accepted = this._viewModel.SelectedCategory.Key == MSCaiNiaoTrackLogisticsViewModel.DateLogisticsCategory.CategoryEnum.None || (this._viewModel.SelectedCategory.Key & _data.CategoryKeys) > 0;
+                    e.Accepted = this._viewModel.SelectedCategory.Key == MSCaiNiaoTrackLogisticsViewModel.CategoryKey.All || (this._viewModel.SelectedCategory.Key & _data.CategoryKeys) > 0;
                 }
                 catch
                 { }

@@ -238,7 +238,7 @@ namespace JSON.GTA.Ali.Views
                     {
                         if (!string.IsNullOrWhiteSpace(_unkownStatus))
                             return _unkownStatus;
-                        return Result.StatusDesc;
+                        return Result.StatusDesc.HasValue ? DisplayHelper.GetDisplayName(Result.StatusDesc.Value) : null;
                     }
                     else
                         return DisplayHelper.GetDisplayName(this.Status);
@@ -461,7 +461,7 @@ namespace JSON.GTA.Ali.Views
                 {
                     // A row with no tracking number, or whose logistics cannot be mapped to a
                     // LogisticsType, is marked Error without a query and keeps no result.
-                    if (!string.IsNullOrEmpty(data.Packet.TrackingNumber) && LogisticsBLL.TryGetLogisticsType(data.Packet.Logistics, out shippingWay))
+                    if (!string.IsNullOrEmpty(data.Packet.TrackingNumber) && BLL.LogisticsBLL.TryGetLogisticsType(data.Packet.Logistics, out shippingWay))
                     {
                         data.Status = Status.Querying;
                         try
