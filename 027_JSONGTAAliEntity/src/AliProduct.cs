@@ -227,7 +227,22 @@ namespace JSON.GTA.Ali.Entity
 
         public string DiagnosisName { get; set; }
 
-        public string Keyword { get; set; }
+        /// <summary>
+        /// 关键词；改动时发出 KeywordChanged（产品编辑据此重取类目资质与关键词建议）
+        /// </summary>
+        public string Keyword
+        {
+            get { return _keyword; }
+            set
+            {
+                if (_keyword == value)
+                    return;
+                _keyword = value;
+                KeywordChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        private string _keyword;
 
         public string ProductMoreKeywords1 { get; set; }
 

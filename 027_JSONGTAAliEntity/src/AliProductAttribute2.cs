@@ -38,6 +38,11 @@ namespace JSON.GTA.Ali.Entity
         public AliProductAttributeShowTypes AttributeShowTypeValue { get; private set; }
 
         /// <summary>
+        /// 采集商品的属性映射到此属性的信息（产品编辑记下采集映射）
+        /// </summary>
+        public JSON.GTA.Entity.CaptureMappingSingle CaptureMappingInfo { get; set; }
+
+        /// <summary>
         /// 输入类型（STRING、NUMBER）
         /// </summary>
         public string InputType { get; private set; }

@@ -125,5 +125,20 @@ namespace JSON.GTA.Ali.Entity
                 }
             }
         }
+
+        /// <summary>
+        /// 详情模板（JSON.GTA.DetailsTemplate）的文字样式转为产品详情的样式（字号、对齐按同一顺序的值对应，加粗之外都是常规）
+        /// </summary>
+        public static implicit operator ProdocutDetailNewStyle(JSON.GTA.DetailsTemplate.ProdocutDetailNewStyle style)
+        {
+            if (style == null)
+                return null;
+            return new ProdocutDetailNewStyle
+            {
+                FontSize = (FontSizeType?)(int?)style.FontSize,
+                FontWeight = style.FontWeight == null ? (FontWeightType?)null : style.FontWeight == JSON.GTA.DetailsTemplate.FontWeightType.Bold ? FontWeightType.bold : FontWeightType.normal,
+                Align = (AlignType?)(int?)style.Align
+            };
+        }
     }
 }

@@ -62,6 +62,14 @@ namespace JSON.GTA.BLL
         }
 
         /// <summary>
+        /// 产品编辑按未发布商品（ProductId 为空）调用时记为 0
+        /// </summary>
+        public TranslatorBLL(OnlineShop shop, long? productId)
+            : this(shop, productId ?? 0)
+        {
+        }
+
+        /// <summary>
         /// 翻译所为的店铺、产品
         /// </summary>
         public OnlineShop Shop { get; private set; }
@@ -167,14 +175,14 @@ namespace JSON.GTA.BLL
             AsyncTranslate(text, isHtml, LanguagesEnum.Auto, LanguagesEnum.English, callback);
         }
 
-        public void AsyncTranslate(string text, LanguagesEnum SourceLang, LanguagesEnum TargetLang, Action<bool, string> callback)
+        public void AsyncTranslate(string text, LanguagesEnum SourceLang, LanguagesEnum TargetLang, Action<bool, string> callback, bool? isProfessional = null)
         {
-            AsyncTranslate(text, false, SourceLang, TargetLang, callback);
+            AsyncTranslate(text, false, SourceLang, TargetLang, callback, isProfessional);
         }
 
-        public void AsyncTranslate(string text, bool isHtml, LanguagesEnum SourceLang, LanguagesEnum TargetLang, Action<bool, string> callback)
+        public void AsyncTranslate(string text, bool isHtml, LanguagesEnum SourceLang, LanguagesEnum TargetLang, Action<bool, string> callback, bool? isProfessional = null)
         {
-            ThreadProxy.Execute(() => isHtml ? TranslateForHtml(text, SourceLang, TargetLang) : Translate(text, SourceLang, TargetLang),
+            ThreadProxy.Execute(() => isHtml ? TranslateForHtml(text, SourceLang, TargetLang, isProfessional) : Translate(text, SourceLang, TargetLang, isProfessional),
                 result => callback?.Invoke(!result.HasError, result.HasError ? result.Error.Message : result.Result as string));
         }
 

@@ -706,5 +706,237 @@ namespace JSON.GTA
         {
             get { return ResourceManager.GetString("SyncAllProducts", Culture); }
         }
+
+        /// <summary>
+        /// 保存产品
+        /// </summary>
+        public static string ProductSaveTitle
+        {
+            get { return ResourceManager.GetString("ProductSaveTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 正在保存产品，请稍候...
+        /// </summary>
+        public static string ProductSaveMessage
+        {
+            get { return ResourceManager.GetString("ProductSaveMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 产品已保存。
+        /// </summary>
+        public static string ProductSaveSuccessMessage
+        {
+            get { return ResourceManager.GetString("ProductSaveSuccessMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 保存产品失败：{0}
+        /// </summary>
+        public static string ProductSaveFailFormat
+        {
+            get { return ResourceManager.GetString("ProductSaveFailFormat", Culture); }
+        }
+
+        /// <summary>
+        /// 保存草稿
+        /// </summary>
+        public static string ProductSaveDraftTitle
+        {
+            get { return ResourceManager.GetString("ProductSaveDraftTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 正在保存草稿，请稍候...
+        /// </summary>
+        public static string ProductSaveDraftMessage
+        {
+            get { return ResourceManager.GetString("ProductSaveDraftMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 草稿已保存。
+        /// </summary>
+        public static string ProductSaveDraftSuccessMessage
+        {
+            get { return ResourceManager.GetString("ProductSaveDraftSuccessMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 保存草稿失败：{0}
+        /// </summary>
+        public static string ProductSaveDraftFailFormat
+        {
+            get { return ResourceManager.GetString("ProductSaveDraftFailFormat", Culture); }
+        }
+
+        /// <summary>
+        /// 另存为新产品
+        /// </summary>
+        public static string ProductSaveAsTitle
+        {
+            get { return ResourceManager.GetString("ProductSaveAsTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 正在另存为新产品，请稍候...
+        /// </summary>
+        public static string ProductSaveAsMessage
+        {
+            get { return ResourceManager.GetString("ProductSaveAsMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 已另存为新产品。
+        /// </summary>
+        public static string ProductSaveAsSuccessMessage
+        {
+            get { return ResourceManager.GetString("ProductSaveAsSuccessMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 另存为新产品失败。
+        /// </summary>
+        public static string ProductSaveAsFailMessage
+        {
+            get { return ResourceManager.GetString("ProductSaveAsFailMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 另存为新产品失败：{0}
+        /// </summary>
+        public static string ProductSaveAsFailFormat
+        {
+            get { return ResourceManager.GetString("ProductSaveAsFailFormat", Culture); }
+        }
+
+        /// <summary>
+        /// 保存并发布产品
+        /// </summary>
+        public static string ProductSaveAndPublishTitle
+        {
+            get { return ResourceManager.GetString("ProductSaveAndPublishTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 产品已保存并发布。
+        /// </summary>
+        public static string ProductSaveAndPublishSuccessMessage
+        {
+            get { return ResourceManager.GetString("ProductSaveAndPublishSuccessMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 产品保存并发布失败。
+        /// </summary>
+        public static string ProductSaveAndPublishFailMessage
+        {
+            get { return ResourceManager.GetString("ProductSaveAndPublishFailMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 产品保存并发布失败：{0}
+        /// </summary>
+        public static string ProductSaveAndPublishFailFormat
+        {
+            get { return ResourceManager.GetString("ProductSaveAndPublishFailFormat", Culture); }
+        }
+
+        /// <summary>
+        /// 同步产品
+        /// </summary>
+        public static string ProductSynchronizationTitle
+        {
+            get { return ResourceManager.GetString("ProductSynchronizationTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 同步产品失败。
+        /// </summary>
+        public static string ProductSynchronizationFailMessage
+        {
+            get { return ResourceManager.GetString("ProductSynchronizationFailMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 读取产品失败：{0}
+        /// </summary>
+        public static string LoadProductFailFormat
+        {
+            get { return ResourceManager.GetString("LoadProductFailFormat", Culture); }
+        }
+
+        /// <summary>
+        /// 请输入大于0的价格。
+        /// </summary>
+        public static string SkuPriceInvalid
+        {
+            get { return ResourceManager.GetString("SkuPriceInvalid", Culture); }
+        }
+
+        /// <summary>
+        /// 请输入有效的整数。
+        /// </summary>
+        public static string InvalidInt64
+        {
+            get { return ResourceManager.GetString("InvalidInt64", Culture); }
+        }
+
+        /// <summary>
+        /// 只有已发布的产品才能下载自定义信息。
+        /// </summary>
+        public static string OnlyOnlineProductsToDownloadCustomInfo
+        {
+            get { return ResourceManager.GetString("OnlyOnlineProductsToDownloadCustomInfo", Culture); }
+        }
+
+        /// <summary>
+        /// 只有已发布的产品才能上传自定义信息。
+        /// </summary>
+        public static string OnlyOnlineProductsToUploadCustomInfo
+        {
+            get { return ResourceManager.GetString("OnlyOnlineProductsToUploadCustomInfo", Culture); }
+        }
+
+        /// <summary>
+        /// 自定义信息已下载。
+        /// </summary>
+        public static string DownloadCustomInfoSuccess
+        {
+            get { return ResourceManager.GetString("DownloadCustomInfoSuccess", Culture); }
+        }
+
+        /// <summary>
+        /// 下载自定义信息失败。
+        /// </summary>
+        public static string DownloadCustomInfoFail
+        {
+            get { return ResourceManager.GetString("DownloadCustomInfoFail", Culture); }
+        }
+
+        /// <summary>
+        /// 自定义信息已上传。
+        /// </summary>
+        public static string UploadCustomInfoSuccess
+        {
+            get { return ResourceManager.GetString("UploadCustomInfoSuccess", Culture); }
+        }
+
+        /// <summary>
+        /// 自定义信息已保存。
+        /// </summary>
+        public static string SaveCustomInfoSuccess
+        {
+            get { return ResourceManager.GetString("SaveCustomInfoSuccess", Culture); }
+        }
+
+        /// <summary>
+        /// 上传到服务器失败。
+        /// </summary>
+        public static string UploadServerFailMessage
+        {
+            get { return ResourceManager.GetString("UploadServerFailMessage", Culture); }
+        }
     }
 }

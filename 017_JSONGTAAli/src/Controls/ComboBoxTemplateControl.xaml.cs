@@ -187,7 +187,7 @@ namespace JSON.GTA.Ali.Controls
                 // named exactly UseTemplate_Click means Product, anything else means Category, so
                 // renaming that method changes which type is used. The template is applied only if
                 // the settings dialog returns true.
-                if (TemplateSettingConfig.ShowDialog(UseTemplate.Method.Name == "UseTemplate_Click" ? TemplateType.Product : TemplateType.Category))
+                if (TemplateSettingConfig.ShowDialog(UseTemplate.Method.Name == "UseTemplate_Click" ? TemplateType.ProductTemplate : TemplateType.SystemAttrTemplate))
                     UseTemplate(sender, e);
             }
         }

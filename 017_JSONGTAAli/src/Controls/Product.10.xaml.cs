@@ -20,6 +20,9 @@ using JSON.GTA.Ali.Views;
 using System.Windows.Input;
 using System.Windows.Controls.Primitives;
 using JSON.GTA.API.Contract;
+using Hyperlink = System.Windows.Documents.Hyperlink;
+using SelectImageType = JSON.GTA.Entity.SelectImageType;
+using TemplateType = JSON.GTA.Ali.Entity.TemplateType;
 
 namespace JSON.GTA.Ali.Controls
 {
@@ -58,7 +61,7 @@ namespace JSON.GTA.Ali.Controls
         {
             // Resetting to 无 first means that choosing the same error type again still changes the
             // property and fires its change handling.
-            SetCurrentValue(productErrorTypeProperty, ProductErrorType.无);
+            SetCurrentValue(productErrorTypeProperty, ProductErrorType.None);
             // The hyperlink Tag holds a "--" separated string whose first part is a
             // ProductErrorType name. Enum.Parse throws if that name is not a member.
             var v = ((sender as Hyperlink).Tag as string).Split(new string[] { "--" }, StringSplitOptions.RemoveEmptyEntries);
@@ -214,7 +217,7 @@ namespace JSON.GTA.Ali.Controls
                 var window = new ApplicationNationalQuote(_viewModel.Value.NationalQuoteConfiguration.SelectCountry, item.Tag.ToString());
                 if (window.ShowDialog() == true)
                 {
-                    if (_viewModel.Value.SelectNationalQuoteType == NationalQuoteType.新版)
+                    if (_viewModel.Value.SelectNationalQuoteType == NationalQuoteType.New)
                     {
                         // Source rows are the quotes of the clicked country, in the new-style
                         // quote list.
@@ -438,7 +441,7 @@ namespace JSON.GTA.Ali.Controls
         #region 图片裁图功能
         private void AddImage_Click(object sender, ImageUrisEventArgs e)
         {
-            var wind = new ControlLibrary.NewAddImages(_viewModel.Value.GetImages, CurrentShop, 1, SelectImageType.阿里国际, justShowImages: false);
+            var wind = new ControlLibrary.NewAddImages(_viewModel.Value.GetImages, CurrentShop, 1, SelectImageType.OnlineBank);
             if (wind.ShowDialog() == true)
             {
                 e.Images = wind.ImageUrls;
@@ -446,7 +449,7 @@ namespace JSON.GTA.Ali.Controls
         }
         private void AddImage_Click(object sender, RoutedEventArgs e)
         {
-            var wind = new ControlLibrary.NewAddImages(_viewModel.Value.GetImages, CurrentShop, 1, SelectImageType.资质图片, justShowImages: false);
+            var wind = new ControlLibrary.NewAddImages(_viewModel.Value.GetImages, CurrentShop, 1, SelectImageType.OnlineBank);
             if (wind.ShowDialog() == true)
             {
                 // The Tag is an object array whose first item is the qualification being edited.

@@ -23,7 +23,7 @@ namespace JSON.GTA.Ali.Controls
         /// </summary>
         public static readonly DependencyProperty productErrorTypeProperty =
             DependencyProperty.Register("productErrorType", typeof(ProductErrorType), typeof(Product),
-                new PropertyMetadata(ProductErrorType.productcontrol));
+                new PropertyMetadata(ProductErrorType.None));
         /// <summary>
         /// 当前选择的店铺
         /// </summary>

@@ -14,6 +14,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using JSON.GTA.Ali.Controls;
+using TemplateType = JSON.GTA.API.Contract.TemplateType;
 
 namespace JSON.GTA.Ali.Controls
 {

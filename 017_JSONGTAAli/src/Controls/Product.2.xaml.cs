@@ -20,6 +20,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
+using TemplateType = JSON.GTA.Ali.Entity.TemplateType;
 
 namespace JSON.GTA.Ali.Controls
 {
@@ -184,7 +185,7 @@ namespace JSON.GTA.Ali.Controls
             {
                 // The custom attribute template is applied only after the settings dialog is
                 // confirmed; cancelling it leaves the product unchanged.
-                if (TemplateSettingConfig.ShowDialog(ControlLibrary.TemplateType.自定义产品属性))
+                if (TemplateSettingConfig.ShowDialog(ControlLibrary.TemplateType.CustomAttrTemplate))
                 {
                     _viewModel.UpdateProperty(text, TemplateType.自定义属性);
                 }
@@ -387,7 +388,7 @@ namespace JSON.GTA.Ali.Controls
                             bool success = ApiClient.GetGtaTemplateInfoClient().Save(new API.Contract.GtaTemplateInfo
                             {
                                 Name = templateName,
-                                TemContext = configuration.ToJsonString(NationalQuoteType.old),
+                                TemContext = configuration.ToJsonString(NationalQuoteType.Old),
                                 TemType = API.Contract.TemplateType.产品区域定价
                             });
                             if (success)
@@ -489,7 +490,7 @@ namespace JSON.GTA.Ali.Controls
                         // taken from the current product, not a copy made per product, so later
                         // changes to that object are seen by all of them.
                         item.NationalQuoteConfiguration = datas;
-                        item.SelectNationalQuoteType = NationalQuoteType.old;
+                        item.SelectNationalQuoteType = NationalQuoteType.Old;
 
                         productBLL.SaveNationalQuoteConfiguration(item);
                     }

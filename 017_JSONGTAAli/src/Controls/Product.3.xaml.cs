@@ -11,7 +11,7 @@ using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Documents;
 using JSON.GTA.Utilities;
-using SelectImageType = JSON.GTA.Entity.SelectImageType;
+using SelectImageType = JSON.GTA.ControlLibrary.SelectImageType;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.ViewModels;
 using JSON.GTA.ControlLibrary;
@@ -243,7 +243,7 @@ namespace JSON.GTA.Ali.Controls
             try
             {
 
-                AddImages(SelectImageType.Image, ImageType);
+                AddImages(SelectImageType.Local, ImageType);
 
             }
             catch (Exception)
@@ -258,7 +258,7 @@ namespace JSON.GTA.Ali.Controls
             try
             {
                 string ImageType = ((System.Windows.Controls.Button)sender).Tag.ToString();
-                AddImages(SelectImageType.ProductOfferImage, ImageType);
+                AddImages(SelectImageType.Online, ImageType);
 
             }
             catch (Exception)
@@ -273,7 +273,7 @@ namespace JSON.GTA.Ali.Controls
             try
             {
                 string ImageType = ((System.Windows.Controls.Button)sender).Tag.ToString();
-                AddImages(SelectImageType.RemoteImage, ImageType);
+                AddImages(SelectImageType.OnlineBank, ImageType);
 
             }
             catch (Exception)
@@ -292,7 +292,7 @@ namespace JSON.GTA.Ali.Controls
             // 750x1000 image) and tag "1" targets slot "2" (the 800x800 image).
             ImageType = (Convert.ToInt32(ImageType) + 1).ToString();
             var e = new SelectImageUriEventArgs(AppContext.CurrentShop, type);
-            if (e.Type == SelectImageType.RemoteImage)
+            if (e.Type == SelectImageType.OnlineBank)
             {
                 string[] images;
                 // Online picks from the shop come back as strings and are added right away.
@@ -309,7 +309,7 @@ namespace JSON.GTA.Ali.Controls
             else
             {
                 IEnumerable<Uri> images;
-                if (e.Type == SelectImageType.Image)
+                if (e.Type == SelectImageType.Local)
                 {
                     // Local and offer images are returned as Uris and are added through
                     // AbsoluteUri below.
@@ -427,7 +427,7 @@ namespace JSON.GTA.Ali.Controls
 
         private void EditSubject_Click(object sender, RoutedEventArgs e)
         {
-            var EditSubject = new EditSubject(_viewModel.Value);
+            var EditSubject = new Views.EditSubject(_viewModel.Value);
             EditSubject.ShowDialog();
         }
 
@@ -483,7 +483,7 @@ namespace JSON.GTA.Ali.Controls
 
         private void Hyperlink_Click(object sender, RoutedEventArgs e)
         {
-            var LanguagesConfiguration = new LanguagesConfiguration(SettingKeys.TranslationEngine);
+            var LanguagesConfiguration = new Views.LanguagesConfiguration(SettingKeys.TranslationEngine);
             LanguagesConfiguration.ShowDialog();
         }
 
@@ -509,7 +509,7 @@ namespace JSON.GTA.Ali.Controls
 
             // Title optimization runs only when the translation engine setting parses to something
             // other than None. A missing or unparsable value counts as None.
-            if (setting.ToEmun<TranslationConfiguration>(TranslationConfiguration.None) != TranslationConfiguration.None)
+            if (setting.ToEmun<TranslationConfiguration>(TranslationConfiguration.FreeOfCharge) != TranslationConfiguration.FreeOfCharge)
             {
                 // The progress indicator is switched on before the background diagnosis, and
                 // CallbackMethodTitle receives the result.

@@ -339,7 +339,7 @@ namespace JSON.GTA.Ali.Controls
                 Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
        
-                    var Shes = new ControlLibrary.MelroDex.Images(Dictionaryimages, shopType: JSON.GTA.API.Contract.ShopType.Aliexpress);
+                    var Shes = new ControlLibrary.MelroDex.Images(Dictionaryimages, shopType: JSON.GTA.API.Contract.ShopType.Ali);
                     var result = Shes.ShowDialog();
                     // Images are swapped only when the dialog returns true. Cancelling keeps the
                     // uploaded URLs written in the first pass.

@@ -22,6 +22,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media.TextFormatting;
+using Hyperlink = System.Windows.Documents.Hyperlink;
 
 namespace JSON.GTA.Ali.Controls
 {
@@ -241,7 +242,7 @@ namespace JSON.GTA.Ali.Controls
                     new Action(() =>
                     {
                         var setting = AliSettingKeysBLL.Ensureinstance(SettingKeys.ProductTranslateShow).Datas;
-                        SelectTranslateImages lMaintainWayWindow = new SelectTranslateImages(Dictionaryimages, ShopType.AliEx);
+                        SelectTranslateImages lMaintainWayWindow = new SelectTranslateImages(Dictionaryimages, ShopType.Ali);
                         bool? result = lMaintainWayWindow.ShowDialog();
                         // Only a confirmed dialog changes the description; cancelling still leaves
                         // image URLs pointing at the uploaded temp copies.

@@ -22,6 +22,7 @@ using JSON.GTA.BasicLibrary;
 using System.Collections.Concurrent;
 using JSON.GTA;
 using JSON.GTA.Ali.ViewModels;
+using VideoInfo = JSON.GTA.Ali.Entity.VideoInfo;
 
 namespace JSON.GTA.Ali.Controls
 {
@@ -452,8 +453,8 @@ namespace JSON.GTA.Ali.Controls
         /// <param name="tag">值</param>
         private void AddImagesS(JSON.GTA.Entity.SelectImageType type, string tag)
         {
-            JSON.GTA.Entity.SelectImageUriEventArgs selectImageEvent = new JSON.GTA.Entity.SelectImageUriEventArgs(AppContext.CurrentShop, type);
-            if (selectImageEvent.Type == JSON.GTA.Entity.SelectImageType.ManageUrl)
+            ControlLibrary.SelectImageUriEventArgs selectImageEvent = new ControlLibrary.SelectImageUriEventArgs(AppContext.CurrentShop, (ControlLibrary.SelectImageType)type);
+            if (type == JSON.GTA.Entity.SelectImageType.ManageUrl)
             {
                 // The last argument limits how many images are picked from the image manager.
                 selectImageEvent.Cancel = !ImageManage.NewSelectOnlineImages(() => this._viewModel.Value.GetImages(), selectImageEvent.CurrentShop, out string[] images, false, 2);
@@ -471,7 +472,7 @@ namespace JSON.GTA.Ali.Controls
             else
             {
                 IEnumerable<Uri> images;
-                if (selectImageEvent.Type == JSON.GTA.Entity.SelectImageType.Local)
+                if (type == JSON.GTA.Entity.SelectImageType.Local)
                 {
                     // Local selection cancels the event when the picker returns false. The image
                     // list is assigned in both branches.
@@ -479,7 +480,8 @@ namespace JSON.GTA.Ali.Controls
                 }
                 else
                 {
-                    selectImageEvent.Cancel = !(SelectImageHelper.NewSelectOnlineImages(() => this._viewModel.Value.GetImages(), AppContext.CurrentShop, out images, true, 1, JSON.GTA.Entity.SelectImageType.Aliimages));
+                    selectImageEvent.Cancel = !(SelectImageHelper.NewSelectOnlineImages(() => this._viewModel.Value.GetImages(), AppContext.CurrentShop, out string[] urls, true, 1, JSON.GTA.Entity.SelectImageType.Aliimages));
+                    images = urls?.Select(u => new Uri(u));
                 }
                 selectImageEvent.Images = images;
             }

@@ -24,6 +24,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
+using VideoInfo = JSON.GTA.Ali.Entity.VideoInfo;
 
 namespace JSON.GTA.Ali.Controls
 {
@@ -237,7 +238,7 @@ namespace JSON.GTA.Ali.Controls
                 // Prices are written into whichever list is active for SelectNationalQuoteType,
                 // not always the new list.
                 ObservableCollection<NewNationalQuoteConfigurationItem> nationalQuote = null;
-                if (Value.SelectNationalQuoteType == NationalQuoteType.OldPrice)
+                if (Value.SelectNationalQuoteType == NationalQuoteType.Old)
                 {
                     nationalQuote = Value.NationalQuoteConfiguration.OldNationalQuotes;
                 }
@@ -471,7 +472,7 @@ namespace JSON.GTA.Ali.Controls
                 if (_viewModel.Value.NationalQuoteConfiguration != null)//如果没有区域价格模板数据，则不进行操作
                 {
 
-                    if (_viewModel.Value.SelectNationalQuoteType == NationalQuoteType.NewPrice)
+                    if (_viewModel.Value.SelectNationalQuoteType == NationalQuoteType.New)
                     {
                         #region 批量调价工具
 
@@ -499,7 +500,7 @@ namespace JSON.GTA.Ali.Controls
                         }
                         #endregion
                     }
-                    else if (_viewModel.Value.SelectNationalQuoteType == NationalQuoteType.OldPrice)
+                    else if (_viewModel.Value.SelectNationalQuoteType == NationalQuoteType.Old)
                     {
                         #region 批量调价工具
 

@@ -11,6 +11,7 @@ using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
 using JSON.GTA.Ali.ViewModels;
 using JSON.GTA.Ali.Views;
+using SelectImageType = JSON.GTA.ControlLibrary.SelectImageType;
 
 namespace JSON.GTA.Ali.Controls
 {
@@ -122,7 +123,8 @@ namespace JSON.GTA.Ali.Controls
                 // The image list is read through a delegate at the time of picking, so the images
                 // the product holds right then are offered. A null view model value gives null
                 // here.
-                e.Cancel = !SelectImageHelper.NewSelectOnlineImages(() => _viewModel.Value?.GetImages(), AppContext.CurrentShop, out images, true);
+                e.Cancel = !SelectImageHelper.NewSelectOnlineImages(() => _viewModel.Value?.GetImages(), AppContext.CurrentShop, out string[] urls, true);
+                images = urls?.Select(u => new Uri(u));
             }
 
             // The images are written back even when the pick was cancelled, so a caller should
@@ -138,7 +140,7 @@ namespace JSON.GTA.Ali.Controls
         {
             string[] images;
 
-            if (e.Type == SelectImageType.OnlineBank)
+            if (e.Type == JSON.GTA.Entity.SelectImageType.OnlineBank)
             {
                 e.Cancel = !ImageManage.SelectOnlineImages(e.CurrentShop, out images, false);
                 e.Images = images;
@@ -147,7 +149,7 @@ namespace JSON.GTA.Ali.Controls
 
             IEnumerable<Uri> uris;
 
-            if (e.Type == SelectImageType.Local)
+            if (e.Type == JSON.GTA.Entity.SelectImageType.Local)
             {
                 e.Cancel = !SelectImageHelper.SelectLocalImages(out uris, true);
             }

@@ -12,6 +12,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using TemplateType = JSON.GTA.DetailsTemplate.TemplateType;
 
 namespace JSON.GTA.Ali.Controls
 {
@@ -43,7 +44,7 @@ namespace JSON.GTA.Ali.Controls
 					switch (template.Type)
 					{
 						//营销模块
-						case TemplateType.Marketing:
+						case TemplateType.MarketingCampaign:
 							var marketing = template as TemplateMarketingCampaign;
 							detailItem = new ProductDetailNewForHtml
 							{
@@ -51,7 +52,7 @@ namespace JSON.GTA.Ali.Controls
 							};
 							break;
 						//尺码表模块
-						case TemplateType.SizeSimil:
+						case TemplateType.SizeImage:
 							var sizeSimilarTable = template as TemplateSizeImage;
 							detailItem = new ProductDetailNewForImge
 							{
@@ -66,7 +67,7 @@ namespace JSON.GTA.Ali.Controls
 
 							break;
 						//自定义模块
-						case TemplateType.CustomModule:
+						case TemplateType.Html:
 							var custom = template as TemplateHtml;
 							detailItem = new ProductDetailNewForHtml
 							{
@@ -75,7 +76,7 @@ namespace JSON.GTA.Ali.Controls
 
 							break;
 						//文本介绍
-						case TemplateType.TextIntroduction:
+						case TemplateType.Text:
 							var textIntroduction = template as TemplateText;
 							detailItem = new ProductDetailNewForText
 							{
@@ -87,7 +88,7 @@ namespace JSON.GTA.Ali.Controls
 
 							break;
 						//图片集
-						case TemplateType.ImagesCollection:
+						case TemplateType.Image:
 							var images = template as TemplateImage;
 							detailItem = new ProductDetailNewForImge
 							{
@@ -102,7 +103,7 @@ namespace JSON.GTA.Ali.Controls
 							};
 							break;
 						//文本与图片
-						case TemplateType.ImageTextPlane:
+						case TemplateType.TextImage:
 							var textImage = template as TemplateTextImage;
 							detailItem = new ProductDetailNewFroTextImage
 							{
@@ -119,7 +120,7 @@ namespace JSON.GTA.Ali.Controls
 								}).ToArray()
 							};
 							break;
-						case TemplateType.ProductImage:
+						case TemplateType.MasterImage:
 							// Product images with a blank or null URI are left out, so the block
 							// holds only usable pictures.
 							detailItem = new ProductDetailNewForImge
@@ -130,7 +131,7 @@ namespace JSON.GTA.Ali.Controls
 								}).ToArray()
 							};
 							break;
-						case TemplateType.ProductDetails:
+						case TemplateType.SpecificationsFigure:
 							// Images are gathered per SKU property, its custom image first and
 							// then its SKU images. Two properties with one custom and two SKU
 							// images each give six items in that order.
@@ -169,7 +170,7 @@ namespace JSON.GTA.Ali.Controls
 							};
 
 							break;
-						case TemplateType.Attribute:
+						case TemplateType.ProductAttribute:
 							// The attribute block is a single image built from the product's
 							// attributes.
 							var attributeUrl = ProductAttributeConvert();

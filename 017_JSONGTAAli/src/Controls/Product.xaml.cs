@@ -20,6 +20,9 @@ using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity.OfflineProduct;
 using JSON.GTA.Ali.Views;
 using JSON.GTA.API.Contract;
+using SelectImageType = JSON.GTA.Entity.SelectImageType;
+using TemplateType = JSON.GTA.Ali.Entity.TemplateType;
+using MarketingModuleNew = JSON.GTA.ControlLibrary.MarketingModuleNew.MarketingModuleNew;
 
 namespace JSON.GTA.Ali.Controls
 {
@@ -146,7 +149,7 @@ namespace JSON.GTA.Ali.Controls
         private void productImages_SelectImage(object sender, SelectImageEventArgs e)
         {
 
-            if (e.Type == SelectImageType.LocalSource)
+            if (e.Type == SelectImageType.Local)
             {
                 IEnumerable<Uri> imagePaths;
                 e.Cancel = !SelectImageHelper.SelectLocalImages(out imagePaths, true, true, true);
@@ -156,7 +159,7 @@ namespace JSON.GTA.Ali.Controls
                     e.Images = imagePaths.Select(item => item.AbsoluteUri);
                 }
             }
-            else if (e.Type == SelectImageType.OnlineAlbum)
+            else if (e.Type == SelectImageType.Online)
             {
                 IEnumerable<Uri> imagePaths;
                 e.Cancel = !SelectImageHelper.SelectOnlineImages(out imagePaths, true);
@@ -188,7 +191,7 @@ namespace JSON.GTA.Ali.Controls
         {
             // The HTML editor's request is forwarded through the same SelectOnlineBankImage event
             // as the image list. With no subscriber, Cancel stays as the argument set it.
-            SelectImageEventArgs arg = new SelectImageEventArgs(e.CurrentShop, e.Type);
+            SelectImageEventArgs arg = new SelectImageEventArgs(e.CurrentShop, (SelectImageType)e.Type);
             OnSelectOnlineBankImage(arg);
             e.Cancel = arg.Cancel;
 
@@ -363,7 +366,7 @@ namespace JSON.GTA.Ali.Controls
             if (textBox != null && !string.IsNullOrWhiteSpace(textBox.Text))
             {
                 textBox.IsEnabled = false;
-                LanguagesEnum selectLang = LanguagesEnum.China;
+                LanguagesEnum selectLang = LanguagesEnum.Chinese;
                 if (aliProduct != null)//说明是根据语言选择的翻译
                 {
                     LocaleTransitionMethod.Convert(selectLang, aliProduct.SelectSubjectLang);
@@ -434,7 +437,7 @@ namespace JSON.GTA.Ali.Controls
                 if (textBox != null && !string.IsNullOrWhiteSpace(textBox.Text))
                 {
                     textBox.IsEnabled = false;
-                    LanguagesEnum selectLang = LanguagesEnum.China;
+                    LanguagesEnum selectLang = LanguagesEnum.Chinese;
                     if (aliProduct != null)//说明是根据语言选择的翻译
                     {
                         LocaleTransitionMethod.Convert(selectLang, aliProduct.SelectSubjectLang);
@@ -727,7 +730,7 @@ namespace JSON.GTA.Ali.Controls
                             weight = _viewModel.Value.ProductRefrence.DeclareWeight ?? 0;
                             costprice = _viewModel.Value.ProductRefrence.CostPrice ?? 0;
                         }
-                        var online = _viewModel.Value.OnlineState == ProductOnlineState.Online ? true : false;
+                        var online = _viewModel.Value.OnlineState == ProductOnlineState.onSelling ? true : false;
                         // Joins the source URIs one per line. TrimEnd removes only the final line
                         // break, so "a\r\nb\r\n" becomes "a\r\nb".
                         if (_viewModel.Value.SourceList != null && _viewModel.Value.SourceList.Count() != 0)
@@ -820,7 +823,7 @@ namespace JSON.GTA.Ali.Controls
             string strTemplate = (string)((Hyperlink)sender).DataContext;
             if (MessageBoxHelper.ConfirmYesNo(string.Format("确认删除模版{0}", strTemplate)))
             {
-                this._viewModel.DeleteTemplate(strTemplate, TemplateType.Realm);
+                this._viewModel.DeleteTemplate(strTemplate, TemplateType.CustomProperties);
             }
         }
 

@@ -145,7 +145,7 @@ namespace JSON.GTA.Ali.Controls
         }
         private void refresh_Click(object sender, RoutedEventArgs e)
         {
-            JSON.GTA.FunctionRecord.Current.Record(JSON.GTA.GtaFunctions.AliProductSizeChartRefresh);
+            JSON.GTA.FunctionRecord.Current.Record(JSON.GTA.Entity.GtaFunctions.AliProductSizeChartRefresh);
             GetSizeChartList(true);
         }
         private void comboBox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)

@@ -355,7 +355,7 @@ namespace JSON.GTA.Ali.ViewModels
                                     item.Value = Value.QualificationStruct.FirstOrDefault(i => i.Key == item.Key).Value;
                                 }
                             }
-                            Value.QualificationStruct = QualificationDatas;
+                            Value.QualificationStruct = QualificationDatas?.ToList();
                         }
                         else
                         {
@@ -385,7 +385,7 @@ namespace JSON.GTA.Ali.ViewModels
         {
             if (this.Value.QualificationStruct == null)
             {
-                this.Value.QualificationStruct = QualificationDatas;
+                this.Value.QualificationStruct = QualificationDatas?.ToList();
             }
         }
         private void LoadDataCallback(ThreadProxyCallbackResult result)
@@ -804,11 +804,11 @@ namespace JSON.GTA.Ali.ViewModels
                 // and a non-empty value blocks the save.
                 if (Value.CategoryId != basis.CategoryID)
                     basis.CategoryID = Value.CategoryId;
-                basis.DeliveryTime = Value.DeliveryTime;
+                basis.DeliveryTime = (byte)Value.DeliveryTime;
                 basis.FreightTemplateId = Value.FreightTemplateId;
                 basis.PromiseTemplateID = Value.PromiseTemplateID;
                 basis.GrossWeight = Value.GrossWeight;
-                basis.GroupIds = Value.GroupIds;
+                basis.GroupIds = Value.GroupIds == null ? null : new JSON.GTA.ComponentModel.SortReadOnlyCollection<long>(Value.GroupIds);
                 basis.IsPackSell = Value.IsPackSell;
                 basis.LotNum = Value.LotNum;
                 basis.PackageHeight = Value.PackageHeight;

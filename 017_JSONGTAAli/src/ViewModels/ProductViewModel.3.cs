@@ -87,8 +87,8 @@ namespace JSON.GTA.Ali.ViewModels {
                                     // marketing toward the related limit, shop marketing toward
                                     // the custom limit.
                                     switch ((item as ProductDetailNewForDynamic).MarketingType) {
-                                        case ModuleType.ProductMarketing: DynamicCount++; break;
-                                        case ModuleType.ShopMarketing: TocoCount++; break;
+                                        case ModuleType.Custom: DynamicCount++; break;
+                                        case ModuleType.Relation: TocoCount++; break;
                                     }
                                 }
                             }
@@ -125,15 +125,15 @@ namespace JSON.GTA.Ali.ViewModels {
             if (Value.CaptureMappingInfo != null && BasicAttributes.IsEmptyAndGreaterThanZero()) {
                 foreach (var item in BasicAttributes) {
                     switch (item.AttributeShowTypeValue) {
-                        case AliProductAttributeShowTypes.Base:
+                        case AliProductAttributeShowTypes.list_box:
                             if (item.CaptureMappingInfo?.CaptureAttrMapping != null) {
                                 getListBoxItem(mappings, item);
                             }
                             break;
-                        case AliProductAttributeShowTypes.SingleCheck:
-                        case AliProductAttributeShowTypes.MultiCheck:
-                        case AliProductAttributeShowTypes.Input:
-                        case AliProductAttributeShowTypes.SelectTarget:
+                        case AliProductAttributeShowTypes.radio:
+                        case AliProductAttributeShowTypes.check_box:
+                        case AliProductAttributeShowTypes.input:
+                        case AliProductAttributeShowTypes.country:
                             if (item.CaptureMappingInfo?.CaptureAttrMapping != null) {
                                 mappings.Add(new CaptureAttrMapping() {
                                     SourceAttrId = item.CaptureMappingInfo.CaptureAttrMapping.SourceAttrId,
@@ -151,7 +151,7 @@ namespace JSON.GTA.Ali.ViewModels {
                                 });
                             }
                             break;
-                        case AliProductAttributeShowTypes.Multi:
+                        case AliProductAttributeShowTypes.group_table:
                             if (item.CaptureMappingInfo?.CaptureAttrMapping != null) {
                                 // Multi attributes keep a one-to-one copy of every
                                 // source-to-target value pair.
@@ -169,7 +169,7 @@ namespace JSON.GTA.Ali.ViewModels {
                                 });
                             }
                             break;
-                        case AliProductAttributeShowTypes.Color:
+                        case AliProductAttributeShowTypes.other:
                             break;
                         default:
                             break;
@@ -292,7 +292,7 @@ namespace JSON.GTA.Ali.ViewModels {
             OnIsShowProgressBar(false);
             if (result.HasError) {
                 MessageBoxHelper.ShowMessage(Lang.ProductSaveTitle, string.Format(Lang.ProductSaveFailFormat, result.Error.Message), false);
-            } else if (result.Result) {
+            } else if ((bool)result.Result) {
                 if (Value.LocalState == LocalState.Exists) {
                     MessageBoxHelper.ShowMessage(Lang.ProductSaveTitle, Lang.ProductSaveSuccessMessage, false);
                 }
@@ -332,7 +332,7 @@ namespace JSON.GTA.Ali.ViewModels {
             OnIsShowProgressBar(false);
             if (result.HasError) {
                 MessageBoxHelper.ShowMessage(Lang.ProductSaveDraftTitle, string.Format(Lang.ProductSaveDraftFailFormat, result.Error.Message), false);
-            } else if (result.Result) {
+            } else if ((bool)result.Result) {
                 MessageBoxHelper.ShowMessage(Lang.ProductSaveDraftTitle, Lang.ProductSaveDraftSuccessMessage, false);
             }
             else {
@@ -429,12 +429,12 @@ namespace JSON.GTA.Ali.ViewModels {
                 // StopPublish marks the product Blocked and saves it locally before throwing, so
                 // the blocked state is stored even though the callback reports the exception text
                 // as a failure.
-                if (_bll.ShopSetting.SelectTortActionType == TortActionType.StopPublish) {  //阻止发布
+                if (_bll.ShopSetting.SelectTortActionType == TortActionType.Intercept) {  //阻止发布
                     Value.LocalState = LocalState.Blocked;
                     Value.ErrorMessage = Value.ErrorMessage;
                     _bll.EnsureLocalLatest(Value);
                     throw new Exception(Value.ErrorMessage);
-                } else if (_bll.ShopSetting.SelectTortActionType == TortActionType.CustomerConfirm) {//自行甄别
+                } else if (_bll.ShopSetting.SelectTortActionType == TortActionType.Remind) {//自行甄别
                     //弹出自行甄别框 执行发布
                     Application.Current.Dispatcher.Invoke(new Action(() => {
                         ProductProhibitedList productProhibitedList = new ProductProhibitedList(CurrentShop, new AliProduct[] { Value });
@@ -451,7 +451,7 @@ namespace JSON.GTA.Ali.ViewModels {
             if (isFlag) {
                 // Online data is synced back only for products that have an id, are for sale, and
                 // belong to a shop with AutoSyncProduct enabled.
-                if (Value.ProductId.HasValue && Value.OnlineState == ProductOnlineState.ForSale && ((AliShopSetting)CurrentShop.Setting).AutoSyncProduct) {
+                if (Value.ProductId.HasValue && Value.OnlineState == ProductOnlineState.onSelling && ((AliShopSetting)CurrentShop.Setting).AutoSyncProduct) {
                     _bll.UpdateAuditingProducts(new long[] { Value.ProductId.Value });
                 }
             }
@@ -481,7 +481,7 @@ namespace JSON.GTA.Ali.ViewModels {
         private void ProductSaveAndPublishCallback(ThreadProxyCallbackResult result) {
             if (result.HasError) {
                 MessageBoxHelper.ShowMessage(Lang.ProductSaveAndPublishTitle, string.Format(Lang.ProductSaveAndPublishFailFormat, result.Error.Message), false);
-            } else if (result.Result) {
+            } else if ((bool)result.Result) {
                 MessageBoxHelper.ShowMessage(Lang.ProductSaveAndPublishTitle, Lang.ProductSaveAndPublishSuccessMessage, false);
             } else {
                 MessageBoxHelper.ShowMessage(Lang.ProductSaveAndPublishTitle, Lang.ProductSaveAndPublishFailMessage, false);

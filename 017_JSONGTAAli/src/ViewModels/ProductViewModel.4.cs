@@ -46,7 +46,7 @@ namespace JSON.GTA.Ali.ViewModels
             // 有无异常信息
             if (result.HasError)
             {
-                MessageBoxHelper.ShowMessage(Lang.ProductSaveAsTitle, string.Format(Lang.ProductSaveAsFailFormat, result.Error.Message), isAutoClose: false);
+                MessageBoxHelper.ShowMessage(Lang.ProductSaveAsTitle, string.Format(Lang.ProductSaveAsFailFormat, result.Error.Message), false);
                 return;
             }
 
@@ -58,15 +58,15 @@ namespace JSON.GTA.Ali.ViewModels
                 MessageBoxHelper.ShowDialogWindow("提示", "复制为新产品成功，产品已存至新增！", SettingKeys.WindowCloseNoHints_13, new string[] { "确定", "取消" }, "确定", "取消",false);
                 // The dialog stores the "don't remind again" choice under this key. The plain
                 // message is shown only when that setting reads true.
-                if (SettingBLL.CreateInstance().GetSetting(SettingKeys.WindowCloseNoHints_13).ToBoolean())
+                if (SettingBLL.CreateInstance().GetSetting(SettingKeys.WindowCloseNoHints_13).ToBoolean(false))
                 {
-                    MessageBoxHelper.ShowMessage(Lang.ProductSaveAsTitle, Lang.ProductSaveAsSuccessMessage, isAutoClose: false);
+                    MessageBoxHelper.ShowMessage(Lang.ProductSaveAsTitle, Lang.ProductSaveAsSuccessMessage, false);
                 }
                
             }
             else
             {
-                MessageBoxHelper.ShowMessage(Lang.ProductSaveAsTitle, Lang.ProductSaveAsFailMessage, isAutoClose: false);
+                MessageBoxHelper.ShowMessage(Lang.ProductSaveAsTitle, Lang.ProductSaveAsFailMessage, false);
                 return;
             }
         }
@@ -177,7 +177,7 @@ namespace JSON.GTA.Ali.ViewModels
 
             // On-sale and offline products are read from drafts; every other state downloads the
             // single online product. Both need ProductId, which the can-execute check requires.
-            if (Value.OnlineState is ProductOnlineState.OnSelling or ProductOnlineState.OnOffline)
+            if (Value.OnlineState is ProductOnlineState.onSelling or ProductOnlineState.offline)
             {
                 //草稿箱产品同步
                 product = _bll.GetDraftProductDetail(this.Value.ProductId.Value);
@@ -205,7 +205,7 @@ namespace JSON.GTA.Ali.ViewModels
 
             if (result.HasError)
             {
-                MessageBoxHelper.ShowMessage(Lang.ProductSynchronizationTitle, string.Format(Lang.ProductSynchronizationFailFormat, result.Error.Message), isAutoClose: false);
+                MessageBoxHelper.ShowMessage(Lang.ProductSynchronizationTitle, string.Format(Lang.ProductSynchronizationFailFormat, result.Error.Message), false);
 
                 return;
             }
@@ -223,11 +223,11 @@ namespace JSON.GTA.Ali.ViewModels
                 // Synced data counts as unchanged, so no pending-edit state remains after a
                 // successful sync.
                 this.IsUpdate = false;
-                JSON.GTA.ControlLibrary.MessageBoxHelper.ShowMessage(Lang.ProductSynchronizationTitle, Lang.ProductSynchronizationSuccessMessage, isAutoClose: false);
+                JSON.GTA.ControlLibrary.MessageBoxHelper.ShowMessage(Lang.ProductSynchronizationTitle, Lang.ProductSynchronizationSuccessMessage, false);
             }
             else
             {
-                JSON.GTA.ControlLibrary.MessageBoxHelper.ShowMessage(Lang.ProductSynchronizationTitle, Lang.ProductSynchronizationFailMessage, isAutoClose: false);
+                JSON.GTA.ControlLibrary.MessageBoxHelper.ShowMessage(Lang.ProductSynchronizationTitle, Lang.ProductSynchronizationFailMessage, false);
             }
         }
        
@@ -306,7 +306,7 @@ namespace JSON.GTA.Ali.ViewModels
         {
             // Product-level texts are translated from auto-detected language to English first.
             // Detail pages are handled per locale below.
-            new TranslatorBLL().Translate(product, LanguagesEnum.auto, LanguagesEnum.en, Isprofessional);
+            new TranslatorBLL().Translate(product, LanguagesEnum.Auto, LanguagesEnum.English, Isprofessional);
             if (product.DetailSourceList.IsEmptyAndGreaterThanZero())
             {
                 var newOldDetailList = product.DetailSourceList.ToList();
@@ -327,7 +327,7 @@ namespace JSON.GTA.Ali.ViewModels
                             {
                                 ProductDetailNewForHtml forHtml = webDetailItem as ProductDetailNewForHtml;
 
-                                forHtml.Contents = new TranslatorBLL(AppContext.CurrentShop, product.ProductId).TranslateForHtml(forHtml.Contents, LanguagesEnum.cn, target, Isprofessional);
+                                forHtml.Contents = new TranslatorBLL(AppContext.CurrentShop, product.ProductId).TranslateForHtml(forHtml.Contents, LanguagesEnum.Chinese, target, Isprofessional);
                             }
                             else if (webDetailItem is ProductDetailNewForText)
                             {
@@ -335,7 +335,7 @@ namespace JSON.GTA.Ali.ViewModels
 
                                 // Content and title are sent in one call; the result is read back
                                 // in the same order, with index 0 as content and 1 as title.
-                                string[] s = new TranslatorBLL(AppContext.CurrentShop, product.ProductId).Translate(new string[] { forText.Content, forText.ContentTitle }, LanguagesEnum.cn, target, Isprofessional);
+                                string[] s = new TranslatorBLL(AppContext.CurrentShop, product.ProductId).Translate(new string[] { forText.Content, forText.ContentTitle }, LanguagesEnum.Chinese, target, Isprofessional);
 
                                 forText.Content = s[0];
                                 forText.ContentTitle = s[1];
@@ -344,7 +344,7 @@ namespace JSON.GTA.Ali.ViewModels
                             {
                                 ProductDetailNewFroTextImage forTextImage = webDetailItem as ProductDetailNewFroTextImage;
 
-                                string[] s = new TranslatorBLL(AppContext.CurrentShop, product.ProductId).Translate(new string[] { forTextImage.Content, forTextImage.ContentTitle }, LanguagesEnum.cn, target, Isprofessional);
+                                string[] s = new TranslatorBLL(AppContext.CurrentShop, product.ProductId).Translate(new string[] { forTextImage.Content, forTextImage.ContentTitle }, LanguagesEnum.Chinese, target, Isprofessional);
 
                                 forTextImage.Content = s[0];
                                 forTextImage.ContentTitle = s[1];
@@ -361,13 +361,13 @@ namespace JSON.GTA.Ali.ViewModels
                             {
                                 ProductDetailNewForHtml forHtml = mobileDetailItem as ProductDetailNewForHtml;
 
-                                forHtml.Contents = new TranslatorBLL(AppContext.CurrentShop, product.ProductId).TranslateForHtml(forHtml.Contents, LanguagesEnum.cn, target , Isprofessional);
+                                forHtml.Contents = new TranslatorBLL(AppContext.CurrentShop, product.ProductId).TranslateForHtml(forHtml.Contents, LanguagesEnum.Chinese, target , Isprofessional);
                             }
                             else if (mobileDetailItem is ProductDetailNewForText)
                             {
                                 ProductDetailNewForText forText = mobileDetailItem as ProductDetailNewForText;
 
-                                string[] s = new TranslatorBLL(AppContext.CurrentShop, product.ProductId).Translate(new string[] { forText.Content, forText.ContentTitle }, LanguagesEnum.cn, target , Isprofessional);
+                                string[] s = new TranslatorBLL(AppContext.CurrentShop, product.ProductId).Translate(new string[] { forText.Content, forText.ContentTitle }, LanguagesEnum.Chinese, target , Isprofessional);
 
                                 forText.Content = s[0];
                                 forText.ContentTitle = s[1];
@@ -376,7 +376,7 @@ namespace JSON.GTA.Ali.ViewModels
                             {
                                 ProductDetailNewFroTextImage forTextImage = mobileDetailItem as ProductDetailNewFroTextImage;
 
-                                string[] s = new TranslatorBLL(AppContext.CurrentShop, product.ProductId).Translate(new string[] { forTextImage.Content, forTextImage.ContentTitle }, LanguagesEnum.cn, target , Isprofessional);
+                                string[] s = new TranslatorBLL(AppContext.CurrentShop, product.ProductId).Translate(new string[] { forTextImage.Content, forTextImage.ContentTitle }, LanguagesEnum.Chinese, target , Isprofessional);
 
                                 forTextImage.Content = s[0];
                                 forTextImage.ContentTitle = s[1];
@@ -435,7 +435,7 @@ namespace JSON.GTA.Ali.ViewModels
 
             Uri uri;
 
-            if (JSON.GTA.ControlLibrary.SelectImageHelper.SelectLocalImageFile(out uri))
+            if (JSON.GTA.SelectImageHelper.SelectLocalImageFile(out uri))
             {
                 // Importing runs on a worker thread with the chosen folder. Each sub-step below
                 // reads and changes Value directly.

@@ -464,7 +464,7 @@ namespace JSON.GTA.Ali.ViewModels
         {
             try
             {
-                string compressdir = CurrentShop.PlatformTempPath + "\\ImagesData\\";
+                string compressdir = CurrentShop.GetPlatformTempPath() + "\\ImagesData\\";
                 if (!Directory.Exists(compressdir))
                 {
                     Directory.CreateDirectory(compressdir);

@@ -48,9 +48,9 @@ namespace JSON.GTA.Ali.ViewModels
             {
                 // The dialog is a WPF window, so it is created and shown on the UI thread. Invoke
                 // blocks the caller until the dialog closes and the replacements are done.
-                App.Current.Dispatcher.Invoke(new Action(() =>
+                Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
-                    var imagesQueren = new Images(Dictionaryimages,ShopType.阿里巴巴);
+                    var imagesQueren = new Images(Dictionaryimages,ShopType.Ali);
                     // Nothing on the product changes unless the user confirms. Cancelling or
                     // closing leaves every URL as it was.
                     if (imagesQueren.ShowDialog() == true)

@@ -301,7 +301,7 @@ namespace JSON.GTA.Ali.ViewModels
                 {
                     // Subjects in every locale other than English are blanked to an empty string.
                     // The English entry keeps its text.
-                    if (loc.Name != Locale.En.ToString())
+                    if (loc.Name != Locale.en_US.ToString())
                     {
                         loc.Value = "";
                     }
@@ -312,7 +312,7 @@ namespace JSON.GTA.Ali.ViewModels
             {
                 foreach (var loc in sourceProduct.DetailSourceList)
                 {
-                    if (loc.LocaleType != Locale.En)
+                    if (loc.LocaleType != Locale.en_US)
                     {
                         // Non-English detail entries stay in the list but lose both their web and
                         // mobile content.
@@ -408,7 +408,7 @@ namespace JSON.GTA.Ali.ViewModels
                                                 // English description images go into the shared
                                                 // lates list. Images from every other language go
                                                 // into that entry's own list.
-                                                if (DeTailLocale.LanguagesConvert(item.LocaleType) == LanguagesEnum.En)
+                                                if (DeTailLocale.LanguagesConvert(item.LocaleType) == LanguagesEnum.English)
                                                 {
                                                     if (lates.FirstOrDefault(o => o == image.ImgUrl) == null)
                                                     {
@@ -442,7 +442,7 @@ namespace JSON.GTA.Ali.ViewModels
                                             if (!string.IsNullOrWhiteSpace(image.ImgUrl))
                                             {
                                                 image.ImgUrl = new ALiImages(AppContext.CurrentShop).AliimageUploadTempImage(image.ImgUrl);
-                                                if (DeTailLocale.LanguagesConvert(item.LocaleType) == LanguagesEnum.En)
+                                                if (DeTailLocale.LanguagesConvert(item.LocaleType) == LanguagesEnum.English)
                                                 {
                                                     if (lates.FirstOrDefault(o => o == image.ImgUrl) == null)
                                                     {
@@ -481,7 +481,7 @@ namespace JSON.GTA.Ali.ViewModels
                                             if (!string.IsNullOrWhiteSpace(image.ImgUrl))
                                             {
                                                 image.ImgUrl = new ALiImages(AppContext.CurrentShop).AliimageUploadTempImage(image.ImgUrl);
-                                                if (DeTailLocale.LanguagesConvert(item.LocaleType) == LanguagesEnum.En)
+                                                if (DeTailLocale.LanguagesConvert(item.LocaleType) == LanguagesEnum.English)
                                                 {
                                                     if (lates.FirstOrDefault(o => o == image.ImgUrl) == null)
                                                     {
@@ -515,7 +515,7 @@ namespace JSON.GTA.Ali.ViewModels
                                             if (!string.IsNullOrWhiteSpace(image.ImgUrl))
                                             {
                                                 image.ImgUrl = new ALiImages(AppContext.CurrentShop).AliimageUploadTempImage(image.ImgUrl);
-                                                if (DeTailLocale.LanguagesConvert(item.LocaleType) == LanguagesEnum.En)
+                                                if (DeTailLocale.LanguagesConvert(item.LocaleType) == LanguagesEnum.English)
                                                 {
                                                     if (lates.FirstOrDefault(o => o == image.ImgUrl) == null)
                                                     {
@@ -561,7 +561,7 @@ namespace JSON.GTA.Ali.ViewModels
                                             }
                                             // The URL is recorded even when the upload returned it
                                             // unchanged.
-                                            if (DeTailLocale.LanguagesConvert(item.LocaleType) == LanguagesEnum.En)
+                                            if (DeTailLocale.LanguagesConvert(item.LocaleType) == LanguagesEnum.English)
                                             {
                                                 if (lates.FirstOrDefault(o => o == TargetUrl) == null)
                                                 {

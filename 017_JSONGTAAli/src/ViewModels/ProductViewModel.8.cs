@@ -65,7 +65,7 @@ namespace JSON.GTA.Ali.ViewModels
                         }
                     }
 
-                    Value.QualificationStruct = QualificationDatas;
+                    Value.QualificationStruct = QualificationDatas?.ToList();
                     return;
                 }
                 // Otherwise each field is watched for edits through ValueChage.

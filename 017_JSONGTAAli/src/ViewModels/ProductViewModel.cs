@@ -13,6 +13,7 @@ using JSON.GTA.ControlLibrary;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Entity;
+using TemplateType = JSON.GTA.Ali.Entity.TemplateType;
 
 namespace JSON.GTA.Ali.ViewModels
 {
@@ -480,7 +481,7 @@ namespace JSON.GTA.Ali.ViewModels
 
         public void RefreshShopCategory()
         {
-            this.productCategory.GetLocalShopCategoryList(LanguageSwitcher.ChineseSimplified, true);
+            this.productCategory.GetLocalShopCategoryList(LanguageSwitcher.CN, true);
         }
 
         public bool IsOffline
@@ -786,7 +787,7 @@ namespace JSON.GTA.Ali.ViewModels
         public void DeleteTemplate(string TemplateName, JSON.GTA.Ali.Entity.TemplateType templateType)
         {
             bool isFlag = false;
-            if (templateType == TemplateType.Attribute)
+            if (templateType == TemplateType.SysProperty)
             {
                 // Attribute templates are deleted for the current category by name, and other
                 // types by name and type.
@@ -809,7 +810,7 @@ namespace JSON.GTA.Ali.ViewModels
         {
             JSON.GTA.Ali.Entity.CategoryProAttrTemplate currentType = null;
 
-            if (templateType == JSON.GTA.Ali.Entity.TemplateType.Attribute)
+            if (templateType == JSON.GTA.Ali.Entity.TemplateType.SysProperty)
             {
                 // Attribute templates are matched by category and name. The type is not checked,
                 // so the first template of any type with that name wins.

@@ -90,7 +90,7 @@ namespace JSON.GTA.Ali.Views
            this.ondow = quoteProduct;
           // Each OrderBy replaces the previous ordering, so the final order is by Sort alone, with
           // ties kept in ShopId order.
-          this.   SelectShopInfos = new ObservableCollection<OnlineShop>(AppContext.AssociatedShops.Where(t => t.ShopType == JSON.GTA.API.Contract.ShopType.Aliexpress && t.IsDisplay == true).OrderBy(o => o.ShopId).OrderBy(o => o.ShopType).OrderBy(o => o.Sort).ToList());
+          this.   SelectShopInfos = new ObservableCollection<OnlineShop>(AppContext.AssociatedShops.Where(t => t.ShopType == JSON.GTA.API.Contract.ShopType.Ali && t.IsDisplay == true).OrderBy(o => o.ShopId).OrderBy(o => o.ShopType).OrderBy(o => o.Sort).ToList());
             if (this.SelectShopInfos?.Any()==true)
             {
                 // Preference order: the saved shop id, then the current shop, then the first shop

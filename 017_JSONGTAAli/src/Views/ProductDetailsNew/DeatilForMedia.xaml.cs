@@ -38,7 +38,7 @@ namespace JSON.GTA.Ali.Views.ProductDetailsNew
         {
             // All three fields are required: a non-zero MediaId, a source link and a preview
             // image; whitespace counts as empty.
-            if (_viewModels.Media.MediaId == 0 || string.IsNullOrWhiteSpace(_viewModels.Media.MediaSrc) || string.IsNullOrWhiteSpace(_viewModels.Media.PreviewImage))
+            if (string.IsNullOrWhiteSpace(_viewModels.Media.MediaId) || _viewModels.Media.MediaId == "0" || string.IsNullOrWhiteSpace(_viewModels.Media.MediaSrc) || string.IsNullOrWhiteSpace(_viewModels.Media.PreviewImage))
             {
                 MessageBoxHelper.ShowMessage("链接需填写,不能为空");
                 return;

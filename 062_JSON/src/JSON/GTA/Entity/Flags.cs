@@ -296,7 +296,15 @@ namespace JSON.GTA.Entity
         /// <summary>
         /// 浏览图片银行（ImageManage.NewSelectOnlineImages）
         /// </summary>
-        BrowserImage = OnlineBank
+        BrowserImage = OnlineBank,
+        /// <summary>
+        /// 产品编辑的营销图：在线图片（Product.6）
+        /// </summary>
+        Aliimages = Online,
+        /// <summary>
+        /// 产品编辑的营销图：店铺图片银行（ImageManage.NewSelectOnlineImages）
+        /// </summary>
+        ManageUrl = OnlineBank
     }
 
 
