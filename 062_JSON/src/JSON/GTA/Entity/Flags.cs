@@ -304,7 +304,11 @@ namespace JSON.GTA.Entity
         /// <summary>
         /// 产品编辑的营销图：店铺图片银行（ImageManage.NewSelectOnlineImages）
         /// </summary>
-        ManageUrl = OnlineBank
+        ManageUrl = OnlineBank,
+        /// <summary>
+        /// 网络图片链接（126 Wish 产品编辑）
+        /// </summary>
+        Network = Online
     }
 
 
