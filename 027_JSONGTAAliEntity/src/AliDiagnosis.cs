@@ -67,6 +67,11 @@ namespace JSON.GTA.Ali.Entity
         public int ImageErr { get; set; }
 
         /// <summary>
+        /// 含中文的图片（产品列表的提示）
+        /// </summary>
+        public string ErrorDetails { get; set; }
+
+        /// <summary>
         /// 排序值
         /// </summary>
         public int orderby

@@ -358,7 +358,7 @@ namespace JSON.GTA.Ali.Entity
         /// </summary>
         public long IpmSkuStock { get; set; }
 
-        public int InventoryNumber { get; set; }
+        public string InventoryNumber { get; set; }
 
         /// <summary>
         /// 商家编码（各 SKU 的编码以 ; 分隔）

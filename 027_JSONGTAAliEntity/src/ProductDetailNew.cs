@@ -339,6 +339,11 @@ namespace JSON.GTA.Ali.Entity
             get { return NewMobileDetailType.Image; }
         }
 
+        /// <summary>
+        /// 图片之间留白
+        /// </summary>
+        public bool IsHasMargin { get; set; }
+
         public MobileDetailForImageItem[] Images
         {
             get { return this._images; }

@@ -136,6 +136,11 @@ namespace JSON.GTA.API.Contract
     /// </summary>
     public class Product2
     {
+        /// <summary>
+        /// 库存数量
+        /// </summary>
+        public int Quantity { get; set; }
+
         public string Sku { get; set; }
 
         public string Name { get; set; }

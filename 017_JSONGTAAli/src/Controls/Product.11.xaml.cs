@@ -12,6 +12,8 @@ using JSON.GTA.ControlLibrary;
 using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
 using JSON.GTA.Ali.Entity;
+using JSON.GTA.BasicLibrary;
+using JSON.GTA.BLL;
 
 namespace JSON.GTA.Ali.Controls
 {

@@ -15,6 +15,7 @@ namespace JSON.GTA.Ali.Controls
     using JSON.GTA.CaptureData.AIMapping;
     using JSON.GTA.Entity;
     using JSON.GTA.Utilities;
+    using AppContext = JSON.GTA.AppContext;
 
     /// <summary>
     /// Interaction logic for Product.xaml

@@ -30,7 +30,7 @@ namespace JSON.GTA.Ali.Controls
             var flag = ApiClient.GetGtaTemplateInfoClient().Save(new GtaTemplateInfo()
             {
                 Name = templateName,
-                TemContext = configuration.ToJsonString(),
+                TemContext = configuration.ToJsonString(NationalQuoteType.New),
                 TemType = TemplateType.国家模板
             });
             if (flag)

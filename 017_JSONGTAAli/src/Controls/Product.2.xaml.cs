@@ -21,6 +21,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using TemplateType = JSON.GTA.Ali.Entity.TemplateType;
+using JSON.GTA.BasicLibrary;
 
 namespace JSON.GTA.Ali.Controls
 {

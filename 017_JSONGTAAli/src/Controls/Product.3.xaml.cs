@@ -11,7 +11,7 @@ using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Documents;
 using JSON.GTA.Utilities;
-using SelectImageType = JSON.GTA.ControlLibrary.SelectImageType;
+using SelectImageType = JSON.GTA.Entity.SelectImageType;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.ViewModels;
 using JSON.GTA.ControlLibrary;
@@ -291,8 +291,8 @@ namespace JSON.GTA.Ali.Controls
             // The button tag is shifted by one to get the slot name. Tag "0" targets slot "1" (the
             // 750x1000 image) and tag "1" targets slot "2" (the 800x800 image).
             ImageType = (Convert.ToInt32(ImageType) + 1).ToString();
-            var e = new SelectImageUriEventArgs(AppContext.CurrentShop, type);
-            if (e.Type == SelectImageType.OnlineBank)
+            var e = new SelectImageUriEventArgs(AppContext.CurrentShop, (ControlLibrary.SelectImageType)type);
+            if (type == SelectImageType.OnlineBank)
             {
                 string[] images;
                 // Online picks from the shop come back as strings and are added right away.
@@ -309,7 +309,7 @@ namespace JSON.GTA.Ali.Controls
             else
             {
                 IEnumerable<Uri> images;
-                if (e.Type == SelectImageType.Local)
+                if (type == SelectImageType.Local)
                 {
                     // Local and offer images are returned as Uris and are added through
                     // AbsoluteUri below.

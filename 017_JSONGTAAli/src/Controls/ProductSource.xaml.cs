@@ -1,6 +1,7 @@
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Utilities;
+using GTA.Collect.Model.CollectBox;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

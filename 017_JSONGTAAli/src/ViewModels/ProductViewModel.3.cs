@@ -293,7 +293,7 @@ namespace JSON.GTA.Ali.ViewModels {
             if (result.HasError) {
                 MessageBoxHelper.ShowMessage(Lang.ProductSaveTitle, string.Format(Lang.ProductSaveFailFormat, result.Error.Message), false);
             } else if ((bool)result.Result) {
-                if (Value.LocalState == LocalState.Exists) {
+                if (Value.LocalState == LocalState.Changed) {
                     MessageBoxHelper.ShowMessage(Lang.ProductSaveTitle, Lang.ProductSaveSuccessMessage, false);
                 }
                 else {
@@ -430,7 +430,7 @@ namespace JSON.GTA.Ali.ViewModels {
                 // the blocked state is stored even though the callback reports the exception text
                 // as a failure.
                 if (_bll.ShopSetting.SelectTortActionType == TortActionType.Intercept) {  //阻止发布
-                    Value.LocalState = LocalState.Blocked;
+                    Value.LocalState = LocalState.PublishFailError;
                     Value.ErrorMessage = Value.ErrorMessage;
                     _bll.EnsureLocalLatest(Value);
                     throw new Exception(Value.ErrorMessage);

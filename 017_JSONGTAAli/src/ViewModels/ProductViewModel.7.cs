@@ -241,7 +241,7 @@ namespace JSON.GTA.Ali.ViewModels
             // offline draft.
             sourceProduct.ID = 0;
             sourceProduct.ProductId = null;
-            sourceProduct.LocalState = LocalState.OffLine;
+            sourceProduct.LocalState = LocalState.Draft;
             sourceProduct.OnlineState = null;
             sourceProduct.IsTaobao = false;
             sourceProduct.Diagnosis = null;

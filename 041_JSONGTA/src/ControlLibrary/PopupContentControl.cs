@@ -30,6 +30,14 @@ namespace JSON.GTA.ControlLibrary
             set { SetValue(IsOpenProperty, value); }
         }
 
+        /// <summary>
+        /// 打开或关闭弹出层（产品编辑的按钮打开它）
+        /// </summary>
+        public void OpenPopup(bool isOpen)
+        {
+            IsOpen = isOpen;
+        }
+
         protected override void OnPreviewMouseDown(MouseButtonEventArgs e)
         {
             base.OnPreviewMouseDown(e);
