@@ -11,6 +11,7 @@ using JSON.GTA.Controls;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
+using SelectImageType = JSON.GTA.ControlLibrary.SelectImageType;
 
 namespace JSON.GTA.Ali.Views
 {
@@ -98,12 +99,12 @@ namespace JSON.GTA.Ali.Views
 
         private void AddOnline_Click(object sender, RoutedEventArgs e)
         {
-            this.AddImages(SelectImageType.OnlineImage);
+            this.AddImages(SelectImageType.Online);
         }
 
         private void AddOnlineBank_Click(object sender, RoutedEventArgs e)
         {
-            this.AddImages(SelectImageType.ImageBank);
+            this.AddImages(SelectImageType.OnlineBank);
         }
 
         /// <summary>
