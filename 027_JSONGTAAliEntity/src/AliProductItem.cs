@@ -114,21 +114,6 @@ namespace JSON.GTA.Ali.Entity
             }
         }
 
-        /// <summary>
-        /// 商品体检结果（产品列表的提示）
-        /// </summary>
-        public AliDiagnosis Diagnosis
-        {
-            get { return this._diagnosis; }
-            set
-            {
-                this._diagnosis = value;
-                this.OnPropertyChanged("Diagnosis");
-            }
-        }
-
-        private AliDiagnosis _diagnosis;
-
         public JSON.GTA.BasicLibrary.MelroDex.Entity.DiagnosisTitle TitleDiagnosis
         {
             get { return this._titleDiagnosis; }
