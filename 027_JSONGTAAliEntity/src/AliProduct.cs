@@ -223,11 +223,26 @@ namespace JSON.GTA.Ali.Entity
         /// </summary>
         public JSON.GTA.BasicLibrary.MelroDex.Entity.DiagnosisTitle TitleDiagnosis { get; set; }
 
-        public string Diagnosis { get; set; }
+        public AliDiagnosis Diagnosis { get; set; }
 
         public string DiagnosisName { get; set; }
 
-        public string Keyword { get; set; }
+        /// <summary>
+        /// 关键词；改动时发出 KeywordChanged（产品编辑据此重取类目资质与关键词建议）
+        /// </summary>
+        public string Keyword
+        {
+            get { return _keyword; }
+            set
+            {
+                if (_keyword == value)
+                    return;
+                _keyword = value;
+                KeywordChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        private string _keyword;
 
         public string ProductMoreKeywords1 { get; set; }
 
@@ -343,7 +358,7 @@ namespace JSON.GTA.Ali.Entity
         /// </summary>
         public long IpmSkuStock { get; set; }
 
-        public int InventoryNumber { get; set; }
+        public string InventoryNumber { get; set; }
 
         /// <summary>
         /// 商家编码（各 SKU 的编码以 ; 分隔）
@@ -554,9 +569,9 @@ namespace JSON.GTA.Ali.Entity
         public AliProductRefrence ProductRefrence { get; set; }
 
         /// <summary>
-        /// 商品的经营数据
+        /// 商品的经营数据（每天一项）
         /// </summary>
-        public ProductBusinessInfo ProductBusinessInfo { get; set; }
+        public AliProEverydayBusinessInfo[] ProductBusinessInfo { get; set; }
         #endregion
 
         /// <summary>

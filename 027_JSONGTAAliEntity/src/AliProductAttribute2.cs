@@ -28,6 +28,14 @@ namespace JSON.GTA.Ali.Entity
         public long Id { get; private set; }
 
         /// <summary>
+        /// 属性ID（017 ProductsManageViewModel 以这个名字读 Id）
+        /// </summary>
+        public long AttributeId
+        {
+            get { return Id; }
+        }
+
+        /// <summary>
         /// 属性名称
         /// </summary>
         public AliNames2 Names { get; private set; }
@@ -36,6 +44,11 @@ namespace JSON.GTA.Ali.Entity
         /// 展示方式
         /// </summary>
         public AliProductAttributeShowTypes AttributeShowTypeValue { get; private set; }
+
+        /// <summary>
+        /// 采集商品的属性映射到此属性的信息（产品编辑记下采集映射）
+        /// </summary>
+        public JSON.GTA.Entity.CaptureMappingSingle CaptureMappingInfo { get; set; }
 
         /// <summary>
         /// 输入类型（STRING、NUMBER）
