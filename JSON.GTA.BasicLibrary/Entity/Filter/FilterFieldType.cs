@@ -123,6 +123,7 @@ namespace JSON.GTA.Entity.Filter
         YingbeiWish = 1L << 40,
         ZhenDao = 1L << 41,
         Gome = 1L << 42,
+        XY = 1L << 43,
     }
 
     [AttributeUsage(AttributeTargets.Field)]
