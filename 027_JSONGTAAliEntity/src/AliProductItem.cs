@@ -94,6 +94,26 @@ namespace JSON.GTA.Ali.Entity
         /// </summary>
         public AliDiagnosis Diagnosis { get; set; }
 
+        /// <summary>
+        /// 产品的本地标识（采集映射用，同 AliProduct.ProductIdentity）
+        /// </summary>
+        public string ProductIdentity { get; set; }
+
+        /// <summary>
+        /// 离线发布的选项（确认发布窗口设置）：详描中的图片也翻译
+        /// </summary>
+        public bool DescAlsoWithTranslateImage { get; set; }
+
+        /// <summary>
+        /// 离线发布的选项：翻译后的图片加水印
+        /// </summary>
+        public bool TranslateImageWaterMark { get; set; }
+
+        /// <summary>
+        /// 离线发布的选项：标题的处理方式
+        /// </summary>
+        public string OfflinePublishTitleModel { get; set; }
+
         public MarkCollection Marks
         {
             get { return this._marks; }
@@ -168,6 +188,7 @@ namespace JSON.GTA.Ali.Entity
             this.ErrorMessage = product.ErrorMessage;
             this.TitleDiagnosis = product.TitleDiagnosis;
             this.Diagnosis = product.Diagnosis;
+            this.ProductIdentity = product.ProductIdentity;
             this.OnPropertyChanged(string.Empty);
         }
 
