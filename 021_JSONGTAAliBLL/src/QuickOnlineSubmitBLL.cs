@@ -63,6 +63,7 @@ namespace JSON.GTA.Ali.BLL
                 rules.RefreshNoAsy();
             }
             var enabled = rules.ChannelRules.Where(r => r.IsEnable).OrderBy(r => r.Priority).ToArray();
+            var unmatched = new List<string>();
             foreach (var packet in order.OrderPacketInfoList ?? new OrderPacketInfo[0])
             {
                 if (!isSelected && !string.IsNullOrWhiteSpace(packet.PreferredChannel))
@@ -86,7 +87,12 @@ namespace JSON.GTA.Ali.BLL
                 packet.PreferredChannel = best == null ? null : best.Name;
                 packet.PreferredChannelId = best == null ? 0 : best.SeqId;
                 packet.EstimateFreight = best == null ? 0 : bestFreight;
+                if (best == null)
+                {
+                    unmatched.Add(packet.PackageCode);
+                }
             }
+            order.PreferredMessage = unmatched.Count == 0 ? null : "没有符合的物流渠道：" + string.Join("、", unmatched.Where(c => !string.IsNullOrWhiteSpace(c)));
             DALFactory.EnsureInstance.CreateMSOrderDAL().UpdateOrderPreferredChannel(order.CurrentShop, new[] { order });
         }
 

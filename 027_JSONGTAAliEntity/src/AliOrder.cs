@@ -699,6 +699,21 @@ namespace JSON.GTA.Ali.Entity
             get { return string.Join("、", this.Packets.Select(p => p.PreferredChannel).Where(s => !string.IsNullOrWhiteSpace(s)).Distinct()); }
         }
 
+        private string _preferredMessage;
+
+        /// <summary>
+        /// 优选物流没有为订单找到渠道时的原因（找到时为空）
+        /// </summary>
+        public string PreferredMessage
+        {
+            get { return this._preferredMessage; }
+            set
+            {
+                this._preferredMessage = value;
+                this.OnPropertyChanged("PreferredMessage");
+            }
+        }
+
         /// <summary>
         /// 优选渠道名称
         /// </summary>

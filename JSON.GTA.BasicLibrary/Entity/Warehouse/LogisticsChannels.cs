@@ -5,6 +5,6 @@ namespace JSON.GTA.Entity.Warehouse
     /// </summary>
     public class LogisticsChannels
     {
-        public long PackageId { get; set; }
+        public string PackageId { get; set; }
     }
 }
