@@ -62,5 +62,10 @@ namespace JSON.GTA.Ali.BLL
         public PrintOrderInfo OrderInfo { get; set; }
         public MarkCollection Marks { get; set; }
         public int AccountId { get; set; }
+
+        /// <summary>
+        /// 打印时选中的面单配置（第三方物流商的面单）
+        /// </summary>
+        public List<JSON.GTA.LogisticsNew.Model.LogisticsConfig> PrintConfiguration { get; set; }
     }
 }

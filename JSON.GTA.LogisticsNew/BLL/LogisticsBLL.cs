@@ -2,6 +2,7 @@ using System;
 using JSON.GTA.Ali.API;
 using JSON.GTA.Entity;
 using JSON.GTA.Exceptions;
+using JSON.GTA.Logistics;
 using JSON.GTA;
 using Willv.Logistics.Sdk.Enums;
 
@@ -73,6 +74,22 @@ namespace JSON.GTA.LogisticsNew.BLL
                 result.ErrorMessage = ex.Message;
             }
             return result;
+        }
+
+        /// <summary>
+        /// 把包裹提交给第三方物流商（物流 SDK 的物流公司）下物流单。本程序不带这些物流商的接口组件：
+        /// 结果为失败，原因是该物流商的组件未找到。
+        /// </summary>
+        public LogisticsSubmitResult NewSubmit(LogisticsOrderInfo package, LogisticsCompanyEnum company, int accountId)
+        {
+            if (package == null)
+                throw new ArgumentNullException("package");
+            return new LogisticsSubmitResult(false, string.Format("未找到物流商“{0}”的接口组件", company.GetDescription()))
+            {
+                LogisticsServiceId = package.LogisticsServiceId,
+                ForecastCompanysAccountId = accountId,
+                LogisticsCompanyCode = company.ToString(),
+            };
         }
 
         /// <summary>
