@@ -142,7 +142,7 @@ namespace JSON.GTA.API.Contract
     /// <summary>
     /// 运费模板中一个国家、一段重量的运费
     /// </summary>
-    public class LogisticsFreightItem
+    public class LogisticsFreightItem : System.ComponentModel.IDataErrorInfo
     {
         public string CountryCode { get; set; }
 
@@ -155,18 +155,63 @@ namespace JSON.GTA.API.Contract
         /// </summary>
         public double OneWeight { get; set; }
 
-        public decimal OneWeightFreight { get; set; }
+        public double OneWeightFreight { get; set; }
 
         /// <summary>
         /// 续重
         /// </summary>
         public decimal ContinueWeight { get; set; }
 
-        public decimal ContinueWeightFreight { get; set; }
+        public double ContinueWeightFreight { get; set; }
 
         /// <summary>
         /// 挂号费
         /// </summary>
-        public decimal RegisteredFreight { get; set; }
+        public double RegisteredFreight { get; set; }
+
+        /// <summary>
+        /// 一项的错误：没有国家，结束重量小于开始重量，或重量、运费为负
+        /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public string Error
+        {
+            get
+            {
+                foreach (var name in new[] { "CountryCode", "StartWeight", "EndWeight", "OneWeight", "OneWeightFreight", "ContinueWeight", "ContinueWeightFreight", "RegisteredFreight" })
+                {
+                    string error = this[name];
+                    if (!string.IsNullOrEmpty(error))
+                        return error;
+                }
+                return null;
+            }
+        }
+
+        public string this[string columnName]
+        {
+            get
+            {
+                switch (columnName)
+                {
+                    case "CountryCode":
+                        return string.IsNullOrWhiteSpace(CountryCode) ? "请选择国家" : null;
+                    case "EndWeight":
+                        return EndWeight < StartWeight ? "结束重量不能小于开始重量" : null;
+                    case "StartWeight":
+                        return StartWeight < 0 ? "开始重量不能为负" : null;
+                    case "OneWeight":
+                        return OneWeight < 0 ? "首重不能为负" : null;
+                    case "OneWeightFreight":
+                        return OneWeightFreight < 0 ? "首重运费不能为负" : null;
+                    case "ContinueWeight":
+                        return ContinueWeight < 0 ? "续重不能为负" : null;
+                    case "ContinueWeightFreight":
+                        return ContinueWeightFreight < 0 ? "续重单价不能为负" : null;
+                    case "RegisteredFreight":
+                        return RegisteredFreight < 0 ? "挂号费不能为负" : null;
+                }
+                return null;
+            }
+        }
     }
 }

@@ -89,6 +89,14 @@ namespace JSON.GTA.Entity
             IsEnabled = isEnabled;
         }
 
+        /// <summary>
+        /// columnRequired：必须对应一列；columnVisible：在对应窗口中可选
+        /// </summary>
+        public ExcelMappingColumn(string displayName, string attrName, bool columnRequired, bool columnVisible)
+            : this(displayName, attrName, null, columnRequired, false, false, columnVisible)
+        {
+        }
+
         public string DisplayName { get; set; }
 
         public string AttrName { get; set; }

@@ -107,6 +107,7 @@ namespace GtaApiServer
             Route("LanShouPeople/GetList", (s, a) => All(s.Table("lanShouPeople")));
             Route("LanShouPeople/Save", (s, a) => Insert(s.Table("lanShouPeople"), a["people"], "SeqId") != null);
             Route("LanShouPeople/Update", (s, a) => Update(s.Table("lanShouPeople"), a["people"], "SeqId"));
+            Route("LanShouPeople/Delete", (s, a) => Delete(s.Table("lanShouPeople"), "SeqId", a["seqId"]));
             Route("BatchEditTemp/ExistName", (s, a) => s.Table("batchEditTemplates").Any(t => Same(t["Name"], a["name"]) && (a["shopType"] == null || Same(t["ShopType"], a["shopType"]))));
             Route("ChinaPost/GetAccounts", (s, a) => All(s.Table("chinaPostAccounts")));
             Route("ChinaPost/SaveAccount", (s, a) => Save(s.Table("chinaPostAccounts"), a["account"], "SeqId"));

@@ -1,4 +1,5 @@
 using JSON.GTA.Ali.BLL;
+using JSON.GTA.API.Contract;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.Entity.Logistics;
 using System;

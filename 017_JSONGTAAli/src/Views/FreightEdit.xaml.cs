@@ -1,4 +1,5 @@
 using JSON.GTA.BLL;
+using JSON.GTA.API.Contract;
 using JSON.GTA.Ali.Entity.Logistics;
 using JSON.GTA.Controls;
 using System.Windows;

@@ -1,4 +1,5 @@
 using JSON.GTA.Ali.ViewModels;
+using JSON.GTA.API.Contract;
 using JSON.GTA.Ali.Entity.Logistics;
 
 namespace JSON.GTA.Ali.Views

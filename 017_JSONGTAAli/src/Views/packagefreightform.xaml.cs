@@ -139,7 +139,7 @@ namespace JSON.GTA.Ali.Views
         public PackageFreightFormViewModels(JSON.GTA.Entity.OnlineShop currentShop, AliOrder[] aliOrders)
         {
             CurrentShop = currentShop;
-            _orderDAL = DALFactory.EnsureInstance.CreateMSOrderDAL();
+            _orderDAL = DAL.DALFactory.EnsureInstance.CreateMSOrderDAL();
             AliOrders = aliOrders;
             Datas = new List<OrderPacketInfo>();
             // Datas is a flat list of every package across all orders. The grid edits these same

@@ -428,6 +428,11 @@ namespace JSON.GTA.API.Contract.Client
         {
             return Invoke<bool>("Update", new { people });
         }
+
+        public bool Delete(int seqId)
+        {
+            return Invoke<bool>("Delete", new { seqId });
+        }
     }
 
     /// <summary>

@@ -184,6 +184,16 @@ namespace JSON.GTA.API.Contract.Entity
         public decimal? FreightDiscount { get; set; }
 
         public decimal? RegistrationDiscount { get; set; }
+
+        /// <summary>
+        /// 渠道已启用
+        /// </summary>
+        public bool IsEnable { get; set; }
+
+        /// <summary>
+        /// 渠道已删除
+        /// </summary>
+        public bool IsDelete { get; set; }
     }
 
     /// <summary>
