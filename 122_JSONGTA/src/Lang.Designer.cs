@@ -28,6 +28,22 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// 数据已修改，是否保存？
+        /// </summary>
+        public static string WhetherToSaveTheDatas
+        {
+            get { return ResourceManager.GetString("WhetherToSaveTheDatas", Culture); }
+        }
+
+        /// <summary>
+        /// 正在保存订单的物流信息...{0:0}%
+        /// </summary>
+        public static string AliUpdateOrderShippingInfoProcess
+        {
+            get { return ResourceManager.GetString("AliUpdateOrderShippingInfoProcess", Culture); }
+        }
+
+        /// <summary>
         /// 将清除店铺的授权信息，清除后需要重新授权。
         /// </summary>
         public static string ClearTokenInfo

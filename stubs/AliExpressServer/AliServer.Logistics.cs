@@ -20,6 +20,7 @@ namespace AliExpressServer
             _routes["api.getOnlineLogisticsInfo"] = GetOnlineLogisticsInfo;
             _routes["api.createWarehouseOrder"] = CreateWarehouseOrder;
             _routes["api.getPrintInfos"] = GetPrintInfos;
+            _routes["api.getPdfsByCloudPrint"] = GetPdfsByCloudPrint;
         }
 
         private IEnumerable<JObject> LogisticsOrders(Shop shop)
@@ -108,6 +109,42 @@ namespace AliExpressServer
                 document.Close();
                 return new JObject { { "body", System.Convert.ToBase64String(stream.ToArray()) } };
             }
+        }
+
+        /// <summary>
+        /// Cainiao cloud print: one print document per logistics order (found by its LP number or
+        /// tracking number): the document id, the receiver's order, the tracking number and channel, the
+        /// template's extend data, and with print_detail the order's products.
+        /// </summary>
+        private JObject GetPdfsByCloudPrint(Shop shop, Dictionary<string, string> parameters)
+        {
+            var queries = (ParseJson(Get(parameters, "warehouse_order_query_d_t_os")) as JArray ?? new JArray()).OfType<JObject>().ToList();
+            if (queries.Count == 0)
+                throw new ApiError("isv.logistics-id-required", "international_logistics_id is required");
+            bool detail = Get(parameters, "print_detail") == "true";
+            var results = new JArray();
+            foreach (JObject query in queries)
+            {
+                string id = (string)query["international_logistics_id"];
+                JObject logisticsOrder = LogisticsOrders(shop).FirstOrDefault(l => !string.IsNullOrEmpty(id) && ((string)l["lp_number"] == id || (string)l["international_logistics_num"] == id));
+                if (logisticsOrder == null)
+                    throw new ApiError("isv.logistics-order-not-found", "logistics order " + id + " not found");
+                var document = new JObject
+                {
+                    { "documentID", id },
+                    { "trade_order_id", logisticsOrder["trade_order_id"] },
+                    { "tracking_number", logisticsOrder["international_logistics_num"] },
+                    { "channel", logisticsOrder["international_logistics_type"] },
+                    { "extend_data", query["extend_data"] },
+                };
+                if (detail)
+                {
+                    JObject order = Find(shop.Orders, "id", (long)logisticsOrder["trade_order_id"]);
+                    document["products"] = order == null ? new JArray() : (order["childOrderList"] ?? new JArray()).DeepClone();
+                }
+                results.Add(new JObject { { "print_data", document.ToString(Newtonsoft.Json.Formatting.None) } });
+            }
+            return new JObject { { "result_list", results } };
         }
 
         private static JToken ParseJson(string text)

@@ -12,6 +12,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using JSON.GTA.Utilities;
+using JSON.GTA.Entity.AliWarehouse;
 
 namespace JSON.GTA.Ali.Views
 {
