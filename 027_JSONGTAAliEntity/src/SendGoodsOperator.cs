@@ -30,5 +30,10 @@ namespace JSON.GTA.Ali.Entity
             /// </summary>
             [Display(Name = "菜鸟海外仓")]
             cainiaoInternationalWarehouse=3,
+            /// <summary>
+            /// 卖家发货，面单倒序打印
+            /// </summary>
+            [Display(Name = "卖家发货（倒序打印）")]
+            AuthorizeInvertPrint = 4,
         }
 }

@@ -28,6 +28,30 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// 正在刷新线上物流方式，请稍后...
+        /// </summary>
+        public static string RefreshOnlineLogisticsMessage
+        {
+            get { return ResourceManager.GetString("RefreshOnlineLogisticsMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 请选择物流方式
+        /// </summary>
+        public static string ErrorMessageForShippingWayEmptyValue
+        {
+            get { return ResourceManager.GetString("ErrorMessageForShippingWayEmptyValue", Culture); }
+        }
+
+        /// <summary>
+        /// 追踪网址格式不正确
+        /// </summary>
+        public static string ErrorUriMessage
+        {
+            get { return ResourceManager.GetString("ErrorUriMessage", Culture); }
+        }
+
+        /// <summary>
         /// 数据已修改，是否保存？
         /// </summary>
         public static string WhetherToSaveTheDatas

@@ -32,13 +32,13 @@ namespace JSON.GTA.Ali.ViewModels
                 // The default keeps only Authorize and AuthorizeInvertPrint packets. With the
                 // warehouse open, this is replaced by every packet that is not Unknown, taken
                 // again from the full list.
-                List<OrderPacketInfo> packages = packageList.Where(t => (t.SendGoodsOperator == SendGoodsOperator.Authorize
+                List<OrderPacketInfo> packages = packageList.Where(t => (t.SendGoodsOperator == SendGoodsOperator.SELLER_SEND_GOODS
                 || t.SendGoodsOperator == SendGoodsOperator.AuthorizeInvertPrint))
                                                             .ToList();
 
                 if (msOrderBLL.ShopSetting != null && msOrderBLL.ShopSetting?.IsOpenWarehouse == true)
                 {
-                    packages = packageList.Where(t => t.SendGoodsOperator != SendGoodsOperator.Unknown).ToList();
+                    packages = packageList.Where(t => t.SendGoodsOperator != SendGoodsOperator.Default).ToList();
                 }
 
                 foreach (var item in packages)
@@ -109,7 +109,7 @@ namespace JSON.GTA.Ali.ViewModels
         /// <summary>
         /// Builds a new array from the shared list on every read.
         /// </summary>
-        public MemberAliLogisticsWay[] Logisticses => OrderManageViewModel.Logisticses.ToArray();
+        public MemberAliLogisticsWay[] Logisticses => JSON.GTA.Ali.BLL.LogisticsBLL.EnsureInstance().Logisticses.ToArray();
         public bool IsEditMode { get; private set; }
         public event PropertyChangedEventHandler PropertyChanged;
         protected void OnPropertyChanged(string propertyName)

@@ -175,7 +175,7 @@ namespace JSON.GTA.Ali.ViewModels {
 
     public MemberAliLogisticsWay[] AliLogisticsWays {
       get {
-        return OrderManageViewModel.Logisticses.ToArray();
+        return JSON.GTA.Ali.BLL.LogisticsBLL.EnsureInstance().Logisticses.ToArray();
       }
     }
 
@@ -421,7 +421,7 @@ namespace JSON.GTA.Ali.ViewModels {
       try {
         this.DataLoadState = LoadState.Loading;
         OrderPacketInfo[] packetInfos;
-        _msOrderBLL.TryFindWaitSendPackets(this._trackingNumber, AliOrderLocalState.PurchasedAndShipped, out packetInfos);
+        _msOrderBLL.TryFindWaitSendPackets(this._trackingNumber, AliOrderLocalState.PackDelivery, out packetInfos);
         if (packetInfos.Length == 0)
           throw new Exception(Lang.NotFoundPackage);
         return packetInfos;

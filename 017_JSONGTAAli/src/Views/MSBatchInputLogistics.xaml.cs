@@ -371,7 +371,7 @@ namespace JSON.GTA.Ali.Views
                 var logistics = this.listView.GetSelectedItems<MSScanningEditorLogistics>();
                 // isFillAll is true only when the answer was No, which matches the skip rule in
                 // the loop above.
-                this.AutoBuildTrackingNumber(isOverwriteFilled == false, chinaPostAirMail, logistics);
+                AutoBuildTrackingNumber(isOverwriteFilled == false, chinaPostAirMail, logistics);
             }
         }
 
@@ -389,7 +389,7 @@ namespace JSON.GTA.Ali.Views
 
             var chinaPostAirMail = LogisticsBLL.EnsureInstance().Logisticses.FirstOrDefault(tmp => tmp.ServiceName == "CPAM");
             var logistics = this.listView.GetSelectedItems<MSScanningEditorLogistics>();
-            this.AutoBuildTrackingNumber(isOverwriteFilled == false, chinaPostAirMail, logistics);
+            AutoBuildTrackingNumber(isOverwriteFilled == false, chinaPostAirMail, logistics);
         }
 
         private static void AutoBuildTrackingNumber(bool isFillAll, MemberAliLogisticsWay chinaPostAirMail, MSScanningEditorLogistics[] logisticsList)
