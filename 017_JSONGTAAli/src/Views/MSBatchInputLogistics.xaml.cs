@@ -598,7 +598,7 @@ namespace JSON.GTA.Ali.Views
                     foreach (var item in listView.SelectedItems)
                     {
                         var record = (MSScanningEditorLogistics)item;
-                        record.Data.DeclareValue = AdjustHelper.Calc(record.Data.DeclareValue, way, amount, 3);
+                        record.Data.DeclareValue = AdjustHelper.Calc(record.Data.DeclareValue, way, amount, 3) ?? 0;
                     }
                 }
             }

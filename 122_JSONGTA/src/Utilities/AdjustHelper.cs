@@ -74,14 +74,6 @@ namespace JSON.GTA.Utilities
             return result.HasValue ? (double)result.Value : (double?)null;
         }
 
-        /// <summary>
-        /// 有值时的调整（结果总有值）
-        /// </summary>
-        public static double Calc(double value, AdjustWay way, double parameter, int digits = 2)
-        {
-            return Calc((double?)value, way, parameter, digits).Value;
-        }
-
         public static decimal? Calc(decimal? value, AdjustWay way, double parameter, int digits = 2)
         {
             decimal param = (decimal)parameter;
