@@ -14,6 +14,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using JSON.GTA.Ali.Controls;
+using TemplateType = JSON.GTA.API.Contract.TemplateType;
 
 namespace JSON.GTA.Ali.Controls
 {
@@ -29,7 +30,7 @@ namespace JSON.GTA.Ali.Controls
             var flag = ApiClient.GetGtaTemplateInfoClient().Save(new GtaTemplateInfo()
             {
                 Name = templateName,
-                TemContext = configuration.ToJsonString(),
+                TemContext = configuration.ToJsonString(NationalQuoteType.New),
                 TemType = TemplateType.国家模板
             });
             if (flag)
