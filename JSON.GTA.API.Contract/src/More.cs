@@ -710,5 +710,10 @@ namespace JSON.GTA.API.Contract.Entity
         public int SeqId { get; set; }
 
         public string Name { get; set; }
+
+        /// <summary>
+        /// 物流公司（物流 SDK 的 LogisticsCompanyEnum 值）
+        /// </summary>
+        public int LogisticsCompanyId { get; set; }
     }
 }

@@ -1,4 +1,5 @@
 using JSON.GTA.API.Contract.Entity;
+using JSON.GTA.LogisticsNew.BLL;
 using System;
 using System.Globalization;
 using System.Linq;

@@ -7,6 +7,8 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Controls;
 using Willv.Logistics.Sdk.Enums;
+using JSON.GTA.LogisticsNew.BLL;
+using JSON.GTA.LogisticsNew.Model;
 
 namespace JSON.GTA.Ali.Views
 {
