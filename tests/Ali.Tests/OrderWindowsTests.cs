@@ -48,6 +48,33 @@ namespace Ali.Tests
         }
 
         [Fact]
+        public void CloudPrintGivesOneDocumentPerLogisticsOrderWithProductsOnlyForDetail()
+        {
+            // MSOrderManage hands 035 CaiNiaoBLL its GetpdfsCloudPrint: the LP number and the template's
+            // extend data go to Ali.API, one print document comes back per logistics order.
+            using (var standIn = new StandIn())
+            {
+                var order = SampleData.Order(8331, System.DateTime.Now.AddDays(-1), "buyer1", "US", 501, 12.5, 2);
+                order["logisticsOrders"] = new Newtonsoft.Json.Linq.JArray
+                {
+                    new Newtonsoft.Json.Linq.JObject { { "logistics_order_id", 7201 }, { "international_logistics_type", "Cainiao Standard" }, { "international_logistics_num", "TN1" }, { "lp_number", "LP8331" } },
+                };
+                standIn.Server.AddOrder(StandIn.ShopIdentity, order);
+                var api = JSON.GTA.Ali.API.LogisticsQmApi.Current;
+
+                var brief = Newtonsoft.Json.Linq.JObject.Parse(Assert.Single(api.GetpdfsCloudPrint(standIn.Shop, false, new JSON.GTA.Ali.API.PdfsCloudPrint { InternationalLogisticsId = "LP8331", ExtendData = "tmpl" })));
+                Assert.Equal("TN1", (string)brief["tracking_number"]);
+                Assert.Equal("tmpl", (string)brief["extend_data"]);
+                Assert.Null(brief["products"]);
+
+                var detail = Newtonsoft.Json.Linq.JObject.Parse(Assert.Single(api.GetpdfsCloudPrint(standIn.Shop, true, new JSON.GTA.Ali.API.PdfsCloudPrint { InternationalLogisticsId = "LP8331" })));
+                Assert.NotEmpty((Newtonsoft.Json.Linq.JArray)detail["products"]);
+
+                Assert.Throws<JSON.GTA.Exceptions.ApiException>(() => api.GetpdfsCloudPrint(standIn.Shop, false, new JSON.GTA.Ali.API.PdfsCloudPrint { InternationalLogisticsId = "LP0" }));
+            }
+        }
+
+        [Fact]
         public void AFreightRowNeedsACountryAndAnEndWeightNotBelowItsStart()
         {
             // FreightEdit closes (and CustomFreight keeps the row) only when the row's Error is empty.
