@@ -100,6 +100,8 @@ namespace GtaApiServer
             Route("Prohibited/AddWhiteWord", (s, a) => { foreach (var w in a["words"]) foreach (var word in w["Words"] is JArray ? w["Words"] : new JArray(w["Word"])) s.Table("whiteWords").Add(new JObject { ["ShopId"] = w["ShopId"], ["Word"] = word }); return true; });
             Route("Prohibited/DeleteWhiteWordsByShop", (s, a) => { s.Table("whiteWords").RemoveAll(w => Same(w["ShopId"], a["shopId"])); return true; });
             Route("SkuPairing/Add", (s, a) => AddSkuPairing(s, (JObject)a["request"]));
+            Route("SkuPairing/List", (s, a) => ListSkuPairings(s, (JObject)a["request"]));
+            Route("SkuPairing/Delete", (s, a) => new JObject { ["IsSuccess"] = s.Table("skuPairings").RemoveAll(p => a["ids"].Any(id => Same(p["Id"], id))) > 0, ["ErrorMessage"] = "没有要删除的配对" });
             Route("SkuPairing/ExportAnyAll", (s, a) => new JObject { ["Success"] = true, ["Data"] = new JArray(s.Table("skuPairings").Where(p => Same(p["OverseasWarehouseCode"], a["request"]["OverseasWarehouseCode"]))) });
             Route("PmsProduct/SaveCategoryMap", (s, a) => { var map = a["map"]; s.Table("categoryMaps").RemoveAll(m => SameMap(m, map)); return Add(s.Table("categoryMaps"), map); });
             Route("PmsProduct/SelectAttrMap", (s, a) => s.Table("categoryMaps").FirstOrDefault(m => SameMap(m, a["map"])));
@@ -215,6 +217,21 @@ namespace GtaApiServer
             return mark;
         }
 
+        private JObject ListSkuPairings(Session s, JObject request)
+        {
+            string search = (string)request["Search"];
+            int size = Math.Max(1, (int?)request["PageSize"] ?? 100);
+            var all = s.Table("skuPairings").Where(p => Same(p["OverseasWarehouseCode"], request["OverseasWarehouseCode"])
+                && (string.IsNullOrEmpty(search) || ((string)p["ProductSku"] ?? "").Contains(search) || ((string)p["WareHouseSku"] ?? "").Contains(search))).ToList();
+            int count = Math.Max(1, (all.Count + size - 1) / size);
+            int index = Math.Min(Math.Max(1, (int?)request["PageIndex"] ?? 1), count);
+            return new JObject
+            {
+                ["IsSuccess"] = true,
+                ["Data"] = new JObject { ["PageIndex"] = index, ["PageCount"] = count, ["Items"] = new JArray(all.Skip((index - 1) * size).Take(size)) },
+            };
+        }
+
         private JObject AddSkuPairing(Session s, JObject request)
         {
             var results = new JArray();
@@ -232,7 +249,8 @@ namespace GtaApiServer
                 else
                 {
                     pairings.Remove(existing);
-                    pairings.Add(new JObject { ["OverseasWarehouseCode"] = request["OverseasWarehouseCode"], ["ProductSku"] = item["ProductSku"], ["WareHouseSku"] = item["WareHouseSku"] });
+                    long id = pairings.Select(p => (long?)p["Id"] ?? 0).DefaultIfEmpty(0).Max() + 1;
+                    pairings.Add(new JObject { ["Id"] = id, ["OverseasWarehouseCode"] = request["OverseasWarehouseCode"], ["ProductSku"] = item["ProductSku"], ["WareHouseSku"] = item["WareHouseSku"], ["UpdateTime"] = DateTime.Now });
                     result["IsSave"] = true;
                 }
                 results.Add(result);

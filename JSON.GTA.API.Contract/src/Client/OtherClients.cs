@@ -378,6 +378,16 @@ namespace JSON.GTA.API.Contract.Client
         {
             return Invoke<PlusResponse<List<SkuPairingModel>>>("ExportAnyAll", new { request });
         }
+
+        public PageResult List(ListRequest request)
+        {
+            return Invoke<PageResult>("List", new { request });
+        }
+
+        public ResponseBase<bool> Delete(long[] ids)
+        {
+            return Invoke<ResponseBase<bool>>("Delete", new { ids });
+        }
     }
 
     /// <summary>

@@ -6,6 +6,8 @@ using Willv.Logistics.Sdk.Enums;
 
 namespace JSON.GTA.Ali.Views.OverseaLocation
 {
+    using API = JSON.GTA.API;
+
     /// <summary>
     /// AddOverseaLocation.xaml 的交互逻辑
     /// </summary>

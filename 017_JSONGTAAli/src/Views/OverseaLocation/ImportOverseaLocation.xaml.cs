@@ -13,6 +13,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Willv.Logistics.Sdk.Enums;
+using JSON.GTA.LogisticsNew.BLL;
 
 namespace JSON.GTA.Ali.Views.OverseaLocation
 {

@@ -1,4 +1,5 @@
 using System;
+using JSON.GTA.LogisticsNew.BLL;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

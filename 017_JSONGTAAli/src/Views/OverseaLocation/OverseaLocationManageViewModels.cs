@@ -6,6 +6,7 @@ using JSON.GTA.ControlLibrary;
 using JSON.GTA.API.Contract.Entity.SkuPairing;
 using JSON.GTA.Utilities;
 using Willv.Logistics.Sdk.Enums;
+using JSON.GTA.LogisticsNew.BLL;
 using JSON.GTA.API.Contract.Client;
 using System.IO;
 using NPOI.SS.UserModel;
@@ -266,9 +267,9 @@ namespace JSON.GTA.Ali.Views.OverseaLocation
             {
                 case OverseaLocationExcelColum.ProductSku:
                     return new ExcelColumn<SkuPairingModel>(column, o => o.ProductSku);
-                case OverseaLocationExcelColum.WareHouseSku:
+                case OverseaLocationExcelColum.OverseasStockCode:
                     return new ExcelColumn<SkuPairingModel>(column, o => o.WareHouseSku);
-                case OverseaLocationExcelColum.Company:
+                case OverseaLocationExcelColum.OverseasStockName:
                     // Every row gets the view model's currently selected company, not a value
                     // stored on the row itself.
                     return new ExcelColumn<SkuPairingModel>(column, o => Company.GetDescription());

@@ -55,6 +55,53 @@ namespace JSON.GTA.API.Contract.Entity.SkuPairing
         public long Id { get; set; }
 
         public bool Selected { get; set; }
+
+        public DateTime? UpdateTime { get; set; }
+    }
+
+    /// <summary>
+    /// 服务的应答（IsSuccess 为 false 时 ErrorMessage 为原因）
+    /// </summary>
+    public class ResponseBase<T>
+    {
+        public bool IsSuccess { get; set; }
+
+        public string ErrorMessage { get; set; }
+
+        public T Data { get; set; }
+    }
+
+    /// <summary>
+    /// 一页配对
+    /// </summary>
+    public class SkuPairingPage
+    {
+        public int PageIndex { get; set; }
+
+        public int PageCount { get; set; }
+
+        public SkuPairingModel[] Items { get; set; }
+    }
+
+    /// <summary>
+    /// 按页查询配对的应答
+    /// </summary>
+    public class PageResult : ResponseBase<SkuPairingPage>
+    {
+    }
+
+    /// <summary>
+    /// 一个海外仓的配对，按产品或仓库 SKU 查找，分页
+    /// </summary>
+    public class ListRequest
+    {
+        public string OverseasWarehouseCode { get; set; }
+
+        public string Search { get; set; }
+
+        public int PageIndex { get; set; }
+
+        public int PageSize { get; set; }
     }
 
     public class ExportAnyAllRequest
