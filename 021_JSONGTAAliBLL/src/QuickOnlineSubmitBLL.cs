@@ -35,9 +35,9 @@ namespace JSON.GTA.Ali.BLL
         public event EventHandler OnSelectedLogisticsStatusChanged;
 
         /// <summary>
-        /// 优选物流：每次 5 个订单，完成后逐个保存优选渠道
+        /// 优选物流：每次 5 个订单，完成后逐个保存优选渠道；返回这些订单（017 MSOrderManage 按订单号取回包裹）
         /// </summary>
-        public void SelectedLogistics(List<AliOrder> orders, bool isSelected)
+        public List<AliOrder> SelectedLogistics(List<AliOrder> orders, bool isSelected)
         {
             using (var task = new Multitask<AliOrder, AliOrder>(5, orders.ToArray(), order =>
             {
@@ -49,6 +49,7 @@ namespace JSON.GTA.Ali.BLL
                 task.StatusChanged += OnSelectedLogisticsStatusChanged;
                 task.WaitAll();
             }
+            return orders;
         }
 
         /// <summary>

@@ -222,6 +222,19 @@ namespace JSON.GTA.Ali.Entity
         CaiNiao = 6,
         [Display(Name = "发货失败")]
         SendFail = 7,
+        /// <summary>
+        /// The states 017's order page names and no member above has (MSOrderManage, OrderPrintView).
+        /// </summary>
+        [Display(Name = "配货中")]
+        Picking = 11,
+        [Display(Name = "等待取消")]
+        WaitingToCancel = 12,
+        [Display(Name = "报关失败")]
+        CustomsFileFailed = 13,
+        [Display(Name = "报关通过")]
+        CustomsFilePass = 14,
+        [Display(Name = "报关成功")]
+        CustomsFileSuccess = 15,
     }
 
     public enum AliOrderProductType : byte
@@ -265,6 +278,13 @@ namespace JSON.GTA.Ali.Entity
         WAIT_SELLER_EXAMINE_MONEY = 30,
         [Display(Name = "资金处理中")]
         FUND_PROCESSING = 33,
+        /// <summary>
+        /// The states 017's order page downloads by and no member above has (MSOrderManage).
+        /// </summary>
+        [Display(Name = "待确认备货清单")]
+        SELECTION_CONFIRM_ORDER = 36,
+        [Display(Name = "售后单处理中")]
+        AFTER_SALE_PROCESSING = 39,
     }
 
     public enum AliProductAttributeShowTypes

@@ -117,5 +117,17 @@ namespace JSON.GTA
 
             return null;
         }
+
+        /// <summary>
+        /// A new ObservableCollection holding the items (017 MSOrderManage hands the carriers to a dialog this way).
+        /// </summary>
+        public static System.Collections.ObjectModel.ObservableCollection<T> ToObservableCollection<T>(this IEnumerable<T> items)
+        {
+            if (items == null)
+            {
+                throw new ArgumentNullException("items");
+            }
+            return new System.Collections.ObjectModel.ObservableCollection<T>(items);
+        }
     }
 }

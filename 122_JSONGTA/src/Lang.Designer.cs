@@ -779,5 +779,21 @@ namespace JSON.GTA
         {
             get { return ResourceManager.GetString("InitializingIssueMessageFormat", Culture); }
         }
+
+        /// <summary>
+        /// 正在下载订单...
+        /// </summary>
+        public static string DownloadOrderMessage
+        {
+            get { return ResourceManager.GetString("DownloadOrderMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 正在自动合并订单...
+        /// </summary>
+        public static string AuotMergerOrderWaitMessage
+        {
+            get { return ResourceManager.GetString("AuotMergerOrderWaitMessage", Culture); }
+        }
     }
 }

@@ -123,5 +123,10 @@ namespace JSON.GTA.Entity
         支持其他物流公司预报 = 116,
         支持环节 = 117,
         自定义生成标题元素选择 = 118,
+        /// <summary>
+        /// 017 MSOrderManage: 订单提醒栏是否显示；发货预警天数（JSON：WarnningFate）
+        /// </summary>
+        OrderRemindVisible = 119,
+        AliWarnningFate = 120,
     }
 }

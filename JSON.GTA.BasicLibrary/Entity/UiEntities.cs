@@ -102,6 +102,15 @@ namespace JSON.GTA.Entity
         public string OrderId { get; set; }
 
         public string TrackNumber { get; set; }
+
+        /// <summary>包裹号</summary>
+        public string PacketId { get; set; }
+
+        /// <summary>物流商与渠道</summary>
+        public string Channel { get; set; }
+
+        /// <summary>失败原因</summary>
+        public string ErrorMessage { get; set; }
     }
 
     /// <summary>

@@ -298,7 +298,7 @@ namespace JSON.GTA.Ali.CustomControls
             {
                 // Orders with any issue status other than NoIssue are rejected before the API is
                 // called.
-                if (order.IssueStatus != IssueStatus.NoIssue)
+                if (order.IssueStatus != IssueStatus.NO_ISSUE)
                 {
                     throw new Exception("纠纷订单不支持延长过期时间!");
                 }
@@ -308,7 +308,7 @@ namespace JSON.GTA.Ali.CustomControls
             catch (Exception ex)
             {
                 //操作日志
-                OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop, new[] { new OperatingRecordClass(order.OrderID, DateTime.Now, OperatingRecordEnum.ExtendTime, string.Format("延长买家收货时间失败-{0}", ex.Message)) });
+                OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop, new[] { new OperatingRecordClass(order.OrderID, DateTime.Now, OperatingRecordEnum.ExtensionOrderTime, string.Format("延长买家收货时间失败-{0}", ex.Message)) });
                 // The failure is logged as an operating record and then rethrown so
                 // DefaultCallback still shows the error.
                 throw;

@@ -62,7 +62,7 @@ namespace JSON.GTA.Ali.CustomControls
         private void OnMark(object originalSource, bool isException, MarkType markType)
         {
             var mark = ((FrameworkElement)originalSource).Tag as MarkItem;
-            if (mark.Type == MarkItemType.ConfigMark)
+            if (mark.Type == MarkItemType.Edit)
             {
                 JSON.GTA.ControlLibrary.MarkView.ShowDialog(Window.GetWindow(this), markType);
                 return;
@@ -87,17 +87,17 @@ namespace JSON.GTA.Ali.CustomControls
         /// </summary>
         private static object[] SetMarks(BLL.MSOrderBLL _orderBLL, AliOrder[] _items, MarkItem _mark, bool _isException)
         {
-            if (_mark.Type == MarkItemType.AddMark)
+            if (_mark.Type == MarkItemType.Mark)
             {
                 // AddMark and RemoveMark use _mark.Parent.Value, so these item types need a
                 // Parent.
                 return new object[] { _orderBLL.AddMark(_items, new MemberMark[] { _mark.Parent.Value }), _items };
             }
-            else if (_mark.Type == MarkItemType.RemoveMark)
+            else if (_mark.Type == MarkItemType.Cancel)
             {
                 return new object[] { _orderBLL.RemoveMark(_items, _mark.Parent.Value), _items };
             }
-            else if (_mark.Type == MarkItemType.RemoveAllMark)
+            else if (_mark.Type == MarkItemType.CancelAll)
             {
                 return new object[] { _orderBLL.RemoveAllMark(_items, _isException), _items };
             }

@@ -11,6 +11,7 @@ using JSON.GTA.Ali.BLL;
 using JSON.GTA.BLL;
 using JSON.GTA.Caching;
 using System.ComponentModel;
+using UserInterfaceFactory = JSON.GTA.BasicLibrary.UserInterfaceFactory;
 
 namespace JSON.GTA.Ali.CustomControls
 {
@@ -163,10 +164,10 @@ namespace JSON.GTA.Ali.CustomControls
 
                 // The package tab only appears once the order has reached Deliver, Outbound, Out
                 // or Complete.
-                if (parameter.LocalState == AliOrderLocalState.Deliver
-                    || parameter.LocalState == AliOrderLocalState.Outbound
-                    || parameter.LocalState == AliOrderLocalState.Out
-                    || parameter.LocalState == AliOrderLocalState.Complete)
+                if (parameter.LocalState == AliOrderLocalState.PackDelivery
+                    || parameter.LocalState == AliOrderLocalState.SendOff
+                    || parameter.LocalState == AliOrderLocalState.SendFail
+                    || parameter.LocalState == AliOrderLocalState.Finish)
                 {
                     packetTabItem.Visibility = Visibility.Visible;
                 }
@@ -234,7 +235,7 @@ namespace JSON.GTA.Ali.CustomControls
                 {
                     // A tax number is only filled in when at least one product is sent by AutoBuy
                     // or WaitBuy. Otherwise Ioss stays null.
-                    if (Order.OrderProducts.Contains(s => s.SendGoodsOperator == SendGoodsOperator.AutoBuy || s.SendGoodsOperator == SendGoodsOperator.WaitBuy))
+                    if (Order.OrderProducts.Contains(s => s.SendGoodsOperator == SendGoodsOperator.SELLER_SEND_GOODS || s.SendGoodsOperator == SendGoodsOperator.cainiaoInternationalWarehouse))
                     {
                         if (this.MsOrderBLL.IossTaxs.Any())
                         {

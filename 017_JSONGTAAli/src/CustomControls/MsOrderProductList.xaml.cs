@@ -15,6 +15,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
+using ImageButton = JSON.GTA.ControlLibrary.ImageButton;
 
 namespace JSON.GTA.Ali.CustomControls
 {
@@ -186,7 +187,7 @@ namespace JSON.GTA.Ali.CustomControls
                             MSOrderBLL msOrderBll;
                             // In single-shop mode the BLL is bound to the order's shop; otherwise
                             // it is created with no shop.
-                            if (GTA.BLL.GTASetting.Current.AliShopModelValue == GTA.BLL.AliShopModelType.SingleShop)
+                            if (GTA.BLL.GTASetting.Current.AliShopModelValue == GTA.BLL.AliShopModelType.Single)
                             {
                                 msOrderBll = MSOrderBLL.CreateInstance(this.Order.CurrentShop, null);
                             }

@@ -15,6 +15,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
+using ImageButton = JSON.GTA.ControlLibrary.ImageButton;
 
 namespace JSON.GTA.Ali.CustomControls {
     /// <summary>
@@ -134,7 +135,7 @@ namespace JSON.GTA.Ali.CustomControls {
         private bool CheckAndPromptPackageByPackDelivery() {
             // Only orders in PackSent accept package changes; every other local state is refused
             // with a message.
-            if (Order.LocalState == AliOrderLocalState.PackSent) {
+            if (Order.LocalState == AliOrderLocalState.PackDelivery) {
                 return true;
             }
             MessageBoxHelper.ShowMessage(lang.OnlyPackDeliveryOperateOrderPacketMessage);
@@ -241,7 +242,7 @@ namespace JSON.GTA.Ali.CustomControls {
                                       packages.Length))) {
 
                     // The list is not refreshed here, unlike merge and split.
-                    MsOrderBLL.RecreatePackageCode(Order, packages, wh: false);
+                    MsOrderBLL.RecreatePackageCode(Order, packages, isRemoveTrackingNumber: false);
                 }
 
             }

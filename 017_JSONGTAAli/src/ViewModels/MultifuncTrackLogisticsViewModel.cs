@@ -7,6 +7,8 @@ using System.Linq;
 using System.Threading;
 namespace JSON.GTA.Ali.ViewModels
 {
+    using API = JSON.GTA.API;
+
     /// <summary>多功能物流</summary>
     public class MultifuncTrackLogisticsViewModel : INotifyPropertyChanged
     {

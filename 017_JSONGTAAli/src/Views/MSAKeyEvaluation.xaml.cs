@@ -19,6 +19,7 @@ using JSON.GTA.ControlLibrary;
 using JSON.GTA.BLL;
 using JSON.GTA.API.Contract;
 using JSON.GTA;
+using UserInterfaceFactory = JSON.GTA.BasicLibrary.UserInterfaceFactory;
 
 namespace JSON.GTA.Ali.Views
 {

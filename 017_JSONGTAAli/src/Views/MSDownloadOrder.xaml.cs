@@ -48,7 +48,7 @@ namespace JSON.GTA.Ali.Views
             InitializeComponent();
             // In Account mode the shop list is hidden and its row collapsed to zero height.
             // OK_Click then uses the current shop alone, so Shops is never assigned here.
-            if (GTASetting.Current.AliShopModelValue == GTA.BLL.AliShopModelType.Account)
+            if (GTASetting.Current.AliShopModelValue == GTA.BLL.AliShopModelType.Single)
             {
                 groupShop.Visibility = Visibility.Collapsed;
                 rowShops.Height = new GridLength(0);
@@ -61,8 +61,8 @@ namespace JSON.GTA.Ali.Views
             this.statusKind.ItemsSource = Enum.GetValues(typeof(MSDownloadOrderStatusKind));
             // TimeOut is in the list at first. statusKind_SelectionChanged keeps it only while the
             // kind is Assign.
-            this.orderStatus.ItemsSource = StatesList = new ObservableCollection<AliOrderState>() { AliOrderState.WaitBuyerPay, AliOrderState.WaitSellerSendGoods, AliOrderState.WaitSellerConfirmMatters, AliOrderState.SellerPartConfirm, AliOrderState.WaitBuyerReceive, AliOrderState.WaitAliPaytoSeller, AliOrderState.PreWaitBuyerPay, AliOrderState.TimeOut, AliOrderState.Closed, AliOrderState.NoCreatePayOrder, AliOrderState.PartSuccessClosed };
-            this.cmbTimeType.ItemsSource = new DownloadDateTimeRangKind[] { DownloadDateTimeRangKind.Day, DownloadDateTimeRangKind.ThreeDay, DownloadDateTimeRangKind.Week, DownloadDateTimeRangKind.Month, DownloadDateTimeRangKind.Custom };
+            this.orderStatus.ItemsSource = StatesList = new ObservableCollection<AliOrderState>() { AliOrderState.PLACE_ORDER_SUCCESS, AliOrderState.WAIT_SELLER_SEND_GOODS, AliOrderState.WAIT_SELLER_EXAMINE_MONEY, AliOrderState.SELLER_PART_SEND_GOODS, AliOrderState.WAIT_BUYER_ACCEPT_GOODS, AliOrderState.FUND_PROCESSING, AliOrderState.RISK_CONTROL, AliOrderState.IN_CANCEL, AliOrderState.FINISH, AliOrderState.IN_FROZEN, AliOrderState.IN_ISSUE };
+            this.cmbTimeType.ItemsSource = new DownloadDateTimeRangKind[] { DownloadDateTimeRangKind.ADays, DownloadDateTimeRangKind.ThreeDays, DownloadDateTimeRangKind.AWeek, DownloadDateTimeRangKind.AMonths, DownloadDateTimeRangKind.Custom };
             // Both pickers stop offering dates earlier than six months before the dialog opened.
             startTime.DisplayDateStart = DateTime.Now.AddMonths(-6);
             endTime.DisplayDateStart = DateTime.Now.AddMonths(-6);
@@ -268,7 +268,7 @@ namespace JSON.GTA.Ali.Views
         {
             // In Account mode the current shop is always the only shop, so the empty-shop check
             // below cannot fail.
-            if (GTASetting.Current.AliShopModelValue == GTA.BLL.AliShopModelType.Account)
+            if (GTASetting.Current.AliShopModelValue == GTA.BLL.AliShopModelType.Single)
                 SetShop = new OnlineShop[] { AppContext.CurrentShop };
             else
                 SetShop = ((ListBox)downloadShop).SelectedItems.Cast<OnlineShop>().ToArray();
@@ -320,8 +320,8 @@ namespace JSON.GTA.Ali.Views
             {
                 // Assign puts TimeOut back if an earlier switch removed it, then reselects the
                 // saved statuses.
-                if (StatesList.WhereForThread(s => s == AliOrderState.TimeOut).Length == 0)
-                    StatesList.AddForThread(AliOrderState.TimeOut);
+                if (StatesList.WhereForThread(s => s == AliOrderState.IN_CANCEL).Length == 0)
+                    StatesList.AddForThread(AliOrderState.IN_CANCEL);
 
                 orderStatus.SelectedItems.Clear();
                 foreach (var status in MSDownloadOrderSetting.Current.StatusList)
@@ -334,7 +334,7 @@ namespace JSON.GTA.Ali.Views
             else
             {
                 // Other kinds do not offer TimeOut, and the list is disabled.
-                StatesList.RemoveForThread(x => x == AliOrderState.TimeOut);
+                StatesList.RemoveForThread(x => x == AliOrderState.IN_CANCEL);
 
                 // Only a real switch away from a previous kind stores the current picks first, so
                 // switching back to Assign restores them. The first selection, with nothing
@@ -469,22 +469,22 @@ namespace JSON.GTA.Ali.Views
             {
                 // Preset ranges start from the clock at the moment of choosing and leave the end
                 // open. For example, Week chosen at 10:00 gives 10:00 seven days earlier.
-                case DownloadDateTimeRangKind.Day:
+                case DownloadDateTimeRangKind.ADays:
                     datePart.Visibility = Visibility.Collapsed;
                     StartCreateDate = DateTime.Now.AddDays(-1);
                     EndCreateDate = null;
                     break;
-                case DownloadDateTimeRangKind.ThreeDay:
+                case DownloadDateTimeRangKind.ThreeDays:
                     datePart.Visibility = Visibility.Collapsed;
                     StartCreateDate = DateTime.Now.AddDays(-3);
                     EndCreateDate = null;
                     break;
-                case DownloadDateTimeRangKind.Week:
+                case DownloadDateTimeRangKind.AWeek:
                     datePart.Visibility = Visibility.Collapsed;
                     StartCreateDate = DateTime.Now.AddDays(-7);
                     EndCreateDate = null;
                     break;
-                case DownloadDateTimeRangKind.Month:
+                case DownloadDateTimeRangKind.AMonths:
                     datePart.Visibility = Visibility.Collapsed;
                     // Month is a fixed 30 days, not a calendar month.
                     StartCreateDate = DateTime.Now.AddDays(-30);

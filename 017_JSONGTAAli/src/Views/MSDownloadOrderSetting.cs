@@ -59,10 +59,10 @@ namespace JSON.GTA.Ali.Views
             // Defaults are Assign with only WaitSellerSendGoods, a one-day range and the current
             // shop. AppContext.CurrentShop must be set whenever no file can be read.
             StatusKind = MSDownloadOrderStatusKind.Assign;
-            DateTimeRangKind = DownloadDateTimeRangKind.Day;
+            DateTimeRangKind = DownloadDateTimeRangKind.ADays;
             IsSyncMsgCount = true;
             IsLogistics = false;
-            StatusList = new AliOrderState[] { AliOrderState.WaitSellerSendGoods };
+            StatusList = new AliOrderState[] { AliOrderState.WAIT_SELLER_SEND_GOODS };
             IsOrderRemark = true;
             ShopIds = new int[] { AppContext.CurrentShop.ShopId };
         }

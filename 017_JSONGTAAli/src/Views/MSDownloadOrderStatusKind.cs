@@ -7,10 +7,10 @@ namespace JSON.GTA.Ali.Views
 	/// </summary>
 	public enum MSDownloadOrderStatusKind
 	{
-		[Display(ResourceType = typeof(Lang.Keywords), Name = "StatusKindForAll")]
+		[Display(ResourceType = typeof(Keywords), Name = "StatusKindForAll")]
 		All = 0,
 
-		[Display(ResourceType = typeof(Lang.Keywords), Name = "StatusKindForAssign")]
+		[Display(ResourceType = typeof(Keywords), Name = "StatusKindForAssign")]
 		Assign = 1
 	}
 }

@@ -6,6 +6,7 @@ using JSON.GTA.BLL;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
+using LogisticsBLL = JSON.GTA.Ali.BLL.LogisticsBLL;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -235,7 +236,7 @@ namespace JSON.GTA.Ali.Views
                 if (_currentInfo.Setting.IsPrint)
                 {
                     _currentInfo.IsWaiting = true;
-                    _currentInfo.WaitMessage = JSON.GTA.Ali.Views.lang.WaitLoadPrintDatasMessage;
+                    _currentInfo.WaitMessage = JSON.GTA.Ali.lang.WaitLoadPrintDatasMessage;
                     if (_currentInfo.Setting.ReportName != null)
                     {
                         ReportTemplate report = ReportTemplates.FirstOrDefault(r => r.ReportName == _currentInfo.Setting.ReportName);//报表模板

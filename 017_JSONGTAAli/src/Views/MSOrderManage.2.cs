@@ -12,6 +12,7 @@ using JSON.GTA.Entity.Warehouse;
 using JSON.GTA.BLL;
 using System.Windows;
 using GtaFunctions = JSON.GTA.Entity.GtaFunctions;
+using Formats = JSON.GTA.Logistics.Formats;
 using JSON.GTA.Utilities;
 using JSON.Translators;
 using JSON.GTA.API.Contract;

@@ -154,9 +154,9 @@ namespace JSON.GTA.Ali.Views
         /// </summary>
         private void setOrderStateShowType()
         {
-            if (_msOrderBLL.SelectShowStateType == ShowStateType.Expanded)
+            if (_msOrderBLL.SelectShowStateType == ShowStateType.Title)
             {
-                _msOrderBLL.SelectShowStateType = ShowStateType.Collapsed;
+                _msOrderBLL.SelectShowStateType = ShowStateType.Image;
                 colState.Width = new GridLength(54d);
                 // The splitter is disabled while collapsed so the fixed 54-pixel column cannot be
                 // dragged wider.
@@ -166,7 +166,7 @@ namespace JSON.GTA.Ali.Views
                 imgShow.Source = (ImageSource)this.FindResource("Images_Other_Right1");
                 return;
             }
-            _msOrderBLL.SelectShowStateType = ShowStateType.Expanded;
+            _msOrderBLL.SelectShowStateType = ShowStateType.Title;
             colState.Width = new GridLength(200d);
             spli.IsEnabled = true;
             categoryListView2.Visibility = Visibility.Collapsed;

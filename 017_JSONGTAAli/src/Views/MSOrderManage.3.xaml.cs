@@ -19,6 +19,8 @@ using JSON.GTA.Entity;
 using JSON.GTA.Tasks;
 using JSON.GTA.Utilities;
 using LogisticsOrderInfo = JSON.GTA.Logistics.LogisticsOrderInfo;
+using LogisticsBLL = JSON.GTA.Ali.BLL.LogisticsBLL;
+using LogisticsHelper = JSON.GTA.Logistics.LogisticsHelper;
 
 namespace JSON.GTA.Ali.Views
 {
@@ -290,7 +292,7 @@ namespace JSON.GTA.Ali.Views
 					return;
 				}
 				AliOrder[] array = (from s in this.NotArchiveOrder
-				where s.OrderState == AliOrderState.Unpaid
+				where s.OrderState == AliOrderState.PLACE_ORDER_SUCCESS
 				select s).ToArray<AliOrder>();
 				// Unpaid orders are reported but not blocking; the submit continues with the paid
 				// ones below.
@@ -308,7 +310,7 @@ namespace JSON.GTA.Ali.Views
 					}
 				}
 				IEnumerable<AliOrder> source = from s in this.NotArchiveOrder
-				where s.OrderState != AliOrderState.Unpaid
+				where s.OrderState != AliOrderState.PLACE_ORDER_SUCCESS
 				select s;
 				AliOrder[] array2;
 				if (source == null)

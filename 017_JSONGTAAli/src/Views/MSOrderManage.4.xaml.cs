@@ -18,6 +18,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media.Imaging;
 using Formats = JSON.GTA.Logistics.Formats;
+using PdfGenerationType = JSON.GTA.Entity.CaiNiao.PdfGenerationType;
 using MessageBoxButton = System.Windows.MessageBoxButton;
 using MessageBoxImage = System.Windows.MessageBoxImage;
 
@@ -256,7 +257,7 @@ namespace JSON.GTA.Ali.Views
                         }
                         // By default only packages shipped by the seller or by the platform take
                         // part.
-                        List<OrderPacketInfo> orderPacketInfos = order.OrderPacketInfoList.Where(t => t.SendGoodsOperator == SendGoodsOperator.Ship || t.SendGoodsOperator == SendGoodsOperator.ShipByAli).ToList();
+                        List<OrderPacketInfo> orderPacketInfos = order.OrderPacketInfoList.Where(t => t.SendGoodsOperator == SendGoodsOperator.SELLER_SEND_GOODS || t.SendGoodsOperator == SendGoodsOperator.cainiaoInternationalWarehouse).ToList();
                         //仓库发货且开启仓库、签收成功不打印
                         if (order.CurrentShop.Setting != null)
                         {
@@ -265,7 +266,7 @@ namespace JSON.GTA.Ali.Views
                             // above: every package that is not warehouse-shipped is kept.
                             if (shopSetting != null && shopSetting.IsOpenWarehouse)
                             {
-                                orderPacketInfos = order.OrderPacketInfoList.Where(t => t.SendGoodsOperator != SendGoodsOperator.WareHouse).ToList();
+                                orderPacketInfos = order.OrderPacketInfoList.Where(t => t.SendGoodsOperator != SendGoodsOperator.WAREHOUSE_SEND_GOODS).ToList();
                             }
                         }
 

@@ -40,7 +40,7 @@ namespace JSON.GTA.Ali.Views
                         // Every order found for the order number is passed, not only the matching
                         // one; the loop stops after the first match so the dialog opens at most
                         // once.
-                        new ReceiptPageNew(aliOrders, _msOrderBLL, false, false) { Owner = Window.GetWindow(this) }.ShowDialog();
+                        new ReceiptCreate(aliOrders, _msOrderBLL, false, false) { Owner = Window.GetWindow(this) }.ShowDialog();
                         break;
                     }
 

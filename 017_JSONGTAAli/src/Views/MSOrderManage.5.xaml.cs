@@ -15,6 +15,8 @@ using AliLogisticsBLL = JSON.GTA.Ali.BLL.LogisticsBLL;
 using LogisticsImpl = JSON.GTA.LogisticsNew.BLL;
 using LogisticsConfig = JSON.GTA.LogisticsNew.Model.LogisticsConfig;
 using LogisticsConfigItem = JSON.GTA.Logistics.LogisticsConfigItem;
+using Formats = JSON.GTA.Logistics.Formats;
+using GtaFunctions = JSON.GTA.Entity.GtaFunctions;
 
 namespace JSON.GTA.Ali.Views
 {
@@ -64,7 +66,7 @@ namespace JSON.GTA.Ali.Views
                         // Orders still in the PlaceOrderSucess state are dropped from submission.
                         // The user is told their ids and can copy them, but the warning never
                         // stops the submit on its own.
-                        var unpaidOrders = this.NotArchiveOrder.Where(s => s.OrderState == AliOrderState.PlaceOrderSucess).ToArray();
+                        var unpaidOrders = this.NotArchiveOrder.Where(s => s.OrderState == AliOrderState.PLACE_ORDER_SUCCESS).ToArray();
                         if (unpaidOrders.IsEmptyAndGreaterThanZero())
                         {
                             var unpaidOrderIds = string.Join(",", unpaidOrders.Select(s => s.OrderID));
@@ -76,7 +78,7 @@ namespace JSON.GTA.Ali.Views
                                 }
                             }
                         }
-                        var orders = this.NotArchiveOrder.Where(s => s.OrderState != AliOrderState.PlaceOrderSucess)?.ToArray();
+                        var orders = this.NotArchiveOrder.Where(s => s.OrderState != AliOrderState.PLACE_ORDER_SUCCESS)?.ToArray();
                         // Stop quietly when every selected order was filtered out as unpaid, since
                         // the user has already been shown why.
                         if (!orders.IsEmptyAndGreaterThanZero())
@@ -159,15 +161,15 @@ namespace JSON.GTA.Ali.Views
                             // By default only packets that were submitted or already mark-printed
                             // get labels. Shops with the warehouse option take every packet except
                             // failed submissions.
-                            var orderPacketInfoList = order.OrderPacketInfoList.Where(t => t.SendGoodsOperator == SendGoodsOperator.TaskSubmitted ||
-                                                                                           t.SendGoodsOperator == SendGoodsOperator.MarkPrinted).ToList();
+                            var orderPacketInfoList = order.OrderPacketInfoList.Where(t => t.SendGoodsOperator == SendGoodsOperator.SELLER_SEND_GOODS ||
+                                                                                           t.SendGoodsOperator == SendGoodsOperator.cainiaoInternationalWarehouse).ToList();
                             if (order.CurrentShop.Setting != null)
                             {
                                 var cs = order.CurrentShop.Setting as AliShopSetting;
                                 if (cs != null && cs.IsOpenWarehouse)
                                 {
                                     orderPacketInfoList = order.OrderPacketInfoList
-                                        .Where(t => t.SendGoodsOperator != SendGoodsOperator.SubmissionFailure)
+                                        .Where(t => t.SendGoodsOperator != SendGoodsOperator.WAREHOUSE_SEND_GOODS)
                                         .ToList();
                                 }
                             }

@@ -161,7 +161,7 @@ namespace JSON.GTA.Ali.Views
 
         private void SetSendOffAndFinishControls()
         {
-            if (this._msOrderBLL.SelectedCategory.CategoryName == CategoryName.SendOff || this._msOrderBLL.SelectedCategory.CategoryName == CategoryName.Closed)
+            if (this._msOrderBLL.SelectedCategory.CategoryName == CategoryName.SendOff || this._msOrderBLL.SelectedCategory.CategoryName == CategoryName.Finish)
             {
                 // The older-orders selector appears only for the sent-off and closed categories
                 // and only when month items exist; selecting the first item resets it without
@@ -212,7 +212,7 @@ namespace JSON.GTA.Ali.Views
             List<OnlineShop> tempChoiceShops = new List<OnlineShop>();
             // In Simple shop mode only the first shop is checked; otherwise the shops chosen in
             // the page are used.
-            if (GTASetting.Current.AliShopModelValue == AliShopModelType.Simple)
+            if (GTASetting.Current.AliShopModelValue == AliShopModelType.Single)
             {
                 tempChoiceShops.Add(this._msOrderBLL.Shops[0]);
             }
@@ -270,7 +270,7 @@ namespace JSON.GTA.Ali.Views
         private void AddFilterManage_Click(object sender, RoutedEventArgs e)
         {
             FunctionRecord.Current.Record(GtaFunctions.from_AddFilterManage);
-            OrderFilterManage frm = new OrderFilterManage(ShopType.AliExpress);//筛选按钮管理
+            OrderFilterManage frm = new OrderFilterManage(ShopType.Ali);//筛选按钮管理
             frm.ShowDialog();
         }
 
@@ -278,13 +278,13 @@ namespace JSON.GTA.Ali.Views
         {
             OrderFilterModel filter = e.Item as OrderFilterModel;
             // The empty filter is always accepted so it stays available as the "no filter" choice.
-            e.Accepted = filter.IsEnable && (filter.ShopType == ShopType.AliExpress || filter.IsEmpty);
+            e.Accepted = filter.IsEnable && (filter.ShopType == ShopType.Ali || filter.IsEmpty);
         }
 
         private void FrequentlyShopsCollectionViewSource_Filter(object sender, FilterEventArgs e)
         {
             OrderFilterModel filter = (OrderFilterModel)e.Item;
-            e.Accepted = filter.ShopType == ShopType.AliExpress && filter.IsOftened && filter.IsEnable;
+            e.Accepted = filter.ShopType == ShopType.Ali && filter.IsOftened && filter.IsEnable;
         }
 
         private void QuickButton_Click(object sender, RoutedEventArgs e)

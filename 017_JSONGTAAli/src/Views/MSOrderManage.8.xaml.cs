@@ -184,7 +184,7 @@ namespace JSON.GTA.Ali.Views
 				if ( selectOrder.OrderPacketInfoList.FirstOrDefault(o=>o.ThirdpartyLogistics == "线上发货" || o.ThirdpartyLogistics=="速卖通-线上发货")!=null) {
 					// By default only packages whose send state is SellerComments or
 					// SystemEvaluation are printed.
-					var packets = selectOrder.OrderPacketInfoList.Where(t => t.SendGoodsOperator==SendGoodsOperator.SellerComments|| t.SendGoodsOperator == SendGoodsOperator.SystemEvaluation)?.ToList();
+					var packets = selectOrder.OrderPacketInfoList.Where(t => t.SendGoodsOperator==SendGoodsOperator.SELLER_SEND_GOODS|| t.SendGoodsOperator == SendGoodsOperator.cainiaoInternationalWarehouse)?.ToList();
 					if (selectOrder.CurrentShop.Setting != null &&
 					    selectOrder.CurrentShop.Setting is AliShopSetting aliShopSetting &&
 					    aliShopSetting.IsOpenWarehouse)
@@ -192,7 +192,7 @@ namespace JSON.GTA.Ali.Views
 						// With the overseas warehouse option on in the shop's AliShopSetting, this
 						// replaces the default filter and every package not yet Completed is
 						// taken.
-						packets = selectOrder.OrderPacketInfoList.Where(t => t.SendGoodsOperator != SendGoodsOperator.Completed)?.ToList();
+						packets = selectOrder.OrderPacketInfoList.Where(t => t.SendGoodsOperator != SendGoodsOperator.WAREHOUSE_SEND_GOODS)?.ToList();
 					}
 
 					foreach (var packet in packets)
@@ -515,7 +515,7 @@ namespace JSON.GTA.Ali.Views
 
 		private void OrderRules_Click(object sender, RoutedEventArgs e)
 		{
-			var orderNotifyManager = new OrderRuleManager(ShopType.AliExpress, false);
+			var orderNotifyManager = new OrderRuleManager(ShopType.Ali, false);
 			orderNotifyManager.ShowDialog();
 		}
 
@@ -539,7 +539,7 @@ namespace JSON.GTA.Ali.Views
 				}
 				// Unpaid orders are filtered out and never submitted; the user is only told and
 				// may copy their ids.
-				var notPayOrder = this.NotArchiveOrder.Where(s => s.OrderState == AliOrderState.NotPlaced).ToArray();
+				var notPayOrder = this.NotArchiveOrder.Where(s => s.OrderState == AliOrderState.PLACE_ORDER_SUCCESS).ToArray();
 				//未付款订单
 				if (notPayOrder.IsEmptyAndGreaterThanZero())
 				{
@@ -555,7 +555,7 @@ namespace JSON.GTA.Ali.Views
 					}
 				}
 
-				AliOrder[] aliOrders = this.NotArchiveOrder.Where(s => s.OrderState != AliOrderState.NotPlaced)?.ToArray();
+				AliOrder[] aliOrders = this.NotArchiveOrder.Where(s => s.OrderState != AliOrderState.PLACE_ORDER_SUCCESS)?.ToArray();
 
 				// Stops quietly when every order left was unpaid.
 				if (!aliOrders.IsEmptyAndGreaterThanZero())

@@ -51,7 +51,7 @@ namespace JSON.GTA.Ali.Views
             List<LogisticsOrderInfo> data = result.Result as List<LogisticsOrderInfo>;
             if(data.IsEmptyAndGreaterThanZero())
             {
-                LogisticsSubmit logisticsSubmit = new LogisticsSubmit(data, ShopType.速卖通, RefreshLogistics, _msOrderBLL.GetOaidAdderess, _msOrderBLL.GetCallAndPhone);
+                LogisticsSubmit logisticsSubmit = new LogisticsSubmit(data, ShopType.Ali, RefreshLogistics, _msOrderBLL.GetOaidAdderess, _msOrderBLL.GetCallAndPhone);
                 // ShowDialog blocks until the submit dialog closes, so the filter below sees
                 // whatever results the dialog wrote into the list items.
                 logisticsSubmit.ShowDialog();
@@ -126,7 +126,7 @@ namespace JSON.GTA.Ali.Views
                 List<LogisticsOrderInfo> data = result.Result as List<LogisticsOrderInfo>;
                 if (data.IsEmptyAndGreaterThanZero())
                 {
-                    NewLogisticsManager logisticsSubmit = new NewLogisticsManager(data, ShopType.速卖通, logisticsCompanyEnum, page.RefreshLogistics);
+                    NewLogisticsManager logisticsSubmit = new NewLogisticsManager(data, ShopType.Ali, logisticsCompanyEnum, page.RefreshLogistics);
                     logisticsSubmit.ShowDialog();
                     var login = data.Where(d => d.Result != null).ToArray();
                     if (login.Length > 0)
@@ -136,7 +136,7 @@ namespace JSON.GTA.Ali.Views
                         string[] channelNames = login.Select(o => o.Result.ChannelName).Distinct().ToArray();
                         if (channelNames.Length > 0)
                         {
-                            Dictionary<string, MemberAliLogisticsWay> ways = JSON.GTA.Ali.BLL.LogisticsHelper.MappingLogisitcs(channelNames, JSON.GTA.Ali.BLL.LogisticsBLL.EnsureInstance().AllLogisticses.ToArray(), false);
+                            Dictionary<string, MemberAliLogisticsWay> ways = JSON.GTA.Logistics.LogisticsHelper.MappingLogisitcs(channelNames, JSON.GTA.Ali.BLL.LogisticsBLL.EnsureInstance().AllLogisticses.ToArray(), false);
                             foreach (var info in login)
                             {
                                 // Indexing the map throws KeyNotFoundException if a returned

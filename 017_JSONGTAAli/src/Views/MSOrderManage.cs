@@ -32,6 +32,8 @@ using Newtonsoft.Json.Linq;
 using SuperSocket.ClientEngine;
 using ConvertExt = JSON.GTA.ConvertExt;
 using GTAKeyHookNode = JSON.GTA.ControlLibrary.GTAKeyHookNode;
+using GTAWindowTab = JSON.GTA.ControlLibrary.GTAWindowTab;
+using KeyHookBLL = JSON.GTA.ControlLibrary.KeyHookBLL;
 
 namespace JSON.GTA.Ali.Views
 {
@@ -68,7 +70,7 @@ namespace JSON.GTA.Ali.Views
             InitializeComponent();
             GetLogisticsTracking();
             // In SMT mode the BLL is bound to the given shop. Otherwise it is created without one.
-            if (JSON.GTA.BLL.GTASetting.Current.AliShopModelValue == AliShopModelType.SMT)
+            if (JSON.GTA.BLL.GTASetting.Current.AliShopModelValue == AliShopModelType.Single)
             {
                 _msOrderBLL = MSOrderBLL.CreateInstance(shop, ShowOrderAddressError);
             }
@@ -113,11 +115,11 @@ namespace JSON.GTA.Ali.Views
 
             // Wraps through the status tabs with keys. Per-category shortcuts are registered with
             // the name "Category" plus the category name.
-            KeyHookBLL.Current.Addkey(GTAWindowTab.OrderManage, "Categoryleft", "订单状态向左", "Category+");
-            KeyHookBLL.Current.Addkey(GTAWindowTab.OrderManage, "CategoryRight", "订单状态向右", "Category-");
+            KeyHookBLL.Current.Addkey(GTAWindowTab.MsOrder, "Categoryleft", "订单状态向左", "Category+");
+            KeyHookBLL.Current.Addkey(GTAWindowTab.MsOrder, "CategoryRight", "订单状态向右", "Category-");
             foreach (var c in _msOrderBLL.Categories)
             {
-                KeyHookBLL.Current.Addkey(GTAWindowTab.OrderManage, c, "切换订单状态->" + c.Title, "Category" + c.CategoryName);
+                KeyHookBLL.Current.Addkey(GTAWindowTab.MsOrder, c, "切换订单状态->" + c.Title, "Category" + c.CategoryName);
             }
 
             // The key hook event is shared by all tabs, so the handler filters out other tabs
@@ -207,7 +209,7 @@ namespace JSON.GTA.Ali.Views
                     {
                         //订单旺旺消息数
                         _msOrderBLL.DownloadShopOrder(shops.ToArray(), setting.StartCreateDate,
-                            setting.EndCreateDate, new[] { AliOrderState.WaitBuyerPay, AliOrderState.WaitSellerSend }, setting.IsSyncMsgCount, true, setting.IsInventory, setting.IsOrderRemark, true);
+                            setting.EndCreateDate, new[] { AliOrderState.PLACE_ORDER_SUCCESS, AliOrderState.WAIT_SELLER_SEND_GOODS }, setting.IsSyncMsgCount, true, setting.IsInventory, setting.IsOrderRemark, true);
                     }
                     else
                     {
@@ -261,7 +263,7 @@ namespace JSON.GTA.Ali.Views
                 // throw.
                 if (content != null && content.Length == 2)
                 {
-                    _msOrderBLL.SearchValue.SelectProductType = (AliOrderProductType)int.Parse(content[0]).ToEmun(AliOrderProductType.Normal);
+                    _msOrderBLL.SearchValue.SelectProductType = (AliOrderProductType)int.Parse(content[0]).ToEmun(AliOrderProductType.ALL);
                     cmbSelectProducsType.SelectedIndex = int.Parse(content[1]);
                 }
             }
@@ -269,14 +271,14 @@ namespace JSON.GTA.Ali.Views
 
         private void Current_KeyHookSpecialEvent(GTAKeyHookNode sender, System.Windows.Input.KeyEventArgs e)
         {
-            if (sender.GTATab != GTAWindowTab.OrderManage)
+            if (sender.GTATab != GTAWindowTab.MsOrder)
             {
                 return;
             }
             if (sender.Sender is JSON.GTA.API.Contract.MarkItem)
             {
                 var mark = (JSON.GTA.API.Contract.MarkItem)sender.Sender;
-                if (mark.Type == JSON.GTA.API.Contract.MarkItemType.Color)
+                if (mark.Type == JSON.GTA.API.Contract.MarkItemType.Value)
                 {
                     OnMark(mark.Value);
                 }
@@ -293,7 +295,7 @@ namespace JSON.GTA.Ali.Views
                     }
                     else
                     {
-                        OnMark(fw, isException, JSON.GTA.API.Contract.MarkType.Circle);
+                        OnMark(fw, isException, JSON.GTA.API.Contract.MarkType.Normal);
                     }
                 }
             }
@@ -405,21 +407,21 @@ namespace JSON.GTA.Ali.Views
             // the same time one calendar month earlier. Any unlisted value yields null.
             switch (timeSet)
             {
-                case SeparateOrderTime.Ten:
+                case SeparateOrderTime.Day10:
                     return DateTime.Now.AddDays(-10);
-                case SeparateOrderTime.One:
+                case SeparateOrderTime.Month1:
                     return DateTime.Now.AddMonths(-1);
-                case SeparateOrderTime.Three:
+                case SeparateOrderTime.Month3:
                     return DateTime.Now.AddMonths(-3);
-                case SeparateOrderTime.Six:
-                case SeparateOrderTime.None:
-                case SeparateOrderTime.SixTest:
+                case SeparateOrderTime.Month6:
+                case SeparateOrderTime.Not:
+                case SeparateOrderTime.All:
                     return DateTime.Now.AddMonths(-6);
-                case SeparateOrderTime.Twelve:
+                case SeparateOrderTime.Year1:
                     return DateTime.Now.AddMonths(-12);
-                case SeparateOrderTime.TwentyFourMonths:
+                case SeparateOrderTime.Year2:
                     return DateTime.Now.AddYears(-2);
-                case SeparateOrderTime.SixtyMonths:
+                case SeparateOrderTime.Year5:
                     return DateTime.Now.AddYears(-5);
                 default:
                     return null;
@@ -464,7 +466,7 @@ namespace JSON.GTA.Ali.Views
             // In SMT mode only the first shop is checked. Otherwise the shops chosen in the store
             // list are used.
             List<JSON.GTA.Entity.OnlineShop> shops = new List<JSON.GTA.Entity.OnlineShop>();
-            if (JSON.GTA.BLL.GTASetting.Current.AliShopModelValue == JSON.GTA.BLL.AliShopModelType.SMT)
+            if (JSON.GTA.BLL.GTASetting.Current.AliShopModelValue == JSON.GTA.BLL.AliShopModelType.Single)
             {
                 shops.Add(_msOrderBLL.Shops[0]);
             }
@@ -501,7 +503,7 @@ namespace JSON.GTA.Ali.Views
         {
 
             var shops = new List<JSON.GTA.Entity.OnlineShop>();
-            var displayShops = AppContext.AssociatedShops.Where(t => t.ShopType == ShopType.Aliexpress && t.IsDisplay && t.Authrized)?.ToList();
+            var displayShops = AppContext.AssociatedShops.Where(t => t.ShopType == ShopType.Ali && t.IsDisplay && t.Authrized)?.ToList();
 
             // When the selection file exists, only listed ids that match a displayed, authorised
             // AliExpress shop are returned. An unreadable file therefore yields an empty list.
@@ -640,7 +642,7 @@ namespace JSON.GTA.Ali.Views
         private bool ConfirmOnlineState(AliOrderState state)
         {
             // Only these two online states are treated as valid. Every other state returns false.
-            return state == AliOrderState.PlaceOrderSuccess || state == AliOrderState.WaitSellerSendGoods;
+            return state == AliOrderState.PLACE_ORDER_SUCCESS || state == AliOrderState.WAIT_SELLER_SEND_GOODS;
         }
     }
 }

@@ -47,7 +47,7 @@ namespace JSON.GTA.Ali.Views
         #region 初始化
         private bool ConfirmLocalState(AliOrderLocalState state)
         {
-            return state == AliOrderLocalState.已发货 || state == AliOrderLocalState.待发货;
+            return state == AliOrderLocalState.SendOff || state == AliOrderLocalState.WaitSend;
         }
 
         private void InitSmtThridLogisticsToolButtons()
@@ -310,7 +310,7 @@ namespace JSON.GTA.Ali.Views
                     leftTools.RefreshItems(false);
 
                     // Manual orders can only be added from the all-orders category.
-                    if (_msOrderBLL.SelectedCategory.CategoryName == CategoryName.AllOrder)
+                    if (_msOrderBLL.SelectedCategory.CategoryName == CategoryName.All)
                         this._manualOrder.Visibility = Visibility.Visible;
                     else this._manualOrder.Visibility = Visibility.Collapsed;
                     #endregion
@@ -324,7 +324,7 @@ namespace JSON.GTA.Ali.Views
 
         private void SetFilterProductControls()
         {
-            if (_msOrderBLL.SelectedCategory.CategoryName == CategoryName.AlreadyConfirm || _msOrderBLL.SelectedCategory.CategoryName == CategoryName.WaitToFix)
+            if (_msOrderBLL.SelectedCategory.CategoryName == CategoryName.ApplySuccess || _msOrderBLL.SelectedCategory.CategoryName == CategoryName.WaitApply)
             {
                 filterProduct.Visibility = Visibility.Collapsed;
             }
@@ -418,7 +418,7 @@ namespace JSON.GTA.Ali.Views
                 if (CheckIsSelectOrders())
                 {
                     // Only unarchived orders in the 已完成 or 已结束 state qualify for archiving.
-                    var aliOrders = GetSelectedItems().Where(i => !i.IsArchive && (i.LocalState == AliOrderLocalState.已完成 || i.LocalState == AliOrderLocalState.已结束))?.ToArray();
+                    var aliOrders = GetSelectedItems().Where(i => !i.IsArchive && (i.LocalState == AliOrderLocalState.Finish || i.LocalState == AliOrderLocalState.SendFail))?.ToArray();
                     if (aliOrders.Length == 0)
                     {
                         MessageBoxHelper.ShowMessage("符合规范的订单为空，需选择已完成的和已结束的订单.");
@@ -484,7 +484,7 @@ namespace JSON.GTA.Ali.Views
                     // The fast download always requests these two placed-order states, whatever
                     // the user chose in the dialog.
                     _msOrderBLL.DownloadShopOrder(highSpeedDownloadOrder.SetShop, highSpeedDownloadOrder.StartCreateDate, highSpeedDownloadOrder.EndCreateDate,
-                        new AliOrderState[] { AliOrderState.Placed_ORDER_SUCCESS, AliOrderState.Placed_WAIT_BUYER_PAY }, highSpeedDownloadOrder.IsSyncMsgCount, true, highSpeedDownloadOrder.IsInventory, highSpeedDownloadOrder.IsOrderRemark, true);
+                        new AliOrderState[] { AliOrderState.PLACE_ORDER_SUCCESS, AliOrderState.PLACE_ORDER_SUCCESS }, highSpeedDownloadOrder.IsSyncMsgCount, true, highSpeedDownloadOrder.IsInventory, highSpeedDownloadOrder.IsOrderRemark, true);
                 }
             }
             else
@@ -588,12 +588,12 @@ namespace JSON.GTA.Ali.Views
             if (!_msOrderBLL.IsDownloading)
             {
                 AliOrderState[] aliOrderStatus = new AliOrderState[]{
-                        AliOrderState.PaidWAIT_SELLER_SEND_GOODS,//待发货订单
-                        AliOrderState.PaidSELECTION_CONFIRM_ORDER//待确认备货清单
+                        AliOrderState.WAIT_SELLER_SEND_GOODS,//待发货订单
+                        AliOrderState.SELECTION_CONFIRM_ORDER//待确认备货清单
                 };
 
                 //判断当前店铺模式是单店or多店
-                if (JSON.GTA.BLL.GTASetting.Current.AliShopModelValue == JSON.GTA.BLL.AliShopModelType.SingleShop)
+                if (JSON.GTA.BLL.GTASetting.Current.AliShopModelValue == JSON.GTA.BLL.AliShopModelType.Single)
                 {
                     // Null dates apply no creation-date limit. Logistics sync is forced to true
                     // here, while the two handlers below use the IsLogistics setting.
@@ -640,12 +640,12 @@ namespace JSON.GTA.Ali.Views
             if (!_msOrderBLL.IsDownloading)
             {
                 AliOrderState[] aliOrderStatus = new AliOrderState[]{
-                        AliOrderState.HandlingIssues,//待处理纠纷
-                        AliOrderState.Frozen//联系卖家
+                        AliOrderState.IN_ISSUE,//待处理纠纷
+                        AliOrderState.IN_FROZEN//联系卖家
                 };
 
                 //判断当前店铺模式是单店or多店
-                if (JSON.GTA.BLL.GTASetting.Current.AliShopModelValue == JSON.GTA.BLL.AliShopModelType.SingleShop)
+                if (JSON.GTA.BLL.GTASetting.Current.AliShopModelValue == JSON.GTA.BLL.AliShopModelType.Single)
                 {
                     this._msOrderBLL.DownloadShopOrder(_msOrderBLL.Shops, default(DateTime?), default(DateTime?), aliOrderStatus,
                        MSDownloadOrderSetting.Current.IsSyncMsgCount, MSDownloadOrderSetting.Current.IsLogistics, MSDownloadOrderSetting.Current.IsInventory,
@@ -679,18 +679,18 @@ namespace JSON.GTA.Ali.Views
             if (!_msOrderBLL.IsDownloading)
             {
                 AliOrderState[] aliOrderStatus = new AliOrderState[]{
-                    AliOrderState.PaidSELLER_PART_SEND_GOODS,//部分发货
-                    AliOrderState.In_DeliveryWAIT_BUYERACCEPTGOOD,//已投递，部分已发货
-                    AliOrderState.OvertimenoPaymentIN_CANCEL,//取消中
-                    AliOrderState.PaidWAIT_SELLER_SEND_GOODS,//待发货订单
-                    AliOrderState.PaidSELECTION_CONFIRM_ORDER,//待确认备货清单
-                    AliOrderState.HandlingIssues,//待处理纠纷
-                    AliOrderState.Frozen,//联系卖家
-                    AliOrderState.OrderRefunded//售后单处理中
+                    AliOrderState.SELLER_PART_SEND_GOODS,//部分发货
+                    AliOrderState.WAIT_BUYER_ACCEPT_GOODS,//已投递，部分已发货
+                    AliOrderState.IN_CANCEL,//取消中
+                    AliOrderState.WAIT_SELLER_SEND_GOODS,//待发货订单
+                    AliOrderState.SELECTION_CONFIRM_ORDER,//待确认备货清单
+                    AliOrderState.IN_ISSUE,//待处理纠纷
+                    AliOrderState.IN_FROZEN,//联系卖家
+                    AliOrderState.AFTER_SALE_PROCESSING//售后单处理中
                 };
 
                 //判断当前店铺模式是单店or多店
-                if (JSON.GTA.BLL.GTASetting.Current.AliShopModelValue == JSON.GTA.BLL.AliShopModelType.SingleShop)
+                if (JSON.GTA.BLL.GTASetting.Current.AliShopModelValue == JSON.GTA.BLL.AliShopModelType.Single)
                 {
                     this._msOrderBLL.DownloadShopOrder(_msOrderBLL.Shops, default(DateTime?), default(DateTime?), aliOrderStatus,
                        MSDownloadOrderSetting.Current.IsSyncMsgCount, MSDownloadOrderSetting.Current.IsLogistics, MSDownloadOrderSetting.Current.IsInventory,

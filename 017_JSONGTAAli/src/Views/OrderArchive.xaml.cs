@@ -14,6 +14,8 @@ using System.Windows.Controls;
 
 namespace JSON.GTA.Ali.Views
 {
+    using API = JSON.GTA.API;
+
     /// <summary>
     /// OrderArchive.xaml 的交互逻辑
     /// </summary>

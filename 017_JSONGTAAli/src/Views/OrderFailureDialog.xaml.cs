@@ -163,7 +163,7 @@ namespace JSON.GTA.Ali.Views
         public OrderFailureDialogViewModels(object sender)
         {
             Data = sender as ObservableCollection<FailureDetailsEntity>;
-            if (GTASetting.Current.AliShopModelValue == AliShopModelType.Online)
+            if (GTASetting.Current.AliShopModelValue == AliShopModelType.Single)
             {
                 // In online mode the order BLL is tied to the shop of the first failed order; the
                 // null-conditionals pass null instead of throwing when the list is null or empty.

@@ -1,4 +1,6 @@
 namespace JSON.GTA.Ali.Views {
+    using lang = JSON.GTA.Ali.lang;
+    using AppContext = JSON.GTA.AppContext;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -32,23 +34,23 @@ namespace JSON.GTA.Ali.Views {
                 // as a wiring error rather than user input.
                 if (System.Enum.TryParse(((System.Windows.Input.ICommandSource)(e.OriginalSource)).CommandParameter as string, out state)) {
                     string displayName;
-                    displayName = JSON.GTA.ControlLibrary.DisplayHelper.GetDisplayName(state);
+                    displayName = JSON.GTA.DisplayHelper.GetDisplayName(state);
                     // Selecting the state the current category already shows does nothing and only
                     // shows a message, so no function record is written and no work is queued.
                     if ((state != this._msOrderBLL.SelectedCategory.LocalState)) {
                         // States missing from this switch still change, but write no function
                         // record.
                         switch (state) {
-                            case JSON.GTA.Ali.Entity.AliOrderLocalState.Waiting:
+                            case JSON.GTA.Ali.Entity.AliOrderLocalState.WaitSend:
                                 FunctionRecord.Current.Record((JSON.GTA.Entity.GtaFunctions.OrderToBeProcessed));
                                 break;
                             case JSON.GTA.Ali.Entity.AliOrderLocalState.Picking:
                                 FunctionRecord.Current.Record((JSON.GTA.Entity.GtaFunctions.OrderInPrepare));
                                 break;
-                            case JSON.GTA.Ali.Entity.AliOrderLocalState.Packing:
+                            case JSON.GTA.Ali.Entity.AliOrderLocalState.PackDelivery:
                                 FunctionRecord.Current.Record((JSON.GTA.Entity.GtaFunctions.OrderInPackage));
                                 break;
-                            case JSON.GTA.Ali.Entity.AliOrderLocalState.Completed:
+                            case JSON.GTA.Ali.Entity.AliOrderLocalState.Finish:
                                 FunctionRecord.Current.Record((JSON.GTA.Entity.GtaFunctions.OrderTreated));
                                 break;
                             case JSON.GTA.Ali.Entity.AliOrderLocalState.WaitingToCancel:
@@ -92,7 +94,7 @@ namespace JSON.GTA.Ali.Views {
         
         private void MarkOrderForNormal_Click(object sender, System.Windows.RoutedEventArgs e) {
             FunctionRecord.Current.Record((JSON.GTA.Entity.GtaFunctions.OrderClearNormalOrder));
-            this.OnMark(e.OriginalSource, false, JSON.GTA.API.Contract.MarkType.OrderForNormal);
+            this.OnMark(e.OriginalSource, false, JSON.GTA.API.Contract.MarkType.OrderNormal);
         }
         public bool IsAdd { get; set; }
         private void OnMark(object originalSource, bool isException, JSON.GTA.API.Contract.MarkType markType) {
@@ -112,7 +114,7 @@ namespace JSON.GTA.Ali.Views {
                     this._msOrderBLL.WaitMessage = lang.WaitingUpdateMarkMessage;
                     JSON.GTA.Utilities.ThreadProxy.Execute(
                             ((JSON.GTA.Ali.Entity.AliOrder[] _items, JSON.GTA.API.Contract.MarkItem _mark, bool _isException) => {
-                                if ((_mark.Type == JSON.GTA.API.Contract.MarkItemType.Add)) {
+                                if ((_mark.Type == JSON.GTA.API.Contract.MarkItemType.Mark)) {
                                     // IsAdd is written on the worker thread and read in
                                     // UpdateMarksCallback, so the callback sees the value from the
                                     // most recent OnMark run.
@@ -122,12 +124,12 @@ namespace JSON.GTA.Ali.Views {
                                                     _mark.Parent.Value}),
                                             _items};
                                 }
-                                if ((_mark.Type == JSON.GTA.API.Contract.MarkItemType.Remove)) {
+                                if ((_mark.Type == JSON.GTA.API.Contract.MarkItemType.Cancel)) {
                                     return new object[] {
                                             this._msOrderBLL.RemoveMark(_items, _mark.Parent.Value),
                                             _items};
                                 }
-                                if ((_mark.Type == JSON.GTA.API.Contract.MarkItemType.MarkForClear)) {
+                                if ((_mark.Type == JSON.GTA.API.Contract.MarkItemType.CancelAll)) {
                                     return new object[] {
                                             this._msOrderBLL.RemoveAllMark(_items, _isException),
                                             _items};
@@ -171,7 +173,7 @@ namespace JSON.GTA.Ali.Views {
             else {
                 // The tip dialog appears only after a successful add of an exception mark: Tag
                 // carries the MarkType passed to ThreadProxy.Execute, and IsAdd is set by the
-                // worker only for MarkItemType.Add. A null Tag formats as an empty string and so
+                // worker only for MarkItemType.Mark. A null Tag formats as an empty string and so
                 // never matches.
                 if ((result.Tag as JSON.GTA.API.Contract.MarkType?).ToString().Equals("OrderException") && IsAdd) {
                     var Title = "确定";
@@ -284,7 +286,7 @@ namespace JSON.GTA.Ali.Views {
                     // Proceeds only if every selected order has MergeFlag set. One unmerged order
                     // blocks the whole split.
                     if ((orders.FirstOrDefault((item) => !item.MergeFlag) == null)) {
-                        if (JSON.GTA.ControlLibrary.MessageBoxHelper.Confirm(JSON.GTA.Confirms.SplitSelectOrder)) {
+                        if (JSON.GTA.ControlLibrary.MessageBoxHelper.Confirm(JSON.GTA.ControlLibrary.Confirms.SplitSelectOrder)) {
                             this._msOrderBLL.IsWaiting = true;
                             this._msOrderBLL.WaitMessage = JSON.GTA.Lang.SplitSelectedOrdersWaitMessage;
                             JSON.GTA.Utilities.ThreadProxy.Execute(this._msOrderBLL.SplitSelect, orders, this.DefaultCallback);

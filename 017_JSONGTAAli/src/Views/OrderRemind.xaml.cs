@@ -12,7 +12,7 @@ using JSON.GTA.Entity;
 using JSON.GTA.BLL;
 using JSON.GTA.Utilities;
 using System.Windows.Documents;
-using Lang = JSON.GTA.Ali.Lang;
+using Lang = JSON.GTA.Ali.lang;
 using JSON.GTA.Ali.BLL;
 
 #endregion

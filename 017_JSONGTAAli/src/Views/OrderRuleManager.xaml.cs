@@ -17,6 +17,7 @@ using System.Windows.Controls.Primitives;
 using JSON.GTA.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
+using Image = System.Windows.Controls.Image;
 
 namespace JSON.GTA.Ali.Views
 {

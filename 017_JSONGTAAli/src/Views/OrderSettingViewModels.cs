@@ -163,11 +163,11 @@ namespace JSON.GTA.Ali.Views
             Shop = _shop;
             ShopSetting = (_shop.Setting as AliShopSetting).DeSerialization((_shop.Setting as AliShopSetting).Serialization()) as AliShopSetting;
             //防止旧版本空值异常，强制设置为按付款时间分割
-            if (ShopSetting.SelectedArchiveTime == SeparateOrderTime.ReceivingTime || ShopSetting.SelectedArchiveTime == SeparateOrderTime.OrderTime)
+            if (ShopSetting.SelectedArchiveTime == SeparateOrderTime.Not || ShopSetting.SelectedArchiveTime == SeparateOrderTime.All)
             {
-                ShopSetting.SelectedArchiveTime = SeparateOrderTime.PayTime;
+                ShopSetting.SelectedArchiveTime = SeparateOrderTime.Month6;
             }
-            IsMergeProduct = ShopSetting.MergeProduct == MergeProductEnum.Open;
+            IsMergeProduct = ShopSetting.MergeProduct == MergeProductEnum.MergeProductName;
             OrderDefaultReadDate = DateTimeSpan.OrderItems.Where(m => m.Unit == ShopSetting.OrderDefaultLoadUnit && m.Value == ShopSetting.OrderDefaultLoadValue).FirstOrDefault();
             this.AllShopOrderSettingConsistent = AliSetting.Current.AllShopForOrder;
 
@@ -185,7 +185,7 @@ namespace JSON.GTA.Ali.Views
                 {
                     foreach (var shop in AppContext.AssociatedShops)
                     {
-                        if (shop.ShopType == ShopType.Ali1688)
+                        if (shop.ShopType == ShopType.Ali)
                         {
                             Update(shop);
                         }
@@ -218,7 +218,7 @@ namespace JSON.GTA.Ali.Views
                 shopSetting.IsSearchOnlineOrder = ShopSetting.IsSearchOnlineOrder;
                 shopSetting.OfWordcquireData = ShopSetting.OfWordcquireData;
                 shopSetting.CallAndPhoneSetting = ShopSetting.CallAndPhoneSetting;
-                shopSetting.MergeProduct = IsMergeProduct ? MergeProductEnum.Open : MergeProductEnum.Close;
+                shopSetting.MergeProduct = IsMergeProduct ? MergeProductEnum.MergeProductName : MergeProductEnum.Nonjoinder;
                 shopSetting.InfringementOfWord = ShopSetting.InfringementOfWord;
                 shopSetting.ProductSourceViewSetting = ShopSetting.ProductSourceViewSetting;
                 shopSetting.AutoPrintMarkForm = ShopSetting.AutoPrintMarkForm;

@@ -20,15 +20,15 @@ namespace JSON.GTA.Ali.Views
             // Only Normal and Submited are offered for the pay amount, and the archive and
             // logistics lists show a fixed subset in a fixed order, not every enum value.
             comCallAndPhone.ItemsSource = Enum.GetValues(typeof(CallAndPhone));
-            comPayAmountSubmit.ItemsSource = new[] { PayAmountSubmit.Normal, PayAmountSubmit.Submited };
+            comPayAmountSubmit.ItemsSource = new[] { PayAmountSubmit.All, PayAmountSubmit.Assign };
             cmbMergeType.ItemsSource = Enum.GetValues(typeof(AutoMergeType));
             cbxLogisticsShowType.ItemsSource= new[] { LogisticsShowType.Default, LogisticsShowType.Both,LogisticsShowType.Unique,LogisticsShowType.NoRepeat,LogisticsShowType.Disable };
             cbxOrderPictureSize.ItemsSource = Enum.GetValues(typeof(ProductPictureSize));
-            cbxAutoArchive.ItemsSource = new[] { SeparateOrderTime.pay10, SeparateOrderTime.pay11, SeparateOrderTime.pay3, SeparateOrderTime.pay6, SeparateOrderTime.pay12, SeparateOrderTime.pay24, SeparateOrderTime.pay60 };
+            cbxAutoArchive.ItemsSource = new[] { SeparateOrderTime.Day10, SeparateOrderTime.Month1, SeparateOrderTime.Month3, SeparateOrderTime.Month6, SeparateOrderTime.Year1, SeparateOrderTime.Year2, SeparateOrderTime.Year5 };
             var declareSetter = SettingBLL.CreateInstance().DeclareSetter;
             // When the EU declaration is set to Submited, the pay-amount row is disabled so it
             // cannot be changed here.
-            if (declareSetter?.DecalreEUWay == DeclareSetterInfo.DecalreTexedType.Submited)
+            if (declareSetter?.DecalreEUWay == DeclareSetterInfo.DecalreTexedType.SBSEU)
             {
                 spPay.IsEnabled = false;
             }

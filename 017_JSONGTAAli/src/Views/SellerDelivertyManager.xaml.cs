@@ -17,6 +17,8 @@ using System.Windows.Threading;
 
 namespace JSON.GTA.Ali.Views
 {
+    using Controls = JSON.GTA.Controls;
+
     /// <summary>
     /// Interaction logic for SellerDelivertyManager.xaml
     /// </summary>

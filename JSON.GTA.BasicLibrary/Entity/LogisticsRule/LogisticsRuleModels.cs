@@ -21,10 +21,15 @@ namespace JSON.GTA.Entity.LogisticsRule
         }
 
         private int _priority = 9999;
+        /// <summary>
+        /// Priority 改变时（017 OrderRuleManager 据此重排各规则的优先级）
+        /// </summary>
+        public event EventHandler ActionEvent;
+
         public int Priority
         {
             get { return _priority; }
-            set { _priority = value; OnPropertyChanged("Priority"); }
+            set { _priority = value; OnPropertyChanged("Priority"); ActionEvent?.Invoke(this, EventArgs.Empty); }
         }
 
         private bool _isEnable = true;

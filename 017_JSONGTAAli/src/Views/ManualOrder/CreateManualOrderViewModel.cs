@@ -129,7 +129,7 @@ namespace JSON.GTA.Ali.Views.ManualOrder
         {
             // New orders start waiting to ship, priced in USD, and belong to the fixed manual
             // shop.
-            Order = new AliOrder(StaticConfiguration.ManualOnlineShop) { OrderState = AliOrderState.WaitingSend, CurrencyCode = "USD" };
+            Order = new AliOrder(StaticConfiguration.ManualOnlineShop) { OrderState = AliOrderState.WAIT_SELLER_SEND_GOODS, CurrencyCode = "USD" };
             dAL = MSOrderDAL.Current;
         }
         IMSOrderDAL dAL;
@@ -139,7 +139,7 @@ namespace JSON.GTA.Ali.Views.ManualOrder
         /// </summary>
         public void existOrderByOrderID(long orderID)
         {
-            if (dAL.existOrderByOrderID(CurrentShop, orderID))
+            if (dAL.Exist(CurrentShop, orderID))
             {
                 throw new Exception("订单号不允许重复！");
             }

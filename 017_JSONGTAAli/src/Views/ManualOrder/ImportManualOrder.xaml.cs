@@ -141,7 +141,7 @@ namespace JSON.GTA.Ali.Views.ManualOrder
                     var mp = manualProducts[i];
                     AliOrder order = new AliOrder(StaticConfiguration.ManualOnlineShop)
                     {
-                        OrderState = AliOrderState.等待缺货处理,
+                        OrderState = AliOrderState.WAIT_SELLER_SEND_GOODS,
                         CurrencyCode = "USD"
                     };
                     long orderID = 0;
@@ -159,7 +159,7 @@ namespace JSON.GTA.Ali.Views.ManualOrder
                     }
                     // The database duplicate check is skipped when the order number failed to
                     // parse, so that row only reports the number error.
-                    if (order.OrderID > 0 && msBll.existOrderByOrderID(StaticConfiguration.ManualOnlineShop, order.OrderID))
+                    if (order.OrderID > 0 && msBll.Exist(StaticConfiguration.ManualOnlineShop, order.OrderID))
                     {
                         Messages.Add("订单号重复！");
                     }
