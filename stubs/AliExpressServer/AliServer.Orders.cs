@@ -39,6 +39,7 @@ namespace AliExpressServer
             _routes["api.queryAccountLevel"] = QueryAccountLevel;
             _routes["api.sellerModifiedShipment"] = SellerModifiedShipment;
             AddMessageRoutes();
+            AddEvaluationRoutes();
         }
 
         private static void LoadOrderData(Shop shop, JToken data)

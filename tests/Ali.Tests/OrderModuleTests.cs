@@ -205,5 +205,39 @@ namespace Ali.Tests
                 }
             }
         }
+
+        [Fact]
+        public void OneKeyEvaluationListsFinishedOrdersAndTheSellersFeedbackTakesThemOff()
+        {
+            // 017 MSAKeyEvaluation pages through the orders waiting for the seller's feedback, reads
+            // their evaluations and saves the feedback through OrderQmApi.
+            using (var standIn = new StandIn())
+            {
+                var finished = 8400000000L + DateTime.Now.Ticks % 100000;
+                var order = SampleData.Order(finished, new DateTime(2025, 5, 6), "rated buyer", "FR", 601, 12.0, 1);
+                order["orderStatus"] = "FINISH";
+                order["buyerEvaluation"] = 5;
+                order["buyerFeedback"] = "Great";
+                standIn.Server.AddOrder(StandIn.ShopIdentity, order);
+                var open = SampleData.Order(finished + 1, new DateTime(2025, 5, 6), "open buyer", "FR", 602, 8.0, 1);
+                standIn.Server.AddOrder(StandIn.ShopIdentity, open);
+                var api = JSON.GTA.Ali.API.OrderQmApi.Current;
+
+                int total;
+                Assert.Equal(new[] { finished }, api.GetSellerEvaluationOrderList(standIn.Shop, 1, 20, out total));
+                Assert.Equal(1, total);
+                var evaluation = api.EvaluationListorderevaluationGet(standIn.Shop, new[] { finished }).Single();
+                Assert.Equal(finished, evaluation.ParentOrderId);
+                Assert.Equal("Great", evaluation.BuyerFeedback);
+                Assert.Null(evaluation.SellerEvaluation);
+                Assert.Equal("rated buyer", api.GetEvaluationOrder(standIn.Shop, finished).BuyerLoginId);
+
+                Assert.True(api.SaveSellerFeedback(standIn.Shop, finished, 5, "Thank you"));
+                Assert.Empty(api.GetSellerEvaluationOrderList(standIn.Shop, 1, 20, out total));
+                Assert.Equal("Thank you", api.EvaluationListorderevaluationGet(standIn.Shop, new[] { finished }).Single().SellerFeedback);
+                // an order not finished yet is refused
+                Assert.ThrowsAny<Exception>(() => api.SaveSellerFeedback(standIn.Shop, finished + 1, 5, "Thanks"));
+            }
+        }
     }
 }
