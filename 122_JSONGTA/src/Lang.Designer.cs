@@ -28,6 +28,22 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// 正在下载订单...
+        /// </summary>
+        public static string DownloadOrderMessage
+        {
+            get { return ResourceManager.GetString("DownloadOrderMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 正在自动合并订单...
+        /// </summary>
+        public static string AuotMergerOrderWaitMessage
+        {
+            get { return ResourceManager.GetString("AuotMergerOrderWaitMessage", Culture); }
+        }
+
+        /// <summary>
         /// 将清除店铺的授权信息，清除后需要重新授权。
         /// </summary>
         public static string ClearTokenInfo
@@ -778,22 +794,6 @@ namespace JSON.GTA
         public static string InitializingIssueMessageFormat
         {
             get { return ResourceManager.GetString("InitializingIssueMessageFormat", Culture); }
-        }
-
-        /// <summary>
-        /// 正在下载订单...
-        /// </summary>
-        public static string DownloadOrderMessage
-        {
-            get { return ResourceManager.GetString("DownloadOrderMessage", Culture); }
-        }
-
-        /// <summary>
-        /// 正在自动合并订单...
-        /// </summary>
-        public static string AuotMergerOrderWaitMessage
-        {
-            get { return ResourceManager.GetString("AuotMergerOrderWaitMessage", Culture); }
         }
     }
 }

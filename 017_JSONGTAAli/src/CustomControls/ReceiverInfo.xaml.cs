@@ -14,11 +14,11 @@ using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
-using static JSON.GTA.Lang;
+using JSON.GTA.Lang;
 using JSON.GTA.Utilities;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Formats = JSON.GTA.Logistics.Formats;
+using Formats = JSON.GTA.Lang.Formats;
 
 namespace JSON.GTA.Ali.CustomControls
 {
