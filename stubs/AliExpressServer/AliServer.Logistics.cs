@@ -17,10 +17,10 @@ namespace AliExpressServer
     {
         private void AddLogisticsRoutes()
         {
+            _routes["api.getPdfsByCloudPrint"] = GetPdfsByCloudPrint;
             _routes["api.getOnlineLogisticsInfo"] = GetOnlineLogisticsInfo;
             _routes["api.createWarehouseOrder"] = CreateWarehouseOrder;
             _routes["api.getPrintInfos"] = GetPrintInfos;
-            _routes["api.getPdfsByCloudPrint"] = GetPdfsByCloudPrint;
         }
 
         private IEnumerable<JObject> LogisticsOrders(Shop shop)
@@ -111,6 +111,13 @@ namespace AliExpressServer
             }
         }
 
+        private static JToken ParseJson(string text)
+        {
+            if (string.IsNullOrWhiteSpace(text))
+                return null;
+            try { return JToken.Parse(text); } catch (Newtonsoft.Json.JsonException) { return null; }
+        }
+
         /// <summary>
         /// Cainiao cloud print: one print document per logistics order (found by its LP number or
         /// tracking number): the document id, the receiver's order, the tracking number and channel, the
@@ -145,13 +152,6 @@ namespace AliExpressServer
                 results.Add(new JObject { { "print_data", document.ToString(Newtonsoft.Json.Formatting.None) } });
             }
             return new JObject { { "result_list", results } };
-        }
-
-        private static JToken ParseJson(string text)
-        {
-            if (string.IsNullOrWhiteSpace(text))
-                return null;
-            try { return JToken.Parse(text); } catch (Newtonsoft.Json.JsonException) { return null; }
         }
     }
 }
