@@ -28,19 +28,19 @@ namespace JSON.GTA.Ali.BLL
         }
 
         /// <summary>
-        /// 以下包裹保存失败：{0}
-        /// </summary>
-        public static string UpdatePackagesFail
-        {
-            get { return ResourceManager.GetString("UpdatePackagesFail", Culture); }
-        }
-
-        /// <summary>
         /// 日期格式不正确，例如：{0:yyyy-MM-dd HH:mm:ss}
         /// </summary>
         public static string InvalidDateTimeFormat
         {
             get { return ResourceManager.GetString("InvalidDateTimeFormat", Culture); }
+        }
+
+        /// <summary>
+        /// 以下包裹保存失败：{0}
+        /// </summary>
+        public static string UpdatePackagesFail
+        {
+            get { return ResourceManager.GetString("UpdatePackagesFail", Culture); }
         }
 
         /// <summary>
