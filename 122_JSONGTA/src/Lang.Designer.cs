@@ -28,6 +28,22 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// 正在下载订单...
+        /// </summary>
+        public static string DownloadOrderMessage
+        {
+            get { return ResourceManager.GetString("DownloadOrderMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 正在自动合并订单...
+        /// </summary>
+        public static string AuotMergerOrderWaitMessage
+        {
+            get { return ResourceManager.GetString("AuotMergerOrderWaitMessage", Culture); }
+        }
+
+        /// <summary>
         /// 正在刷新线上物流方式，请稍后...
         /// </summary>
         public static string RefreshOnlineLogisticsMessage
