@@ -45,6 +45,15 @@ namespace JSON.GTA.Controls
             set { SetValue(IsShowProperty, value); }
         }
 
+        /// <summary>
+        /// 同 IsShow（017 ProductTrafficControls 用此名）
+        /// </summary>
+        public bool IsShowProgress
+        {
+            get { return IsShow; }
+            set { IsShow = value; }
+        }
+
         public string Message
         {
             get { return (string)GetValue(MessageProperty); }

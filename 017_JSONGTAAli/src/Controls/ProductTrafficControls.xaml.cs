@@ -2,6 +2,7 @@ using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
+using JSON.GTA.BasicLibrary;
 using System.Windows;
 using System.Windows.Controls;
 

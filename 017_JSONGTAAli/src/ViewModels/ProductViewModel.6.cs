@@ -71,9 +71,9 @@ namespace JSON.GTA.Ali.ViewModels
                                     // The English entry is taken with FirstOrDefault and
                                     // dereferenced directly, so the dialog's data must contain
                                     // English whenever there are main pictures.
-                                    if (!string.IsNullOrWhiteSpace(imagesQueren.datas.FirstOrDefault(o => o.TargetLang==LanguagesEnum.English).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == imagesList[i].ImageUri && o.Type == ImagesDataType.Images)?.TranslatedImagesUrl))
+                                    if (!string.IsNullOrWhiteSpace(imagesQueren.datas.FirstOrDefault(o => o.TargetLang==LanguagesEnum.English).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == imagesList[i].ImageUri && o.Type == ImagesDataType.Main)?.TranslatedImagesUrl))
                                     {
-                                        imagesList[i] = AliProductImage.Create(imagesQueren.datas.FirstOrDefault(o => o.TargetLang == LanguagesEnum.English).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == imagesList[i].ImageUri && o.Type == ImagesDataType.Images).TranslatedImagesUrl);
+                                        imagesList[i] = AliProductImage.Create(imagesQueren.datas.FirstOrDefault(o => o.TargetLang == LanguagesEnum.English).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == imagesList[i].ImageUri && o.Type == ImagesDataType.Main).TranslatedImagesUrl);
                                     }
                                 }
                                 i++;
@@ -92,9 +92,9 @@ namespace JSON.GTA.Ali.ViewModels
                             {
                                 if (!string.IsNullOrWhiteSpace(item.CustomImage?.ImageUri))
                                 {
-                                    if (!string.IsNullOrWhiteSpace(imagesQueren.datas.FirstOrDefault(o => o.TargetLang == LanguagesEnum.English).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == item.CustomImage.ImageUri && o.Type == ImagesDataType.Images)?.TranslatedImagesUrl))
+                                    if (!string.IsNullOrWhiteSpace(imagesQueren.datas.FirstOrDefault(o => o.TargetLang == LanguagesEnum.English).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == item.CustomImage.ImageUri && o.Type == ImagesDataType.Main)?.TranslatedImagesUrl))
                                     {
-                                        item.CustomImage = AliProductImage.Create(imagesQueren.datas.FirstOrDefault(o => o.TargetLang == LanguagesEnum.English).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == item.CustomImage.ImageUri && o.Type == ImagesDataType.Images)?.TranslatedImagesUrl);
+                                        item.CustomImage = AliProductImage.Create(imagesQueren.datas.FirstOrDefault(o => o.TargetLang == LanguagesEnum.English).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == item.CustomImage.ImageUri && o.Type == ImagesDataType.Main)?.TranslatedImagesUrl);
                                     }
                                 }
                             }
@@ -133,9 +133,9 @@ namespace JSON.GTA.Ali.ViewModels
 
                                                     if (image != null && !string.IsNullOrWhiteSpace(image.ImgUrl))
                                                     {
-                                                        if (!string.IsNullOrWhiteSpace(imagesQueren.datas.FirstOrDefault(o => o.TargetLang == TargelianData).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Images)?.TranslatedImagesUrl))
+                                                        if (!string.IsNullOrWhiteSpace(imagesQueren.datas.FirstOrDefault(o => o.TargetLang == TargelianData).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Main)?.TranslatedImagesUrl))
                                                         {
-                                                            image.ImgUrl = imagesQueren.datas.FirstOrDefault(o => o.TargetLang == TargelianData).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Images)?.TranslatedImagesUrl;
+                                                            image.ImgUrl = imagesQueren.datas.FirstOrDefault(o => o.TargetLang == TargelianData).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Main)?.TranslatedImagesUrl;
                                                         }
                                                     }
                                                 }
@@ -152,9 +152,9 @@ namespace JSON.GTA.Ali.ViewModels
 
                                                     if (image != null && !string.IsNullOrWhiteSpace(image.ImgUrl))
                                                     {
-                                                        if (!string.IsNullOrWhiteSpace(imagesQueren.datas.FirstOrDefault(o => o.TargetLang == TargelianData).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Images)?.TranslatedImagesUrl))
+                                                        if (!string.IsNullOrWhiteSpace(imagesQueren.datas.FirstOrDefault(o => o.TargetLang == TargelianData).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Main)?.TranslatedImagesUrl))
                                                         {
-                                                            image.ImgUrl = imagesQueren.datas.FirstOrDefault(o => o.TargetLang == TargelianData).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Images)?.TranslatedImagesUrl;
+                                                            image.ImgUrl = imagesQueren.datas.FirstOrDefault(o => o.TargetLang == TargelianData).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Main)?.TranslatedImagesUrl;
                                                         }
                                                     }
                                                 }
@@ -181,9 +181,9 @@ namespace JSON.GTA.Ali.ViewModels
 
                                                     if (image != null && !string.IsNullOrWhiteSpace(image.ImgUrl))
                                                     {
-                                                        if (!string.IsNullOrWhiteSpace(imagesQueren.datas.FirstOrDefault(o => o.TargetLang == TargelianData).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Images)?.TranslatedImagesUrl))
+                                                        if (!string.IsNullOrWhiteSpace(imagesQueren.datas.FirstOrDefault(o => o.TargetLang == TargelianData).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Main)?.TranslatedImagesUrl))
                                                         {
-                                                            image.ImgUrl = imagesQueren.datas.FirstOrDefault(o => o.TargetLang == TargelianData).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Images)?.TranslatedImagesUrl;
+                                                            image.ImgUrl = imagesQueren.datas.FirstOrDefault(o => o.TargetLang == TargelianData).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Main)?.TranslatedImagesUrl;
                                                         }
                                                     }
                                                 }
@@ -200,9 +200,9 @@ namespace JSON.GTA.Ali.ViewModels
 
                                                     if (image != null && !string.IsNullOrWhiteSpace(image.ImgUrl))
                                                     {
-                                                        if (!string.IsNullOrWhiteSpace(imagesQueren.datas.FirstOrDefault(o => o.TargetLang == TargelianData).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Images)?.TranslatedImagesUrl))
+                                                        if (!string.IsNullOrWhiteSpace(imagesQueren.datas.FirstOrDefault(o => o.TargetLang == TargelianData).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Main)?.TranslatedImagesUrl))
                                                         {
-                                                            image.ImgUrl = imagesQueren.datas.FirstOrDefault(o => o.TargetLang == TargelianData).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Images)?.TranslatedImagesUrl;
+                                                            image.ImgUrl = imagesQueren.datas.FirstOrDefault(o => o.TargetLang == TargelianData).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Main)?.TranslatedImagesUrl;
                                                         }
                                                     }
                                                 }
@@ -230,13 +230,13 @@ namespace JSON.GTA.Ali.ViewModels
 
                                                     if (!string.IsNullOrWhiteSpace(match.Groups[1].Value))
                                                     {
-                                                        if (!string.IsNullOrWhiteSpace(imagesQueren.datas.FirstOrDefault(o=>o.TargetLang==TargelianData).SelectChecked.FirstOrDefault(o=>o.InitialImagesUrl==match.Groups[1].Value&&o.Type==ImagesDataType.Images)?.TranslatedImagesUrl))
+                                                        if (!string.IsNullOrWhiteSpace(imagesQueren.datas.FirstOrDefault(o=>o.TargetLang==TargelianData).SelectChecked.FirstOrDefault(o=>o.InitialImagesUrl==match.Groups[1].Value&&o.Type==ImagesDataType.Main)?.TranslatedImagesUrl))
                                                         {
                                                             // Replace swaps every occurrence of the URL text in
                                                             // the HTML, not only the src attribute. If the same
                                                             // picture appears several times, every copy becomes
                                                             // the translated URL.
-                                                            ddd.Contents = ddd.Contents.Replace(match.Groups[1].Value, imagesQueren.datas.FirstOrDefault(o => o.TargetLang == TargelianData).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == match.Groups[1].Value && o.Type == ImagesDataType.Images)?.TranslatedImagesUrl);
+                                                            ddd.Contents = ddd.Contents.Replace(match.Groups[1].Value, imagesQueren.datas.FirstOrDefault(o => o.TargetLang == TargelianData).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == match.Groups[1].Value && o.Type == ImagesDataType.Main)?.TranslatedImagesUrl);
                                                         }
                                                     }
                                                 }
