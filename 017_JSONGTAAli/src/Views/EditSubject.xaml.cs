@@ -87,8 +87,8 @@ namespace JSON.GTA.Ali.Views
                 textBox.IsEnabled = false;
                 // The target language is fixed to Ru whatever language the box is for. The result
                 // is written back through the binding, so it goes into the CommonModel.
-                var to = LanguagesEnum.Ru;
-                new JSON.GTA.BLL.TranslatorBLL(AppContext.CurrentShop, _viewModel.AliProduct.ProductId).AsyncTranslate(textBox.Text, LanguagesEnum.zh_cn, to, new Action<bool, string>((isSuccess, result) =>
+                var to = LanguagesEnum.Russian;
+                new JSON.GTA.BLL.TranslatorBLL(AppContext.CurrentShop, _viewModel.AliProduct.ProductId).AsyncTranslate(textBox.Text, LanguagesEnum.Chinese, to, new Action<bool, string>((isSuccess, result) =>
                 {
                     if (isSuccess)
                     {
@@ -262,7 +262,7 @@ namespace JSON.GTA.Ali.Views
                     Regex regex = new Regex("^[\\x00-\\x7F]*$");
                     if (!regex.IsMatch(str))
                     {
-                        str = new TranslatorBLL(AppContext.CurrentShop, AliProduct.ProductId).Translate(str, LanguagesEnum.zh_cn, LanguagesEnum.Ru, null);
+                        str = new TranslatorBLL(AppContext.CurrentShop, AliProduct.ProductId).Translate(str, LanguagesEnum.Chinese, LanguagesEnum.Russian, null);
                     }
 
                     foreach (var item in SubjectList)
@@ -272,7 +272,7 @@ namespace JSON.GTA.Ali.Views
                             // Every target is translated from the Ru text rather than directly
                             // from English or Chinese. The en_US entry itself is never
                             // overwritten.
-                            item.Key.Value = new TranslatorBLL().Translate(str, LanguagesEnum.Ru, LocaleTransitionMethod.Convert(item.Key.Name), null);
+                            item.Key.Value = new TranslatorBLL().Translate(str, LanguagesEnum.Russian, LocaleTransitionMethod.Convert(item.Key.Name), null);
                         }
                     }
                 }
