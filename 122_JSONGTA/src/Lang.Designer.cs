@@ -28,6 +28,62 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// 正在下载订单...
+        /// </summary>
+        public static string DownloadOrderMessage
+        {
+            get { return ResourceManager.GetString("DownloadOrderMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 正在自动合并订单...
+        /// </summary>
+        public static string AuotMergerOrderWaitMessage
+        {
+            get { return ResourceManager.GetString("AuotMergerOrderWaitMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 正在刷新线上物流方式，请稍后...
+        /// </summary>
+        public static string RefreshOnlineLogisticsMessage
+        {
+            get { return ResourceManager.GetString("RefreshOnlineLogisticsMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 请选择物流方式
+        /// </summary>
+        public static string ErrorMessageForShippingWayEmptyValue
+        {
+            get { return ResourceManager.GetString("ErrorMessageForShippingWayEmptyValue", Culture); }
+        }
+
+        /// <summary>
+        /// 追踪网址格式不正确
+        /// </summary>
+        public static string ErrorUriMessage
+        {
+            get { return ResourceManager.GetString("ErrorUriMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 数据已修改，是否保存？
+        /// </summary>
+        public static string WhetherToSaveTheDatas
+        {
+            get { return ResourceManager.GetString("WhetherToSaveTheDatas", Culture); }
+        }
+
+        /// <summary>
+        /// 正在保存订单的物流信息...{0:0}%
+        /// </summary>
+        public static string AliUpdateOrderShippingInfoProcess
+        {
+            get { return ResourceManager.GetString("AliUpdateOrderShippingInfoProcess", Culture); }
+        }
+
+        /// <summary>
         /// 将清除店铺的授权信息，清除后需要重新授权。
         /// </summary>
         public static string ClearTokenInfo

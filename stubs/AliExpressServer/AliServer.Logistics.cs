@@ -20,6 +20,10 @@ namespace AliExpressServer
             _routes["api.getOnlineLogisticsInfo"] = GetOnlineLogisticsInfo;
             _routes["api.createWarehouseOrder"] = CreateWarehouseOrder;
             _routes["api.getPrintInfos"] = GetPrintInfos;
+            _routes["api.getPdfsByCloudPrint"] = GetPdfsByCloudPrint;
+            _routes["api.getPrintInfosOss"] = GetPrintInfosOss;
+            _routes["aliexpress.logistics.redefining.querytrackingresult"] = QueryTrackingResult;
+            _routes["api.queryLogisticsInfo"] = QueryLogisticsInfo;
         }
 
         private IEnumerable<JObject> LogisticsOrders(Shop shop)
@@ -108,6 +112,86 @@ namespace AliExpressServer
                 document.Close();
                 return new JObject { { "body", System.Convert.ToBase64String(stream.ToArray()) } };
             }
+        }
+
+        /// <summary>
+        /// Cainiao cloud print: one print document per logistics order (found by its LP number or
+        /// tracking number): the document id, the receiver's order, the tracking number and channel, the
+        /// template's extend data, and with print_detail the order's products.
+        /// </summary>
+        private JObject GetPdfsByCloudPrint(Shop shop, Dictionary<string, string> parameters)
+        {
+            var queries = (ParseJson(Get(parameters, "warehouse_order_query_d_t_os")) as JArray ?? new JArray()).OfType<JObject>().ToList();
+            if (queries.Count == 0)
+                throw new ApiError("isv.logistics-id-required", "international_logistics_id is required");
+            bool detail = Get(parameters, "print_detail") == "true";
+            var results = new JArray();
+            foreach (JObject query in queries)
+            {
+                string id = (string)query["international_logistics_id"];
+                JObject logisticsOrder = LogisticsOrders(shop).FirstOrDefault(l => !string.IsNullOrEmpty(id) && ((string)l["lp_number"] == id || (string)l["international_logistics_num"] == id));
+                if (logisticsOrder == null)
+                    throw new ApiError("isv.logistics-order-not-found", "logistics order " + id + " not found");
+                var document = new JObject
+                {
+                    { "documentID", id },
+                    { "trade_order_id", logisticsOrder["trade_order_id"] },
+                    { "tracking_number", logisticsOrder["international_logistics_num"] },
+                    { "channel", logisticsOrder["international_logistics_type"] },
+                    { "extend_data", query["extend_data"] },
+                };
+                if (detail)
+                {
+                    JObject order = Find(shop.Orders, "id", (long)logisticsOrder["trade_order_id"]);
+                    document["products"] = order == null ? new JArray() : (order["childOrderList"] ?? new JArray()).DeepClone();
+                }
+                results.Add(new JObject { { "print_data", document.ToString(Newtonsoft.Json.Formatting.None) } });
+            }
+            return new JObject { { "result_list", results } };
+        }
+
+        /// <summary>
+        /// The labels' download addresses: the stand-in keeps no file store, so a known number gets an entry without
+        /// an address (the program then asks api.getPrintInfos for the PDF itself) and an unknown one an error.
+        /// </summary>
+        private JObject GetPrintInfosOss(Shop shop, Dictionary<string, string> parameters)
+        {
+            var orders = LogisticsOrders(shop).ToList();
+            var list = (ParseJson(Get(parameters, "warehouseOrderQueryDTOs")) as JArray ?? new JArray())
+                .Select(q => (string)q["internationalLogisticsId"]).Where(n => !string.IsNullOrEmpty(n))
+                .Select(n => orders.Any(l => (string)l["international_logistics_num"] == n)
+                    ? new JObject { { "international_logistics_id", n } }
+                    : new JObject { { "international_logistics_id", n }, { "error_msg", "tracking number " + n + " not found" } });
+            return new JObject { { "result_list", new JArray(list) } };
+        }
+
+        /// <summary>
+        /// A shipment's tracking events: the logistics order with this tracking number (logistics_no) of the order
+        /// (out_ref) and its "tracking_events" ({event_date, event_desc, signed}); none for a number it does not know.
+        /// </summary>
+        private JObject QueryTrackingResult(Shop shop, Dictionary<string, string> parameters)
+        {
+            string number = Get(parameters, "logistics_no");
+            long orderId = Long(parameters, "out_ref");
+            JObject logisticsOrder = LogisticsOrders(shop).FirstOrDefault(l => (string)l["international_logistics_num"] == number
+                && (orderId == 0 || (long?)l["trade_order_id"] == orderId));
+            var events = logisticsOrder == null ? new JArray() : (JArray)(logisticsOrder["tracking_events"] ?? new JArray()).DeepClone();
+            return new JObject { { "details", events }, { "result_success", logisticsOrder != null } };
+        }
+
+        /// <summary>
+        /// The shop's logistics orders counted by logistics service, with their fees added up.
+        /// </summary>
+        private JObject QueryLogisticsInfo(Shop shop, Dictionary<string, string> parameters)
+        {
+            var list = LogisticsOrders(shop).GroupBy(l => (string)l["international_logistics_type"] ?? string.Empty)
+                .Select(g => new JObject
+                {
+                    { "international_logistics_type", g.Key },
+                    { "total_qty", g.Count() },
+                    { "total_freight", g.Sum(l => l["logistics_fee"] is JObject fee ? (double?)fee["amount"] ?? 0 : (double?)l["logistics_fee"] ?? 0) },
+                });
+            return new JObject { { "result_list", new JArray(list) } };
         }
 
         private static JToken ParseJson(string text)
