@@ -23,64 +23,64 @@ namespace JSON.GTA.Ali.BLL
 
             switch (name)
             {
-                case Ali.Entity.CategoryName.CAllCategory:
+                case Ali.Entity.CategoryName.All:
                     this.Title = Lang.OrderCategoryForAllTitle;
-                    this.Group = Entity.OrderGroup.Unkonwn;
+                    this.Group = Entity.OrderGroup.Query;
                     break;
-                case Ali.Entity.CategoryName.CNone:
+                case Ali.Entity.CategoryName.None:
                     this.Title = Lang.OrderCategoryForNoneTitle;
-                    this.LocalState = Ali.Entity.AliOrderLocalState.WaitPrint;
-                    this.Group = JSON.GTA.Ali.Entity.OrderGroup.Exception;
+                    this.LocalState = Ali.Entity.AliOrderLocalState.None;
+                    this.Group = JSON.GTA.Ali.Entity.OrderGroup.Other;
                     break;
-                case Ali.Entity.CategoryName.CCaiNiao:
+                case Ali.Entity.CategoryName.CaiNiao:
                     this.Title = Lang.CaiNiaoTitle;
                     this.LocalState = Ali.Entity.AliOrderLocalState.CaiNiao;
-                    this.Group = JSON.GTA.Ali.Entity.OrderGroup.Exception;
+                    this.Group = JSON.GTA.Ali.Entity.OrderGroup.Other;
                     break;
-                case Ali.Entity.CategoryName.CWaitSend:
+                case Ali.Entity.CategoryName.WaitSend:
                     this.Title = Lang.OrderCategoryForWaitSendTitle;
                     this.LocalState = Ali.Entity.AliOrderLocalState.WaitSend;
-                    this.Group = JSON.GTA.Ali.Entity.OrderGroup.Normal;
+                    this.Group = JSON.GTA.Ali.Entity.OrderGroup.Processor;
                     break;
-                case Ali.Entity.CategoryName.CPackDelivery:
+                case Ali.Entity.CategoryName.PackDelivery:
                     this.Title = Lang.OrderCategoryForPackDeliveryTitle;
-                    this.LocalState = Ali.Entity.AliOrderLocalState.PackDeliver;
-                    this.Group = JSON.GTA.Ali.Entity.OrderGroup.Normal;
+                    this.LocalState = Ali.Entity.AliOrderLocalState.PackDelivery;
+                    this.Group = JSON.GTA.Ali.Entity.OrderGroup.Processor;
                     break;
-                case Ali.Entity.CategoryName.CSendOff:
+                case Ali.Entity.CategoryName.SendOff:
                     this.Title = Lang.OrderCategoryForSendOffTitle;
-                    this.LocalState = Ali.Entity.AliOrderLocalState.Sign;
-                    this.Group = JSON.GTA.Ali.Entity.OrderGroup.Normal;
+                    this.LocalState = Ali.Entity.AliOrderLocalState.SendOff;
+                    this.Group = JSON.GTA.Ali.Entity.OrderGroup.Processor;
                     break;
-                case Ali.Entity.CategoryName.CFinish:
+                case Ali.Entity.CategoryName.Finish:
                     this.Title = Lang.OrderCategoryForFinishTitle;
                     this.LocalState = Ali.Entity.AliOrderLocalState.Finish;
-                    this.Group = JSON.GTA.Ali.Entity.OrderGroup.Normal;
+                    this.Group = JSON.GTA.Ali.Entity.OrderGroup.Processor;
                     break;
-                case Ali.Entity.CategoryName.CException:
+                case Ali.Entity.CategoryName.Exception:
                     this.Title = Lang.OrderCategoryForExceptionTitle;
-                    this.Group = JSON.GTA.Ali.Entity.OrderGroup.Exception;
+                    this.Group = JSON.GTA.Ali.Entity.OrderGroup.Other;
                     break;
                 case Ali.Entity.CategoryName.SendFail:
                     this.Title = Lang.SendFailTitle;
                     this.LocalState = Entity.AliOrderLocalState.SendFail;
-                    this.Group = Entity.OrderGroup.Normal;
+                    this.Group = Entity.OrderGroup.Processor;
                     break;
                 // The three sub-states of "packed" have no LocalState, so Filter skips them past
                 // the LocalState branch and into the tracking-number checks.
                 case Ali.Entity.CategoryName.WaitApply:
                     this.Title = Lang.WaitApplyTitle;
-                    this.Group = Entity.OrderGroup.Normal;
+                    this.Group = Entity.OrderGroup.Processor;
                     this.IsChildState = true;
                     break;
                 case Ali.Entity.CategoryName.WaitAllot:
                     this.Title = Lang.WaitAllotTitle;
-                    this.Group = Entity.OrderGroup.Normal;
+                    this.Group = Entity.OrderGroup.Processor;
                     this.IsChildState = true;
                     break;
                 case Ali.Entity.CategoryName.ApplySuccess:
                     this.Title = Lang.ApplySuccessTitle;
-                    this.Group = Entity.OrderGroup.Normal;
+                    this.Group = Entity.OrderGroup.Processor;
                     this.IsChildState = true;
                     break;
                 default:
@@ -157,7 +157,7 @@ namespace JSON.GTA.Ali.BLL
             if (order != null)
             {
                 // This tab accepts every non-null order. A null order gets false in every tab.
-                if (this.CategoryName == Ali.Entity.CategoryName.CAllCategory)
+                if (this.CategoryName == Ali.Entity.CategoryName.All)
                 {
                     return true;
                 }
@@ -194,18 +194,18 @@ namespace JSON.GTA.Ali.BLL
                             && isVisibilityVirtualDeliver
                             && MSOrderBLL.IsException(order))
                         {
-                            return this.LocalState.Value == Ali.Entity.AliOrderLocalState.PackDeliver;
+                            return this.LocalState.Value == Ali.Entity.AliOrderLocalState.PackDelivery;
                         }
                         return order.LocalState == this.LocalState.Value
                             && !MSOrderBLL.IsException(order);
                     }
-                    else if (this.CategoryName == Ali.Entity.CategoryName.CException)
+                    else if (this.CategoryName == Ali.Entity.CategoryName.Exception)
                     {
                         // This tab has no LocalState, so it must be checked after the LocalState
                         // branch.
                         return MSOrderBLL.IsException(order);
                     }
-                    else if ((order.LocalState == Ali.Entity.AliOrderLocalState.PackDeliver
+                    else if ((order.LocalState == Ali.Entity.AliOrderLocalState.PackDelivery
                         && (!MSOrderBLL.IsException(order)
                             || (order.Marks != null
                             && order.Marks.Contains(m => m.SeqId == 5)
@@ -265,18 +265,18 @@ namespace JSON.GTA.Ali.BLL
         {
             return new Category[]
             {
-                new Category(Ali.Entity.CategoryName.CAllCategory),
-                new Category(Ali.Entity.CategoryName.CWaitSend),
-                new Category(Ali.Entity.CategoryName.CPackDelivery),
+                new Category(Ali.Entity.CategoryName.All),
+                new Category(Ali.Entity.CategoryName.WaitSend),
+                new Category(Ali.Entity.CategoryName.PackDelivery),
                 new Category(Entity.CategoryName.WaitApply),
                 new Category(Entity.CategoryName.WaitAllot),
                 new Category(Entity.CategoryName.ApplySuccess),
                 new Category(JSON.GTA.Ali.Entity.CategoryName.SendFail),
-                new Category(Ali.Entity.CategoryName.CSendOff),
-                new Category(Ali.Entity.CategoryName.CFinish),
-                new Category(Ali.Entity.CategoryName.CException),
-                new Category(Ali.Entity.CategoryName.CNone),
-                new Category(Ali.Entity.CategoryName.CCaiNiao),
+                new Category(Ali.Entity.CategoryName.SendOff),
+                new Category(Ali.Entity.CategoryName.Finish),
+                new Category(Ali.Entity.CategoryName.Exception),
+                new Category(Ali.Entity.CategoryName.None),
+                new Category(Ali.Entity.CategoryName.CaiNiao),
             };
         }
     }

@@ -336,7 +336,7 @@ namespace JSON.GTA.Ali.BLL
         /// </summary>
         /// <param name="orderList"></param>
         /// <returns>返回订单包裹及对应的物流信息集合</returns>
-        public Dictionary<OrderPacketInfo, LogisticsInfo[]> GetLogisticsInfoForOnlie(AliOrder[] orderList, bool isRetrunAll, out int successCount)
+        public Dictionary<OrderPacketInfo, LogisticsInfo[]> GetLogisticsInfoForOnlie(AliOrder[] orderList, bool isRetrunAll, ref int successCount)
         {
             successCount = 0;
             Dictionary<OnlineShop, List<AliOnlineDelivery>> logisticsinfoTemp = new Dictionary<OnlineShop, List<AliOnlineDelivery>>();

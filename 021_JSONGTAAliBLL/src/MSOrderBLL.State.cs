@@ -92,6 +92,14 @@ namespace JSON.GTA.Ali.BLL
         }
 
         /// <summary>
+        /// An order in the exception tab (it carries an exception mark).
+        /// </summary>
+        public static bool IsException(AliOrder order)
+        {
+            return order != null && order.IsMarksContaiException;
+        }
+
+        /// <summary>
         /// Over every associated AliExpress shop.
         /// </summary>
         public static MSOrderBLL CreateInstance()

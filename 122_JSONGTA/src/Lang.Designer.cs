@@ -1010,5 +1010,102 @@ namespace JSON.GTA
         {
             get { return ResourceManager.GetString("InitializingIssueMessageFormat", Culture); }
         }
+    
+
+        /// <summary>
+        /// 全部订单
+        /// </summary>
+        public static string OrderCategoryForAllTitle
+        {
+            get { return ResourceManager.GetString("OrderCategoryForAllTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 其它订单
+        /// </summary>
+        public static string OrderCategoryForNoneTitle
+        {
+            get { return ResourceManager.GetString("OrderCategoryForNoneTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 菜鸟海外仓
+        /// </summary>
+        public static string CaiNiaoTitle
+        {
+            get { return ResourceManager.GetString("CaiNiaoTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 等待发货
+        /// </summary>
+        public static string OrderCategoryForWaitSendTitle
+        {
+            get { return ResourceManager.GetString("OrderCategoryForWaitSendTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 打包发货
+        /// </summary>
+        public static string OrderCategoryForPackDeliveryTitle
+        {
+            get { return ResourceManager.GetString("OrderCategoryForPackDeliveryTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 已发货
+        /// </summary>
+        public static string OrderCategoryForSendOffTitle
+        {
+            get { return ResourceManager.GetString("OrderCategoryForSendOffTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 已完成
+        /// </summary>
+        public static string OrderCategoryForFinishTitle
+        {
+            get { return ResourceManager.GetString("OrderCategoryForFinishTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 异常订单
+        /// </summary>
+        public static string OrderCategoryForExceptionTitle
+        {
+            get { return ResourceManager.GetString("OrderCategoryForExceptionTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 发货失败
+        /// </summary>
+        public static string SendFailTitle
+        {
+            get { return ResourceManager.GetString("SendFailTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 等待申请运单号
+        /// </summary>
+        public static string WaitApplyTitle
+        {
+            get { return ResourceManager.GetString("WaitApplyTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 等待分配运单号
+        /// </summary>
+        public static string WaitAllotTitle
+        {
+            get { return ResourceManager.GetString("WaitAllotTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 申请成功
+        /// </summary>
+        public static string ApplySuccessTitle
+        {
+            get { return ResourceManager.GetString("ApplySuccessTitle", Culture); }
+        }
     }
 }

@@ -240,5 +240,34 @@ namespace Ali.Tests
                 }
             }
         }
+    
+
+        [Fact]
+        public void OrderPageTabsSortOrdersByLocalStateExceptionMarkAndTrackingNumber()
+        {
+            // MSOrderManage's tabs (MSOrderBLL.Categories, Category.Filter): an exception order leaves its state's tab for the
+            // exception tab; a packed order is waiting for a number, waiting for allocation (LP number) or applied
+            var tabs = Category.CreateCategories();
+            Func<CategoryName, Category> tab = name => tabs.Single(c => c.CategoryName == name);
+            var waiting = new AliOrder(null) { LocalState = AliOrderLocalState.WaitSend };
+            Assert.True(tab(CategoryName.WaitSend).Filter(waiting, false, false, false));
+            Assert.False(tab(CategoryName.Exception).Filter(waiting, false, false, false));
+            waiting.Marks = new JSON.GTA.API.Contract.MarkCollection(new[] { new JSON.GTA.API.Contract.MemberMark { SeqId = 40, MType = JSON.GTA.API.Contract.MarkType.Exception } });
+            Assert.False(tab(CategoryName.WaitSend).Filter(waiting, false, false, false));
+            Assert.True(tab(CategoryName.Exception).Filter(waiting, false, false, false));
+            Assert.True(tab(CategoryName.All).Filter(waiting, false, false, false));
+
+            var packed = new AliOrder(null) { LocalState = AliOrderLocalState.PackDelivery };
+            var package = new OrderPacketInfo(packed);
+            packed.OrderPacketInfoList = new[] { package };
+            Assert.True(tab(CategoryName.WaitApply).Filter(packed, false, false, false));
+            Assert.False(tab(CategoryName.WaitAllot).Filter(packed, false, false, false));
+            package.TrackingNumber = "LP00012345";
+            Assert.True(tab(CategoryName.WaitAllot).Filter(packed, false, false, false));
+            Assert.False(tab(CategoryName.ApplySuccess).Filter(packed, false, false, false));
+            package.TrackingNumber = "RB123456789CN";
+            Assert.True(tab(CategoryName.ApplySuccess).Filter(packed, false, false, false));
+            Assert.False(tab(CategoryName.WaitApply).Filter(packed, false, false, false));
+        }
     }
 }
