@@ -35,9 +35,9 @@ namespace JSON.GTA.Ali.BLL
         public event EventHandler OnSelectedLogisticsStatusChanged;
 
         /// <summary>
-        /// 优选物流：每次 5 个订单，完成后逐个保存优选渠道
+        /// 优选物流：每次 5 个订单，完成后逐个保存优选渠道；返回这些订单（017 MSOrderManage 按订单号取回包裹）
         /// </summary>
-        public void SelectedLogistics(List<AliOrder> orders, bool isSelected)
+        public List<AliOrder> SelectedLogistics(List<AliOrder> orders, bool isSelected)
         {
             using (var task = new Multitask<AliOrder, AliOrder>(5, orders.ToArray(), order =>
             {
@@ -49,6 +49,7 @@ namespace JSON.GTA.Ali.BLL
                 task.StatusChanged += OnSelectedLogisticsStatusChanged;
                 task.WaitAll();
             }
+            return orders;
         }
 
         /// <summary>
@@ -63,6 +64,7 @@ namespace JSON.GTA.Ali.BLL
                 rules.RefreshNoAsy();
             }
             var enabled = rules.ChannelRules.Where(r => r.IsEnable).OrderBy(r => r.Priority).ToArray();
+            var unmatched = new List<string>();
             foreach (var packet in order.OrderPacketInfoList ?? new OrderPacketInfo[0])
             {
                 if (!isSelected && !string.IsNullOrWhiteSpace(packet.PreferredChannel))
@@ -86,7 +88,12 @@ namespace JSON.GTA.Ali.BLL
                 packet.PreferredChannel = best == null ? null : best.Name;
                 packet.PreferredChannelId = best == null ? 0 : best.SeqId;
                 packet.EstimateFreight = best == null ? 0 : bestFreight;
+                if (best == null)
+                {
+                    unmatched.Add(packet.PackageCode);
+                }
             }
+            order.PreferredMessage = unmatched.Count == 0 ? null : "没有符合的物流渠道：" + string.Join("、", unmatched.Where(c => !string.IsNullOrWhiteSpace(c)));
             DALFactory.EnsureInstance.CreateMSOrderDAL().UpdateOrderPreferredChannel(order.CurrentShop, new[] { order });
         }
 
