@@ -28,6 +28,62 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// 正在下载订单...
+        /// </summary>
+        public static string DownloadOrderMessage
+        {
+            get { return ResourceManager.GetString("DownloadOrderMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 正在自动合并订单...
+        /// </summary>
+        public static string AuotMergerOrderWaitMessage
+        {
+            get { return ResourceManager.GetString("AuotMergerOrderWaitMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 正在刷新线上物流方式，请稍后...
+        /// </summary>
+        public static string RefreshOnlineLogisticsMessage
+        {
+            get { return ResourceManager.GetString("RefreshOnlineLogisticsMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 请选择物流方式
+        /// </summary>
+        public static string ErrorMessageForShippingWayEmptyValue
+        {
+            get { return ResourceManager.GetString("ErrorMessageForShippingWayEmptyValue", Culture); }
+        }
+
+        /// <summary>
+        /// 追踪网址格式不正确
+        /// </summary>
+        public static string ErrorUriMessage
+        {
+            get { return ResourceManager.GetString("ErrorUriMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 数据已修改，是否保存？
+        /// </summary>
+        public static string WhetherToSaveTheDatas
+        {
+            get { return ResourceManager.GetString("WhetherToSaveTheDatas", Culture); }
+        }
+
+        /// <summary>
+        /// 正在保存订单的物流信息...{0:0}%
+        /// </summary>
+        public static string AliUpdateOrderShippingInfoProcess
+        {
+            get { return ResourceManager.GetString("AliUpdateOrderShippingInfoProcess", Culture); }
+        }
+
+        /// <summary>
         /// 将清除店铺的授权信息，清除后需要重新授权。
         /// </summary>
         public static string ClearTokenInfo
@@ -1009,6 +1065,103 @@ namespace JSON.GTA
         public static string InitializingIssueMessageFormat
         {
             get { return ResourceManager.GetString("InitializingIssueMessageFormat", Culture); }
+        }
+    
+
+        /// <summary>
+        /// 全部订单
+        /// </summary>
+        public static string OrderCategoryForAllTitle
+        {
+            get { return ResourceManager.GetString("OrderCategoryForAllTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 其它订单
+        /// </summary>
+        public static string OrderCategoryForNoneTitle
+        {
+            get { return ResourceManager.GetString("OrderCategoryForNoneTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 菜鸟海外仓
+        /// </summary>
+        public static string CaiNiaoTitle
+        {
+            get { return ResourceManager.GetString("CaiNiaoTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 等待发货
+        /// </summary>
+        public static string OrderCategoryForWaitSendTitle
+        {
+            get { return ResourceManager.GetString("OrderCategoryForWaitSendTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 打包发货
+        /// </summary>
+        public static string OrderCategoryForPackDeliveryTitle
+        {
+            get { return ResourceManager.GetString("OrderCategoryForPackDeliveryTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 已发货
+        /// </summary>
+        public static string OrderCategoryForSendOffTitle
+        {
+            get { return ResourceManager.GetString("OrderCategoryForSendOffTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 已完成
+        /// </summary>
+        public static string OrderCategoryForFinishTitle
+        {
+            get { return ResourceManager.GetString("OrderCategoryForFinishTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 异常订单
+        /// </summary>
+        public static string OrderCategoryForExceptionTitle
+        {
+            get { return ResourceManager.GetString("OrderCategoryForExceptionTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 发货失败
+        /// </summary>
+        public static string SendFailTitle
+        {
+            get { return ResourceManager.GetString("SendFailTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 等待申请运单号
+        /// </summary>
+        public static string WaitApplyTitle
+        {
+            get { return ResourceManager.GetString("WaitApplyTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 等待分配运单号
+        /// </summary>
+        public static string WaitAllotTitle
+        {
+            get { return ResourceManager.GetString("WaitAllotTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 申请成功
+        /// </summary>
+        public static string ApplySuccessTitle
+        {
+            get { return ResourceManager.GetString("ApplySuccessTitle", Culture); }
         }
     }
 }
