@@ -20,10 +20,8 @@ namespace Ali.Tests
         {
             using (var standIn = new StandIn())
             {
-                standIn.Server.AddProduct(StandIn.ShopIdentity, JObject.Parse("{productId:501,subject:'Scarf',productStatusType:'onSelling',categoryId:11}"));
-                standIn.Server.AddProduct(StandIn.ShopIdentity, JObject.Parse("{productId:502,subject:'Hat',productStatusType:'onSelling',categoryId:11}"));
-                var bll = Product.EnsureInstance(standIn.Shop, false);
-                bll.DownloadAll(true, default(ProductOnlineState[]), null, null);
+                var bll = standIn.DownloadProducts(JObject.Parse("{productId:501,subject:'Scarf',productStatusType:'onSelling',categoryId:11}"),
+                    JObject.Parse("{productId:502,subject:'Hat',productStatusType:'onSelling',categoryId:11}"));
                 var products = bll.SummaryProducts.OrderBy(p => p.ProductId).Select(p => bll.GetLocalProductById(p.ID)).ToArray();
                 DateTime time = DateTime.Now.AddDays(1);
 

@@ -18,10 +18,8 @@ namespace Ali.Tests
         {
             using (var standIn = new StandIn())
             {
-                standIn.Server.AddProduct(StandIn.ShopIdentity, JObject.Parse("{productId:401,subject:'Scarf',productStatusType:'onSelling',categoryId:11}"));
-                standIn.Server.AddProduct(StandIn.ShopIdentity, JObject.Parse("{productId:402,subject:'Hat',productStatusType:'onSelling',categoryId:11}"));
-                var bll = Product.EnsureInstance(standIn.Shop, false);
-                bll.DownloadAll(true, default(ProductOnlineState[]), null, null);
+                var bll = standIn.DownloadProducts(JObject.Parse("{productId:401,subject:'Scarf',productStatusType:'onSelling',categoryId:11}"),
+                    JObject.Parse("{productId:402,subject:'Hat',productStatusType:'onSelling',categoryId:11}"));
                 AliProductItem scarf = bll.SummaryProducts.Single(p => p.ProductId == 401);
                 AliProductItem hat = bll.SummaryProducts.Single(p => p.ProductId == 402);
 

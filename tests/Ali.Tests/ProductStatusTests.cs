@@ -20,10 +20,7 @@ namespace Ali.Tests
             using (var standIn = new StandIn())
             {
                 var scarf = JObject.Parse("{productId:601,subject:'Scarf',productStatusType:'onSelling',categoryId:11}");
-                standIn.Server.AddProduct(StandIn.ShopIdentity, scarf);
-                standIn.Server.AddProduct(StandIn.ShopIdentity, JObject.Parse("{productId:602,subject:'Hat',productStatusType:'onSelling',categoryId:11}"));
-                var bll = Product.EnsureInstance(standIn.Shop, false);
-                bll.DownloadAll(true, default(ProductOnlineState[]), null, null);
+                var bll = standIn.DownloadProducts(scarf, JObject.Parse("{productId:602,subject:'Hat',productStatusType:'onSelling',categoryId:11}"));
 
                 bll.OfflineAeProducts(new long[] { 601 });
                 Assert.ThrowsAny<JSON.GTA.Exceptions.ApiException>(() => bll.OfflineAeProducts(new long[] { 602, 699 }));

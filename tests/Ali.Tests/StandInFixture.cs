@@ -3,9 +3,11 @@ using System.Configuration;
 using System.IO;
 using System.Threading;
 using AliExpressServer;
+using Product = JSON.GTA.Ali.BLL.Product;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.API.Contract;
 using JSON.GTA.Entity;
+using Newtonsoft.Json.Linq;
 
 namespace Ali.Tests
 {
@@ -54,6 +56,18 @@ namespace Ali.Tests
         public OnlineShop Shop { get; private set; }
 
         public string Folder { get; private set; }
+
+        /// <summary>
+        /// The shop's product list after the stand-in was given these products and all of them were downloaded.
+        /// </summary>
+        public Product DownloadProducts(params JObject[] products)
+        {
+            foreach (JObject product in products)
+                Server.AddProduct(ShopIdentity, product);
+            var bll = Product.EnsureInstance(Shop, false);
+            bll.DownloadAll(true, default(ProductOnlineState[]), null, null);
+            return bll;
+        }
 
 
         public void Dispose()
