@@ -18,6 +18,10 @@ namespace JSON.GTA.Controls
         NumberCustom = 3,
         Array = 4,
         Custom = 5,
+        /// <summary>
+        /// 其他：按值本身筛选（ObjectFilterItem；017 BatchSKUSub 的规格属性列）
+        /// </summary>
+        其他 = 6,
     }
 
     /// <summary>

@@ -211,4 +211,32 @@ namespace Ali.Tests
             }
         }
     }
+
+    /// <summary>
+    /// The product page's picture upload (017 ALiImages, as the editor and the page's image download
+    /// use it): local pictures go into the shop's photo bank, addresses stay; a repeat upload answers
+    /// the bank's address of the same picture.
+    /// </summary>
+    [Collection("stand-in")]
+    public class ProductPictureUploadTests
+    {
+        [Fact]
+        public void LocalPicturesAreReplacedByThePhotoBankAddressesAndAddressesStay()
+        {
+            using (var standIn = new StandIn())
+            {
+                string picture = System.IO.Path.Combine(standIn.Folder, "red.jpg");
+                System.IO.File.WriteAllBytes(picture, new byte[] { 1, 2, 3, 4 });
+                var images = new JSON.GTA.Ali.ViewModels.ALiImages(standIn.Shop);
+
+                string[] result = images.Aliimages(new[] { picture, "https://ae01.example/9.jpg", picture });
+
+                Assert.StartsWith("https://", result[0]);
+                Assert.Equal("https://ae01.example/9.jpg", result[1]);
+                Assert.Equal(result[0], result[2]);
+                Assert.Single(standIn.Server.GetShop(StandIn.ShopIdentity).Photos);
+            }
+        }
+    }
 }
+

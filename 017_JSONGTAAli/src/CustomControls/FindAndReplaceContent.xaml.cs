@@ -1,5 +1,5 @@
 using JSON.GTA.Ali.Controls;
-using JSON.GTA.Ali.Views.ProductCustomInfo;
+using static JSON.GTA.Ali.Views.ProductCustomInfo;
 using JSON.GTA.ControlLibrary;
 using System;
 using System.Collections.Generic;

@@ -77,14 +77,14 @@ namespace JSON.GTA.Ali.ViewModels
             UploadImageResult uploadImageResult = _imageAPI.UploadImage(imageURL, DateTime.Now.ToString("'P'yyyyMMddHHmm"), null);
             switch (uploadImageResult.Status)
             {
-                case UploadImageStatus.ImagebankIsFull:
+                case UploadImageStatus.NOCAPACITY:
                     throw new ImageBankFullException(uploadImageResult.PhotobankTotalSize, uploadImageResult.PhotobankUsedSize);
                 // This status is handled the same way as a successful upload, and PhotobankUrl is
                 // taken from the result.
-                case UploadImageStatus.NoPermissionsToVisit:
+                case UploadImageStatus.DUPLICATE:
                     imageURL = uploadImageResult.PhotobankUrl;
                     return true;
-                case UploadImageStatus.IsSuccessful:
+                case UploadImageStatus.SUCCESS:
                     imageURL = uploadImageResult.PhotobankUrl;
                     return true;
                 default:

@@ -24,6 +24,9 @@ using System.Web;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
+using JSON.GTA.Utilities;
+using Product = JSON.GTA.Ali.BLL.Product;
+using ExchangeRate = JSON.GTA.Entity.ExchangeRate;
 
 namespace JSON.GTA.Ali.ViewModels
 {
@@ -134,7 +137,7 @@ namespace JSON.GTA.Ali.ViewModels
 				{
 					// The data access object and the loaded product list are resolved per target
 					// shop. A null product means that shop's list is not loaded in memory.
-					IProductDAL productDAL = DALFactory.EnsureInstance.CreateProductDAL(shop);
+					IProductDAL productDAL = DAL.DALFactory.EnsureInstance.CreateProductDAL(shop);
 					task.CheckIsPause();
 					task.Message = $"正在导出产品至店铺【{shop.Nickname}】…";
 					Product product = null;
@@ -385,7 +388,7 @@ namespace JSON.GTA.Ali.ViewModels
         private static MarketingProductNew[] GetProductDatas()
         {
             return ConvterToMarketingProduct((from m in Product.EnsureInstance(AppContext.CurrentShop, false).SummaryProducts
-                                              where m.OnlineState == ProductOnlineState.OnSelling
+                                              where m.OnlineState == ProductOnlineState.onSelling
                                               select m).ToList().ToArray());
         }
 
@@ -472,7 +475,7 @@ namespace JSON.GTA.Ali.ViewModels
         private static List<MarketingProductNew> RandomProduct(int number, MarketingProductNew[] MarketingProduct)
         {
             List<AliProductItem> list = (from m in Product.EnsureInstance(AppContext.CurrentShop, false).SummaryProducts
-                                         where m.OnlineState == ProductOnlineState.OnSelling
+                                         where m.OnlineState == ProductOnlineState.onSelling
                                          select m).ToList();
             List<AliProductItem> list2 = new List<AliProductItem>();
             List<int> list3 = new List<int>();

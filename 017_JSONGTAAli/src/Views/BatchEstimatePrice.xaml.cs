@@ -12,6 +12,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Windows;
+using JSON.GTA.BasicLibrary;
 
 namespace JSON.GTA.Ali.Views
 {
@@ -161,41 +162,41 @@ namespace JSON.GTA.Ali.Views
         private void Export_Click(object sender, RoutedEventArgs e)
         {
             var exportColumn = new List<JSON.GTA.Excel.ExportColumn>() {
-                new JSON.GTA.Excel.ExportColumn(ExcelColumnType.TEXT){  Title="本地序号（不可修改）",                   IsSelected=true},
+                new JSON.GTA.Excel.ExportColumn(ExcelColumnType.String){  Title="本地序号（不可修改）",                   IsSelected=true},
             };
 
             // The variant ID column is written only in SKU mode. Import uses it together with
             // ProId to find the exact variant.
             if (_isSku)
             {
-                exportColumn.Add(new JSON.GTA.Excel.ExportColumn(ExcelColumnType.TEXT) { Title = "规格属性ID（不可修改）", IsSelected = true });
+                exportColumn.Add(new JSON.GTA.Excel.ExportColumn(ExcelColumnType.String) { Title = "规格属性ID（不可修改）", IsSelected = true });
             }
 
-            exportColumn.Add(new JSON.GTA.Excel.ExportColumn(ExcelColumnType.TEXT) { Title = "标题", IsSelected = true });
-            exportColumn.Add(new JSON.GTA.Excel.ExportColumn(ExcelColumnType.TEXT) { Title = "Sku", IsSelected = true });
+            exportColumn.Add(new JSON.GTA.Excel.ExportColumn(ExcelColumnType.String) { Title = "标题", IsSelected = true });
+            exportColumn.Add(new JSON.GTA.Excel.ExportColumn(ExcelColumnType.String) { Title = "Sku", IsSelected = true });
 
             // cost_fixed and cost_temp price from cost, so they need both the cost-profit ratio
             // and the fixed profit. The other types price from the selling-profit share.
             // GetExcelMappingColumn repeats this split so that import reads the same columns.
             if (_viewModel.EstimateType == SelectEstimateType.cost_fixed || _viewModel.EstimateType == SelectEstimateType.cost_temp)
             {
-                exportColumn.Add(new JSON.GTA.Excel.ExportColumn(ExcelColumnType.TEXT) { Title = "成本利润", IsSelected = true });
-                exportColumn.Add(new JSON.GTA.Excel.ExportColumn(ExcelColumnType.TEXT) { Title = "固定利润", IsSelected = true });
+                exportColumn.Add(new JSON.GTA.Excel.ExportColumn(ExcelColumnType.String) { Title = "成本利润", IsSelected = true });
+                exportColumn.Add(new JSON.GTA.Excel.ExportColumn(ExcelColumnType.String) { Title = "固定利润", IsSelected = true });
             }
             else
             {
-                exportColumn.Add(new JSON.GTA.Excel.ExportColumn(ExcelColumnType.TEXT) { Title = "销售利润", IsSelected = true });
+                exportColumn.Add(new JSON.GTA.Excel.ExportColumn(ExcelColumnType.String) { Title = "销售利润", IsSelected = true });
             }
 
 
-            exportColumn.Add(new JSON.GTA.Excel.ExportColumn(ExcelColumnType.TEXT) { Title = "平台佣金", IsSelected = true });
-            exportColumn.Add(new JSON.GTA.Excel.ExportColumn(ExcelColumnType.TEXT) { Title = "采购成本", IsSelected = true });
+            exportColumn.Add(new JSON.GTA.Excel.ExportColumn(ExcelColumnType.String) { Title = "平台佣金", IsSelected = true });
+            exportColumn.Add(new JSON.GTA.Excel.ExportColumn(ExcelColumnType.String) { Title = "采购成本", IsSelected = true });
 
             // The freight column exists only for the *_fixed estimate types. The same condition is
             // repeated in GetExcelMappingColumn.
             if (_viewModel.EstimateType == SelectEstimateType.cost_fixed || _viewModel.EstimateType == SelectEstimateType.sell_fixed)
             {
-                exportColumn.Add(new JSON.GTA.Excel.ExportColumn(ExcelColumnType.TEXT) { Title = "运费成本", IsSelected = true });
+                exportColumn.Add(new JSON.GTA.Excel.ExportColumn(ExcelColumnType.String) { Title = "运费成本", IsSelected = true });
             }
 
             this.Excel_fresh(

@@ -16,7 +16,7 @@ namespace JSON.GTA.Ali.Views
             // SelectImg ends up holding one of these display strings, so a caller has to compare
             // against the same lang texts.
             this.cmbSelectImg.ItemsSource = new string[] { lang.AllMainImg, lang.FirstMainImg };
-            this.listBox.ItemsSource = new MarketImageType[] { MarketImageType.Size11, MarketImageType.Size34 };
+            this.listBox.ItemsSource = new MarketImageType[] { MarketImageType.WhiteImage, MarketImageType.MarketImage };
         }
 
         private void Cancel_Click(object sender, RoutedEventArgs e)

@@ -565,7 +565,7 @@ namespace JSON.GTA.Ali.Views
                         {
                             foreach (var property in item.Product.PropertyList)
                             {
-                                if (property.Attribute != null && property.Attribute.AttributeShowTypeValue == AliProductAttributeShowTypes.INPUT)
+                                if (property.Attribute != null && property.Attribute.AttributeShowTypeValue == AliProductAttributeShowTypes.input)
                                 {
                                     setPropertyList(property.Attribute.DisplayName, property.AttrValue, false);                                    
                                 }

@@ -369,7 +369,7 @@ namespace JSON.GTA.Ali.Views
         {
             if (this._isConfirmColse)
             {
-                bool? bresult = JSON.GTA.ControlLibrary.MessageBoxHelper.ConfirmYesNoCancel(JSON.GTA.Ali.Views.lang.ConfirmIsSavedExit);
+                bool? bresult = JSON.GTA.ControlLibrary.MessageBoxHelper.ConfirmYesNoCancel(JSON.GTA.Ali.lang.ConfirmIsSavedExit);
 
                 if (bresult.HasValue)
                 {

@@ -242,7 +242,7 @@ namespace JSON.GTA.Ali.Views
         {
             // Key hook events are shared across tabs. Only events for the product management tab
             // are handled.
-            if (sender.GTATab != GTAWindowTab.ProductManage)
+            if (sender.GTATab != GTAWindowTab.Product)
             {
                 return;
             }

@@ -233,7 +233,7 @@ namespace JSON.GTA.Ali.Views
             if (this.IsSelected)
             {
                 List<long> ids = new List<long>();
-                ids.AddRange(this.SelectedItems.Select(p => p.Product.ID));
+                ids.AddRange(this.SelectedItems.Select(p => (long)p.Product.ID));
                 JSON.GTA.Utilities.ClipboardUtility.SetText(string.Join(Environment.NewLine, ids));
             }
         }

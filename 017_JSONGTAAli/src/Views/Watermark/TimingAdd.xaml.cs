@@ -118,7 +118,7 @@ namespace JSON.GTA.Ali.Views.Watermark
 
         private void MenuItem_Click(object sender, RoutedEventArgs e)
         {
-            AddWatermark add = new AddWatermark(viewModel.OnlineShop, (WatermarkSetting)null, (WatermarkSetting)null);
+            AddWatermark add = new AddWatermark(viewModel.OnlineShop, (Utilities.WatermarkSetting)null, (Utilities.WatermarkSetting)null);
             add.ShowDialog();
         }
 
