@@ -21,11 +21,6 @@ namespace JSON.GTA.Ali.DAL
         /// </summary>
         bool Save(AliProduct product);
 
-        /// <summary>
-        /// 店铺商品库中最大的本地编号（没有商品时为 0）：不经 021 Product 直接存进别的店铺时，新商品取它加一
-        /// </summary>
-        int GetMaxProductLocalId();
-
         void UpdateCategoryAndProperty(AliProduct product);
 
         /// <summary>
@@ -213,11 +208,6 @@ namespace JSON.GTA.Ali.DAL
                 { "MARKS", product.Marks == null ? null : ToJson(product.Marks.ToArray()) },
                 { "DATA", ToJson(product) },
             };
-        }
-
-        public int GetMaxProductLocalId()
-        {
-            return Read(connection => Convert.ToInt32(Db.Scalar(connection, "SELECT IFNULL(MAX([ID]), 0) FROM [ALI_PRODUCT]") ?? 0));
         }
 
         public bool Save(AliProduct product)
