@@ -4,6 +4,7 @@ using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Entity;
 using JSON.GTA.Excel;
+using JSON.GTA.Tasks;
 using JSON.GTA.Utilities;
 
 namespace JSON.GTA.Ali.ViewModels
@@ -22,6 +23,33 @@ namespace JSON.GTA.Ali.ViewModels
         /// 销售单位（UnitNameSelect 按单位编号取名称）
         /// </summary>
         private readonly UnitBLL _unit = UnitBLL.Instance;
+
+        /// <summary>
+        /// 按产品编号下载线上产品（覆盖本地）：在任务中逐个下载，一个失败不影响其余的，结束时报告成功与失败的个数
+        /// </summary>
+        public void DownloadByProductIds(long[] productIds)
+        {
+            TaskEngine.AddTask(new GTATask(string.Format("{0}下载指定的产品", CurrentShop), new Action<long[], GTATask>(DownloadByProductIdsTask), true, true, new object[] { productIds }));
+        }
+
+        private void DownloadByProductIdsTask(long[] productIds, GTATask task)
+        {
+            int failed = 0;
+            for (int i = 0; i < productIds.Length; i++)
+            {
+                task.CheckIsPause();
+                task.Message = string.Format("正在下载第 {0}/{1} 个产品…", i + 1, productIds.Length);
+                try
+                {
+                    _productBLL.DownloadByProductIds(productIds[i]);
+                }
+                catch (Exception)
+                {
+                    failed++;
+                }
+            }
+            task.Message = string.Format("下载完成：成功 {0} 个，失败 {1} 个", productIds.Length - failed, failed);
+        }
 
         /// <summary>
         /// 把一张图片存进产品的文件夹：文件名为图片种类与序号（再加上 SKU 的名称部分），扩展名取自图片地址，没有时为 .jpg；

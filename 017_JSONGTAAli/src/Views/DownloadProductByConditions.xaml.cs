@@ -150,7 +150,7 @@ using System.Windows.Controls;
         // Flattens the group tree to two levels: top groups get level 1 and are flagged IsChild
         // when they have children, then each child follows its parent at level 2.
         this.Groups =     new List<ProductGroupInfos>();
-        proViewModel.GroupBLL.Datas.ForEach(
+        proViewModel.GroupBLL.Datas.ToList().ForEach(
           b =>
           {
             this.Groups.Add(new ProductGroupInfos(1, b.Id, b.Name)
@@ -202,8 +202,8 @@ using System.Windows.Controls;
                    ProductOnlineState.onSelling,
                     ProductOnlineState.offline,
                     ProductOnlineState.auditing,
-                    ProductOnlineState.auditFailed,
-                    ProductOnlineState.draft
+                    ProductOnlineState.editingRequired,
+                    ProductOnlineState.draft_box
                  };
         }
       }
@@ -289,9 +289,9 @@ using System.Windows.Controls;
           // and queued as its own task. If draft was the only status picked, DownStatusPro still
           // runs with an empty array.
           var statusList = this.SelectProductStatus?.Cast<ProductOnlineState>()?.ToList();
-          if (statusList.Contains(ProductOnlineState.draft))
+          if (statusList.Contains(ProductOnlineState.draft_box))
           {
-            statusList.Remove(ProductOnlineState.draft);
+            statusList.Remove(ProductOnlineState.draft_box);
             this.DownDraftBoxPro();
           }
           // Group id 0 named "全部分组" is passed as the all-groups filter for the status path.
@@ -305,7 +305,7 @@ using System.Windows.Controls;
                              {
                                ProductOnlineState.onSelling,
                                 ProductOnlineState.offline,
-                                ProductOnlineState.auditFailed,
+                                ProductOnlineState.editingRequired,
                                 ProductOnlineState.auditing
                              },
                              new AliProductGroup(this.SelectGroup.GroupId, this.SelectGroup.GroupName, null), isConver);
@@ -325,7 +325,7 @@ using System.Windows.Controls;
         var itask =
           new JSON.GTA.Tasks.GTATask(string.Format("{0}同步速卖通的铺货数据", this.ProViewModel.CurrentShop),
                                      new Action<ProductOnlineState?, JSON.GTA.Tasks.GTATask>(
-                                                this.ProViewModel.ProductBLL.Download1688Product), true, true, ProductOnlineState.draft);
+                                                this.ProViewModel.ProductBLL.Download1688Product), true, true, ProductOnlineState.draft_box);
         JSON.GTA.Tasks.TaskEngine.AddTask(itask);
       }
 

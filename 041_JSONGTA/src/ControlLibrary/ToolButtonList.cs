@@ -22,9 +22,9 @@ namespace JSON.GTA.ControlLibrary
         /// <summary>
         /// 工具按键
         /// </summary>
-        public System.Collections.Generic.IEnumerable<ToolButton> Tools
+        public System.Collections.Generic.IEnumerable<MenuItem> Tools
         {
-            get { return System.Linq.Enumerable.OfType<ToolButton>(Items); }
+            get { return System.Linq.Enumerable.OfType<MenuItem>(Items); }
         }
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace JSON.GTA.ControlLibrary
         {
             if (!keepNew)
             {
-                foreach (ToolButton tool in Tools)
+                foreach (ToolButton tool in System.Linq.Enumerable.OfType<ToolButton>(Items))
                     tool.IsNew = false;
             }
             Items.Refresh();
