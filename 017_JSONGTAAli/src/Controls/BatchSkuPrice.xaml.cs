@@ -39,9 +39,9 @@ namespace JSON.GTA.Ali.Controls
 
             // Separate arrays feed the two combo boxes, so changing the price mode never changes
             // the stock mode; index 0 (None) is the default.
-            calcMode.ItemsSource = new[] { CalcMode.None, CalcMode.Add, CalcMode.Subtract, CalcMode.Multiply, CalcMode.Divide };
+            calcMode.ItemsSource = new[] { CalcMode.None, CalcMode.Add, CalcMode.Substract, CalcMode.Multiple, CalcMode.Devided };
             calcMode.SelectedIndex = 0;
-            cbInventoryMode.ItemsSource = new[] { CalcMode.None, CalcMode.Add, CalcMode.Subtract, CalcMode.Multiply, CalcMode.Divide };
+            cbInventoryMode.ItemsSource = new[] { CalcMode.None, CalcMode.Add, CalcMode.Substract, CalcMode.Multiple, CalcMode.Devided };
             cbInventoryMode.SelectedIndex = 0;
 
             _attrItems = new List<AttrItem>();
