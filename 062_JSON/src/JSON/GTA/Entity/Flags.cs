@@ -298,6 +298,14 @@ namespace JSON.GTA.Entity
         /// </summary>
         BrowserImage = OnlineBank,
         /// <summary>
+        /// 产品编辑的营销图：在线图片（Product.6）
+        /// </summary>
+        Aliimages = Online,
+        /// <summary>
+        /// 产品编辑的营销图：店铺图片银行（ImageManage.NewSelectOnlineImages）
+        /// </summary>
+        ManageUrl = OnlineBank,
+        /// <summary>
         /// 网络图片链接（126 Wish 产品编辑）
         /// </summary>
         Network = Online
