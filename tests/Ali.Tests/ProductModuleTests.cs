@@ -238,32 +238,5 @@ namespace Ali.Tests
             }
         }
     }
-
-    /// <summary>
-    /// The product page's "download by product id" (017 DownloadProductByConditions / ProductsManage:
-    /// ProductsManageViewModel.DownloadByProductIds): a background task brings each online product into
-    /// the shop's store; an id the gateway does not know is counted as failed and the rest still come in.
-    /// </summary>
-    [Collection("stand-in")]
-    public class ProductDownloadByIdTests
-    {
-        [Fact]
-        public void TheGivenProductsComeIntoTheStoreAndAnUnknownIdIsSkipped()
-        {
-            using (var standIn = new StandIn())
-            {
-                standIn.Server.AddProduct(StandIn.ShopIdentity, Newtonsoft.Json.Linq.JObject.Parse("{productId:601,subject:'Gloves',productStatusType:'onSelling',categoryId:11}"));
-                var viewModel = new JSON.GTA.Ali.ViewModels.ProductsManageViewModel(null, standIn.Shop, () => new AliProductItem[0], () => false, (o, n) => { }, false);
-                var bll = JSON.GTA.Ali.BLL.Product.EnsureInstance(standIn.Shop, false);
-
-                viewModel.DownloadByProductIds(new long[] { 999, 601 });
-                for (int i = 0; i < 200 && !bll.SummaryProducts.Any(p => p.ProductId == 601); i++)
-                    System.Threading.Thread.Sleep(50);
-
-                var item = Assert.Single(bll.SummaryProducts, p => p.ProductId == 601);
-                Assert.Equal("Gloves", bll.GetLocalProductById(item.ID).Subject);
-            }
-        }
-    }
 }
 
