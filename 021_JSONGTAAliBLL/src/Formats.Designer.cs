@@ -28,19 +28,19 @@ namespace JSON.GTA.Ali.BLL
         }
 
         /// <summary>
-        /// 正在处理({0:0.00}%)……（017 PublishProductForField 逐个处理产品时的进度）
-        /// </summary>
-        public static string OperatingSchedule
-        {
-            get { return ResourceManager.GetString("OperatingSchedule", Culture); }
-        }
-
-        /// <summary>
         /// 日期格式不正确，例如：{0:yyyy-MM-dd HH:mm:ss}
         /// </summary>
         public static string InvalidDateTimeFormat
         {
             get { return ResourceManager.GetString("InvalidDateTimeFormat", Culture); }
+        }
+
+        /// <summary>
+        /// 正在处理({0:0.00}%)……（017 PublishProductForField 逐个处理产品时的进度）
+        /// </summary>
+        public static string OperatingSchedule
+        {
+            get { return ResourceManager.GetString("OperatingSchedule", Culture); }
         }
 
         /// <summary>

@@ -20,6 +20,30 @@ namespace JSON.GTA
         public static global::System.Globalization.CultureInfo Culture { get; set; }
 
         /// <summary>
+        /// 定时发布：产品管理页搜索树中定时发布的分区（017 ProductsManage 按它切换到定时任务列表）
+        /// </summary>
+        public static string TimerPush
+        {
+            get { return ResourceManager.GetString("TimerPush", Culture); }
+        }
+
+        /// <summary>
+        /// 产品导入完成：产品导入任务结束时的消息（017 ProductsManage）
+        /// </summary>
+        public static string ProductPmsTaskOver
+        {
+            get { return ResourceManager.GetString("ProductPmsTaskOver", Culture); }
+        }
+
+        /// <summary>
+        /// 正在加载产品详情……：加载产品详情时的进度消息（017 ProductsManage）
+        /// </summary>
+        public static string ProductDetailLoadingMessage
+        {
+            get { return ResourceManager.GetString("ProductDetailLoadingMessage", Culture); }
+        }
+
+        /// <summary>
         /// 请至少选择一个分组
         /// </summary>
         public static string MustSelectAGroup
@@ -1009,30 +1033,6 @@ namespace JSON.GTA
         public static string InitializingIssueMessageFormat
         {
             get { return ResourceManager.GetString("InitializingIssueMessageFormat", Culture); }
-        }
-
-        /// <summary>
-        /// 定时发布：产品管理页搜索树中定时发布的分区（017 ProductsManage 按它切换到定时任务列表）
-        /// </summary>
-        public static string TimerPush
-        {
-            get { return ResourceManager.GetString("TimerPush", Culture); }
-        }
-
-        /// <summary>
-        /// 产品导入完成：产品导入任务结束时的消息（017 ProductsManage）
-        /// </summary>
-        public static string ProductPmsTaskOver
-        {
-            get { return ResourceManager.GetString("ProductPmsTaskOver", Culture); }
-        }
-
-        /// <summary>
-        /// 正在加载产品详情……：加载产品详情时的进度消息（017 ProductsManage）
-        /// </summary>
-        public static string ProductDetailLoadingMessage
-        {
-            get { return ResourceManager.GetString("ProductDetailLoadingMessage", Culture); }
         }
     }
 }
