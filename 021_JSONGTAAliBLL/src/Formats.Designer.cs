@@ -36,19 +36,19 @@ namespace JSON.GTA.Ali.BLL
         }
 
         /// <summary>
-        /// 正在处理({0:0.00}%)……（017 PublishProductForField 逐个处理产品时的进度）
-        /// </summary>
-        public static string OperatingSchedule
-        {
-            get { return ResourceManager.GetString("OperatingSchedule", Culture); }
-        }
-
-        /// <summary>
         /// 正在刷新产品类目……
         /// </summary>
         public static string RefreshProductCategory
         {
             get { return ResourceManager.GetString("RefreshProductCategory", Culture); }
+        }
+
+        /// <summary>
+        /// 正在处理({0:0.00}%)……（017 PublishProductForField 逐个处理产品时的进度）
+        /// </summary>
+        public static string OperatingSchedule
+        {
+            get { return ResourceManager.GetString("OperatingSchedule", Culture); }
         }
     }
 }
