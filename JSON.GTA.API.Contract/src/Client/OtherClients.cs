@@ -378,6 +378,16 @@ namespace JSON.GTA.API.Contract.Client
         {
             return Invoke<PlusResponse<List<SkuPairingModel>>>("ExportAnyAll", new { request });
         }
+
+        public PageResult List(ListRequest request)
+        {
+            return Invoke<PageResult>("List", new { request });
+        }
+
+        public ResponseBase<bool> Delete(long[] ids)
+        {
+            return Invoke<ResponseBase<bool>>("Delete", new { ids });
+        }
     }
 
     /// <summary>
@@ -427,6 +437,11 @@ namespace JSON.GTA.API.Contract.Client
         public bool Update(LanShouPeople people)
         {
             return Invoke<bool>("Update", new { people });
+        }
+
+        public bool Delete(int seqId)
+        {
+            return Invoke<bool>("Delete", new { seqId });
         }
     }
 
