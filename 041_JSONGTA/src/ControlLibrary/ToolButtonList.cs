@@ -22,9 +22,9 @@ namespace JSON.GTA.ControlLibrary
         /// <summary>
         /// 工具按键
         /// </summary>
-        public System.Collections.Generic.IEnumerable<MenuItem> Tools
+        public ItemCollection Tools
         {
-            get { return System.Linq.Enumerable.OfType<MenuItem>(Items); }
+            get { return Items; }
         }
 
         /// <summary>
