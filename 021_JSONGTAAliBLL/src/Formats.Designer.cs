@@ -50,5 +50,13 @@ namespace JSON.GTA.Ali.BLL
         {
             get { return ResourceManager.GetString("RefreshProductCategory", Culture); }
         }
+
+        /// <summary>
+        /// 正在处理({0:0.00}%)……（017 PublishProductForField 逐个处理产品时的进度）
+        /// </summary>
+        public static string OperatingSchedule
+        {
+            get { return ResourceManager.GetString("OperatingSchedule", Culture); }
+        }
     }
 }

@@ -28,6 +28,19 @@ namespace JSON.GTA.ControlLibrary
         }
 
         /// <summary>
+        /// 按键的可用与显示改变后重排工具栏（017 ProductsManage 切换定时发布视图后）；keepNew 为假时去掉按键的“新”标记
+        /// </summary>
+        public void RefreshItems(bool keepNew)
+        {
+            if (!keepNew)
+            {
+                foreach (ToolButton tool in System.Linq.Enumerable.OfType<ToolButton>(Items))
+                    tool.IsNew = false;
+            }
+            Items.Refresh();
+        }
+
+        /// <summary>
         /// 将带 KeyName 的按键（含子项）加入快捷键集合
         /// </summary>
         public void AddKeyList()
