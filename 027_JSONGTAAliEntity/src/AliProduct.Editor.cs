@@ -35,7 +35,7 @@ namespace JSON.GTA.Ali.Entity
         [JsonIgnore]
         public Locale[] Locales
         {
-            get { return (Locale[])Enum.GetValues(typeof(Locale)); }
+            get { return ((Locale[])Enum.GetValues(typeof(Locale))).Where(l => l >= 0).ToArray(); }
         }
 
         /// <summary>
