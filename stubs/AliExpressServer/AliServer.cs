@@ -14,7 +14,7 @@ using Newtonsoft.Json.Linq;
 namespace AliExpressServer
 {
     /// <summary>
-    /// Stand-in for the AliExpress open API gateway (the real one can't be had). An HttpListener on
+    /// Stand-in for the AliExpress open API gateway (the real one can't be had). Served through StandInServer on
     /// 127.0.0.1 answers POST/GET {prefix}param2/1/aliexpress.open/{api}/{appKey}: it checks the
     /// _aop_signature (HMAC-SHA1 of "param2/1/aliexpress.open/{api}/{appKey}" plus the sorted
     /// name+value pairs, keyed with the app secret) and answers from the orders, products and
