@@ -544,6 +544,14 @@ namespace JSON.GTA.Ali.Entity
         }
 
         /// <summary>
+        /// The first product's image (017 SelectViewOrder's 首图 column).
+        /// </summary>
+        public string FirestProductImage
+        {
+            get { return this._orderProducts == null ? null : this._orderProducts.Select(p => p.ProductImageUrl).FirstOrDefault(); }
+        }
+
+        /// <summary>
         /// 商品种数
         /// </summary>
         public int OrderProductCount

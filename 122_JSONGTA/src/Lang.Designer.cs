@@ -92,6 +92,38 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// 只能输入英文字符
+        /// </summary>
+        public static string OnlyEnglishCharactersMessage
+        {
+            get { return ResourceManager.GetString("OnlyEnglishCharactersMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 货源
+        /// </summary>
+        public static string ProductSourceTitle
+        {
+            get { return ResourceManager.GetString("ProductSourceTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 确定
+        /// </summary>
+        public static string OK
+        {
+            get { return ResourceManager.GetString("OK", Culture); }
+        }
+
+        /// <summary>
+        /// 没有找到该产品的货源
+        /// </summary>
+        public static string NotFindProductSourceMessage
+        {
+            get { return ResourceManager.GetString("NotFindProductSourceMessage", Culture); }
+        }
+
+        /// <summary>
         /// 数据已修改，是否保存？
         /// </summary>
         public static string WhetherToSaveTheDatas

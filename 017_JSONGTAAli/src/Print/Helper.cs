@@ -17,6 +17,7 @@ using JSON.GTA.Controls;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 using JSON.GTA.Exceptions;
+using Image = System.Windows.Controls.Image;
 
 namespace JSON.GTA.Ali.Print
 {
@@ -302,7 +303,7 @@ namespace JSON.GTA.Ali.Print
         /// Print use is allowed only if verification passes once for each distinct shop among the
         /// orders. The loop stops at the first failure. An empty order array leaves the flag false.
         /// </summary>
-        void printPreview_Authentication(object sender, Controls.Print.AuthenticationEventArgs e)
+        void printPreview_Authentication(object sender, JSON.GTA.Controls.Print.AuthenticationEventArgs e)
         {
             bool flag = false;
             foreach (var shop in _orderDatas.Select(i => i.CurrentShop).Distinct())

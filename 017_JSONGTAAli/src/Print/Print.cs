@@ -1,4 +1,5 @@
 using FastReport.Utils;
+using JSON.GTA.BLL;
 using JSON.GTA.Entity;
 using System;
 using System.Collections.Generic;
@@ -17,7 +18,7 @@ namespace JSON.GTA.Ali.Print
 		private System.Windows.Window _owner;
 		private System.Drawing.Printing.PrinterSettings _reportSetting;
 		private string _configFile;
-		private Controls.Print.PrintConfig _config;
+		private JSON.GTA.Controls.Print.PrintConfig _config;
 		private string _reportFile;
 		private DataSet _dataSource;
 		private Dictionary<string, object> _parameters;

@@ -15,7 +15,7 @@ namespace JSON.GTA.Ali.ViewModel
     {
         #region 字段
 
-        private readonly JSON.GTA.Entity.ONLINE_SHOP _currentShop;
+        private readonly JSON.GTA.Entity.OnlineShop _currentShop;
         private readonly bool _isNew;
         private readonly AliOrderProduct _orderProduct;
         private readonly AliOrderProductSkuProperty _defaultSku;
@@ -40,7 +40,7 @@ namespace JSON.GTA.Ali.ViewModel
         /// Shared setup for both modes; the shop is required because the SKU lookup and the save
         /// both run against it.
         /// </summary>
-        private AliOrderProductViewModel(JSON.GTA.Entity.ONLINE_SHOP currentShop, bool isNew)
+        private AliOrderProductViewModel(JSON.GTA.Entity.OnlineShop currentShop, bool isNew)
         {
             if (currentShop == null)
             {
@@ -128,6 +128,16 @@ namespace JSON.GTA.Ali.ViewModel
 
             SkuList = new[] { SelectedSku };
             AsyncLoadProductSku();
+        }
+
+        /// <summary>
+        /// Add mode, as AddOrderProduct builds its rows: isReplace marks a row that replaces an
+        /// order product (the dialog hands it back) instead of being added to the order.
+        /// </summary>
+        public AliOrderProductViewModel(AliOrder order, AliProduct product, bool isReplace)
+            : this(order, product)
+        {
+            IsReplace = isReplace;
         }
 
         #endregion 构造
@@ -277,6 +287,43 @@ namespace JSON.GTA.Ali.ViewModel
         #endregion INotifyPropertyChanged
 
         #region 属性（IDataErrorInfo）
+
+        public bool IsReplace
+        {
+            get;
+            private set;
+        }
+
+        private bool _isWaiting;
+
+        /// <summary>The window's busy state while a save runs.</summary>
+        public bool IsWaiting
+        {
+            get { return _isWaiting; }
+            set
+            {
+                if (_isWaiting != value)
+                {
+                    _isWaiting = value;
+                    OnPropertyChanged("IsWaiting");
+                }
+            }
+        }
+
+        private string _waitMessage;
+
+        public string WaitMessage
+        {
+            get { return _waitMessage; }
+            set
+            {
+                if (_waitMessage != value)
+                {
+                    _waitMessage = value;
+                    OnPropertyChanged("WaitMessage");
+                }
+            }
+        }
 
         public AliOrder[] OrderList
         {
@@ -464,6 +511,20 @@ namespace JSON.GTA.Ali.ViewModel
                     OnPropertyChanged("IsSkuLoading");
                 }
             }
+        }
+
+        /// <summary>
+        /// Edit mode, as EditOrderProduct saves: the 易碎品 box's value goes onto the order
+        /// product with the other fields.
+        /// </summary>
+        public bool Save(bool isBreakable)
+        {
+            if (!_isNew && string.IsNullOrEmpty(this.Error))
+            {
+                _orderProduct.IsBreakable = isBreakable;
+            }
+
+            return Save();
         }
 
         /// <summary>

@@ -7,6 +7,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Windows;
 using JSON.GTA.Ali.BLL;
+using Order = JSON.GTA.Ali.BLL.Order;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.API.Contract;
 using JSON.GTA.ComponentModel;
@@ -34,7 +35,7 @@ namespace JSON.GTA.Ali.ViewModels
                 var results = new List<LogisticsInfo>();
 
                 //选中货已出库状态的信息可以也进行编辑
-                List<OrderPacketInfo> tempPacketList = packageList.Where(t => t.SendGoodsOperator == SendGoodsOperator.已出库 || t.SendGoodsOperator == SendGoodsOperator.已出库未打印).ToList();
+                List<OrderPacketInfo> tempPacketList = packageList.Where(t => t.SendGoodsOperator == SendGoodsOperator.SELLER_SEND_GOODS || t.SendGoodsOperator == SendGoodsOperator.AuthorizeInvertPrint).ToList();
 
                 // When the shop setting is an AliShopSetting with IsOpenWarehouse on, the default
                 // filter is replaced, not narrowed: every package except 已导出 is kept. A setting of
@@ -44,7 +45,7 @@ namespace JSON.GTA.Ali.ViewModels
                     var setting = orderBLL.CurrentShop.Setting as AliShopSetting;
                     if (setting != null && setting.IsOpenWarehouse)
                     {
-                        tempPacketList = packageList.Where(t => t.SendGoodsOperator != SendGoodsOperator.已导出).ToList();
+                        tempPacketList = packageList.Where(t => t.SendGoodsOperator != SendGoodsOperator.Default).ToList();
                     }
                 }
 
@@ -72,7 +73,7 @@ namespace JSON.GTA.Ali.ViewModels
                 foreach (AliOrder order in orders)
                 {
                     //选中货已出库状态的信息可以也进行编辑
-                    List<OrderPacketInfo> tempPacketList = order.OrderPacketInfoList.Where(t => t.SendGoodsOperator == SendGoodsOperator.已出库 || t.SendGoodsOperator == SendGoodsOperator.已出库未打印).ToList();
+                    List<OrderPacketInfo> tempPacketList = order.OrderPacketInfoList.Where(t => t.SendGoodsOperator == SendGoodsOperator.SELLER_SEND_GOODS || t.SendGoodsOperator == SendGoodsOperator.AuthorizeInvertPrint).ToList();
 
 
                     if (order.CurrentShop.Setting != null)
@@ -80,7 +81,7 @@ namespace JSON.GTA.Ali.ViewModels
                         var setting = order.CurrentShop.Setting as AliShopSetting;
                         if (setting != null && setting.IsOpenWarehouse)
                         {
-                            tempPacketList = order.OrderPacketInfoList.Where(t => t.SendGoodsOperator != SendGoodsOperator.已导出).ToList();
+                            tempPacketList = order.OrderPacketInfoList.Where(t => t.SendGoodsOperator != SendGoodsOperator.Default).ToList();
                         }
                     }
 
@@ -517,7 +518,7 @@ namespace JSON.GTA.Ali.ViewModels
         {
             this.IsWaiting = false;
             // SaveFinish is raised only when every package saved.
-            if (result.Result && this.SaveFinish != null)
+            if ((bool)result.Result && this.SaveFinish != null)
             {
                 this.SaveFinish(this, EventArgs.Empty);
             }
@@ -536,7 +537,7 @@ namespace JSON.GTA.Ali.ViewModels
             // Records each item's LogisticsID by position so the callback can put it back after
             // the online carriers reload.
             this._currentLogisticsIds = this.Items.Select(item => item.LogisticsID).ToArray();
-            ThreadProxy.Execute(this._logisticsBLL.GetOnlineLogistics, OnlineShop.CurrentShop, this.RefreshLogisticsesCallback);
+            ThreadProxy.Execute(this._logisticsBLL.GetOnlineLogistics, AppContext.CurrentShop, this.RefreshLogisticsesCallback);
         }
 
         private int[] _currentLogisticsIds;

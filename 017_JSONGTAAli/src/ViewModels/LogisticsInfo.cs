@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using JSON.GTA.API.Contract;
 using JSON.GTA.Ali.BLL;
+using Order = JSON.GTA.Ali.BLL.Order;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Utilities;

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using JSON.GTA.Ali.BLL;
+using Order = JSON.GTA.Ali.BLL.Order;
+using LogisticsBLL = JSON.GTA.Ali.BLL.LogisticsBLL;
 using JSON.GTA.API.Contract;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Utilities;
@@ -455,7 +457,7 @@ namespace JSON.GTA.Ali.ViewModels
                 DataLoadState = LoadState.Loading;
                 // Only packets in the Printed local state are searched, and an empty result
                 // becomes a NotFoundPackage error.
-                Order.TryFindWaitSendPackets(_trackingNumber, AliOrderLocalState.Printed, out packets);
+                Order.TryFindWaitSendPackets(_trackingNumber, AliOrderLocalState.PackDelivery, out packets);
 
                 if (packets.Length == 0) throw new Exception(Lang.NotFoundPackage);
 

@@ -7,6 +7,7 @@ using System.Linq;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.Exceptions;
 using JSON.GTA.Ali.ViewModels;
+using JSON.GTA.Ali.ViewModel;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
@@ -98,7 +99,7 @@ namespace JSON.GTA.Ali.Views
                         // The record is written when moving to step 2, before anything is
                         // committed. Going back and forward again writes another record.
                         JSON.GTA.Ali.BLL.OperatingRecordBLL.Current.SaveAliOperatingRecord(_ownerOrder.CurrentShop,
-                            new OperatingRecordClass(_ownerOrder.OrderID, DateTime.Now, OperatingRecordEnum.AddProduct,
+                            new OperatingRecordClass(_ownerOrder.OrderID, DateTime.Now, OperatingRecordEnum.InsertProduct,
                                 string.Format("添加{0}个产品", productList.Length))); 
                     }
                     else
@@ -157,7 +158,7 @@ namespace JSON.GTA.Ali.Views
                         MSOrderBLL currentOrder;
                         // In OAuth2 mode the order's shop is passed in; otherwise CreateInstance
                         // gets null.
-                        if (JSON.GTA.BLL.GTASetting.Current.AliShopModelValue == JSON.GTA.BLL.AliShopModelType.OAuth2)
+                        if (JSON.GTA.BLL.GTASetting.Current.AliShopModelValue == JSON.GTA.BLL.AliShopModelType.Single)
                             currentOrder = MSOrderBLL.CreateInstance(this._ownerOrder.CurrentShop, null);
                         else
                             currentOrder = MSOrderBLL.CreateInstance(null, null);

@@ -508,7 +508,7 @@ namespace JSON.GTA.Ali.Views
                             if (logisticsInfo.Data != null)
                             {
                                 // Rows without Data are skipped. The last argument to Calc is 3.
-                                logisticsInfo.Data.DeclareValue = JSON.GTA.Utilities.AdjustHelper.Calc(logisticsInfo.Data.DeclareValue, type, priceVariables, 3);
+                                logisticsInfo.Data.DeclareValue = JSON.GTA.Utilities.AdjustHelper.Calc(logisticsInfo.Data.DeclareValue, type, priceVariables, 3) ?? 0;
                             }
                         }
                     }

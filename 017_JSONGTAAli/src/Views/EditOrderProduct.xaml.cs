@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.ViewModels;
+using JSON.GTA.Ali.ViewModel;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Utilities;
 

@@ -1,5 +1,7 @@
 using JSON.GTA.API.Contract;
 using JSON.GTA.Ali.BLL;
+using Order = JSON.GTA.Ali.BLL.Order;
+using LogisticsBLL = JSON.GTA.Ali.BLL.LogisticsBLL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.Print;
 using JSON.GTA.Ali.ViewModels;
@@ -104,7 +106,7 @@ namespace JSON.GTA.Ali.Views
                 cmbScanningOrder.ItemsSource = Enum.GetValues(typeof(Entity.ScanningOrder));
                 // Only non-empty templates are offered. This list is loaded only in create mode,
                 // which is the only mode where SaveAndContinue is visible and can use it.
-                this.ReportTemplates = JSON.GTA.BLL.ReportTemplatesBLL.EnsureInstance(ShopType.Ali_Express, "Orders").ReportTemplates.Where(r => !r.IsEmpty).ToList();
+                this.ReportTemplates = JSON.GTA.BLL.ReportTemplatesBLL.EnsureInstance(ShopType.Ali, "Orders").ReportTemplates.Where(r => !r.IsEmpty).ToList();
 
                 cmbReportTemplates.ItemsSource = ReportTemplates;
                 cmbPrinterName.ItemsSource = PrinterSettings.InstalledPrinters;
@@ -146,7 +148,7 @@ namespace JSON.GTA.Ali.Views
                 isSaveSetting = false;
 
                 // None means no scanning workflow applies to this packet.
-                _currentInfo.Setting.ScanningOrderType = Entity.ScanningOrder.None;
+                _currentInfo.Setting.ScanningOrderType = Entity.ScanningOrder.ManuallyEnter;
                 return;
             }
             else
@@ -428,7 +430,7 @@ namespace JSON.GTA.Ali.Views
                 // Any scanning mode limits input to the scanned fields. Manual fields such as
                 // logistics, memo, freight, post account and query URL are disabled. With None
                 // they are all enabled again.
-                if (setting.ScanningOrderType != Entity.ScanningOrder.None)
+                if (setting.ScanningOrderType != Entity.ScanningOrder.ManuallyEnter)
                 {
                     logisticses.IsEnabled = false;
                     txtMemo.IsEnabled = false;
@@ -444,25 +446,25 @@ namespace JSON.GTA.Ali.Views
                     // fields, and which of package code, tracking number and weight are disabled.
                     switch (setting.ScanningOrderType)
                     {
-                        case Entity.ScanningOrder.OnlyPackage:
+                        case Entity.ScanningOrder.packAndWeigth:
                             this.packageCode.Focus();
                             this.packageCode.TabIndex = 0;
                             this.txtWeight.TabIndex = 1;
                             this.trackingNumber.IsEnabled = false;
                             break;
-                        case Entity.ScanningOrder.OnlyTrackingNumber:
+                        case Entity.ScanningOrder.packAndTrack:
                             this.packageCode.Focus();
                             this.packageCode.TabIndex = 0;
                             this.trackingNumber.TabIndex = 1;
                             this.txtWeight.IsEnabled = false;
                             break;
-                        case Entity.ScanningOrder.PacakageOfWeight:
+                        case Entity.ScanningOrder.packAndTrackAndWeigth:
                             this.packageCode.Focus();
                             this.packageCode.TabIndex = 0;
                             this.trackingNumber.TabIndex = 1;
                             this.txtWeight.TabIndex = 2;
                             break;
-                        case Entity.ScanningOrder.WeightOfTracking:
+                        case Entity.ScanningOrder.TrackingNumber:
                             this.trackingNumber.Focus();
                             this.trackingNumber.TabIndex = 0;
                             this.txtWeight.TabIndex = 1;
@@ -513,8 +515,8 @@ namespace JSON.GTA.Ali.Views
         {
             // In these two modes, Enter after the tracking number moves on, normally to the weight
             // field.
-            if ((_currentInfo.Setting.ScanningOrderType == Entity.ScanningOrder.PacakageOfWeight) ||
-                (_currentInfo.Setting.ScanningOrderType == Entity.ScanningOrder.WeightOfTracking))
+            if ((_currentInfo.Setting.ScanningOrderType == Entity.ScanningOrder.packAndTrackAndWeigth) ||
+                (_currentInfo.Setting.ScanningOrderType == Entity.ScanningOrder.TrackingNumber))
             {
                 if (e.Key == Key.Return)
                 {
@@ -641,7 +643,7 @@ namespace JSON.GTA.Ali.Views
                 // These tracking-first modes scan into the tracking number field. All other modes
                 // scan into the package code field.
                 if ((_currentInfo.Setting.ScanningOrderType == Entity.ScanningOrder.OnlyTracking) ||
-                    (_currentInfo.Setting.ScanningOrderType == Entity.ScanningOrder.WeightOfTracking))
+                    (_currentInfo.Setting.ScanningOrderType == Entity.ScanningOrder.TrackingNumber))
                 {
                     this.trackingNumber.Focus();
                 }

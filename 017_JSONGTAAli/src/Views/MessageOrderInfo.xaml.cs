@@ -18,6 +18,7 @@ using JSON.GTA.Ali.BLL;
 using JSON.GTA.API.Contract;
 using JSON.GTA.Ali.Exceptions;
 using JSON.GTA.Ali.API;
+using ImageButton = JSON.GTA.ControlLibrary.ImageButton;
 
 namespace JSON.GTA.Ali.Views
 {
@@ -134,7 +135,7 @@ namespace JSON.GTA.Ali.Views
 
             if (this._orderBLL.Items != null && this._orderBLL.Items.Count != 0)
             {
-                if (MsgSources == MsgSources.WangWang)
+                if (MsgSources == MsgSources.MsgCenter)
                 {
                     // Every loaded order must have BuyerInfo set for this filter to run.
                     aliOrders1 = this._orderBLL.Items.Where(p => p.BuyerInfo.LoginId == msgResult.OtherLoginId).ToList();
@@ -661,7 +662,7 @@ namespace JSON.GTA.Ali.Views
         /// </summary>
         private void ExceptionMark_Executed(object sender, RoutedEventArgs e)
         {
-            OnMark((sender as MenuItem).Tag as MarkItem, true, MarkType.Seller);
+            OnMark((sender as MenuItem).Tag as MarkItem, true, MarkType.Exception);
             e.Handled = true;
         }
 
@@ -696,7 +697,7 @@ namespace JSON.GTA.Ali.Views
         {
             this.progressBar.IsShow = true;
             //自定义标记
-            if (mark.Type == MarkItemType.NewMark)
+            if (mark.Type == MarkItemType.Edit)
             {
                 MarkView.ShowDialog(Window.GetWindow(this), markType);
                 this.progressBar.IsShow = false;
@@ -709,15 +710,15 @@ namespace JSON.GTA.Ali.Views
                 {
                     switch (_mark.Type)
                     {
-                        case MarkItemType.UnRemove:
+                        case MarkItemType.Mark:
                             // UnRemove adds the mark held by the item's parent, Remove takes that
                             // mark off, and AllRemove clears marks selected by the exception flag.
                             // An unknown type returns false and changes nothing. The callback
                             // ignores the returned array and always reloads.
                             return new object[] { _orderBLL.AddMark(_items, new MemberMark[] { _mark.Parent.Value }), _items };
-                        case MarkItemType.Remove:
+                        case MarkItemType.Cancel:
                             return new object[] { _orderBLL.RemoveMark(_items, _mark.Parent.Value), _items };
-                        case MarkItemType.AllRemove:
+                        case MarkItemType.CancelAll:
                             return new object[] { _orderBLL.RemoveAllMark(_items, _isException), _items };
                         default:
                             return new object[] { false, _items };
@@ -820,7 +821,7 @@ namespace JSON.GTA.Ali.Views
                 var extraMarks = new List<MemberMark>();
                 foreach (var item in markCollenction.ToList())
                 {
-                    if (item.MType == MarkType.Seller)
+                    if (item.MType == MarkType.Exception)
                     {
                         extraMarks.Add(item);
                     }

@@ -228,6 +228,15 @@ namespace JSON.GTA.ControlLibrary
             return DialogWindow.ShowDialog(title, message, owner, buttons, defaultButton, cancelButton);
         }
 
+        /// <summary>
+        /// The same with one answer as both default and cancel button (017 MessageOrderInfo's
+        /// product-source list, closed with its OK button).
+        /// </summary>
+        public static string ShowDialogWindow(string title, Inline[] message, Window owner, string[] buttons, string defaultButton)
+        {
+            return ShowDialogWindow(title, message, owner, buttons, defaultButton, defaultButton);
+        }
+
 
         /// <summary>
         /// 显示消息框
