@@ -1,4 +1,4 @@
 using Xunit;
 
-// The tests share the stand-in's fixed port, so they run one at a time.
+// The tests share the stand-in's port and the program's static state, so they run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]

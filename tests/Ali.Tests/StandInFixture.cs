@@ -1,6 +1,9 @@
 using System;
 using System.Configuration;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using AliExpressServer;
 using Product = JSON.GTA.Ali.BLL.Product;
@@ -12,19 +15,41 @@ using Newtonsoft.Json.Linq;
 namespace Ali.Tests
 {
     /// <summary>
-    /// Starts the AliExpress stand-in on 127.0.0.1 at the port of the test configuration's
-    /// AliGatewayUri (the program's setting); makes an authorised shop whose order and product stores are
+    /// Starts the AliExpress stand-in on a free 127.0.0.1 port, which the test configuration's
+    /// AliGatewayUri (the program's setting) is pointed at; makes an authorised shop whose order and product stores are
     /// files in a fresh temporary folder.
     /// </summary>
     public sealed class StandIn : IDisposable
     {
         public const string ShopIdentity = "cn1000000001";
 
+        private static readonly int Port = PointGatewayAtFreePort();
+
         /// <summary>
-        /// Read before any web request: Mono reads the configuration anew when the first one loads
-        /// system.net, and misses the test's own settings after that.
+        /// Picks a free port and writes it as AliGatewayUri into the test's own configuration file
+        /// before anything reads the setting (QimenTools reads it once): Mono reads the configuration
+        /// anew when the first web request loads system.net, so the file itself must hold it. Mono also
+        /// keeps the loaded configuration in its config system (RefreshSection does not drop it).
         /// </summary>
-        private static readonly int Port = new Uri(ConfigurationManager.AppSettings["AliGatewayUri"]).Port;
+        private static int PointGatewayAtFreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var map = new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile };
+            var config = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
+            config.AppSettings.Settings.Remove("AliGatewayUri");
+            config.AppSettings.Settings.Add("AliGatewayUri", string.Format("http://127.0.0.1:{0}/openapi/", port));
+            config.Save(ConfigurationSaveMode.Modified);
+            ConfigurationManager.RefreshSection("appSettings");
+            var system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
+            var loaded = system == null ? null : system.GetValue(null);
+            var cfg = loaded == null ? null : loaded.GetType().GetField("cfg", BindingFlags.Instance | BindingFlags.NonPublic);
+            if (cfg != null)
+                cfg.SetValue(loaded, null);
+            return port;
+        }
 
         public StandIn()
         {

@@ -23,10 +23,7 @@ namespace Api.Tests
 
         public ApiServerFixture()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            Port = FreePort();
             _server = new ApiServer(Port);
             _server.RegisterAccount(Account, Password);
             _server.Start();
@@ -41,16 +38,37 @@ namespace Api.Tests
         }
 
         /// <summary>
+        /// A port on 127.0.0.1 that nothing listens on now.
+        /// </summary>
+        public static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        /// <summary>
         /// Writes the appSettings key the program reads (WebUtility.GetApiUri) into the test's own
-        /// configuration file and reloads it. Mono keeps the loaded configuration in its config
-        /// system (RefreshSection does not drop it), so that copy is dropped too.
+        /// configuration file and reloads it.
         /// </summary>
         public static void SetApiUri(string uri)
         {
+            SetSetting("ApiUri", uri);
+        }
+
+        /// <summary>
+        /// Writes an appSettings key into the test's own configuration file (which program domains
+        /// read too) and reloads it. Mono keeps the loaded configuration in its config system
+        /// (RefreshSection does not drop it), so that copy is dropped too.
+        /// </summary>
+        public static void SetSetting(string key, string value)
+        {
             var map = new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile };
             var config = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
-            config.AppSettings.Settings.Remove("ApiUri");
-            config.AppSettings.Settings.Add("ApiUri", uri);
+            config.AppSettings.Settings.Remove(key);
+            config.AppSettings.Settings.Add(key, value);
             config.Save(ConfigurationSaveMode.Modified);
             ConfigurationManager.RefreshSection("appSettings");
             var system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Configuration;
 using System.Linq;
 using AliExpressServer;
 using Data.Tests;
@@ -23,7 +22,6 @@ namespace ControlLibraryHost.Tests
     public class ShopDownloadTests : IClassFixture<ApiServerFixture>
     {
         private const string Identity = "cn3000000001";
-        private static readonly int Port = new Uri(ConfigurationManager.AppSettings["AliGatewayUri"]).Port;
         private readonly ApiServerFixture _server;
 
         public ShopDownloadTests(ApiServerFixture server)
@@ -35,7 +33,9 @@ namespace ControlLibraryHost.Tests
         public void A_shops_selling_skus_come_down_with_stock_price_and_category_names()
         {
             _server.Admin("SetPurchase", new { shopIdentity = Identity, purchased = true });
-            using (var ali = new AliServer(Port))
+            int port = ApiServerFixture.FreePort();
+            ApiServerFixture.SetSetting("AliGatewayUri", string.Format("http://127.0.0.1:{0}/openapi/", port));
+            using (var ali = new AliServer(port))
             {
                 ali.Start();
                 ali.AddCategory(Identity, JObject.Parse("{id:11,parentId:0,level:1,isleaf:true,names:{zh:'围巾',en:'Scarves'}}"));
