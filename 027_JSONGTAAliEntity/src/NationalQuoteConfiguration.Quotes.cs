@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -96,11 +96,12 @@ namespace JSON.GTA.Ali.Entity
         }
 
         /// <summary>
-        /// 列表中勾选的行
+        /// 选中的国家（国家代码）：编辑页的国家多选框与批量编辑设置它，即 SelectCountry
         /// </summary>
-        public NewNationalQuoteConfigurationItem[] SelectedItems
+        public string[] SelectedItems
         {
-            get { return this.OldNationalQuotes.Concat(this.NewNationalQuotes).Where(i => i.IsSelected).ToArray(); }
+            get { return this.SelectCountry; }
+            set { this.SelectCountry = value; }
         }
 
         /// <summary>
