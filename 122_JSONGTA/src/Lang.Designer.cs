@@ -124,6 +124,70 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// 所有订单
+        /// </summary>
+        public static string TrackCategoryKeyAll
+        {
+            get { return ResourceManager.GetString("TrackCategoryKeyAll", Culture); }
+        }
+
+        /// <summary>
+        /// 37天未到达
+        /// </summary>
+        public static string TrackCategoryKeyNondeliveryFor37
+        {
+            get { return ResourceManager.GetString("TrackCategoryKeyNondeliveryFor37", Culture); }
+        }
+
+        /// <summary>
+        /// 未查询到
+        /// </summary>
+        public static string TrackCategoryKeyNotQuery
+        {
+            get { return ResourceManager.GetString("TrackCategoryKeyNotQuery", Culture); }
+        }
+
+        /// <summary>
+        /// 5天未查询到
+        /// </summary>
+        public static string TrackCategoryKeyNotQueryFor5
+        {
+            get { return ResourceManager.GetString("TrackCategoryKeyNotQueryFor5", Culture); }
+        }
+
+        /// <summary>
+        /// 运输中
+        /// </summary>
+        public static string TrackCategoryKeyTransit
+        {
+            get { return ResourceManager.GetString("TrackCategoryKeyTransit", Culture); }
+        }
+
+        /// <summary>
+        /// 即将过期且未到达
+        /// </summary>
+        public static string TrackCategoryKeyNondeliveryForWillExpireSoon
+        {
+            get { return ResourceManager.GetString("TrackCategoryKeyNondeliveryForWillExpireSoon", Culture); }
+        }
+
+        /// <summary>
+        /// 已签收
+        /// </summary>
+        public static string TrackCategoryKeyDelivered
+        {
+            get { return ResourceManager.GetString("TrackCategoryKeyDelivered", Culture); }
+        }
+
+        /// <summary>
+        /// 等待查询
+        /// </summary>
+        public static string TrackCategoryKeyWaitQuery
+        {
+            get { return ResourceManager.GetString("TrackCategoryKeyWaitQuery", Culture); }
+        }
+
+        /// <summary>
         /// 数据已修改，是否保存？
         /// </summary>
         public static string WhetherToSaveTheDatas

@@ -1,6 +1,7 @@
 namespace JSON.GTA.Ali.CustomControls
 {
     using JSON.GTA.Ali.BLL;
+    using Order = JSON.GTA.Ali.BLL.Order;
     using JSON.GTA.Ali.Entity;
     using JSON.GTA.API.Contract;
     using JSON.GTA.ControlLibrary;

@@ -241,7 +241,7 @@ namespace JSON.GTA.Ali.CustomControls
             {
                 // A failure is saved to the shop's operating record before being rethrown, so the
                 // callback still sees the error.
-                OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop, new OperatingRecordClass(order.OrderID, DateTime.Now, OperatingRecordEnum.LogisticsLabel, string.Format("延长买家收货时间失败-{0}", ex.Message)));
+                OperatingRecordBLL.Current.SaveAliOperatingRecord(order.CurrentShop, new OperatingRecordClass(order.OrderID, DateTime.Now, OperatingRecordEnum.ExtensionOrderTime, string.Format("延长买家收货时间失败-{0}", ex.Message)));
                 throw;
             }
         }

@@ -86,9 +86,9 @@ namespace JSON.GTA.Ali.CustomControls
             pragraph.Padding = new Thickness(0);
             // A message with no SenderInfo is treated as the shop's own, so it shows as "Me" in
             // green rather than failing on a null sender.
-            var brush = item.SenderInfo == null || item.SenderInfo.LoginId == AppContext.CurrentShop.SHOP_IDENTITY ? new SolidColorBrush(Color.FromRgb(66, 180, 117)) : new SolidColorBrush(Color.FromRgb(0, 0, 255));
+            var brush = item.SenderInfo == null || item.SenderInfo.LoginId == AppContext.CurrentShop.ShopIdentity ? new SolidColorBrush(Color.FromRgb(66, 180, 117)) : new SolidColorBrush(Color.FromRgb(0, 0, 255));
             // The same null-or-own-shop test as the brush, so the label and colour always agree.
-            pragraph.Inlines.Add(new Run(item.SenderInfo == null || item.SenderInfo.LoginId == AppContext.CurrentShop.SHOP_IDENTITY ? "Me" : item.SenderInfo.Name) { Foreground = brush });
+            pragraph.Inlines.Add(new Run(item.SenderInfo == null || item.SenderInfo.LoginId == AppContext.CurrentShop.ShopIdentity ? "Me" : item.SenderInfo.Name) { Foreground = brush });
             // The leading space in the format separates the time from the sender name in the same
             // paragraph.
             pragraph.Inlines.Add(new Run(item.CreateDateTime.ToString(" yyyy-MM-dd HH:mm:ss")) { Foreground = brush });

@@ -8,6 +8,7 @@ using System.Windows.Documents;
 using JSON.GTA.Utilities;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.BLL;
+using Order = JSON.GTA.Ali.BLL.Order;
 using JSON.GTA.API.Contract;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Exceptions;
@@ -93,7 +94,7 @@ namespace JSON.GTA.Ali.CustomControls
         /// </summary>
         private bool CheckAndPromptPackageByPackDelivery()
         {
-            if (Order.LocalState == AliOrderLocalState.pack_delivery)
+            if (Order.LocalState == AliOrderLocalState.PackDelivery)
                 return true;
 
             MessageBoxHelper.ShowMessage(lang.OnlyPackDeliveryOperateOrderPacketMessage);

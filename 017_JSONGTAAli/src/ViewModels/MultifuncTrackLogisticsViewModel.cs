@@ -12,7 +12,7 @@ namespace JSON.GTA.Ali.ViewModels
     /// <summary>多功能物流</summary>
     public class MultifuncTrackLogisticsViewModel : INotifyPropertyChanged
     {
-        Dictionary<OrderPacketInfo, LogisticsInfo[]> _datas;
+        Dictionary<OrderPacketInfo, Entity.LogisticsInfo[]> _datas;
 
         public BLL.MSOrderBLL MsOrderBLL { get; private set; }
 
@@ -21,7 +21,7 @@ namespace JSON.GTA.Ali.ViewModels
         public BLL.Order OrderBLL { get; private set; }
 
         #region 构造函数
-        public MultifuncTrackLogisticsViewModel(Dictionary<OrderPacketInfo, LogisticsInfo[]> datasDic, BLL.MSOrderBLL msOrderBLL)
+        public MultifuncTrackLogisticsViewModel(Dictionary<OrderPacketInfo, Entity.LogisticsInfo[]> datasDic, BLL.MSOrderBLL msOrderBLL)
         {
             _datas = datasDic;
             this.MsOrderBLL = msOrderBLL;
@@ -36,7 +36,7 @@ namespace JSON.GTA.Ali.ViewModels
             Init(items);
             ItemsLoaded();
         }
-        public MultifuncTrackLogisticsViewModel(Dictionary<OrderPacketInfo, LogisticsInfo[]> datasDic, JSON.GTA.Entity.OnlineShop currentShop)
+        public MultifuncTrackLogisticsViewModel(Dictionary<OrderPacketInfo, Entity.LogisticsInfo[]> datasDic, JSON.GTA.Entity.OnlineShop currentShop)
         {
             _datas = datasDic;
             this.CurrentShop = currentShop;
@@ -376,7 +376,7 @@ namespace JSON.GTA.Ali.ViewModels
         #endregion
 
         Action<MultifuncTrackLogisticsViewModelInfo, LogisticsCategoryKey> _onCategoryKeysChanged;
-        public MultifuncTrackLogisticsViewModelInfo(OrderPacketInfo packetInfo, LogisticsInfo logisticsInfo, LogisticsInfo[] logistisInfos,
+        public MultifuncTrackLogisticsViewModelInfo(OrderPacketInfo packetInfo, Entity.LogisticsInfo logisticsInfo, Entity.LogisticsInfo[] logistisInfos,
             Action<MultifuncTrackLogisticsViewModelInfo, LogisticsCategoryKey> onCategoryKeysChanged)
         {
             this.PacketInfo = packetInfo;
@@ -408,7 +408,7 @@ namespace JSON.GTA.Ali.ViewModels
         }
 
         #region 分类
-        private void SetCategoryKeys(LogisticsInfo logisticsInfo)
+        private void SetCategoryKeys(Entity.LogisticsInfo logisticsInfo)
         {
             // Statuses not listed keep the enum's default value. WaitNotice and WaitPayment are
             // never assigned here.
@@ -441,7 +441,7 @@ namespace JSON.GTA.Ali.ViewModels
         /// Every entry gets its logistics way from this item's record, while the tracking number
         /// comes from the argument.
         /// </summary>
-        private OrderPacketInfo CreateOrderPacketInfo(LogisticsInfo logisticsInfo, OrderPacketInfo pack)
+        private OrderPacketInfo CreateOrderPacketInfo(Entity.LogisticsInfo logisticsInfo, OrderPacketInfo pack)
         {
             return new OrderPacketInfo(this.PacketInfo.ShipOrder)
             {
@@ -507,9 +507,9 @@ namespace JSON.GTA.Ali.ViewModels
         }
         #endregion
 
-        private LogisticsInfo _logisticsInfo;
+        private Entity.LogisticsInfo _logisticsInfo;
         #region 物流跟踪单号
-        public LogisticsInfo LogisticsInfo
+        public Entity.LogisticsInfo LogisticsInfo
         {
             get { return _logisticsInfo; }
             private set

@@ -1,6 +1,7 @@
 using JSON.DataTableConverter;
 using JSON.GTA.API.Contract;
 using JSON.GTA.Ali.BLL;
+using Order = JSON.GTA.Ali.BLL.Order;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.BLL;
 using JSON.GTA.ComponentModel;

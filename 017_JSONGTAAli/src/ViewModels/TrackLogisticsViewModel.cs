@@ -161,7 +161,7 @@ namespace JSON.GTA.Ali.ViewModels
                         Status = Status.Transit;
                         ck |= CategoryKey.Transit;
 
-                        if (Packet.ShipOrder.OrderState == AliOrderState.WaitBuyerAcceptGoods)
+                        if (Packet.ShipOrder.OrderState == AliOrderState.WAIT_BUYER_ACCEPT_GOODS)
                             ck |= CategoryKey.AchieveNotReceiving;
                         if (ShippedDays >= 37)
                             ck |= CategoryKey.NondeliveryFor37;

@@ -17,7 +17,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using LogisticsBLL = JSON.GTA.Ali.BLL.LogisticsBLL;
 
 namespace JSON.GTA.Ali.Views
 {
@@ -108,7 +107,7 @@ namespace JSON.GTA.Ali.Views
                 isSaveSetting = false;
                 // An existing package is always edited in the one-pass order, which leaves every
                 // field enabled.
-                _currentInfo.Setting.ScanningOrderType = Entity.ScanningOrder.OrderPackageTrackingNumberOnce;
+                _currentInfo.Setting.ScanningOrderType = Entity.ScanningOrder.ManuallyEnter;
             }
             else
             {
@@ -382,7 +381,7 @@ namespace JSON.GTA.Ali.Views
                 // Any order except the one-pass order limits the form to the scanned fields.
                 // Manual fields such as logistics way, memo, freight and postal details are
                 // disabled.
-                if (setting.ScanningOrderType != Entity.ScanningOrder.OrderPackageTrackingNumberOnce)
+                if (setting.ScanningOrderType != Entity.ScanningOrder.ManuallyEnter)
                 {
                     logisticses.IsEnabled = false;
                     txtMemo.IsEnabled = false;
@@ -396,25 +395,25 @@ namespace JSON.GTA.Ali.Views
                     // order does not use are disabled, so Enter-driven navigation skips them.
                     switch (setting.ScanningOrderType)
                     {
-                        case Entity.ScanningOrder.PackageWeightTrackingNumber:
+                        case Entity.ScanningOrder.packAndWeigth:
                             packageCode.Focus();
                             packageCode.TabIndex = 0;
                             txtWeight.TabIndex = 1;
                             trackingNumber.IsEnabled = false;
                             break;
-                        case Entity.ScanningOrder.PackageOrderTrackingNumber:
+                        case Entity.ScanningOrder.packAndTrack:
                             packageCode.Focus();
                             packageCode.TabIndex = 0;
                             trackingNumber.TabIndex = 1;
                             txtWeight.IsEnabled = false;
                             break;
-                        case Entity.ScanningOrder.PackageOrderWeightTrackingNumber:
+                        case Entity.ScanningOrder.packAndTrackAndWeigth:
                             packageCode.Focus();
                             packageCode.TabIndex = 0;
                             trackingNumber.TabIndex = 1;
                             txtWeight.TabIndex = 2;
                             break;
-                        case Entity.ScanningOrder.TrackingNumberPackageOrderWeight:
+                        case Entity.ScanningOrder.TrackingNumber:
                             trackingNumber.Focus();
                             trackingNumber.TabIndex = 0;
                             txtWeight.TabIndex = 1;
@@ -423,7 +422,7 @@ namespace JSON.GTA.Ali.Views
                             // since the package code field is disabled.
                             _currentInfo.IsOnlyTracking = true;
                             break;
-                        case Entity.ScanningOrder.TrackingNumberPackageOrder:
+                        case Entity.ScanningOrder.OnlyTracking:
                             trackingNumber.Focus();
                             trackingNumber.TabIndex = 0;
                             txtWeight.IsEnabled = false;
@@ -462,7 +461,7 @@ namespace JSON.GTA.Ali.Views
             // In orders where more input follows the tracking number, Enter advances focus. In the
             // tracking-number-then-order mode it stays in the field and selects the text, so the
             // next scan overwrites it.
-            if (_currentInfo.Setting.ScanningOrderType == Entity.ScanningOrder.PackageOrderWeightTrackingNumber || _currentInfo.Setting.ScanningOrderType == Entity.ScanningOrder.TrackingNumberPackageOrderWeight)
+            if (_currentInfo.Setting.ScanningOrderType == Entity.ScanningOrder.packAndTrackAndWeigth || _currentInfo.Setting.ScanningOrderType == Entity.ScanningOrder.TrackingNumber)
             {
                 if (e.Key == Key.Return)
                 {
@@ -470,7 +469,7 @@ namespace JSON.GTA.Ali.Views
                     trackingNumber.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
                 }
             }
-            else if (_currentInfo.Setting.ScanningOrderType == Entity.ScanningOrder.TrackingNumberPackageOrder)
+            else if (_currentInfo.Setting.ScanningOrderType == Entity.ScanningOrder.OnlyTracking)
             {
                 if (e.Key == Key.Return)
                 {
@@ -576,8 +575,8 @@ namespace JSON.GTA.Ali.Views
             }
             else
             {
-                if (_currentInfo.Setting.ScanningOrderType == Entity.ScanningOrder.TrackingNumberPackageOrderWeight
-                    || _currentInfo.Setting.ScanningOrderType == Entity.ScanningOrder.TrackingNumberPackageOrder)
+                if (_currentInfo.Setting.ScanningOrderType == Entity.ScanningOrder.TrackingNumber
+                    || _currentInfo.Setting.ScanningOrderType == Entity.ScanningOrder.OnlyTracking)
                 {
                     // Tracking-first orders start at the tracking number field.
                     trackingNumber.Focus();

@@ -2,6 +2,7 @@ using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.CustomControls;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.ViewModels;
+using LogisticsInfo = JSON.GTA.Ali.Entity.LogisticsInfo;
 using JSON.GTA.API.Contract;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Controls;

@@ -19,7 +19,7 @@ namespace JSON.GTA.Ali.Views
             // details write straight into it.
             this.DataContext = _viewModel = new RefuseIssueViewModel();
             // Neither radio button starts checked, so the type is refund until one is picked.
-            _viewModel.ReturnWayList = AliIssueSolutionType.Refund;
+            _viewModel.ReturnWayList = AliIssueSolutionType.refund;
         }
         private void Ok_Click(object sender, RoutedEventArgs e)
         {
@@ -74,14 +74,14 @@ namespace JSON.GTA.Ali.Views
         {
             try
             {
-                _viewModel.ReturnWayList = AliIssueSolutionType.Refund;
+                _viewModel.ReturnWayList = AliIssueSolutionType.refund;
             }
             catch (Exception ex) { }
         }
 
         private void Refund_Return_Goods_Checked(object sender, RoutedEventArgs e)
         {
-            _viewModel.ReturnWayList = AliIssueSolutionType.Refund_Return_Goods;
+            _viewModel.ReturnWayList = AliIssueSolutionType.return_and_refund;
             // Switching to return-with-goods while the amount is still 0 fills in 100, the highest
             // value the checks accept.
             if (_viewModel.ReturnMoney == 0d)
