@@ -8,7 +8,6 @@ using JSON.DataTableConverter;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.Print.Models;
 using JSON.GTA.BLL;
-using JSON.GTA.ControlLibrary;
 
 namespace JSON.GTA.Ali.Print
 {
@@ -29,7 +28,7 @@ namespace JSON.GTA.Ali.Print
                 case OrderPrintDataType.ProductSku:
                 case OrderPrintDataType.ProductPicking:
                 case OrderPrintDataType.ProductWithOrderIds:
-                    return PrintHelperBase.CreateDataSet(CollectProducts(orderList, type, setMessage));
+                    return Builder.Create(CollectProducts(orderList, type, setMessage));
                 default:
                     return PackagesWithProducts(orderList, type, setMessage);
             }
@@ -99,7 +98,7 @@ namespace JSON.GTA.Ali.Print
                 }
             }
             DownloadPictures(images, setMessage);
-            return PrintHelperBase.CreateDataSet(NewBuilderItem(packages), NewBuilderItem(products));
+            return Builder.Create(NewBuilderItem(packages), NewBuilderItem(products));
         }
 
         private static PackageItem NewDefaultPackage(AliOrder order, OrderPacketInfo packet, PacketOrderProduct[] packetProducts)
@@ -254,7 +253,11 @@ namespace JSON.GTA.Ali.Print
                     {
                         item.PackTotal = Packages(order).Count();
                         items.Add(item);
-                        images[item] = product.ProductAbsoluteImagePath;
+                        // Only the lists "with pictures" carry the product image.
+                        if (type == OrderPrintDataType.ProductSku || type == OrderPrintDataType.ProductWithOrderIds)
+                        {
+                            images[item] = product.ProductAbsoluteImagePath;
+                        }
                     }
                     else
                     {
