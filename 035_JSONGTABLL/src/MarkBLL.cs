@@ -88,6 +88,7 @@ namespace JSON.GTA.BLL
                 if (_items != value)
                 {
                     _items = value;
+                    DataStorage.Marks = value;
                     OnPropertyChanged("Items");
                     LoadMarkIsShow();
                     RefreshProductMarks();

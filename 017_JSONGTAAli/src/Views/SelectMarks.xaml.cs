@@ -9,7 +9,6 @@ using System.Windows.Input;
 using JSON.GTA.API.Contract;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.BasicLibrary;
-using JSON.GTA.BasicLibrary.WPF;
 using DataStorage = JSON.GTA.Entity.DataStorage;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.BLL;

@@ -97,6 +97,14 @@ namespace JSON.GTA.API.Contract
         /// 其它（126 SelectMarks：不列出）
         /// </summary>
         Other = 10,
+        /// <summary>
+        /// 客户（CRM）标记（017 SelectMarks：不列出）
+        /// </summary>
+        Crm = 11,
+        /// <summary>
+        /// 提醒标记（017 SelectMarks：只在列出全部时列出）
+        /// </summary>
+        Remind = 12,
     }
 
     /// <summary>
