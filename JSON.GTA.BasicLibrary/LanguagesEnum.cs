@@ -40,5 +40,10 @@ namespace JSON.GTA.BasicLibrary
         Norsk,
         Romana,
         Svenska,
+        /// <summary>
+        /// 中转语种：含非英文字符的英文标题先译为它，再由它译为各语种（017 批量翻译 TranslationMultilingualProcessor）；
+        /// 翻译服务没有对应语种，按自动检测处理
+        /// </summary>
+        Over,
     }
 }

@@ -462,7 +462,7 @@ namespace JSON.GTA.Ali.Entity
     /// <summary>
     /// SKU 属性（颜色、尺寸等规格）：在 SKU 列表中取值，不直接作为商品属性填写
     /// </summary>
-    public class AliProductAttribute2ForSku : AliProductAttribute2WithChildren
+    public class AliProductAttribute2ForSku : AliProductAttribute2ForCheckBox
     {
         public AliProductAttribute2ForSku(long id, AliNames2 names, AliProductAttributeShowTypes attributeShowTypeValue, string inputType,
             bool keyAttribute, bool required, bool visible, List<AliProductAttributeValue2> values,
@@ -495,29 +495,18 @@ namespace JSON.GTA.Ali.Entity
         /// </summary>
         public string SkuStyleValue { get; private set; }
 
-        protected override bool Verify()
+        /// <summary>
+        /// 选中的属性值个数（SKU 组合与批量修改按它判断属性是否参与）
+        /// </summary>
+        public int SelectedCount
         {
-            return false;
+            get { return this.SelectedItems == null ? 0 : this.SelectedItems.Length; }
         }
 
-        protected override IList<AliProductProperty> OnRead()
+        protected override void OnSelectedItemsChanged()
         {
-            return new AliProductProperty[0];
-        }
-
-        protected override bool OnBind(IList<AliProductProperty> properties)
-        {
-            return false;
-        }
-
-        protected override string[] GetErrors()
-        {
-            return new string[0];
-        }
-
-        public override string this[string columnName]
-        {
-            get { return string.Empty; }
+            base.OnSelectedItemsChanged();
+            this.OnPropertyChanged("SelectedCount");
         }
 
         public override AliProductAttribute2 Clone()

@@ -28,6 +28,11 @@ namespace JSON.GTA.Ali.Entity
         public string CategoryName { get; set; }
 
         /// <summary>
+        /// 商品所在的分组（批量修改的“清除无效产品分组”按它找出未知分组）
+        /// </summary>
+        public System.Collections.Generic.IList<long> GroupIds { get; set; }
+
+        /// <summary>
         /// 类目名与类目ID（"名称(ID)"）
         /// </summary>
         public string CategoryNameAndId
@@ -167,6 +172,7 @@ namespace JSON.GTA.Ali.Entity
             this.Subject = product.Subject;
             this.CategoryId = product.CategoryId;
             this.CategoryName = product.CategoryName;
+            this.GroupIds = product.GroupIds;
             this.Images = product.Images;
             this.MarketImages = product.MarketImages;
             this.Currency = product.Currency;

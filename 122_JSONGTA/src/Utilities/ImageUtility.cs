@@ -35,7 +35,7 @@ namespace JSON.GTA.Utilities
             }
         }
 
-        public static byte[] ConvertToJPG(byte[] source)
+        public static byte[] ConvertToJPG(this byte[] source)
         {
             return ConvertImageFormatTo(source, ImageFormat.Jpeg);
         }

@@ -64,7 +64,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
         }
 
 
-        public NationalQuoteConfigurationType[] NationalQuotes => new[] { NationalQuoteConfigurationType.None, NationalQuoteConfigurationType.Inclusive, NationalQuoteConfigurationType.Exclusive };
+        public NationalQuoteConfigurationType[] NationalQuotes => new[] { NationalQuoteConfigurationType.Percentage, NationalQuoteConfigurationType.Relative, NationalQuoteConfigurationType.Absolute };
 
         /// <summary>
         /// 选择修改对象
@@ -196,7 +196,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
                 // value is below -50; -50 itself passes, and every other field always passes.
                 if (columnName == nameof(CountryPrice))
                 {
-                    if (SelectNationalQuoteType == NationalQuoteConfigurationType.None)
+                    if (SelectNationalQuoteType == NationalQuoteConfigurationType.Percentage)
                     {
                         if (SelectNumberEdit == NumberEditType.Replace)
                         {

@@ -59,7 +59,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
         }
 
 
-        public NationalQuoteConfigurationType[] NationalQuotes => new[] { NationalQuoteConfigurationType.None, NationalQuoteConfigurationType.Inclusive, NationalQuoteConfigurationType.Exclusive };
+        public NationalQuoteConfigurationType[] NationalQuotes => new[] { NationalQuoteConfigurationType.Percentage, NationalQuoteConfigurationType.Relative, NationalQuoteConfigurationType.Absolute };
 
         /// <summary>
         /// 选择修改对象
@@ -191,7 +191,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
                 // rejected; -50 itself is accepted.
                 if (columnName == nameof(CountryPrice))
                 {
-                    if (SelectNationalQuoteType == NationalQuoteConfigurationType.None)
+                    if (SelectNationalQuoteType == NationalQuoteConfigurationType.Percentage)
                     {
                         if (SelectNumberEdit == NumberEditType.Replace)
                         {

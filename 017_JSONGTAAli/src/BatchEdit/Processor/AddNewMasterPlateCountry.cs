@@ -130,40 +130,40 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
             switch (argument.SelectNumberEdit)
             {
                 case NumberEditType.Replace:
-                    n.QuotePrice = value.NationalQuoteConfiguration.ConfigurationType == NationalQuoteConfigurationType.None ?
+                    n.QuotePrice = value.NationalQuoteConfiguration.ConfigurationType == NationalQuoteConfigurationType.Percentage ?
                                      $"{(int)argument.CountryPrice}" : argument.CountryPrice.ToString();
                     break;
                 case NumberEditType.Plus:
                     // An unparsable existing price is left as it is.
                     if (double.TryParse(n.QuotePrice, out double dplus))
-                        n.QuotePrice = value.NationalQuoteConfiguration.ConfigurationType == NationalQuoteConfigurationType.None ?
+                        n.QuotePrice = value.NationalQuoteConfiguration.ConfigurationType == NationalQuoteConfigurationType.Percentage ?
                                      $"{(int)(dplus + argument.CountryPrice)}" : (dplus + argument.CountryPrice).ToString();
                     break;
                 case NumberEditType.Minus:
                     if (double.TryParse(n.QuotePrice, out double dminus))
-                        n.QuotePrice = value.NationalQuoteConfiguration.ConfigurationType == NationalQuoteConfigurationType.None ?
+                        n.QuotePrice = value.NationalQuoteConfiguration.ConfigurationType == NationalQuoteConfigurationType.Percentage ?
                                      $"{(int)(dminus - argument.CountryPrice)}" : (dminus - argument.CountryPrice).ToString();
                     break;
                 case NumberEditType.Multiply:
                     if (double.TryParse(n.QuotePrice, out double dmultiply))
-                        n.QuotePrice = value.NationalQuoteConfiguration.ConfigurationType == NationalQuoteConfigurationType.None ?
+                        n.QuotePrice = value.NationalQuoteConfiguration.ConfigurationType == NationalQuoteConfigurationType.Percentage ?
                                      $"{(int)(dmultiply * argument.CountryPrice)}" : (dmultiply * argument.CountryPrice).ToString();
                     break;
                 case NumberEditType.Division:
                     // A CountryPrice of 0 gives Infinity or NaN in double arithmetic rather than
                     // an exception.
                     if (double.TryParse(n.QuotePrice, out double ddivision))
-                        n.QuotePrice = value.NationalQuoteConfiguration.ConfigurationType == NationalQuoteConfigurationType.None ?
+                        n.QuotePrice = value.NationalQuoteConfiguration.ConfigurationType == NationalQuoteConfigurationType.Percentage ?
                                      $"{(int)(ddivision / argument.CountryPrice)}" : (ddivision / argument.CountryPrice).ToString();
                     break;
                 case NumberEditType.PercentPlus:
                     if (double.TryParse(n.QuotePrice, out double dpercentplus))
-                        n.QuotePrice = value.NationalQuoteConfiguration.ConfigurationType == NationalQuoteConfigurationType.None ?
+                        n.QuotePrice = value.NationalQuoteConfiguration.ConfigurationType == NationalQuoteConfigurationType.Percentage ?
                                      $"{(int)(dpercentplus * (1 + argument.CountryPrice / 100))}" : (dpercentplus * (1 + argument.CountryPrice / 100)).ToString();
                     break;
                 case NumberEditType.PercentMinus:
                     if (double.TryParse(n.QuotePrice, out double dPercentMinus))
-                        n.QuotePrice = value.NationalQuoteConfiguration.ConfigurationType == NationalQuoteConfigurationType.None ?
+                        n.QuotePrice = value.NationalQuoteConfiguration.ConfigurationType == NationalQuoteConfigurationType.Percentage ?
                                      $"{(int)(dPercentMinus * (1 - argument.CountryPrice / 100))}" : (dPercentMinus * (1 - argument.CountryPrice / 100)).ToString();
                     break;
             }

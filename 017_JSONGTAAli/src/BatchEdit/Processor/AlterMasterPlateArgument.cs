@@ -70,7 +70,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
             {
                 return new NationalQuoteConfigurationType[]
                 {
-                    NationalQuoteConfigurationType.WangWang,NationalQuoteConfigurationType.WeiTao,NationalQuoteConfigurationType.STSM
+                    NationalQuoteConfigurationType.Percentage,NationalQuoteConfigurationType.Relative,NationalQuoteConfigurationType.Absolute
                 };
             }
         }
@@ -239,7 +239,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
         {
             get
             {
-                if (columnName == "CountryPrice" && SelectNationalQuoteType == NationalQuoteConfigurationType.WangWang &&
+                if (columnName == "CountryPrice" && SelectNationalQuoteType == NationalQuoteConfigurationType.Percentage &&
                     SelectNumberEdit == NumberEditType.Replace)
                 {
                     if (CountryPrice < -50)

@@ -121,7 +121,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
             {
                 case NumberEditType.Replace:
                     n.QuotePrice =
-                        value.NationalQuoteConfiguration.ConfigurationType == NationalQuoteConfigurationType.WangWang
+                        value.NationalQuoteConfiguration.ConfigurationType == NationalQuoteConfigurationType.Percentage
                             ? ((int) argument.CountryPrice).ToString()
                             : argument.CountryPrice.ToString();
                     break;
@@ -130,7 +130,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
                     if (double.TryParse(n.QuotePrice, out quotePrice1))
                     {
                         n.QuotePrice =
-                            value.NationalQuoteConfiguration.ConfigurationType == NationalQuoteConfigurationType.WangWang
+                            value.NationalQuoteConfiguration.ConfigurationType == NationalQuoteConfigurationType.Percentage
                                 ? ((int) (quotePrice1 + argument.CountryPrice)).ToString()
                                 : (quotePrice1 + argument.CountryPrice).ToString();
                     }
@@ -140,7 +140,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
                     if (double.TryParse(n.QuotePrice, out quotePrice2))
                     {
                         n.QuotePrice =
-                            value.NationalQuoteConfiguration.ConfigurationType == NationalQuoteConfigurationType.WangWang
+                            value.NationalQuoteConfiguration.ConfigurationType == NationalQuoteConfigurationType.Percentage
                                 ? ((int) (quotePrice2 - argument.CountryPrice)).ToString()
                                 : (quotePrice2 - argument.CountryPrice).ToString();
                     }
@@ -150,7 +150,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
                     if (double.TryParse(n.QuotePrice, out quotePrice3))
                     {
                         n.QuotePrice =
-                            value.NationalQuoteConfiguration.ConfigurationType == NationalQuoteConfigurationType.WangWang
+                            value.NationalQuoteConfiguration.ConfigurationType == NationalQuoteConfigurationType.Percentage
                                 ? ((int) (quotePrice3*argument.CountryPrice)).ToString()
                                 : (quotePrice3*argument.CountryPrice).ToString();
                     }
@@ -160,7 +160,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
                     if (double.TryParse(n.QuotePrice, out quotePrice4))
                     {
                         n.QuotePrice =
-                            value.NationalQuoteConfiguration.ConfigurationType == NationalQuoteConfigurationType.WangWang
+                            value.NationalQuoteConfiguration.ConfigurationType == NationalQuoteConfigurationType.Percentage
                                 ? ((int) (quotePrice4/argument.CountryPrice)).ToString()
                                 : (quotePrice4/argument.CountryPrice).ToString();
                     }
@@ -172,7 +172,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
                     if (double.TryParse(n.QuotePrice, out quotePrice5))
                     {
                         n.QuotePrice = value.NationalQuoteConfiguration.ConfigurationType ==
-                                       NationalQuoteConfigurationType.WangWang
+                                       NationalQuoteConfigurationType.Percentage
                             ? ((int) (quotePrice5*(1 + argument.CountryPrice/100))).ToString()
                             : (quotePrice5*(1 + argument.CountryPrice/100)).ToString();
                     }
@@ -182,7 +182,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
                     if (double.TryParse(n.QuotePrice, out quotePrice6))
                     {
                         n.QuotePrice = value.NationalQuoteConfiguration.ConfigurationType ==
-                                       NationalQuoteConfigurationType.WangWang
+                                       NationalQuoteConfigurationType.Percentage
                             ? ((int) (quotePrice6*(1 - argument.CountryPrice/100))).ToString()
                             : (quotePrice6*(1 - argument.CountryPrice/100)).ToString();
                     }

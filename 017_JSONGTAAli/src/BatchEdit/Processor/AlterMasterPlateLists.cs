@@ -45,7 +45,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
                 value.NationalQuoteConfiguration = n;
             }
 
-            value.SelectNationalQuoteType = NationalQuoteType.Normal;
+            value.SelectNationalQuoteType = NationalQuoteType.Old;
 
             return value;
         }

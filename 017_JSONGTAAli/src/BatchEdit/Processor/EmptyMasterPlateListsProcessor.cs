@@ -45,7 +45,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
         }
         protected override string VerifyArgument(EmptyMasterPlateArgument argument)
         {
-            if (argument.SelectUpdateItem == AliDelConfigForShippingFromType.UpdateItem)
+            if (argument.SelectUpdateItem == SelectUpdateType.NationalQuote)
             {
                 // UpdateItem mode needs at least one selected region; the other mode needs at
                 // least one checked ship-from entry. A null return means the argument is valid.
@@ -65,7 +65,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
         }
         protected override AliProduct Process(AliProduct value, EmptyMasterPlateArgument argument)
         {
-            if (argument.SelectUpdateItem == AliDelConfigForShippingFromType.UpdateItem)
+            if (argument.SelectUpdateItem == SelectUpdateType.NationalQuote)
             {
                 // Each selected item is compared as a string with CountryCode. Matching quotes are
                 // removed from both the new and the old quote lists.

@@ -364,7 +364,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
             // For a list-box attribute whose chosen item has sub-attributes, those child
             // attributes are loaded and the first one gets its saved values back, since they are
             // not part of AttributeList.
-            if (SelectedAttribute.AttributeShowTypeValue == AliProductAttributeShowTypes.ListBox)
+            if (SelectedAttribute.AttributeShowTypeValue == AliProductAttributeShowTypes.list_box)
             {
                 AliProductAttribute2ForListBox attrForListBox = (AliProductAttribute2ForListBox)SelectedAttribute;
                 if (attrForListBox.SelectedItem != null && attrForListBox.SelectedItem.HasSubAttr)

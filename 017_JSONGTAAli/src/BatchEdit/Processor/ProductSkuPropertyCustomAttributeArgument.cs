@@ -125,7 +125,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
                     // Changing the attribute replaces the list of choosable values; a non-variant
                     // attribute leaves none.
                     AliProductAttribute2ForSku skuAttribute = value as AliProductAttribute2ForSku;
-                    this.SkuAttribute = skuAttribute != null ? skuAttribute.Values : null;
+                    this.SkuAttribute = skuAttribute != null ? skuAttribute.Values.AsReadOnly() : null;
                 }
             }
         }

@@ -63,7 +63,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor {
                 IsLoadAttributeList = true;
                 // The category id is passed as the callback tag so that EndLoadAttribute can drop
                 // a result for a category that is no longer selected.
-                ThreadProxy.Execute(x => ProductCategory2BLL.CreateInstance(CurrentShop).GetProductAttributes(x, false, true), SelectedCategoryId.Value, false, true, EndLoadAttribute, SelectedCategoryId.Value);
+                ThreadProxy.Execute((x, y, z) => ProductCategory2BLL.CreateInstance(CurrentShop).GetProductAttributes(x, y, z), SelectedCategoryId.Value, false, true, EndLoadAttribute, SelectedCategoryId.Value);
             }
             else {
                 IsLoadAttributeList = false;
@@ -110,7 +110,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor {
                     // Choosing an attribute swaps in its value list. A non-variant attribute or
                     // null gives no values.
                     var skuAttribute = value as AliProductAttribute2ForSku;
-                    SkuAttribute = skuAttribute != null ? skuAttribute.Values : null;
+                    SkuAttribute = skuAttribute != null ? skuAttribute.Values.AsReadOnly() : null;
                 }
             }
         }

@@ -46,7 +46,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
                                 ProductDetailNewForHtml productdetailnew = key as ProductDetailNewForHtml;
                                 if (!string.IsNullOrWhiteSpace(productdetailnew.Contents))
                                 {
-                                    MobileDetail[] detail = DetailHtmlAnalysis.GetMobileDetails(productdetailnew.Contents, DetailExtractType.OnlyToText, 0, 0, false);
+                                    MobileDetail[] detail = DetailHtmlAnalysis.GetMobileDetails(productdetailnew.Contents, DetailExtractType.Text, 0, 0, false);
                                     if (detail.IsEmptyAndGreaterThanZero())
                                     {
                                         bool isChange = false;

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Ali.Model;
 using JSON.GTA.BatchEditBase;
 using JSON.GTA.BLL;
 using JSON.GTA.CaptureData;
