@@ -53,7 +53,7 @@ namespace Ali.Tests
                     SkuPropertyList = new ReadOnlyCollection<AliProductSkuProperty>(new[] { red }),
                     SkuPriceList = new ReadOnlyCollection<AliProductSkuPrice>(new[] { Row(10, 5, "R", new[] { Color, Red }) }),
                 };
-                var model = new SkuProperty(standIn.Shop, null);
+                var model = new SkuProperty(standIn.Shop, () => null);
                 var add = new ProductSkuPropertyAttributeArgument(standIn.Shop);
                 add.DeserializeObject("{SelectedCategoryId:11,AliProductPropertylist:" + Selection(new[] { Color, Blue }, new[] { Size, Small }) + "}");
                 Assert.Equal(string.Empty, add.Error);
@@ -68,7 +68,7 @@ namespace Ali.Tests
                 Assert.Equal("R", redSmall.SkuCode);
                 var blueSmall = product.SkuPriceList.Single(r => r.SkuPropertyList.Any(p => p.AttrValueId == Blue));
                 Assert.Equal(10, blueSmall.SkuPrice);
-                Assert.Equal(0, blueSmall.IpmSkuStock);
+                Assert.Null(blueSmall.SkuCode);
 
                 // the argument saved with the task comes back with the same choice
                 var remove = new ProductSkuPropertyAttributeArgument(standIn.Shop);
