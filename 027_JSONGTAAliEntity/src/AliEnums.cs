@@ -304,6 +304,10 @@ namespace JSON.GTA.Ali.Entity
         group_table = 12,
         group_item = 13,
         car_cascade = 14,
+        /// <summary>下拉选择（017 MatchProperty 按捕获的属性名匹配时的种类）</summary>
+        Select = 15,
+        /// <summary>下拉多选（017 MatchProperty）</summary>
+        MultiSelect = 16,
     }
 
     public enum AliReduceStrategy : byte

@@ -495,6 +495,16 @@ namespace JSON.GTA.Ali.Entity
         /// </summary>
         public string SkuStyleValue { get; private set; }
 
+        /// <summary>
+        /// 选中的值（017 MatchProperty：匹配到的 SKU 属性值，逐个成为产品的 SKU 属性）
+        /// </summary>
+        public AliProductAttributeValue2[] SelectedItems { get; set; }
+
+        public int SelectedCount
+        {
+            get { return this.SelectedItems == null ? 0 : this.SelectedItems.Length; }
+        }
+
         protected override bool Verify()
         {
             return false;

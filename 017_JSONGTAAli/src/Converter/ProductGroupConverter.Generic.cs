@@ -92,7 +92,7 @@ namespace JSON.GTA.Ali.Converter
         /// <summary>
         /// Same as the multi-value version except that the default separator is a comma.
         /// </summary>
-        public static string Convert(IEnumerable<long> groupIds, IEnumerable<AliProductGroup> datas, string splitChar)
+        public static string Convert(IEnumerable<long> groupIds, IEnumerable<AliProductGroup> datas, string splitChar = null)
         {
             if (splitChar == null)
             splitChar = ",";

@@ -16,6 +16,8 @@ using GTA.Collect.Model;
 using JSON.GTA.Ali.CaptureData;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.PMS.IConvert;
+using JSON.GTA.PMS.ProductConvert;
+using JSON.GTA.CaptureData.Bll;
 using Product = JSON.GTA.Ali.BLL.Product;
 
 namespace JSON.GTA.Ali.ViewModels
@@ -62,7 +64,7 @@ namespace JSON.GTA.Ali.ViewModels
                     {
                         productIdentity = System.Guid.NewGuid().ToString().Replace("-", "").Trim();
                     }
-                    var result = ProductConvert.Convert(products[productIndex], ShopType.AliEx) as Entity.AliProduct;
+                    var result = ProductConvert.Convert(products[productIndex], ShopType.Ali) as Entity.AliProduct;
 
                     //如果是速卖通转速卖通  就不用应用属性映射了 
                     if (sourceShop.ShopType != toShops.FirstOrDefault().ShopType)
@@ -73,7 +75,7 @@ namespace JSON.GTA.Ali.ViewModels
                         var mapping = MappingManager.GetMapping(new MappingModel()
                         {
                             SourceProductInfo = captureProduct,
-                            TargePlatFormType = global::GTA.Collect.Model.PlatFormType.Ali,
+                            TargePlatFormType = global::GTA.Collect.Model.PlatFormType.AliExpress,
                             TargetSite = JSON.GTA.API.Contract.ShopSite.Vidaxl,
                             GetTargetProperties = (categoryId) => GetProperty(categoryId)
                         });
@@ -94,7 +96,7 @@ namespace JSON.GTA.Ali.ViewModels
                                 foreach (var detailInfo in itemDetailSource.WebDetail)
                                 {
 
-                                    if (detailInfo.Type == NewMobileDetailType.HTML)
+                                    if (detailInfo.Type == NewMobileDetailType.Html)
                                     {
                                         var detailInfo2 = (detailInfo as ProductDetailNewForHtml);
                                         // Both content passes run in this order. The second one
@@ -207,7 +209,7 @@ namespace JSON.GTA.Ali.ViewModels
                     else
                     {
                         //获取本地最大编号
-                        var currentProductDAL = DALFactory.EnsureInstance.CreateProductDAL(store);
+                        var currentProductDAL = DAL.DALFactory.EnsureInstance.CreateProductDAL(store);
                         // The new local id is the current maximum plus one, e.g. max 41 gives id
                         // 42.
                         int maxProductLocalId = currentProductDAL.GetMaxProductLocalId();
@@ -401,8 +403,8 @@ namespace JSON.GTA.Ali.ViewModels
                                     switch (skuAttr.AttributeShowTypeValue)
                                     {
                                         //单选 多选
-                                        case AliProductAttributeShowTypes.单选:
-                                        case AliProductAttributeShowTypes.单选或自定义:
+                                        case AliProductAttributeShowTypes.list_box:
+                                        case AliProductAttributeShowTypes.check_box:
                                             if (attrMapping.CaptureAttrValueMappings.IsEmptyAndGreaterThanZero())
                                             {
                                                 foreach (var item in attrMapping.CaptureAttrValueMappings)
@@ -415,10 +417,10 @@ namespace JSON.GTA.Ali.ViewModels
                                             }
                                             break;
                                         //文本 多行文本 日期
-                                        case AliProductAttributeShowTypes.文本:
-                                        case AliProductAttributeShowTypes.多行文本:
-                                        case AliProductAttributeShowTypes.日期:
-                                        case AliProductAttributeShowTypes.富文本:
+                                        case AliProductAttributeShowTypes.input:
+                                        case AliProductAttributeShowTypes.input_string:
+                                        case AliProductAttributeShowTypes.input_int:
+                                        case AliProductAttributeShowTypes.other:
 
                                             // Text-like types take the raw source values joined by
                                             // commas, e.g. "Cotton" and "Linen" give
@@ -607,7 +609,7 @@ namespace JSON.GTA.Ali.ViewModels
                 if (value != null)
                 {
                     var skuProperty = new Entity.AliProductSkuProperty(
-                    id: skuAttr.Id,
+                    attrId: skuAttr.Id,
                     attrValueId: value.Id
                     );
                     skuProperty.CustomAttrValue = sourceValue.PropertyValueName;
@@ -618,7 +620,7 @@ namespace JSON.GTA.Ali.ViewModels
                     skus.Add(skuProperty);
                     mappingValues.Add(new JSON.GTA.Entity.CaptureAttrValueMapping
                     {
-                        SourceAttrValueId = sourceValue.PropertyValueId.ToString(),
+                        SourceAttrValueId = sourceValue.PropertyValueId,
                         SourceAttrValueName = sourceValue.PropertyValueName,
                         TargeAttrValueId = value.Id,
                         TargeAttrValueName = value.Names?.ToString(),
@@ -631,7 +633,7 @@ namespace JSON.GTA.Ali.ViewModels
             mapping.CaptureSkuMappings.Add(new JSON.GTA.Entity.CaptureAttrMapping
             {
                 CaptureAttrValueMappings = mappingValues,
-                SourceAttrId = first.PropertyId?.ToString(),
+                SourceAttrId = first.PropertyId.ToString(),
                 SourceAttrName = first.PropertyName,
                 TargeAttrId = skuAttr.Id,
                 TargeAttrName = skuAttr.DisplayName,
@@ -678,7 +680,7 @@ namespace JSON.GTA.Ali.ViewModels
                     DetailSourceList = new ReadOnlyCollection<Entity.DeTailLocale>(new List<Entity.DeTailLocale>(){
                         new Entity.DeTailLocale()
                         {
-                            LocaleType = Locale.EN,
+                            LocaleType = Locale.en_US,
                             WebDetail = new List<ProductDetailNew>(){
                                 new ProductDetailNewForHtml(){
                                     Contents=captureProduct.ProductDeteil,
@@ -690,7 +692,7 @@ namespace JSON.GTA.Ali.ViewModels
                 var mapping = MappingManager.GetMapping(new MappingModel()
                 {
                     SourceProductInfo = captureProduct,
-                    TargePlatFormType = global::GTA.Collect.Model.PlatFormType.Ali,
+                    TargePlatFormType = global::GTA.Collect.Model.PlatFormType.AliExpress,
                     TargetSite = JSON.GTA.API.Contract.ShopSite.Vidaxl,
                     GetTargetProperties = (categoryId) => GetProperty(categoryId)
                 });

@@ -807,12 +807,12 @@ namespace JSON.GTA.Ali.Views
 
                                 switch (item.ProductAttribute.AttributeShowTypeValue)
                                 {
-                                    case AliProductAttributeShowTypes.DropDown:
+                                    case AliProductAttributeShowTypes.list_box:
                                         var dropDown = item.ProductAttribute as AliProductAttribute2ForListBox;
                                         dropDown.SelectedItem = (dropDown as AliProductAttribute2ForListBox)
                                                                 ?.Values.FirstOrDefault(v => v.Names?.NameEn == item.Value);
                                         break;
-                                    case AliProductAttributeShowTypes.CheckBox:
+                                    case AliProductAttributeShowTypes.check_box:
                                         // CheckBox values are stored comma-separated, and each
                                         // part is matched by English name. Parts that match
                                         // nothing are dropped without notice.
@@ -834,12 +834,12 @@ namespace JSON.GTA.Ali.Views
                                                 list?.ToArray();
                                         }
                                         break;
-                                    case AliProductAttributeShowTypes.Input:
-                                    case AliProductAttributeShowTypes.InputTitle:
-                                    case AliProductAttributeShowTypes.InputSearch:
+                                    case AliProductAttributeShowTypes.input:
+                                    case AliProductAttributeShowTypes.input_string:
+                                    case AliProductAttributeShowTypes.input_int:
                                         (item.ProductAttribute as AliProductAttribute2ForInput).Value = item.Value;
                                         break;
-                                    case AliProductAttributeShowTypes.SingleCheck:
+                                    case AliProductAttributeShowTypes.radio:
                                         var singleCheck = item.ProductAttribute as AliProductAttribute2ForListBox;
                                         singleCheck.SelectedItem = (singleCheck as AliProductAttribute2ForListBox)
                                                                    ?.Values.FirstOrDefault(v => v.Names?.NameEn == item.Value);
