@@ -1,5 +1,6 @@
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.BLL;
+using JSON.GTA.BasicLibrary;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 using System;
@@ -185,7 +186,7 @@ namespace JSON.GTA.Ali.BLL
                 product.PropertyList = proList.AsReadOnly();
             }
 
-            product.LocalState = LocalState.System;
+            product.LocalState = LocalState.Other;
             product.SourceList = new AliProductSource[] { new AliProductSource() { Title = "DRP分销系统", Uri = bll.GetProductWebUrl(entity.ProductId), Id = Guid.NewGuid() } };
             product.Brand = entity.BrandName;
             product.ProductPlace = entity.ProductPlaceName;

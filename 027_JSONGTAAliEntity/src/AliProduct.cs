@@ -24,13 +24,19 @@ namespace JSON.GTA.Ali.Entity
         private MarkCollection _marks;
         private bool _isSelected;
 
+        /// <summary>
+        /// A new product has an empty customs reference: first-commit code fills it without creating one
+        /// (021 Product.5's copy, ProductForDRP).
+        /// </summary>
         public AliProduct()
         {
+            ProductRefrence = new AliProductRefrence();
         }
 
         public AliProduct(bool shouldVerify)
             : base(shouldVerify)
         {
+            ProductRefrence = new AliProductRefrence();
         }
 
         #region 标识
@@ -611,12 +617,21 @@ namespace JSON.GTA.Ali.Entity
         }
 
         /// <summary>
-        /// 清空 SKU 属性与价格（改为一口价商品）
+        /// SKU 属性列表按 SKU 价格列表重排：每个 SKU 用到的属性值一项（已有的那一项保留，连同自定义名称与图片），
+        /// 按首次用到的次序；SKU 价格列表不变（021 ProductForDRP 在两张表都填好后调用）
         /// </summary>
         public void ResetSkuPropertyAndPrice()
         {
-            this.SkuPropertyList = new ReadOnlyCollection<AliProductSkuProperty>(new List<AliProductSkuProperty>());
-            this.SkuPriceList = new ReadOnlyCollection<AliProductSkuPrice>(new List<AliProductSkuPrice>());
+            if (this.SkuPriceList == null)
+                return;
+            var existing = this.SkuPropertyList ?? new ReadOnlyCollection<AliProductSkuProperty>(new List<AliProductSkuProperty>());
+            var properties = new List<AliProductSkuProperty>();
+            foreach (var property in this.SkuPriceList.Where(p => p != null).SelectMany(p => p.SkuPropertyList))
+            {
+                if (!properties.Any(p => p.AttrId == property.AttrId && p.AttrValueId == property.AttrValueId))
+                    properties.Add(existing.FirstOrDefault(p => p.AttrId == property.AttrId && p.AttrValueId == property.AttrValueId) ?? property);
+            }
+            this.SkuPropertyList = properties.AsReadOnly();
         }
 
         /// <summary>

@@ -173,7 +173,7 @@ namespace JSON.GTA.BLL
         /// <summary>
         /// 获取搜索对象
         /// </summary>
-        public SearchItemModel GetSearchItemModels(string categoryId)
+        public SearchItemModel GetSearchItemModels(string categoryId = null)
         {
             return findProductsAPI.CategoryList(categoryId);
         }
