@@ -19,7 +19,7 @@ namespace JSON.GTA.Ali.Controls
         /// Changing the shop rebuilds the BLL instance that the category list binds to.
         /// </summary>
         public static readonly DependencyProperty CurrentShopProperty =
-            DependencyProperty.Register("CurrentShop", typeof(ONLINE_SHOP), typeof(ProductCategoryControl), new PropertyMetadata(null, OnCurrentShopChanged));
+            DependencyProperty.Register("CurrentShop", typeof(OnlineShop), typeof(ProductCategoryControl), new PropertyMetadata(null, OnCurrentShopChanged));
         public static readonly DependencyProperty SelectedCategoryIdProperty =
             DependencyProperty.Register("SelectedCategoryId", typeof(long), typeof(ProductCategoryControl), new PropertyMetadata(0L, OnSelectedCategoryIdChanged));
         public static readonly DependencyProperty SelectedCategoryProperty =
@@ -36,9 +36,9 @@ namespace JSON.GTA.Ali.Controls
             set { this.title.Text = value; }
         }
 
-        public ONLINE_SHOP CurrentShop
+        public OnlineShop CurrentShop
         {
-            get { return (ONLINE_SHOP)GetValue(CurrentShopProperty); }
+            get { return (OnlineShop)GetValue(CurrentShopProperty); }
             set { SetValue(CurrentShopProperty, value); }
         }
 

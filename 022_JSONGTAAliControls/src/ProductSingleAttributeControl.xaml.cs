@@ -16,7 +16,7 @@ namespace JSON.GTA.Ali.Controls
     public partial class ProductSingleAttributeControl : UserControl, IProductAttributeControl
     {
         public static readonly DependencyProperty CurrentShopProperty =
-            DependencyProperty.Register("CurrentShop", typeof(ONLINE_SHOP), typeof(ProductSingleAttributeControl), new PropertyMetadata(null));
+            DependencyProperty.Register("CurrentShop", typeof(OnlineShop), typeof(ProductSingleAttributeControl), new PropertyMetadata(null));
         public static readonly DependencyProperty CategoryIdProperty =
             DependencyProperty.Register("CategoryId", typeof(long), typeof(ProductSingleAttributeControl), new PropertyMetadata(0L));
 
@@ -25,9 +25,9 @@ namespace JSON.GTA.Ali.Controls
             InitializeComponent();
         }
 
-        public ONLINE_SHOP CurrentShop
+        public OnlineShop CurrentShop
         {
-            get { return (ONLINE_SHOP)GetValue(CurrentShopProperty); }
+            get { return (OnlineShop)GetValue(CurrentShopProperty); }
             set { SetValue(CurrentShopProperty, value); }
         }
 

@@ -388,6 +388,20 @@ namespace JSON.GTA.Ali.Entity
             get { return this.ChildAttributes != null; }
         }
 
+        private bool _isAttributesLoading;
+        /// <summary>
+        /// 子属性是否正在加载（属性控件取子属性时置位，取完清除）
+        /// </summary>
+        public bool IsAttributesLoading
+        {
+            get { return _isAttributesLoading; }
+            set
+            {
+                _isAttributesLoading = value;
+                this.OnPropertyChanged("IsAttributesLoading");
+            }
+        }
+
         /// <summary>
         /// 是否"其他"（选中后可输入自定义文字）
         /// </summary>

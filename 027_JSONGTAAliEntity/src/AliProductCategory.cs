@@ -20,6 +20,16 @@ namespace JSON.GTA.Ali.Entity
             get { return new Dictionary<string, string> { { "zh", "未知类目" }, { "en", "Unknown category" } }; }
         }
 
+        /// <summary>
+        /// 两个类目是否为同一类目（ID 相同）
+        /// </summary>
+        public static bool Compare(AliProductCategory x, AliProductCategory y)
+        {
+            if (x == null || y == null)
+                return ReferenceEquals(x, y);
+            return x.ID == y.ID;
+        }
+
         public long ID { get; set; }
 
         public long ParentCategoryId { get; set; }
