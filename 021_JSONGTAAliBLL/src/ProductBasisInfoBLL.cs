@@ -52,6 +52,24 @@ namespace JSON.GTA.Ali.BLL
         }
 
         /// <summary>
+        /// 详情模板的设置文件（采集导入所用的详情模板：Templates/Template 的 Name、Guid、Default、Header、Tail）
+        /// </summary>
+        public string TemplateSettingPath
+        {
+            get { return JSON.GTA.CaptureData.TemplateViewModel.TemplateSettingPath; }
+        }
+
+        private ObservableCollection<DetailTemplateEntity> _tmeplateList;
+        /// <summary>
+        /// 详情模板的下拉列表（采集导入时由设置文件载入，第一项为“请选择”）
+        /// </summary>
+        public ObservableCollection<DetailTemplateEntity> TmeplateList
+        {
+            get { return _tmeplateList; }
+            set { _tmeplateList = value; OnPropertyChanged("TmeplateList"); }
+        }
+
+        /// <summary>
         /// 选模板时列出的区域调价模板
         /// </summary>
         public ObservableCollection<NewNationQuoteTemplate> TemplateItemsData

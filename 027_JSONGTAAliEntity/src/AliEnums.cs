@@ -306,6 +306,14 @@ namespace JSON.GTA.Ali.Entity
         car_cascade = 14,
     }
 
+    /// <summary>
+    /// 属性的特殊取值：CustomPropertyValue 为“其它”（Other），其后一条同属性的文字即自定义的值
+    /// </summary>
+    public enum AliProductAttributeSpecialValue : long
+    {
+        CustomPropertyValue = 4,
+    }
+
     public enum AliReduceStrategy : byte
     {
         [Display(Name = "下单减库存")]

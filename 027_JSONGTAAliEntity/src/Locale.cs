@@ -120,6 +120,12 @@ namespace JSON.GTA.Ali.Entity
         /// 不翻译（多语种匹配的设置中表示只用英语、不翻译）
         /// </summary>
         [Display(Name = "不翻译")]
-        NoTranslation = -2
+        NoTranslation = -2,
+
+        /// <summary>
+        /// 中文：采集或自建商品的原文（详情、标题的源语言），不是平台的发布语言，AliProduct.Locales 不含它
+        /// </summary>
+        [Display(Name = "中文")]
+        zh = -3
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -56,14 +57,46 @@ namespace JSON.GTA
         /// </summary>
         public string DownlaodString(string url, bool isPost)
         {
+            return Download(url, isPost ? "POST" : "GET", isPost ? new byte[0] : null);
+        }
+
+        /// <summary>
+        /// 以表单（application/x-www-form-urlencoded）POST 后下载网页文本（UTF-8）；转到登录或验证页时同 DownlaodString
+        /// </summary>
+        public string PostDownLoadString(string url, NameValueCollection data)
+        {
+            var form = new StringBuilder();
+            if (data != null)
+            {
+                foreach (string key in data.AllKeys)
+                {
+                    if (form.Length > 0)
+                        form.Append('&');
+                    form.Append(Uri.EscapeDataString(key ?? string.Empty)).Append('=').Append(Uri.EscapeDataString(data[key] ?? string.Empty));
+                }
+            }
+            return Download(url, "POST", Encoding.UTF8.GetBytes(form.ToString()), "application/x-www-form-urlencoded");
+        }
+
+        private string Download(string url, string method, byte[] body, string contentType = null)
+        {
             for (int i = 0; ; i++)
             {
                 var request = (HttpWebRequest)WebRequest.Create(url);
-                request.Method = isPost ? "POST" : "GET";
+                request.Method = method;
                 request.CookieContainer = _cookies;
-                if (isPost)
+                if (body != null)
                 {
-                    request.ContentLength = 0;
+                    if (contentType != null)
+                        request.ContentType = contentType;
+                    request.ContentLength = body.Length;
+                    if (body.Length > 0)
+                    {
+                        using (var stream = request.GetRequestStream())
+                        {
+                            stream.Write(body, 0, body.Length);
+                        }
+                    }
                 }
                 using (var response = (HttpWebResponse)request.GetResponse())
                 {

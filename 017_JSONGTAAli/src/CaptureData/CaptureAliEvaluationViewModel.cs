@@ -1,4 +1,3 @@
-using ControlLibrary;
 using HtmlAgilityPack;
 using JSON.GTA.BLL;
 using JSON.GTA.Ali.BLL;

@@ -163,7 +163,7 @@ namespace JSON.GTA.Ali.CaptureData
             {
                 // The URL is normalised first so that protocol-relative or schemeless links from
                 // list pages can match the anchored patterns below.
-                uriString = GtaWebClient.GetUriString(uriString);
+                uriString = GetUriString(uriString);
                 // 判断是否为产品
                 foreach (var template in new string[] { @"(^https?://([a-z]{1,5}).aliexpress.com)/item/([\w-]+)?/(\d+).html", @"(^https?://([a-z]{1,5}).aliexpress.com)/store/product/([\w-]+)/\d+_(\d+).html", @"(^https?://([a-z]{1,5}).aliexpress.com)/item()/(\d+).html" })
                 {
@@ -332,15 +332,15 @@ namespace JSON.GTA.Ali.CaptureData
                                         {
                                             switch (attrChoice.AttributeShowTypeValue)
                                             {
-                                                case AliProductAttributeShowTypes.CheckBox:
-                                                case AliProductAttributeShowTypes.GroupTable:
-                                                case AliProductAttributeShowTypes.GroupCheckBox:
+                                                case AliProductAttributeShowTypes.check_box:
+                                                case AliProductAttributeShowTypes.group_table:
+                                                case AliProductAttributeShowTypes.group_item:
                                                     // No name match gives 0, which sends the attribute
                                                     // down the text-value branch below.
                                                     attrValueId = ((AliProductAttribute2ForCheckBox)attrChoice).Values.FirstOrDefault(o => o?.Names?.NameCn == attrValue || o?.Names?.NameEn == attrValue)?.Id ?? 0;
                                                     break;
-                                                case AliProductAttributeShowTypes.ListBoxRelatedChinaMarket:
-                                                case AliProductAttributeShowTypes.ListBox:
+                                                case AliProductAttributeShowTypes.country:
+                                                case AliProductAttributeShowTypes.list_box:
                                                     attrValueId = ((AliProductAttribute2ForListBox)attrChoice).Values.FirstOrDefault(o => o?.Names?.NameCn == attrValue || o?.Names?.NameEn == attrValue)?.Id ?? 0;
                                                     break;
                                                 default:
@@ -388,7 +388,7 @@ namespace JSON.GTA.Ali.CaptureData
                         pro.Detail = reg2.Replace(pro.Detail, "");
 
                         var deTailLocale = new DeTailLocale();
-                        deTailLocale.LocaleType = Locale.Chinese;
+                        deTailLocale.LocaleType = Locale.zh;
                         
                             deTailLocale.WebDetail = new List<ProductDetailNew>();
                             deTailLocale.WebDetail.Add(new ProductDetailNewForHtml() { Contents = pro.Detail });
@@ -588,7 +588,7 @@ namespace JSON.GTA.Ali.CaptureData
                     var deTailLocaleList = new List<DeTailLocale>();
                     deTailLocaleList.Add(new DeTailLocale()
                     {
-                        LocaleType = Locale.Chinese,
+                        LocaleType = Locale.zh,
                         WebDetail = new List<ProductDetailNew>()
                         {
                             new ProductDetailNewForHtml() { Contents = pro.Detail }
@@ -1568,8 +1568,8 @@ namespace JSON.GTA.Ali.CaptureData
                     {
                         switch (attr.AttributeShowTypeValue)
                         {
-                            case AliProductAttributeShowTypes.ListBox:
-                            case AliProductAttributeShowTypes.ListBoxRelatedChinaMarket:
+                            case AliProductAttributeShowTypes.list_box:
+                            case AliProductAttributeShowTypes.country:
                                 var value = ((AliProductAttribute2ForListBox)attr).Values.FirstOrDefault(
                                     val => val.Id > 0 && String.Compare(val.Names.NameEn, customProperty.Value, true) == 0);
                                 if (value != null)
@@ -1605,7 +1605,7 @@ namespace JSON.GTA.Ali.CaptureData
                                     customPropertyList.Remove(customProperty);
                                 }
                                 break;
-                            case AliProductAttributeShowTypes.CheckBox:
+                            case AliProductAttributeShowTypes.check_box:
                                 var attr2 = (AliProductAttribute2ForCheckBox)attr;
                                 // Comma-separated values are matched one by one; only the first
                                 // unmatched one is kept as custom text.
@@ -1628,7 +1628,7 @@ namespace JSON.GTA.Ali.CaptureData
                                 }
                                 customPropertyList.Remove(customProperty);
                                 break;
-                            case AliProductAttributeShowTypes.GroupTable:
+                            case AliProductAttributeShowTypes.group_table:
                                 var attr3 = (AliProductAttribute2ForGroupTable)attr;
                                 var values3 = customProperty.Value.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                                 // Removed before recursing so the nested call cannot match the
@@ -1653,7 +1653,7 @@ namespace JSON.GTA.Ali.CaptureData
                                 }
                                 customPropertyList.Remove(customProperty);
                                 break;
-                            case AliProductAttributeShowTypes.GroupCheckBox:
+                            case AliProductAttributeShowTypes.group_item:
                                 var attr4 = (AliProductAttribute2ForGroupItem)attr;
                                 var values4 = customProperty.Value.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                                 foreach (var v in values4)

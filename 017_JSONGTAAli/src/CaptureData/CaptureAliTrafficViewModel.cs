@@ -60,7 +60,7 @@ namespace JSON.GTA.Ali.CaptureData
                 if (string.Compare(e.SkippedUri.Host, "login.aliexpress.com", true) == 0 ||
                     string.Compare(e.SkippedUri.Host, "cnsec.aliexpress.com", true) == 0)
                 {
-                    System.Net.CookieContainer cookie = JSON.GTA.Ali.CaptureData.WebLoginHelper.LoginSmt(e.SkippedUri.OriginalString, ShopType.AliExpress);
+                    System.Net.CookieContainer cookie = JSON.GTA.WebLoginHelper.LoginSmt(e.SkippedUri.OriginalString, ShopType.Ali);
                     if (cookie == null)
                     {
                         MessageBoxHelper.ShowMessage("登录异常！");

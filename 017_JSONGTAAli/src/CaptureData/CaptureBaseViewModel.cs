@@ -269,7 +269,7 @@ namespace JSON.GTA.Ali.CaptureData
 					besi.Images = AliProductImage.Create((from x in captureProduct.ProductImg
 					select x).ToList<string>());
 				}
-				besi.UnitID = 1L;
+				besi.UnitID = 1;
 				besi.DeliveryTime = 7;
 				besi.PackageType = (captureProduct.IsPackSale == 1);
 				besi.LotNum = uint.Parse(captureProduct.PackSaleCount.ToString());
@@ -469,13 +469,13 @@ namespace JSON.GTA.Ali.CaptureData
 						{
 							if (captureProduct.CagegoryProperty[i].PropertyValueId != null)
 							{
-								list.Add(new AliProductProperty(captureProduct.CagegoryProperty[i].PropertyId.Value, new long?(long.Parse(captureProduct.CagegoryProperty[i].PropertyValueId.ToString()))));
+								list.Add(new AliProductProperty(captureProduct.CagegoryProperty[i].PropertyId, new long?(long.Parse(captureProduct.CagegoryProperty[i].PropertyValueId.ToString()))));
 								continue;
 							}
 						}
 						if (captureProduct.CagegoryProperty[i].PropertyValueId != null)
 						{
-							list.Add(new AliProductProperty(captureProduct.CagegoryProperty[i].PropertyValueId.Value, captureProduct.CagegoryProperty[i].PropertyValueName));
+							list.Add(new AliProductProperty(captureProduct.CagegoryProperty[i].PropertyValueId, captureProduct.CagegoryProperty[i].PropertyValueName));
 						}
 					}
 					if (list != null)
@@ -695,7 +695,7 @@ namespace JSON.GTA.Ali.CaptureData
 					graphics.DrawImage(imageSize, num / 2, num2 / 2, sourceWidth, sourceHeight);
 					using (MemoryStream memoryStream = new MemoryStream())
 					{
-						bitmap.Save(memoryStream, JSON.GTA.Utilities.ImageUtility.GetFormate(JSON.GTA.Utilities.FileType.JPEG));
+						bitmap.Save(memoryStream, JSON.GTA.Utilities.ImageUtility.GetFormate(JSON.GTA.Utilities.FileType.JPG));
 						memoryStream.ToArray();
 						using (MemoryStream memoryStream2 = new MemoryStream(memoryStream.ToArray()))
 						{
