@@ -174,6 +174,24 @@ namespace JSON.GTA.Ali.BLL
         }
 
         /// <summary>
+        /// The online-shipping form (017 OnlineLogisticsInfoViewModel.SavePackage): the fields it
+        /// leaves out keep the package's values, the online logistics fee stands for the freight
+        /// when none is given, and the LP number (logisticsZoneNumber) goes onto the package.
+        /// </summary>
+        public bool UpdatePackageInfo(OrderPacketInfo package, string trackingNumber, string logisticsCompany, MemberAliLogisticsWay logisticsWay, string logisticsMemo, string trackingWebsite, double? weight = null, double? freight = null, double declareValue = 0, string postAccountId = null, string postAccountName = null, string postAccountAddress = null, string returnPostOffice = null, double? logisticsFee = null, string logisticsZoneNumber = null)
+        {
+            if (logisticsZoneNumber != null)
+            {
+                package.LPNumber = logisticsZoneNumber;
+            }
+
+            return UpdatePackageInfo(package, trackingNumber, logisticsCompany, logisticsWay, logisticsMemo, trackingWebsite,
+                weight ?? package.Weight, freight ?? logisticsFee ?? package.Freight, declareValue,
+                postAccountId ?? package.PostAccountId, postAccountName ?? package.PostAccountName,
+                postAccountAddress ?? package.PostAccountAddress, returnPostOffice ?? package.ReturnPostOffice);
+        }
+
+        /// <summary>
         /// 包裹更新
         /// 
         /// </summary>

@@ -2,6 +2,7 @@ namespace JSON.GTA.Ali.CustomControls
 {
     using JSON.GTA.Ali.BLL;
     using Order = JSON.GTA.Ali.BLL.Order;
+    using lang = JSON.GTA.Ali.lang;
     using JSON.GTA.Ali.Entity;
     using JSON.GTA.API.Contract;
     using JSON.GTA.ControlLibrary;
@@ -66,7 +67,7 @@ namespace JSON.GTA.Ali.CustomControls
         /// </summary>
         private void ExceptionMark_Click(object sender, RoutedEventArgs e)
         {
-            OnMark(e.OriginalSource, true, MarkType.SellerRemark);
+            OnMark(e.OriginalSource, true, MarkType.Exception);
         }
 
         /// <summary>
@@ -74,7 +75,7 @@ namespace JSON.GTA.Ali.CustomControls
         /// </summary>
         private void NormalMark_Click(object sender, RoutedEventArgs e)
         {
-            OnMark(e.OriginalSource, false, MarkType.ManualMark);
+            OnMark(e.OriginalSource, false, MarkType.Normal);
         }
 
         /// <summary>
@@ -90,7 +91,7 @@ namespace JSON.GTA.Ali.CustomControls
             // Each mark menu item carries its MarkItem in Tag; the advanced item opens the mark
             // dialog instead of marking directly.
             var markItem = (originalSource as FrameworkElement).Tag as MarkItem;
-            if (markItem.Type == MarkItemType.AdvancedMark)
+            if (markItem.Type == MarkItemType.Edit)
             {
                 MarkView.ShowDialog(Window.GetWindow(this), markType);
                 return;
@@ -115,11 +116,11 @@ namespace JSON.GTA.Ali.CustomControls
         /// </summary>
         private static object[] SetMarks(Order _orderBLL, AliOrder[] _items, MarkItem _mark, bool _isException)
         {
-            if (_mark.Type == MarkItemType.AddMark)
+            if (_mark.Type == MarkItemType.Mark)
                 return new object[] { _orderBLL.AddMark(_items, _mark.Parent.Value), _items };
-            else if (_mark.Type == MarkItemType.RemoveMark)
+            else if (_mark.Type == MarkItemType.Cancel)
                 return new object[] { _orderBLL.RemoveMark(_items, _mark.Parent.Value), _items };
-            else if (_mark.Type == MarkItemType.RemoveAll)
+            else if (_mark.Type == MarkItemType.CancelAll)
                 return new object[] { _orderBLL.RemoveAllMark(_items, _isException), _items };
             // No add, remove or remove-all type matched, so nothing was changed.
             return new object[] { false, _items };

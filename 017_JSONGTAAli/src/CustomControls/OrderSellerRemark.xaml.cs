@@ -91,12 +91,12 @@ namespace JSON.GTA.Ali.CustomControls
                 // callback whether or not it failed.
                 ThreadProxy.Execute(() =>
                 {
-                    if (GTASetting.Current.AliShopModelValue == AliShopModelType.Client)
+                    if (GTASetting.Current.AliShopModelValue == AliShopModelType.Single)
                     {
                         MSOrderBLL.CreateInstance(_aliOrder.CurrentShop).QueryOrderRemark(_aliOrder);
                         return;
                     }
-                    if (GTASetting.Current.AliShopModelValue == AliShopModelType.Server)
+                    if (GTASetting.Current.AliShopModelValue == AliShopModelType.Muilt)
                     {
                         // Server mode passes no shop, unlike Client mode and the fallback, which
                         // both use the order's own shop.
@@ -124,12 +124,12 @@ namespace JSON.GTA.Ali.CustomControls
                 progressbar.IsShow = true;
                 ThreadProxy.Execute(() =>
                 {
-                    if (GTASetting.Current.AliShopModelValue == AliShopModelType.Client)
+                    if (GTASetting.Current.AliShopModelValue == AliShopModelType.Single)
                     {
                         MSOrderBLL.CreateInstance(_aliOrder.CurrentShop).SetOrderRemark(remark, _aliOrder);
                         return;
                     }
-                    if (GTASetting.Current.AliShopModelValue == AliShopModelType.Server)
+                    if (GTASetting.Current.AliShopModelValue == AliShopModelType.Muilt)
                     {
                         MSOrderBLL.CreateInstance((OnlineShop)null).SetOrderRemark(remark, _aliOrder);
                         return;

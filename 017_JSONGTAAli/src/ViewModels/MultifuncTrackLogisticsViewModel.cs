@@ -414,23 +414,27 @@ namespace JSON.GTA.Ali.ViewModels
             // never assigned here.
             switch (logisticsInfo.Status)
             {
-                case LogisticsInfoStatus.AssemblyShips:
-                case LogisticsInfoStatus.Delivered:
-                case LogisticsInfoStatus.Ships:
-                case LogisticsInfoStatus.Signin:
-                case LogisticsInfoStatus.TakeDelivery:
+                case LogisticsInfoStatus.warehouse_Send_Goods_Success:
+                case LogisticsInfoStatus.validate_success:
+                case LogisticsInfoStatus.send_goods_success:
+                case LogisticsInfoStatus.out_stock_success:
+                case LogisticsInfoStatus.pickup_success:
                     _categoryKeys = LogisticsCategoryKey.Normal;
                     break;
-                case LogisticsInfoStatus.PickupFail:
+                case LogisticsInfoStatus.pickup_fail:
                     _categoryKeys = LogisticsCategoryKey.PickupFail;
                     break;
 
-                case LogisticsInfoStatus.NotFound:
-                case LogisticsInfoStatus.SigninFailure:
-                case LogisticsInfoStatus.TransportationProblem:
-                case LogisticsInfoStatus.Protest:
-                case LogisticsInfoStatus.Return:
-                case LogisticsInfoStatus.Expired:
+                case LogisticsInfoStatus.warehouse_reject_goods:
+                case LogisticsInfoStatus.last_mile_sign_in_fail:
+                case LogisticsInfoStatus.last_mile_postal_cc_failure:
+                case LogisticsInfoStatus.warehouse_receive_fail:
+                case LogisticsInfoStatus.sorting_center_unreachable_return:
+                case LogisticsInfoStatus.last_mile_unreachable_return:
+                case LogisticsInfoStatus.sorting_center_unreachable_sign_failure:
+                case LogisticsInfoStatus.return_address_fail:
+                case LogisticsInfoStatus.out_stock_fail:
+                case LogisticsInfoStatus.send_goods_fail:
                     _categoryKeys = LogisticsCategoryKey.Exceptional;
                     break;
             }

@@ -42,10 +42,10 @@ namespace JSON.GTA.Ali.ViewModels
                 // Prefer the carrier record whose tracking number equals the package's own; if
                 // none matches, fall back to the first related record not yet claimed by an
                 // earlier package.
-                LogisticsInfo info = data.RelatedLogisticses.FirstOrDefault(m => m.TrackingNumber == data.Packet.TrackingNumber);
+                Entity.LogisticsInfo info = data.RelatedLogisticses.FirstOrDefault(m => m.TrackingNumber == data.Packet.TrackingNumber);
                 if (info == null)
                 {
-                    foreach (LogisticsInfo info1 in data.RelatedLogisticses)
+                    foreach (Entity.LogisticsInfo info1 in data.RelatedLogisticses)
                     {
                         if (!usedIds.Contains(info1.Id))
                         {
@@ -164,9 +164,9 @@ namespace JSON.GTA.Ali.ViewModels
         /// Returns false without touching the order or the delivery record when the marketplace
         /// update fails; the stored record is only written after a successful update.
         /// </summary>
-        internal static bool SavePackage(JSON.GTA.Ali.BLL.Order orderBLL, OrderPacketInfo packet, LogisticsInfo info, AliOrder aliOrder)
+        internal static bool SavePackage(JSON.GTA.Ali.BLL.Order orderBLL, OrderPacketInfo packet, Entity.LogisticsInfo info, AliOrder aliOrder)
         {
-            if (orderBLL.UpdatePackageInfo(packet, info.TrackingNumber, "线上发货", QuickOnlineSubmitViewModels.GetLogisitcsWay(info.LogisticsType, aliOrder.CountryCode), packet.Memo, packet.TrackingWebsite, logisticsFee: info.LogisticsFee, declareValue: packet.DeclareValue, logisticsZoneNumber: info.LPNumber, postAccountName: packet.PostAccountName))
+            if (orderBLL.UpdatePackageInfo(packet, info.TrackingNumber, "线上发货", MultifuncTrackLogisticsViewModelInfo.GetLogisitcsWay(info.LogisticsType, aliOrder.CountryCode), packet.Memo, packet.TrackingWebsite, logisticsFee: info.LogisticsFee, declareValue: packet.DeclareValue, logisticsZoneNumber: info.LPNumber, postAccountName: packet.PostAccountName))
             {
                 var _onlineDeliveryBLL = new JSON.GTA.Ali.BLL.OnlineDeliveryBLL();
                 var onlineDelivery = _onlineDeliveryBLL.Read(orderBLL.CurrentShop, packet.PackageID);
@@ -232,15 +232,15 @@ namespace JSON.GTA.Ali.ViewModels
         class LogisticsInfoItem
         {
             public bool IsUsed { get; set; }
-            public LogisticsInfo Value { get; private set; }
+            public Entity.LogisticsInfo Value { get; private set; }
 
-            public LogisticsInfoItem(LogisticsInfo value)
+            public LogisticsInfoItem(Entity.LogisticsInfo value)
             {
                 Value = value;
                 IsUsed = false;
             }
 
-            public static LogisticsInfoItem[] CreateInstances(List<LogisticsInfo> sourceItems)
+            public static LogisticsInfoItem[] CreateInstances(List<Entity.LogisticsInfo> sourceItems)
             {
                 // The array is sized from the source count, so every slot is filled exactly once.
                 var items = new LogisticsInfoItem[sourceItems.Count];
@@ -276,9 +276,9 @@ namespace JSON.GTA.Ali.ViewModels
             }
 
             public OrderPacketInfo Packet { get; private set; }
-            public LogisticsInfo[] RelatedLogisticses { get; private set; }
-            LogisticsInfo _logistics;
-            public LogisticsInfo Logistics
+            public Entity.LogisticsInfo[] RelatedLogisticses { get; private set; }
+            Entity.LogisticsInfo _logistics;
+            public Entity.LogisticsInfo Logistics
             {
                 get { return _logistics; }
                 set
@@ -324,7 +324,7 @@ namespace JSON.GTA.Ali.ViewModels
                 }
             }
 
-            public DataInfo(OrderPacketInfo packet, LogisticsInfo[] logisticsInfoList)
+            public DataInfo(OrderPacketInfo packet, Entity.LogisticsInfo[] logisticsInfoList)
             {
                 if (packet == null)
                 {

@@ -70,8 +70,8 @@ namespace JSON.GTA.Ali.Views
             // bound to the combo box.
             ComboIssueReason.ItemsSource = _viewModel.IssueReasonList = new ObservableCollection<IssueReasonEnum>
             {
-                IssueReasonEnum.ProductNotReceived,
-                IssueReasonEnum.ProductNotAsDescribed
+                IssueReasonEnum.notReceived,
+                IssueReasonEnum.noMatchDesc
             };
         }
     }
