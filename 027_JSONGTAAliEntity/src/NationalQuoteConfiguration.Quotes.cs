@@ -347,7 +347,60 @@ namespace JSON.GTA.Ali.Entity
             Apply(template, product, NationalQuoteType.New);
         }
 
-        private static void Apply(NationalQuoteConfiguration template, AliProduct product, NationalQuoteType type)
+        /// <summary>
+        /// 套用区域定价模板（按国家）：模板“国家”属性中勾选或填了调价值的国家及其调价值；
+        /// 两种调价行都按模板生成，按哪种调价（SelectNationalQuoteType）由调用方定
+        /// </summary>
+        public static void AppliNational(NewNationQuoteTemplate template, AliProduct product)
+        {
+            if (template == null || product == null)
+                return;
+            NationalQuoteConfiguration configuration = new NationalQuoteConfiguration(template.ConfigurationType);
+            NationQuoteAttrTemplate country = template.Attrs == null ? null : template.Attrs.FirstOrDefault(a => a.AttributeId == NewNationQuoteTemplate.CountryAttrId);
+            foreach (NationQuoteAttrValueTeml value in (country == null || country.AttributeValues == null ? new List<NationQuoteAttrValueTeml>() : country.AttributeValues)
+                .Where(v => !string.IsNullOrWhiteSpace(v.ValueName) && (v.IsChecked || !string.IsNullOrWhiteSpace(v.Price))))
+            {
+                configuration.OldNationalQuotes.Add(new NewNationalQuoteConfigurationItem(configuration) { CountryCode = value.ValueName, QuotePrice = value.Price });
+            }
+            configuration._selectCountry = configuration.OldNationalQuotes.Select(i => i.CountryCode).Distinct().ToArray();
+            Apply(configuration, product, null);
+        }
+
+        /// <summary>
+        /// 套用区域定价模板（按规格属性）：模板的每一行是国家与规格属性值的组合及其调价值，
+        /// 商品每个 SKU、每个国家的调价值取与它的国家和属性值都相符的第一行
+        /// </summary>
+        public static void AppliNational1(NewNationQuoteTemplate template, AliProduct product)
+        {
+            if (template == null || product == null)
+                return;
+            NewNationQuoteAttrTemplate[] rows = (template.NewAttrs ?? new NewNationQuoteAttrTemplate[0]).Where(r => r != null && r.Values != null).ToArray();
+            string[] countries = rows.SelectMany(r => r.Values).Where(v => v.AttributeId == NewNationQuoteTemplate.CountryAttrId && !string.IsNullOrWhiteSpace(v.ValueName))
+                .Select(v => v.ValueName).Distinct().ToArray();
+            NationalQuoteConfiguration configuration = new NationalQuoteConfiguration(template.ConfigurationType);
+            SetNational(configuration, countries, product.SkuPriceList, product.ProductPrice);
+            configuration._selectCountry = countries;
+            foreach (NewNationalQuoteConfigurationItem item in configuration.OldNationalQuotes.Concat(configuration.NewNationalQuotes))
+            {
+                NewNationQuoteAttrTemplate row = rows.FirstOrDefault(r => !string.IsNullOrWhiteSpace(r.Price) && r.Values.All(v => Matches(item, v)));
+                if (row != null)
+                    item.QuotePrice = row.Price;
+            }
+            product.NationalQuoteConfiguration = configuration;
+        }
+
+        /// <summary>
+        /// 模板行的一个值与调价行相符：国家按国家代码，属性值按属性及属性值编号（无编号时按名称）
+        /// </summary>
+        private static bool Matches(NewNationalQuoteConfigurationItem item, NationQuoteAttrPropertyValue value)
+        {
+            if (value.AttributeId == NewNationQuoteTemplate.CountryAttrId)
+                return item.CountryCode == value.ValueName;
+            return new[] { item.SkuProperty1, item.SkuProperty2, item.SkuProperty3, item.SkuProperty4, item.SkuProperty5, item.SkuProperty6, item.SkuProperty7 }
+                .Any(p => p != null && p.AttributeId == value.AttributeId && (value.ValueId.HasValue ? p.AttributeValueId == value.ValueId.Value : p.AttributeValue == value.ValueName));
+        }
+
+        private static void Apply(NationalQuoteConfiguration template, AliProduct product, NationalQuoteType? type)
         {
             if (template == null || product == null)
                 return;
@@ -368,7 +421,8 @@ namespace JSON.GTA.Ali.Entity
                     item.QuotePrice = source.QuotePrice;
             }
             product.NationalQuoteConfiguration = configuration;
-            product.SelectNationalQuoteType = type;
+            if (type.HasValue)
+                product.SelectNationalQuoteType = type.Value;
         }
 
         /// <summary>

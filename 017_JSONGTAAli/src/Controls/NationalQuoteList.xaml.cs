@@ -64,7 +64,7 @@ namespace JSON.GTA.Ali.Controls
                 // Only groups with more than one value are offered, since a single value cannot
                 // narrow the rows.
                 list = list?.Where(o => o.Values?.Count() > 1)?.ToList();
-                if (this.SelectNationalQuoteType == NationalQuoteType.NewNationalQuote)
+                if (this.SelectNationalQuoteType == NationalQuoteType.New)
                 {
                     this.SetCurrentValue(ScreeningProperty, list);
                 }
@@ -263,7 +263,7 @@ namespace JSON.GTA.Ali.Controls
             List<Screening> list = new List<Screening>();
             this.GetScreening(list);
             list = list?.Where(o => o.Values?.Count() > 1)?.ToList();
-            if (this.SelectNationalQuoteType == NationalQuoteType.NewNationalQuote)
+            if (this.SelectNationalQuoteType == NationalQuoteType.New)
             {
                 this.SetCurrentValue(ScreeningProperty, list);
             }
@@ -313,7 +313,7 @@ namespace JSON.GTA.Ali.Controls
             {
                 this.gridView.Columns.Clear();
                 this.gridView.Columns.Add(SelectColumn);
-                if (this.SelectNationalQuoteType != NationalQuoteType.OldNationalQuote)
+                if (this.SelectNationalQuoteType != NationalQuoteType.Old)
                 {
                     Dictionary<long, string> dic = new Dictionary<long, string>();
                     //获取当前商品规格
@@ -634,7 +634,7 @@ namespace JSON.GTA.Ali.Controls
                 }
             }
             this.ScreeningList();
-            if (SelectNationalQuoteType == Entity.NationalQuoteType.OldNationalQuote)
+            if (SelectNationalQuoteType == Entity.NationalQuoteType.Old)
             {
                 this.listView.ItemsSource = Datas.OldNationalQuotes;
             }
@@ -745,7 +745,7 @@ namespace JSON.GTA.Ali.Controls
             }
             // ItemsSource is replaced on every call, which resets any view state tied to the
             // previous collection.
-            if (SelectNationalQuoteType == Entity.NationalQuoteType.OldNationalQuote)
+            if (SelectNationalQuoteType == Entity.NationalQuoteType.Old)
             {
                 this.listView.ItemsSource = Datas.OldNationalQuotes1;
             }
@@ -761,7 +761,7 @@ namespace JSON.GTA.Ali.Controls
         /// </summary>
         private void Clear_Click(object sender, RoutedEventArgs e)
         {
-            if (this.SelectNationalQuoteType == Entity.NationalQuoteType.NewNationalQuote)
+            if (this.SelectNationalQuoteType == Entity.NationalQuoteType.New)
             {
                 if (this.Datas != null && Datas.NewNationalQuotes1 != null)
                 {
@@ -775,12 +775,12 @@ namespace JSON.GTA.Ali.Controls
                             // its value rather than adding to it.
                             items.QuotePrice = item.price;
                         }
-                        UserInterfaceFactory.Message.ShowMessage("修改成功");
+                        JSON.GTA.BasicLibrary.UserInterfaceFactory.Message.ShowMessage("修改成功");
                     }
                 }
                 else
                 {
-                    UserInterfaceFactory.Message.ShowMessage("可修改数据为空");
+                    JSON.GTA.BasicLibrary.UserInterfaceFactory.Message.ShowMessage("可修改数据为空");
 
                 }
             }
@@ -796,12 +796,12 @@ namespace JSON.GTA.Ali.Controls
                         {
                             items.QuotePrice = item.price;
                         }
-                        UserInterfaceFactory.Message.ShowMessage("修改成功");
+                        JSON.GTA.BasicLibrary.UserInterfaceFactory.Message.ShowMessage("修改成功");
                     }
                 }
                 else
                 {
-                    UserInterfaceFactory.Message.ShowMessage("可修改数据为空");
+                    JSON.GTA.BasicLibrary.UserInterfaceFactory.Message.ShowMessage("可修改数据为空");
 
                 }
             }
@@ -816,7 +816,7 @@ namespace JSON.GTA.Ali.Controls
             if (ControlLibrary.InputDialog.ShowInputDialog("(" + o.Name + "：" + o.Value + ")调价", ref inputPrcie))
             {
                 //新
-                if (this.Product.SelectNationalQuoteType == Entity.NationalQuoteType.NewNationalQuote)
+                if (this.Product.SelectNationalQuoteType == Entity.NationalQuoteType.New)
                 {
                     foreach (var items in Datas.NewNationalQuotes)
                     {
@@ -929,7 +929,7 @@ namespace JSON.GTA.Ali.Controls
                     var index = p.Tag.ToString();
                     // filterData holds the source rows, that is, the rows whose value in the
                     // clicked group equals the source value.
-                    if (this.Product.SelectNationalQuoteType == Entity.NationalQuoteType.NewNationalQuote)
+                    if (this.Product.SelectNationalQuoteType == Entity.NationalQuoteType.New)
                     {
                         var filterData = new ObservableCollection<Entity.NewNationalQuoteConfigurationItem>(this.Datas.NewNationalQuotes.Where(i =>
                         {

@@ -6,6 +6,7 @@ using System.Collections.ObjectModel;
 using JSON.GTA.Verification;
 using JSON.GTA.Ali.ViewModels;
 using JSON.GTA.Ali.BLL;
+using TemplateType = JSON.GTA.Ali.Entity.TemplateType;
 
 namespace JSON.GTA.Ali.Controls
 {
@@ -78,7 +79,7 @@ namespace JSON.GTA.Ali.Controls
                 {
                     TemplateName = oldName;
                     CustomPropertyList = viewModelProduct.TemplateAll.Where(m => m.TemplateName == oldName
-                        && m.TemplateType == (int)TemplateTypeEnum.自定义).FirstOrDefault().CustomProperties;
+                        && m.TemplateType == (int)TemplateType.CustomProperties).FirstOrDefault().CustomProperties;
                 }
             }
             #endregion
@@ -222,7 +223,7 @@ namespace JSON.GTA.Ali.Controls
                 template.CustomProperties = CustomPropertyList;
                 template.TemplateName = TemplateName;
                 template.UpdateTime = System.DateTime.Now;
-                template.TemplateType = (int)TemplateTypeEnum.自定义;
+                template.TemplateType = (int)TemplateType.CustomProperties;
                 // A non-empty OldName selects the update path, which replaces the template stored
                 // under the old name. It is set whenever an old name is passed in, even if isNew
                 // is true.

@@ -7,6 +7,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using GtaFunctions = JSON.GTA.Entity.GtaFunctions;
+using TemplateType = JSON.GTA.Ali.Entity.TemplateType;
 
 namespace JSON.GTA.Ali.Controls
 {

@@ -3,6 +3,7 @@ using JSON.GTA.ComponentModel;
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using GtaFunctions = JSON.GTA.Entity.GtaFunctions;
 
 namespace JSON.GTA.Ali.Controls
 {

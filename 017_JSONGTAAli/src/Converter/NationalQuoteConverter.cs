@@ -158,7 +158,7 @@ namespace JSON.GTA.Ali.Converter
         {
             try
             {
-                NationalQuoteConfigurationType _Type = (parameter as string).ToEmun(NationalQuoteConfigurationType.Positive);
+                NationalQuoteConfigurationType _Type = (parameter as string).ToEmun(NationalQuoteConfigurationType.Percentage);
 
 
                 if (values != null && values.Length >= 2)
@@ -172,13 +172,13 @@ namespace JSON.GTA.Ali.Converter
 
                     if (values.Length == 4)
                     {
-                        double cF = values[3].ToDouble();
+                        double cF = values[3].ToDouble(0);
                         // A fourth value of exactly zero shows no line and returns "-".
                         if (cF != 0)
                         {
                             // Red marks a price increase and green marks a decrease.
                             string color = cF > 0.0 ? "Red" : "Green";
-                            if (_Type == NationalQuoteConfigurationType.Positive)
+                            if (_Type == NationalQuoteConfigurationType.Percentage)
                             {
                                 // In Positive mode the adjustment is a percentage. For example,
                                 // min 10, max 20 and 5 give 10.50 - 21.00.

@@ -108,7 +108,7 @@ using NPOI.XSSF.UserModel;
     /// </summary>
     private void ComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-      if(_viewModel?.NationQuoteTemplate?.ConfigurationType == NationalQuoteConfigurationType.升高或降低百分比)
+      if(_viewModel?.NationQuoteTemplate?.ConfigurationType == NationalQuoteConfigurationType.Percentage)
       {
         cmbIsConverPrice.Visibility = Visibility.Visible;
       }

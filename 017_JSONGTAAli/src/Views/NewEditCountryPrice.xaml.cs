@@ -145,7 +145,7 @@ namespace JSON.GTA.Ali.Views
                 {
                     NationQuoteTemplate = new NewNationQuoteTemplate()
                     {
-                        ConfigurationType = NationalQuoteConfigurationType.Attribute 
+                        ConfigurationType = NationalQuoteConfigurationType.Percentage 
                     };
                 }
                 // This ensures Init runs once on open, with countries plus place of dispatch when
@@ -186,13 +186,13 @@ namespace JSON.GTA.Ali.Views
                                 var index = 0;
                                 foreach (var attr in attrs)
                                 {
-                                    this.Own.gridView.Columns.Add(new MultiFonctionGridViewColumn()
+                                    this.Own.gridView.Columns.Add(new JSON.GTA.Controls.MultiFonctionGridViewColumn()
                                     {
                                         Header = attr.AttributeName,
                                         SortFields = "Values[" + index + "].ValueName",
                                         FilterField = "Values",
                                         Width = 100,
-                                        FilterType = FilterType.ResponseSearch,
+                                        FilterType = JSON.GTA.Controls.FilterType.String,
                                         FilterConverter = new Converter.CountryCnNameConverter(),
                                         DisplayMemberBinding = new Binding("Values[" + index + "].ValueName")
                                         {
@@ -254,7 +254,7 @@ namespace JSON.GTA.Ali.Views
                         {
                             AttributeId = item.Id,
                             AttributeName = item.DisplayName,
-                            AttributeValues = item.Values.Select(v=>new NationQuoteAttrValueTeml { ValueId=v.Id, ValueName =v.Names[LanguageKinds.Zh]}).ToList()
+                            AttributeValues = item.Values.Select(v=>new NationQuoteAttrValueTeml { ValueId=v.Id, ValueName =v.Names[LanguageKinds.zh]}).ToList()
 
                         });
                     }
@@ -321,16 +321,16 @@ namespace JSON.GTA.Ali.Views
                                 // attribute found above.
                                 if (attrs.FirstOrDefault() != item)
                                 {
-                                    nums.Add(CaptureBLL.Conversion(item.AttributeValues.Count()));
+                                    nums.Add(JSON.GTA.CaptureData.Bll.CaptureBLL.Conversion(item.AttributeValues.Count()));
                                 }
                                 else
                                 {
-                                    nums.Add(CaptureBLL.Conversion(valuetemls.Count()));
+                                    nums.Add(JSON.GTA.CaptureData.Bll.CaptureBLL.Conversion(valuetemls.Count()));
                                 }
                             }
                             // Each combination holds one index per entry of nums, in Attrs order.
                             // The index points into that attribute's value list.
-                            var AllCombinationOfList = CaptureBLL.AllCombinationsOf(nums);
+                            var AllCombinationOfList = JSON.GTA.CaptureData.Bll.CaptureBLL.AllCombinationsOf(nums);
                             foreach (var ll in AllCombinationOfList)
                             {
                                 var prolist = new List<NationQuoteAttrPropertyValue>();
@@ -376,14 +376,14 @@ namespace JSON.GTA.Ali.Views
                             {
                                 if (item.AttributeId == NewNationQuoteTemplate.CountryAttrId)
                                 {
-                                    nums.Add(CaptureBLL.Conversion(item.AttributeValues.Count()));
+                                    nums.Add(JSON.GTA.CaptureData.Bll.CaptureBLL.Conversion(item.AttributeValues.Count()));
                                 }
                                 else
                                 {
-                                    nums.Add(CaptureBLL.Conversion(item.AttributeValues.Count()));
+                                    nums.Add(JSON.GTA.CaptureData.Bll.CaptureBLL.Conversion(item.AttributeValues.Count()));
                                 }
                             }
-                            var AllCombinationOfList = CaptureBLL.AllCombinationsOf(nums);
+                            var AllCombinationOfList = JSON.GTA.CaptureData.Bll.CaptureBLL.AllCombinationsOf(nums);
                             foreach (var ll in AllCombinationOfList)
                             {
                                 var prolist = new List<NationQuoteAttrPropertyValue>();
@@ -431,9 +431,9 @@ namespace JSON.GTA.Ali.Views
                         // UpdateVeiwColumns and the Excel layout both rely on this.
                         foreach (var item in attrs)
                         {
-                            nums.Add(CaptureBLL.Conversion(item.AttributeValues.Where(i => i.IsChecked).Count()));
+                            nums.Add(JSON.GTA.CaptureData.Bll.CaptureBLL.Conversion(item.AttributeValues.Where(i => i.IsChecked).Count()));
                         }
-                        var AllCombinationOfList = CaptureBLL.AllCombinationsOf(nums);
+                        var AllCombinationOfList = JSON.GTA.CaptureData.Bll.CaptureBLL.AllCombinationsOf(nums);
                         foreach (var ll in AllCombinationOfList)
                         {
                             var prolist = new List<NationQuoteAttrPropertyValue>();
@@ -469,9 +469,9 @@ namespace JSON.GTA.Ali.Views
                 var attrs = NationQuoteTemplate.Attrs.Where(i => i.AttributeValues.Contains(u => u.IsChecked));
                 foreach (var item in attrs)
                 {
-                    exportColumns.Add(new ExportColumn(ExcelColumnType.Text) { Title = item.AttributeName, IsSelected = true });
+                    exportColumns.Add(new ExportColumn(ExcelColumnType.String) { Title = item.AttributeName, IsSelected = true });
                 }
-                exportColumns.Add(new ExportColumn(ExcelColumnType.Text) { Title = "调价", IsSelected = true });
+                exportColumns.Add(new ExportColumn(ExcelColumnType.String) { Title = "调价", IsSelected = true });
     
                 var exportSheet = new ExportSheet(ExportDataSource.DataSource, exportColumns.ToArray());
 
@@ -664,7 +664,7 @@ namespace JSON.GTA.Ali.Views
         /// </summary>
         private void ComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (this._viewModel?.NationQuoteTemplate?.ConfigurationType == NationalQuoteConfigurationType.Category)
+            if (this._viewModel?.NationQuoteTemplate?.ConfigurationType == NationalQuoteConfigurationType.Percentage)
             {
                 this.cmbIsConverPrice.Visibility = Visibility.Visible;
             }

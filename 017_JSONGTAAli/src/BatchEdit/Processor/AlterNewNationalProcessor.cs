@@ -46,7 +46,7 @@ namespace JSON.GTA.Ali.BatchEdit.Processor
         {
             if (argument != null && argument.SelectedCategoryId == value.CategoryId)
             {
-                value.SelectNationalQuoteType = NationalQuoteType.Advanced;
+                value.SelectNationalQuoteType = NationalQuoteType.New;
                 if (argument.SelectNationTemp.NewAttrs.IsEmptyAndGreaterThanZero())
                 {
                     NationalQuoteConfiguration.AppliNational1(argument.SelectNationTemp, value);
