@@ -388,6 +388,20 @@ namespace JSON.GTA.Ali.Entity
             get { return this.ChildAttributes != null; }
         }
 
+        private bool _isAttributesLoading;
+        /// <summary>
+        /// 子属性是否正在加载（属性控件取子属性时置位，取完清除）
+        /// </summary>
+        public bool IsAttributesLoading
+        {
+            get { return _isAttributesLoading; }
+            set
+            {
+                _isAttributesLoading = value;
+                this.OnPropertyChanged("IsAttributesLoading");
+            }
+        }
+
         /// <summary>
         /// 是否"其他"（选中后可输入自定义文字）
         /// </summary>
@@ -494,6 +508,16 @@ namespace JSON.GTA.Ali.Entity
         /// 展示样式（colour_atla、font ...）
         /// </summary>
         public string SkuStyleValue { get; private set; }
+
+        /// <summary>
+        /// 选中的值（017 MatchProperty：匹配到的 SKU 属性值，逐个成为产品的 SKU 属性）
+        /// </summary>
+        public AliProductAttributeValue2[] SelectedItems { get; set; }
+
+        public int SelectedCount
+        {
+            get { return this.SelectedItems == null ? 0 : this.SelectedItems.Length; }
+        }
 
         protected override bool Verify()
         {
