@@ -14,7 +14,7 @@ namespace JSON.GTA.Ali.BLL
     /// 速卖通的关联营销模块（035 MarketingModuleInfo 的速卖通实现）：模块图片传到图片银行，
     /// 模块与产品的关联记在服务器，模块插入或移出本地产品与线上产品的详描
     /// </summary>
-    public class MarketingModuleBLL : MarketingModuleInfo
+    public partial class MarketingModuleBLL : MarketingModuleInfo
     {
         private static readonly Dictionary<int, MarketingModuleBLL> _instances = new Dictionary<int, MarketingModuleBLL>();
 
@@ -197,8 +197,8 @@ namespace JSON.GTA.Ali.BLL
                     ProductID = i.ProductId.Value,
                     Title = i.Subject,
                     ImageUrl = i.Image,
-                    Price = (decimal)i.MaxPrice,
-                    MinPrice = (decimal)i.MinPrice,
+                    Price = i.MaxPrice,
+                    MinPrice = i.MinPrice,
                 }).ToArray();
         }
 
@@ -213,7 +213,7 @@ namespace JSON.GTA.Ali.BLL
             foreach (var product in products ?? new MarketingProduct[0])
             {
                 string url = string.Format("http://www.aliexpress.com/item/anywhere/{0}.html", product.ProductID);
-                decimal? price = product.IsCustomPrice ? product.Price : (product.MinPrice ?? product.Price);
+                double? price = product.IsCustomPrice ? product.Price : (product.MinPrice ?? product.Price);
                 html.AppendFormat("<div style='border:1.0px solid #dedede;vertical-align:top;text-align:left;color:#666666;width:{0}px;padding:10.0px 15.0px;margin:10.0px 10.0px 0 0;word-break: break-all;display:inline-block;float:left;max-width:945px'>", imgWidth);
                 html.AppendFormat("<a href='{0}'> <img src='{1}' style='vertical-align:middle;width:{2}px;height:{2}px;border:0 none;' alt='{3}'/></a>", url, product.ImageUrl, imgWidth, product.Title);
                 html.AppendFormat("<span style='display:block;line-height:14.0px;height:28.0px;width:100.0%;overflow:hidden;margin:4.0px 0;font-size:11.0px;'> <a href='{0}'>{1}</a> </span> ", url, product.Title);

@@ -41,12 +41,12 @@ namespace JSON.GTA.Ali.BLL
         }
 
         /// <summary>
-        /// 店铺的商品业务对象；isRefresh 时重新从商品库载入摘要
+        /// 店铺的商品业务对象（摘要列表含各状态的产品）；includeOffLineProduct 时重新从商品库载入全部摘要（含下架的产品）
         /// </summary>
-        public static Product EnsureInstance(OnlineShop shop, bool isRefresh)
+        public static Product EnsureInstance(OnlineShop shop, bool includeOffLineProduct)
         {
             Product instance = EnsureInstance(shop);
-            if (isRefresh && instance._summaryProducts != null)
+            if (includeOffLineProduct && instance._summaryProducts != null)
             {
                 var items = instance._productDAL.GetProductList(true).Select(ToItem).ToArray();
                 instance._summaryProducts.ClearForThread();

@@ -194,9 +194,9 @@ namespace JSON.GTA.API.Contract
 
         public string ImageUrl { get; set; }
 
-        public decimal? Price { get; set; }
+        public double? Price { get; set; }
 
-        public decimal? MinPrice { get; set; }
+        public double? MinPrice { get; set; }
 
         /// <summary>
         /// 使用自定义价格（否则显示最低价）

@@ -369,7 +369,7 @@ namespace JSON.GTA.Ali.Controls
                 var product = BLL.Product.EnsureInstance(AppContext.CurrentShop, includeOffLineProduct: false);
 
                 // Only products that are on sale can be chosen at random.
-                SellingProducts = product.SummaryProducts.Where(m => m.OnlineState == ProductOnlineState.OnSelling)?.ToList();
+                SellingProducts = product.SummaryProducts.Where(m => m.OnlineState == ProductOnlineState.onSelling)?.ToList();
 
                 if (_marketing != null)
                 {
@@ -773,7 +773,7 @@ namespace JSON.GTA.Ali.Controls
                     }
                 }
             }
-            MarketingProductStyleType _marketingProductStyleType = MarketingProductStyleType.切换商品;
+            MarketingProductStyleType _marketingProductStyleType = MarketingProductStyleType.Default;
             public MarketingProductStyleType MarketingProductStyleType
             {
                 get { return _marketingProductStyleType; }

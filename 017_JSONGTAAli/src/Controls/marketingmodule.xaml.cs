@@ -397,7 +397,7 @@ namespace JSON.GTA.Ali.Controls
                 // A blank result, including a module whose detail was not found, opens no preview.
                 if (!string.IsNullOrWhiteSpace(html))
                 {
-                    var window = new Preveiw(html);
+                    var window = new JSON.GTA.ControlLibrary.DetailsTemplate.Preveiw(html);
                     window.Owner = Window.GetWindow(_window); window.Height = 768;
                     window.ShowDialog();
                 }
