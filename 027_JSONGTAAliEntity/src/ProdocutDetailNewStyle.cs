@@ -140,5 +140,20 @@ namespace JSON.GTA.Ali.Entity
                 Align = (AlignType?)(int?)style.Align
             };
         }
+
+        /// <summary>
+        /// 产品详情的文字样式转回详情模板的样式（上面转换的逆向：加粗之外都是常规，“请选择”的对齐为自动）
+        /// </summary>
+        public static implicit operator JSON.GTA.DetailsTemplate.ProdocutDetailNewStyle(ProdocutDetailNewStyle style)
+        {
+            if (style == null)
+                return null;
+            return new JSON.GTA.DetailsTemplate.ProdocutDetailNewStyle
+            {
+                FontSize = style.FontSize == null || style.FontSize == FontSizeType.None ? (JSON.GTA.DetailsTemplate.FontSizeType?)null : (JSON.GTA.DetailsTemplate.FontSizeType?)(int?)style.FontSize,
+                FontWeight = style.FontWeight == null ? (JSON.GTA.DetailsTemplate.FontWeightType?)null : style.FontWeight == FontWeightType.bold ? JSON.GTA.DetailsTemplate.FontWeightType.Bold : JSON.GTA.DetailsTemplate.FontWeightType.Normal,
+                Align = (JSON.GTA.DetailsTemplate.AlignType?)(int?)style.Align
+            };
+        }
     }
 }

@@ -87,6 +87,22 @@ namespace GTA.AliTranslate.SdkModel
         public string ImageUrl { get; set; }
 
         public string OpaqueUrl { get; set; }
+
+        /// <summary>
+        /// 图片的类别（白底图任务处理的是产品实拍图，默认 PhotographedImage）
+        /// </summary>
+        public ImageTpye Type { get; set; }
+    }
+
+    /// <summary>
+    /// 白底图任务中图片的类别
+    /// </summary>
+    public enum ImageTpye
+    {
+        /// <summary>
+        /// 产品实拍图（做成白底图的原图）
+        /// </summary>
+        PhotographedImage = 0,
     }
 
     /// <summary>

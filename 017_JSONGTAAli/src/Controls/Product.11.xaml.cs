@@ -366,7 +366,7 @@ namespace JSON.GTA.Ali.Controls
             }
             // The settings dialog offers all four sources with the current selection pre-checked;
             // the choice is saved only when the dialog returns true.
-            var stringCheckboxs = new DetailsTemplate.stringCheckbox(new string[] { "产品属性", "主图", "SKU图", "营销图" }, selectDatas);
+            var stringCheckboxs = new global::JSON.GTA.ControlLibrary.DetailsTemplate.stringCheckbox(new string[] { "产品属性", "主图", "SKU图", "营销图" }, selectDatas);
             if (stringCheckboxs.ShowDialog() == true)
             {
                 SettingBLL.CreateInstance().SaveSetting(SettingKeys.BatchInsertDesc, stringCheckboxs.SelectDatas.ToJsonData());

@@ -208,9 +208,9 @@ namespace JSON.GTA.Ali.Controls
                                                 // Only entries of type MyShop that have a non-blank
                                                 // translated URL are applied. Any other image keeps
                                                 // its temporary URL.
-                                                if (!string.IsNullOrWhiteSpace(prettyPictures.Data.FirstOrDefault(o=>o.InitialImagesUrl==image.ImgUrl&&o.Type==ImagesDataType.MyShop)?.TranslatedImagesUrl))
+                                                if (!string.IsNullOrWhiteSpace(prettyPictures.Data.FirstOrDefault(o=>o.InitialImagesUrl==image.ImgUrl&&o.Type==ImagesDataType.Translate)?.TranslatedImagesUrl))
                                                 {
-                                                    image.ImgUrl = prettyPictures.Data.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.MyShop).TranslatedImagesUrl;
+                                                    image.ImgUrl = prettyPictures.Data.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Translate).TranslatedImagesUrl;
                                                    
                                                 }
                                                 
@@ -233,9 +233,9 @@ namespace JSON.GTA.Ali.Controls
                                         {
                                             if (image != null && !string.IsNullOrWhiteSpace(image.ImgUrl))
                                             {
-                                                if (!string.IsNullOrWhiteSpace(prettyPictures.Data.FirstOrDefault(o=>o.InitialImagesUrl==image.ImgUrl&&o.Type==ImagesDataType.MyShop)?.TranslatedImagesUrl))
+                                                if (!string.IsNullOrWhiteSpace(prettyPictures.Data.FirstOrDefault(o=>o.InitialImagesUrl==image.ImgUrl&&o.Type==ImagesDataType.Translate)?.TranslatedImagesUrl))
                                                     {
-                                                    image.ImgUrl = prettyPictures.Data.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.MyShop).TranslatedImagesUrl;
+                                                    image.ImgUrl = prettyPictures.Data.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Translate).TranslatedImagesUrl;
                                                     }
                                                  
                                             }
@@ -258,9 +258,9 @@ namespace JSON.GTA.Ali.Controls
                                             var imgSrc = m.Groups["imgsrc"].Value;
                                             if (!string.IsNullOrWhiteSpace(imgSrc))
                                             {
-                                                if (!string.IsNullOrWhiteSpace(prettyPictures.Data.FirstOrDefault(o => o.InitialImagesUrl == imgSrc && o.Type == ImagesDataType.MyShop)?.TranslatedImagesUrl))
+                                                if (!string.IsNullOrWhiteSpace(prettyPictures.Data.FirstOrDefault(o => o.InitialImagesUrl == imgSrc && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl))
                                                     {
-                                                    item.Contents = item.Contents.Replace(imgSrc, prettyPictures.Data.FirstOrDefault(o => o.InitialImagesUrl == imgSrc && o.Type == ImagesDataType.MyShop).TranslatedImagesUrl);
+                                                    item.Contents = item.Contents.Replace(imgSrc, prettyPictures.Data.FirstOrDefault(o => o.InitialImagesUrl == imgSrc && o.Type == ImagesDataType.Translate).TranslatedImagesUrl);
                                                     }
                                                     
                                                 }

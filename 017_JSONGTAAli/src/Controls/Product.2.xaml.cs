@@ -386,11 +386,11 @@ namespace JSON.GTA.Ali.Controls
                             // This local success shadows the outer one; the outer flag only
                             // records whether a name was entered and is not updated by the save
                             // result.
-                            bool success = ApiClient.GetGtaTemplateInfoClient().Save(new API.Contract.GtaTemplateInfo
+                            bool success = ApiClient.GetGtaTemplateInfoClient().Save(new global::JSON.GTA.API.Contract.GtaTemplateInfo
                             {
                                 Name = templateName,
                                 TemContext = configuration.ToJsonString(NationalQuoteType.Old),
-                                TemType = API.Contract.TemplateType.产品区域定价
+                                TemType = global::JSON.GTA.API.Contract.TemplateType.产品区域定价
                             });
                             if (success)
                             {
@@ -443,7 +443,7 @@ namespace JSON.GTA.Ali.Controls
         /// </summary>
         public void SelectDate()
         {
-            var templateConfigs = ApiClient.GetGtaTemplateInfoClient().GetInfos(API.Contract.TemplateType.产品区域定价);
+            var templateConfigs = ApiClient.GetGtaTemplateInfoClient().GetInfos(global::JSON.GTA.API.Contract.TemplateType.产品区域定价);
             // A null result from GetInfos would reach the ObservableCollection constructor as
             // null, which throws.
             this._viewModel.productBasis.OldNationalTemps = new ObservableCollection<GtaTemplateInfo>(templateConfigs?.OrderBy(s => s.Name));

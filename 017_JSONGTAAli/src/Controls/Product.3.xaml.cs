@@ -153,7 +153,7 @@ namespace JSON.GTA.Ali.Controls
                         // Category SKU attributes are fetched from the shop API. Value names are
                         // taken in the current UI language, so the template shows localized names.
                         attributes = (from i in API.ProductCategoryQmApi.CreaceInstance(CurrentShop).GetChildAttributesResultByPostCateIdAndPath(_viewModel.Value.CategoryId).OfType<AliProductAttribute2ForSku>().ToArray()
-                                      select new NationQuoteAttrTemplate { AttributeId = i.Id, AttributeName = i.DisplayName, AttributeValues = i.Values.Select(v => new NationQuoteAttrValueTeml { ValueId = v.Id, ValueName = v.Names[LanguageKinds.Current] }).ToList() }).ToArray();
+                                      select new NationQuoteAttrTemplate { AttributeId = i.Id, AttributeName = i.DisplayName, AttributeValues = i.Values.Select(v => new NationQuoteAttrValueTeml { ValueId = v.Id, ValueName = v.Names[LanguageKinds.zh] }).ToList() }).ToArray();
 
                         var attributesTemp = new List<NationQuoteAttrTemplate>();
                         attributesTemp.Add(countryValues);

@@ -34,10 +34,10 @@ namespace JSON.GTA.Ali.Controls
                 foreach (var locale in _viewModel.settingKeysBLL.Locales)
                 {
                     // CN is the source language, so it is read from and never written as a target.
-                    if (locale != Entity.Locale.CN)
+                    if (locale != Entity.Locale.en_US)
                     {
                         //获取单个商品原中文的实体
-                        var webDetailOld = Entity.DeTailLocale.ObjectReferences(_viewModel.Value.DetailSourceList.FirstOrDefault(o => o.LocaleType == Entity.Locale.CN).WebDetail);
+                        var webDetailOld = Entity.DeTailLocale.ObjectReferences(_viewModel.Value.DetailSourceList.FirstOrDefault(o => o.LocaleType == Entity.Locale.en_US).WebDetail);
 
                         // If the CN web detail is empty, this locale is skipped and any existing
                         // entry for it stays as it was.
@@ -123,9 +123,9 @@ namespace JSON.GTA.Ali.Controls
                 var DetailSource = _viewModel.Value.DetailSourceList?.ToList();
                 foreach (var locale in _viewModel.settingKeysBLL.Locales)
                 {
-                    if (locale != Entity.Locale.CN)
+                    if (locale != Entity.Locale.en_US)
                     {
-                        var mobileDetailOld = Entity.DeTailLocale.ObjectReferences(_viewModel.Value.DetailSourceList.FirstOrDefault(o => o.LocaleType == Entity.Locale.CN).MobileDetail);
+                        var mobileDetailOld = Entity.DeTailLocale.ObjectReferences(_viewModel.Value.DetailSourceList.FirstOrDefault(o => o.LocaleType == Entity.Locale.en_US).MobileDetail);
 
                         // An empty CN mobile detail skips the locale and leaves any existing entry
                         // untouched.
@@ -360,9 +360,9 @@ namespace JSON.GTA.Ali.Controls
                                             // The lookup key is the uploaded URL stored during the
                                             // first pass, and only web-type selections count. A
                                             // blank translated URL leaves the image unchanged.
-                                            if (!string.IsNullOrWhiteSpace(Shes.datas.FirstOrDefault(o => o.TargetLang == TargetLang)?.SelectChecked?.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ControlLibrary.MelroDex.ImagesDataType.web)?.TranslatedImagesUrl))
+                                            if (!string.IsNullOrWhiteSpace(Shes.datas.FirstOrDefault(o => o.TargetLang == TargetLang)?.SelectChecked?.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ControlLibrary.MelroDex.ImagesDataType.Translate)?.TranslatedImagesUrl))
                                             {
-                                                image.ImgUrl = Shes.datas.FirstOrDefault(o => o.TargetLang == TargetLang)?.SelectChecked?.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ControlLibrary.MelroDex.ImagesDataType.web)?.TranslatedImagesUrl;
+                                                image.ImgUrl = Shes.datas.FirstOrDefault(o => o.TargetLang == TargetLang)?.SelectChecked?.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ControlLibrary.MelroDex.ImagesDataType.Translate)?.TranslatedImagesUrl;
                                             }
                                         }
                                     }
@@ -378,9 +378,9 @@ namespace JSON.GTA.Ali.Controls
                                     {
                                         if (image != null && !string.IsNullOrWhiteSpace(image.ImgUrl))
                                         {
-                                            if (!string.IsNullOrWhiteSpace(Shes.datas.FirstOrDefault(o => o.TargetLang == TargetLang)?.SelectChecked?.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ControlLibrary.MelroDex.ImagesDataType.web)?.TranslatedImagesUrl))
+                                            if (!string.IsNullOrWhiteSpace(Shes.datas.FirstOrDefault(o => o.TargetLang == TargetLang)?.SelectChecked?.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ControlLibrary.MelroDex.ImagesDataType.Translate)?.TranslatedImagesUrl))
                                             {
-                                                image.ImgUrl = Shes.datas.FirstOrDefault(o => o.TargetLang == TargetLang)?.SelectChecked?.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ControlLibrary.MelroDex.ImagesDataType.web)?.TranslatedImagesUrl;
+                                                image.ImgUrl = Shes.datas.FirstOrDefault(o => o.TargetLang == TargetLang)?.SelectChecked?.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ControlLibrary.MelroDex.ImagesDataType.Translate)?.TranslatedImagesUrl;
                                             }
                                         }
                                     }
@@ -401,11 +401,11 @@ namespace JSON.GTA.Ali.Controls
                                         var HtmlImgSrc = match.Groups["imgsrc"].Value;
                                         if (!string.IsNullOrWhiteSpace(HtmlImgSrc))
                                         {
-                                            if (!string.IsNullOrWhiteSpace(Shes.datas.FirstOrDefault(o => o.TargetLang == TargetLang)?.SelectChecked?.FirstOrDefault(o => o.InitialImagesUrl == HtmlImgSrc && o.Type == ControlLibrary.MelroDex.ImagesDataType.web)?.TranslatedImagesUrl))
+                                            if (!string.IsNullOrWhiteSpace(Shes.datas.FirstOrDefault(o => o.TargetLang == TargetLang)?.SelectChecked?.FirstOrDefault(o => o.InitialImagesUrl == HtmlImgSrc && o.Type == ControlLibrary.MelroDex.ImagesDataType.Translate)?.TranslatedImagesUrl))
                                             {
                                                 // Replace swaps every occurrence of the source URL
                                                 // in the HTML with the translated one.
-                                                webdetailmodelnew.Contents = webdetailmodelnew.Contents.Replace(HtmlImgSrc, Shes.datas.FirstOrDefault(o => o.TargetLang == TargetLang)?.SelectChecked?.FirstOrDefault(o => o.InitialImagesUrl == HtmlImgSrc && o.Type == ControlLibrary.MelroDex.ImagesDataType.web)?.TranslatedImagesUrl);
+                                                webdetailmodelnew.Contents = webdetailmodelnew.Contents.Replace(HtmlImgSrc, Shes.datas.FirstOrDefault(o => o.TargetLang == TargetLang)?.SelectChecked?.FirstOrDefault(o => o.InitialImagesUrl == HtmlImgSrc && o.Type == ControlLibrary.MelroDex.ImagesDataType.Translate)?.TranslatedImagesUrl);
                                             }
                                         }
                                     }

@@ -263,9 +263,9 @@ namespace JSON.GTA.Ali.Controls
                                                 // Only selections with a non-empty translated URL
                                                 // are applied; unselected or failed images keep
                                                 // their uploaded temp URL.
-                                                if (!string.IsNullOrWhiteSpace(lMaintainWayWindow.datas.FirstOrDefault(o => o.TargetLang == TargetLang).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Image)?.TranslatedImagesUrl))
+                                                if (!string.IsNullOrWhiteSpace(lMaintainWayWindow.datas.FirstOrDefault(o => o.TargetLang == TargetLang).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl))
                                                 {
-                                                    image.ImgUrl = lMaintainWayWindow.datas.FirstOrDefault(o => o.TargetLang == TargetLang).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Image).TranslatedImagesUrl;
+                                                    image.ImgUrl = lMaintainWayWindow.datas.FirstOrDefault(o => o.TargetLang == TargetLang).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Translate).TranslatedImagesUrl;
                                                 }
                                             }
                                         }
@@ -280,9 +280,9 @@ namespace JSON.GTA.Ali.Controls
                                         {
                                             if (image != null && !string.IsNullOrWhiteSpace(image.ImgUrl))
                                             {
-                                                if (!string.IsNullOrWhiteSpace(lMaintainWayWindow.datas.FirstOrDefault(o => o.TargetLang == TargetLang).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Image)?.TranslatedImagesUrl))
+                                                if (!string.IsNullOrWhiteSpace(lMaintainWayWindow.datas.FirstOrDefault(o => o.TargetLang == TargetLang).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl))
                                                 {
-                                                    image.ImgUrl = lMaintainWayWindow.datas.FirstOrDefault(o => o.TargetLang == TargetLang).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Image).TranslatedImagesUrl;
+                                                    image.ImgUrl = lMaintainWayWindow.datas.FirstOrDefault(o => o.TargetLang == TargetLang).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Translate).TranslatedImagesUrl;
                                                 }
                                             }
                                         }
@@ -302,9 +302,9 @@ namespace JSON.GTA.Ali.Controls
                                                 // The regex runs again on content already rewritten
                                                 // in the first pass, so imgSrc here is the temp URL
                                                 // that was sent to the dialog.
-                                                if (!string.IsNullOrWhiteSpace(lMaintainWayWindow.datas.FirstOrDefault(o => o.TargetLang == TargetLang).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == imgSrc && o.Type == ImagesDataType.Image)?.TranslatedImagesUrl))
+                                                if (!string.IsNullOrWhiteSpace(lMaintainWayWindow.datas.FirstOrDefault(o => o.TargetLang == TargetLang).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == imgSrc && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl))
                                                 {
-                                                    mdetail.Contents = mdetail.Contents.Replace(imgSrc, lMaintainWayWindow.datas.FirstOrDefault(o => o.TargetLang == TargetLang).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == imgSrc && o.Type == ImagesDataType.Image).TranslatedImagesUrl);
+                                                    mdetail.Contents = mdetail.Contents.Replace(imgSrc, lMaintainWayWindow.datas.FirstOrDefault(o => o.TargetLang == TargetLang).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == imgSrc && o.Type == ImagesDataType.Translate).TranslatedImagesUrl);
                                                 }
                                             }
                                         }

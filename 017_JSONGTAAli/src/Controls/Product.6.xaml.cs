@@ -166,9 +166,9 @@ namespace JSON.GTA.Ali.Controls
                                             // and by image type. An image the user left unchecked,
                                             // or one with an empty translation, keeps its current
                                             // URL.
-                                            if (!string.IsNullOrWhiteSpace(images.datas.FirstOrDefault(o => o.TargetLang == TargetLang).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Image)?.TranslatedImagesUrl))
+                                            if (!string.IsNullOrWhiteSpace(images.datas.FirstOrDefault(o => o.TargetLang == TargetLang).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl))
                                             {
-                                                image.ImgUrl = images.datas.FirstOrDefault(o => o.TargetLang == TargetLang).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Image).TranslatedImagesUrl;
+                                                image.ImgUrl = images.datas.FirstOrDefault(o => o.TargetLang == TargetLang).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Translate).TranslatedImagesUrl;
                                             }
                                         }
                                     }
@@ -183,9 +183,9 @@ namespace JSON.GTA.Ali.Controls
                                     {
                                         if (image != null && !string.IsNullOrWhiteSpace(image.ImgUrl))
                                         {
-                                            if (!string.IsNullOrWhiteSpace(images.datas.FirstOrDefault(o => o.TargetLang == TargetLang).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Image)?.TranslatedImagesUrl))
+                                            if (!string.IsNullOrWhiteSpace(images.datas.FirstOrDefault(o => o.TargetLang == TargetLang).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl))
                                             {
-                                                image.ImgUrl = images.datas.FirstOrDefault(o => o.TargetLang == TargetLang).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Image).TranslatedImagesUrl;
+                                                image.ImgUrl = images.datas.FirstOrDefault(o => o.TargetLang == TargetLang).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Translate).TranslatedImagesUrl;
                                             }
                                         }
                                     }
@@ -205,9 +205,9 @@ namespace JSON.GTA.Ali.Controls
                                         string HtmlImgSrc = match.Groups["imgsrc"].Value;
                                         if (!string.IsNullOrWhiteSpace(HtmlImgSrc))
                                         {
-                                            if (!string.IsNullOrWhiteSpace(images.datas.FirstOrDefault(o => o.TargetLang == TargetLang).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == HtmlImgSrc && o.Type == ImagesDataType.Image)?.TranslatedImagesUrl))
+                                            if (!string.IsNullOrWhiteSpace(images.datas.FirstOrDefault(o => o.TargetLang == TargetLang).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == HtmlImgSrc && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl))
                                             {
-                                                productDetail.Contents = productDetail.Contents.Replace(HtmlImgSrc, images.datas.FirstOrDefault(o => o.TargetLang == TargetLang).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == HtmlImgSrc && o.Type == ImagesDataType.Image)?.TranslatedImagesUrl);
+                                                productDetail.Contents = productDetail.Contents.Replace(HtmlImgSrc, images.datas.FirstOrDefault(o => o.TargetLang == TargetLang).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == HtmlImgSrc && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl);
                                             }
                                         }
                                     }

@@ -36,7 +36,7 @@ namespace JSON.GTA.Ali.Controls
 				#region  模板 转换为详描
 				// Each template in the layout becomes one detail block, and the blocks keep the
 				// layout's order.
-				var layout = Template.ToJsonData(window.TemplateData.TemContext);
+				var layout = global::JSON.GTA.DetailsTemplate.Template.ToJsonData(window.TemplateData.TemContext);
 				var detail = new List<ProductDetailNew>();
 				foreach (Template template in layout)
 				{

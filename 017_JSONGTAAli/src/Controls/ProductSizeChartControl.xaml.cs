@@ -86,7 +86,7 @@ namespace JSON.GTA.Ali.Controls
                         refreshButton.IsRefreshing = true;
                         // categoryId is passed as the tag so the callback can drop replies for a
                         // category that is no longer current.
-                        ThreadProxy.Execute<long, ProductSizeChart[]>(Product.EnsureInstance(shop, false).GetSizeChartList, categoryId, GetSizeChartListCallback, categoryId);
+                        ThreadProxy.Execute<long, ProductSizeChart[]>(BLL.Product.EnsureInstance(shop, false).GetSizeChartList, categoryId, GetSizeChartListCallback, categoryId);
                     }
                     else
                     {

@@ -73,7 +73,7 @@ namespace JSON.GTA.Ali.Controls
                 //记录功能
                 FunctionRecord.Current.Record(GtaFunctions.QueryTrafficStat, null);
                 this.progressBar.IsShowProgress = true;
-                Product productBll = Product.EnsureInstance(this.CurrentShop);
+                BLL.Product productBll = BLL.Product.EnsureInstance(this.CurrentShop);
                 // Only products that have a ProductId are queried.
                 if (_product.ProductId.HasValue)
                 {

@@ -367,11 +367,11 @@ namespace JSON.GTA.Ali.ViewModels {
                             // The dialog is skipped when only en_US titles and no detail locale
                             // are configured, or when no title or description is filled in for
                             // another configured language.
-                            if (localTitles.Length == 1 && localTitles[0].ToString() == "en_US" && localDetails.Length == 1 && localDetails[0] == Locale.UNKNOWN) {
+                            if (localTitles.Length == 1 && localTitles[0].ToString() == "en_US" && localDetails.Length == 1 && localDetails[0] == Locale.NoTranslation) {
                                 isShow = false;
                             } else {
                                 var titleInCount = viewModel.Value.SubjectList.Where(w => localTitles.Contains(n => n.ToString() == w.Name) && w.Name != "en_US").Count(t => !string.IsNullOrWhiteSpace(t.Value));
-                                var descriptionCount = viewModel.Value.DetailSourceList.Where(w => localDetails.Contains(n => n.ToString() == w.LocaleType.ToString()) && w.LocaleType != Locale.UNKNOWN).Count(d => (d.MobileDetail != null && d.MobileDetail.Count > 0) || (d.WebDetail != null && d.WebDetail.Count > 0));
+                                var descriptionCount = viewModel.Value.DetailSourceList.Where(w => localDetails.Contains(n => n.ToString() == w.LocaleType.ToString()) && w.LocaleType != Locale.NoTranslation).Count(d => (d.MobileDetail != null && d.MobileDetail.Count > 0) || (d.WebDetail != null && d.WebDetail.Count > 0));
                                 if (titleInCount == 0 && descriptionCount == 0) {
                                     isShow = false;
                                 }

@@ -226,6 +226,46 @@ namespace JSON.GTA.Utilities
 
             sfd = null;
         }
+        /// <summary>
+        /// 图片地址的文件形式：本地文件的 Uri 给出本地路径，网络图片给出原地址
+        /// </summary>
+        public static string ToFilePath(this Uri uri)
+        {
+            return uri.IsFile ? uri.LocalPath : uri.OriginalString;
+        }
+
+        /// <summary>
+        /// 把产品属性（英文名称 - 值）画成一张两列的属性表图片，存到临时目录，返回图片文件的路径（详描中作为一张图片）。
+        /// shop 为产品所属的店铺（图片与店铺无关）；没有属性时返回 null。
+        /// </summary>
+        public static string ProductAttributeConvert(Dictionary<string, string> attributes, object shop, long? productId)
+        {
+            if (attributes == null || attributes.Count == 0)
+                return null;
+            const int width = 750, rowHeight = 40, padding = 10, nameWidth = 250;
+            using (Font font = new Font("Arial", 12))
+            using (Bitmap bitmap = new Bitmap(width, rowHeight * attributes.Count + 1))
+            using (Graphics graphics = Graphics.FromImage(bitmap))
+            {
+                graphics.Clear(Color.White);
+                int y = 0;
+                foreach (KeyValuePair<string, string> attribute in attributes)
+                {
+                    graphics.FillRectangle(Brushes.WhiteSmoke, 0, y, nameWidth, rowHeight);
+                    graphics.DrawRectangle(Pens.LightGray, 0, y, width - 1, rowHeight);
+                    graphics.DrawLine(Pens.LightGray, nameWidth, y, nameWidth, y + rowHeight);
+                    graphics.DrawString(attribute.Key, font, Brushes.Black, new RectangleF(padding, y + padding, nameWidth - 2 * padding, rowHeight - padding));
+                    graphics.DrawString(attribute.Value, font, Brushes.Black, new RectangleF(nameWidth + padding, y + padding, width - nameWidth - 2 * padding, rowHeight - padding));
+                    y += rowHeight;
+                }
+                string folder = Path.Combine(Path.GetTempPath(), "ProductAttribute");
+                Directory.CreateDirectory(folder);
+                string fileName = Path.Combine(folder, string.Format("{0}_{1}.jpg", productId ?? 0, Guid.NewGuid().ToString("N")));
+                bitmap.Save(fileName, ImageFormat.Jpeg);
+                return fileName;
+            }
+        }
+
         public static void SaveAs(string fileName)
         {
             // Empty or null input is ignored; a non-empty string must still form an absolute URI.

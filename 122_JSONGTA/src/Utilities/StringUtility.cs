@@ -10,6 +10,14 @@ namespace JSON.GTA.Utilities
     /// </summary>
     public static class StringUtility
     {
+        /// <summary>
+        /// string.IsNullOrWhiteSpace 的扩展方法形式
+        /// </summary>
+        public static bool IsNullOrWhiteSpace(this string value)
+        {
+            return string.IsNullOrWhiteSpace(value);
+        }
+
         private const string RandomChars = "abcdefghijklmnopqrstuvwxyz0123456789";
         private static readonly Random Random = new Random();
 

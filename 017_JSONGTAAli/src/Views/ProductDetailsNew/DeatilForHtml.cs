@@ -58,9 +58,9 @@ namespace JSON.GTA.Ali.Views.ProductDetailsNew
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void HtmlEditor_SelectOnlineBankImage(object sender, JSON.GTA.Entity.SelectImageUriEventArgs e)
+        private void HtmlEditor_SelectOnlineBankImage(object sender, JSON.GTA.ControlLibrary.SelectImageUriEventArgs e)
         {
-            var args = new Entity.SelectImageEventArgs(e.CurrentShop, e.Type);
+            var args = new Entity.SelectImageEventArgs(e.CurrentShop, (JSON.GTA.Entity.SelectImageType)e.Type);
             OnSelectOnlineBankImage(args);
             e.Cancel = args.Cancel;
             // Images are handed to the editor only when the subscriber did not cancel. Entries
@@ -96,7 +96,7 @@ namespace JSON.GTA.Ali.Views.ProductDetailsNew
         {
             // The same limit of 5 is passed to the picker and to the HTML generator. A
             // float-clearing div follows so later content starts below the product block.
-            RelatedProduct products = new RelatedProduct(5);
+            RelatedProduct products = new RelatedProduct(5, (MarketingProductNew[])null);
             if (products.ShowDialog() == true)
             {
                 var bll = BLL.MarketingModuleBLL.CreateInstances(AppContext.CurrentShop);

@@ -15,6 +15,7 @@ using JSON.GTA.ControlLibrary.MelroDex;
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
+using SelectImageType = JSON.GTA.ControlLibrary.SelectImageType;
 
 namespace JSON.GTA.Ali.Views.ProductDetailsNew
 {
@@ -60,7 +61,7 @@ namespace JSON.GTA.Ali.Views.ProductDetailsNew
                 // For a new detail, the spacing choice comes from the stored setting instead of a
                 // detail. The setting-backed checkbox replaces the per-detail one, and OK saves it
                 // back.
-                _viewModels.IsHasMarginSettings = SettingBLL.CreateInstance().GetSetting(SettingKeys.ProductDetail_IsAddMarings).ToBoolean();
+                _viewModels.IsHasMarginSettings = SettingBLL.CreateInstance().GetSetting(SettingKeys.ProductDetail_IsAddMarings).ToBoolean() == true;
                 this.RemoveGap.Visibility = Visibility.Collapsed;
                 this.RemoveGapSettings.Visibility = System.Windows.Visibility.Visible;
             }
@@ -97,7 +98,7 @@ namespace JSON.GTA.Ali.Views.ProductDetailsNew
         private void AddProduct_Click(object sender, RoutedEventArgs e)
         {
             // This shop type cannot import products, so nothing is opened.
-            if (_currentShop.ShopType == ShopType.ShiBaShop)
+            if (_currentShop.ShopType == ShopType.CNAlibaba)
             {
                 MessageBoxHelper.ShowMessage("功能还在开发中，暂不支持！");
                 return;
@@ -134,12 +135,12 @@ namespace JSON.GTA.Ali.Views.ProductDetailsNew
         }
         private void AddOnline_Click(object sender, RoutedEventArgs e)
         {
-            AddImages(SelectImageType.YourURL);
+            AddImages(SelectImageType.Online);
         }
 
         private void AddOnlineBank_Click(object sender, RoutedEventArgs e)
         {
-            AddImages(SelectImageType.ImageUrl);
+            AddImages(SelectImageType.OnlineBank);
         }
 
         /// <summary>
@@ -257,11 +258,11 @@ namespace JSON.GTA.Ali.Views.ProductDetailsNew
         #endregion
 
         #region Event
-        private EventHandler<JSON.GTA.Entity.SelectImageUriEventArgs> _selectImage;
+        private EventHandler<JSON.GTA.ControlLibrary.SelectImageUriEventArgs> _selectImage;
         /// <summary>
         /// Explicit accessors keep the handler list in _selectImage, which OnSelectImage reads.
         /// </summary>
-        public event EventHandler<JSON.GTA.Entity.SelectImageUriEventArgs> SelectImage
+        public event EventHandler<JSON.GTA.ControlLibrary.SelectImageUriEventArgs> SelectImage
         {
             add
             {
@@ -299,15 +300,15 @@ namespace JSON.GTA.Ali.Views.ProductDetailsNew
                 keyValuePairs.Add(LanguagesEnum.Chinese, new string[] { imageUrl });
                 System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
-                    JSON.GTA.ControlLibrary.MelroDex.Images win = new JSON.GTA.ControlLibrary.MelroDex.Images(keyValuePairs, ShopType.TaoBaoShop);
+                    JSON.GTA.ControlLibrary.MelroDex.Images win = new JSON.GTA.ControlLibrary.MelroDex.Images(keyValuePairs, ShopType.TaoBao);
                     if (win.ShowDialog() == true)
                     {
                         // Only the first checked Picture result of the first data set is used. A
                         // blank result leaves the picture unchanged.
-                        var image = win.datas?.FirstOrDefault()?.SelectChecked?.FirstOrDefault(o => o.Type == JSON.GTA.ControlLibrary.MelroDex.ImagesDataType.Picture)?.TranslatedImagesUrl;
+                        var image = win.datas?.FirstOrDefault()?.SelectChecked?.FirstOrDefault(o => o.Type == JSON.GTA.ControlLibrary.MelroDex.ImagesDataType.Translate)?.TranslatedImagesUrl;
                         if (!String.IsNullOrWhiteSpace(image))
                         {
-                            Images.FirstOrDefault(o => o == url).ImgUrl = win.datas.FirstOrDefault().SelectChecked.FirstOrDefault(o => o.Type == JSON.GTA.ControlLibrary.MelroDex.ImagesDataType.Picture).TranslatedImagesUrl;
+                            Images.FirstOrDefault(o => o == url).ImgUrl = win.datas.FirstOrDefault().SelectChecked.FirstOrDefault(o => o.Type == JSON.GTA.ControlLibrary.MelroDex.ImagesDataType.Translate).TranslatedImagesUrl;
                         }
                     }
                 }));
@@ -373,7 +374,7 @@ namespace JSON.GTA.Ali.Views.ProductDetailsNew
                 Dictionaryimages.Add(LanguagesEnum.Chinese, urls.ToArray());
                 System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
-                    JSON.GTA.ControlLibrary.MelroDex.SelectTranslateImages win = new JSON.GTA.ControlLibrary.MelroDex.SelectTranslateImages(Dictionaryimages, ShopType.TaoBaoShop);
+                    JSON.GTA.ControlLibrary.MelroDex.SelectTranslateImages win = new JSON.GTA.ControlLibrary.MelroDex.SelectTranslateImages(Dictionaryimages, ShopType.TaoBao);
                     if (win.ShowDialog() == true)
                     {
                         for (var i = 0; i < mobileDetailForImageItems.Count(); i++)
@@ -382,9 +383,9 @@ namespace JSON.GTA.Ali.Views.ProductDetailsNew
                             {
                                 // Pictures without a non-blank translated result keep their
                                 // uploaded temporary URL.
-                                if (!string.IsNullOrWhiteSpace(win.datas.FirstOrDefault(o => o.TargetLang == LanguagesEnum.Chinese).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == mobileDetailForImageItems[i].ImgUrl && o.Type == ImagesDataType.Picture)?.TranslatedImagesUrl))
+                                if (!string.IsNullOrWhiteSpace(win.datas.FirstOrDefault(o => o.TargetLang == LanguagesEnum.Chinese).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == mobileDetailForImageItems[i].ImgUrl && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl))
                                 {
-                                    mobileDetailForImageItems[i].ImgUrl = win.datas.FirstOrDefault(o => o.TargetLang == LanguagesEnum.Chinese).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == mobileDetailForImageItems[i].ImgUrl && o.Type == ImagesDataType.Picture).TranslatedImagesUrl;
+                                    mobileDetailForImageItems[i].ImgUrl = win.datas.FirstOrDefault(o => o.TargetLang == LanguagesEnum.Chinese).SelectChecked.FirstOrDefault(o => o.InitialImagesUrl == mobileDetailForImageItems[i].ImgUrl && o.Type == ImagesDataType.Translate).TranslatedImagesUrl;
                                 }
                             }
                         }
@@ -435,11 +436,11 @@ namespace JSON.GTA.Ali.Views.ProductDetailsNew
             }
             if (TagSelectMeun == "2")
             {
-                AddImages(SelectImageType.YourURL);
+                AddImages(SelectImageType.Online);
             }
             if (TagSelectMeun == "3")
             {
-                AddImages(SelectImageType.ImageUrl);
+                AddImages(SelectImageType.OnlineBank);
             }
         }
 
@@ -470,7 +471,7 @@ namespace JSON.GTA.Ali.Views.ProductDetailsNew
             // The image bank is offered only for TaoBao shops. If it was the checked choice, the
             // menu falls back to local. The recursive call ends because "1" unchecks the bank
             // entry.
-            if (this._currentShop.ShopType != ShopType.TaoBaoShop)
+            if (this._currentShop.ShopType != ShopType.TaoBao)
             {
                 this.menuItem3.Visibility = Visibility.Collapsed;
                 if (menuItem3.IsChecked)
@@ -497,11 +498,11 @@ namespace JSON.GTA.Ali.Views.ProductDetailsNew
             }
             if (menuSetting == "2")
             {
-                AddImages(SelectImageType.YourURL);
+                AddImages(SelectImageType.Online);
             }
             if (menuSetting == "3")
             {
-                AddImages(SelectImageType.ImageUrl);
+                AddImages(SelectImageType.OnlineBank);
             }
 
         }
@@ -558,7 +559,7 @@ namespace JSON.GTA.Ali.Views.ProductDetailsNew
                     {
                         var selectData = imgList.GetSelectedItems<MobileDetailForImageItem>();
                         // The chosen id must also belong to an Image-type template.
-                        var selectWaterK = WatermarkTemplateDatasBLL.EnsureInstance().WatermarlTemplatDatas.FirstOrDefault(o => o.Id.ToString() == DefaultSelectWatermark && o.WatermarkType == JSON.GTA.WatermarkTemplate.WatermarkType.Image);
+                        var selectWaterK = WatermarkTemplateDatasBLL.EnsureInstance().WatermarlTemplatDatas.FirstOrDefault(o => o.Id.ToString() == DefaultSelectWatermark && o.WatermarkType == JSON.GTA.WatermarkTemplate.WatermarkType.CaiNiao);
 
                         // The counter advances only for pictures with a URL. With three selected
                         // and the second one blank, the file prefixes are PImg1_ and PImg2_.
@@ -567,7 +568,7 @@ namespace JSON.GTA.Ali.Views.ProductDetailsNew
                         {
                             if (!string.IsNullOrWhiteSpace(item.ImgUrl))
                             {
-                                item.ImgUrl = ImageWaterMark.SaveImage(item.ImgUrl, selectWaterK, dir, string.Format("PImg{0}_", i + 1));
+                                item.ImgUrl = ImageWaterMark.SaveImage(item.ImgUrl, selectWaterK, dir, string.Format("PImg{0}_", i + 1), 0);
                                 i++;
                             }
                         }

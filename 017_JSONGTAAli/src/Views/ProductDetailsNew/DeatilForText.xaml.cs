@@ -7,6 +7,10 @@ using Newtonsoft.Json;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.DetailsTemplate;
 using System.Windows.Controls;
+using AlignType = JSON.GTA.Ali.Entity.AlignType;
+using FontWeightType = JSON.GTA.Ali.Entity.FontWeightType;
+using FontSizeType = JSON.GTA.Ali.Entity.FontSizeType;
+using ProdocutDetailNewStyle = JSON.GTA.Ali.Entity.ProdocutDetailNewStyle;
 
 namespace JSON.GTA.Ali.Views.ProductDetailsNew
 {
@@ -77,13 +81,13 @@ namespace JSON.GTA.Ali.Views.ProductDetailsNew
             {
                 switch (_viewModels.DeatilText.TitleStyle.Align)
                 {
-                    case AlignType.Left:
+                    case AlignType.left:
                         txtTitle.TextAlignment = TextAlignment.Left;
                         break;
-                    case AlignType.Right:
+                    case AlignType.right:
                         txtTitle.TextAlignment = TextAlignment.Right;
                         break;
-                    case AlignType.Center:
+                    case AlignType.center:
                         txtTitle.TextAlignment = TextAlignment.Center;
                         break;
                     // An unknown or newly added alignment falls back to left rather than keeping
@@ -101,10 +105,10 @@ namespace JSON.GTA.Ali.Views.ProductDetailsNew
             {
                 switch (_viewModels.DeatilText.TitleStyle.FontWeight)
                 {
-                    case FontWeightType.Normal:
+                    case FontWeightType.normal:
                         txtTitle.FontWeight = FontWeights.Normal;
                         break;
-                    case FontWeightType.Bold:
+                    case FontWeightType.bold:
                         txtTitle.FontWeight = FontWeights.Bold;
                         break;
                     default:
@@ -120,10 +124,10 @@ namespace JSON.GTA.Ali.Views.ProductDetailsNew
             {
                 switch (_viewModels.DeatilText.ContentStyle.FontWeight)
                 {
-                    case FontWeightType.Normal:
+                    case FontWeightType.normal:
                         txtContent.FontWeight = FontWeights.Normal;
                         break;
-                    case FontWeightType.Bold:
+                    case FontWeightType.bold:
                         txtContent.FontWeight = FontWeights.Bold;
                         break;
                     default:
@@ -139,13 +143,13 @@ namespace JSON.GTA.Ali.Views.ProductDetailsNew
             {
                 switch (_viewModels.DeatilText.ContentStyle.Align)
                 {
-                    case AlignType.Left:
+                    case AlignType.left:
                         txtContent.TextAlignment = TextAlignment.Left;
                         break;
-                    case AlignType.Right:
+                    case AlignType.right:
                         txtContent.TextAlignment = TextAlignment.Right;
                         break;
-                    case AlignType.Center:
+                    case AlignType.center:
                         txtContent.TextAlignment = TextAlignment.Center;
                         break;
                     default:

@@ -1,6 +1,7 @@
 using GTA.AliTranslate.Models.Enums;
 using GTA.AliTranslate.SdkModel;
 using PicturesOfWhiteEntity = GTA.AliTranslate.SdkModel.PicturesOfWhiteEntity;
+using ImageTpye = JSON.GTA.API.Contract.ImageTpye;
 using JSON.GTA.API.Contract;
 using JSON.GTA.Utilities;
 using System.Collections.Generic;
