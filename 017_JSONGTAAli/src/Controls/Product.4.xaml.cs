@@ -34,10 +34,10 @@ namespace JSON.GTA.Ali.Controls
                 foreach (var locale in _viewModel.settingKeysBLL.Locales)
                 {
                     // CN is the source language, so it is read from and never written as a target.
-                    if (locale != Entity.Locale.en_US)
+                    if (locale != Entity.Locale.zh)
                     {
                         //获取单个商品原中文的实体
-                        var webDetailOld = Entity.DeTailLocale.ObjectReferences(_viewModel.Value.DetailSourceList.FirstOrDefault(o => o.LocaleType == Entity.Locale.en_US).WebDetail);
+                        var webDetailOld = Entity.DeTailLocale.ObjectReferences(_viewModel.Value.DetailSourceList.FirstOrDefault(o => o.LocaleType == Entity.Locale.zh).WebDetail);
 
                         // If the CN web detail is empty, this locale is skipped and any existing
                         // entry for it stays as it was.
@@ -123,9 +123,9 @@ namespace JSON.GTA.Ali.Controls
                 var DetailSource = _viewModel.Value.DetailSourceList?.ToList();
                 foreach (var locale in _viewModel.settingKeysBLL.Locales)
                 {
-                    if (locale != Entity.Locale.en_US)
+                    if (locale != Entity.Locale.zh)
                     {
-                        var mobileDetailOld = Entity.DeTailLocale.ObjectReferences(_viewModel.Value.DetailSourceList.FirstOrDefault(o => o.LocaleType == Entity.Locale.en_US).MobileDetail);
+                        var mobileDetailOld = Entity.DeTailLocale.ObjectReferences(_viewModel.Value.DetailSourceList.FirstOrDefault(o => o.LocaleType == Entity.Locale.zh).MobileDetail);
 
                         // An empty CN mobile detail skips the locale and leaves any existing entry
                         // untouched.
