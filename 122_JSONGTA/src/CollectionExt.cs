@@ -7,6 +7,14 @@ namespace JSON.GTA
     public static class CollectionExt
     {
         /// <summary>
+        /// The items as a read-only collection (a copy; null gives null).
+        /// </summary>
+        public static System.Collections.ObjectModel.ReadOnlyCollection<T> ToReadOnlyCollection<T>(this IEnumerable<T> items)
+        {
+            return items == null ? null : new System.Collections.ObjectModel.ReadOnlyCollection<T>(items.ToList());
+        }
+
+        /// <summary>
         /// Determines whether a collection contains any items satisfied by the given predicate.
         /// </summary>
         /// <typeparam name="T">Specifies the type of items in the collection.</typeparam>

@@ -207,7 +207,7 @@ namespace JSON.GTA.Ali.CaptureData
             ThreadProxy.Execute(() =>
             {
                 TranslatorBLL translatorBLL = new TranslatorBLL(this.CurrentShop, null);
-                translatorBLL.Translate(sku, LanguagesEnum.EN, LanguagesEnum.CN);
+                translatorBLL.Translate(sku, LanguagesEnum.English, LanguagesEnum.Chinese);
             }, (result) =>
             {
                 this.IsWaiting = false;
@@ -245,7 +245,7 @@ namespace JSON.GTA.Ali.CaptureData
                     AliProducts[i].Images = img;
                 }
                 JSON.GTA.Ali.Entity.DeTailLocale de = new DeTailLocale();
-                de.LocaleType = JSON.GTA.Ali.Entity.Locale.English;
+                de.LocaleType = JSON.GTA.Ali.Entity.Locale.en_US;
                 de.WebDetail = new List<ProductDetailNew>();
                 de.WebDetail.Add(new ProductDetailNewForHtml() { Contents = AliProducts[i].Detail});
                 AliProducts[i].DetailSourceList = new ReadOnlyCollection<DeTailLocale>(new[] { de } );
@@ -373,7 +373,7 @@ namespace JSON.GTA.Ali.CaptureData
                     //2018-07-17修改为删除重新采集
                     this.AliProducts[i].ID = 0;
                 }
-                if (capture.CaptureUrlType == PlatFormType.RakutenURl && !string.IsNullOrWhiteSpace(capture.Productmorekeyword1))
+                if (capture.CaptureUrlType == PlatFormType.Rakuten && !string.IsNullOrWhiteSpace(capture.Productmorekeyword1))
                 {
                     try
                     {
@@ -397,7 +397,7 @@ namespace JSON.GTA.Ali.CaptureData
 
                     }
                 }
-                else if (capture.CaptureUrlType == PlatFormType.YahooUrl && !string.IsNullOrWhiteSpace(capture.Productmorekeyword1))
+                else if (capture.CaptureUrlType == PlatFormType.Yahoo && !string.IsNullOrWhiteSpace(capture.Productmorekeyword1))
                 {
                     try
                     {
@@ -466,7 +466,7 @@ namespace JSON.GTA.Ali.CaptureData
                     {
                         var resulttx = false;
                         WaitMessage = $"正在保存第{z + 1}个产品到{o.Nickname}的新增!";
-                        var tmpDAL = DALFactory.EnsureInstance.CreateProductDAL(o);
+                        var tmpDAL = DAL.DALFactory.EnsureInstance.CreateProductDAL(o);
 #if Platform
                         resulttx = bllProduct.SaveProduct(this.AliProducts[z], tmpDAL);
 #else
@@ -501,7 +501,7 @@ namespace JSON.GTA.Ali.CaptureData
                     {
                         var resulttx = false;
                         WaitMessage = $"正在保存第{z + 1}个产品到{o.Nickname}的新增!";
-                        var tmpDAL = DALFactory.EnsureInstance.CreateProductDAL(o);
+                        var tmpDAL = DAL.DALFactory.EnsureInstance.CreateProductDAL(o);
 #if Platform
                         resulttx = bllProduct.SaveProduct(this.AliProducts[z], tmpDAL);
 #else
@@ -760,7 +760,7 @@ namespace JSON.GTA.Ali.CaptureData
                                     //设置属性映射器数据
                                     switch (v.SelectedAttributeOption.ProductAttribute.AttributeShowTypeValue)
                                     {
-                                        case AliProductAttributeShowTypes.List:
+                                        case AliProductAttributeShowTypes.list_box:
                                             var itemList = valueOption.ProductAttribute as AliProductAttribute2ForListBox;
                                             if (itemList.SelectedItem != null && itemList.SelectedItem.Id > 0)
                                             {
@@ -775,7 +775,7 @@ namespace JSON.GTA.Ali.CaptureData
                                             }
 
                                             break;
-                                        case AliProductAttributeShowTypes.Checkbox:
+                                        case AliProductAttributeShowTypes.check_box:
                                             var item = valueOption.ProductAttribute as AliProductAttribute2ForCheckBox;
                                             if (item.SelectedItems.IsEmptyAndGreaterThanZero())
                                             {
