@@ -16,4 +16,15 @@ namespace JSON.GTA.Ali.BLL
         /// <summary>已收货</summary>
         Received = 167241,
     }
+
+    /// <summary>
+    /// 发货出库时用的系统标签（程序标签表中的 SeqId）：出库（同步物流到库存）成功或失败
+    /// </summary>
+    internal enum MarkEnum
+    {
+        /// <summary>同步物流成功</summary>
+        AsyncWuliuSuccess = 99,
+        /// <summary>同步物流失败</summary>
+        AsyncWuliuFailed = 100,
+    }
 }

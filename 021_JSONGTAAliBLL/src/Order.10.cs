@@ -265,7 +265,7 @@ namespace JSON.GTA.Ali.BLL
         /// package, not per order: an order with 3 packages and 1 failure adds 2 successes and 1
         /// failure.
         /// </summary>
-        private OperateResult Delivery(AliOrder[] orderList, string message, Action<string> setMessage, bool isPre)
+        internal OperateResult Delivery(AliOrder[] orderList, string message, Action<string> setMessage, bool isPre)
         {
             if (orderList == null || orderList.Length == 0)
             {
@@ -413,7 +413,7 @@ namespace JSON.GTA.Ali.BLL
         /// A merged order ships as its child orders, each converted separately; otherwise the order
         /// ships as itself.
         /// </summary>
-        private List<ShipOrder> GetShipOrders(AliOrder aliOrder)
+        internal List<ShipOrder> GetShipOrders(AliOrder aliOrder)
         {
             var shipOrders = new List<ShipOrder>();
             if (aliOrder.MergeFlag)
@@ -435,7 +435,7 @@ namespace JSON.GTA.Ali.BLL
         /// ship orders, so one product that appears in several merged child orders is split from a
         /// single pooled amount. Products with a blank online id are left out.
         /// </summary>
-        private Dictionary<string, OrderProduct> GetProductPriceSum(List<ShipOrder> shipOrders)
+        internal static Dictionary<string, OrderProduct> GetProductPriceSum(List<ShipOrder> shipOrders)
         {
             Dictionary<string, OrderProduct> sumProduct = new Dictionary<string, OrderProduct>();
             foreach (var item in shipOrders)
@@ -468,7 +468,7 @@ namespace JSON.GTA.Ali.BLL
         /// is reduced. Because the pool is changed, packages that share a product must go through
         /// in order, and the last one gets the remainder.
         /// </summary>
-        private PackageDetail GetPackageDetail(PacketOrderProduct product, Dictionary<string, OrderProduct> products, bool isPre)
+        internal static PackageDetail GetPackageDetail(PacketOrderProduct product, Dictionary<string, OrderProduct> products, bool isPre)
         {
             var packageDetail = new PackageDetail();
             packageDetail.Sku = product.StoreCode;

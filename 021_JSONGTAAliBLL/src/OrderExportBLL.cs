@@ -690,7 +690,7 @@ namespace JSON.GTA.Ali.BLL
         private double? GetFreight(OrderPacketInfo data)
         {
             double? rtstring = 0;
-            rtstring = rtstring + ((data.FreightCurrency == "USD" ? data.Freight.GetValueOrDefault() * RateHelper.Current.GetRate("USD").Value : data.Freight.GetValueOrDefault()));
+            rtstring = rtstring + ((data.FreightCurrency == "USD" ? data.Freight.GetValueOrDefault() * (double)RateHelper.Current.GetRate("USD").Value : data.Freight.GetValueOrDefault()));
             return rtstring;
         }
         /// <summary>

@@ -20,6 +20,13 @@ namespace JSON.GTA.Entity
             UpdateTime = updateTime;
         }
 
+        /// <summary>
+        /// 列表首项“请选择模板”（不选模板）
+        /// </summary>
+        public ExcelTemplateInfo() : this(null)
+        {
+        }
+
         public string TemplateFile { get; private set; }
 
         /// <summary>
@@ -32,7 +39,7 @@ namespace JSON.GTA.Entity
         /// </summary>
         public string TemplateName
         {
-            get { return Path.GetFileNameWithoutExtension(TemplateFile); }
+            get { return TemplateFile == null ? EmptyName : Path.GetFileNameWithoutExtension(TemplateFile); }
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using JSON.GTA.Ali.BLL;
+using Category = JSON.GTA.Ali.BLL.Category;
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.BLL;
 using JSON.GTA.Caching;
