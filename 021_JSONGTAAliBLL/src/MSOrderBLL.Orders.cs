@@ -55,6 +55,45 @@ namespace JSON.GTA.Ali.BLL
             WaitMessage = message;
         }
 
+        /// <summary>
+        /// The order by id from the order store (null when the id is empty or not found).
+        /// </summary>
+        public AliOrder GetOrderForLocal(long? orderId)
+        {
+            return orderId.HasValue ? GetOrderForLocal(orderId.Value) : null;
+        }
+
+        private ReadOnlyCollection<OrderBatchSubmitInfo> _batchSubmitTimes = new ReadOnlyCollection<OrderBatchSubmitInfo>(new List<OrderBatchSubmitInfo>());
+
+        /// <summary>
+        /// The times packages were submitted to the online logistics in one batch, newest first,
+        /// with the number of packages of each (the search's batch choice).
+        /// </summary>
+        public ReadOnlyCollection<OrderBatchSubmitInfo> BatchSubmitTimes
+        {
+            get { return _batchSubmitTimes; }
+            private set
+            {
+                _batchSubmitTimes = value;
+                OnPropertyChanged("BatchSubmitTimes");
+            }
+        }
+
+        /// <summary>
+        /// Gathers the batch submit times again from the orders' packages.
+        /// </summary>
+        public void SetBatchSubmitTime()
+        {
+            var times = Datas.ToArray()
+                .SelectMany(o => o.OrderPacketInfoList ?? new OrderPacketInfo[0])
+                .Where(p => p != null && p.LogisticsOnlineDeliveryTime.HasValue)
+                .GroupBy(p => p.LogisticsOnlineDeliveryTime.Value)
+                .OrderByDescending(g => g.Key)
+                .Select(g => new OrderBatchSubmitInfo { SubmitTime = g.Key, Count = g.Count() })
+                .ToList();
+            BatchSubmitTimes = new ReadOnlyCollection<OrderBatchSubmitInfo>(times);
+        }
+
         #region Filter and counts
 
         /// <summary>

@@ -114,4 +114,15 @@ namespace JSON.GTA.Ali.Entity
         /// </summary>
         public const int OrderPrint = 102;
     }
+
+    /// <summary>
+    /// 订单的线上标签（AliOrder.SystemMarks 的编号），接着 AliOrder.SystemMark 的 1-7
+    /// </summary>
+    public static class SellerSearchOrderLableType
+    {
+        /// <summary>
+        /// 买家已取消（合并订单中有子订单被取消）
+        /// </summary>
+        public const int OrderCanceled = 8;
+    }
 }

@@ -21,6 +21,7 @@ using JSON.GTA.Utilities;
 using LogisticsOrderInfo = JSON.GTA.Logistics.LogisticsOrderInfo;
 using LogisticsBLL = JSON.GTA.Ali.BLL.LogisticsBLL;
 using LogisticsHelper = JSON.GTA.Logistics.LogisticsHelper;
+using LogisticsOrderProduct = JSON.GTA.Logistics.LogisticsOrderProduct;
 
 namespace JSON.GTA.Ali.Views
 {
@@ -97,7 +98,7 @@ namespace JSON.GTA.Ali.Views
 				Dictionary<OnlineShop, AliOrder[]> dictionary = (from i in this.NotArchiveOrder
 				group i by i.CurrentShop).ToDictionary((IGrouping<OnlineShop, AliOrder> x) => x.Key, (IGrouping<OnlineShop, AliOrder> x) => x.ToArray<AliOrder>());
 				List<AliOrder> list = new List<AliOrder>();
-				foreach (KeyValuePair<OnlineShop, AliOrder[]> current in dictionary.Where((KeyValuePair<OnlineShop, AliOrder[]> i) => i.Key.IsDisplay && i.Key.ShopType == ShopType.ChinaPost))
+				foreach (KeyValuePair<OnlineShop, AliOrder[]> current in dictionary.Where((KeyValuePair<OnlineShop, AliOrder[]> i) => i.Key.IsDisplay && i.Key.ShopType == ShopType.Ali))
 				{
 					list.AddRange(current.Value);
 				}
@@ -334,7 +335,7 @@ namespace JSON.GTA.Ali.Views
 				}
 				this._msOrderBLL.IsWaiting = true;
 				this._msOrderBLL.WaitMessage = "正在准备需要提交的数据，请稍后...";
-				ThreadProxy.Execute<List<LogisticsOrderInfo>>(() => this._msOrderBLL.SubmitLogistics(aliOrders, false), new Action<ThreadProxyCallbackResult>(this.ThreadProxyCallbackSubmitLogistics), null);
+				ThreadProxy.Execute<List<LogisticsOrderInfo>>(() => this._msOrderBLL.SubmitLogistics(aliOrders, false), new Action<ThreadProxyCallbackResult>(this.OnSubmitLogisticsCompleted), null);
 			}
 		}
 

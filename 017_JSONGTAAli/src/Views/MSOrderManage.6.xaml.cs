@@ -317,7 +317,7 @@ namespace JSON.GTA.Ali.Views
                 win.Show();
                 return;
             }
-            InputTrackingNumber win1 = new InputTrackingNumber(LogisticsType.Aliexpress, "仅支持菜鸟追踪");
+            InputTrackingNumber win1 = new InputTrackingNumber((int)LogisticsType.Aliexpress, "仅支持菜鸟追踪");
             if (win1.ShowDialog() == true)
             {
                 FunctionRecord.Current.Record(GtaFunctions.S8BulkTracking2);

@@ -16,6 +16,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 using JSON.GTA.Ali.BLL;
+using Category = JSON.GTA.Ali.BLL.Category;
 using JSON.GTA.Ali.CustomControls;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.API.Contract;
@@ -303,9 +304,9 @@ namespace JSON.GTA.Ali.Views
             {
                 LogisticsForThirdParty(sender.Sender as JSON.GTA.Logistics.LogisticsConfigItem);
             }
-            else if (sender.Sender is JSON.GTA.Entity.ReportTemplate)
+            else if (sender.Sender is JSON.GTA.BLL.ReportTemplate)
             {
-                PrintOrder(sender.Sender as JSON.GTA.Entity.ReportTemplate);
+                PrintOrder(sender.Sender as JSON.GTA.BLL.ReportTemplate);
             }
             else if (sender.Sender is JSON.GTA.Entity.ExcelTemplateInfo)
             {

@@ -298,7 +298,7 @@ namespace JSON.GTA.Ali.Views
                     SetSendOffAndFinishControls();
                     RefreshCollection();
                    #region 当前状态变换按钮的可以运用
-                   foreach (var btn in leftTools.Tools)
+                   foreach (FrameworkElement btn in leftTools.Tools)
                     {
                         // A tool whose Tag is null is always enabled. Otherwise it is enabled only
                         // when its Tag text contains the current category name.

@@ -247,7 +247,7 @@ namespace JSON.GTA.Entity.CaiNiao
 
         public string PackageID { get; private set; }
 
-        public string TrackingNumber { get; private set; }
+        public string TrackingNumber { get; set; }
 
         public PrintOrderProduct[] OrderProducts { get; private set; }
 
