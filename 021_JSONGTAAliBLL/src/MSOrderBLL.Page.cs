@@ -18,7 +18,7 @@ namespace JSON.GTA.Ali.BLL
     public partial class MSOrderBLL
     {
         private Category _selectedCategory;
-        private OrderFilterModel _selectFilterItem;
+        private JSON.GTA.Ali.Entity.Filter.OrderFilter _selectFilterItem;
         private ObservableCollection<DateTimeSpan> _monthItems;
         private bool? _orderRemindVisibility;
         private bool _isDownloading;
@@ -82,7 +82,7 @@ namespace JSON.GTA.Ali.BLL
             get { return _filterBLL ?? (_filterBLL = CustomFilterBLL.CreateInstances()); }
         }
 
-        public OrderFilterModel SelectFilterItem
+        public JSON.GTA.Ali.Entity.Filter.OrderFilter SelectFilterItem
         {
             get { return _selectFilterItem; }
             set

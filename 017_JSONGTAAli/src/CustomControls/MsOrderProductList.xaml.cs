@@ -116,12 +116,12 @@ namespace JSON.GTA.Ali.CustomControls
                     }
                     //保存操作日志
                     OperatingRecordBLL.Current.SaveAliOperatingRecord(value.Order.CurrentShop, new OperatingRecordClass[] {
-                    new OperatingRecordClass(value.OrderID, DateTime.Now, OperatingRecordEnum.修改产品, $"修改产品ID:{value.ProductID}")});
+                    new OperatingRecordClass(value.OrderID, DateTime.Now, OperatingRecordEnum.UpdateOrderProduct, $"修改产品ID:{value.ProductID}")});
                 }
             }
             else
             {
-                MessageBoxHelper.ShowMessage(JSON.GTA.Ali.Languages.lang.OrderArchiveNotOperate);
+                MessageBoxHelper.ShowMessage(JSON.GTA.Ali.lang.OrderArchiveNotOperate);
             }
         }
 
@@ -144,7 +144,7 @@ namespace JSON.GTA.Ali.CustomControls
                     MessageBoxHelper.ShowMessage("买家下单产品不可删除，只可编辑！");
                     return;
                 }
-                if (MessageBoxHelper.Confirm(Languages.lang.ComfirmDeleteOrderProductMessage))
+                if (MessageBoxHelper.Confirm(JSON.GTA.Ali.lang.ComfirmDeleteOrderProductMessage))
                 {
                     try
                     {
@@ -266,7 +266,7 @@ namespace JSON.GTA.Ali.CustomControls
             {
                 return true;
             }
-            MessageBoxHelper.ShowMessage(Languages.lang.OnlyWaitSendOrderEditProductMessage);
+            MessageBoxHelper.ShowMessage(JSON.GTA.Ali.lang.OnlyWaitSendOrderEditProductMessage);
             return false;
         }
 

@@ -16,6 +16,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using ImageButton = JSON.GTA.ControlLibrary.ImageButton;
+using LogisticsBLL = JSON.GTA.LogisticsNew.BLL.LogisticsBLL;
 
 namespace JSON.GTA.Ali.CustomControls {
     /// <summary>

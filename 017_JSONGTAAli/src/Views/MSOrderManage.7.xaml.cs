@@ -126,7 +126,7 @@ namespace JSON.GTA.Ali.Views
             _msOrderBLL.SearchValue.Reset();
             // Column filter checkboxes are cleared as well as the search values so the refreshed
             // view shows the unfiltered list.
-            _msOrderBLL.SelectFilterItem = OrderFilterModel.Empty;
+            _msOrderBLL.SelectFilterItem = JSON.GTA.Ali.Entity.Filter.OrderFilter.Empty;
             foreach (var column in this.listView.gridView.Columns)
             {
                 MultiFonctionGridViewColumn gridColumn = column as MultiFonctionGridViewColumn;

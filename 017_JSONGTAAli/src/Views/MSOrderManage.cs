@@ -314,7 +314,7 @@ namespace JSON.GTA.Ali.Views
             }
             else if (sender.Sender is JSON.GTA.Entity.Filter.OrderFilterModel)
             {
-                _msOrderBLL.SelectFilterItem = sender.Sender as JSON.GTA.Entity.Filter.OrderFilterModel;
+                _msOrderBLL.SelectFilterItem = sender.Sender as JSON.GTA.Ali.Entity.Filter.OrderFilter;
             }
             else if (sender.Sender is Category)
             {

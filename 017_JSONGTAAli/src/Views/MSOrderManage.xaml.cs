@@ -186,7 +186,7 @@ namespace JSON.GTA.Ali.Views
                 _msOrderBLL.SelectFilterItem = _msOrderBLL.FilterBLL.Filters.FirstOrDefault(i => i.Id == e.Id);
                 if (_msOrderBLL.SelectFilterItem == null)
                 {
-                    _msOrderBLL.SelectFilterItem = OrderFilterModel.Empty;
+                    _msOrderBLL.SelectFilterItem = JSON.GTA.Ali.Entity.Filter.OrderFilter.Empty;
                 }
             }
         }

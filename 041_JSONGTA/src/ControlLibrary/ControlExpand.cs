@@ -110,5 +110,14 @@ namespace JSON.GTA.ControlLibrary
             return false;
 
         }
+
+        /// <summary>
+        /// 尝试搜索控件（事件的 OriginalSource 等：不是可视元素时为 false）
+        /// </summary>
+        public static bool TryFindElement<T>(object source) where T : class
+        {
+            var control = source as DependencyObject;
+            return control != null && TryFindElement<T>(control);
+        }
     }
 }
