@@ -25,7 +25,6 @@ namespace JSON.GTA.Ali.BLL
         private readonly IOrderApi _orderApi;
         private readonly ILogisticsApi _logisticsApi;
         private readonly OnlineDeliveryBLL onlindDeliveryBLL = new OnlineDeliveryBLL();
-        private readonly Dictionary<long, AliProductDeclare> _onlineProduct = new Dictionary<long, AliProductDeclare>();
         private readonly IAliBuyerLevelDAL _levelDal = DALFactory.EnsureInstance.CreateBuyerLevelDAL();
         /// <summary>订单归档（.18 的下载跳过已归档的订单）</summary>
         internal readonly OrderArchiveBLL orderArchiveBLL = OrderArchiveBLL.Current;
@@ -324,53 +323,12 @@ namespace JSON.GTA.Ali.BLL
         }
 
         /// <summary>
-        /// The default declaration of a downloaded order's products (as OrderBLL.SetDeclare, for
-        /// the order's own shop): unless declarations were downloaded with the order, the
-        /// product's reference (cached per product) fills names, value and weight; a value of
-        /// zero falls back to the unit price, blank names to the category's.
+        /// The default declaration of a downloaded order's products: the shop's Order fills it
+        /// (OrderBLL.SetDeclare).
         /// </summary>
         private void setDeclare(bool isDowDeclare, OnlineShop shop, AliOrder item)
         {
-            foreach (var itemProduct in item.OrderProducts)
-            {
-                if (!isDowDeclare)
-                {
-                    lock (_onlineProduct)
-                    {
-                        AliProductDeclare productInfo;
-                        if (!_onlineProduct.TryGetValue(itemProduct.ProductID, out productInfo))
-                        {
-                            productInfo = Product.GetRefrence(itemProduct.ProductID, shop, true);
-                            _onlineProduct[itemProduct.ProductID] = productInfo;
-                        }
-                        if (productInfo != null)
-                        {
-                            if (!string.IsNullOrWhiteSpace(productInfo.TradeNameCN))
-                                itemProduct.CHDeclareName = productInfo.TradeNameCN;
-                            if (!string.IsNullOrWhiteSpace(productInfo.TradeName))
-                                itemProduct.ENDeclareName = productInfo.TradeName;
-                            if (productInfo.DeclarePrice.HasValue)
-                                itemProduct.DeclaredValue = (double)productInfo.DeclarePrice.Value;
-                            if (productInfo.DeclareWeight.HasValue)
-                                itemProduct.DeclaredWeight = (double)productInfo.DeclareWeight.Value;
-                        }
-                    }
-                }
-                if (itemProduct.DeclaredValue <= 0)
-                    itemProduct.DeclaredValue = itemProduct.ProductUnitPrice;
-                if (string.IsNullOrWhiteSpace(itemProduct.CHDeclareName) || string.IsNullOrWhiteSpace(itemProduct.ENDeclareName))
-                {
-                    var category = DALFactory.EnsureInstance.CreateProductCategoryDAL(shop).GetCategoryCacheList()
-                        .FirstOrDefault((c) => c.ID == itemProduct.CategoryId);
-                    if (category != null)
-                    {
-                        if (string.IsNullOrWhiteSpace(itemProduct.CHDeclareName))
-                            itemProduct.CHDeclareName = category.CnName;
-                        if (string.IsNullOrWhiteSpace(itemProduct.ENDeclareName))
-                            itemProduct.ENDeclareName = category.EnName;
-                    }
-                }
-            }
+            Order.EnsureInstance(shop).SetDeclare(isDowDeclare, item);
         }
 
         /// <summary>

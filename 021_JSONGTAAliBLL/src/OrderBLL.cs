@@ -411,7 +411,7 @@ namespace JSON.GTA.Ali.BLL
         /// </summary>
         /// <param name="isDowDeclare"></param>
         /// <param name="item"></param>
-        private void SetDeclare(bool isDowDeclare, AliOrder item)
+        internal void SetDeclare(bool isDowDeclare, AliOrder item)
         {
             foreach (var itemProduct in item.OrderProducts)
             {

@@ -140,35 +140,13 @@ namespace JSON.GTA.Ali.BLL
         /// </summary>
         public void getCallAndPhone(ref string phone, ref string mobile)
         {
-            if (mobile == null)
+            if (AppContext.CurrentShop == null)
             {
-                mobile = "";
-            }
-            if (phone == null)
-            {
-                phone = "";
-            }
-            var setting = AppContext.CurrentShop == null ? null : AppContext.CurrentShop.Setting as AliShopSetting;
-            if (setting == null)
-            {
+                phone = phone ?? "";
+                mobile = mobile ?? "";
                 return;
             }
-            if (setting.CallAndPhoneSetting == CallAndPhone.MergeProc)
-            {
-                phone = phone.Replace("-", "").Length > 4 ? phone : "";
-                mobile = mobile.Length > 4 ? mobile : "";
-                if (mobile != phone.Replace("-", "") && mobile != phone)
-                {
-                    phone = phone + " / " + mobile;
-                }
-                phone = phone.Trim('/');
-                mobile = "";
-            }
-            if (setting.CallAndPhoneSetting == CallAndPhone.Merge)
-            {
-                phone = phone + " / " + mobile;
-                mobile = "";
-            }
+            Order.EnsureInstance(AppContext.CurrentShop).getCallAndPhone(ref phone, ref mobile);
         }
 
         /// <summary>
