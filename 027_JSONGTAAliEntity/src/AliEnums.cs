@@ -304,6 +304,18 @@ namespace JSON.GTA.Ali.Entity
         group_table = 12,
         group_item = 13,
         car_cascade = 14,
+        /// <summary>下拉选择（017 MatchProperty 按捕获的属性名匹配时的种类）</summary>
+        Select = 15,
+        /// <summary>下拉多选（017 MatchProperty）</summary>
+        MultiSelect = 16,
+    }
+
+    /// <summary>
+    /// 属性的特殊取值：CustomPropertyValue 为“其它”（Other），其后一条同属性的文字即自定义的值
+    /// </summary>
+    public enum AliProductAttributeSpecialValue : long
+    {
+        CustomPropertyValue = 4,
     }
 
     public enum AliReduceStrategy : byte
