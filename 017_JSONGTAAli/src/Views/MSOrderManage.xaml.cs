@@ -1,4 +1,5 @@
 using JSON.GTA.Ali.BLL;
+using Category = JSON.GTA.Ali.BLL.Category;
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.BLL;
 using JSON.GTA.Caching;
@@ -185,7 +186,7 @@ namespace JSON.GTA.Ali.Views
                 _msOrderBLL.SelectFilterItem = _msOrderBLL.FilterBLL.Filters.FirstOrDefault(i => i.Id == e.Id);
                 if (_msOrderBLL.SelectFilterItem == null)
                 {
-                    _msOrderBLL.SelectFilterItem = OrderFilterModel.Empty;
+                    _msOrderBLL.SelectFilterItem = JSON.GTA.Ali.Entity.Filter.OrderFilter.Empty;
                 }
             }
         }
@@ -297,7 +298,7 @@ namespace JSON.GTA.Ali.Views
                     SetSendOffAndFinishControls();
                     RefreshCollection();
                    #region 当前状态变换按钮的可以运用
-                   foreach (var btn in leftTools.Tools)
+                   foreach (FrameworkElement btn in leftTools.Tools)
                     {
                         // A tool whose Tag is null is always enabled. Otherwise it is enabled only
                         // when its Tag text contains the current category name.
