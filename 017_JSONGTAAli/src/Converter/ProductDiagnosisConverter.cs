@@ -1,4 +1,5 @@
 using JSON.GTA.Entity;
+using JSON.GTA.Ali.Entity;
 using System;
 using System.Globalization;
 using System.Text;
