@@ -92,5 +92,37 @@ namespace Data.Tests
             Assert.Equal(2, count);
             Assert.Equal(new[] { "P1" }, page.Where(p => p.IsDRP).Select(p => p.ProductId));
         }
-    }
+
+        [Fact]
+        public void The_authorization_window_refreshes_or_clears_the_stored_token()
+        {
+            using (var drp = new DistributorServer.DistributorServer())
+            {
+                drp.AddToken("drp-token");
+                ApiServerFixture.SetSetting("DistributorUri", drp.Uri);
+                ProgramHost.Run(RefreshAndClear);
+            }
+        }
+
+        /// <summary>
+        /// DRPUserInfo's two buttons: 刷新授权 (the system refuses to refresh: the stored token stays) and 重新授权
+        /// (the token is deleted first, so the refresh that follows asks for a new authorization: 401).
+        /// </summary>
+        private static void RefreshAndClear()
+        {
+            Maintainer.UserDBCreateOrUpgrade();
+            var member = ApiClient.GtaLoginClient(ApiClient.GetLoginMemberInfo()).Login(new GtaLoginReq { Account = ApiServerFixture.Account, Password = StringUtility.StringToMD5Hash(ApiServerFixture.Password), Version = "1.0" });
+            new AccountBLL().Update(member, null, true);
+            new DistributorBLL().ModifyDistributor(new Distributor { LocalId = AppContext.AccountLocalId, Access_token = "drp-token", Refresh_token = "r1", DRPUserName = "buyer" });
+            var bll = FindProductBLL.CreateFindProductBLL;
+
+            Assert.False(bll.RefreshToken());
+            Assert.Equal("drp-token", new DistributorBLL().GetThisToken().Access_token);
+
+            Assert.True(bll.DeleteToken());
+            Assert.Null(AppContext.ProductToken);
+            Assert.Equal("401", Assert.Throws<DRPException>(() => bll.RefreshToken()).MessageCode);
+            Assert.False(bll.FindToken());
+        }
+}
 }
