@@ -33,6 +33,7 @@ namespace ControlLibrary.Tests
             first.PackageCodeColumn = first.ColumnList[1];
             first.TrackingNumberColumn = first.ColumnList[2];
             first.WeightColumn = first.ColumnList[3];
+            first.IsCoverLocalRemark = true;
             Assert.Equal(string.Empty, first.Error);
             first.SaveConfig();
 
@@ -42,6 +43,7 @@ namespace ControlLibrary.Tests
             Assert.Equal(0, next.WeightColumn.Index);
             Assert.Null(next.TrackingNumberColumn);
             Assert.Equal(TrackingMissing, next.Error);
+            Assert.True(next.IsCoverLocalRemark);
 
             // the placeholder counts as no choice
             next.TrackingNumberColumn = next.ColumnList[0];

@@ -9,8 +9,9 @@ using JSON.GTA.Utilities;
 namespace JSON.GTA.ControlLibrary
 {
     /// <summary>
-    /// Backs the six column combo boxes of the Excel tracking-number import windows (eBay, Wish, Ali)
-    /// and validates the two required ones through IDataErrorInfo, with the caller's messages.
+    /// Backs the column combo boxes of the Excel tracking-number import windows (eBay, Wish, Ali; the
+    /// Ali order page's also maps a local remark column, with an overwrite choice) and validates the two
+    /// required ones through IDataErrorInfo, with the caller's messages.
     /// </summary>
     public class ImportPackageColumnsViewModel : INotifyPropertyChanged, IDataErrorInfo
     {
@@ -22,6 +23,8 @@ namespace JSON.GTA.ControlLibrary
         ColumnInfo _weightColumn;
         ColumnInfo _freightColumn;
         ColumnInfo _logisticsRemarkColumn;
+        ColumnInfo _localRemark;
+        bool _isCoverLocalRemark;
         readonly string _packageCodeColumnNotNull;
         readonly string _trackingNumberColumnNotNull;
         /// <param name="columnList">The choices: the "请选择" placeholder, then the sheet's columns.</param>
@@ -68,6 +71,16 @@ namespace JSON.GTA.ControlLibrary
             {
                 LogisticsRemarkColumn = ColumnList
                     .FirstOrDefault(c => string.Compare(c.ColumnName, columnName, true) == 0);
+            }
+            if (config.TryGetValue("LocalRemark", out columnName))
+            {
+                LocalRemark = ColumnList.FirstOrDefault(c => string.Compare(c.ColumnName, columnName, true) == 0);
+            }
+            if (config.TryGetValue("IsCoverLocalRemark", out columnName))
+            {
+                // A value is true only if it equals "True", ignoring case. Any other stored
+                // text leaves the flag false.
+                IsCoverLocalRemark = string.Compare(columnName, true.ToString(), true) == 0;
             }
         }
         public event PropertyChangedEventHandler PropertyChanged
@@ -166,6 +179,32 @@ namespace JSON.GTA.ControlLibrary
             }
         }
 
+        public ColumnInfo LocalRemark
+        {
+            get { return _localRemark; }
+            set
+            {
+                if (_localRemark != value)
+                {
+                    _localRemark = value;
+                    OnPropertyChanged("LocalRemark");
+                }
+            }
+        }
+
+        public bool IsCoverLocalRemark
+        {
+            get { return _isCoverLocalRemark; }
+            set
+            {
+                if (_isCoverLocalRemark != value)
+                {
+                    _isCoverLocalRemark = value;
+                    OnPropertyChanged("IsCoverLocalRemark");
+                }
+            }
+        }
+
         /// <summary>
         /// Joins the messages for the two required columns, one per line; empty means the
         /// import may proceed.
@@ -253,6 +292,13 @@ namespace JSON.GTA.ControlLibrary
             {
                 config["LogisticsRemark"] = LogisticsRemarkColumn.ColumnName;
             }
+            if (LocalRemark != null)
+            {
+                config["LocalRemark"] = LocalRemark.ColumnName;
+            }
+            // The flag is always written, as "True" or "False", which is the form the
+            // constructor reads back.
+            config["IsCoverLocalRemark"] = IsCoverLocalRemark.ToString();
             // The whole file is rewritten each time; columns left null are dropped from it.
             SerializeHelper.Serialize(config, GetConfigFile(), SerializeType.Json);
         }
