@@ -15,6 +15,17 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// Runs the action on each item in order (arrays and other sequences; List&lt;T&gt; keeps its own ForEach).
+        /// </summary>
+        public static void ForEach<T>(this IEnumerable<T> items, Action<T> action)
+        {
+            foreach (T item in items)
+            {
+                action(item);
+            }
+        }
+
+        /// <summary>
         /// Determines whether a collection contains any items satisfied by the given predicate.
         /// </summary>
         /// <typeparam name="T">Specifies the type of items in the collection.</typeparam>

@@ -22,6 +22,8 @@ using NPOI.XSSF.Util;
 using JSON.GTA.ComponentModel;
 using System.ComponentModel;
 using JSON.GTA.Ali.CaptureData;
+using CaptureBLL = JSON.GTA.CaptureData.Bll.CaptureBLL;
+using PlatFormType = GTA.Collect.Model.PlatFormType;
 
 
 namespace JSON.GTA.Ali.CaptureData
