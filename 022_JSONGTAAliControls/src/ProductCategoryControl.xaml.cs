@@ -48,7 +48,7 @@ namespace JSON.GTA.Ali.Controls
             owner.OnCurrentShop();
         }
 
-        private Product _productBLL;
+        private BLL.Product _productBLL;
         private void OnCurrentShop()
         {
             var onlineShop = this.CurrentShop;
@@ -58,7 +58,7 @@ namespace JSON.GTA.Ali.Controls
             }
             else
             {
-                _productBLL = Product.EnsureInstance(onlineShop);
+                _productBLL = BLL.Product.EnsureInstance(onlineShop);
             }
             // ItemsSource binds to UsedProductCategoryList through this DataContext. A null shop
             // leaves the list with no items.

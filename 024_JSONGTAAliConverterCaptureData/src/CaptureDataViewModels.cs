@@ -5,8 +5,9 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Net;
+using GTA.Collect.Model.CollectBox;
 using JSON.GTA.Ali.BLL;
-using JSON.GTA.Ali.ConverterCaptureData;
+using JSON.GTA.Ali.CaptureData;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.ViewModels;
 using JSON.GTA.BLL;
@@ -23,7 +24,7 @@ using System.Text;
 using System.Net.NetworkInformation;
 using System.ComponentModel.DataAnnotations;
 
-namespace JSON.GTA.Ali.ConverterCaptureData
+namespace JSON.GTA.Ali.CaptureData
 {
     /// <summary>商品数据捕获视图模型。</summary>
     public class CaptureDataViewModels : CaptureBaseViewModel, IDataErrorInfo
@@ -52,14 +53,14 @@ namespace JSON.GTA.Ali.ConverterCaptureData
         private MatchSkuPropertyData[] _matchPropertys;
 
         #region 构造函数
-        public CaptureDataViewModels(CaptureProduct product, ONLINE_SHOP shop)
-            : base(shop)
+        public CaptureDataViewModels(CaptureProduct product, OnlineShop[] toShops)
+            : base(toShops)
         {
             if (product == null)
                 throw new ArgumentNullException("product");
 
             OldProduct = product;
-            AliProductConvert = ConvertData(product);
+            AliProductConvert = ConvertData(product, SelectMarketImageIndex);
             imageBLL = new ImageBLL(AppContext.CurrentShop);
             MainImages = new ObservableCollection<ImageInfo>(GetImageImage(product.ProductImg));
             DetailsImages = new ObservableCollection<ImageInfo>(GetImageImage(product.DeteilImage));
@@ -434,7 +435,7 @@ namespace JSON.GTA.Ali.ConverterCaptureData
         }
 
         /// <summary>获取图片名字。</summary>
-        private string GetImageName(Uri image)
+        public string GetImageName(Uri image)
         {
             return IOPath.GetFileNameWithoutExtension(image.LocalPath);
         }
@@ -450,7 +451,7 @@ namespace JSON.GTA.Ali.ConverterCaptureData
                 {
                     ImageWaterMark imarkInfo = ImageWaterMark.EnsureInstance(AppContext.CurrentShop);
                     Uri uri = new Uri(image.ImageUri);
-                    Uri newUri = imageBLL.WatermarkImages(uri, imarkInfo, GetImageName(uri));
+                    Uri newUri = imageBLL.WatermarkImages(uri, imarkInfo, GetImageName(uri), 999);
                     // From here on the image points at the watermarked local file.
                     image.ImageUri = newUri.LocalPath;
                     image.IsWatermark = true;
@@ -466,7 +467,7 @@ namespace JSON.GTA.Ali.ConverterCaptureData
         {
             // The product's base data is read in before any image work, whether or not
             // watermarking is requested.
-            InputProductBasisData(AliProductConvert);
+            InputProductBasisData(AliProductConvert, _categoryBLL);
             if (isPlusWater)
                 for (int i = 0, length = images.Length; i < length; i++)
                 {
@@ -652,7 +653,7 @@ namespace JSON.GTA.Ali.ConverterCaptureData
         }
 
         /// <summary>详情模板回调</summary>
-        public CaptureDelegate.CallBackDetailTemplates DetailTemplateCallBack { get; set; }
+        public JSON.GTA.CaptureData.CaptureDelegate.CallBackDetailTemplates DetailTemplateCallBack { get; set; }
 
 
         /// <summary>打开生成窗体时加载详情数据</summary>
@@ -1482,10 +1483,10 @@ namespace JSON.GTA.Ali.ConverterCaptureData
             foreach (AliProductAttribute2ForSku sku in SkuAttributes)
             {
                 MatchSkuPropertyData item = new MatchSkuPropertyData();
-                FilterProperty firstproperty = new FilterProperty();
+                ProductProperty firstproperty = new ProductProperty();
                 //第一个的采集属性
-                firstproperty.AttrName = "请选择";
-                List<FilterProperty> plist = new List<FilterProperty>();
+                firstproperty.PropertyName = "请选择";
+                List<ProductProperty> plist = new List<ProductProperty>();
                 plist.Add(firstproperty);
                 if (OldProduct.FilterSkuPropertys != null && OldProduct.FilterSkuPropertys.Length > 0)
                 {
@@ -1511,24 +1512,24 @@ namespace JSON.GTA.Ali.ConverterCaptureData
                     MappingBLL mBLL = new MappingBLL();
                     // The capture property list is the same for every row, so the first row's list
                     // is enough to drive the lookups.
-                    List<FilterProperty> properlist = MatchPropertys.FirstOrDefault().CapturePropertyList.ToList();
-                    foreach (FilterProperty pitem in properlist)
+                    List<ProductProperty> properlist = MatchPropertys.FirstOrDefault().CapturePropertyList.ToList();
+                    foreach (ProductProperty pitem in properlist)
                     {
                         // Each captured property name is looked up in the saved mappings; it is
                         // only applied when the mapped id is one of this category's SKU
                         // attributes.
-                        long attrid = mBLL.ReadAttributeName(this.AliProductConvert.CategoryId, pitem.AttrName);
+                        long attrid = mBLL.ReadAttributeName(this.AliProductConvert.CategoryId, pitem.PropertyName);
                         if (SkuAttributes.FirstOrDefault(s => s.Id == attrid) != null)
                         {
                             MatchSkuPropertyData model = MatchPropertys.FirstOrDefault(p => p.SkuAttribute.Id == attrid);
-                            model.SelectProperty = model.CapturePropertyList.FirstOrDefault(c => c.AttrName == pitem.AttrName);
+                            model.SelectProperty = model.CapturePropertyList.Where(c => c.PropertyName == pitem.PropertyName).Take(1).ToArray();
                             // Captured values arrive as one comma-separated string, and each part
                             // is matched on its own against the stored value mapping.
-                            string[] CaptureValueArray = pitem.AttrValue.Split(',');
+                            string[] CaptureValueArray = pitem.PropertyValueName.Split(',');
                             for (int i = 0; i < CaptureValueArray.Length; i++)
                             {
                                 string captureValue = CaptureValueArray[i];
-                                List<AliProductProperty> propertyList = mBLL.ReadAttributeValue(this.AliProductConvert.CategoryId, pitem.AttrName, captureValue);
+                                List<AliProductProperty> propertyList = mBLL.ReadAttributeValue(this.AliProductConvert.CategoryId, pitem.PropertyName, captureValue);
                                 if (propertyList != null)
                                 {
                                     CaptureValues model2 = model.MatchAttributeValue.FirstOrDefault(v => v.CaptureAttributeValue == captureValue);
@@ -1585,14 +1586,14 @@ namespace JSON.GTA.Ali.ConverterCaptureData
 
                 foreach (MatchSkuPropertyData mitem in MatchPropertys)
                 {
-                    if (mitem.SelectProperty != null)
+                    if (mitem.SelectProperty != null && mitem.SelectProperty.Length > 0)
                     {
-                        if (mitem.SelectProperty.AttrValue == null)
+                        if (mitem.SelectProperty[0].PropertyValueName == null)
                         {
                             list.Add(null);
                             continue;
                         }
-                        list.Add(mitem.SelectProperty.AttrName);
+                        list.Add(mitem.SelectProperty[0].PropertyName);
                     }
                 }
                 // Only the first two selections are compared for a repeat; a null entry stands for
@@ -1657,7 +1658,7 @@ namespace JSON.GTA.Ali.ConverterCaptureData
                                         // initData can preselect the same marketplace value next
                                         // time this captured name and value appear in the
                                         // category.
-                                        mBLL.SaveAttribute(this.AliProductConvert.CategoryId, mitem.SelectProperty.AttrName,
+                                        mBLL.SaveAttribute(this.AliProductConvert.CategoryId, mitem.SelectProperty[0].PropertyName,
                                             aitem.CaptureAttributeValue, mitem.SkuAttribute.Id, templist.ToList());
                                     }
                                 }
@@ -1741,6 +1742,18 @@ namespace JSON.GTA.Ali.ConverterCaptureData
                     throw new Exception(errormessage);
                 }
             }
+        }
+
+        /// <summary>翻译一个采集属性的属性值（MatchingProduct 每行的“翻译”）</summary>
+        public void Translate(MatchSkuPropertyData property)
+        {
+            IsWaiting = true;
+            this.WaitMessage = "正在翻译...";
+            ThreadProxy.Execute(() => property.Translate("zh", "en"), result =>
+            {
+                IsWaiting = false;
+                this.WaitMessage = string.Empty;
+            });
         }
 
         /// <summary>采集属性有多个属性值时，自动点击翻译后，再进行sku配对</summary>

@@ -87,7 +87,7 @@ namespace JSON.GTA.Ali.ViewModels
                 {
                     return MessageKind.Error;
                 }
-                return MessageKind.Information;
+                return MessageKind.Info;
             }
         }
         /// <summary>

@@ -32,8 +32,6 @@ namespace JSON.GTA.Ali.CaptureData
     public class BatchImportProductViewModel : CaptureBaseViewModel
     {
         private JSON.GTA.Ali.BLL.MappingBLL mappingBLL;  //映射业务
-        private string[] _captureData = new string[] { "编辑基本信息", "设置系统属性", "设置规格属性" };
-        private string _captureDataSelect;
         
         
         
@@ -59,31 +57,6 @@ namespace JSON.GTA.Ali.CaptureData
         }
 
         #region  product属性
-        public string[] CaptureDatas
-        {
-            get { return _captureData; }
-            set
-            {
-                if (_captureData != value)
-                {
-                    _captureData = value;
-                    OnPropertyChanged("CaptureDatas");
-                }
-            }
-        }
-        public string CaptureDataSelect
-        {
-            get { return _captureDataSelect; }
-            set
-            {
-                if (_captureDataSelect != value)
-                {
-                    _captureDataSelect = value;
-                    OnPropertyChanged("CaptureDataSelect");
-                }
-            }
-        }
-
         public bool IsDetailImage
         {
             get { return _isDetailImage; }

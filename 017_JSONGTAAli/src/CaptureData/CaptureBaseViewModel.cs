@@ -50,6 +50,34 @@ namespace JSON.GTA.Ali.CaptureData
 			set;
 		}
 
+		private string[] _captureData = new string[] { "编辑基本信息", "设置系统属性", "设置规格属性" };
+		private string _captureDataSelect;
+
+		public string[] CaptureDatas
+		{
+			get { return _captureData; }
+			set
+			{
+				if (_captureData != value)
+				{
+					_captureData = value;
+					OnPropertyChanged("CaptureDatas");
+				}
+			}
+		}
+		public string CaptureDataSelect
+		{
+			get { return _captureDataSelect; }
+			set
+			{
+				if (_captureDataSelect != value)
+				{
+					_captureDataSelect = value;
+					OnPropertyChanged("CaptureDataSelect");
+				}
+			}
+		}
+
 		public JSON.GTA.Ali.BLL.ProductBasisInfoBLL productBasis
 		{
 			get;

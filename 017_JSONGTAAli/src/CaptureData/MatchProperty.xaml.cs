@@ -3,6 +3,7 @@ using JSON.GTA.Entity;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
+using static JSON.GTA.Ali.CaptureData.CaptureDataViewModels;
 
 namespace JSON.GTA.Ali.CaptureData
 {

@@ -609,14 +609,14 @@ namespace JSON.GTA.Ali.CaptureData
             if (e.Type == SelectImageType.Local)
             {
                 IEnumerable<Uri> uris;
-                e.Cancel = !ControlLibrary.SelectImageHelper.SelectLocalImages(out uris, true, true, true);
+                e.Cancel = !SelectImageHelper.SelectLocalImages(out uris, true, true, true);
                 if (!e.Cancel)
                     e.Images = uris.Select(item => item.AbsoluteUri);
             }
             else if (e.Type == SelectImageType.Online)
             {
                 IEnumerable<Uri> uris;
-                e.Cancel = !ControlLibrary.SelectImageHelper.SelectOnlineImages(out uris, true);
+                e.Cancel = !SelectImageHelper.SelectOnlineImages(out uris, true);
                 if (!e.Cancel)
                 {
                     e.Images = uris.Select(item => item.AbsoluteUri);
@@ -721,11 +721,11 @@ namespace JSON.GTA.Ali.CaptureData
                 IEnumerable<Uri> uris;
                 if (args.Type == SelectImageType.Local)
                 {
-                    args.Cancel = !ControlLibrary.SelectImageHelper.SelectLocalImages(out uris, true, true, true);
+                    args.Cancel = !SelectImageHelper.SelectLocalImages(out uris, true, true, true);
                 }
                 else
                 {
-                    args.Cancel = !ControlLibrary.SelectImageHelper.SelectOnlineImages(out uris, true);
+                    args.Cancel = !SelectImageHelper.SelectOnlineImages(out uris, true);
                 }
                 args.Images = uris;
             }
@@ -954,18 +954,18 @@ namespace JSON.GTA.Ali.CaptureData
                 keyValuePairs.Add(LanguagesEnum.Russian, new string[] { uploadimagequrl });
                 Application.Current.Dispatcher.Invoke((Action)(() =>
                 {
-                    Images o = new Images(keyValuePairs, ShopType.Aliexpress);
+                    Images o = new Images(keyValuePairs, ShopType.Ali);
                     if (o.ShowDialog() == true)
                     {
                         var imgdatas = o.datas;
                         // The ImageUri is replaced only when the first data set has a Default-type
                         // entry with a non-blank translated URL. Cancelling the dialog or getting
                         // an empty result leaves the image unchanged.
-                        if (!string.IsNullOrWhiteSpace(imgdatas?.FirstOrDefault()?.SelectChecked?.FirstOrDefault(p => p.Type == ImagesDataType.Default)?.TranslatedImagesUrl))
+                        if (!string.IsNullOrWhiteSpace(imgdatas?.FirstOrDefault()?.SelectChecked?.FirstOrDefault(p => p.Type == ImagesDataType.Translate)?.TranslatedImagesUrl))
                         {
                             // The match is by reference, so the item must still be in Images. If
                             // it was removed meanwhile, FirstOrDefault returns null.
-                            Images.FirstOrDefault(p => p == url).ImageUri = o.datas.FirstOrDefault().SelectChecked.FirstOrDefault(p => p.Type == ImagesDataType.Default).TranslatedImagesUrl;
+                            Images.FirstOrDefault(p => p == url).ImageUri = o.datas.FirstOrDefault().SelectChecked.FirstOrDefault(p => p.Type == ImagesDataType.Translate).TranslatedImagesUrl;
                         }
                     }
                 }));

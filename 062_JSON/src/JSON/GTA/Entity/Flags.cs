@@ -312,7 +312,15 @@ namespace JSON.GTA.Entity
         /// <summary>
         /// 网络图片链接（126 Wish 产品编辑）
         /// </summary>
-        Network = Online
+        Network = Online,
+        /// <summary>
+        /// 采集到的商品自己的图片（017 MatchingProduct）
+        /// </summary>
+        Capture = Product,
+        /// <summary>
+        /// 店铺的图片银行（017 MatchingProduct 添加主图）
+        /// </summary>
+        ImageBank = OnlineBank
     }
 
 
