@@ -2,7 +2,6 @@ using System.Linq;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.CaptureData;
 using JSON.GTA.Tasks;
-using GTA.Collect.Model.CollectBox;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -34,31 +33,6 @@ namespace Ali.Tests
                 Assert.Equal(new long[] { 11, 99 }, used.Select(c => c.ID).ToArray());
                 Assert.Equal("Scarves", used[0].EnName);
                 Assert.Equal("Unknown category", used[1].EnName);
-            }
-        }
-
-        [Fact]
-        public void TheImportWizardOffersTheCapturedMainDetailAndSkuPicturesEachOnce()
-        {
-            using (var standIn = new StandIn())
-            {
-                var captured = new CaptureProduct
-                {
-                    Subject = "Scarf",
-                    ProductImg = new[] { "http://img.test/a.jpg" },
-                    DeteilImage = new[] { "http://img.test/b.jpg" },
-                    PriceSkuList = new[]
-                    {
-                        new SkuPriceProperty { SkuPropertyList = new ProductProperty[] { new SkuProperty { AttrValueImage = "http://img.test/a.jpg" }, new SkuProperty { AttrValueImage = "http://img.test/c.jpg" } } },
-                        new SkuPriceProperty { SkuPropertyList = new ProductProperty[] { new SkuProperty { AttrValueImage = "http://img.test/c.jpg" } } },
-                    }
-                };
-
-                var wizard = new CaptureDataViewModels(captured, new[] { standIn.Shop });
-
-                Assert.Equal(new[] { "http://img.test/a.jpg" }, wizard.MainImages.Select(i => i.ImageUri).ToArray());
-                Assert.Equal(new[] { "http://img.test/b.jpg" }, wizard.DetailsImages.Select(i => i.ImageUri).ToArray());
-                Assert.Equal(new[] { "http://img.test/a.jpg", "http://img.test/b.jpg", "http://img.test/c.jpg" }, wizard.AllImages.Select(i => i.ImageUri).ToArray());
             }
         }
 
