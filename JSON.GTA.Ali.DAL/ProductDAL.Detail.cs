@@ -124,6 +124,10 @@ namespace JSON.GTA.Ali.DAL
                 {
                     var constructor = objectType.GetConstructors(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
                         .OrderBy(c => c.GetParameters().Length).FirstOrDefault();
+                    // 没有非公开的构造函数而公开的有几个（如 AliProductProperty）：用参数最多的那个
+                    if (constructor == null)
+                        constructor = objectType.GetConstructors(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public)
+                            .OrderByDescending(c => c.GetParameters().Length).FirstOrDefault();
                     if (constructor != null && constructor.GetParameters().Length == 0)
                     {
                         contract.DefaultCreator = () => constructor.Invoke(null);
@@ -369,7 +373,7 @@ namespace JSON.GTA.Ali.DAL
 
         public Dictionary<int, ReadOnlyCollection<AliProductProperty>> GetSysProperties(int[] localIds)
         {
-            return Details(localIds).ToDictionary(p => p.ID, p => p.PropertyList);
+            return Details(localIds).ToDictionary(p => p.ID, p => p.PropertyList ?? new ReadOnlyCollection<AliProductProperty>(new AliProductProperty[0]));
         }
 
         public void UpdateSysProperties(int localId, ReadOnlyCollection<AliProductProperty> propertyList)

@@ -2,6 +2,7 @@ using GTA.Collect.Model.CollectBox;
 using JSON.GTA.Ali.CaptureData;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.CaptureData;
+using JSON.GTA.CaptureData.Bll;
 using JSON.GTA.ComponentModel;
 using System;
 using System.Collections.Generic;

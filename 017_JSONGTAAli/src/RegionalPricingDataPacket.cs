@@ -21,7 +21,6 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Documents;
-using static JSON.GTA.Logistics.View.LogisticsQuote_View;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Caching;
 using JSON.GTA.Ali.Controls;

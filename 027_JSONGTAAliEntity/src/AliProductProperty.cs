@@ -93,12 +93,14 @@ namespace JSON.GTA.Ali.Entity
         [NonSerialized]
         private AliProductAttributeValue2 _attributeValue;
 
+        [Newtonsoft.Json.JsonIgnore] // 与其字段一样不存（[NonSerialized]），读回后再配上
         public AliProductAttribute2 Attribute
         {
             get { return _attribute; }
             set { _attribute = value; }
         }
 
+        [Newtonsoft.Json.JsonIgnore] // 与其字段一样不存（[NonSerialized]），读回后再配上
         public AliProductAttributeValue2 AttributeValue
         {
             get { return _attributeValue; }

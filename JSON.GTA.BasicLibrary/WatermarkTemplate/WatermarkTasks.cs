@@ -53,6 +53,11 @@ namespace JSON.GTA.WatermarkTemplate
         public List<int> MainFigureConfiguration { get; set; }
 
         public List<WatermarkTaskDetail> Details { get; set; }
+
+        /// <summary>
+        /// 列表中的序号（017 TimingTaskList 按所选状态页从 1 起编号）
+        /// </summary>
+        public int Index { get; set; }
     }
 
     /// <summary>
@@ -81,6 +86,17 @@ namespace JSON.GTA.WatermarkTemplate
         public TaskExecutionStatus ReductionStatus { get; set; }
 
         public string ReductionErrorMessage { get; set; }
+
+        /// <summary>
+        /// 所属任务的时间与列表中的序号（017 TimingManage 显示任务的商品时从任务抄来）
+        /// </summary>
+        public DateTime CreateTime { get; set; }
+
+        public DateTime BeginTime { get; set; }
+
+        public DateTime EndTime { get; set; }
+
+        public int Index { get; set; }
     }
 
     /// <summary>

@@ -25,6 +25,14 @@ namespace JSON.GTA.Ali.DataPacket
 
         #endregion
 
+        /// <summary>
+        /// 这个数据包只用于导入（导出总用 AliProductDataPacket）
+        /// </summary>
+        protected override void Export(string savePath, JSON.GTA.Ali.Entity.AliProductItem[] productList, JSON.GTA.Entity.OnlineShop currentShop, JSON.GTA.Tasks.GTATask task)
+        {
+            throw new NotSupportedException();
+        }
+
         #region 文件检查
 
         /// <summary>

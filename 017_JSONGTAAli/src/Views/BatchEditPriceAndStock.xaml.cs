@@ -38,8 +38,8 @@ namespace JSON.GTA.Ali.Views
             this.cmbEditType.ItemsSource = Enum.GetValues(typeof(EditType));
             // Price and stock offer the same calc modes; the discount combo in the XAML borrows
             // this list through an ElementName binding instead of having its own.
-            this.cmbPrice.ItemsSource = new[] { CalcMode.None, CalcMode.Add, CalcMode.Subtract, CalcMode.Multiplied, CalcMode.Set };
-            this.cmbStock.ItemsSource = new[] { CalcMode.None, CalcMode.Add, CalcMode.Subtract, CalcMode.Multiplied, CalcMode.Set };
+            this.cmbPrice.ItemsSource = new[] { CalcMode.None, CalcMode.Add, CalcMode.Substract, CalcMode.Multiple, CalcMode.Override };
+            this.cmbStock.ItemsSource = new[] { CalcMode.None, CalcMode.Add, CalcMode.Substract, CalcMode.Multiple, CalcMode.Override };
         }
 
         private void Ok_Click(object sender, RoutedEventArgs e)

@@ -1123,7 +1123,7 @@ namespace JSON.GTA.Ali.Views
                         // range holds the weight is used. The range is inclusive at both ends, so
                         // at a shared boundary the tier listed first wins. If no tier matches,
                         // freight falls back to 0.
-                        if (countryCode == item.CountryCode && this.Weight >= item.StartWeight && this.Weight <= item.EndWeight)
+                        if (countryCode == item.CountryCode && (decimal)this.Weight >= item.StartWeight && (decimal)this.Weight <= item.EndWeight)
                         {
                             var rmb = 0d;
 
@@ -1142,7 +1142,7 @@ namespace JSON.GTA.Ali.Views
                                 // float remainders do not add a step. Example: weight 550, first
                                 // weight 100, step 100 gives 4.5, so 5 steps; 4.001 becomes 4.00,
                                 // so 4 steps. If the step size is null, n falls back to 0.
-                                var n = ((this.Weight - item.OneWeight) / item.ContinueWeight).GetValueOrDefault();
+                                var n = ((this.Weight - item.OneWeight) / (double?)item.ContinueWeight).GetValueOrDefault();
                                 var r = Math.Round(n, 2);
                                 if (r > (int)r)
                                 {

@@ -8,6 +8,7 @@ using JSON.GTA.Entity;
 using System.Collections.Generic;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Utilities;
+using WatermarkSetting = JSON.GTA.Utilities.WatermarkSetting;
 
 namespace JSON.GTA.Ali.Views
 {
@@ -52,20 +53,20 @@ namespace JSON.GTA.Ali.Views
                     // ProductImage, anything else means First4.
                     if (_comboBox1.SelectedIndex == 0)
                     {
-                        selectItem.Add(DownLoadImageWay.ProductImage);
+                        selectItem.Add(DownLoadImageWay.pImg);
                     }
                     else
                     {
-                        selectItem.Add(DownLoadImageWay.First4);
+                        selectItem.Add(DownLoadImageWay.FirstPImg);
                     }
                 }
                 if (_sImg.IsChecked == true)
                 {
-                    selectItem.Add(DownLoadImageWay.SkuImage);
+                    selectItem.Add(DownLoadImageWay.sImg);
                 }
                 if (_dImg.IsChecked == true)
                 {
-                    selectItem.Add(DownLoadImageWay.DetailImage);
+                    selectItem.Add(DownLoadImageWay.dImg);
                 }
                 // Going by the message in the else branch, this is true when the list has entries.
                 if (selectItem.IsEmptyAndGreaterThanZero())

@@ -127,7 +127,7 @@ namespace JSON.GTA.Ali.Views
             if (SelectCategoryId > 0)
             {
                 foreach (var aliProductAttribute2ForSku in
-                    ProductCategoryQmApi.CreaceInstance(CurrentShop).GetChildAttributesResultByPostCateIdAndPath(SelectCategoryId.ToInt64(),null,false,true).OfType<AliProductAttribute2ForSku>().ToList())
+                    ProductCategoryQmApi.CreaceInstance(CurrentShop).GetChildAttributesResultByPostCateIdAndPath(SelectCategoryId.Value,null,false,true).OfType<AliProductAttribute2ForSku>().ToList())
                 {
                     list.Add(new NationQuoteAttrTemplate
                     {
@@ -136,7 +136,7 @@ namespace JSON.GTA.Ali.Views
                         AttributeValues = aliProductAttribute2ForSku.Values.Select(v => new NationQuoteAttrValueTeml()
                         {
                             ValueId = v.Id,
-                            ValueName = v.Names[LanguageKinds.zh_cn]
+                            ValueName = v.Names[LanguageKinds.zh]
                         }).ToList()
                     });
                 }

@@ -23,7 +23,7 @@ namespace JSON.GTA.Ali.Views.Watermark
         /// </summary>
         TimingTaskListViewModel viewModel;
 
-        public TimingTaskList(Entity.OnlineShop shop)
+        public TimingTaskList(JSON.GTA.Entity.OnlineShop shop)
         {
             InitializeComponent();
 
@@ -397,12 +397,12 @@ namespace JSON.GTA.Ali.Views.Watermark
 
         private TimingTaskList _timingTaskList;
 
-        public Entity.OnlineShop OnlineShop;
+        public JSON.GTA.Entity.OnlineShop OnlineShop;
 
         #endregion
 
         #region 构造方法
-        public TimingTaskListViewModel(Entity.OnlineShop shop, TimingTaskList timingTaskList)
+        public TimingTaskListViewModel(JSON.GTA.Entity.OnlineShop shop, TimingTaskList timingTaskList)
         {
             var categories = new List<CategoriesStatus>();
             categories.Add(new CategoriesStatus(CategoriesStatusEnum.ExecutionOfTrial));
