@@ -56,6 +56,18 @@ namespace JSON.GTA.Ali.BLL
         }
 
         /// <summary>
+        /// Keeps the chosen online logistics order for the package (when the order has several:
+        /// the page takes the latest), as GetLogisticsInfoForOnlie keeps a package's only one.
+        /// </summary>
+        public void SavePackage(OrderPacketInfo packet, LogisticsInfo info)
+        {
+            var shop = packet.ShipOrder.CurrentShop;
+            var delivery = UpdatePackage(packet, info);
+            _orderDAL.UpdatePackageInfos(shop, new[] { packet }, false);
+            PackageInfoRecord(new Dictionary<OnlineShop, List<AliOnlineDelivery>> { { shop, new List<AliOnlineDelivery> { delivery } } });
+        }
+
+        /// <summary>
         /// The order by id from the order store (null when the id is empty or not found).
         /// </summary>
         public AliOrder GetOrderForLocal(long? orderId)

@@ -44,6 +44,20 @@ namespace JSON.GTA.Ali.Entity
         /// </summary>
         public abstract bool IsMatch(AliOrder order);
 
+        /// <summary>
+        /// 不筛选：每个订单都符合（按订单号查找订单时用）
+        /// </summary>
+        public static OrderFilter All { get; } = new AllOrders();
+
+        [Serializable]
+        private class AllOrders : OrderFilter
+        {
+            public override bool IsMatch(AliOrder order)
+            {
+                return true;
+            }
+        }
+
         public override string ToString()
         {
             return this.FileName;

@@ -89,6 +89,11 @@ namespace Ali.Tests
                     Assert.True(bll.Filter(bll.Datas.Single(o => o.OrderID == first)));
                     Assert.False(bll.Filter(bll.Datas.Single(o => o.OrderID == second)));
 
+                    // the scanner's look-up finds the order by its code whatever the page shows
+                    var found = bll.searchOrder.SearchOrderBy(new SearchCondition { OrderFilter = OrderFilter.All, OrderSearch = new SearchContent { Rule = OrderSearchRules.AccuratelySearch, Keyword = second.ToString(), Scope = OrderSearchRules.OrderCode } });
+                    Assert.Equal(new[] { second }, found.Select(o => o.OrderID).ToArray());
+                    Assert.Empty(bll.searchOrder.SearchOrderBy(new SearchCondition { OrderFilter = OrderFilter.All, OrderSearch = new SearchContent { Rule = OrderSearchRules.AccuratelySearch, Keyword = second.ToString().Substring(1), Scope = OrderSearchRules.OrderCode } }));
+
                     // another tab hides the order; no search shows both again
                     bll.SelectedCategory = bll.Categories.Single(c => c.CategoryName == CategoryName.SendOff);
                     Assert.False(bll.Filter(bll.Datas.Single(o => o.OrderID == first)));

@@ -27,7 +27,7 @@ namespace JSON.GTA.Ali.Views
 
                 // Only Country ticks the checkbox; any other stored value leaves it unticked but
                 // still becomes SelectMergeType.
-                if (mergeT == (EuMergeType.Country))
+                if (mergeT == (EuMergeType.Merge))
                 {
                     this.chkIsMergeEu.IsChecked = true;
                 }
@@ -84,11 +84,11 @@ namespace JSON.GTA.Ali.Views
             // once the box is clicked.
             if (this.chkIsMergeEu.IsChecked == true)
             {
-                this.SelectMergeType = EuMergeType.Country;
+                this.SelectMergeType = EuMergeType.Merge;
             }
             else
             {
-                this.SelectMergeType = EuMergeType.None;
+                this.SelectMergeType = EuMergeType.NotMerge;
             }
         }
     }
