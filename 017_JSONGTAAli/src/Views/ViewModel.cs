@@ -75,7 +75,7 @@ namespace JSON.GTA.Ali.Views
             else
             {
                 NationQuoteTemplate = new NewNationQuoteTemplate();
-                NationQuoteTemplate.ConfigurationType = NationalQuoteConfigurationType.Lcs;
+                NationQuoteTemplate.ConfigurationType = NationalQuoteConfigurationType.Percentage;
             }
             // Init can run more than once at the same time: once from here, once from the
             // IsSelectCategory setter and once more when SelectCategoryId becomes non-null.
