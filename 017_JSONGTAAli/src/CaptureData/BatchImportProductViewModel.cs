@@ -22,6 +22,8 @@ using NPOI.XSSF.Util;
 using JSON.GTA.ComponentModel;
 using System.ComponentModel;
 using JSON.GTA.Ali.CaptureData;
+using CaptureBLL = JSON.GTA.CaptureData.Bll.CaptureBLL;
+using PlatFormType = GTA.Collect.Model.PlatFormType;
 
 
 namespace JSON.GTA.Ali.CaptureData
@@ -32,8 +34,6 @@ namespace JSON.GTA.Ali.CaptureData
     public class BatchImportProductViewModel : CaptureBaseViewModel
     {
         private JSON.GTA.Ali.BLL.MappingBLL mappingBLL;  //映射业务
-        private string[] _captureData = new string[] { "编辑基本信息", "设置系统属性", "设置规格属性" };
-        private string _captureDataSelect;
         
         
         
@@ -59,31 +59,6 @@ namespace JSON.GTA.Ali.CaptureData
         }
 
         #region  product属性
-        public string[] CaptureDatas
-        {
-            get { return _captureData; }
-            set
-            {
-                if (_captureData != value)
-                {
-                    _captureData = value;
-                    OnPropertyChanged("CaptureDatas");
-                }
-            }
-        }
-        public string CaptureDataSelect
-        {
-            get { return _captureDataSelect; }
-            set
-            {
-                if (_captureDataSelect != value)
-                {
-                    _captureDataSelect = value;
-                    OnPropertyChanged("CaptureDataSelect");
-                }
-            }
-        }
-
         public bool IsDetailImage
         {
             get { return _isDetailImage; }
