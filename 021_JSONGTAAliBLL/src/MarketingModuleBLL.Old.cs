@@ -93,17 +93,7 @@ namespace JSON.GTA.Ali.BLL
         /// </summary>
         public bool SyncOnlineProduct(MarketingModuleDetail markting, MarketingModuleProductRelation item, bool isMultilin)
         {
-            IProductAPI api = ProductQmApi.EnsureInstance(_shop);
-            AliProduct product = api.GetProductInfo(item.ProductID, true);
-            if (product == null || !ReplaceModule(product, markting, false))
-                return false;
-            if (isMultilin && product.DetailSourceList != null)
-            {
-                foreach (var locale in product.DetailSourceList)
-                    api.EditMultilingual(locale, null, locale.LocaleType, item.ProductID);
-                return true;
-            }
-            return api.EditSimpleProductFiled(item.ProductID, "detail", product.Detail);
+            return SyncOnline(item, isMultilin, product => ReplaceModule(product, markting, false));
         }
 
         /// <summary>

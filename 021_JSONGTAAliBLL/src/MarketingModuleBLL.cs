@@ -154,9 +154,17 @@ namespace JSON.GTA.Ali.BLL
 
         private bool SyncOnline(MarketingModuleNew markting, MarketingModuleProductRelation item, bool isMultilin, bool isDel)
         {
+            return SyncOnline(item, isMultilin, product => ReplaceModule(product, markting, isDel));
+        }
+
+        /// <summary>
+        /// 线上产品详描中的模块由 replaceModule 换好后提交（isMultilin 时各语种的描述逐个提交）
+        /// </summary>
+        private bool SyncOnline(MarketingModuleProductRelation item, bool isMultilin, Func<AliProduct, bool> replaceModule)
+        {
             IProductAPI api = ProductQmApi.EnsureInstance(_shop);
             AliProduct product = api.GetProductInfo(item.ProductID, true);
-            if (product == null || !ReplaceModule(product, markting, isDel))
+            if (product == null || !replaceModule(product))
                 return false;
             if (isMultilin && product.DetailSourceList != null)
             {
