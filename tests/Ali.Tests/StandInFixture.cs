@@ -1,11 +1,9 @@
 using System;
-using System.Configuration;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
 using System.Threading;
 using AliExpressServer;
+using Api.Tests;
 using Product = JSON.GTA.Ali.BLL.Product;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.API.Contract;
@@ -33,21 +31,8 @@ namespace Ali.Tests
         /// </summary>
         private static int PointGatewayAtFreePort()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var map = new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile };
-            var config = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
-            config.AppSettings.Settings.Remove("AliGatewayUri");
-            config.AppSettings.Settings.Add("AliGatewayUri", string.Format("http://127.0.0.1:{0}/openapi/", port));
-            config.Save(ConfigurationSaveMode.Modified);
-            ConfigurationManager.RefreshSection("appSettings");
-            var system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
-            var loaded = system == null ? null : system.GetValue(null);
-            var cfg = loaded == null ? null : loaded.GetType().GetField("cfg", BindingFlags.Instance | BindingFlags.NonPublic);
-            if (cfg != null)
-                cfg.SetValue(loaded, null);
+            int port = ApiServerFixture.FreePort();
+            ApiServerFixture.SetSetting("AliGatewayUri", string.Format("http://127.0.0.1:{0}/openapi/", port));
             return port;
         }
 
