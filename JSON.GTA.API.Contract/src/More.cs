@@ -245,6 +245,32 @@ namespace JSON.GTA.API.Contract
         /// 界面上是否在改名
         /// </summary>
         public bool IsEdit { get; set; }
+
+        /// <summary>
+        /// 模板里按顺序保存的修改项
+        /// </summary>
+        public List<BatchEditTemplateItem> Items { get; set; }
+    }
+
+    /// <summary>
+    /// 批量编辑模板里的一个修改项：修改的字段（模块标题）、所选的处理方式及其参数（文本）
+    /// </summary>
+    public class BatchEditTemplateItem
+    {
+        public string ModelTitle { get; set; }
+
+        public int SelectedProcessorIndex { get; set; }
+
+        public string ProcessorTitle { get; set; }
+
+        /// <summary>
+        /// 参数类型的全名（还原参数时按它选择）
+        /// </summary>
+        public string ArgumentName { get; set; }
+
+        public string Argument { get; set; }
+
+        public string DisplayArgument { get; set; }
     }
 
     public enum ReportReasonsType

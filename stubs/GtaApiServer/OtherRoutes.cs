@@ -124,6 +124,9 @@ namespace GtaApiServer
             Route("Logistics/CreateRuleSharePassword", (s, a) => Share(s, "channelRules", "SeqId", a["ids"]));
             Route("Logistics/ImportRulesBySharePassword", (s, a) => ImportShare(s, "channelRules", "SeqId", (string)a["code"]));
             Route("BatchEditTemp/UpdateName", (s, a) => Set(s.Table("batchEditTemplates"), "Id", a["id"], "Name", a["name"]));
+            Route("BatchEditTemp/GetList", (s, a) => All(s.Table("batchEditTemplates").Where(t => a["shopType"] == null || Same(t["ShopType"], a["shopType"]))));
+            Route("BatchEditTemp/Add", (s, a) => Insert(s.Table("batchEditTemplates"), a["template"], "Id"));
+            Route("BatchEditTemp/Delete", (s, a) => Delete(s.Table("batchEditTemplates"), "Id", a["id"]));
             Route("CollectionBox/GetAlibabaMembers", (s, a) => new JArray(s.Table("alibabaMembers").Select(m => m["LoginId"])));
             Route("CollectionBox/SaveAlibaba", (s, a) => Add(s.Table("collectionBox"), a["info"]));
             Route("ProductOptimization/SetIsOptimization", (s, a) => Add(s.Table("optimized"), a));

@@ -1,10 +1,14 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
+using Api.Tests;
+using JSON.GTA.Ali.BatchEdit;
 using JSON.GTA.Ali.BatchEdit.Model;
 using JSON.GTA.Ali.BatchEdit.Processor;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
+using JSON.GTA.API.Contract;
+using JSON.GTA.Utilities;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -121,6 +125,119 @@ namespace Ali.Tests
                 Assert.Equal(string.Empty, errors["SkuQuantityVal"]);
                 argument.SkuQuantityVal = -1;
                 Assert.Contains("库存", errors.Error);
+            }
+        }
+            private static void SignIn()
+        {
+            ApiClient.GtaLoginClient(ApiClient.GetLoginMemberInfo()).Login(new GtaLoginReq
+            {
+                Account = ApiServerFixture.Account,
+                Password = StringUtility.StringToMD5Hash(ApiServerFixture.Password),
+                Version = "1.0",
+            });
+        }
+
+        private static JObject Online(long id, string subject, long groupId)
+        {
+            return new JObject
+            {
+                { "productId", id }, { "subject", subject }, { "productStatusType", "onSelling" }, { "groupId", groupId },
+                { "categoryId", 11 }, { "detail", "<p><img src=\"https://img.example/size.jpg\"/>" + subject + "</p>" },
+            };
+        }
+
+        /// <summary>
+        /// The batch-edit window's job as the product page opens it (BatchEditHelper): edits chosen on a
+        /// field run over each selected product in turn and are saved; saved as a template they come back,
+        /// in a later window, as the same edits.
+        /// </summary>
+        [Fact]
+        public void EditsChosenInTheWindowRunOverTheSelectedProductsAndASavedTemplateRestoresThem()
+        {
+            using (var api = new ApiServerFixture())
+            using (var standIn = new StandIn())
+            {
+                SignIn();
+                var groups = standIn.Server.GetShop(StandIn.ShopIdentity).Groups;
+                groups.Add(JObject.Parse("{groupId:1,groupName:'Scarves',childGroup:[{groupId:2,groupName:'Silk'}]}"));
+                groups.Add(JObject.Parse("{groupId:3,groupName:'Hats',childGroup:[]}"));
+                ProductGroupBLL.EnsureInstance(standIn.Shop).LoadDatas(true);
+                var bll = standIn.DownloadProducts(Online(101, "Scarf", 5), Online(102, "Hat", 3));
+                var items = bll.SummaryProducts.OrderBy(p => p.ProductId).ToArray();
+
+                var window = new BatchEditViewModel(standIn.Shop, items, () => null);
+                var model = window.FindModel(JSON.GTA.Ali.BatchEdit.lang.Group);
+                model.SelectedProcessorIndex = 3;
+                window.AddActionItem(new ActionItem(model));
+                model.SelectedProcessorIndex = 2;
+                var appoint = (GroupAppointReplaceProcessorArgument)model.GetSelectedProcessor().GetArgument();
+                Assert.Equal(new[] { "未知分组(5)", "Hats" }, appoint.GroupList.Select(g => g.Name));
+                appoint.SourceGroupId = 3;
+                Assert.NotEqual(string.Empty, appoint.Error);
+                appoint.TargetGroupId = 2;
+                window.AddActionItem(new ActionItem(model));
+                Assert.Equal("“Hats”替换为“Silk”", window.ActionItems[1].DisplayArgumnet);
+
+                window.SaveTemplate("groups");
+
+                // a later window restores the template's edits and runs them
+                var later = new BatchEditViewModel(standIn.Shop, items, () => null);
+                later.queryTemplate();
+                later.SelectedItemTemplate(later.BatchEditTemplateDataShow.Single(t => t.Name == "groups"));
+                Assert.Equal(2, later.ActionItems.Count);
+                foreach (var item in items)
+                    Assert.True(BatchEditHelper.EditAndSaveData(bll, item.ID, later.ActionItems.ToArray(), false, false));
+
+                Assert.Empty(bll.GetLocalProductById(items[0].ID).GroupIds);
+                Assert.Equal(new long[] { 2 }, bll.GetLocalProductById(items[1].ID).GroupIds.ToArray());
+
+                // the details' pictures are counted over the selected products
+                later.LoadDetails();
+                var picture = later.ImagesInDetail.Single();
+                Assert.Equal(2, picture.Count);
+                Assert.Equal(new[] { 0, 1 }, picture.Indexs);
+            }
+        }
+
+        /// <summary>
+        /// A field made common is listed a second time under the common category (found by title as the
+        /// plain one); a category change stays the one edit of its kind and runs first.
+        /// </summary>
+        [Fact]
+        public void CommonFieldsAreListedTwiceAndAUniqueEditReplacesTheEarlierOne()
+        {
+            using (var standIn = new StandIn())
+            {
+                var window = new BatchEditViewModel(standIn.Shop, new AliProductItem[0], () => null);
+                window.SaveCommonModel(new[] { JSON.GTA.Ali.BatchEdit.lang.Group });
+                try
+                {
+                    window.InitModels();
+                    var groups = window.Models.Where(m => m.Title == JSON.GTA.Ali.BatchEdit.lang.Group).ToArray();
+                    Assert.Equal(2, groups.Length);
+                    Assert.True(groups.All(m => m.IsCommon));
+                    Assert.Equal(BatchEditViewModel.CommonCategory, groups[0].Category);
+                    Assert.Same(groups[1], window.FindModel(JSON.GTA.Ali.BatchEdit.lang.Group));
+                    Assert.False(window.FindModel(JSON.GTA.Ali.BatchEdit.lang.Images).IsCommon);
+                }
+                finally
+                {
+                    window.SaveCommonModel(new string[0]);
+                }
+
+                var name = window.FindModel(JSON.GTA.Ali.BatchEdit.lang.TradeName);
+                name.SelectedProcessorIndex = 0;
+                name.GetSelectedProcessor().SetArgument("Silk ");
+                window.AddActionItem(new ActionItem(name));
+                var category = window.FindModel("类目");
+                category.GetSelectedProcessor().SetArgument(new AliProductCategory { ID = 11 });
+                window.AddActionItem(new ActionItem(category));
+                category.GetSelectedProcessor().SetArgument(new AliProductCategory { ID = 12 });
+                window.AddActionItem(new ActionItem(category));
+
+                Assert.Equal(2, window.ActionItems.Count);
+                Assert.Same(category, window.ActionItems[0].Model);
+                Assert.Equal(12, ((AliProductCategory)window.ActionItems[0].Argument).ID);
             }
         }
     }

@@ -9,6 +9,7 @@ using JSON.GTA.Entity;
 using Newtonsoft.Json;
 using JSON.GTA.Ali.BLL;
 using JSON.Trackers;
+using JSON.GTA.API.Contract;
 
 namespace JSON.GTA.Ali.BatchEdit
 {

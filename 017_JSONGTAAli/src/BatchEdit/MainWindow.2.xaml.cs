@@ -19,6 +19,8 @@ using JSON.GTA.Utilities;
 using JSON.GTA.Controls;
 
 using JSON.GTA.ControlLibrary;
+using JSON.GTA.Entity;
+using ImageButton = JSON.GTA.ControlLibrary.ImageButton;
 
 namespace JSON.GTA.Ali.BatchEdit
 {
@@ -266,7 +268,7 @@ namespace JSON.GTA.Ali.BatchEdit
         private void AddSizeTemplate_Click(object sender, RoutedEventArgs e)
         {
             //根据详情类型选择，是添加文字（True:描述）或者图片(False:手机描述)
-            var select = new SelectSizeTemplate(DetailType == DetailType.Description ? true : false);
+            var select = new SelectSizeTemplate(DetailType == DetailType.WebDetail ? true : false);
 
             if (select.ShowDialog()==true)
             {

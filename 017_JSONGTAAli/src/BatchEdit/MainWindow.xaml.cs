@@ -18,6 +18,8 @@ using JSON.GTA.Ali.Entity;
 using JSON.GTA.Entity;
 using JSON.GTA.Ali.BatchEdit.Processor;
 using JSON.GTA.BasicLibrary;
+using JSON.GTA.BatchEditBase;
+using SelectImageType = JSON.GTA.ControlLibrary.SelectImageType;
 
 namespace JSON.GTA.Ali.BatchEdit
 {
@@ -138,7 +140,7 @@ namespace JSON.GTA.Ali.BatchEdit
                 case NewMobileDetailType.Media:
                     AddMedia(item);
                     break;
-                case NewMobileDetailType.DynamicImage:
+                case NewMobileDetailType.Dynamic:
                     EditDynamic(item);
                     break;
                 case NewMobileDetailType.Html:
@@ -372,7 +374,7 @@ namespace JSON.GTA.Ali.BatchEdit
             {
                 listCommon = new List<CommonModel>() { new CommonModel("1", listCommon.FirstOrDefault(o => o.Name == "1")?.Value), new CommonModel("2", listCommon.FirstOrDefault(o => o.Name == "2")?.Value) };
             }
-            image = MobileDetailForImageItem.GetImageSize(new Uri(absoluteUri), type);
+            image = MobileDetailForImageItem.GetImageSize(new Uri(absoluteUri), (JSON.GTA.Entity.SelectImageType)type);
             // Tag "2" needs a square image that is at least 800 pixels on each side. An image that
             // does not meet the rule for its own tag falls through to the size warning.
             if (ImageType == "2" &&
@@ -593,7 +595,7 @@ namespace JSON.GTA.Ali.BatchEdit
 
         private void option_Click(object sender, RoutedEventArgs e)
         {
-            var item = (sender as Hyperlink).Tag as API.Contract.BatchEditTemplateInfo;
+            var item = (sender as Hyperlink).Tag as JSON.GTA.API.Contract.BatchEditTemplateInfo;
             // The template is deleted only after the user confirms.
             if (JSON.GTA.ControlLibrary.MessageBoxHelper.ConfirmYesNo("是否删除 " + item.Name + " 模版"))
                 _viewModel.Delete(item);

@@ -21,6 +21,10 @@ namespace JSON.GTA.ControlLibrary
 
         // 同一来源的其它名称（126 Wish 采集导入的添加图片：本地图片、按关键字在线搜图）
         LocalImage = Local,
-        KeyWordSearch = Online
+        KeyWordSearch = Online,
+
+        // 017 批量修改的营销图：图片银行、网络图片（MainWindow.AddImagesS）
+        Cloud = OnlineBank,
+        LocalAndCloud = Online
     }
 }

@@ -470,6 +470,27 @@ namespace JSON.GTA.API.Contract.Client
         }
 
         /// <summary>
+        /// 会员保存的批量编辑模板（连同其中的修改项）
+        /// </summary>
+        public List<BatchEditTemplateInfo> GetList(ShopType shopType)
+        {
+            return Invoke<List<BatchEditTemplateInfo>>("GetList", new { shopType });
+        }
+
+        /// <summary>
+        /// 保存一个新模板，返回其 Id
+        /// </summary>
+        public int Add(BatchEditTemplateInfo template)
+        {
+            return Invoke<int>("Add", new { template });
+        }
+
+        public bool Delete(int id)
+        {
+            return Invoke<bool>("Delete", new { id });
+        }
+
+        /// <summary>
         /// 为所选的（至多 100 条）批量编辑模板生成分享码，其他会员可凭它导入
         /// </summary>
         public string CreateSharePassword(int[] ids)

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using JSON.GTA.BatchEditBase;
 
 namespace JSON.GTA.Ali.BatchEdit.Processor
 {

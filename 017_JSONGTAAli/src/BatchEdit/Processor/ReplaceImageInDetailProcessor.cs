@@ -10,6 +10,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Text.RegularExpressions;
+using JSON.GTA.BatchEditBase;
 
 namespace JSON.GTA.Ali.BatchEdit.Processor
 {
