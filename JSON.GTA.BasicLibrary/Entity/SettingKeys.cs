@@ -128,5 +128,10 @@ namespace JSON.GTA.Entity
         /// </summary>
         OrderRemindVisible = 119,
         AliWarnningFate = 120,
+        /// <summary>
+        /// 017 批量修改：常用字段的标题；显示的批量编辑模板的名称（JSON 字符串数组）
+        /// </summary>
+        AliBatchEditCommonModels = 121,
+        AliBatchEditShowTemplates = 122,
     }
 }

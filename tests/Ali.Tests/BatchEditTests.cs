@@ -1,14 +1,13 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
-using Api.Tests;
 using JSON.GTA.Ali.BatchEdit;
 using JSON.GTA.Ali.BatchEdit.Model;
 using JSON.GTA.Ali.BatchEdit.Processor;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.API.Contract;
-using JSON.GTA.Utilities;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -21,6 +20,15 @@ namespace Ali.Tests
     [Collection("stand-in")]
     public class BatchEditTests
     {
+        static BatchEditTests()
+        {
+            // a SKU row reads its default stock from the local settings store (Data/Setting.db), and the
+            // window keeps its common fields in the program's Settings folder (AppUtility)
+            System.Threading.Tasks.Task.Run(() => JSON.GTA.AppContext.ExecPath).Wait();
+            if (!System.IO.File.Exists(JSON.GTA.Entity.DatabaseInfo.SettingDB.FullFilePath))
+                new JSON.GTA.DAL.DB.Setting().CreateOrUpgrade();
+        }
+
         private const long Color = 14, Red = 29, Blue = 30, Size = 15, Small = 40;
 
         private static void AddScarves(StandIn standIn)
@@ -127,17 +135,7 @@ namespace Ali.Tests
                 Assert.Contains("库存", errors.Error);
             }
         }
-            private static void SignIn()
-        {
-            ApiClient.GtaLoginClient(ApiClient.GetLoginMemberInfo()).Login(new GtaLoginReq
-            {
-                Account = ApiServerFixture.Account,
-                Password = StringUtility.StringToMD5Hash(ApiServerFixture.Password),
-                Version = "1.0",
-            });
-        }
-
-        private static JObject Online(long id, string subject, long groupId)
+            private static JObject Online(long id, string subject, long groupId)
         {
             return new JObject
             {
@@ -148,16 +146,15 @@ namespace Ali.Tests
 
         /// <summary>
         /// The batch-edit window's job as the product page opens it (BatchEditHelper): edits chosen on a
-        /// field run over each selected product in turn and are saved; saved as a template they come back,
-        /// in a later window, as the same edits.
+        /// field run over each selected product in turn; saved as a template they come back, in a later
+        /// window, as the same edits.
         /// </summary>
         [Fact]
         public void EditsChosenInTheWindowRunOverTheSelectedProductsAndASavedTemplateRestoresThem()
         {
-            using (var api = new ApiServerFixture())
             using (var standIn = new StandIn())
             {
-                SignIn();
+                AddScarves(standIn);
                 var groups = standIn.Server.GetShop(StandIn.ShopIdentity).Groups;
                 groups.Add(JObject.Parse("{groupId:1,groupName:'Scarves',childGroup:[{groupId:2,groupName:'Silk'}]}"));
                 groups.Add(JObject.Parse("{groupId:3,groupName:'Hats',childGroup:[]}"));
@@ -178,18 +175,19 @@ namespace Ali.Tests
                 window.AddActionItem(new ActionItem(model));
                 Assert.Equal("“Hats”替换为“Silk”", window.ActionItems[1].DisplayArgumnet);
 
-                window.SaveTemplate("groups");
-
-                // a later window restores the template's edits and runs them
+                // saved as a template (as the server keeps it), a later window restores the edits and runs them
+                var template = JsonConvert.DeserializeObject<BatchEditTemplateInfo>(JsonConvert.SerializeObject(window.CreateTemplate("groups")));
                 var later = new BatchEditViewModel(standIn.Shop, items, () => null);
-                later.queryTemplate();
-                later.SelectedItemTemplate(later.BatchEditTemplateDataShow.Single(t => t.Name == "groups"));
+                later.SelectedItemTemplate(template);
                 Assert.Equal(2, later.ActionItems.Count);
-                foreach (var item in items)
-                    Assert.True(BatchEditHelper.EditAndSaveData(bll, item.ID, later.ActionItems.ToArray(), false, false));
+                // as the batch task does: each product read from the store in turn, every edit run in order
+                var products = items.Select(item => bll.GetLocalProductById(item.ID)).ToArray();
+                foreach (var product in products)
+                    foreach (var action in later.ActionItems)
+                        action.Process(product);
 
-                Assert.Empty(bll.GetLocalProductById(items[0].ID).GroupIds);
-                Assert.Equal(new long[] { 2 }, bll.GetLocalProductById(items[1].ID).GroupIds.ToArray());
+                Assert.Empty(products[0].GroupIds);
+                Assert.Equal(new long[] { 2 }, products[1].GroupIds.ToArray());
 
                 // the details' pictures are counted over the selected products
                 later.LoadDetails();

@@ -103,7 +103,7 @@ namespace JSON.GTA.Ali.BatchEdit
             {
                 item.Process(product);
             }
-            if (!productBll.EnsureLocalLatest(product, true, false, true))
+            if (!productBll.EnsureLocalLatest(product))
                 return false;
             return !isPublish || productBll.Publish(product, PublishCurrencyError, isMultilin);
         }

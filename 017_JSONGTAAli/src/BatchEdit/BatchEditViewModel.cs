@@ -12,6 +12,7 @@ using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BatchEditBase;
+using JSON.GTA.BLL;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
 using Newtonsoft.Json;
@@ -36,7 +37,7 @@ namespace JSON.GTA.Ali.BatchEdit
         private readonly Func<string> _selectOnlineImage;
         private IModel _selectedModel;
         private IModel[] _models;
-        private ICollectionView _modelsGroupList;
+        private object _modelsGroupList;
         private ObservableCollection<BatchEditTemplateInfo> _batchEditTemplateData = new ObservableCollection<BatchEditTemplateInfo>();
         private ObservableCollection<BatchEditTemplateInfo> _batchEditTemplateDataShow = new ObservableCollection<BatchEditTemplateInfo>();
         private ReadOnlyCollection<DetailImageInfo> _imagesInDetail = new ReadOnlyCollection<DetailImageInfo>(new DetailImageInfo[0]);
@@ -77,19 +78,17 @@ namespace JSON.GTA.Ali.BatchEdit
         public ObservableCollection<ActionItem> ActionItems { get; private set; }
 
         /// <summary>
-        /// 常用字段的标题保存在这里（每行一个）
+        /// 保存的文本列表（设置库中的 JSON 字符串数组；没有保存过时为 null）
         /// </summary>
-        public static string CommonModelsFile
+        private static string[] ReadList(SettingKeys key)
         {
-            get { return Path.Combine(AppUtility.SettingsPath, "AliBatchEditCommonModels.txt"); }
+            var text = SettingBLL.CreateInstance().GetSetting(key);
+            return string.IsNullOrWhiteSpace(text) ? null : JsonConvert.DeserializeObject<string[]>(text);
         }
 
-        /// <summary>
-        /// 要显示的批量编辑模板的名称保存在这里（每行一个；没有文件时全部显示）
-        /// </summary>
-        public static string ShowTemplatesFile
+        private static void SaveList(SettingKeys key, IEnumerable<string> items)
         {
-            get { return Path.Combine(AppUtility.SettingsPath, "AliBatchEditTemplates.txt"); }
+            SettingBLL.CreateInstance().SaveSetting(key, JsonConvert.SerializeObject(items.ToArray()));
         }
 
         #region 字段（Model）
@@ -119,7 +118,7 @@ namespace JSON.GTA.Ali.BatchEdit
                     view.GroupDescriptions.Add(new PropertyGroupDescription("Category"));
                     _modelsGroupList = view;
                 }
-                return _modelsGroupList;
+                return (ICollectionView)_modelsGroupList;
             }
         }
 
@@ -192,7 +191,7 @@ namespace JSON.GTA.Ali.BatchEdit
         /// </summary>
         public void InitModels()
         {
-            var common = AppUtility.ReadFileForTxt(CommonModelsFile) ?? new string[0];
+            var common = ReadList(SettingKeys.AliBatchEditCommonModels) ?? new string[0];
             var models = CreateModels();
             foreach (var model in models)
             {
@@ -233,7 +232,7 @@ namespace JSON.GTA.Ali.BatchEdit
         /// </summary>
         public void SaveCommonModel(string[] titles)
         {
-            AppUtility.SaveFileForTxt(CommonModelsFile, titles ?? new string[0]);
+            SaveList(SettingKeys.AliBatchEditCommonModels, titles ?? new string[0]);
         }
 
         /// <summary>
@@ -354,14 +353,14 @@ namespace JSON.GTA.Ali.BatchEdit
         /// </summary>
         public void InitInitTemplateModels()
         {
-            var names = AppUtility.ReadFileForTxt(ShowTemplatesFile);
+            var names = ReadList(SettingKeys.AliBatchEditShowTemplates);
             var shows = names == null ? BatchEditTemplateData.ToList() : BatchEditTemplateData.Where(t => names.Contains(t.Name)).ToList();
             BatchEditTemplateDataShow = new ObservableCollection<BatchEditTemplateInfo>(shows);
         }
 
         public void SaveSelectedTemplate(IEnumerable<string> names)
         {
-            AppUtility.SaveFileForTxt(ShowTemplatesFile, (names ?? new string[0]).Distinct().ToArray());
+            SaveList(SettingKeys.AliBatchEditShowTemplates, (names ?? new string[0]).Distinct());
         }
 
         /// <summary>
@@ -387,21 +386,28 @@ namespace JSON.GTA.Ali.BatchEdit
         /// </summary>
         public int SaveTemplate(string name)
         {
-            var template = new BatchEditTemplateInfo
-            {
-                Name = name,
-                ShopType = ShopType.Ali,
-                Items = ActionItems.Select(ToTemplateItem).ToList(),
-            };
-            int id = ApiClient.GetBatchEditTempClient().Add(template);
+            int id = ApiClient.GetBatchEditTempClient().Add(CreateTemplate(name));
             var shows = BatchEditTemplateDataShow.Select(t => t.Name).ToList();
-            if (AppUtility.ReadFileForTxt(ShowTemplatesFile) != null)
+            if (ReadList(SettingKeys.AliBatchEditShowTemplates) != null)
             {
                 shows.Add(name);
                 SaveSelectedTemplate(shows);
             }
             queryTemplate();
             return id;
+        }
+
+        /// <summary>
+        /// 当前修改项组成的模板（参数以文本保存，由 ActionItem 还原）
+        /// </summary>
+        public BatchEditTemplateInfo CreateTemplate(string name)
+        {
+            return new BatchEditTemplateInfo
+            {
+                Name = name,
+                ShopType = ShopType.Ali,
+                Items = ActionItems.Select(ToTemplateItem).ToList(),
+            };
         }
 
         private static BatchEditTemplateItem ToTemplateItem(ActionItem item)
