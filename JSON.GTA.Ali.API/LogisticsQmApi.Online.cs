@@ -34,6 +34,11 @@ namespace JSON.GTA.Ali.API
         /// 线上物流包裹面单的下载地址（每个运单号一条；平台取不到时该条带 ErrorMsg）
         /// </summary>
         AliOrderPrintData[] LogisticsGetprintinfosByteOss(OnlineShop shop, params string[] trackingNumbers);
+
+        /// <summary>
+        /// 店铺处于这些状态的线上物流订单，一页（从 1 起）；totalPage 为平台报的总页数
+        /// </summary>
+        List<OnlineLogisticsInfo> Getonlinelogisticsinfo(OnlineShop shop, OnlineLogisticsInfoStatus[] statuses, int currentPage, out int totalPage);
     }
 
     public partial class LogisticsQmApi
@@ -50,6 +55,26 @@ namespace JSON.GTA.Ali.API
                 ChnanelCode = Str(l, "channel_code"),
                 LogisticsCompanyCode = Str(l, "lp_number"),
             }).FirstOrDefault();
+        }
+
+        public List<OnlineLogisticsInfo> Getonlinelogisticsinfo(OnlineShop shop, OnlineLogisticsInfoStatus[] statuses, int currentPage, out int totalPage)
+        {
+            JObject json = Call(shop, "api.getOnlineLogisticsInfoList", Params("logisticsStatus", string.Join(",", statuses ?? new OnlineLogisticsInfoStatus[0]),
+                "currentPage", System.Math.Max(1, currentPage), "pageSize", 50));
+            totalPage = Int(json, "total_page");
+            return Items(json, "result_list").Select(l => new OnlineLogisticsInfo
+            {
+                OrderId = Long(l, "trade_order_id"),
+                ChannelCode = Str(l, "channel_code"),
+                LpNumber = Str(l, "lp_number"),
+                LogisticsFee = Dbl(l, "logistics_fee"),
+                InternationalLogisticsType = Str(l, "international_logistics_type"),
+                SolutionCode = Str(l, "solution_code"),
+                CreateTime = Time(l, "gmt_create"),
+                InternationallogisticsId = Str(l, "international_logistics_num"),
+                LogisticsStatus = Enum(l, "logistics_status", OnlineLogisticsInfoStatus.INIT),
+                Shop = shop,
+            }).ToList();
         }
 
         public List<JSON.GTA.Entity.Warehouse.WlbDomesticLogistics> QureyWlbDomesticLogisticsCompany(OnlineShop shop)

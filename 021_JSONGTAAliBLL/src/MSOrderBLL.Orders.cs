@@ -68,6 +68,52 @@ namespace JSON.GTA.Ali.BLL
         }
 
         /// <summary>
+        /// Generates the packages' online-delivery records (LP number, channel, declared products:
+        /// what the transfer booking reads) from the platform's logistics orders of these orders,
+        /// binding them as GetLogisticsInfoForOnlie does. Returns each package that now has its
+        /// record (OrderPacketInfo.OnlineDelivery) with its logistics orders; packages whose
+        /// logistics order is not known yet, or is one of several, are left out. The flags are the
+        /// transfer booking's (scanning, batch booking): the records are the same for both.
+        /// </summary>
+        public Dictionary<OrderPacketInfo, LogisticsInfo[]> GenerateOnlineDelivery(AliOrder[] orders, bool isScanning = false, bool isBatchSubscribe = false)
+        {
+            int successCount = 0;
+            var found = GetLogisticsInfoForOnlie(orders, true, ref successCount);
+            return found.Where(p => p.Key.OnlineDelivery != null && p.Value.Any(l => l.Id == p.Key.OnlineDelivery.WarehouseOrderId))
+                .ToDictionary(p => p.Key, p => p.Value);
+        }
+
+        /// <summary>
+        /// The shop's online logistics orders in the states that call for an arrival warning
+        /// (cancelled, waiting for pickup, intercepted, frozen freight, held, in review ...), every
+        /// page the platform reports.
+        /// </summary>
+        public List<OnlineLogisticsInfo> GetLogisticsInfo(OnlineShop shop)
+        {
+            var statuses = new[]
+            {
+                OnlineLogisticsInfoStatus.Logistics_cancel, OnlineLogisticsInfoStatus.Logistics_Selleraccept,
+                OnlineLogisticsInfoStatus.Logistics_WaitingPickup, OnlineLogisticsInfoStatus.Waiting_UploadShipmentInformation,
+                OnlineLogisticsInfoStatus.Logistics_PickupCancled, OnlineLogisticsInfoStatus.Logistics_UploadshipmentinformationFailed,
+                OnlineLogisticsInfoStatus.Logistics_ConfigQingguFailure, OnlineLogisticsInfoStatus.Logistics_FreightIntercept,
+                OnlineLogisticsInfoStatus.Logistics_FreightFrozen, OnlineLogisticsInfoStatus.Logistics_OthersIntercept,
+                OnlineLogisticsInfoStatus.Logistics_FeignsRecepit, OnlineLogisticsInfoStatus.ReceivablesReview,
+                OnlineLogisticsInfoStatus.RetentionPeriodPickup, OnlineLogisticsInfoStatus.AbnormityCannotDeliverGoods,
+                OnlineLogisticsInfoStatus.SpecialLabelNotPrinted, OnlineLogisticsInfoStatus.ReiectInTransit,
+                OnlineLogisticsInfoStatus.TheGoodsAreInTransit, OnlineLogisticsInfoStatus.BeingReviewed,
+            };
+            var infos = new List<OnlineLogisticsInfo>();
+            int totalPage = 1;
+            for (int page = 1; page <= totalPage; page++)
+            {
+                var list = _logisticsApi.Getonlinelogisticsinfo(shop, statuses, page, out totalPage);
+                if (list != null)
+                    infos.AddRange(list);
+            }
+            return infos;
+        }
+
+        /// <summary>
         /// The order by id from the order store (null when the id is empty or not found).
         /// </summary>
         public AliOrder GetOrderForLocal(long? orderId)

@@ -310,6 +310,7 @@ namespace JSON.GTA.Ali.BLL
             delivery.PrintPresorting = info.PrintPresorting;
             delivery.ZoningCode = info.ZoningCode;
             delivery.LogisticsFeeCurrency = info.LogistticsFeeCurrency;
+            packet.OnlineDelivery = delivery;
             return delivery;
         }
 

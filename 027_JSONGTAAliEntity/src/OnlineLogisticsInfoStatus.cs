@@ -93,6 +93,26 @@ LAST_MILE_UNREACHABLE_RETURN_STA_SIGN_CALLBACK=42,
 [Display(Name="退件地址错误")]
 RETURN_ADDRESS_FAIL=43,
 [Display(Name="到达自提柜/点")]
-CAINIAO_GLOBAL_PICKUPPOINT_POINT_INBOUND=44     
+CAINIAO_GLOBAL_PICKUPPOINT_POINT_INBOUND=44,
+
+        // 到货提示查询的线上物流异常状态（021 MSOrderBLL.GetLogisticsInfo(shop)、OrderRemindBLL 按这些状态分页查询）
+        Logistics_cancel = 45,
+        Logistics_Selleraccept = 46,
+        Logistics_WaitingPickup = 47,
+        Waiting_UploadShipmentInformation = 48,
+        Logistics_PickupCancled = 49,
+        Logistics_UploadshipmentinformationFailed = 50,
+        Logistics_ConfigQingguFailure = 51,
+        Logistics_FreightIntercept = 52,
+        Logistics_FreightFrozen = 53,
+        Logistics_OthersIntercept = 54,
+        Logistics_FeignsRecepit = 55,
+        ReceivablesReview = 56,
+        RetentionPeriodPickup = 57,
+        AbnormityCannotDeliverGoods = 58,
+        SpecialLabelNotPrinted = 59,
+        ReiectInTransit = 60,
+        TheGoodsAreInTransit = 61,
+        BeingReviewed = 62,
     }
 }

@@ -1202,6 +1202,12 @@ namespace JSON.GTA.Ali.Entity
             }
         }
 
+        /// <summary>
+        /// 包裹的线上发货记录（按平台的物流订单生成：LP 号、渠道、申报商品），还没有时为空
+        /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public AliOnlineDelivery OnlineDelivery { get; set; }
+
         private string _lPNumber;
         /// <summary>
         /// LP注册号

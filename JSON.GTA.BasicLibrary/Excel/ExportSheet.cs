@@ -26,6 +26,12 @@ namespace JSON.GTA.Excel
 
         public ExportColumnList Columns { get; set; }
 
+        /// <summary>
+        /// 套用的导出模板为这张表记下的列（标题，按模板的顺序）；没有套用模板时为空
+        /// （017 MSOrderManage 据此决定导出时是否合并单元格）
+        /// </summary>
+        public List<string> ExcelManageDatas { get; set; }
+
         public ExportColumn[] SelectedColumns
         {
             get { return Columns.Where(c => c.IsSelected).ToArray(); }
@@ -129,6 +135,7 @@ namespace JSON.GTA.Excel
                     if (element == null)
                         continue;
                     var titles = element.Elements("Column").Select(c => (string)c.Attribute("Title")).ToList();
+                    sheet.ExcelManageDatas = titles;
                     foreach (var column in sheet.Columns)
                         column.IsSelected = titles.Contains(column.Title);
                     sheet.Columns = sheet.Columns.OrderBy(c => c.IsSelected ? titles.IndexOf(c.Title) : titles.Count).ToArray();

@@ -18,6 +18,7 @@ namespace AliExpressServer
         private void AddLogisticsRoutes()
         {
             _routes["api.getOnlineLogisticsInfo"] = GetOnlineLogisticsInfo;
+            _routes["api.getOnlineLogisticsInfoList"] = GetOnlineLogisticsInfoList;
             _routes["api.createWarehouseOrder"] = CreateWarehouseOrder;
             _routes["api.getPrintInfos"] = GetPrintInfos;
             _routes["api.getPdfsByCloudPrint"] = GetPdfsByCloudPrint;
@@ -42,6 +43,23 @@ namespace AliExpressServer
             long orderId = Long(parameters, "orderId");
             var list = LogisticsOrders(shop).Where(l => id > 0 ? (long?)l["logistics_order_id"] == id : (long?)l["trade_order_id"] == orderId);
             return new JObject { { "result_list", new JArray(list) } };
+        }
+
+        /// <summary>
+        /// The shop's logistics orders whose logistics_status is one of logisticsStatus (comma
+        /// separated, any case), a page of pageSize (50 at most) at currentPage, with total_page.
+        /// </summary>
+        private JObject GetOnlineLogisticsInfoList(Shop shop, Dictionary<string, string> parameters)
+        {
+            var statuses = (Get(parameters, "logisticsStatus") ?? string.Empty).Split(',').Select(s => s.Trim()).Where(s => s.Length > 0).ToList();
+            int page = System.Math.Max(1, (int)Long(parameters, "currentPage"));
+            int pageSize = System.Math.Max(1, System.Math.Min(50, (int)(Long(parameters, "pageSize") == 0 ? 50 : Long(parameters, "pageSize"))));
+            var matched = LogisticsOrders(shop).Where(l => statuses.Any(s => string.Equals(s, (string)l["logistics_status"], System.StringComparison.OrdinalIgnoreCase))).ToList();
+            return new JObject
+            {
+                { "total_page", (matched.Count + pageSize - 1) / pageSize },
+                { "result_list", new JArray(matched.Skip((page - 1) * pageSize).Take(pageSize)) },
+            };
         }
 
         private JObject CreateWarehouseOrder(Shop shop, Dictionary<string, string> parameters)

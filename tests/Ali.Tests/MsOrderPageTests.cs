@@ -140,5 +140,40 @@ namespace Ali.Tests
                 Assert.True(string.IsNullOrEmpty(ready.Message));
             }
         }
+
+        [Fact]
+        public void ArrivalWarningsReadEveryPageOfTheShopsLogisticsOrdersInAWarnedState()
+        {
+            // MSOrderManage's arrival warning (GetOrderListInfos) reads each shop's online logistics
+            // orders through MSOrderBLL.GetLogisticsInfo(shop): only the warned states, all pages.
+            using (var standIn = new StandIn())
+            {
+                var order = SampleData.Order(8361, DateTime.Now.AddDays(-1), "warned buyer", "US", 501, 12.5, 1);
+                var logistics = new Newtonsoft.Json.Linq.JArray
+                {
+                    new Newtonsoft.Json.Linq.JObject { { "logistics_order_id", 7301 }, { "logistics_status", "wait_warehouse_receive_goods" }, { "lp_number", "LP7301" } },
+                };
+                for (int i = 0; i < 51; i++)
+                    logistics.Add(new Newtonsoft.Json.Linq.JObject { { "logistics_order_id", 7400 + i }, { "logistics_status", i == 0 ? "Logistics_FreightIntercept" : "Logistics_WaitingPickup" }, { "lp_number", "LP" + (7400 + i) }, { "channel_code", "CAINIAO_STANDARD" } });
+                order["logisticsOrders"] = logistics;
+                standIn.Server.AddOrder(StandIn.ShopIdentity, order);
+                SetAccount(standIn.Shop);
+                UseMessages();
+                try
+                {
+                    var infos = MSOrderBLL.CreateInstance(standIn.Shop).GetLogisticsInfo(standIn.Shop);
+                    Assert.Equal(51, infos.Count);
+                    Assert.DoesNotContain(infos, i => i.LpNumber == "LP7301");
+                    var intercepted = Assert.Single(infos, i => i.LogisticsStatus == OnlineLogisticsInfoStatus.Logistics_FreightIntercept);
+                    Assert.Equal(8361, intercepted.OrderId);
+                    Assert.Equal("LP7400", intercepted.LpNumber);
+                    Assert.Same(standIn.Shop, intercepted.Shop);
+                }
+                finally
+                {
+                    typeof(JSON.GTA.BasicLibrary.UserInterfaceFactory).GetField("_message", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+                }
+            }
+        }
     }
 }

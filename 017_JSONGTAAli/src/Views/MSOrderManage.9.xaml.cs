@@ -13,6 +13,7 @@ using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity.CaiNiao;
 using JSON.GTA.Excel;
 using JSON.GTA.Logistics;
+using LogisticsConfig = JSON.GTA.LogisticsNew.Model.LogisticsConfig;
 using JSON.GTA.Utilities;
 using NPOI.SS.UserModel;
 using System.Windows.Threading;
@@ -51,7 +52,7 @@ namespace JSON.GTA.Ali.Views
             List<LogisticsOrderInfo> data = result.Result as List<LogisticsOrderInfo>;
             if(data.IsEmptyAndGreaterThanZero())
             {
-                LogisticsSubmit logisticsSubmit = new LogisticsSubmit(data, ShopType.Ali, RefreshLogistics, _msOrderBLL.GetOaidAdderess, _msOrderBLL.GetCallAndPhone);
+                LogisticsSubmit logisticsSubmit = new LogisticsSubmit(data, ShopType.Ali, RefreshLogistics, _msOrderBLL.GetOaidAdderess, _msOrderBLL.getCallAndPhone);
                 // ShowDialog blocks until the submit dialog closes, so the filter below sees
                 // whatever results the dialog wrote into the list items.
                 logisticsSubmit.ShowDialog();

@@ -569,7 +569,7 @@ namespace JSON.GTA.Ali.Views
         {
             var allOrders = new List<AliOrder>();
             var unConfirmwaitDeliveryOrders = new List<AliOrder>();
-            var allOnlineLogisticsInfos = new List<OnlineLogisticsInfo>();
+            var allOnlineLogisticsInfos = new List<JSON.GTA.Ali.Entity.OnlineLogisticsInfo>();
             foreach (var shop in shops)
             {
                 // A shop whose order query throws is skipped completely, including its logistics

@@ -54,25 +54,7 @@ namespace JSON.GTA.Ali.Views
             }
             btnSubmit.IsEnabled = false;
             txtMessage.Text = "正在提交，请稍后...";
-            ThreadProxy.Execute(() =>
-            {
-                int success = 0;
-                foreach (var package in packages)
-                {
-                    var result = LogisticsNew.BLL.LogisticsBLL.CreateInstance().NewSubmit(package, _company, accountId);
-                    if (result.IsSuccess)
-                    {
-                        package.Result = result;
-                        package.Hint = null;
-                        success++;
-                    }
-                    else
-                    {
-                        package.Hint = result.ErrorMessage;
-                    }
-                }
-                return success;
-            }, (ThreadProxyCallbackResult result) =>
+            ThreadProxy.Execute(() => Submit(packages, _company, accountId, null), (ThreadProxyCallbackResult result) =>
             {
                 btnSubmit.IsEnabled = true;
                 listView.Items.Refresh();
@@ -84,6 +66,30 @@ namespace JSON.GTA.Ali.Views
                 }
                 txtMessage.Text = string.Format("成功 {0} 个，失败 {1} 个", result.Result, packages.Length - (int)result.Result);
             });
+        }
+
+        /// <summary>
+        /// 逐个提交包裹（prepare 先处理每个包裹）：成功的得到 Result，失败的原因写在 Hint；返回成功的个数
+        /// </summary>
+        internal static int Submit(LogisticsOrderInfo[] packages, LogisticsCompanyEnum company, int accountId, Action<LogisticsOrderInfo> prepare)
+        {
+            int success = 0;
+            foreach (var package in packages)
+            {
+                prepare?.Invoke(package);
+                var result = LogisticsNew.BLL.LogisticsBLL.CreateInstance().NewSubmit(package, company, accountId);
+                if (result.IsSuccess)
+                {
+                    package.Result = result;
+                    package.Hint = null;
+                    success++;
+                }
+                else
+                {
+                    package.Hint = result.ErrorMessage;
+                }
+            }
+            return success;
         }
 
         private void Refresh_Click(object sender, RoutedEventArgs e)

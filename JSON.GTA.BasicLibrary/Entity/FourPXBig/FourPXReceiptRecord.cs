@@ -57,5 +57,26 @@ namespace JSON.GTA.Entity.FourPXBig
         /// 未能加入大包的原因
         /// </summary>
         public string Reason { get; set; }
+
+        /// <summary>
+        /// 小包的物流方式（包裹所选物流的显示名与编号）；包裹没有物流时为空
+        /// </summary>
+        public LogisticsMode LogisticsMode { get; set; }
+    }
+
+    /// <summary>
+    /// 物流方式：显示名与编号
+    /// </summary>
+    public class LogisticsMode
+    {
+        public LogisticsMode(string name, string code)
+        {
+            Name = name;
+            Code = code;
+        }
+
+        public string Name { get; private set; }
+
+        public string Code { get; private set; }
     }
 }
