@@ -124,6 +124,14 @@ namespace JSON.GTA.API.Contract
         public DateTime CreateTime { get; set; }
 
         public DateTime UpdateTime { get; set; }
+
+        /// <summary>
+        /// UpdateTime in UTC (the order pages keep it as the inventory reference's update time).
+        /// </summary>
+        public DateTime UpdatedTimeUtc
+        {
+            get { return UpdateTime.ToUniversalTime(); }
+        }
     }
 
     public class MoreSkuInfo

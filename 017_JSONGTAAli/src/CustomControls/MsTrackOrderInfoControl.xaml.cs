@@ -128,9 +128,9 @@ namespace JSON.GTA.Ali.CustomControls
                 var order = this.ViewModelInfo.PacketInfo.ShipOrder;
 
                 //当本地物流状态是【面单下载成功】、【已处理】或【已下单】时，显示物流信息
-                if (order.LocalState == AliOrderLocalState.PackSent
-                    || order.LocalState == AliOrderLocalState.InProcess
-                    || order.LocalState == AliOrderLocalState.Ordered)
+                if (order.LocalState == AliOrderLocalState.PackDelivery
+                    || order.LocalState == AliOrderLocalState.SendOff
+                    || order.LocalState == AliOrderLocalState.Finish)
                 {
                     packetTabItem.Visibility = Visibility.Visible;
                 }

@@ -263,7 +263,7 @@ namespace JSON.GTA.Ali.Views
 
         private void ExceptionMark_Click(object sender, RoutedEventArgs e)
         {
-            OnMark(e.OriginalSource, true, MarkType.Yellow);
+            OnMark(e.OriginalSource, true, MarkType.Exception);
         }
 
         private void NormalMark_Click(object sender, RoutedEventArgs e)
@@ -276,7 +276,7 @@ namespace JSON.GTA.Ali.Views
             // The clicked element carries its MarkItem in Tag. A Custom item opens the mark dialog
             // and does nothing to the selection.
             var mark = ((FrameworkElement)originalSource).Tag as MarkItem;
-            if (mark.Type == MarkItemType.Custom)
+            if (mark.Type == MarkItemType.Edit)
             {
                 MarkView.ShowDialog(Window.GetWindow(this), markType);
                 return;
@@ -302,11 +302,11 @@ namespace JSON.GTA.Ali.Views
             {
                 switch (_mark.Type)
                 {
-                    case MarkItemType.System:
+                    case MarkItemType.Mark:
                         return new object[] { _viewModel.MsOrderBLL.AddMark(_items, new MemberMark[] { _mark.Parent.Value }), _items };
                     case MarkItemType.Cancel:
                         return new object[] { _viewModel.MsOrderBLL.RemoveMark(_items, _mark.Parent.Value), _items };
-                    case MarkItemType.RemoveAll:
+                    case MarkItemType.CancelAll:
                         // RemoveAll is given the exception flag, so the exception and normal
                         // buttons remove different mark sets.
                         return new object[] { _viewModel.MsOrderBLL.RemoveAllMark(_items, _isException), _items };
