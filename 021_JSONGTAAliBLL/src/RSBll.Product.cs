@@ -76,5 +76,22 @@ namespace JSON.GTA.Ali.BLL
         {
             get { return ResourceManager.GetString("DownloadSelectByCustomComplete", Culture); }
         }
+    
+
+        /// <summary>
+        /// 店铺“{0}”发布{1}个产品（017 ProductsManage 的发布任务）
+        /// </summary>
+        public static string PublishProducts
+        {
+            get { return ResourceManager.GetString("PublishProducts", Culture); }
+        }
+
+        /// <summary>
+        /// 店铺“{0}”定时发布{1}个产品（间隔{2}分钟，从{3}开始）
+        /// </summary>
+        public static string PublishTimeProducts
+        {
+            get { return ResourceManager.GetString("PublishTimeProducts", Culture); }
+        }
     }
 }

@@ -125,7 +125,7 @@ namespace JSON.GTA.BLL
         /// <param name="isCount">表示是否计数</param>
         /// <param name="isRemind">表示是否需要提示消息</param>
         /// <returns>如果有权限则返回“真”，否则返回“假”。</returns>
-        public static bool Verify(Modules module, bool isCount, bool isRemind)
+        public static bool Verify(Modules module, bool isCount, bool isRemind = true)
         {
             ModuleLicense license;
             if (!TryGetRecord(module, out license))

@@ -29,6 +29,9 @@ namespace AliExpressServer
 
         private void AddProductEditRoutes()
         {
+            _routes["api.renewExpire"] = RenewExpire;
+            _routes["api.queryProductDiagnosis"] = (shop, parameters) =>
+                new JObject { { "results", (Product(shop, parameters)["diagnosis"] as JObject)?[Get(parameters, "diagnosisType") ?? string.Empty] as JArray ?? new JArray() } };
             _routes["api.uploadImage"] = UploadPhoto;
             _routes["api.uploadTempImage"] = (shop, parameters) => new JObject { { "url", "https://ae01.alicdn.com/kf/temp/" + Md5(Convert.FromBase64String(Get(parameters, "fileData") ?? string.Empty)) + Extension(Get(parameters, "srcFileName")) } };
             _routes["api.getPhotoBankInfo"] = (shop, parameters) => new JObject { { "capacity", shop.PhotoCapacity }, { "useage", shop.Photos.Sum(p => (long?)p["file_size"] ?? 0L) } };
@@ -152,6 +155,36 @@ namespace AliExpressServer
                 target[field] = sku[field];
             }
             return new JObject { { "success", true } };
+        }
+    
+
+        /// <summary>
+        /// Extends the listed products' validity (productIds, ';'-separated): the new offline date is the later of now and the
+        /// current "wsOfflineDate", plus the product's "wsValidNum" days (30 when unset); an unknown id fails the whole call.
+        /// </summary>
+        private JObject RenewExpire(Shop shop, Dictionary<string, string> parameters)
+        {
+            string ids = Get(parameters, "productIds");
+            if (string.IsNullOrWhiteSpace(ids))
+                throw new ApiError("isv.missing-parameter:productIds", "productIds is required");
+            var products = new List<JObject>();
+            foreach (string id in ids.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                long productId;
+                JObject product = long.TryParse(id, out productId) ? Find(shop.Products, "productId", productId) : null;
+                if (product == null)
+                    throw new ApiError("isv.product-not-found", "product " + id + " not found");
+                products.Add(product);
+            }
+            foreach (JObject product in products)
+            {
+                DateTime from = ApiTime(product["wsOfflineDate"]);
+                if (from < DateTime.Now)
+                    from = DateTime.Now;
+                int days = (int?)product["wsValidNum"] ?? 0;
+                product["wsOfflineDate"] = ApiTime(from.AddDays(days > 0 ? days : 30));
+            }
+            return new JObject { { "success", true }, { "modifyCount", products.Count } };
         }
     }
 }

@@ -157,9 +157,9 @@ namespace JSON.GTA.Ali.Views
         private void OnMark(MarkItem mark)
         {
             // TagDefine opens the tag editor and never touches the selected products.
-            if (mark.Type == MarkItemType.TagDefine)
+            if (mark.Type == MarkItemType.Edit)
             {
-                MarkView.ShowDialog(Window.GetWindow(this), MarkType.AliExpressProduct);
+                MarkView.ShowDialog(Window.GetWindow(this), MarkType.ProductMark);
                 return;
             }
 
@@ -171,7 +171,7 @@ namespace JSON.GTA.Ali.Views
                 ThreadProxy.Execute(new Func<AliProductItem[], MarkItem, object[]>((_items, _mark) =>
                 {
                     #region 添加标记
-                    if (_mark.Type == MarkItemType.MarkItem)
+                    if (_mark.Type == MarkItemType.Mark)
                     {
                         FunctionRecord.Current.Record(GtaFunctions.AddProdudtMark);
                         // The result pairs the local outcome with the items so the callback
@@ -184,7 +184,7 @@ namespace JSON.GTA.Ali.Views
                         {
                             // Local marks are written first, then pushed to the service; ids that
                             // failed to upload are only reported, and the local change stays.
-                            var errorIds = _viewModel.ProductBLL.AddMarkService(_items, _mark.Parent.Value);
+                            var errorIds = _viewModel.ProductBLL.AddMarkService(_items, new[] { _mark.Parent.Value });
                             if (errorIds != null && errorIds.Any())
                             {
                                 MessageBoxHelper.ShowMessage("部分产品上传添加产品标记信息失败，产品Ids如下:" + String.Join(",", errorIds));
@@ -195,7 +195,7 @@ namespace JSON.GTA.Ali.Views
                     #endregion
 
                     #region 取消标记
-                    else if (_mark.Type == MarkItemType.MarkBoth)
+                    else if (_mark.Type == MarkItemType.Cancel)
                     {
                         FunctionRecord.Current.Record(GtaFunctions.RemoveProductMark);
 
@@ -216,7 +216,7 @@ namespace JSON.GTA.Ali.Views
                     #endregion
 
                     #region 去除全部标记
-                    else if (_mark.Type == MarkItemType.RemoveAll)
+                    else if (_mark.Type == MarkItemType.CancelAll)
                     {
                         FunctionRecord.Current.Record(GtaFunctions.RemoveAllProductMark);
 
@@ -325,7 +325,7 @@ namespace JSON.GTA.Ali.Views
         {
             var sheets = new OrderExportBLL().GetSheets_product();
             string path = Path.Combine(AppContext.CurrentShop.PlatformPath, "ExcelTemplates", "Product");
-            ExprotExcelTemplateView exportTemplateView = new ExprotExcelTemplateView(ShopType.AliExpress, path, "*.xml", sheets, true);
+            ExprotExcelTemplateView exportTemplateView = new ExprotExcelTemplateView(ShopType.Ali, path, "*.xml", sheets, true);
             exportTemplateView.Owner = Window.GetWindow(this);
             exportTemplateView.ShowDialog();
             // Exporting happens only when the dialog was closed with SaveAndExport and products
@@ -495,14 +495,14 @@ namespace JSON.GTA.Ali.Views
         private void AlibabaLogin_Click(object sender, RoutedEventArgs e)
         {
             FunctionRecord.Current.Record(GtaFunctions.OPenWeavingAliExpressManager);
-            CaptureData.AlibabaShopManager shopManager = new CaptureData.AlibabaShopManager();
+            JSON.GTA.CaptureData.AlibabaShopManager shopManager = new JSON.GTA.CaptureData.AlibabaShopManager();
             shopManager.ShowDialog();
         }
 
         private void Capture1688_Click(object sender, RoutedEventArgs e)
         {
             FunctionRecord.Current.Record(GtaFunctions.Capture_1688);
-            CaptureData.CaptureCnAlibaba view = new CaptureData.CaptureCnAlibaba();
+            JSON.GTA.CaptureData.CaptureCnAlibaba view = new JSON.GTA.CaptureData.CaptureCnAlibaba();
             view.ShowDialog();
         }
 
@@ -514,7 +514,7 @@ namespace JSON.GTA.Ali.Views
         private void ImportProduct_Click(object sender, RoutedEventArgs e)
         {
             FunctionRecord.Current.Record(GtaFunctions.ImportStoreProducts);
-            MutualShop view = new MutualShop(_viewModel.CurrentShop, ProductImport.ImportProduct);
+            JSON.GTA.PMS.View.MutualShop view = new JSON.GTA.PMS.View.MutualShop(_viewModel.CurrentShop, ProductImport.ImportProduct);
             view.Show();
         }
 
@@ -674,7 +674,7 @@ namespace JSON.GTA.Ali.Views
                 {
                     // The first selected shop's type decides the path for all of them: AliExpress
                     // shops get a direct save, any other type goes through a queued task.
-                    if (view.SelectShops.FirstOrDefault().ShopType == ShopType.AliExpress)
+                    if (view.SelectShops.FirstOrDefault().ShopType == ShopType.Ali)
                     {
                         _viewModel.SaveProductToOtherShop(view.SelectShops, productList.SelectedItems);
                     }

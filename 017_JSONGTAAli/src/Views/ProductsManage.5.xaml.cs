@@ -560,7 +560,7 @@ namespace JSON.GTA.Ali.Views
                 // Each item causes its own attribute lookup for its category, even when several
                 // items share a category.
                 if (_viewModel.CategoryBLL.GetProductAttributes(sourceProduct.CategoryId, false).
-                   Contains(i => i.AttributeShowTypeValue == AliProductAttributeShowTypes.cascade))
+                   Contains(i => i.AttributeShowTypeValue == AliProductAttributeShowTypes.car_cascade))
                 {
                     result.Add(sourceProduct);
                 }

@@ -25,7 +25,7 @@ namespace JSON.GTA.Ali.Views
             {
                 // Five picture kinds are offered, and the user's choice comes back through
                 // SelectedItem.
-                var download = new DownloadImages(new DownLoadWatermark[] { DownLoadWatermark.MainImage, DownLoadWatermark.DetailsImage,DownLoadWatermark.CarouselPicturesPlatform,DownLoadWatermark.SKUImage,DownLoadWatermark.CarouselVideoPlatform }, DownloadImagesType.AutomaticRetouching);
+                var download = new DownloadImages(new DownLoadWatermark[] { DownLoadWatermark.MainImage, DownLoadWatermark.DetailsImage,DownLoadWatermark.CarouselPicturesPlatform,DownLoadWatermark.SKUImage,DownLoadWatermark.CarouselVideoPlatform }, DownloadImagesType.PrettyPictures);
                 // The dialog's two buttons are relabelled as confirm and cancel for this use.
                 download._DetermineConvert("确定");
                 download._CoveredProductMapConvert("取消");

@@ -91,11 +91,11 @@ namespace JSON.GTA.Ali.Views
                                 // A missing entry or a blank translation leaves the original link
                                 // untouched. The replacement is therefore all-or-nothing per link,
                                 // not per product.
-                                if (!string.IsNullOrWhiteSpace(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.ImageUrl)?.TranslatedImagesUrl))
+                                if (!string.IsNullOrWhiteSpace(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl))
                                 {
                                     // A new image object replaces the old one, so only the link
                                     // carries over from the original entry.
-                                    item.Images[i] = AliProductImage.Create(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.ImageUrl).TranslatedImagesUrl);
+                                    item.Images[i] = AliProductImage.Create(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.Translate).TranslatedImagesUrl);
                                 }
                             }
                         }
@@ -122,9 +122,9 @@ namespace JSON.GTA.Ali.Views
                                         string keystr = sku.SkuImages[j]?.ImageUri;
                                         if (!string.IsNullOrWhiteSpace(keystr) && !string.IsNullOrWhiteSpace(dictionaryImages[keystr]))
                                         {
-                                            if (!string.IsNullOrWhiteSpace(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.ImageUrl)?.TranslatedImagesUrl))
+                                            if (!string.IsNullOrWhiteSpace(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl))
                                             {
-                                                sku.SkuImages[j] = AliProductImage.Create(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.ImageUrl).TranslatedImagesUrl);
+                                                sku.SkuImages[j] = AliProductImage.Create(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.Translate).TranslatedImagesUrl);
                                             }
                                         }
                                     }
@@ -142,9 +142,9 @@ namespace JSON.GTA.Ali.Views
                                 string keystr = sku.CustomImage?.ImageUri;
                                 if (!string.IsNullOrWhiteSpace(keystr) && !string.IsNullOrWhiteSpace(dictionaryImages[keystr]))
                                 {
-                                    if (!string.IsNullOrWhiteSpace(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.ImageUrl)?.TranslatedImagesUrl))
+                                    if (!string.IsNullOrWhiteSpace(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl))
                                     {
-                                        sku.CustomImage = AliProductImage.Create(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.ImageUrl).TranslatedImagesUrl);
+                                        sku.CustomImage = AliProductImage.Create(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.Translate).TranslatedImagesUrl);
                                     }
                                 }
                             }
@@ -170,9 +170,9 @@ namespace JSON.GTA.Ali.Views
                                         string keystr = sku.SkuImages[j]?.ImageUri;
                                         if (!string.IsNullOrWhiteSpace(keystr) && !string.IsNullOrWhiteSpace(dictionaryImages[keystr]))
                                         {
-                                            if (!string.IsNullOrWhiteSpace(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.ImageUrl)?.TranslatedImagesUrl))
+                                            if (!string.IsNullOrWhiteSpace(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl))
                                             {
-                                                sku.SkuImages[j] = AliProductImage.Create(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.ImageUrl).TranslatedImagesUrl);
+                                                sku.SkuImages[j] = AliProductImage.Create(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.Translate).TranslatedImagesUrl);
                                             }
                                         }
                                     }
@@ -190,9 +190,9 @@ namespace JSON.GTA.Ali.Views
                                 string keystr = sku.CustomImage?.ImageUri;
                                 if (!string.IsNullOrWhiteSpace(keystr) && !string.IsNullOrWhiteSpace(dictionaryImages[keystr]))
                                 {
-                                    if (!string.IsNullOrWhiteSpace(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.ImageUrl)?.TranslatedImagesUrl))
+                                    if (!string.IsNullOrWhiteSpace(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl))
                                     {
-                                        sku.CustomImage = AliProductImage.Create(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.ImageUrl).TranslatedImagesUrl);
+                                        sku.CustomImage = AliProductImage.Create(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.Translate).TranslatedImagesUrl);
                                     }
                                 }
                             }
@@ -220,12 +220,12 @@ namespace JSON.GTA.Ali.Views
                                             string keystr = cc.Images[i]?.ImgUrl;
                                             if (!string.IsNullOrWhiteSpace(keystr) && !string.IsNullOrWhiteSpace(dictionaryImages[keystr]))
                                             {
-                                                if (!string.IsNullOrWhiteSpace(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.ImageUrl)?.TranslatedImagesUrl))
+                                                if (!string.IsNullOrWhiteSpace(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl))
                                                 {
                                                     // The link is changed on the existing image object
                                                     // rather than replacing it, so other fields of the
                                                     // block entry are kept.
-                                                    cc.Images[i].ImgUrl = imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.ImageUrl).TranslatedImagesUrl;
+                                                    cc.Images[i].ImgUrl = imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.Translate).TranslatedImagesUrl;
                                                 }
                                             }
                                         }
@@ -241,9 +241,9 @@ namespace JSON.GTA.Ali.Views
                                             string keystr = dd.Images[i]?.ImgUrl;
                                             if (!string.IsNullOrWhiteSpace(keystr) && !string.IsNullOrWhiteSpace(dictionaryImages[keystr]))
                                             {
-                                                if (!string.IsNullOrWhiteSpace(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.ImageUrl)?.TranslatedImagesUrl))
+                                                if (!string.IsNullOrWhiteSpace(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl))
                                                 {
-                                                    dd.Images[i].ImgUrl = imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.ImageUrl).TranslatedImagesUrl;
+                                                    dd.Images[i].ImgUrl = imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.Translate).TranslatedImagesUrl;
                                                 }
                                             }
                                         }
@@ -271,12 +271,12 @@ namespace JSON.GTA.Ali.Views
                                                 string keystr = System.Web.HttpUtility.HtmlDecode(htmlNode.GetAttributeValue("src", string.Empty));
                                                 if (!string.IsNullOrWhiteSpace(keystr) && !string.IsNullOrWhiteSpace(dictionaryImages[keystr]))
                                                 {
-                                                    if (!string.IsNullOrWhiteSpace(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.ImageUrl)?.TranslatedImagesUrl))
+                                                    if (!string.IsNullOrWhiteSpace(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl))
                                                     {
                                                         // Encoded again so the link stays valid inside the
                                                         // attribute. Only the src attribute changes; the
                                                         // rest of the markup is kept.
-                                                        htmlNode.SetAttributeValue("src", System.Web.HttpUtility.HtmlEncode(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.ImageUrl).TranslatedImagesUrl));
+                                                        htmlNode.SetAttributeValue("src", System.Web.HttpUtility.HtmlEncode(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.Translate).TranslatedImagesUrl));
                                                     }
                                                 }
                                             }
@@ -306,9 +306,9 @@ namespace JSON.GTA.Ali.Views
                                             string keystr = cc.Images[i]?.ImgUrl;
                                             if (!string.IsNullOrWhiteSpace(keystr) && !string.IsNullOrWhiteSpace(dictionaryImages[keystr]))
                                             {
-                                                if (!string.IsNullOrWhiteSpace(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.ImageUrl)?.TranslatedImagesUrl))
+                                                if (!string.IsNullOrWhiteSpace(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl))
                                                 {
-                                                    cc.Images[i].ImgUrl = imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.ImageUrl).TranslatedImagesUrl;
+                                                    cc.Images[i].ImgUrl = imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.Translate).TranslatedImagesUrl;
                                                 }
                                             }
                                         }
@@ -324,9 +324,9 @@ namespace JSON.GTA.Ali.Views
                                             string keystr = dd.Images[i]?.ImgUrl;
                                             if (!string.IsNullOrWhiteSpace(keystr) && !string.IsNullOrWhiteSpace(dictionaryImages[keystr]))
                                             {
-                                                if (!string.IsNullOrWhiteSpace(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.ImageUrl)?.TranslatedImagesUrl))
+                                                if (!string.IsNullOrWhiteSpace(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl))
                                                 {
-                                                    dd.Images[i].ImgUrl = imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.ImageUrl).TranslatedImagesUrl;
+                                                    dd.Images[i].ImgUrl = imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.Translate).TranslatedImagesUrl;
                                                 }
                                             }
                                         }
@@ -348,9 +348,9 @@ namespace JSON.GTA.Ali.Views
                             string keystr = images[i]?.ImageUri;
                             if (!string.IsNullOrWhiteSpace(keystr) && !string.IsNullOrWhiteSpace(dictionaryImages[keystr]))
                             {
-                                if (!string.IsNullOrWhiteSpace(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.ImageUrl)?.TranslatedImagesUrl))
+                                if (!string.IsNullOrWhiteSpace(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl))
                                 {
-                                    images[i] = AliProductImage.Create(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.ImageUrl).TranslatedImagesUrl);
+                                    images[i] = AliProductImage.Create(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.Translate).TranslatedImagesUrl);
                                     break;
                                 }
                             }
@@ -368,9 +368,9 @@ namespace JSON.GTA.Ali.Views
                             string keystr = img?.Value;
                             if (!string.IsNullOrWhiteSpace(keystr) && !string.IsNullOrWhiteSpace(dictionaryImages[keystr]))
                             {
-                                if (!string.IsNullOrWhiteSpace(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.ImageUrl)?.TranslatedImagesUrl))
+                                if (!string.IsNullOrWhiteSpace(imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl))
                                 {
-                                    img.Value = imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.ImageUrl).TranslatedImagesUrl;
+                                    img.Value = imagesDatas.FirstOrDefault(o => o.InitialImagesUrl == dictionaryImages[keystr] && o.Type == ImagesDataType.Translate).TranslatedImagesUrl;
                                 }
                             }
                         }

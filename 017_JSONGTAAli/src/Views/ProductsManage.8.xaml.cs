@@ -46,7 +46,7 @@ namespace JSON.GTA.Ali.Views
                 DownLoadWatermark.SkuImg,
                 DownLoadWatermark.DescriptionImg,
                 DownLoadWatermark.Watermark,
-                }, DownloadImagesType.Translation);
+                }, DownloadImagesType.TranslationImage);
 
                 // The dialog's confirm and cancel buttons are relabelled for this translation use.
                 DownLoadImages._DetermineConvert("确定");
@@ -99,7 +99,7 @@ namespace JSON.GTA.Ali.Views
                                 if (isTrue == true)
                                 {
                                     MessageBoxHelper.ShowMessage("翻译完成");
-                                    AppContext.ReadData();
+                                    JSON.GTA.AppContext.ReadData();
                                 }
                             }
                             else

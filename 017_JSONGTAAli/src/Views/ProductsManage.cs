@@ -120,7 +120,7 @@ namespace JSON.GTA.Ali.Views
                             {
                                 return ThreadProxy.RunWithTime(9, () =>
                                 {
-                                    AliProduct[] productArray = ProhibitedShieldHelper.CheckMutilSouce(dialog.DataSource, dialog.ProcessMode);
+                                    AliProduct[] productArray = this._viewModel.CheckProhibited(selectedItems, isMultilin);
                                     return productArray;
                                 }, 30);
                             }, delegate(ThreadProxyCallbackResult obj) 
@@ -149,7 +149,7 @@ namespace JSON.GTA.Ali.Views
                                             // Only the product IDs are passed on, so the timed
                                             // publish works from the selected list, not from the
                                             // checked products in obj.Result.
-                                            TaskEngine.AddTask(new GTATask(message, new Action<int[]>(this._viewModel.MutiTimerIntervalPublish), true, true, new object[] { selectedItems.Select(p => p.ID).ToArray() }));
+                                            TaskEngine.AddTask(new GTATask(message, new Action<int[], ProhibitedProcessModes, DateTime, int>(this._viewModel.MutiTimerIntervalPublish), true, true, new object[] { selectedItems.Select(p => p.ID).ToArray(), dialog.ProcessMode, timer.Value, intervalTime.Value }));
                                         }
                                         else
                                         {
@@ -320,7 +320,7 @@ namespace JSON.GTA.Ali.Views
             tasks.Message = "导入成功，可在新增列表内查看！";
             // Only products that converted successfully are reported in the import record. Failed
             // ones are not in listId.
-            CaptureBLL.CreateInstance(this._viewModel.CurrentShop).UploadImportRecord(listId.ToArray());
+            JSON.GTA.CaptureData.Bll.CaptureBLL.CreateInstance(this._viewModel.CurrentShop).UploadImportRecord(listId.ToArray());
         }
 
        
@@ -332,7 +332,7 @@ namespace JSON.GTA.Ali.Views
             {
                 foreach (CaptureProduct item in products)
                 {
-                    item.CaptureType = global::GTA.Collect.Model.CollectBox.ImportType.CaptureProductImport;
+                    item.CaptureType = global::GTA.Collect.Model.Enum.ImportType.Catch;
                 }
                 // Only the first product's URL type picks the route, so a mixed array follows
                 // whatever platform products[0] came from.
@@ -478,7 +478,7 @@ namespace JSON.GTA.Ali.Views
                 ProgressBarHelper.SetProgressMessage(Lang.ProductDetailLoadingMessage, Window.GetWindow(this));
                 // The detail is read from local data, not from the shop, before the bulk
                 // shipping-time editor opens.
-                ThreadProxy.Execute<int[], ReadProductPropertyWays, Action<int, int>, AliProduct[]>(new Func<int[], ReadProductPropertyWays, Action<int, int>, AliProduct[]>(this._viewModel.GetSelectedItemsForDatail), (from p in this._viewModel.GetSelectedItems() select p.ID).ToArray<int>(), ReadProductPropertyWays.Local, null, new Action<ThreadProxyCallbackResult>(this.BatchSKUCallback));
+                ThreadProxy.Execute<int[], ReadProductPropertyWays, Action<int, int>, AliProduct[]>(new Func<int[], ReadProductPropertyWays, Action<int, int>, AliProduct[]>(this._viewModel.GetSelectedItemsForDatail), (from p in this._viewModel.GetSelectedItems() select p.ID).ToArray<int>(), ReadProductPropertyWays.All, null, new Action<ThreadProxyCallbackResult>(this.BatchSKUCallback));
             }
         }
         private void BatchSKUCallback(ThreadProxyCallbackResult obj)
@@ -792,13 +792,13 @@ namespace JSON.GTA.Ali.Views
         /// <returns></returns>
         private void ExportForExcel_product()
         {
-            string templateDirectory = System.IO.Path.Combine(AppContext.CurrentShop.PlatformPath, @"ExcelTemplates\Product");
+            string templateDirectory = System.IO.Path.Combine(JSON.GTA.AppContext.CurrentShop.PlatformPath, @"ExcelTemplates\Product");
             ExportSheet[] sheets = new OrderExportBLL().GetSheets_product();
-            ExportExcelDialog Exportdialog = new ExportExcelDialog(ShopType.AliExpress, sheets, null, templateDirectory, "修改规格属性的数据,必须导出规格属性ID!!", true, true);
+            ExportExcelDialog Exportdialog = new ExportExcelDialog(ShopType.Ali, sheets, null, templateDirectory, "修改规格属性的数据,必须导出规格属性ID!!", true, true);
             Exportdialog.ShowDialog();
             // A missing spec-attribute ID column only brings up a warning. The export still goes
             // on.
-            if (sheets[0].SelectedColumns.FirstOrDefault(o => o.Id == (int)TradeColumn.规格属性Id) == null)
+            if (sheets[0].SelectedColumns.FirstOrDefault(o => o.Id == (int)ProductExcelColumn.Skupriceid) == null)
             {
                 MessageBoxHelper.ShowMessage("修改规格属性的数据,必须导出规格属性ID!!");
             }

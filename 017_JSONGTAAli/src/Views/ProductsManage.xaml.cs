@@ -134,7 +134,7 @@ namespace JSON.GTA.Ali.Views
                         // CommandParameter includes the current category name. For example, a
                         // CommandParameter of "Failure,Cancel" enables the button only while
                         // SelectCategory is Failure or Cancel. Every other button is disabled.
-                        foreach (var item in leftButtonList.Tools)
+                        foreach (ToolButton item in leftButtonList.Tools)
                         {
                             if (item.Tag != null && item.Tag.ToString() == _viewModel.SelectedSearchItem.Tag.ToString())
                             {
@@ -172,7 +172,7 @@ namespace JSON.GTA.Ali.Views
                         // In the normal product view, buttons with a null Tag are always enabled.
                         // Of the tagged buttons, only the "发布选中" group stays enabled, and every
                         // other tagged button is disabled.
-                        foreach (var item in leftButtonList.Tools)
+                        foreach (ToolButton item in leftButtonList.Tools)
                         {
                             if (item.Tag != null)
                             {
@@ -252,7 +252,7 @@ namespace JSON.GTA.Ali.Views
             var item = sender.Sender as MarkItem;
             if (item != null)
             {
-                if (item.Type == MarkItemType.Customize)
+                if (item.Type == MarkItemType.Value)
                 {
                     OnMark(item.Value);
                 }
@@ -645,7 +645,7 @@ namespace JSON.GTA.Ali.Views
             if (window == null)
             {
                 // Only associated shops of type AlibabaInternational are passed in.
-                window = new BatchSkuStock(_viewModel.CurrentShop, AppContext.AssociatedShops.Where(s => s.ShopType == ShopType.AlibabaInternational)?.ToArray(), list, templat);
+                window = new BatchSkuStock(_viewModel.CurrentShop, AppContext.AssociatedShops.Where(s => s.ShopType == ShopType.AliInternational)?.ToArray(), list, templat);
             }
             window.Show();
             window.Activate();
