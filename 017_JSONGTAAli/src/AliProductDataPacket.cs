@@ -79,7 +79,7 @@ namespace JSON.GTA.Ali
             string id = System.Guid.NewGuid().ToString();
             task.Message = "第1/3步，正在获取产品详情……";
 
-            AliProduct[] products = Product.EnsureInstance(currentShop).GetLocalProductsDetail(productList.Select(p => { return p.ID; }).ToArray());
+            AliProduct[] products = Product.EnsureInstance(currentShop).GetLocalProductsDetail(productList.Select(p => { return p.ID; }).ToArray(), ReadProductPropertyWays.All);
             string tempPath = Path.Combine(Path.GetDirectoryName(savePath), id);
             var currenctId = 0;
             try
@@ -104,7 +104,7 @@ namespace JSON.GTA.Ali
                 foreach (AliProduct product in products)
                 {
                     //验证导出产品字段是否开通了分类导出到 3为批量功能验证
-                    if (!GTA.BLL.VerifyHelper.VerifyAli(GTA.API.Contract.Modules.BulkImportExportProducts))
+                    if (!GTA.BLL.VerifyHelper.VerifyAli(GTA.API.Contract.Modules.BulkImportExportProducts, false, true))
                     {
                         status = true;
                         break;
@@ -268,7 +268,7 @@ namespace JSON.GTA.Ali
                             if (cnt > 0)
                             {
                                 //需选择处理方式
-                                bool? result = UserInterfaceFactory.Message.ConfirmYesNoCancel(string.Format("检测到本地存在 <B>{0}</B> 个相同的产品，是否覆盖？", cnt));
+                                bool? result = BasicLibrary.UserInterfaceFactory.Message.ConfirmYesNoCancel(string.Format("检测到本地存在 <B>{0}</B> 个相同的产品，是否覆盖？", cnt));
                                 if (result.HasValue)
                                 {
                                     if (!result.Value)
@@ -297,7 +297,7 @@ namespace JSON.GTA.Ali
                         productGroupBLL.AsyncLoadDatas();
                         for (int i = 0; i < table.Rows.Count; i++)
                         {
-                            if (!GTA.BLL.VerifyHelper.VerifyAli(GTA.API.Contract.Modules.BulkImportExportProducts))
+                            if (!GTA.BLL.VerifyHelper.VerifyAli(GTA.API.Contract.Modules.BulkImportExportProducts, false, true))
                             {
                                 task.Message = "您没有开通该功能，请先购买后在使用。";
                                 return;
@@ -571,7 +571,7 @@ namespace JSON.GTA.Ali
                                         string posterUrl = dataRow[44].ToString();
                                         if (!string.IsNullOrWhiteSpace(mediaId) && !string.IsNullOrWhiteSpace(posterUrl))
                                         {
-                                            product.VideoInfos = new VideoInfo[] { new VideoInfo() { MediaId = mediaId, PosterUrl = posterUrl } };
+                                            product.VideoInfos = new Entity.VideoInfo[] { new Entity.VideoInfo() { MediaId = mediaId, PosterUrl = posterUrl } };
                                         }
                                     }
                                 }
@@ -610,14 +610,14 @@ namespace JSON.GTA.Ali
                                 {
                                     if (dataRow[48] != null)
                                     {
-                                        product.QualificationStruct = JsonConvert.DeserializeObject<CategoryQualification[]>(dataRow[48].ToString());
+                                        product.QualificationStruct = JsonConvert.DeserializeObject<CategoryQualification[]>(dataRow[48].ToString())?.ToList();
                                     }
                                 }
                                 catch
                                 {
                                 }
 
-                                product.LocalState = Entity.LocalState.NoUpload;
+                                product.LocalState = Entity.LocalState.Changed;
 
                                 AliProductItem ali = Product.EnsureInstance(currentShop).SummaryProducts.Where(n => n.ProductId == product.ProductId && product.ProductId.HasValue).FirstOrDefault();
                                 product.OnlineState = ali?.OnlineState;

@@ -286,7 +286,7 @@ namespace JSON.GTA.Ali
             row.CreateCell(36).SetCellValue(mobileDetail);
             row.CreateCell(37).SetCellValue(nationalQuote);
             row.CreateCell(38).SetCellValue(
-                JsonConvert.SerializeObject(product.SubjectList?.Where(o => o.Name != Locale.AliRu_RU.ToString())));
+                JsonConvert.SerializeObject(product.SubjectList?.Where(o => o.Name != "AliRu_RU")));
 
             row.CreateCell(39).SetCellValue(JsonConvert.SerializeObject(this.ImagesMarketConvert(product.MarketImages, directoryImg)));
 
@@ -1094,7 +1094,7 @@ namespace JSON.GTA.Ali
         /// </summary>
         /// <param name="content"></param>
         /// <returns></returns>
-        public string[] GeneratePhotoInfo(string content, string path)
+        public string[] GeneratePhotoInfo(string content, string path = null)
         {
             List<string> photoList = new List<string>();
             if (!string.IsNullOrEmpty(content))
@@ -1488,7 +1488,7 @@ namespace JSON.GTA.Ali
         #endregion
 
         #region
-        public string GetImagesStr(string value, string path)
+        public string GetImagesStr(string value, string path = null)
         {
             if (value == null)
             {
@@ -1605,7 +1605,7 @@ namespace JSON.GTA.Ali
 
                     // The cell count is clamped to the header count so that currentHead[index]
                     // never goes out of range on rows with extra trailing cells.
-                    if (tableRowLen > currentHead.Count) tableRowLen = currentHead.Count;
+                    if (tableRowLen > currentHead.Count) tableRowLen = (short)currentHead.Count;
 
                     if (tableRowLen > 0)
                     {

@@ -92,32 +92,32 @@ namespace JSON.GTA.Ali
 
             // The first column must stay the ID: Import reads its IsCheckBox value as the "update
             // existing products" switch.
-            columns.Add(new ExcelMappingColumn { DisplayName = "产品序号", AttrName = "ID", IsRequired = true , IsCheckBox = true , IsEnable = false ,IsVisible = true});
-            columns.Add(new ExcelMappingColumn { DisplayName = "产品名称", AttrName = "Subject", IsRequired = true, IsCheckBox = false, IsEnable = false, IsVisible = true });
-            columns.Add(new ExcelMappingColumn { DisplayName = "商品图片", AttrName = "ImagesCC", IsRequired = false, IsCheckBox = false, IsEnable = true, IsVisible = true });
-            columns.Add(new ExcelMappingColumn { DisplayName = "产品分类", AttrName = "CategoryId", IsRequired = false, IsCheckBox = false, IsEnable = false, IsVisible = true });
-            columns.Add(new ExcelMappingColumn { DisplayName = "产品分组", AttrName = "GroupIdsCC", IsRequired = false, IsCheckBox = false, IsEnable = false, IsVisible = true });
-            columns.Add(new ExcelMappingColumn { DisplayName = "产品描述", AttrName = "Detail", IsRequired = false, IsCheckBox = false, IsEnable = true, IsVisible = true });
-            columns.Add(new ExcelMappingColumn { DisplayName = "产品手机描述", AttrName = "MobileDetailCC", IsRequired = false, IsCheckBox = false, IsEnable = false, IsVisible = true });
-            columns.Add(new ExcelMappingColumn { DisplayName = "系统属性", AttrName = "PropertyListCC", IsRequired = false, IsCheckBox = false, IsEnable = false, IsVisible = true });
-            columns.Add(new ExcelMappingColumn { DisplayName = "自定义属性", AttrName = "CustomPropertyListCC", IsRequired = false, IsCheckBox = false, IsEnable = false, IsVisible = true });
-            columns.Add(new ExcelMappingColumn { DisplayName = "计量单位", AttrName = "UnitID", IsRequired = false, IsCheckBox = false, IsEnable = false, IsVisible = true });
-            columns.Add(new ExcelMappingColumn { DisplayName = "销售方式", AttrName = "PackageTypeCC", IsRequired = false, IsCheckBox = false, IsEnable = false, IsVisible = true });
-            columns.Add(new ExcelMappingColumn { DisplayName = "每包数量", AttrName = "LotNum", IsRequired = false, IsCheckBox = false, IsEnable = false, IsVisible = true });
-            columns.Add(new ExcelMappingColumn { DisplayName = "零售价", AttrName = "ProductPrice", IsRequired = false, IsCheckBox = false, IsEnable = false, IsVisible = true });
-            columns.Add(new ExcelMappingColumn { DisplayName = "是否支持批发价", AttrName = "IsBulk", IsRequired = false, IsCheckBox = false, IsEnable = false, IsVisible = true });
-            columns.Add(new ExcelMappingColumn { DisplayName = "批发最小数量", AttrName = "BulkOrder", IsRequired = false, IsCheckBox = false, IsEnable = false, IsVisible = true });
-            columns.Add(new ExcelMappingColumn { DisplayName = "批发优惠百分比", AttrName = "BulkDiscount", IsRequired = false, IsCheckBox = false, IsEnable = false, IsVisible = true });
-            columns.Add(new ExcelMappingColumn { DisplayName = "交货时间", AttrName = "DeliveryTimeCC", IsRequired = false, IsCheckBox = false, IsEnable = false, IsVisible = true });
-            columns.Add(new ExcelMappingColumn { DisplayName = "商家编码", AttrName = "SkuCode", IsRequired = false, IsCheckBox = false, IsEnable = false, IsVisible = true });
-            columns.Add(new ExcelMappingColumn { DisplayName = "产品包装后的重量", AttrName = "GrossWeight", IsRequired = false, IsCheckBox = false, IsEnable = false, IsVisible = true });
-            columns.Add(new ExcelMappingColumn { DisplayName = "产品包装尺寸(长)", AttrName = "PackageLength", IsRequired = false, IsCheckBox = false, IsEnable = false, IsVisible = true });
-            columns.Add(new ExcelMappingColumn { DisplayName = "产品包装尺寸(宽)", AttrName = "PackageWidth", IsRequired = false, IsCheckBox = false, IsEnable = false, IsVisible = true });
-            columns.Add(new ExcelMappingColumn { DisplayName = "产品包装尺寸(高)", AttrName = "PackageHeight", IsRequired = false, IsCheckBox = false, IsEnable = false, IsVisible = true });
-            columns.Add(new ExcelMappingColumn { DisplayName = "运费模板", AttrName = "FreightTemplateId", IsRequired = false, IsCheckBox = false, IsEnable = false, IsVisible = true });
-            columns.Add(new ExcelMappingColumn { DisplayName = "有效期", AttrName = "WsValidNum", IsRequired = false, IsCheckBox = false, IsEnable = false, IsVisible = true });
-            columns.Add(new ExcelMappingColumn { DisplayName = "数据来源", AttrName = "Source", IsRequired = false, IsCheckBox = false, IsEnable = false, IsVisible = true });
-            columns.Add(new ExcelMappingColumn { DisplayName = "库存", AttrName = "IpmSkuStock", IsRequired = false, IsCheckBox = false, IsEnable = false, IsVisible = true });
+            columns.Add(new ExcelMappingColumn { DisplayName = "产品序号", AttrName = "ID", IsRequired = true , IsCheckBox = true , IsShowCheckBox = false ,IsEnabled = true});
+            columns.Add(new ExcelMappingColumn { DisplayName = "产品名称", AttrName = "Subject", IsRequired = true, IsCheckBox = false, IsShowCheckBox = false, IsEnabled = true });
+            columns.Add(new ExcelMappingColumn { DisplayName = "商品图片", AttrName = "ImagesCC", IsRequired = false, IsCheckBox = false, IsShowCheckBox = true, IsEnabled = true });
+            columns.Add(new ExcelMappingColumn { DisplayName = "产品分类", AttrName = "CategoryId", IsRequired = false, IsCheckBox = false, IsShowCheckBox = false, IsEnabled = true });
+            columns.Add(new ExcelMappingColumn { DisplayName = "产品分组", AttrName = "GroupIdsCC", IsRequired = false, IsCheckBox = false, IsShowCheckBox = false, IsEnabled = true });
+            columns.Add(new ExcelMappingColumn { DisplayName = "产品描述", AttrName = "Detail", IsRequired = false, IsCheckBox = false, IsShowCheckBox = true, IsEnabled = true });
+            columns.Add(new ExcelMappingColumn { DisplayName = "产品手机描述", AttrName = "MobileDetailCC", IsRequired = false, IsCheckBox = false, IsShowCheckBox = false, IsEnabled = true });
+            columns.Add(new ExcelMappingColumn { DisplayName = "系统属性", AttrName = "PropertyListCC", IsRequired = false, IsCheckBox = false, IsShowCheckBox = false, IsEnabled = true });
+            columns.Add(new ExcelMappingColumn { DisplayName = "自定义属性", AttrName = "CustomPropertyListCC", IsRequired = false, IsCheckBox = false, IsShowCheckBox = false, IsEnabled = true });
+            columns.Add(new ExcelMappingColumn { DisplayName = "计量单位", AttrName = "UnitID", IsRequired = false, IsCheckBox = false, IsShowCheckBox = false, IsEnabled = true });
+            columns.Add(new ExcelMappingColumn { DisplayName = "销售方式", AttrName = "PackageTypeCC", IsRequired = false, IsCheckBox = false, IsShowCheckBox = false, IsEnabled = true });
+            columns.Add(new ExcelMappingColumn { DisplayName = "每包数量", AttrName = "LotNum", IsRequired = false, IsCheckBox = false, IsShowCheckBox = false, IsEnabled = true });
+            columns.Add(new ExcelMappingColumn { DisplayName = "零售价", AttrName = "ProductPrice", IsRequired = false, IsCheckBox = false, IsShowCheckBox = false, IsEnabled = true });
+            columns.Add(new ExcelMappingColumn { DisplayName = "是否支持批发价", AttrName = "IsBulk", IsRequired = false, IsCheckBox = false, IsShowCheckBox = false, IsEnabled = true });
+            columns.Add(new ExcelMappingColumn { DisplayName = "批发最小数量", AttrName = "BulkOrder", IsRequired = false, IsCheckBox = false, IsShowCheckBox = false, IsEnabled = true });
+            columns.Add(new ExcelMappingColumn { DisplayName = "批发优惠百分比", AttrName = "BulkDiscount", IsRequired = false, IsCheckBox = false, IsShowCheckBox = false, IsEnabled = true });
+            columns.Add(new ExcelMappingColumn { DisplayName = "交货时间", AttrName = "DeliveryTimeCC", IsRequired = false, IsCheckBox = false, IsShowCheckBox = false, IsEnabled = true });
+            columns.Add(new ExcelMappingColumn { DisplayName = "商家编码", AttrName = "SkuCode", IsRequired = false, IsCheckBox = false, IsShowCheckBox = false, IsEnabled = true });
+            columns.Add(new ExcelMappingColumn { DisplayName = "产品包装后的重量", AttrName = "GrossWeight", IsRequired = false, IsCheckBox = false, IsShowCheckBox = false, IsEnabled = true });
+            columns.Add(new ExcelMappingColumn { DisplayName = "产品包装尺寸(长)", AttrName = "PackageLength", IsRequired = false, IsCheckBox = false, IsShowCheckBox = false, IsEnabled = true });
+            columns.Add(new ExcelMappingColumn { DisplayName = "产品包装尺寸(宽)", AttrName = "PackageWidth", IsRequired = false, IsCheckBox = false, IsShowCheckBox = false, IsEnabled = true });
+            columns.Add(new ExcelMappingColumn { DisplayName = "产品包装尺寸(高)", AttrName = "PackageHeight", IsRequired = false, IsCheckBox = false, IsShowCheckBox = false, IsEnabled = true });
+            columns.Add(new ExcelMappingColumn { DisplayName = "运费模板", AttrName = "FreightTemplateId", IsRequired = false, IsCheckBox = false, IsShowCheckBox = false, IsEnabled = true });
+            columns.Add(new ExcelMappingColumn { DisplayName = "有效期", AttrName = "WsValidNum", IsRequired = false, IsCheckBox = false, IsShowCheckBox = false, IsEnabled = true });
+            columns.Add(new ExcelMappingColumn { DisplayName = "数据来源", AttrName = "Source", IsRequired = false, IsCheckBox = false, IsShowCheckBox = false, IsEnabled = true });
+            columns.Add(new ExcelMappingColumn { DisplayName = "库存", AttrName = "IpmSkuStock", IsRequired = false, IsCheckBox = false, IsShowCheckBox = false, IsEnabled = true });
 
             return columns;
         }
@@ -144,7 +144,7 @@ namespace JSON.GTA.Ali
             {
                 IList<AliProduct> products = new List<AliProduct>();
 
-                if (JSON.GTA.BLL.VerifyHelper.VerifyAli(JSON.GTA.API.Contract.Modules.BezierProduct))
+                if (JSON.GTA.BLL.VerifyHelper.VerifyAli(JSON.GTA.API.Contract.Modules.BezierProduct, false, true))
                 {
 
                     JSON.GTA.BLL.ImportExcelBLL importExcelBLL = new JSON.GTA.BLL.ImportExcelBLL();
@@ -180,7 +180,7 @@ namespace JSON.GTA.Ali
                             if (newProduct == null || !isUpdateProduct)
                             {
                                 newProduct = productList[i];
-                                newProduct.LocalState = JSON.GTA.Ali.Entity.LocalState.New;
+                                newProduct.LocalState = JSON.GTA.Ali.Entity.LocalState.None;
                                 newProduct.OnlineState = null;
                             }
 

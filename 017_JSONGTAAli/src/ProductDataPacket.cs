@@ -56,7 +56,7 @@ namespace JSON.GTA.Ali
             }
             // Reached when every reader rejects the file; a file locked by another program also
             // ends here, because the checks swallow read errors.
-            UserInterfaceFactory.Message.ShowMessage("暂不支持该数据包或数据文件正在使用！");
+            BasicLibrary.UserInterfaceFactory.Message.ShowMessage("暂不支持该数据包或数据文件正在使用！");
         }
     }
 }

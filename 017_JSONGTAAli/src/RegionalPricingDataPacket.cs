@@ -122,19 +122,19 @@ namespace JSON.GTA.Ali
                 try
                 {
                     //运营模式国家或者地区
-                    NationalQuoteConfigurationType type = NationalQuoteConfigurationType.境外基准;
-                    // An index of 1, 2 or 3 picks the configuration type. Any other value keeps
-                    // 境外基准.
+                    NationalQuoteConfigurationType type = NationalQuoteConfigurationType.Absolute;
+                    // An index of 1, 2 or 3 picks the configuration type. Any other value (0: the
+                    // options window's 直接报价) keeps Absolute.
                     switch (index)
                     {
                         case 1:
-                            type = NationalQuoteConfigurationType.境外基准;
+                            type = NationalQuoteConfigurationType.Percentage;
                             break;
                         case 2:
-                            type = NationalQuoteConfigurationType.不足地区;
+                            type = NationalQuoteConfigurationType.Relative;
                             break;
                         case 3:
-                            type = NationalQuoteConfigurationType.不足国家;
+                            type = NationalQuoteConfigurationType.Absolute;
                             break;
                     }
 
@@ -175,10 +175,10 @@ namespace JSON.GTA.Ali
                         {
                             if (column.ID != 0)
                             {
-                                var tearPro = Product.EnsureInstance(currentShop).GetAndStatisticalProductByLocalId(column.ID);//依据id查询当前产品
+                                var tearPro = BLL.Product.EnsureInstance(currentShop).GetAndStatisticalProductByLocalId(column.ID);//依据id查询当前产品
                                 if (tearPro != null)
                                 {
-                                    tearPro.SelectNationalQuoteType = NationalQuoteType.国家调价;
+                                    tearPro.SelectNationalQuoteType = NationalQuoteType.New;
                                     if (column.SkuPriceList.IsEmptyAndGreaterThanZero())
                                     {
                                         List<string> exitCountryList = new List<string>();//存在的国家列表
@@ -230,7 +230,7 @@ namespace JSON.GTA.Ali
                                                         // 10:1, and Specification_1 takes 30:3. Each line
                                                         // must be "attributeId:valueId" with both parts
                                                         // parsable as long.
-                                                        var spArray = sku.SpecificationID?.Split('\n')?.Reverse()?.Where(p => !string.IsNullOrWhiteSpace(p));//根据价格的sku去分割 去掉空  反向循环
+                                                        var spArray = sku.SpecificationID?.Split('\n')?.AsEnumerable().Reverse()?.Where(p => !string.IsNullOrWhiteSpace(p));//根据价格的sku去分割 去掉空  反向循环
 
                                                         //属性\测试规格1:1111111111\n测试规格2:2222222222\n测试规格3:3333333\n   
                                                         //内容序列 3 2 1
@@ -329,7 +329,7 @@ namespace JSON.GTA.Ali
 
                                         // Each product is saved locally as soon as it is
                                         // processed, before any later row is read.
-                                        Product.EnsureInstance(currentShop).EnsureLocalLatest(tearPro, false, true);
+                                        BLL.Product.EnsureInstance(currentShop).EnsureLocalLatest(tearPro, false, true);
                                         // Products with no price lines are neither saved nor
                                         // counted.
                                         oklist.Add(tearPro.ID.ToString());

@@ -1,4 +1,7 @@
+using System;
+using System.Globalization;
 using System.Linq;
+using JSON.GTA.Exceptions;
 using JSON.GTA.Ali.Entity;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -37,6 +40,55 @@ namespace Ali.Tests
 
                 var properties = bll.GetSysProperties(items.Select(i => i.ID).ToArray());
                 Assert.All(items, item => Assert.Contains(properties[item.ID], p => p.AttrId == 219 && p.AttrValueId == 9442));
+            }
+        }
+    }
+    /// <summary>
+    /// The product page's tool buttons that go to the platform for the selected products (021 Product, as
+    /// ProductsManageViewModel's 延长有效期 and 检索产品 tasks call it): renewing extends each online product's
+    /// offline date by its validity days from the later of now and its current date, and an unknown product
+    /// fails the call; retrieving counts the platform's diagnosis results, skipping unpublished products.
+    /// </summary>
+    [Collection("stand-in")]
+    public class ProductsPageToolTests
+    {
+        private static DateTime OfflineDate(StandIn standIn, long productId)
+        {
+            var product = standIn.Server.GetShop(StandIn.ShopIdentity).Products.Single(p => (long)p["productId"] == productId);
+            return DateTime.ParseExact(((string)product["wsOfflineDate"]).Substring(0, 14), "yyyyMMddHHmmss", CultureInfo.InvariantCulture);
+        }
+
+        [Fact]
+        public void RenewingExtendsTheOfflineDateOfEachSelectedOnlineProduct()
+        {
+            using (var standIn = new StandIn())
+            {
+                var bll = standIn.DownloadProducts(
+                    JObject.Parse("{productId:801,subject:'Cap',productStatusType:'onSelling',wsValidNum:14,wsOfflineDate:'20200101000000000-0800'}"),
+                    JObject.Parse("{productId:802,subject:'Beanie',productStatusType:'onSelling',wsOfflineDate:'20991231000000000-0800'}"));
+
+                Assert.Equal(2, bll.RenewExpire(new long[] { 801, 802 }));
+
+                Assert.InRange(OfflineDate(standIn, 801), DateTime.Now.AddDays(14).AddMinutes(-5), DateTime.Now.AddDays(14).AddMinutes(5));
+                Assert.Equal(new DateTime(2100, 1, 30), OfflineDate(standIn, 802));
+                Assert.Throws<AliApiException>(() => bll.RenewExpire(new long[] { 801, 9999 }));
+                Assert.Equal(new DateTime(2100, 1, 30), OfflineDate(standIn, 802));
+            }
+        }
+
+        [Fact]
+        public void RetrievingCountsTheDiagnosisResultsOfThePublishedProducts()
+        {
+            using (var standIn = new StandIn())
+            {
+                var bll = standIn.DownloadProducts(
+                    JObject.Parse("{productId:811,subject:'Cap',productStatusType:'onSelling',diagnosis:{RetrieveProduct:['passed','freight'],RetrieveProductImages:['noRemind']}}"),
+                    JObject.Parse("{productId:812,subject:'Beanie',productStatusType:'onSelling',diagnosis:{RetrieveProduct:['noPassed','productIdentify']}}"));
+                var items = bll.SummaryProducts.ToList();
+                items.Add(new AliProductItem { ID = 99, Subject = "draft" });
+
+                Assert.Equal(new[] { 1, 1, 0, 1, 0, 1 }, bll.RetrieveProducts(AliDiagnosisType.RetrieveProduct, items.ToArray()));
+                Assert.Equal(new[] { 0, 0, 1, 0, 0, 0 }, bll.RetrieveProducts(AliDiagnosisType.RetrieveProductImages, items.ToArray()));
             }
         }
     }

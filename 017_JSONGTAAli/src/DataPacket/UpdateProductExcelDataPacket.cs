@@ -82,7 +82,7 @@ namespace JSON.GTA.Ali.DataPacket
             List<ExcelMappingColumn> result = new List<ExcelMappingColumn>();
             CustomColumn ccc = new CustomColumn();
             CustomColumns ccs = new CustomColumns();
-            result.Add(new ExcelMappingColumn("本地序号(不可修改)", "ID", canDelete: false, mustMapping: true));
+            result.Add(new ExcelMappingColumn("本地序号(不可修改)", "ID", true, true));
             result.Add(new ExcelMappingColumn("标题", "Subject"));
             result.Add(new ExcelMappingColumn("图片路径", "ImagesCC"));
             result.Add(new ExcelMappingColumn("类目", "CategoryId"));
@@ -113,8 +113,8 @@ namespace JSON.GTA.Ali.DataPacket
             result.Add(new ExcelMappingColumn("规格属性-价格", "Property_Price"));
             result.Add(new ExcelMappingColumn("规格属性-日常促销价", "Property_SkuDiscountPrice"));
             result.Add(new ExcelMappingColumn("规格属性-商家编码", "Property_Sku"));
-            result.Add(new ExcelMappingColumn("规格属性ID(不可修改)", "PricePropertys", canDelete: false, mustMapping: false));
-            result.Add(new ExcelMappingColumn("标识(不可修改)", "Guid", canDelete: false, mustMapping: true));
+            result.Add(new ExcelMappingColumn("规格属性ID(不可修改)", "PricePropertys", false, true));
+            result.Add(new ExcelMappingColumn("标识(不可修改)", "Guid", true, true));
             return result;
         }
 
@@ -168,7 +168,7 @@ namespace JSON.GTA.Ali.DataPacket
                 return;
             }
 
-            string guidPath = Path.Combine(Path.Combine(JSON.GTA.BasicLibrary.AppUtility.ExecPath, "Platforms", "Ali"), "Data", "Guid.txt");
+            string guidPath = Path.Combine(Path.Combine(JSON.GTA.AppUtility.ExecPath, "Platforms", "Ali"), "Data", "Guid.txt");
             // Guid.txt is the local secret that the sheet's identity column is hashed against.
             // Without it, no sheet can be verified.
             if (!File.Exists(guidPath))

@@ -156,9 +156,9 @@ namespace JSON.GTA.Ali.Views
                                 {
                                     // List-box attributes need a value check; other attribute
                                     // types are kept as long as the attribute itself still exists.
-                                    if (_att.AttributeShowTypeValue == AliProductAttributeShowTypes.ListBox)
+                                    if (_att.AttributeShowTypeValue == AliProductAttributeShowTypes.list_box)
                                     {
-                                        System.Collections.ObjectModel.ReadOnlyCollection<AliProductAttributeValue2> values = (_att as AliProductAttribute2ForListBox).Values;
+                                        System.Collections.ObjectModel.ReadOnlyCollection<AliProductAttributeValue2> values = (_att as AliProductAttribute2ForListBox).Values?.AsReadOnly();
                                         // Kept when its value id is still one of the allowed
                                         // values.
                                         if (values!=null && values.Any() && values.Count(v => (v.Id == privateProperty.AttrValueId))>0)

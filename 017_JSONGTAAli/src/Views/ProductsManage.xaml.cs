@@ -331,7 +331,7 @@ namespace JSON.GTA.Ali.Views
                 if (vm != null && vm.Value != null && vm.Value.UpdateTime != productItem.UpdateTime)
                 {
                     productControl.IsUpdate = true;
-                    productControl.UpdateTime = productItem.UpdateTime;
+                    productControl.UpdateTime = productItem.UpdateTime.GetValueOrDefault();
                 }
             }
 
