@@ -17,7 +17,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using JSON.GTA.Ali.Model;
 
 namespace JSON.GTA.Ali.Views
 {
