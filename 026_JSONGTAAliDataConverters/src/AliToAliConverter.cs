@@ -61,7 +61,7 @@ namespace JSON.GTA.Ali.DataConverters
 
         public override int FromShopType
         {
-            get { return (int)ShopType.ALIBABA; }
+            get { return (int)JSON.GTA.API.Contract.ShopType.Ali; }
         }
 
          /// <summary>
@@ -81,7 +81,7 @@ namespace JSON.GTA.Ali.DataConverters
 
         public override int ToShopType
         {
-            get { return (int)ShopType.ALIBABA; }
+            get { return (int)JSON.GTA.API.Contract.ShopType.Ali; }
         }
     }
 }

@@ -21,7 +21,7 @@ namespace JSON.GTA.Ali.DataConverters
         }
         public override int FromShopType
         {
-            get { return (int)ShopType.ALIBABA; }
+            get { return (int)JSON.GTA.API.Contract.ShopType.Ali; }
         }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace JSON.GTA.Ali.DataConverters
         }
         public override int ToShopType
         {
-            get { return (int)ShopType.ALIBABA; }
+            get { return (int)JSON.GTA.API.Contract.ShopType.Ali; }
         }
     }
 }

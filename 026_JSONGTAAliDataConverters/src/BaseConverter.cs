@@ -35,7 +35,7 @@ namespace JSON.GTA.Ali.DataConverters
                 if (cross is AliProduct)
                 {
                     int? shoptype = cross.FromShopType;
-                    if (shoptype != (int)ShopType.ALIBABA || !shoptype.HasValue)
+                    if (shoptype != (int)JSON.GTA.API.Contract.ShopType.Ali || !shoptype.HasValue)
                         currentShopProducts.Add(cross as AliProduct);
                 }
             }
@@ -48,7 +48,7 @@ namespace JSON.GTA.Ali.DataConverters
                 {
                     MappingBLL bll = new MappingBLL();
 
-                    ProductCategory2BLL bll2 = ProductCategory2BLL.CreateInstance(currentShop);
+                    ProductCategory2BLL bll2 = ProductCategory2BLL.CreateInstance((OnlineShop)currentShop);
                     List<MatchCategoryEntity> match = new List<MatchCategoryEntity>();
                     foreach (AliProduct product in currentShopProducts)
                     {

@@ -10,13 +10,9 @@ using JSON.GTA.Plugins;
 namespace JSON.GTA.Ali.DataConverters
 {
     using JSON.GTA.Ali.Entity;
-    using JSON.GTA.Ali.Entity.Options;
     using JSON.GTA.DHGate.Entity;
 
-    using DESCRIPTION_CDATA = JSON.GTA.Ali.Entity.Options.PRODUCT_INFORMATION_INFOS_DESCRIPTION_CDATA;
-    using ProductDataSet = JSON.GTA.Ali.Entity.PRODUCT_PRODUCT_INFO;
     using System.Collections.ObjectModel;
-    using JSON.GTA.Ali.Entity.ReadOnlyOptions;
 
     /// <summary>
     /// Builds an AliProduct from a CNAlibabaProduct, filling fields the source lacks with fixed
@@ -103,7 +99,7 @@ namespace JSON.GTA.Ali.DataConverters
 
             Product.SourceList = ListSource.ToArray();
             // The product records which shop type it was converted from.
-            Product.FromShopType = FromShopType;
+            Product.FromShopType = (JSON.GTA.API.Contract.ShopType)FromShopType;
             return Product;
         }
 

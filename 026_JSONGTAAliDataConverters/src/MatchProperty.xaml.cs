@@ -138,7 +138,7 @@ namespace JSON.GTA.Ali.DataConverters
             {
                 _owner = owner;
                 _currentShop = currentShop;
-                _categoryBLL = ProductCategory2BLL.CreateInstance(_currentShop);
+                _categoryBLL = ProductCategory2BLL.CreateInstance((OnlineShop)_currentShop);
 
                 _productList = productList;
 

@@ -85,7 +85,7 @@ namespace JSON.GTA.Ali.DataConverters
                 };
             }
 
-            aliProduct.FromShopType = FromShopType;
+            aliProduct.FromShopType = (JSON.GTA.API.Contract.ShopType)FromShopType;
             return aliProduct;
         }
 

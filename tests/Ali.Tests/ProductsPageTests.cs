@@ -92,4 +92,36 @@ namespace Ali.Tests
             }
         }
     }
+    /// <summary>
+    /// 026's Taobao-to-AliExpress converter (the cross-platform save plugins' converter): the title becomes the
+    /// keyword without punctuation, the description loses links, e-mail addresses and payment words but keeps
+    /// its pictures, properties become custom properties, and the source link is recorded.
+    /// </summary>
+    public class DataConverterTests
+    {
+        [Fact]
+        public void ATaobaoProductConvertsToAnAliProductWithACleanedDescription()
+        {
+            var source = new JSON.GTA.TaoBao.Entity.TaoBaoProduct
+            {
+                Subject = "Wool hat, warm!",
+                Price = 12.5m,
+                Descrption = "<p>Pay by PayPal: shop@example.com <a href='http://shop.example.com'>more</a></p><img src='http://img.example.com/a.jpg'/>",
+                Source = new Uri("http://item.taobao.com/item.htm?id=1"),
+            };
+            source.Propertys.Add(new JSON.GTA.TaoBao.Entity.Property { Key = "Material", Value = "Wool" });
+
+            var product = (AliProduct)new JSON.GTA.Ali.DataConverters.TaobaoToAliConverter().ConvertFrom(source);
+
+            Assert.Equal("Wool hat warm", product.Keyword);
+            Assert.Equal(12.5, product.ProductPrice);
+            Assert.DoesNotContain("PayPal", product.Detail, StringComparison.OrdinalIgnoreCase);
+            Assert.DoesNotContain("shop@example.com", product.Detail);
+            Assert.DoesNotContain("shop.example.com'", product.Detail);
+            Assert.Contains("http://img.example.com/a.jpg", product.Detail);
+            Assert.Equal("Wool", Assert.Single(product.CustomPropertyList, p => p.Name == "Material").Value);
+            Assert.Equal("http://item.taobao.com/item.htm?id=1", Assert.Single(product.SourceList).Uri);
+            Assert.Equal(JSON.GTA.API.Contract.ShopType.TaoBao, product.FromShopType);
+        }
+    }
 }
