@@ -99,6 +99,14 @@ namespace Ali.Tests
     /// </summary>
     public class DataConverterTests
     {
+        static DataConverterTests()
+        {
+            // product entities may read defaults from the local settings store (Data/Setting.db): create it first
+            System.Threading.Tasks.Task.Run(() => JSON.GTA.AppContext.ExecPath).Wait();
+            if (!System.IO.File.Exists(JSON.GTA.Entity.DatabaseInfo.SettingDB.FullFilePath))
+                new JSON.GTA.DAL.DB.Setting().CreateOrUpgrade();
+        }
+
         [Fact]
         public void ATaobaoProductConvertsToAnAliProductWithACleanedDescription()
         {
