@@ -268,6 +268,14 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// 正在加载……（017 LoadingSearchItem：搜索树中正在加载的占位节点）
+        /// </summary>
+        public static string LoadingSearchItemTag
+        {
+            get { return ResourceManager.GetString("LoadingSearchItemTag", Culture); }
+        }
+
+        /// <summary>
         /// 登录失败。
         /// </summary>
         public static string LoginFailMessage

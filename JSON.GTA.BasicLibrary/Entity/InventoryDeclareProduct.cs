@@ -5,6 +5,13 @@ namespace JSON.GTA.Entity
     /// </summary>
     public class InventoryDeclareProduct
     {
+        /// <summary>
+        /// 还没有报关资料的库存产品（017 ProductCustomInfoInventory 逐项填写）
+        /// </summary>
+        public InventoryDeclareProduct()
+        {
+        }
+
         public InventoryDeclareProduct(string declaredNameCn, string declaredNameEn, decimal? declaredValue, decimal? weight, bool battery,
             string customsCode, bool isLiquid, bool isPureBattery, string name, string positions, decimal? unitCost)
         {
@@ -21,13 +28,13 @@ namespace JSON.GTA.Entity
             UnitCost = unitCost;
         }
 
-        public string DeclaredNameCn { get; private set; }
+        public string DeclaredNameCn { get; set; }
 
-        public string DeclaredNameEn { get; private set; }
+        public string DeclaredNameEn { get; set; }
 
-        public decimal? DeclaredValue { get; private set; }
+        public decimal? DeclaredValue { get; set; }
 
-        public decimal? Weight { get; private set; }
+        public decimal? Weight { get; set; }
 
         /// <summary>
         /// 含电池
@@ -53,14 +60,14 @@ namespace JSON.GTA.Entity
         /// </summary>
         public string Positions { get; private set; }
 
-        public decimal? UnitCost { get; private set; }
+        public decimal? UnitCost { get; set; }
 
         /// <summary>
         /// 库存属性
         /// </summary>
         public string Property { get; private set; }
 
-        public string Remark { get; private set; }
+        public string Remark { get; set; }
     }
 
     /// <summary>

@@ -16,6 +16,8 @@ using System.Text;
 using JSON.GTA.Entity;
 using System.Text.RegularExpressions;
 using System.Xml;
+using LogisticsBLL = JSON.GTA.Ali.BLL.LogisticsBLL;
+using OnlineLogisticsService = JSON.GTA.Entity.Warehouse.OnlineLogisticsService;
 
 namespace JSON.GTA.Ali.ViewModels
 {
@@ -108,7 +110,7 @@ namespace JSON.GTA.Ali.ViewModels
 
                                     //生成操作日志
                                     string msg = "包裹号:" + pack.PacketCode + "提交线上发货成功!";
-                                    operatingRecordClassList.Add(new OperatingRecordClass(pack.TradeOrderId, DateTime.Now, OperatingRecordEnum.提交线上发货, msg));
+                                    operatingRecordClassList.Add(new OperatingRecordClass(pack.TradeOrderId, DateTime.Now, OperatingRecordEnum.CreateOnlineShipping, msg));
                                 }
                                 else
                                 {
@@ -157,18 +159,18 @@ namespace JSON.GTA.Ali.ViewModels
                             // no match, service is null, the dereference throws, and the exception
                             // leaves the rest of Submit.
                             OnlineLogisticsService service = BasicDataBLL.OnlineLogistics.FirstOrDefault(o => o.LogisticsServiceId == pack.WarehouseCarrierService);
-                            loggerInfos.Add(SubmitRecordDataEnum.发货渠道, service.Warehouse + service.LogisticsServiceName);
-                            loggerInfos.Add(SubmitRecordDataEnum.发货类别, "SMT线上发货");
-                            loggerInfos.Add(SubmitRecordDataEnum.取件方式, pack.PickupType.GetDisplayName());
-                            loggerInfos.Add(SubmitRecordDataEnum.发货物流单号, pack.DomesticTrackingNo);
+                            loggerInfos.Add(SubmitRecordDataEnum.LogisticsMode, service.Warehouse + service.LogisticsServiceName);
+                            loggerInfos.Add(SubmitRecordDataEnum.LogisticsCompany, "SMT线上发货");
+                            loggerInfos.Add(SubmitRecordDataEnum.PickupType, pack.PickupType.GetDisplayName());
+                            loggerInfos.Add(SubmitRecordDataEnum.DomesticTrackingNo, pack.DomesticTrackingNo);
                             if (!string.IsNullOrWhiteSpace(pack.DomesticLogisticsCompany))
                             {
-                                loggerInfos.Add(SubmitRecordDataEnum.提交物流公司, pack.DomesticLogisticsCompany);
+                                loggerInfos.Add(SubmitRecordDataEnum.DomesticLogisticsCompany, pack.DomesticLogisticsCompany);
                             }
                             // The refund flag is recorded only for packages flagged NoChinaPost.
                             if (pack.NoChinaPost)
                             {
-                                loggerInfos.Add(SubmitRecordDataEnum.是否退件, pack.IsRefund.GetDisplayName());
+                                loggerInfos.Add(SubmitRecordDataEnum.IsRefund, pack.IsRefund.GetDisplayName());
                             }
                             aliSubmitRecordList.Add(new AliSubmitRecord(pack.TradeOrderId, pack.PacketCode, EmptyTrackingNumber, loggerInfos, DateTime.Now, item.WarehouseOrderId));
 
@@ -326,7 +328,7 @@ namespace JSON.GTA.Ali.ViewModels
                     {
                         //生成操作日志
                         string msg = "包裹号:" + pack.PacketCode + "提交线上发货成功!";
-                        operatingRecordClassList.Add(new OperatingRecordClass(pack.TradeOrderId, DateTime.Now, OperatingRecordEnum.提交线上发货, msg));
+                        operatingRecordClassList.Add(new OperatingRecordClass(pack.TradeOrderId, DateTime.Now, OperatingRecordEnum.CreateOnlineShipping, msg));
                     }
                     catch (Exception ex)
                     {
@@ -403,17 +405,17 @@ namespace JSON.GTA.Ali.ViewModels
                         //记录提交LOG
                         Dictionary<SubmitRecordDataEnum, string> loggerInfos = new Dictionary<SubmitRecordDataEnum, string>();
                         OnlineLogisticsService service = BasicDataBLL.OnlineLogistics.FirstOrDefault(o => o.LogisticsServiceId == pack.WarehouseCarrierService);
-                        loggerInfos.Add(SubmitRecordDataEnum.发货渠道, service.Warehouse + service.LogisticsServiceName);
-                        loggerInfos.Add(SubmitRecordDataEnum.发货类别, "SMT线上发货");
-                        loggerInfos.Add(SubmitRecordDataEnum.取件方式, pack.PickupType.GetDisplayName());
-                        loggerInfos.Add(SubmitRecordDataEnum.发货物流单号, pack.DomesticTrackingNo);
+                        loggerInfos.Add(SubmitRecordDataEnum.LogisticsMode, service.Warehouse + service.LogisticsServiceName);
+                        loggerInfos.Add(SubmitRecordDataEnum.LogisticsCompany, "SMT线上发货");
+                        loggerInfos.Add(SubmitRecordDataEnum.PickupType, pack.PickupType.GetDisplayName());
+                        loggerInfos.Add(SubmitRecordDataEnum.DomesticTrackingNo, pack.DomesticTrackingNo);
                         if (!string.IsNullOrWhiteSpace(pack.DomesticLogisticsCompany))
                         {
-                            loggerInfos.Add(SubmitRecordDataEnum.提交物流公司, pack.DomesticLogisticsCompany);
+                            loggerInfos.Add(SubmitRecordDataEnum.DomesticLogisticsCompany, pack.DomesticLogisticsCompany);
                         }
                         if (pack.NoChinaPost)
                         {
-                            loggerInfos.Add(SubmitRecordDataEnum.是否退件, pack.IsRefund.GetDisplayName());
+                            loggerInfos.Add(SubmitRecordDataEnum.IsRefund, pack.IsRefund.GetDisplayName());
                         }
                         aliSubmitRecordList.Add(new AliSubmitRecord(pack.TradeOrderId, pack.PacketCode, EmptyTrackingNumber, loggerInfos, DateTime.Now, pack.WarehouseOrderId));
                     }
@@ -543,7 +545,7 @@ namespace JSON.GTA.Ali.ViewModels
                 MSOrderBLL orderBLL;
                 // In multiple-shop mode order data is kept per shop. Otherwise a single shared
                 // instance, created with a null shop, holds every shop's orders.
-                if (GTASetting.Current.AliShopModelValue == AliShopModelType.Multiple)
+                if (GTASetting.Current.AliShopModelValue == AliShopModelType.Muilt)
                 {
                     orderBLL = MSOrderBLL.CreateInstance(item.CurrentShop);
                 }

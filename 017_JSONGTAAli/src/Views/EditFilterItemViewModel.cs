@@ -12,6 +12,7 @@ using JSON.GTA.Ali.Entity.Filter;
 using JSON.GTA.Ali.Entity.FilterType;
 using JSON.GTA.BLL;
 using JSON.GTA.Entity;
+using JSON.GTA.Entity.Filter;
 using ConditionKind = JSON.GTA.API.Contract.FilterConditionKinds;
 
 namespace JSON.GTA.Ali.Views

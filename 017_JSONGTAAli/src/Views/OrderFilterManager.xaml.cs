@@ -3,6 +3,7 @@ using JSON.GTA.API.Contract;
 using JSON.GTA.BasicLibrary;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
+using JSON.GTA.Entity.Filter;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -9,6 +9,7 @@ using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
+using JSON.GTA.Entity.Filter;
 
 namespace JSON.GTA.Ali.Views
 {

@@ -19,11 +19,9 @@ using System.Windows.Forms;
 using JSON.GTA.ControlLibrary;
 using Trackers = JSON.Trackers;
 using message = JSON.GTA.ControlLibrary.MessageBoxHelper;
-using ap = JSON.GTA.ApiInvokes.AliInvoke;
 using JSON.GTA.LogisticsFactory;
 using JSON.GTA.BLL;
 
-using EXCM = JSON.GTA.DXBLL.ExpressConfigMappingDXBLL;
 namespace JSON.GTA.Ali.Views
 {
     /// <summary>
