@@ -175,5 +175,68 @@ namespace Ali.Tests
                 }
             }
         }
+
+        [Fact]
+        public void TransferBookingGeneratesTheOnlineDeliveryOfPackagesWithOneLogisticsOrder()
+        {
+            // MSOrderManage's 调仓预约单: orders without an LP number first get their packages'
+            // online-delivery records (MSOrderBLL.GenerateOnlineDelivery) from their logistics
+            // orders; a package whose order has several, none of them its own, is left for the
+            // user to choose.
+            using (var standIn = new StandIn())
+            {
+                long single = 8371, several = 8372;
+                var first = SampleData.Order(single, DateTime.Now.AddDays(-1), "booking buyer", "US", 501, 12.5, 1);
+                first["logisticsOrders"] = new Newtonsoft.Json.Linq.JArray
+                {
+                    new Newtonsoft.Json.Linq.JObject { { "logistics_order_id", 7501 }, { "logistics_status", "wait_warehouse_receive_goods" }, { "international_logistics_num", "TN7501" }, { "lp_number", "LP7501" }, { "channel_code", "CAINIAO_STANDARD" } },
+                };
+                var second = SampleData.Order(several, DateTime.Now.AddDays(-1), "booking buyer2", "US", 502, 8.0, 1);
+                second["logisticsOrders"] = new Newtonsoft.Json.Linq.JArray
+                {
+                    new Newtonsoft.Json.Linq.JObject { { "logistics_order_id", 7502 }, { "logistics_status", "wait_warehouse_receive_goods" }, { "international_logistics_num", "TN7502" }, { "lp_number", "LP7502" } },
+                    new Newtonsoft.Json.Linq.JObject { { "logistics_order_id", 7503 }, { "logistics_status", "wait_warehouse_receive_goods" }, { "international_logistics_num", "TN7503" }, { "lp_number", "LP7503" } },
+                };
+                standIn.Server.AddOrder(StandIn.ShopIdentity, first);
+                standIn.Server.AddOrder(StandIn.ShopIdentity, second);
+                SetAccount(standIn.Shop);
+                UseMessages();
+                try
+                {
+                    var dal = JSON.GTA.Ali.DAL.DALFactory.EnsureInstance.CreateMSOrderDAL();
+                    var orders = new[] { single, several }.Select(id =>
+                    {
+                        var online = OrderQmApi.Current.GetOrderByOrderId(standIn.Shop, id);
+                        online.LocalState = AliOrderLocalState.WaitSend;
+                        Assert.True(dal.AddOrder(standIn.Shop, online));
+                        return online;
+                    }).ToArray();
+                    var bll = MSOrderBLL.CreateInstance(standIn.Shop);
+                    var local = orders.Select(o => bll.GetOrderForLocal(o.OrderID) ?? o).ToArray();
+                    foreach (var order in local)
+                    {
+                        // one package holding the order's products (as the page packs a new order)
+                        var package = new OrderPacketInfo(order) { SendGoodsOperator = SendGoodsOperator.SELLER_SEND_GOODS, PackageCode = order.OrderID + "-1", PackageID = order.OrderID * 10 };
+                        package.PacketOrderProductList = order.OrderProducts.Select(p => new PacketOrderProduct(standIn.Shop, package, p, p.Quantity)).ToArray();
+                        order.OrderPacketInfoList = new[] { package };
+                    }
+
+                    // the first package was booked online before (its delivery record names the logistics order, no LP yet)
+                    Assert.True(new OnlineDeliveryBLL().Save(standIn.Shop, new AliOnlineDelivery(local[0].OrderPacketInfoList[0].PackageID) { WarehouseOrderId = 7501 }));
+
+                    var generated = bll.GenerateOnlineDelivery(local);
+
+                    var packet = Assert.Single(generated.Keys);
+                    Assert.Equal(single, packet.ShipOrder.OrderID);
+                    Assert.Equal("LP7501", packet.OnlineDelivery.LPNumber);
+                    Assert.Equal(7501, packet.OnlineDelivery.WarehouseOrderId);
+                    Assert.Null(local[1].OrderPacketInfoList.Single().OnlineDelivery);
+                }
+                finally
+                {
+                    typeof(JSON.GTA.BasicLibrary.UserInterfaceFactory).GetField("_message", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+                }
+            }
+        }
     }
 }
