@@ -13,6 +13,7 @@ namespace JSON.GTA.Ali.ViewModels
     using JSON.GTA.Entity.Warehouse;
     using OnlineLogisticsService = JSON.GTA.Entity.Warehouse.OnlineLogisticsService;
     using JSON.GTA.Ali.DAL;
+    using BasicDataBLL = JSON.GTA.BLL.BasicDataBLL;
 
     public class WarehouseLogisticsSetterViewModelAliOrder : WarehouseLogisticsSetterViewModel
     {

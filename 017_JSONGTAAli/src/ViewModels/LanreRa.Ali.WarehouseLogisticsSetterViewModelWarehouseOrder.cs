@@ -12,6 +12,8 @@ namespace JSON.GTA.Ali.ViewModels
     using System.Collections.ObjectModel;
     using System.Linq;
     using System.Windows;
+    using LogisticsBLL = JSON.GTA.Ali.BLL.LogisticsBLL;
+    using OnlineLogisticsService = JSON.GTA.Entity.Warehouse.OnlineLogisticsService;
 
     /// <summary>
     /// View model for a batch of warehouse orders: loads shop sender addresses, maps each order's
@@ -250,7 +252,7 @@ namespace JSON.GTA.Ali.ViewModels
                 this.WaitMessage = string.Format("正在分配渠道，请稍后...{0}/{1}", index, count);
 
                 IEnumerable<OnlineLogisticsService> services =
-                    LogisticsQmApi.Current.GetOnlineLogisticsServiceListByOrderId(item.CurrentShop, item.TradeOrderId, item.DeclareWeigth,
+                    LogisticsQmApi.Current.GetOnlineLogisticsServiceListByOrderId(item.CurrentShop, item.TradeOrderId, item.TotalWeight,
                         null, null, null, item.DeclareProducts.Select(o => o.ChildId).ToArray())
                         .Where(s => this.Channels.Contains(c => c == s.LogisticsServiceId));
 

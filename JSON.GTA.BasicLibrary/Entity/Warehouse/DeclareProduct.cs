@@ -215,7 +215,7 @@ namespace JSON.GTA.Entity.Warehouse
         /// 子订单Id
         /// </summary>
         [DataMember]
-        public long ChildId { get; set; }
+        public long? ChildId { get; set; }
 
         [DataMember]
         public string ImageUrl { get; set; }

@@ -36,9 +36,29 @@ namespace JSON.GTA.Entity.Warehouse
 
         public bool IsExpressLogisticsService { get; private set; }
 
+        /// <summary>
+        /// 试算运费的金额（TrialResult 中的数字，如 "CNY 23.50" 为 23.5）；没有试算结果的服务排在最后（double.MaxValue）
+        /// </summary>
+        public double TrialResultMoney
+        {
+            get
+            {
+                var match = System.Text.RegularExpressions.Regex.Match(TrialResult ?? string.Empty, @"\d+(\.\d+)?");
+                return match.Success ? double.Parse(match.Value, System.Globalization.CultureInfo.InvariantCulture) : double.MaxValue;
+            }
+        }
+
+        /// <summary>
+        /// 渠道的显示名：服务名与发货地（如“菜鸟无忧物流-标准(义乌)”）
+        /// </summary>
+        public string ChannelName
+        {
+            get { return string.Format("{0}({1})", LogisticsServiceName, DeliveryAddress); }
+        }
+
         public override string ToString()
         {
-            return string.Format("{0}({1})", LogisticsServiceName, DeliveryAddress);
+            return ChannelName;
         }
     }
 

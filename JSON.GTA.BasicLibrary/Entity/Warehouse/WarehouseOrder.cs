@@ -84,6 +84,17 @@ namespace JSON.GTA.Entity.Warehouse
             set { Set(ref _warehouseCarrierService, value, "WarehouseCarrierService"); }
         }
 
+        private OnlineLogisticsService _selectWarehouseService;
+
+        /// <summary>
+        /// 选中的线上物流服务（WarehouseCarrierService 对应的服务；不在已知服务中时为空）
+        /// </summary>
+        public OnlineLogisticsService SelectWarehouseService
+        {
+            get { return _selectWarehouseService; }
+            set { Set(ref _selectWarehouseService, value, "SelectWarehouseService"); }
+        }
+
         private PickupType _pickupType;
 
         /// <summary>
