@@ -49,10 +49,5 @@ namespace JSON.GTA.Ali.Entity
     	    /// </summary>
     	    [Display(Name = "未知")]
     		unknown=5,
-            /// <summary>
-            /// 全部状态（017 InventoryTemplate 的“全部”：不按状态选产品）
-            /// </summary>
-            [Display(Name = "全部")]
-            AllState = -1,
     	}
 }
