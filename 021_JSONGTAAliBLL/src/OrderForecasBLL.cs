@@ -48,7 +48,7 @@ namespace JSON.GTA.Ali.BLL
             this.Categories = Category.CreateCategories();
             // The pending category is selected by default. First throws if CreateCategories stops
             // including it.
-            this.SelectedCategory = this.Categories.First(item => item.Status == ForecasStatusEnum.待预报);
+            this.SelectedCategory = this.Categories.First(item => item.Status == ForecasStatusEnum.NotForecas);
             this.DeleteTimer();
         }
 
@@ -130,7 +130,7 @@ namespace JSON.GTA.Ali.BLL
                     {
                         var aliForecasRecord = new AliForecasRecord
                         {
-                            ForecasStatus = ForecasStatusEnum.已预报,
+                            ForecasStatus = ForecasStatusEnum.Success,
                             ForecasTime = item.ForecasTime,
                             OrderId = item.OrderId,
                             PacketId = item.PacketId,
@@ -217,7 +217,7 @@ namespace JSON.GTA.Ali.BLL
                         {
                             var record = new AliForecasRecord()
                             {
-                                ForecasStatus = ForecasStatusEnum.待预报,
+                                ForecasStatus = ForecasStatusEnum.NotForecas,
                                 OrderId = string.Join(",", packet.ContainOrders.Keys),
                                 PacketId = packet.PackageCode,
                                 ShopId = order.CurrentShop.ShopId,
@@ -272,7 +272,7 @@ namespace JSON.GTA.Ali.BLL
         {
             // Re-applies the current carrier configs to pending and failed records. Records with
             // no matching config keep their previous carrier values.
-            var waitRecords = Datas.Where(s => s.ForecasStatus != ForecasStatusEnum.已预报);
+            var waitRecords = Datas.Where(s => s.ForecasStatus != ForecasStatusEnum.Success);
             List<JSON.GTA.LogisticsNew.Model.ForecastCompanyConfig> forecastCompanies = JSON.GTA.LogisticsNew.BLL.LogisticsBLL.CreateInstance().ForecastCompanies;
             if (waitRecords != null)
             {
@@ -445,7 +445,7 @@ namespace JSON.GTA.Ali.BLL
                     searceVlaueFilter = this.searceVlaueFilter(item, searceVlaueFilter);
                     if (searceVlaueFilter)
                     {
-                        if (item.ForecasStatus == ForecasStatusEnum.预报失败)
+                        if (item.ForecasStatus == ForecasStatusEnum.Fail)
                         {
                             counts[0]++;
                         }
@@ -533,7 +533,7 @@ namespace JSON.GTA.Ali.BLL
                     // the order up.
                     var args = item.OrderId.Split(',');
                     var shop = AppContext.AssociatedShops.FirstOrDefaultForThread(s => s.ShopId == item.ShopId);
-                    var order = DALFactory.EnsureInstance.CreateMSOrderDAL().GetOrder(shop, JSON.GTA.BLL.MarkBLL.Instance.Items.ToArray(), LogisticsBLL.EnsureInstance().AllLogisticses.ToArray(), args[0].ToInt64());
+                    var order = DALFactory.EnsureInstance.CreateMSOrderDAL().GetOrder(shop, JSON.GTA.BLL.MarkBLL.Instance.Items.ToArray(), LogisticsBLL.EnsureInstance().AllLogisticses.ToArray(), args[0].ToInt64(0));
                     if (order != null)
                     {
                         // For a merged order, the packet is looked up in the owning order instead.
@@ -625,9 +625,9 @@ namespace JSON.GTA.Ali.BLL
                 // Only the first entry of the result dictionary is read. Its key gives success and
                 // its value is stored as the message.
                 item.ErrorMessage = temp.Values.First();
-                item.ForecasStatus = temp.Keys.First() ? ForecasStatusEnum.已预报 : ForecasStatusEnum.预报失败;
+                item.ForecasStatus = temp.Keys.First() ? ForecasStatusEnum.Success : ForecasStatusEnum.Fail;
                 //如果预报成功则记录预报信息
-                if (item.ForecasStatus == ForecasStatusEnum.已预报)
+                if (item.ForecasStatus == ForecasStatusEnum.Success)
                 {
                     // Success is written locally as an update when a record for this packet and
                     // shop exists, or as a new row otherwise. It is then pushed to the server.
@@ -671,11 +671,11 @@ namespace JSON.GTA.Ali.BLL
                 this.Status = name;
                 switch (name)
                 {
-                    case ForecasStatusEnum.待预报:
+                    case ForecasStatusEnum.NotForecas:
                         this.Title = name.GetDisplayName();
                         break;
 
-                    case ForecasStatusEnum.已预报:
+                    case ForecasStatusEnum.Success:
                         this.Title = name.GetDisplayName();
                         break;
                 }
@@ -753,9 +753,9 @@ namespace JSON.GTA.Ali.BLL
             {
                 // The pending tab also lists failed records, which matches how ReCount counts
                 // them.
-                if (this.Status == ForecasStatusEnum.待预报)
+                if (this.Status == ForecasStatusEnum.NotForecas)
                 {
-                    if (order.ForecasStatus == ForecasStatusEnum.预报失败)
+                    if (order.ForecasStatus == ForecasStatusEnum.Fail)
                     {
                         return true;
                     }
@@ -785,8 +785,8 @@ namespace JSON.GTA.Ali.BLL
             {
                 return new Category[]
                 {
-                    new Category(ForecasStatusEnum.待预报),
-                    new Category(ForecasStatusEnum.已预报)
+                    new Category(ForecasStatusEnum.NotForecas),
+                    new Category(ForecasStatusEnum.Success)
                 };
             }
 

@@ -21,7 +21,7 @@ namespace JSON.GTA.Ali.BLL
         /// elsewhere go through Array.IndexOf on OrderRemindCollection.Types, so these two lists
         /// must name the same types.
         /// </summary>
-        private static readonly OrderRemindType[] Types = new OrderRemindType[]{ OrderRemindType.WaitingPay, OrderRemindType.PartfinFunds, OrderRemindType.AlreadyPay, OrderRemindType.OrdersNotReceived, OrderRemindType.ToBeShipped, OrderRemindType.WaitingSendGoods };
+        private static readonly OrderRemindType[] Types = new OrderRemindType[]{ OrderRemindType.Abnormal, OrderRemindType.WaitSendForOneDays, OrderRemindType.SalesReturn, OrderRemindType.WaitSendForThreeDays, OrderRemindType.WaitSendFor24Hours, OrderRemindType.AllWaitSend };
         public OrderRemindBLL(OnlineShop[] shops = null, List<AliOrder> orders = null)
         {
             this._shops = shops;
@@ -102,7 +102,7 @@ namespace JSON.GTA.Ali.BLL
                             // _filePath is switched to each shop's own cache file. After this loop
                             // it points at the last authorized shop's file, and a later SaveDatas
                             // writes there.
-                            this._filePath = System.IO.Path.Combine(shop.GetShopDBPath(), "OrderRemind.dat");
+                            this._filePath = System.IO.Path.Combine(shop.GetShopDBPath(true), "OrderRemind.dat");
                             OrderRemindCollection orderReminds = this.ReadDatas();
                             if (orderReminds != null)
                             {
@@ -136,10 +136,10 @@ namespace JSON.GTA.Ali.BLL
                     // "Today" is taken as UTC minus seven hours. Pay times are compared against
                     // this shifted clock rather than local time.
                     var toDayUniversalTime = nowTime.ToUniversalTime().AddHours(-7);
-                    int waitSendGoodsIndex = Array.IndexOf(OrderRemindCollection.Types, OrderRemindType.WaitingSendGoods);
-                    int closeScheduledIndex = Array.IndexOf(OrderRemindCollection.Types, OrderRemindType.ToBeShipped);
-                    int threeDayAfterIndex = Array.IndexOf(OrderRemindCollection.Types, OrderRemindType.OrdersNotReceived);
-                    int oneDayAfterIndex = Array.IndexOf(OrderRemindCollection.Types, OrderRemindType.PartfinFunds);
+                    int waitSendGoodsIndex = Array.IndexOf(OrderRemindCollection.Types, OrderRemindType.AllWaitSend);
+                    int closeScheduledIndex = Array.IndexOf(OrderRemindCollection.Types, OrderRemindType.WaitSendFor24Hours);
+                    int threeDayAfterIndex = Array.IndexOf(OrderRemindCollection.Types, OrderRemindType.WaitSendForThreeDays);
+                    int oneDayAfterIndex = Array.IndexOf(OrderRemindCollection.Types, OrderRemindType.WaitSendForOneDays);
                     if (orders != null && orders.Any())
                     {
                         for (int i = 0; i < orders.Count; i++)
@@ -403,7 +403,7 @@ namespace JSON.GTA.Ali.BLL
             IOrderApi api = OrderQmApi.Current;
             for (int i = 1; i <= totalPage; i++)
             {
-                AliOrder[] ordersInPage = api.GetOrderList(shop, dtStart, dtEnd, AliOrderState.WaitingSelleSendGoods, out totalPage, i);
+                AliOrder[] ordersInPage = api.GetOrderList(shop, dtStart, dtEnd, AliOrderState.WAIT_SELLER_SEND_GOODS, out totalPage, i);
                 foreach (var item in ordersInPage)
                 {
                     if (!orders.Contains(o => { return o.OrderID == item.OrderID; }))
@@ -417,7 +417,7 @@ namespace JSON.GTA.Ali.BLL
             // was 0, the second state is not queried. Progress here covers 80 to 90 percent.
             for (int i = 1; i <= totalPage; i++)
             {
-                AliOrder[] ordersInPage = api.GetOrderList(shop, dtStart, dtEnd, AliOrderState.FundsProvisionalPayment, out totalPage, i);
+                AliOrder[] ordersInPage = api.GetOrderList(shop, dtStart, dtEnd, AliOrderState.RISK_CONTROL, out totalPage, i);
                 foreach (var item in ordersInPage)
                 {
                     if (!orders.Contains(o => { return o.OrderID == item.OrderID; }))
@@ -460,7 +460,7 @@ namespace JSON.GTA.Ali.BLL
                     curIndex += orderCount;
                     enumer = orders.Skip(allSkip).Take(orderCount);
 
-                    aliOrderss.AddRange(api.BatchGetOrderByIds(shop, enumer.ToArray()).ToList());
+                    aliOrderss.AddRange(api.BatchGetOrderByIds(shop, enumer.Select(o => o.OrderID).ToArray()).ToList());
                 }
 
                 // The batch results are deduplicated again by order id before returning.
@@ -561,14 +561,14 @@ namespace JSON.GTA.Ali.BLL
                     orders[i] = new List<AliOrder>();
                 }
                 var toDayUniversalTime = DateTime.Now.ToUniversalTime().AddHours(-7);
-                int waitSendGoodsIndex = Array.IndexOf(OrderRemindCollection.Types, OrderRemindType.WaitingSendGoods);
-                int closeScheduledIndex = Array.IndexOf(OrderRemindCollection.Types, OrderRemindType.ToBeShipped);
-                int threeDayAfterIndex = Array.IndexOf(OrderRemindCollection.Types, OrderRemindType.OrdersNotReceived);
-                int oneDayAfterIndex = Array.IndexOf(OrderRemindCollection.Types, OrderRemindType.PartfinFunds);
+                int waitSendGoodsIndex = Array.IndexOf(OrderRemindCollection.Types, OrderRemindType.AllWaitSend);
+                int closeScheduledIndex = Array.IndexOf(OrderRemindCollection.Types, OrderRemindType.WaitSendFor24Hours);
+                int threeDayAfterIndex = Array.IndexOf(OrderRemindCollection.Types, OrderRemindType.WaitSendForThreeDays);
+                int oneDayAfterIndex = Array.IndexOf(OrderRemindCollection.Types, OrderRemindType.WaitSendForOneDays);
                 // The index names differ from their types: WaitingPay collects the first set of
                 // logistics states, and AlreadyPay collects the second.
-                int alreadyPayIndex = Array.IndexOf(OrderRemindCollection.Types, OrderRemindType.WaitingPay);
-                int orderedIndex = Array.IndexOf(OrderRemindCollection.Types, OrderRemindType.AlreadyPay);
+                int alreadyPayIndex = Array.IndexOf(OrderRemindCollection.Types, OrderRemindType.Abnormal);
+                int orderedIndex = Array.IndexOf(OrderRemindCollection.Types, OrderRemindType.SalesReturn);
 
                 var aliOrders = GetAllSendOrders(shop);
                 var logisticsInformation = GetLogisticsInfo(shop);
@@ -685,7 +685,7 @@ namespace JSON.GTA.Ali.BLL
             {
                 if (shop.Authrized)
                 {
-                    this._filePath = System.IO.Path.Combine(shop.GetShopDBPath(), "OrderRemind.dat");
+                    this._filePath = System.IO.Path.Combine(shop.GetShopDBPath(true), "OrderRemind.dat");
                     OrderRemindCollection orderReminds = this.ReadDatas();
                     if (orderReminds != null)
                     {

@@ -92,6 +92,14 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// 正在更新店铺 {0} 的订单提醒（{1}%）
+        /// </summary>
+        public static string UpdateOrderRemindProgress
+        {
+            get { return ResourceManager.GetString("UpdateOrderRemindProgress", Culture); }
+        }
+
+        /// <summary>
         /// 只能输入英文字符
         /// </summary>
         public static string OnlyEnglishCharactersMessage

@@ -76,6 +76,7 @@ namespace AliExpressServer
             AddIssueRoutes();
             AddQimenProductRoutes();
             AddLogisticsRoutes();
+            AddHandoverRoutes();
         }
 
         /// <summary>
@@ -139,6 +140,7 @@ namespace AliExpressServer
                     LoadOrderData(GetShop(item.Name), item.Value);
                     LoadMarketingData(GetShop(item.Name), item.Value);
                     LoadIssueData(GetShop(item.Name), item.Value);
+                    LoadHandoverData(GetShop(item.Name), item.Value);
                 }
             }
         }

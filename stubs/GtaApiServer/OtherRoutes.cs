@@ -33,6 +33,8 @@ namespace GtaApiServer
             Route("Logistics/SetEnableRule", (s, a) => Set(s.Table("channelRules"), "SeqId", a["id"], "IsEnable", a["isEnable"]));
             Route("Logistics/UpdateRulePriority", (s, a) => a["rules"].Select((r, i) => Set(s.Table("channelRules"), "SeqId", r["SeqId"], "Priority", i + 1)).ToList().All(ok => ok));
             Route("Logistics/GetForecasRecords", (s, a) => Page(s.Table("forecasRecords").Where(r => (DateTime)r["ForecasTime"] >= (DateTime)a["startTime"]), a));
+            Route("Background/GetSms", (s, a) => Find(s.Table("settings"), "Key", "Background.Sms")?["Content"]);
+            Route("Background/SetSms", (s, a) => { Delete(s.Table("settings"), "Key", "Background.Sms"); return Add(s.Table("settings"), new JObject { ["Key"] = "Background.Sms", ["Content"] = a["setting"] }); });
             Route("Logistics/SaveForecasRecords", (s, a) => { s.Table("forecasRecords").AddRange(a["records"].Select(r => (JObject)r.DeepClone())); return true; });
             Route("LogisticsAccounts/SaveSetting", (s, a) => { Delete(s.Table("settings"), "Key", a["key"]); return Add(s.Table("settings"), new JObject { ["Key"] = a["key"], ["Content"] = a["content"] }); });
             Route("LogisticsAccounts/GetSetting", (s, a) => Find(s.Table("settings"), "Key", a["key"])?["Content"]);

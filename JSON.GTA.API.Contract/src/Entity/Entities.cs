@@ -239,7 +239,7 @@ namespace JSON.GTA.API.Contract.Entity
     {
         public int ShopId { get; set; }
 
-        public long OrderId { get; set; }
+        public string OrderId { get; set; }
 
         public string PacketId { get; set; }
 
