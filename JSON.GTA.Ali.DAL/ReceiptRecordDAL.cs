@@ -20,6 +20,14 @@ namespace JSON.GTA.Ali.DAL
     {
         internal const string Script = "JSON.GTA.Ali.DAL.ReceiptRecord.txt";
 
+        /// <summary>
+        /// 交接单按会员分开；没有登录的会员时为 0
+        /// </summary>
+        private static int MemberId
+        {
+            get { return AppContext.OnlineAccount == null ? 0 : AppContext.MemberId; }
+        }
+
         private readonly string _connectionString;
 
         public ReceiptRecordDAL()
@@ -45,7 +53,7 @@ namespace JSON.GTA.Ali.DAL
                         aliReceiptRecord.CreateTime = DateTime.Now;
                     var row = ToRow(aliReceiptRecord);
                     if (aliReceiptRecord.Number == 0)
-                        aliReceiptRecord.Number = Convert.ToInt32(Db.Scalar(connection, "SELECT IFNULL(MAX([Number]), 0) + 1 FROM [ReceiptRecord] WHERE [MemberID] = @MemberID", new { MemberID = AppContext.MemberId }, transaction));
+                        aliReceiptRecord.Number = Convert.ToInt32(Db.Scalar(connection, "SELECT IFNULL(MAX([Number]), 0) + 1 FROM [ReceiptRecord] WHERE [MemberID] = @MemberID", new { MemberID = MemberId }, transaction));
                     row["Number"] = aliReceiptRecord.Number;
                     aliReceiptRecord.Id = (int)Db.InsertRow(connection, "ReceiptRecord", row, transaction);
                     SavePackages(connection, aliReceiptRecord, transaction);
@@ -81,7 +89,7 @@ namespace JSON.GTA.Ali.DAL
             using (var connection = Db.Open(_connectionString, Script))
             {
                 var receipts = new List<AliReceiptRecord>();
-                foreach (DataRow row in Db.Query(connection, "SELECT * FROM [ReceiptRecord] WHERE [MemberID] = @MemberID ORDER BY [Id] DESC", new { MemberID = AppContext.MemberId }).Rows)
+                foreach (DataRow row in Db.Query(connection, "SELECT * FROM [ReceiptRecord] WHERE [MemberID] = @MemberID ORDER BY [Id] DESC", new { MemberID = MemberId }).Rows)
                     receipts.Add(FromRow(row));
                 var packages = Db.Query(connection, "SELECT [ReceiptId], [Id], [Data] FROM [PackageRecord] ORDER BY [Id]", null).Rows.Cast<DataRow>()
                     .GroupBy(r => Db.Long(r, "ReceiptId"))
@@ -173,7 +181,7 @@ namespace JSON.GTA.Ali.DAL
             var domestic = value.WlbDomesticLogistic;
             return new Dictionary<string, object>
             {
-                { "MemberID", AppContext.MemberId },
+                { "MemberID", MemberId },
                 { "HandoverOrderId", handover == null ? (object)null : handover.HandoverOrderId },
                 { "HandoverContentCode", handover == null ? null : handover.HandoverContentCode },
                 { "HandoverContentId", handover == null ? (object)null : handover.HandoverContentId },

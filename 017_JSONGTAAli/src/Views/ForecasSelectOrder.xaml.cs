@@ -13,6 +13,7 @@ using System.Windows;
 using System.Windows.Documents;
 using JSON.GTA.API.Contract.Entity;
 using Willv.Logistics.Sdk.Enums;
+using LogisticsBLL = JSON.GTA.LogisticsNew.BLL.LogisticsBLL;
 
 namespace JSON.GTA.Ali.Views
 {
@@ -214,7 +215,7 @@ namespace JSON.GTA.Ali.Views
                 {
                     _selectCompany = value;
                     OnPropertyChanged("SelectCompany");
-                    if (value != LogisticsCompanyEnum.未知)
+                    if (value != LogisticsCompanyEnum.Unknown)
                     {
                         GetAccounts();
                     }
@@ -297,7 +298,7 @@ namespace JSON.GTA.Ali.Views
                         // two orders "A" and "B" give "A,B".
                         aliFs.Add(new AliForecasRecord()
                         {
-                            ForecasStatus = ForecasStatusEnum.未提交,
+                            ForecasStatus = ForecasStatusEnum.NotForecas,
                             OrderId = string.Join(",", packet.ContainOrders.Keys),
                             PacketId = packet.PackageCode,
                             ShopId = item.CurrentShop.ShopId,
@@ -376,7 +377,7 @@ namespace JSON.GTA.Ali.Views
                         }
                         break;
                     case "SelectCompany":
-                        if (this.SelectCompany == LogisticsCompanyEnum.未知)
+                        if (this.SelectCompany == LogisticsCompanyEnum.Unknown)
                         {
                             return "请选择一个要预报的物流公司！";
                         }

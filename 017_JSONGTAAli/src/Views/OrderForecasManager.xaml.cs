@@ -9,6 +9,7 @@ using JSON.GTA.Ali.BLL;
 using JSON.GTA.ComponentModel;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Ali.Entity;
+using LogisticsBLL = JSON.GTA.LogisticsNew.BLL.LogisticsBLL;
 
 namespace JSON.GTA.Ali.Views
 {
@@ -296,7 +297,7 @@ namespace JSON.GTA.Ali.Views
                     // ForecasRecords is read again after the submit, so this uses whatever is
                     // selected at that moment; rows setForecastCompany marked failed count here
                     // too.
-                    var forecasRecordS = this.ForecasRecords.Where(s => s.ForecasStatus == ForecasStatusEnum.failed);
+                    var forecasRecordS = this.ForecasRecords.Where(s => s.ForecasStatus == ForecasStatusEnum.Fail);
                     // The hint and the refresh appear only when failures exist, so a fully
                     // successful resubmit leaves the list unrefreshed.
                     if (forecasRecordS != null && forecasRecordS.Any())
@@ -351,7 +352,7 @@ namespace JSON.GTA.Ali.Views
                             item.LogisticsAccountId = dialog.SelectAccountId;
                             // A supported target resets the status to Manual and clears any
                             // earlier error, so the record can be submitted again.
-                            item.ForecasStatus = ForecasStatusEnum.Manual;
+                            item.ForecasStatus = ForecasStatusEnum.NotForecas;
                             item.ErrorMessage = string.Empty;
                         }
                         else
@@ -363,7 +364,7 @@ namespace JSON.GTA.Ali.Views
                             item.TargeLogisticsComplany = null;
                             item.TargeLogisticsComplanyCode = null;
                             item.LogisticsAccountId = 0;
-                            item.ForecasStatus = ForecasStatusEnum.failed;
+                            item.ForecasStatus = ForecasStatusEnum.Fail;
                         }
                     }
                     else
@@ -375,7 +376,7 @@ namespace JSON.GTA.Ali.Views
                         item.TargeLogisticsComplany = null;
                         item.TargeLogisticsComplanyCode = null;
                         item.LogisticsAccountId = 0;
-                        item.ForecasStatus = ForecasStatusEnum.failed;
+                        item.ForecasStatus = ForecasStatusEnum.Fail;
                     }
                 }
             }

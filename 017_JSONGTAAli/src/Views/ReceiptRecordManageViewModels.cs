@@ -198,7 +198,7 @@ namespace JSON.GTA.Ali.Views
                 List<OnlineShop> onlineShopsList = new List<OnlineShop>();
                 // The placeholder shop uses a fixed identity and nickname "请选择" so it can be told
                 // apart from real shops.
-                onlineShopsList.Add(new OnlineShop(99999999, ShopType.Taobao, "-1") { Nickname = "请选择" });
+                onlineShopsList.Add(new OnlineShop(99999999, ShopType.TaoBao, "-1") { Nickname = "请选择" });
                 List<CaiNiaoHandoverType> caiNiaoHandoverTypes = new List<CaiNiaoHandoverType>();
                 caiNiaoHandoverTypes.Add(CaiNiaoHandoverType.FullManinland);
                 List<string> transferOfWarehouses = new List<string>();

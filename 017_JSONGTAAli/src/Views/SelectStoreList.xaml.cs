@@ -29,7 +29,7 @@ namespace JSON.GTA.Ali.Views
             InitializeComponent();
             // Only displayed, authorized WorldFirst shops are listed. _shops keeps this full set
             // even while the list is filtered.
-            shops.ItemsSource = _shops = AppContext.AssociatedShops.Where(s => s.IsDisplay && s.Authrized && s.ShopType == JSON.GTA.API.Contract.ShopType.WorldFirst).ToArray();
+            shops.ItemsSource = _shops = AppContext.AssociatedShops.Where(s => s.IsDisplay && s.Authrized && s.ShopType == JSON.GTA.API.Contract.ShopType.Ali).ToArray();
             selectshops();
 
             // 设置仓库发货预警

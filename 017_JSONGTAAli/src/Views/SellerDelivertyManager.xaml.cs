@@ -2,6 +2,7 @@ using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Views.Warehouse;
 using JSON.GTA.API.Contract;
 using JSON.GTA.ControlLibrary;
+using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
@@ -388,7 +389,7 @@ namespace JSON.GTA.Ali.Views
         private void OnMark(object originalSource, bool isException, MarkType markType)
         {
             var markItem = ((FrameworkElement)originalSource).Tag as MarkItem;
-            if (markItem.Type == MarkItemType.Action)
+            if (markItem.Type == MarkItemType.Edit)
             {
                 MarkView.ShowDialog(Window.GetWindow(this), markType);
             }
@@ -404,15 +405,15 @@ namespace JSON.GTA.Ali.Views
                 viewModel.WaitMessage = lang.WaitingUpdateMarkMessage;
                 ThreadProxy.Execute<Entity.AliOrder[], MarkItem, bool, object[]>((_items, _mark, _isException) =>
                 {
-                    if (_mark.Type == MarkItemType.AddMark)
+                    if (_mark.Type == MarkItemType.Mark)
                     {
                         return new object[] { viewModel.OrderBLL.AddMark(_items, new MemberMark[] { _mark.Parent.Value }), _items };
                     }
-                    else if (_mark.Type == MarkItemType.RemoveMark)
+                    else if (_mark.Type == MarkItemType.Cancel)
                     {
                         return new object[] { viewModel.OrderBLL.RemoveMark(_items, _mark.Parent.Value), _items };
                     }
-                    else if (_mark.Type == MarkItemType.RemoveAllMark)
+                    else if (_mark.Type == MarkItemType.CancelAll)
                     {
                         return new object[] { viewModel.OrderBLL.RemoveAllMark(_items, _isException), _items };
                     }
@@ -469,7 +470,7 @@ namespace JSON.GTA.Ali.Views
                     foreach (var item in items)
                     {
                         viewModel.CurrentInput = item.Item1;
-                        if (viewModel.GetPackage(item.Item1, item.Item2, hasMarks: true))
+                        if (viewModel.GetPackage(item.Item1, item.Item2, isExcel: true))
                         {
                             this.listView.ScrollIntoView(viewModel.CurrentData);
                         }

@@ -148,7 +148,7 @@ namespace JSON.GTA.Ali.Views
         /// </summary>
         public ScanningType[] ScanningTypes
         {
-            get { return new ScanningType[] { ScanningType.PackageCode, ScanningType.TrackingNumber }; }
+            get { return new ScanningType[] { ScanningType.包裹号, ScanningType.物流单号 }; }
         }
         bool _isScanning;
         public bool IsScanning
@@ -344,15 +344,15 @@ namespace JSON.GTA.Ali.Views
                         // matched.
                         if (Config.UseLocalState)
                         {
-                            packetInfo = Config.SelectScanningType == ScanningType.TrackingNumber
-                                 ? OrderBLL.FindPacketByTrackingNumber(currentInput, AliOrderLocalState.已打印标签)
-                                 : OrderBLL.FindPacketByPackageCode(currentInput, AliOrderLocalState.已打印标签);
+                            packetInfo = Config.SelectScanningType == ScanningType.物流单号
+                                 ? OrderBLL.FindPacketByTrackingNumber(currentInput, AliOrderLocalState.PackDelivery)
+                                 : OrderBLL.FindPacketByPackageCode(currentInput, AliOrderLocalState.PackDelivery);
                         }
                         else
                         {
-                            packetInfo = Config.SelectScanningType == ScanningType.TrackingNumber
-                                ? OrderBLL.FindPacketByTrackingNumber(currentInput)
-                                : OrderBLL.FindPacketByPackageCode(currentInput);
+                            packetInfo = Config.SelectScanningType == ScanningType.物流单号
+                                ? OrderBLL.FindPacketByTrackingNumber(currentInput, null)
+                                : OrderBLL.FindPacketByPackageCode(currentInput, null);
                         }
                         double weightNum;
                         if (packetInfo == null)
@@ -361,7 +361,7 @@ namespace JSON.GTA.Ali.Views
                            // are accepted only for the CAINIAO_STANDARD logistics service.
                            if(currentInput.Contains("LP"))
                             {
-                                var findPacket =  OrderBLL.FindPacketByLPNumber(currentInput);
+                                var findPacket =  OrderBLL.FindPacketByLPNumber(currentInput, null);
                                 if (findPacket!=null)
                                 {
                                     if (findPacket.Logistics?.ServiceName == "CAINIAO_STANDARD")
@@ -443,7 +443,7 @@ namespace JSON.GTA.Ali.Views
         /// </summary>
         public void AnewSubmit()
         {
-            var anewSubmits = Datas.Where(s => s.DeliveryResult != DelivertyStatus.Successful && s.OrderPacket != null);
+            var anewSubmits = Datas.Where(s => s.DeliveryResult != DelivertyStatus.DelivertySuccess && s.OrderPacket != null);
             DeliveryManager.Delivery(anewSubmits.ToList(), Config, true);
         }
 
