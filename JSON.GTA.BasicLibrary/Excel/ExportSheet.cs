@@ -16,6 +16,30 @@ namespace JSON.GTA.Excel
     /// </summary>
     public class ExportSheet
     {
+        /// <summary>
+        /// 在 startRow 处插入 rowCount 行（其下的行下移），新行的行高与各列样式取自 sourceRow
+        /// </summary>
+        public static void MyInsertRow(ISheet sheet, int startRow, int rowCount, IRow sourceRow)
+        {
+            if (sheet == null)
+                throw new ArgumentNullException("sheet");
+            if (sheet.LastRowNum >= startRow)
+                sheet.ShiftRows(startRow, sheet.LastRowNum, rowCount, true, false);
+            for (int i = 0; i < rowCount; i++)
+            {
+                IRow row = sheet.CreateRow(startRow + i);
+                if (sourceRow == null)
+                    continue;
+                row.Height = sourceRow.Height;
+                for (int c = Math.Max((int)sourceRow.FirstCellNum, 0); c < sourceRow.LastCellNum; c++)
+                {
+                    ICell source = sourceRow.GetCell(c);
+                    if (source != null)
+                        row.CreateCell(c).CellStyle = source.CellStyle;
+                }
+            }
+        }
+
         public ExportSheet(ExportDataSource dataSouece, IEnumerable<ExportColumn> columns)
         {
             DataSouece = dataSouece;

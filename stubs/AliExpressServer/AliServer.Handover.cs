@@ -88,7 +88,7 @@ namespace AliExpressServer
             var handover = FindHandover(shop, "handover_content_code", Get(parameters, "handover_content_code"));
             var bags = (JArray)handover["slave_bigbags"];
             for (long i = 0; i < Long(parameters, "number"); i++)
-                bags.Add(new JObject { { "order_code", handover["handover_content_code"] + "-" + (bags.Count + 1) }, { "status", "committed" } });
+                bags.Add(new JObject { { "order_code", handover["handover_content_code"] + "-" + (bags.Count + 1) }, { "order_content_id", handover["handover_content_id"] }, { "status", "committed" } });
             return new JObject { { "success", true } };
         }
 

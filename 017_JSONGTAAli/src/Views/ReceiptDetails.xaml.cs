@@ -32,10 +32,10 @@ namespace JSON.GTA.Ali.Views
             // it.
             switch (aliReceiptRecord.State)
             {
-                case CaiNiaoHandoverBigPackState.已到达:
-                case CaiNiaoHandoverBigPackState.已提交:
-                case CaiNiaoHandoverBigPackState.已转交:
-                case CaiNiaoHandoverBigPackState.已送达:
+                case CaiNiaoHandoverBigPackState.arrived:
+                case CaiNiaoHandoverBigPackState.committed:
+                case CaiNiaoHandoverBigPackState.pickup:
+                case CaiNiaoHandoverBigPackState.signed_normal:
 
                     Cancel.Visibility = Visibility.Visible;
                     break;

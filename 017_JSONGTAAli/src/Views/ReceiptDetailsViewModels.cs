@@ -119,15 +119,15 @@ namespace JSON.GTA.Ali.Views
             }
             switch ((ReceiptExcelColumn)column.Id)
             {
-                case ReceiptExcelColumn.LPLNumber:
+                case ReceiptExcelColumn.FullOrderCode:
                     return new ExcelColumn<PackageRecord>(column, (o) => o.OrderNumber);
-                case ReceiptExcelColumn.TrackingNumber:
+                case ReceiptExcelColumn.LPLNumber:
                     return new ExcelColumn<PackageRecord>(column, (o) => o.LPLNumber);
-                case ReceiptExcelColumn.Id:
+                case ReceiptExcelColumn.PackagerID:
                     return new ExcelColumn<PackageRecord>(column, (o) => o.PackagerID);
-                case ReceiptExcelColumn.PhoneNumber:
+                case ReceiptExcelColumn.TransferOfWarehouse:
                     return new ExcelColumn<PackageRecord>(column, (o) => o.TransferOfWarehouse);
-                case ReceiptExcelColumn.RecipientName:
+                case ReceiptExcelColumn.CurrentShop:
                     return new ExcelColumn<PackageRecord>(column, (o) => o.CurrentShop.ToString());
                 default:
                     return null;

@@ -128,7 +128,7 @@ namespace JSON.GTA.Ali.Views
 		{
 			// Reloads only when the selected item converts to a known CaiNiaoHandoverType. 未知 or
 			// an item that cannot be converted leaves the list as it is.
-			if(ConvertExt.ToEmun<CaiNiaoHandoverType>((sender as ComboBox).SelectedItem, CaiNiaoHandoverType.未知) != CaiNiaoHandoverType.未知)
+			if(ConvertExt.ToEmun<CaiNiaoHandoverType>((sender as ComboBox).SelectedItem, CaiNiaoHandoverType.Unknown) != CaiNiaoHandoverType.Unknown)
                 {
                     ViewModels.Loads();
                 }

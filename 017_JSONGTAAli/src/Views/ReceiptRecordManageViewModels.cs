@@ -103,7 +103,7 @@ namespace JSON.GTA.Ali.Views
                 // and the order marks are left as they were.
                 if (e.Message.Contains("PARCEL_ORDER_DATA_IS_NULL"))
                 {
-                    ReceiptRecord.State = CaiNiaoHandoverBigPackState.Cancelled;
+                    ReceiptRecord.State = CaiNiaoHandoverBigPackState.canceled;
                     ReceiptRecordBLL.CreateInstance().UpdateReceiptRecord(ReceiptRecord);
                     MessageBoxHelper.ShowMessage("取消成功");
                 }
@@ -200,7 +200,7 @@ namespace JSON.GTA.Ali.Views
                 // apart from real shops.
                 onlineShopsList.Add(new OnlineShop(99999999, ShopType.TaoBao, "-1") { Nickname = "请选择" });
                 List<CaiNiaoHandoverType> caiNiaoHandoverTypes = new List<CaiNiaoHandoverType>();
-                caiNiaoHandoverTypes.Add(CaiNiaoHandoverType.FullManinland);
+                caiNiaoHandoverTypes.Add(CaiNiaoHandoverType.PleaseChoose);
                 List<string> transferOfWarehouses = new List<string>();
                 transferOfWarehouses.Add("请选择");
                 onlineShopsList.AddRange(ReceiptRecords.Items.Select(o => o.PackageRecords.FirstOrDefault().CurrentShop).Distinct().ToArray());
@@ -228,7 +228,7 @@ namespace JSON.GTA.Ali.Views
                     // Cancelled batches are not queried again. A batch that the service reports
                     // with PARCEL_ORDER_DATA_IS_NULL is switched to Cancelled, so it drops out of
                     // later refreshes.
-                    if (recode.State != CaiNiaoHandoverBigPackState.Cancelled)
+                    if (recode.State != CaiNiaoHandoverBigPackState.canceled)
                     {
                         try
                         {
@@ -253,7 +253,7 @@ namespace JSON.GTA.Ali.Views
                                         packageRecord.MaxState = handoverContent.Status;
                                         packageRecord.MinState = SamllPack.Status;
                                         // Exception codes that are not known map to UNKNOWN.
-                                        packageRecord.ExceptionCode = SamllPack.ExceptionCode.ToEmun(Exceptioncodes.UNKNOWN);
+                                        packageRecord.ExceptionCode = SamllPack.ExceptionCode.ToEmun(Exceptioncodes.other);
                                     }
                                 }
                             }
@@ -263,7 +263,7 @@ namespace JSON.GTA.Ali.Views
                         {
                             if (e.Message.Contains("PARCEL_ORDER_DATA_IS_NULL"))
                             {
-                                recode.State = CaiNiaoHandoverBigPackState.Cancelled;
+                                recode.State = CaiNiaoHandoverBigPackState.canceled;
                                 ReceiptRecordBLL.CreateInstance().UpdateReceiptRecord(recode);
                             }
                             else
