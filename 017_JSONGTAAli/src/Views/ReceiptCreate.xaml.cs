@@ -265,7 +265,7 @@ namespace JSON.GTA.Ali.Views
             }
 
             var records = this._viewModel.Receipts?.Where(r => r.Status == SubmitStatus.Submitted &&
-                r.Warehouse.LanShouWarehouse != CaiNiaoHandoverType.Self_Post
+                r.Warehouse.LanShouWarehouse != CaiNiaoHandoverType.self_post
                 && r.Packages?.Count > 0)?.ToArray();
 
             if (records?.Length > 0)
@@ -330,7 +330,7 @@ namespace JSON.GTA.Ali.Views
             {
                 // Printable rows are submitted non-self-post receipts, or receipts already
                 // printed, so labels can be printed again.
-                var records = this.listView.GetSelectedItems<ReceiptRecord>()?.Where(r => (r.Status == SubmitStatus.Submitted && r.Warehouse.LanShouWarehouse != CaiNiaoHandoverType.Self_Post) || r.Status == SubmitStatus.Printed)?.ToArray();
+                var records = this.listView.GetSelectedItems<ReceiptRecord>()?.Where(r => (r.Status == SubmitStatus.Submitted && r.Warehouse.LanShouWarehouse != CaiNiaoHandoverType.self_post) || r.Status == SubmitStatus.Printed)?.ToArray();
                 if (records?.Length > 0)
                 {
                     this.Print(records);
@@ -626,7 +626,7 @@ namespace JSON.GTA.Ali.Views
                     {
                         var pk = ds.Packages.Where(p =>
                         {
-                            return p?.LanShouWarehouse != CaiNiaoHandoverType.Self_Post;
+                            return p?.LanShouWarehouse != CaiNiaoHandoverType.self_post;
                         }).ToArray();
 
                         this.PackageGrouping(pk);
@@ -679,7 +679,7 @@ namespace JSON.GTA.Ali.Views
                         {
                             NotReceiptData win = new NotReceiptData(ds.Packages.Where(p =>
                             {
-                                return p?.LanShouWarehouse == CaiNiaoHandoverType.Self_Post;
+                                return p?.LanShouWarehouse == CaiNiaoHandoverType.self_post;
                             }).ToArray());
 
                             win.ShowDialog();
@@ -776,7 +776,7 @@ namespace JSON.GTA.Ali.Views
                     List<ReceiptRecord> datas = new List<ReceiptRecord>();
                     foreach (var item in groupDatas)
                     {
-                        if (item.Key.LanShouWarehouse == CaiNiaoHandoverType.空)
+                        if (item.Key.LanShouWarehouse == CaiNiaoHandoverType.Unknown)
                         {
                             datas.Add(new ReceiptRecord(item.Key, item.ToArray(), this.IsBatchSubscribe)
                             {
@@ -839,7 +839,7 @@ namespace JSON.GTA.Ali.Views
                         // Only receipts of the same key that are under both limits can take more
                         // packages. A 空 receipt takes every package of its key regardless of the
                         // limits.
-                        var ds = this.Receipts.Where(r => r.Warehouse.Equals(gItem.Key) && (r.Warehouse.LanShouWarehouse == CaiNiaoHandoverType.空 || (r.Packages.Count < this.MaxPackageQty && r.Packages.Sum(o => o.Weight) < this.MaxWeight)));
+                        var ds = this.Receipts.Where(r => r.Warehouse.Equals(gItem.Key) && (r.Warehouse.LanShouWarehouse == CaiNiaoHandoverType.Unknown || (r.Packages.Count < this.MaxPackageQty && r.Packages.Sum(o => o.Weight) < this.MaxWeight)));
                         if (ds.IsEmptyAndGreaterThanZero())
                         {
                             foreach (var item in gItem)
@@ -850,7 +850,7 @@ namespace JSON.GTA.Ali.Views
                                     // `&&` binds tighter than `||`: a receipt takes the package if
                                     // it is under the count and the weight stays within MaxWeight,
                                     // or if its type is 空.
-                                    if (r.Packages.Count < this.MaxPackageQty && r.Packages.Sum(o => o.Weight) + item.Weight <= this.MaxWeight || r.Warehouse.LanShouWarehouse == CaiNiaoHandoverType.空)
+                                    if (r.Packages.Count < this.MaxPackageQty && r.Packages.Sum(o => o.Weight) + item.Weight <= this.MaxWeight || r.Warehouse.LanShouWarehouse == CaiNiaoHandoverType.Unknown)
                                     {
                                         r.Packages.Add(item);
                                         this.IndexConvert();
@@ -956,7 +956,7 @@ namespace JSON.GTA.Ali.Views
                     CurrentShop = shop,
                     LPLNumber = orderPacket.PostAccountId,
                     OrderNumber = orderPacket.TrackingNumber,
-                    LanShouWarehouse = CaiNiaoHandoverType.空,
+                    LanShouWarehouse = CaiNiaoHandoverType.Unknown,
                     TransferOfWarehouse = null,
                     TransferOfWarehouseID = null,
                     PackagerID = orderPacket.PackageCode,
@@ -986,17 +986,17 @@ namespace JSON.GTA.Ali.Views
                                     switch (hanType)
                                     {
                                         case "DOOR_PICKUP":
-                                            package.LanShouWarehouse = CaiNiaoHandoverType.Door_Pickup;
+                                            package.LanShouWarehouse = CaiNiaoHandoverType.cainiao_pickup;
                                             break;
                                         case "SELF_SEND":
-                                            package.LanShouWarehouse = CaiNiaoHandoverType.Self_Send;
+                                            package.LanShouWarehouse = CaiNiaoHandoverType.self_send;
                                             break;
                                         // Self-post parcels are refused in batch mode. There they
                                         // keep type 空 and get a reason instead.
                                         case "SELF_POST":
                                             if (!this.IsBatchSubscribe)
                                             {
-                                                package.LanShouWarehouse = CaiNiaoHandoverType.Self_Post;
+                                                package.LanShouWarehouse = CaiNiaoHandoverType.self_post;
                                                 break;
                                             }
                                             package.Reason = "批次组包不支持自寄的订单";
@@ -1581,7 +1581,7 @@ namespace JSON.GTA.Ali.Views
                                         PackageCount = record.Packages.Count,
                                         PickupAddress = record.PickupAddress,
                                         EstimateWeight = Math.Round(record.Packages.Sum(p => p.Weight), 3),
-                                        State = CaiNiaoHandoverBigPackState.Estimated,
+                                        State = CaiNiaoHandoverBigPackState.draft,
                                         AppointmentType = record.AppointmentType,
                                         DomesticTrackingNo = record.DomesticTrackingNo,
                                         WlbDomesticLogistic = record.WlbDomesticLogistic,
@@ -1594,7 +1594,7 @@ namespace JSON.GTA.Ali.Views
                                     // themselves through the sub-bag path, which adds the quantity
                                     // and then saves. All other receipts are saved directly.
                                     // Either way a receipt is saved once per successful commit.
-                                    if (record.AppointmentType == AppointmentType.Appointment && record.Quantity > 0)
+                                    if (record.AppointmentType == AppointmentType.batch && record.Quantity > 0)
                                     {
                                         // Waits two seconds between the commit and the sub-bag
                                         // call. The sub-bag call uses the content code that the
@@ -1645,7 +1645,7 @@ namespace JSON.GTA.Ali.Views
                                     // Only door-pickup receipts remember their pickup address. It
                                     // is stored per transfer warehouse ID and persisted at once,
                                     // so later windows preselect it through AddressesConvert.
-                                    if (record.Warehouse.LanShouWarehouse == CaiNiaoHandoverType.Door_Pickup)
+                                    if (record.Warehouse.LanShouWarehouse == CaiNiaoHandoverType.cainiao_pickup)
                                     {
                                         if (this.AddressCorresponding.ContainsKey(record.Warehouse.TransferOfWarehouseID))
                                         {
@@ -1734,7 +1734,7 @@ namespace JSON.GTA.Ali.Views
                 {
                     try
                     {
-                        if (receipt.Warehouse.LanShouWarehouse != CaiNiaoHandoverType.Self_Post)
+                        if (receipt.Warehouse.LanShouWarehouse != CaiNiaoHandoverType.self_post)
                         {
                             num++;
                             this.WaitMessage =
@@ -1807,11 +1807,11 @@ namespace JSON.GTA.Ali.Views
                 this.Warehouse = warehouse ?? throw new ArgumentNullException("warehouse");
                 if (IsBatchSubscribe)
                 {
-                    this.AppointmentType = AppointmentType.Appointment;
+                    this.AppointmentType = AppointmentType.batch;
                 }
                 else
                 {
-                    this.AppointmentType = AppointmentType.NoAppointment;
+                    this.AppointmentType = AppointmentType.bigbag;
                 }
             }
 
@@ -2014,21 +2014,21 @@ namespace JSON.GTA.Ali.Views
                     var errors = new List<string>();
                     errors.Add(this["Warehouse"]);
                     errors.Add(this["PickupAddress"]);
-                    if (this.Warehouse.LanShouWarehouse == CaiNiaoHandoverType.Door_Pickup)
+                    if (this.Warehouse.LanShouWarehouse == CaiNiaoHandoverType.cainiao_pickup)
                     {
                         errors.Add(this["Packages"]);
                     }
-                    else if (this.Warehouse.LanShouWarehouse == CaiNiaoHandoverType.Self_Post)
+                    else if (this.Warehouse.LanShouWarehouse == CaiNiaoHandoverType.self_post)
                     {
                         errors.Add(this["Packages"]);
                         errors.Add(this["WlbDomesticLogistic"]);
                         errors.Add(this["DomesticTrackingNo"]);
                     }
-                    else if (this.Warehouse.LanShouWarehouse == CaiNiaoHandoverType.Self_Send)
+                    else if (this.Warehouse.LanShouWarehouse == CaiNiaoHandoverType.self_send)
                     {
                         errors.Add(this["Packages"]);
                     }
-                    if (this.AppointmentType == AppointmentType.Appointment)
+                    if (this.AppointmentType == AppointmentType.batch)
                     {
                         errors.Add(this["Quantity"]);
                     }
@@ -2046,7 +2046,7 @@ namespace JSON.GTA.Ali.Views
                     switch (columnName)
                     {
                         case "Warehouse":
-                            if (this.Warehouse.LanShouWarehouse == CaiNiaoHandoverType.空)
+                            if (this.Warehouse.LanShouWarehouse == CaiNiaoHandoverType.Unknown)
                                 return "不支持该揽收仓。";
                             break;
                         case "Packages":
