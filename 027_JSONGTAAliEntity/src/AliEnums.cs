@@ -285,6 +285,15 @@ namespace JSON.GTA.Ali.Entity
         SELECTION_CONFIRM_ORDER = 36,
         [Display(Name = "售后单处理中")]
         AFTER_SALE_PROCESSING = 39,
+        /// <summary>
+        /// The states the older order page (017 OrderManage) searches by and no member above has.
+        /// </summary>
+        [Display(Name = "等待物流揽收")]
+        WaitLogisticsTakeIn = 42,
+        [Display(Name = "等待物流签收")]
+        WaitLogisticsReceive = 45,
+        [Display(Name = "发货失败")]
+        SendFailed = 48,
     }
 
     public enum AliProductAttributeShowTypes

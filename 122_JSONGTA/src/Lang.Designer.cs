@@ -620,6 +620,22 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// 订单留言
+        /// </summary>
+        public static string AliMsgSourcesOrderMsg
+        {
+            get { return ResourceManager.GetString("AliMsgSourcesOrderMsg", Culture); }
+        }
+
+        /// <summary>
+        /// 正在删除，请稍候……
+        /// </summary>
+        public static string WaitDeleteMessage
+        {
+            get { return ResourceManager.GetString("WaitDeleteMessage", Culture); }
+        }
+
+        /// <summary>
         /// 正在同步{0}，第{1}/{2}个…
         /// </summary>
         public static string SynchronizeProgress

@@ -2,6 +2,9 @@ using JSON.DataTableConverter;
 using JSON.GTA.API.Contract;
 using JSON.GTA.Ali.BLL;
 using Order = JSON.GTA.Ali.BLL.Order;
+using LogisticsBLL = JSON.GTA.Ali.BLL.LogisticsBLL;
+using Formats = JSON.GTA.Ali.BLL.Formats;
+using OnlineLogisticsService = JSON.GTA.Entity.Warehouse.OnlineLogisticsService;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.BLL;
 using JSON.GTA.ComponentModel;
@@ -86,7 +89,7 @@ namespace JSON.GTA.Ali.ViewModels
             Categories = Category.CreateCategories();
             // First throws if ForWaitSend is missing, so CreateCategories has to keep producing
             // that category.
-            SelectedCategory = Categories.First(item => item.CategoryName == CategoryName.ForWaitSend);
+            SelectedCategory = Categories.First(item => item.CategoryName == CategoryName.WaitSend);
             // ReCount reads SearchValue, so it has to exist before ItemsLoaded runs below.
             SearchValue = new SearchInfo();
 
@@ -322,7 +325,7 @@ namespace JSON.GTA.Ali.ViewModels
                     }
 
                     //计算右键菜单数量
-                    counts[(int)CategoryName.ForAll]++;
+                    counts[(int)CategoryName.All]++;
 
                     // An order with a Special mark is always counted under ForException. It is
                     // also counted under a state only through the first rule below that matches,
@@ -331,7 +334,7 @@ namespace JSON.GTA.Ali.ViewModels
                     // state.
                     if (IsException(order))
                     {
-                        counts[(int)CategoryName.ForException]++;
+                        counts[(int)CategoryName.Exception]++;
                         //1.判断是否显示销退待发货
                         if (ShopSetting.IsVisibilitySalesReturnForWaitSend && order.Marks?.Contains(m => m.SeqId == 5) == true)
                         {
@@ -342,7 +345,7 @@ namespace JSON.GTA.Ali.ViewModels
                         {
                             // Counted under ForPackDelivery, whatever the order's own LocalState
                             // is.
-                            counts[(int)CategoryName.ForPackDelivery]++;
+                            counts[(int)CategoryName.PackDelivery]++;
                         }
                             //3.判断是否显示冻结待发货
                         else if (ShopSetting.IsVisibilityFreezeForWaitSend && order.Marks?.Contains(m => m.SeqId == 6) == true)
@@ -363,7 +366,7 @@ namespace JSON.GTA.Ali.ViewModels
             // keeps its previous value.
             foreach (Category category in Categories)
             {
-                if (category.CategoryName <= CategoryName.ForAll)
+                if (category.CategoryName <= CategoryName.All)
                 {
                     category.Count = counts[(int)category.CategoryName];
                 }
@@ -1340,7 +1343,7 @@ namespace JSON.GTA.Ali.ViewModels
             {
                 foreach (MemberMark item in order.Marks)
                 {
-                    if (item.MType == MarkType.Special)
+                    if (item.MType == MarkType.OrderException)
                     {
                         return true;
                     }
@@ -1372,13 +1375,13 @@ namespace JSON.GTA.Ali.ViewModels
                         {
                             foreach (AliOrder child in item.ChildOrders)
                             {
-                                _messageBLL.UpdateMsgRead(CurrentShop, child.OrderID.ToString(), MsgSources.OrderMessage);
+                                _messageBLL.UpdateMsgRead(CurrentShop, child.OrderID.ToString(), MsgSources.OrderMsg);
                             }
                         }
                     }
                     else
                     {
-                        _messageBLL.UpdateMsgRead(CurrentShop, item.OrderID.ToString(), MsgSources.OrderMessage);
+                        _messageBLL.UpdateMsgRead(CurrentShop, item.OrderID.ToString(), MsgSources.OrderMsg);
                     }
                 }
             }, datas, result =>
@@ -1698,7 +1701,7 @@ namespace JSON.GTA.Ali.ViewModels
             foreach (AliOrder order in orders)
             {
                 //非发货中不处理
-                var purList = order.OrderPacketInfoList.Where(t => t.SendGoodsOperator == SendGoodsOperator.Confirm || t.SendGoodsOperator == SendGoodsOperator.WaitSellerSend)?.ToList();
+                var purList = order.OrderPacketInfoList.Where(t => t.SendGoodsOperator == SendGoodsOperator.SELLER_SEND_GOODS || t.SendGoodsOperator == SendGoodsOperator.Default)?.ToList();
                 //如果是多仓库
                 if (order.CurrentShop.Setting != null)
                 {
@@ -1709,7 +1712,7 @@ namespace JSON.GTA.Ali.ViewModels
                         if (setting.IsOpenWarehouse)
                         {
                             //验证通过的订单可以获取面单
-                            purList = order.OrderPacketInfoList.Where(t => t.SendGoodsOperator != SendGoodsOperator.UnChecked)?.ToList();
+                            purList = order.OrderPacketInfoList.Where(t => t.SendGoodsOperator != SendGoodsOperator.cainiaoInternationalWarehouse)?.ToList();
                         }
                     }
                 }
@@ -1988,7 +1991,7 @@ namespace JSON.GTA.Ali.ViewModels
                 onlindDeliveryBLL.Save(OrderBLL.CurrentShop, deliveryDict[index]);
                 //添加获取追踪单号的操作记录
                 OperatingRecordBLL.Current.SaveAliOperatingRecord(OrderBLL.CurrentShop,
-                                                                 new OperatingRecordClass(deliveryDict[index].TradeOrderId.ToInt64(0), DateTime.Now, OperatingRecordEnum.TrackingNumberSucceeded,
+                                                                 new OperatingRecordClass(deliveryDict[index].TradeOrderId.ToInt64(0), DateTime.Now, OperatingRecordEnum.UpdateTrackingNumber,
                                                                                           string.Format("包裹号:{0},获取运单号成功,运单号:{1}", deliveryDict[index].PacketCode, deliveryDict[index].TrackingNumber)));
             }
         }
@@ -1999,7 +2002,7 @@ namespace JSON.GTA.Ali.ViewModels
         /// <param name="packet">包裹信息</param>
         /// <param name="info">物流信息</param>
         /// <returns></returns>
-        private AliOnlineDelivery UpdatePackage(OrderPacketInfo packet, LogisticsInfo info)
+        private AliOnlineDelivery UpdatePackage(OrderPacketInfo packet, Entity.LogisticsInfo info)
         {
             // An existing delivery record keeps its shipping way, warehouse and seller fields. A
             // new record takes them from the logistics service matching info.LogisticsType and
@@ -2547,7 +2550,7 @@ namespace JSON.GTA.Ali.ViewModels
                         var orderId = order.OrderID;
                         // Substring match on OrderID, on OwnID, and for merged orders on each
                         // child ID. Example: keyword "456" matches order 1234567.
-                        if (orderId.ToString().Contains(keyword) || order.OwnID.ToString().Contains(keyword))
+                        if (orderId.ToString().Contains(keyword) || (order.OwnOrder?.OrderID).ToString().Contains(keyword))
                         {
                             return true;
                         }
@@ -3228,7 +3231,7 @@ namespace JSON.GTA.Ali.ViewModels
                 SelectedOption = SearchOptionList.FirstOrDefault();
                 Keyword = string.Empty;
                 OrderStatus = AliOrderState.All;
-                DateType = AliOrderDateType.OrderBeginTime;
+                DateType = AliOrderDateType.OrderDate;
                 BeginDate = null;
                 EndDate = null;
                 Search();
@@ -3238,17 +3241,17 @@ namespace JSON.GTA.Ali.ViewModels
             public static readonly AliOrderState[] SearchOrderStatusItems = new AliOrderState[]
                         {
                 AliOrderState.All,
-                AliOrderState.WaitBuyerPay,
-                AliOrderState.WaitSellerSend,
+                AliOrderState.PLACE_ORDER_SUCCESS,
+                AliOrderState.WAIT_SELLER_SEND_GOODS,
                 AliOrderState.WaitLogisticsTakeIn,
                 AliOrderState.WaitLogisticsReceive,
-                AliOrderState.WaitBuyerAccept,
+                AliOrderState.WAIT_BUYER_ACCEPT_GOODS,
                 AliOrderState.SendFailed,
-                AliOrderState.InIssue,
-                AliOrderState.InFrozen,
-                AliOrderState.FundProcessing,
-                AliOrderState.Finished,
-                AliOrderState.Cancel
+                AliOrderState.IN_ISSUE,
+                AliOrderState.IN_FROZEN,
+                AliOrderState.FUND_PROCESSING,
+                AliOrderState.FINISH,
+                AliOrderState.IN_CANCEL
                         };
 
             private AliOrderState _fOrderStatus;
@@ -3310,13 +3313,13 @@ namespace JSON.GTA.Ali.ViewModels
                 {
                     switch (_fDateType)
                     {
-                        case AliOrderDateType.OrderBeginTime:
+                        case AliOrderDateType.OrderDate:
                             result = CompareDate(value.OrderBeginDate);
                             break;
-                        case AliOrderDateType.OrderPayTime:
+                        case AliOrderDateType.PayDate:
                             result = CompareDate(value.OrderPayTime);
                             break;
-                        case AliOrderDateType.SendGoodsTime:
+                        case AliOrderDateType.SendDate:
                             result = CompareDate(value.SendGoodsTime);
                             break;
                         case AliOrderDateType.ExpiredDate:
@@ -3355,11 +3358,11 @@ namespace JSON.GTA.Ali.ViewModels
                 // flag is set, even when OrderState differs.
                 if (_fOrderStatus != AliOrderState.All && value.OrderState != _fOrderStatus)
                 {
-                    if (_fOrderStatus == AliOrderState.InIssue && value.InIssue)
+                    if (_fOrderStatus == AliOrderState.IN_ISSUE && value.InIssue)
                     {
                         return true;
                     }
-                    else if (_fOrderStatus == AliOrderState.InFrozen && value.InFrozen)
+                    else if (_fOrderStatus == AliOrderState.IN_FROZEN && value.InFrozen)
                     {
                         return true;
                     }
@@ -3460,30 +3463,30 @@ namespace JSON.GTA.Ali.ViewModels
                     // Names not listed here keep a null Title and a null LocalState.
                     default:
                         return;
-                    case CategoryName.ForAll:
+                    case CategoryName.All:
                         this.Title = Lang.OrderCategoryForAllTitle;
                         break;
-                    case CategoryName.ForNone:
+                    case CategoryName.None:
                         this.Title = Lang.OrderCategoryForNoneTitle;
-                        this.LocalState = AliOrderLocalState.NotProcessed;
+                        this.LocalState = AliOrderLocalState.None;
                         break;
-                    case CategoryName.ForWaitSend:
+                    case CategoryName.WaitSend:
                         this.Title = Lang.OrderCategoryForWaitSendTitle;
                         this.LocalState = AliOrderLocalState.WaitSend;
                         break;
-                    case CategoryName.ForPackDelivery:
+                    case CategoryName.PackDelivery:
                         this.Title = Lang.OrderCategoryForPackDeliveryTitle;
                         this.LocalState = AliOrderLocalState.PackDelivery;
                         break;
-                    case CategoryName.ForSendOff:
+                    case CategoryName.SendOff:
                         this.Title = Lang.OrderCategoryForSendOffTitle;
                         this.LocalState = AliOrderLocalState.SendOff;
                         break;
-                    case CategoryName.ForFinish:
+                    case CategoryName.Finish:
                         this.Title = Lang.OrderCategoryForFinishTitle;
                         this.LocalState = AliOrderLocalState.Finish;
                         break;
-                    case CategoryName.ForException:
+                    case CategoryName.Exception:
                         this.Title = Lang.OrderCategoryForExceptionTitle;
                         break;
                 }
@@ -3528,13 +3531,13 @@ namespace JSON.GTA.Ali.ViewModels
                 // ForWaitSend must stay in this list, because the view model constructor selects
                 // it with First.
                 return new Category[] {
-                    new Category(CategoryName.ForAll),
-                    new Category(CategoryName.ForException),
-                    new Category(CategoryName.ForNone),
-                    new Category(CategoryName.ForWaitSend),
-                    new Category(CategoryName.ForPackDelivery),
-                    new Category(CategoryName.ForSendOff),
-                    new Category(CategoryName.ForFinish),
+                    new Category(CategoryName.All),
+                    new Category(CategoryName.Exception),
+                    new Category(CategoryName.None),
+                    new Category(CategoryName.WaitSend),
+                    new Category(CategoryName.PackDelivery),
+                    new Category(CategoryName.SendOff),
+                    new Category(CategoryName.Finish),
                 };
             }
 
@@ -3574,7 +3577,7 @@ namespace JSON.GTA.Ali.ViewModels
                     }
                     // ForAll accepts every order, and ForException accepts only exceptional ones.
                     // A null order is never accepted.
-                    return CategoryName != CategoryName.ForException || IsException(order) == true;
+                    return CategoryName != CategoryName.Exception || IsException(order) == true;
                 }
 
                 return false;
