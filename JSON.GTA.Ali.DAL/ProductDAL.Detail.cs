@@ -70,6 +70,11 @@ namespace JSON.GTA.Ali.DAL
         void UpdateTitleDiagnosis(int localId, JSON.GTA.BasicLibrary.MelroDex.Entity.DiagnosisTitle diagnosis);
 
         /// <summary>
+        /// 商品的车型（线上读回的一份）
+        /// </summary>
+        bool UpdateCarCascadeDatas(int localId, CarCascadeData[] carCascadeDatas);
+
+        /// <summary>
         /// 类目在店铺的类目中
         /// </summary>
         bool GetCategory(long categoryId);
@@ -263,6 +268,11 @@ namespace JSON.GTA.Ali.DAL
             return Write(connection => Db.Execute(connection, shiftDelete
                 ? "DELETE FROM [ALI_PRODUCT] WHERE [ID] IN (" + ids + ")"
                 : "UPDATE [ALI_PRODUCT] SET [LOCAL_STATE] = @LOCAL_STATE WHERE [ID] IN (" + ids + ")", parameters) > 0);
+        }
+
+        public bool UpdateCarCascadeDatas(int localId, CarCascadeData[] carCascadeDatas)
+        {
+            return Change(localId, p => p.CarCascadeDatas = carCascadeDatas?.ToList());
         }
 
         public bool UpdateMarketingImage(int localId, CommonModel[] images)

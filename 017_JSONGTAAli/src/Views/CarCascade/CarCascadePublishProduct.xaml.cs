@@ -181,7 +181,7 @@ namespace JSON.GTA.Ali.Views.CarCascade
                 }
             }
             bool IsDelete;
-            CarmodelBLL carmodelBLL;
+            ProductCategory2BLL carmodelBLL;
             IProductDAL productDAL;
             CarCascadePublishProduct Car;
             /// <summary>
@@ -191,7 +191,7 @@ namespace JSON.GTA.Ali.Views.CarCascade
             public ViewModel(bool isDelete,AliProductItem[]  aliProductItems, ObservableCollection<NewNavigation> yearNavigations, OnlineShop shop, CarCascadePublishProduct car)
             {
                 Car = car;
-                this.carmodelBLL = new CarmodelBLL(shop);
+                this.carmodelBLL = ProductCategory2BLL.CreateInstance(shop);
                 IsDelete = isDelete;
                 this.YearNavigations = yearNavigations;
                 List<PublishProduct> publishProducts = new List<PublishProduct>();
@@ -199,7 +199,7 @@ namespace JSON.GTA.Ali.Views.CarCascade
                 {
                     publishProducts.Add(new PublishProduct(item.Image, item.ID, item.ProductId,item.Subject,item.LocalState));
                 }
-                this.productDAL = DALFactory.EnsureInstance.CreateProductDAL(shop);
+                this.productDAL = DAL.DALFactory.EnsureInstance.CreateProductDAL(shop);
                 this.PublishProducts = publishProducts;
                 IsWaiting = true;
                 ThreadProxy.Execute<bool>(UpdateProduct, false, o =>
