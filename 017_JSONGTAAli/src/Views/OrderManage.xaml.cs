@@ -45,7 +45,6 @@ namespace JSON.GTA.Ali.Views
     {
         private readonly OrderManageViewModel _viewModel;
         private OnlineShop _currentShop;
-        private AliOrder[] NotArchiveOrder { get; }
         /// <summary>
         /// 和物流公司无关的物流数量
         /// </summary>
