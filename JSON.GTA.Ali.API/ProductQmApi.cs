@@ -142,13 +142,19 @@ namespace JSON.GTA.Ali.API
             string images = Str(json, "imageURLs");
             if (!string.IsNullOrWhiteSpace(images))
                 product.Images = AliProductImage.Create(images.Split(';'));
-            product.SkuPriceList = new ReadOnlyCollection<AliProductSkuPrice>(Items(json, "aeopAeProductSKUs").Select(s => new AliProductSkuPrice(new List<AliProductSkuProperty>())
+            // 各 SKU 的属性（属性、属性值、自定义名称与图片：Edit 以 aeopSKUProperty 发送的）
+            product.SkuPriceList = new ReadOnlyCollection<AliProductSkuPrice>(Items(json, "aeopAeProductSKUs").Select(s => new AliProductSkuPrice(Items(s, "aeopSKUProperty").Select(a => new AliProductSkuProperty(Long(a, "skuPropertyId"), Long(a, "propertyValueId"))
+            {
+                CustomAttrValue = Str(a, "propertyValueDefinitionName"),
+                CustomImage = AliProductImage.Create(Str(a, "skuImage")),
+            }).ToList())
             {
                 SkuPrice = Dbl(s, "skuPrice"),
                 SkuDiscountPrice = Dbl(s, "skuDiscountPrice"),
                 IpmSkuStock = Long(s, "ipmSkuStock"),
                 SkuCode = Str(s, "skuCode"),
             }).ToList());
+            product.ResetSkuPropertyAndPrice();
             return product;
         }
     

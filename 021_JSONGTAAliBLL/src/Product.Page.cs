@@ -118,7 +118,7 @@ namespace JSON.GTA.Ali.BLL
         }
 
         /// <summary>
-        /// 已发布的产品中本地 SKU 属性图与线上不同的：键为本地的图片地址，值为线上的图片地址（也加入 ImagesData）
+        /// 已发布的产品中本地 SKU 属性图与线上不同的：键为本地的图片地址，值为线上的图片地址（也加入 ImagesData，并在后台下载到本机缓存：NetCache）
         /// </summary>
         public Dictionary<string, string> DownLoadChangeSkuAttributeVauleImage(AliProductItem[] selected)
         {
@@ -136,7 +136,9 @@ namespace JSON.GTA.Ali.BLL
                     if (image != null && image != property.CustomImage.ImageUri && !result.ContainsKey(property.CustomImage.ImageUri))
                     {
                         result.Add(property.CustomImage.ImageUri, image);
-                        _imagesData.AddForThread(new ImagesData(image) { Type = ImagesDataType.Main });
+                        var data = new ImagesData(image) { Type = ImagesDataType.Main };
+                        _imagesData.AddForThread(data);
+                        NetCache.Instance.TasksPool.Add(data);
                     }
                 }
             }

@@ -205,6 +205,32 @@ namespace JSON.GTA.Ali.Entity
 			}
 		}
 
+		/// <summary>
+		/// SKU 的图片（白底图库用）：SKU 自己的图片，没有时为属性的自定义图片
+		/// </summary>
+		[Newtonsoft.Json.JsonIgnore]
+		public string Img
+		{
+			get { return string.IsNullOrWhiteSpace(this.ProductImage) ? this.Url : this.ProductImage; }
+		}
+
+		/// <summary>
+		/// SKU 属性的自定义图片（白底图库用；没有时为 null）
+		/// </summary>
+		[Newtonsoft.Json.JsonIgnore]
+		public SkuPropImage PropImg
+		{
+			get { return this.Url == null ? null : new SkuPropImage { url = this.Url }; }
+		}
+
+		/// <summary>
+		/// SKU 属性图片的地址
+		/// </summary>
+		public class SkuPropImage
+		{
+			public string url { get; set; }
+		}
+
 		public string Error
 		{
 			get

@@ -189,7 +189,7 @@ namespace JSON.GTA.Ali.Views
                         // that product's index in items.
                         for(int i = 0; i < items.Count; i++)
                         {
-                            if (type == 1)
+                            if (type == MarketImageType.WhiteImage)
                             {
                                 for (int j = 0; j < imgs.Count; j++)
                                 {
@@ -307,7 +307,7 @@ namespace JSON.GTA.Ali.Views
                     OfferNumber = productInfo.AlibabaProductId.HasValue?productInfo.AlibabaProductId.Value:0,
                     ListingSite = ListingSite.Taobao,
                     SubjectTrans = productInfo.SubjectTrans,
-                    UserID = _viewModel.AuthInfo.aliId,
+                    UserID = _viewModel.AuthInfo.AliId,
                     DetailUrlAlibaba = productInfo.DetailUrl,
                     ProductExtendInfoList = new List<SKU_Item>()
                 };

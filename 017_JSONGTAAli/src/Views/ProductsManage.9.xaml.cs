@@ -24,6 +24,7 @@ namespace JSON.GTA.Ali.Views
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Markup;
+    using lang = JSON.GTA.Ali.lang;
 
     public partial class ProductsManage : Page, IComponentConnector, IStyleConnector
     {
@@ -148,7 +149,7 @@ namespace JSON.GTA.Ali.Views
                             // type is nullable, so with type null the lifted & gives null, and
                             // null > 0 is false. No marketing image is collected in that case,
                             // only main images.
-                            if ((type & MarketImageType.LongImage) > 0)
+                            if ((type & MarketImageType.WhiteImage) > 0)
                             {
                                 // Marketing images are told apart by Name. "1" goes with the
                                 // LongImage flag and "2" with the SquareImage flag. The save pass
@@ -159,7 +160,7 @@ namespace JSON.GTA.Ali.Views
                                     images.Add(new ImagesData(mainimg.Value));
                                 }
                             }
-                            if ((type & MarketImageType.SquareImage) > 0)
+                            if ((type & MarketImageType.MarketImage) > 0)
                             {
                                 var mainimg = product.MarketImages?.FirstOrDefault(s => s?.Name == "2");
                                 if (mainimg != null && !string.IsNullOrWhiteSpace(mainimg.Value))
@@ -217,7 +218,7 @@ namespace JSON.GTA.Ali.Views
                                     {
                                         if (product.MarketImages.IsEmptyAndGreaterThanZero())
                                         {
-                                            if ((type & MarketImageType.LongImage) > 0)
+                                            if ((type & MarketImageType.WhiteImage) > 0)
                                             {
                                                 var markImg = product.MarketImages?.FirstOrDefault(s => s?.Name == "1");
                                                 if (markImg != null)
@@ -229,20 +230,20 @@ namespace JSON.GTA.Ali.Views
                                                     // unchanged.
                                                     var whiteImg = resultDatas.FirstOrDefault(o => o.ImageUrl == markImg.Value);
                                                     if (whiteImg != null && !string.IsNullOrWhiteSpace(whiteImg.OpaqueUrl)
-                                                        && whiteImg.Type == ImageTpye.制作Main白底图)
+                                                        && whiteImg.Type == ImageTpye.PhotographedImage)
                                                     {
                                                         markImg.Value = whiteImg.OpaqueUrl;
                                                     }
                                                 }
                                             }
-                                            if ((type & MarketImageType.SquareImage) > 0)
+                                            if ((type & MarketImageType.MarketImage) > 0)
                                             {
                                                 var markImg = product.MarketImages?.FirstOrDefault(s => s?.Name == "2");
                                                 if (markImg != null)
                                                 {
                                                     var whiteImg = resultDatas.FirstOrDefault(o => o.ImageUrl == markImg.Value);
                                                     if (whiteImg != null && !string.IsNullOrWhiteSpace(whiteImg.OpaqueUrl)
-                                                        && whiteImg.Type == ImageTpye.制作Main白底图)
+                                                        && whiteImg.Type == ImageTpye.PhotographedImage)
                                                     {
                                                         markImg.Value = whiteImg.OpaqueUrl;
                                                     }
@@ -261,7 +262,7 @@ namespace JSON.GTA.Ali.Views
                                                 {
                                                     var whiteImg = resultDatas.FirstOrDefault(o => o.ImageUrl == imagesList[i].ImageUri);
                                                     if (whiteImg != null && !string.IsNullOrWhiteSpace(whiteImg.OpaqueUrl)
-                                                        && whiteImg.Type == ImageTpye.制作Main白底图)
+                                                        && whiteImg.Type == ImageTpye.PhotographedImage)
                                                     {
                                                         imagesList[i] = AliProductImage.Create(whiteImg.OpaqueUrl);
                                                     }
@@ -276,7 +277,7 @@ namespace JSON.GTA.Ali.Views
                                             {
                                                 var whiteImg = resultDatas.FirstOrDefault(o => o.ImageUrl == imagesList[0].ImageUri);
                                                 if (whiteImg != null && !string.IsNullOrWhiteSpace(whiteImg.OpaqueUrl)
-                                                    && whiteImg.Type == ImageTpye.制作Main白底图)
+                                                    && whiteImg.Type == ImageTpye.PhotographedImage)
                                                 {
                                                     imagesList[0] = AliProductImage.Create(whiteImg.OpaqueUrl);
                                                 }

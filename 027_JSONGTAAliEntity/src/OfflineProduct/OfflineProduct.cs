@@ -112,5 +112,13 @@ namespace JSON.GTA.Ali.Entity.OfflineProduct
         /// 计划发布时间
         /// </summary>
         public DateTime? ScheduledTime { get; set; }
+
+        /// <summary>
+        /// 仍是离线发布的产品（未删除、未取消的任务）
+        /// </summary>
+        public bool IsOffline
+        {
+            get { return !IsDelete && ReleaseTaskStatus != OfflineCategory.Cancel; }
+        }
     }
 }

@@ -161,6 +161,17 @@ namespace JSON.GTA.ControlLibrary
         }
 
         /// <summary>
+        /// 按消息的类别显示：错误用错误框，其余同 ShowMessage(message)
+        /// </summary>
+        public static void ShowMessage(string message, MessageType type)
+        {
+            if (type == MessageType.Error)
+                ShowErrorMessage(message);
+            else
+                ShowMessage(message);
+        }
+
+        /// <summary>
         /// 消息框显示
         /// </summary>
         /// <param name="ex"></param>

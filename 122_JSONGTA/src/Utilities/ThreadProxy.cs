@@ -119,6 +119,14 @@ namespace JSON.GTA.Utilities
         }
 
         /// <summary>
+        /// 在后台线程执行 method（参数为 args），完成后在调用时的同步上下文上执行 callback
+        /// </summary>
+        public static void Execute(Delegate method, Action<ThreadProxyCallbackResult> callback, object userState, params object[] args)
+        {
+            Start(method, args, callback, userState);
+        }
+
+        /// <summary>
         /// 在后台线程执行 method（参数为 args），不需要结果
         /// </summary>
         public static void AsyncExecuted(Delegate method, params object[] args)

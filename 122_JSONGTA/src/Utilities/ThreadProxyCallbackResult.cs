@@ -48,6 +48,14 @@ namespace JSON.GTA.Utilities
         }
 
         /// <summary>
+        /// 是否成功（没有出错）
+        /// </summary>
+        public bool IsSucceeded
+        {
+            get { return !HasError; }
+        }
+
+        /// <summary>
         /// 调用时传入的用户状态
         /// </summary>
         public object Tag { get; private set; }

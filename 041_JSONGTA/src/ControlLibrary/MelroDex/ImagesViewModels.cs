@@ -702,6 +702,30 @@ namespace JSON.GTA.ControlLibrary.MelroDex
             }
         }
 
+        public ImagesData()
+        {
+        }
+
+        /// <summary>
+        /// 下载到本机的文件（没有下载时为空）
+        /// </summary>
+        public string LocalFilePath { get; set; }
+
+        /// <summary>
+        /// 调用方的标记（如白底图库中产品的序号）
+        /// </summary>
+        public object Tag { get; set; }
+
+        /// <summary>
+        /// 标题
+        /// </summary>
+        public string Title { get; set; }
+
+        /// <summary>
+        /// 由页头、正文、页脚得出要处理的图片
+        /// </summary>
+        public Func<string, string, string, string> Img { get; set; }
+
         public ImagesData(string url)
         {
             InitialImagesUrl = url;
