@@ -140,13 +140,6 @@ namespace JSON.GTA.Ali.DAL
                             contract.CreatorParameters.Add(parameter);
                     }
                 }
-                // 构造函数要的值即使其属性标了 JsonIgnore 也存（如 SKU 价格的 SkuPropertyList）：否则读回时构造函数得到 null
-                foreach (var parameter in contract.CreatorParameters)
-                {
-                    var property = contract.Properties.GetClosestMatchProperty(parameter.PropertyName);
-                    if (property != null && property.Ignored)
-                        property.Ignored = false;
-                }
                 return contract;
             }
 
