@@ -70,6 +70,11 @@ namespace JSON.GTA.Ali.DAL
         void UpdateTitleDiagnosis(int localId, JSON.GTA.BasicLibrary.MelroDex.Entity.DiagnosisTitle diagnosis);
 
         /// <summary>
+        /// 商品的车型（线上读回的一份）
+        /// </summary>
+        bool UpdateCarCascadeDatas(int localId, CarCascadeData[] carCascadeDatas);
+
+        /// <summary>
         /// 类目在店铺的类目中
         /// </summary>
         bool GetCategory(long categoryId);
@@ -147,6 +152,9 @@ namespace JSON.GTA.Ali.DAL
             {
                 var property = base.CreateProperty(member, memberSerialization);
                 var info = member as System.Reflection.PropertyInfo;
+                // 一行 SKU 价格的属性组合是它的构造参数（不能为空），实体的 JSON 不带它，商品库要存
+                if (member.DeclaringType == typeof(AliProductSkuPrice) && member.Name == "SkuPropertyList")
+                    property.Ignored = false;
                 // 只读的（算出的，如 IDataErrorInfo.Error）不存
                 if (info != null && info.GetSetMethod(true) == null)
                     property.Ignored = true;
@@ -263,6 +271,11 @@ namespace JSON.GTA.Ali.DAL
             return Write(connection => Db.Execute(connection, shiftDelete
                 ? "DELETE FROM [ALI_PRODUCT] WHERE [ID] IN (" + ids + ")"
                 : "UPDATE [ALI_PRODUCT] SET [LOCAL_STATE] = @LOCAL_STATE WHERE [ID] IN (" + ids + ")", parameters) > 0);
+        }
+
+        public bool UpdateCarCascadeDatas(int localId, CarCascadeData[] carCascadeDatas)
+        {
+            return Change(localId, p => p.CarCascadeDatas = carCascadeDatas?.ToList());
         }
 
         public bool UpdateMarketingImage(int localId, CommonModel[] images)

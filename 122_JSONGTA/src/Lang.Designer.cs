@@ -92,6 +92,14 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// 正在更新店铺 {0} 的订单提醒（{1}%）
+        /// </summary>
+        public static string UpdateOrderRemindProgress
+        {
+            get { return ResourceManager.GetString("UpdateOrderRemindProgress", Culture); }
+        }
+
+        /// <summary>
         /// 只能输入英文字符
         /// </summary>
         public static string OnlyEnglishCharactersMessage
@@ -265,6 +273,14 @@ namespace JSON.GTA
         public static string LoadingDatasMessage
         {
             get { return ResourceManager.GetString("LoadingDatasMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 正在加载……（017 LoadingSearchItem：搜索树中正在加载的占位节点）
+        /// </summary>
+        public static string LoadingSearchItemTag
+        {
+            get { return ResourceManager.GetString("LoadingSearchItemTag", Culture); }
         }
 
         /// <summary>
@@ -617,6 +633,22 @@ namespace JSON.GTA
         public static string AliMsgSourcesMsgCenter
         {
             get { return ResourceManager.GetString("AliMsgSourcesMsgCenter", Culture); }
+        }
+
+        /// <summary>
+        /// 订单留言
+        /// </summary>
+        public static string AliMsgSourcesOrderMsg
+        {
+            get { return ResourceManager.GetString("AliMsgSourcesOrderMsg", Culture); }
+        }
+
+        /// <summary>
+        /// 正在删除，请稍候……
+        /// </summary>
+        public static string WaitDeleteMessage
+        {
+            get { return ResourceManager.GetString("WaitDeleteMessage", Culture); }
         }
 
         /// <summary>
