@@ -238,5 +238,40 @@ namespace Ali.Tests
                 Assert.Equal(12, ((AliProductCategory)window.ActionItems[0].Argument).ID);
             }
         }
+            /// <summary>
+        /// Removing chosen pictures from the detail (MultilingualDetail, "移除详描中的图片"): the picture leaves
+        /// the rich text and the picture blocks of the PC description, a block left without pictures goes,
+        /// other pictures and the mobile description stay.
+        /// </summary>
+        [Fact]
+        public void RemovingAChosenDetailPictureDropsItFromTextAndPictureBlocks()
+        {
+            const string a = "https://img.example/a.jpg", b = "https://img.example/b.jpg";
+            var web = new System.Collections.Generic.List<ProductDetailNew>
+            {
+                new ProductDetailNewForHtml { Contents = "<p><img src=\"" + a + "\"/>text</p>" },
+                new ProductDetailNewForImge { Images = new[] { new MobileDetailForImageItem { ImgUrl = a } } },
+                new ProductDetailNewForImge { Images = new[] { new MobileDetailForImageItem { ImgUrl = a }, new MobileDetailForImageItem { ImgUrl = b } } },
+            };
+            var mobile = new System.Collections.Generic.List<ProductDetailNew> { new ProductDetailNewForImge { Images = new[] { new MobileDetailForImageItem { ImgUrl = a } } } };
+            var product = new AliProduct
+            {
+                DetailSourceList = new ReadOnlyCollection<DeTailLocale>(new[] { new DeTailLocale { LocaleType = Locale.en_US, WebDetail = web, MobileDetail = mobile } }),
+            };
+            var model = new MultilingualDetail(null, () => null);
+            int index = System.Array.FindIndex(model.Processors, p => p is RemoveImageInDetailProcessor);
+            var argument = (DetailImageInfoImageInDetailProcessor)model.Processors[index].GetArgument();
+            argument.IsMobileDetail = false;
+            argument.imageUrls.Add(new JSON.GTA.BatchEditBase.DetailImageInfo(a, 3, 0));
+            argument.imageUrls.Add(null);
+
+            Assert.True(model.Process(ref product, index, argument));
+
+            var detail = product.DetailSourceList.Single(d => d.LocaleType == Locale.en_US);
+            Assert.Equal(2, detail.WebDetail.Count);
+            Assert.Equal("<p>text</p>", ((ProductDetailNewForHtml)detail.WebDetail[0]).Contents);
+            Assert.Equal(new[] { b }, ((ProductDetailNewForImge)detail.WebDetail[1]).Images.Select(i => i.ImgUrl));
+            Assert.Equal(a, ((ProductDetailNewForImge)detail.MobileDetail.Single()).Images.Single().ImgUrl);
+        }
     }
 }
