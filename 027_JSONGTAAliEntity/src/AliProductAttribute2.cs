@@ -431,6 +431,23 @@ namespace JSON.GTA.Ali.Entity
             }
         }
 
+        private bool _isEnabled = true;
+        /// <summary>
+        /// 可否勾选（SKU 组合数超过上限时，SKU 属性控件停用未勾选的值）
+        /// </summary>
+        public bool IsEnabled
+        {
+            get { return this._isEnabled; }
+            set
+            {
+                if (this._isEnabled != value)
+                {
+                    this._isEnabled = value;
+                    this.OnPropertyChanged("IsEnabled");
+                }
+            }
+        }
+
         /// <summary>
         /// 子属性的校验错误
         /// </summary>

@@ -158,7 +158,14 @@ namespace JSON.GTA.Entity.CaptureMapping
 
         public string TargeAttrName { get; set; }
 
-        public List<CaptureSkuMappingValue> Values { get; set; }
+        /// <summary>
+        /// 目标属性可自定义图片 / 自定义名称（SKU 属性控件按目标属性填入）
+        /// </summary>
+        public bool CustomizedPic { get; set; }
+
+        public bool CustomizedName { get; set; }
+
+        public CaptureSkuMappingValue[] Values { get; set; }
     }
 
     /// <summary>
@@ -169,6 +176,11 @@ namespace JSON.GTA.Entity.CaptureMapping
         public long? TargeAttrValueId { get; set; }
 
         public string TargeAttrValueName { get; set; }
+
+        /// <summary>
+        /// 在目标属性值中的序号（从 1 起；0 是"不匹配"的空项）
+        /// </summary>
+        public int Index { get; set; }
 
         private string _customName;
         /// <summary>

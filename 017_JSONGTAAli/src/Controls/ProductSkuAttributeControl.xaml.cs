@@ -23,6 +23,11 @@ using JSON.GTA.Utilities;
 using GTA.AliTranslate.SdkModel;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.ControlLibrary.MelroDex;
+using SelectImageType = JSON.GTA.Entity.SelectImageType;
+using PicturesOfWhiteEntity = JSON.GTA.API.Contract.PicturesOfWhiteEntity;
+using ImageTpye = JSON.GTA.API.Contract.ImageTpye;
+using WatermarkSetting = JSON.GTA.ControlLibrary.WatermarkSetting;
+using ImageButton = JSON.GTA.ControlLibrary.ImageButton;
 
 namespace JSON.GTA.Ali.Controls
 {
@@ -74,7 +79,7 @@ namespace JSON.GTA.Ali.Controls
 						// Comparison is by reference. It relies on Attr having just been assigned
 						// from this same SkuAttributes collection in the loop above.
 						var selectedValues = skuPropertyList.Where(prop => prop.Attr == attr && prop.AttrValue != null).ToList();
-						selectedValues = PropertyListSort(attr.Values, selectedValues);
+						selectedValues = PropertyListSort(attr.Values.AsReadOnly(), selectedValues);
 						attr.SelectedItems = selectedValues.Select(prop => prop.AttrValue).ToArray();
 					}
 				}
@@ -1025,7 +1030,7 @@ namespace JSON.GTA.Ali.Controls
 			}
 			// The only target language is Russian. The same key is used to read the selected
 			// results back.
-			dic.Add(LanguagesEnum.ru_RU, images.ToArray());
+			dic.Add(LanguagesEnum.Russian, images.ToArray());
 			if (images.IsEmptyAndGreaterThanZero())
 			{
 				SelectTranslateImages window = new SelectTranslateImages(dic, ShopType.Ali);
@@ -1033,11 +1038,11 @@ namespace JSON.GTA.Ali.Controls
 				{
 					// Only checked items of download type with a translated URL replace images.
 					// All properties that share the initial URL get the new one.
-					ImagesData[] datas = window.datas.FirstOrDefault(o => o.TargetLang == LanguagesEnum.ru_RU).SelectChecked;
+					ImagesData[] datas = window.datas.FirstOrDefault(o => o.TargetLang == LanguagesEnum.Russian).SelectChecked;
 					for (int n = 0; n < datas.Length; n++)
 					{
 						ImagesData item = datas[n];
-						if (!string.IsNullOrWhiteSpace(item.TranslatedImagesUrl) && item.Type == ImagesDataType.download)
+						if (!string.IsNullOrWhiteSpace(item.TranslatedImagesUrl) && item.Type == ImagesDataType.Translate)
 						{
 							foreach (var skupropertyItem in SkuPropertyList.Where(o =>o.CustomImage?.ImageUri == item.InitialImagesUrl))
 							{
@@ -1538,13 +1543,13 @@ namespace JSON.GTA.Ali.Controls
 				var num = 256 / all;
 				if (num > attr.SelectedCount)
 				{
-					attr.SelectedItems = attr.Values.Take(num);
+					attr.SelectedItems = attr.Values.Take(num).ToArray();
 				}
 				MessageBoxHelper.ShowMessage("规格属性的组合数量不能大于256个");
 			}
 			else
 			{
-				attr.SelectedItems = attr.Values;
+				attr.SelectedItems = attr.Values.ToArray();
 			}
 			foreach (var item in Root.SkuAttributes)
 			{
@@ -1578,12 +1583,12 @@ namespace JSON.GTA.Ali.Controls
 			if (all * (attr.Values.Count() - attr.SelectedCount) > 256)
 			{
 				var num = 256 / all;
-				attr.SelectedItems = attrValues.Take(num);
+				attr.SelectedItems = attrValues.Take(num).ToArray();
 				MessageBoxHelper.ShowMessage("规格属性的组合数量不能大于256个");
 			}
 			else
 			{
-				attr.SelectedItems = attrValues;
+				attr.SelectedItems = attrValues.ToArray();
 			}
 			foreach (var data in Root.SkuAttributes)
 			{
@@ -1959,7 +1964,7 @@ namespace JSON.GTA.Ali.Controls
 				{
 					foreach (var item in pictures.Data)
 					{
-						if (!string.IsNullOrWhiteSpace(item.TranslatedImagesUrl) && item.Type == ImagesDataType.download)
+						if (!string.IsNullOrWhiteSpace(item.TranslatedImagesUrl) && item.Type == ImagesDataType.Translate)
 						{
 							foreach (var skupropertyItem in SkuPropertyList.Where(o => o.CustomImage?.ImageUri == item.InitialImagesUrl))
 							{
@@ -1971,7 +1976,7 @@ namespace JSON.GTA.Ali.Controls
 								{
 									for (int j = 0; j < skupropertyItem.SkuImages.Length; j++)
 									{
-										if (skupropertyItem.SkuImages[j]?.ImageUri == item.InitialImagesUrl && item.Type == ImagesDataType.download)
+										if (skupropertyItem.SkuImages[j]?.ImageUri == item.InitialImagesUrl && item.Type == ImagesDataType.Translate)
 										{
 											skupropertyItem.SkuImages[j] = AliProductImage.Create(item.TranslatedImagesUrl);
 										}
@@ -2023,7 +2028,7 @@ namespace JSON.GTA.Ali.Controls
 				CaptureSkuMappingWindow window = new CaptureSkuMappingWindow(datas.ToArray(), this.Product.CaptureMappingInfo);
 				if (window.ShowDialog() == true)
 				{
-					var captureValues = new List<CaptureValues>();
+					var captureValues = new List<global::JSON.GTA.CaptureData.Views.CaptureValues>();
 					foreach (var item in window.Datas)
 					{
 						// A target attribute is accepted only when both its id and its display
