@@ -523,6 +523,18 @@ namespace JSON.GTA.Ali.Entity
             this.OnPropertyChanged("SelectedCount");
         }
 
+        /// <summary>
+        /// 用作采集规格值的匹配列表：首位补"请选择"空值（Id 0，无名称），采集值可不匹配；
+        /// 保存时跳过 Id 0（同列表/复选属性的 AddEmptyValues）。已有空值时不变。
+        /// </summary>
+        public void ConvertValues()
+        {
+            if (!this.Values.Any(v => v != null && v.Id == 0))
+            {
+                this.Values.Insert(0, new AliProductAttributeValue2(0, null) { ParentAttribute = this });
+            }
+        }
+
         public override AliProductAttribute2 Clone()
         {
             return new AliProductAttribute2ForSku(this.Id, this.Names, this.AttributeShowTypeValue, this.InputType, this.KeyAttribute, this.Required, this.Visible,

@@ -28,6 +28,7 @@ using System.Windows.Input;
 using JSON.GTA.Controls;
 using System.Net;
 using Image = JSON.GTA.Controls.Image;
+using SelectImageUriEventArgs = JSON.GTA.ControlLibrary.SelectImageUriEventArgs;
 
 namespace JSON.GTA.Ali.CaptureData
 {
@@ -703,8 +704,8 @@ namespace JSON.GTA.Ali.CaptureData
         /// </summary>
         private void AddImages(SelectImageType type)
         {
-            var args = new SelectImageUriEventArgs(AppContext.CurrentShop, type);
-            if (args.Type == SelectImageType.ImageBank)
+            var args = new SelectImageUriEventArgs(AppContext.CurrentShop, (JSON.GTA.ControlLibrary.SelectImageType)type);
+            if (type == SelectImageType.ImageBank)
             {
                 string[] uri;
                 args.Cancel = !JSON.GTA.Ali.Views.ImageManage.SelectOnlineImages(args.CurrentShop, out uri, false);
@@ -719,7 +720,7 @@ namespace JSON.GTA.Ali.CaptureData
             else
             {
                 IEnumerable<Uri> uris;
-                if (args.Type == SelectImageType.Local)
+                if (type == SelectImageType.Local)
                 {
                     args.Cancel = !SelectImageHelper.SelectLocalImages(out uris, true, true, true);
                 }

@@ -475,7 +475,7 @@ namespace JSON.GTA.Ali.Controls
         {
             FunctionRecord.Current.Record(GtaFunctions.AliProductCustomEdit);
             var shop = (string)((Hyperlink)sender).DataContext;
-            var cc = new ProductCustomAttr(_viewModel, shop, isImage: false);
+            var cc = new ProductCustomAttr(_viewModel, shop, isNew: false);
             if (cc.ShowDialog() == true)
             {
                 _viewModel.Refresh(TemplateType.目的国模板);
