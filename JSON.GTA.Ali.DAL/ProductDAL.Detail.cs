@@ -147,6 +147,9 @@ namespace JSON.GTA.Ali.DAL
             {
                 var property = base.CreateProperty(member, memberSerialization);
                 var info = member as System.Reflection.PropertyInfo;
+                // 一行 SKU 价格的属性组合是它的构造参数（不能为空），实体的 JSON 不带它，商品库要存
+                if (member.DeclaringType == typeof(AliProductSkuPrice) && member.Name == "SkuPropertyList")
+                    property.Ignored = false;
                 // 只读的（算出的，如 IDataErrorInfo.Error）不存
                 if (info != null && info.GetSetMethod(true) == null)
                     property.Ignored = true;

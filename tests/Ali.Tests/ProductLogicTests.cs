@@ -14,6 +14,11 @@ namespace Ali.Tests
     {
         static ProductLogicTests()
         {
+            EnsureSettingStore();
+        }
+
+        internal static void EnsureSettingStore()
+        {
             // a SKU row reads its default stock from the local settings store (Data/Setting.db)
             System.Threading.Tasks.Task.Run(() => JSON.GTA.AppContext.ExecPath).Wait();
             if (!System.IO.File.Exists(JSON.GTA.Entity.DatabaseInfo.SettingDB.FullFilePath))
@@ -83,6 +88,77 @@ namespace Ali.Tests
             // every SKU of a priced country takes the country's value
             Assert.Equal(new[] { "3", "3" }, configuration.NewNationalQuotes.Where(q => q.CountryCode == "FR").Select(q => q.QuotePrice));
             Assert.DoesNotContain(configuration.OldNationalQuotes, q => q.CountryCode == "DE");
+        }
+    }
+}
+
+namespace Ali.Tests
+{
+    using JSON.GTA.Ali.BLL;
+    using Newtonsoft.Json.Linq;
+
+    /// <summary>
+    /// The batch SKU stock window (017 BatchSkuStock, opened by the product page with its stock template
+    /// and by the order pages): the template's products, stocks imported by SKU code, the changed stocks
+    /// submitted to the gateway per product.
+    /// </summary>
+    [Collection("stand-in")]
+    public class BatchSkuStockTests
+    {
+        static BatchSkuStockTests()
+        {
+            ProductLogicTests.EnsureSettingStore();
+        }
+
+        private static JObject Sku(string code, int stock)
+        {
+            return new JObject { { "aeopSKUProperty", new JArray() }, { "skuCode", code }, { "ipmSkuStock", stock }, { "skuPrice", 5 } };
+        }
+
+        private static JObject Online(long id, string subject, string status, params JObject[] skus)
+        {
+            return new JObject { { "productId", id }, { "subject", subject }, { "productStatusType", status }, { "aeopAeProductSKUs", new JArray(skus) } };
+        }
+
+        [Fact]
+        public void TheTemplatesProductsTakeImportedStocksAndTheChangedOnesAreSubmittedPerProduct()
+        {
+            using (var standIn = new StandIn())
+            {
+                standIn.Server.AddProduct(StandIn.ShopIdentity, Online(201, "Red scarf", "onSelling", Sku("S-1", 5), Sku("S-2", 7)));
+                standIn.Server.AddProduct(StandIn.ShopIdentity, Online(202, "Blue hat", "onSelling", Sku("H-1", 3)));
+                standIn.Server.AddProduct(StandIn.ShopIdentity, Online(203, "Old scarf", "offline", Sku("O-1", 1)));
+                var bll = Product.EnsureInstance(standIn.Shop, false);
+                bll.DownloadAll(true, default(ProductOnlineState[]), null, null);
+
+                // the template: products on sale whose title holds "scarf"; chosen products: any state
+                var scarf = bll.GetSkuStockOptions(null, new Templat { State = ProductOnlineState.onSelling, Title = "scarf" });
+                Assert.Equal(new[] { "S-1", "S-2" }, scarf.Select(o => o.SkuCode).OrderBy(c => c).ToArray());
+                Assert.Equal(new[] { "H-1", "O-1" }, bll.GetSkuStockOptions(new long[] { 202, 203 }, null).Select(o => o.SkuCode).OrderBy(c => c).ToArray());
+                Assert.Equal(3, bll.GetSkuStockOptions(null, new Templat { State = ProductOnlineState.unknown, Title = "scarf" }).Length);
+
+                // imported by SKU code (any case): added to the stock, or replacing it
+                scarf = scarf.OrderBy(o => o.SkuCode).ToArray();
+                Assert.Equal(1, Product.ApplySkuStocks(scarf, new Dictionary<string, int> { { "s-1", 10 }, { "X-9", 4 } }, true));
+                Assert.Equal(15, scarf[0].TargetIpmSkuStock);
+                Product.ApplySkuStocks(scarf, new Dictionary<string, int> { { "S-2", 0 } }, false);
+                Assert.Equal(0, scarf[1].TargetIpmSkuStock);
+
+                // the hat's SKU is gone online: its product fails alone, with the gateway's reason
+                var hat = bll.GetSkuStockOptions(new long[] { 202 }, null).Single();
+                hat.TargetIpmSkuStock = 9;
+                standIn.Server.GetShop(StandIn.ShopIdentity).Products.Single(p => (long)p["productId"] == 202)["aeopAeProductSKUs"] = new JArray();
+
+                Assert.Equal(1, bll.SubmitSkuStocks(scarf.Concat(new[] { hat }).ToArray()));
+
+                var online = standIn.Server.GetShop(StandIn.ShopIdentity).Products.Single(p => (long)p["productId"] == 201)["aeopAeProductSKUs"];
+                Assert.Equal(new[] { 15, 0 }, online.Select(s => (int)s["ipmSkuStock"]).ToArray());
+                Assert.All(scarf, o => Assert.False(o.IsChanged));
+                Assert.True(hat.IsChanged);
+                Assert.Contains("H-1", hat.Message);
+                // the stocks are written back to the shop's product store
+                Assert.Equal(new[] { 0, 15 }, bll.GetSkuStockOptions(new long[] { 201 }, null).Select(o => o.SourceIpmSkuStock).OrderBy(s => s).ToArray());
+            }
         }
     }
 }

@@ -18,7 +18,7 @@ namespace JSON.GTA.Ali.Views
             InitializeComponent();
             this.DataContext = viewModels = new InventoryTemplateViewModels(currentShop);
             // The choice list is fixed to these five states in this order, with AllState first.
-            _state.ItemsSource = new ProductOnlineState[] { ProductOnlineState.AllState, ProductOnlineState.Online, ProductOnlineState.Outline, ProductOnlineState.Violate, ProductOnlineState.ViolateOnline };
+            _state.ItemsSource = new ProductOnlineState[] { ProductOnlineState.unknown, ProductOnlineState.onSelling, ProductOnlineState.offline, ProductOnlineState.service_delete, ProductOnlineState.editingRequired };
         }
 
         /// <summary>
