@@ -16,6 +16,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using ImageButton = JSON.GTA.ControlLibrary.ImageButton;
+using Product = JSON.GTA.Ali.BLL.Product;
 
 namespace JSON.GTA.Ali.CustomControls
 {
