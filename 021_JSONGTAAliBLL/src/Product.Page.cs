@@ -49,6 +49,14 @@ namespace JSON.GTA.Ali.BLL
         public ConcurrentDictionary<long, bool> OptimizationProductIDs { get; } = new ConcurrentDictionary<long, bool>();
 
         /// <summary>
+        /// 商品库中的产品（本地序号为空时不限；productId 为线上商品号，空时不限）
+        /// </summary>
+        public List<AliProduct> GetProductListForDAL(bool isSummary, int[] localIds, long? productId)
+        {
+            return _productDAL.GetProductList(isSummary, localIds, productId).ToList();
+        }
+
+        /// <summary>
         /// 按线上编号读取产品的入口（GetEntity）
         /// </summary>
         public Product ProductLogic

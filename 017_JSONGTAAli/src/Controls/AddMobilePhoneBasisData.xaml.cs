@@ -16,6 +16,8 @@ using JSON.GTA.Ali.Views.ProductDetailsNew;
 using JSON.GTA.Utilities;
 using JSON.GTA.BLL;
 using System.Windows.Input;
+using SelectImageType = JSON.GTA.Entity.SelectImageType;
+using Preveiw = JSON.GTA.ControlLibrary.DetailsTemplate.Preveiw;
 
 namespace JSON.GTA.Ali.Controls
 {
@@ -94,14 +96,14 @@ namespace JSON.GTA.Ali.Controls
                 var list = new List<DeTailLocale>(Datas);
                 switch (DetailType)
                 {
-                    case DetailType.Web:
+                    case DetailType.WebDetail:
                         // This relies on InitializeData above having added an entry for the
                         // current Locales. Without that entry, FirstOrDefault returns null and
                         // this assignment throws.
                         list.FirstOrDefault(o => o.LocaleType == Locales).WebDetail = _datas.ToList();
                         break;
 
-                    case DetailType.Mobile:
+                    case DetailType.MobileDetail:
                         list.FirstOrDefault(o => o.LocaleType == Locales).MobileDetail = _datas.ToList();
                         break;
                 }
@@ -189,9 +191,9 @@ namespace JSON.GTA.Ali.Controls
             {
                 switch (DetailType)
                 {
-                    case DetailType.Web:
+                    case DetailType.WebDetail:
                         return deTailLocale.WebDetail;
-                    case DetailType.Mobile:
+                    case DetailType.MobileDetail:
                         return deTailLocale.MobileDetail;
                 }
             }
@@ -243,7 +245,7 @@ namespace JSON.GTA.Ali.Controls
         static void OnDatasDetailType(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var window = d as AddMobilePhoneBasisData;
-            if ((DetailType)e.NewValue == DetailType.Mobile)
+            if ((DetailType)e.NewValue == DetailType.MobileDetail)
             {
                 window.Html_buttonB.Visibility = System.Windows.Visibility.Collapsed;
             }
@@ -281,7 +283,7 @@ namespace JSON.GTA.Ali.Controls
                 _isInteriorChanged = true;
                 _datas.Clear();
                 // An empty or null collection goes to the else branch. There InitializeData
-                // creates a default entry, with Locale.CN when Datas is null, so the editor always
+                // creates a default entry, with Locale.zh when Datas is null, so the editor always
                 // has an entry to write into.
                 if (newValue.IsEmptyAndGreaterThanZero())
                 {
@@ -316,7 +318,7 @@ namespace JSON.GTA.Ali.Controls
                 {
                     new DeTailLocale
                     {
-                        LocaleType = Locale.CN
+                        LocaleType = Locale.zh
                     }
                 };
                 SetCurrentValue(DatasProperty, new ReadOnlyCollection<DeTailLocale>(list));
@@ -355,22 +357,22 @@ namespace JSON.GTA.Ali.Controls
                 ProductDetailNew detailNew = ((Border)source).DataContext as ProductDetailNew;
                 switch (detailNew.Type)
                 {
-                    case NewMobileDetailType.img:
+                    case NewMobileDetailType.Image:
                         AddImage(detailNew);
                         break;
-                    case NewMobileDetailType.txt:
+                    case NewMobileDetailType.Text:
                         AddText(detailNew);
                         break;
-                    case NewMobileDetailType.textImg:
+                    case NewMobileDetailType.TextImage:
                         AddTextImage(detailNew);
                         break;
-                    case NewMobileDetailType.media:
+                    case NewMobileDetailType.Media:
                         AddMedia(detailNew);
                         break;
-                    case NewMobileDetailType._standard:
+                    case NewMobileDetailType.Dynamic:
                         EditDynamic(detailNew);
                         break;
-                    case NewMobileDetailType.html:
+                    case NewMobileDetailType.Html:
                         AddHtml(detailNew);
                         break;
                 }
@@ -412,22 +414,22 @@ namespace JSON.GTA.Ali.Controls
             ProductDetailNew detailNew = ((Button)sender).CommandParameter as ProductDetailNew;
             switch (detailNew.Type)
             {
-                case NewMobileDetailType.img:
+                case NewMobileDetailType.Image:
                     AddImage(detailNew);
                     break;
-                case NewMobileDetailType.txt:
+                case NewMobileDetailType.Text:
                     AddText(detailNew);
                     break;
-                case NewMobileDetailType.textImg:
+                case NewMobileDetailType.TextImage:
                     AddTextImage(detailNew);
                     break;
-                case NewMobileDetailType.media:
+                case NewMobileDetailType.Media:
                     AddMedia(detailNew);
                     break;
-                case NewMobileDetailType._standard:
+                case NewMobileDetailType.Dynamic:
                     EditDynamic(detailNew);
                     break;
-                case NewMobileDetailType.html:
+                case NewMobileDetailType.Html:
                     AddHtml(detailNew);
                     break;
             }
@@ -616,9 +618,9 @@ namespace JSON.GTA.Ali.Controls
                     var all = _datas.Where(o => o is ProductDetailNewForDynamic);
                     if (all != null && all.Count() > 0)
                     {
-                        if (item.Type == ModuleType.ProductCartoon)
+                        if (item.Type == ModuleType.Custom)
                         {
-                            if (all.Select(o => o as ProductDetailNewForDynamic).Where(o => o.MarketingType == ModuleType.ProductCartoon).Count() < 2)
+                            if (all.Select(o => o as ProductDetailNewForDynamic).Where(o => o.MarketingType == ModuleType.Custom).Count() < 2)
                             {
                                 _datas.Add(new ProductDetailNewForDynamic { MarketingType = item.Type, ModuleId = item.Id, ModuleName = item.Name });
                             }
@@ -627,9 +629,9 @@ namespace JSON.GTA.Ali.Controls
                                 MessageBoxHelper.ShowMessage("产品自定义信息模块最多只能添加2个");
                             }
                         }
-                        else if (item.Type == ModuleType.ProductLetter)
+                        else if (item.Type == ModuleType.Relation)
                         {
-                            if (all.Select(o => o as ProductDetailNewForDynamic).Where(o => o.MarketingType == ModuleType.ProductLetter).Count() < 1)
+                            if (all.Select(o => o as ProductDetailNewForDynamic).Where(o => o.MarketingType == ModuleType.Relation).Count() < 1)
                             {
                                 _datas.Add(new ProductDetailNewForDynamic { MarketingType = item.Type, ModuleId = item.Id, ModuleName = item.Name });
                             }
@@ -720,14 +722,14 @@ namespace JSON.GTA.Ali.Controls
         void viewImage_SelectImage(object sender, SelectImageEventArgs e)
         {
             string[] images;
-            if (e.Type == SelectImageType.OnlineBank)
+            if (e.Type == JSON.GTA.ControlLibrary.SelectImageType.OnlineBank)
             {
                 e.Cancel = !ImageManage.SelectOnlineImages(e.CurrentShop, out images, false);
                 e.Images = images;
                 return;
             }
             IEnumerable<Uri> images1;
-            if (e.Type == SelectImageType.Local)
+            if (e.Type == JSON.GTA.ControlLibrary.SelectImageType.Local)
                 e.Cancel = !SelectImageHelper.SelectLocalImages(out images1, true, true, true);
             else
                 e.Cancel = !SelectImageHelper.SelectOnlineImages(out images1, true);
@@ -818,7 +820,7 @@ namespace JSON.GTA.Ali.Controls
         }
         void AddSizeTemplate_Click(object sender, RoutedEventArgs e)
         {
-            var sizeTemplate = new SelectSizeTemplate(DetailType == DetailType.Mobile);
+            var sizeTemplate = new SelectSizeTemplate(DetailType == DetailType.MobileDetail);
             if (sizeTemplate.ShowDialog() == true)
             {
                 // A size chart is stored as a plain image block with one image. It is added

@@ -15,6 +15,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using TitleGenerate = JSON.GTA.BasicLibrary.MelroDex.Entity.TitleGenerate;
 
 namespace JSON.GTA.Ali.Controls
 {

@@ -5,6 +5,7 @@ namespace JSON.GTA.Ali.Views
     using System;
     using System.Collections.Generic;
     using System.Windows;
+    using SelectImageType = JSON.GTA.ControlLibrary.SelectImageType;
 
     /// <summary>
     /// AddImages.xaml 的交互逻辑
@@ -33,7 +34,7 @@ namespace JSON.GTA.Ali.Views
         {
             try
             {
-                AddImagesS(SelectImageType.LocalCustom);
+                AddImagesS(SelectImageType.Local);
             }
             catch (Exception ex)
             {
@@ -50,7 +51,7 @@ namespace JSON.GTA.Ali.Views
         {
             try
             {
-                AddImagesS(SelectImageType.WatermarkCustom);
+                AddImagesS(SelectImageType.OnlineBank);
             }
             catch (Exception ex)
             {
@@ -64,8 +65,8 @@ namespace JSON.GTA.Ali.Views
         /// </summary>
         private void AddImagesS(SelectImageType type)
         {
-            SelectImageUriEventArgs args = new SelectImageUriEventArgs(AppContext.CurrentShop, type);
-            if (args.Type == SelectImageType.WatermarkCustom)
+            SelectImageUriEventArgs args = new SelectImageUriEventArgs(JSON.GTA.AppContext.CurrentShop, type);
+            if (args.Type == SelectImageType.OnlineBank)
             {
                 string[] images;
                 // Watermark images arrive as strings from ImageManage and are used as keys

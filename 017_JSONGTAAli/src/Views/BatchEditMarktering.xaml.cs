@@ -10,6 +10,7 @@ using JSON.GTA.Ali.Entity;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
+using SelectImageType = JSON.GTA.ControlLibrary.SelectImageType;
 
 namespace JSON.GTA.Ali.Views
 {
@@ -121,13 +122,13 @@ namespace JSON.GTA.Ali.Views
         private void Add_marketing1_Click(object sender, RoutedEventArgs e)//从网络地址插入营销图
         {
             var imageType=(sender as Button).Tag.ToString(); 
-            AddImagesS(SelectImageType.Other,imageType);
+            AddImagesS(SelectImageType.Online,imageType);
             HideImageButton();
         }
         private void Add_marketing2_Click(object sender, RoutedEventArgs e)//从图片空间插入营销图
         {
             var imageType=(sender as Button).Tag.ToString(); 
-            AddImagesS(SelectImageType.Online,imageType);
+            AddImagesS(SelectImageType.OnlineBank,imageType);
             HideImageButton();
         }
 
@@ -142,8 +143,8 @@ namespace JSON.GTA.Ali.Views
             // Normalises a tag such as "01" to "1" so it matches the slot names; a non-numeric tag
             // throws here.
             ImageType = Convert.ToInt32(ImageType).ToString();
-            var args = new SelectImageUriEventArgs(this.AppContext.CurrentShop, type);
-            if (args.Type == SelectImageType.Online)
+            var args = new SelectImageUriEventArgs(JSON.GTA.AppContext.CurrentShop, type);
+            if (args.Type == SelectImageType.OnlineBank)
             {
                 string[] urls;
                 // With several URLs picked, each is checked in turn and a later valid one
@@ -210,7 +211,7 @@ namespace JSON.GTA.Ali.Views
             }
           // Reads the real pixel size from the URI; a file that is not an image is expected to
           // fail here rather than in the size check.
-          item = MobileDetailForImageItem.GetImageSize(new Uri(absoluteUri), type);
+          item = MobileDetailForImageItem.GetImageSize(new Uri(absoluteUri), (JSON.GTA.Entity.SelectImageType)type);
             // Square images must be exactly equal sides and at least 800 wide, so 800x800 passes
             // and 799x799 or 800x801 is rejected.
             if (ImageType == "2" && item.Height == item.Width && item.Width >= 800)  
