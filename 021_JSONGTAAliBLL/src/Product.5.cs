@@ -272,7 +272,7 @@ namespace JSON.GTA.Ali.BLL
         /// stored paths point into that folder rather than at the original location. Remote URLs
         /// are kept unchanged.
         /// </summary>
-        public void UpdateBatchMarktering(int id, CommonModel[] items)
+        public void UpdateBatchMarktering(int id, params CommonModel[] items)
         {
             var path = GetProductImagePath(id);
             if (!Directory.Exists(path))

@@ -606,6 +606,14 @@ namespace JSON.GTA.Ali.Entity
         /// <summary>
         /// 商品属性与自定义属性（名称，值）
         /// </summary>
+        /// <summary>
+        /// 标题的语种（商品的初始语种）
+        /// </summary>
+        public Locale GetLang()
+        {
+            return this.Locale;
+        }
+
         public KeyValuePair<string, string>[] GetProperties()
         {
             List<KeyValuePair<string, string>> properties = new List<KeyValuePair<string, string>>();

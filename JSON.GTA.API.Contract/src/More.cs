@@ -667,39 +667,6 @@ namespace JSON.GTA.API.Contract
     }
 }
 
-namespace JSON.GTA.API.Contract.Client
-{
-    /// <summary>
-    /// 产品标题优化建议的一项
-    /// </summary>
-    public class ProductSuggestionsInfo
-    {
-        public int LocalId { get; set; }
-
-        public long OnlineId { get; set; }
-
-        public string Locale { get; set; }
-
-        public string Language { get; set; }
-
-        public long CategoryId { get; set; }
-
-        public string ImageUrl { get; set; }
-
-        public string Title { get; set; }
-
-        public string Attributes { get; set; }
-
-        public string TitleDiagnosis { get; set; }
-
-        public string SuggestionsTitle { get; set; }
-
-        public bool IsModified { get; set; }
-
-        public string ErrorMessage { get; set; }
-    }
-}
-
 namespace JSON.GTA.API.Contract.Entity
 {
     /// <summary>

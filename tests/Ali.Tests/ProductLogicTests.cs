@@ -162,3 +162,51 @@ namespace Ali.Tests
         }
     }
 }
+
+namespace Ali.Tests
+{
+    using JSON.GTA.Ali.BLL;
+    using Newtonsoft.Json.Linq;
+
+    /// <summary>
+    /// The batch marketing-image window's save (017 BatchGenerateMarketing / BatchEditMarktering over
+    /// 021 Product.UpdateBatchMarktering): slot 1 the 3:4 image, slot 2 the square one.
+    /// </summary>
+    [Collection("stand-in")]
+    public class BatchMarketingImageTests
+    {
+        static BatchMarketingImageTests()
+        {
+            ProductLogicTests.EnsureSettingStore();
+        }
+
+        [Fact]
+        public void GeneratedLocalImagesAreCopiedIntoTheProductsFolderAndOnlineOnesKeptAsMarketingImages()
+        {
+            using (var standIn = new StandIn())
+            {
+                standIn.Server.AddProduct(StandIn.ShopIdentity, new JObject { { "productId", 301L }, { "subject", "Lamp" } });
+                var bll = Product.EnsureInstance(standIn.Shop, false);
+                bll.DownloadAll(true, default(ProductOnlineState[]), null, null);
+                int localId = bll.SummaryProducts.Single(p => p.ProductId == 301).ID;
+                string generated = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "marketing-" + System.Guid.NewGuid().ToString("N") + ".jpg");
+                System.IO.File.WriteAllBytes(generated, new byte[] { 1, 2, 3 });
+                try
+                {
+                    bll.UpdateBatchMarktering(localId, new CommonModel("1", new System.Uri(generated).AbsoluteUri), new CommonModel("2", "https://ae01.alicdn.com/kf/square.jpg"));
+
+                    var images = bll.GetLocalProductById(localId).MarketImages;
+                    string copied = images.Single(m => m.Name == "1").Value;
+                    Assert.NotEqual(generated, copied);
+                    Assert.True(System.IO.File.Exists(copied));
+                    Assert.Equal(new byte[] { 1, 2, 3 }, System.IO.File.ReadAllBytes(copied));
+                    Assert.Equal("https://ae01.alicdn.com/kf/square.jpg", images.Single(m => m.Name == "2").Value);
+                }
+                finally
+                {
+                    System.IO.File.Delete(generated);
+                }
+            }
+        }
+    }
+}

@@ -16,7 +16,6 @@ using JSON.GTA.Ali.Views.ProductDetailsNew;
 using JSON.GTA.Utilities;
 using JSON.GTA.BLL;
 using System.Windows.Input;
-using SelectImageType = JSON.GTA.Entity.SelectImageType;
 using Preveiw = JSON.GTA.ControlLibrary.DetailsTemplate.Preveiw;
 
 namespace JSON.GTA.Ali.Controls
@@ -719,17 +718,17 @@ namespace JSON.GTA.Ali.Controls
         /// This overload serves DeatilForHtml. Unlike the Uri overload, it handles OnlineBank
         /// selection itself and hands the images back as strings.
         /// </summary>
-        void viewImage_SelectImage(object sender, SelectImageEventArgs e)
+        void viewImage_SelectImage(object sender, JSON.GTA.Ali.Entity.SelectImageEventArgs e)
         {
             string[] images;
-            if (e.Type == JSON.GTA.ControlLibrary.SelectImageType.OnlineBank)
+            if (e.Type == JSON.GTA.Entity.SelectImageType.OnlineBank)
             {
                 e.Cancel = !ImageManage.SelectOnlineImages(e.CurrentShop, out images, false);
                 e.Images = images;
                 return;
             }
             IEnumerable<Uri> images1;
-            if (e.Type == JSON.GTA.ControlLibrary.SelectImageType.Local)
+            if (e.Type == JSON.GTA.Entity.SelectImageType.Local)
                 e.Cancel = !SelectImageHelper.SelectLocalImages(out images1, true, true, true);
             else
                 e.Cancel = !SelectImageHelper.SelectOnlineImages(out images1, true);

@@ -137,7 +137,7 @@ namespace JSON.GTA.Ali.Controls
         private class ViewModel : INotifyPropertyChanged
         {
             private readonly Random _random = new Random();
-            private readonly Product _productBLL;
+            private readonly BLL.Product _productBLL;
             private readonly ProductOptimizationClient _productClient;
             private readonly PorductSuggestionsNew _owner;
 
@@ -176,7 +176,7 @@ namespace JSON.GTA.Ali.Controls
 
                 _owner = owner ?? throw new ArgumentNullException(nameof(owner));
 
-                _productBLL = Product.EnsureInstance(shop, false);
+                _productBLL = BLL.Product.EnsureInstance(shop, false);
                 _productClient = ApiClient.GetProductOptimizationClient();
                 LoadDatas(localIDs);
             }
@@ -207,7 +207,7 @@ namespace JSON.GTA.Ali.Controls
                 // Set from a worker thread; the view picks it up through the PropertyChanged
                 // event.
                 WaitMessage = "正在获取产品…";
-                var products = _productBLL.GetLocalProductsDetail(localIDs, ReadProductPropertyWays.ProductAttributes, null);
+                var products = _productBLL.GetLocalProductsDetail(localIDs, ReadProductPropertyWays.All, null);
 
                 var datas = new ProductSuggestionsInfo[products.Length];
                 for (int index = 0; index < products.Length; index++)
@@ -235,11 +235,11 @@ namespace JSON.GTA.Ali.Controls
             private string GetAttributes(AliProduct product)
             {
                 var properties = product.GetProperties();
-                if (properties != null && properties.Count>0)
+                if (properties != null && properties.Length > 0)
                 {
                     // Turns the name/value collection into a JSON object of name to value for the
                     // AI request; an empty string when there are no properties.
-                    return JsonConvert.SerializeObject(properties.AllKeys.ToDictionary(k => k,k => properties[k]));
+                    return JsonConvert.SerializeObject(properties.GroupBy(p => p.Key).ToDictionary(g => g.Key, g => string.Join(",", g.Select(p => p.Value))));
                 }
                 return string.Empty;
             }

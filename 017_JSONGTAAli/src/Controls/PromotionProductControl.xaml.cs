@@ -322,7 +322,7 @@ namespace JSON.GTA.Ali.Controls
 
         private void MarketChanged_Click(object sender, SelectionChangedEventArgs e)
         {
-            PromotionProductTemplate currItem = (sender as ComboBox).SelectedItem as PromotionProductTemplate;
+            PromotionProductTemplate currItem = (sender as System.Windows.Controls.ComboBox).SelectedItem as PromotionProductTemplate;
             if (currItem != null && MessageBoxHelper.ConfirmYesNo($"确定使用[{currItem.TemplateName}]中的产品数据？",Window.GetWindow(this)))
             {
                 // This replaces the whole Promotion object with one built from the template, so

@@ -70,7 +70,7 @@ namespace JSON.GTA.Ali.Views
             {
                 var product = this._viewModel.ProductBLL.GetLocalProductById(model.ProSeqId, false);
                 return product.GetImages();
-            }, AppContext.CurrentShop, 1, GTA.Entity.SelectImageType.Marketing, false);
+            }, AppContext.CurrentShop, 1, GTA.Entity.SelectImageType.Product, false);
             if (window.ShowDialog() == true)
             {
                 // One picked URL feeds both the 1:1 and the 3:4 slot and becomes the row's Image.

@@ -220,7 +220,7 @@ namespace JSON.GTA.Ali.Views
 
                     using (MemoryStream mst = new MemoryStream())
                     {
-                        bitmap.Save(mst, ImageUtility.GetFormate(FileType.Jpg));
+                        bitmap.Save(mst, ImageUtility.GetFormate(FileType.JPG));
 
                         using (MemoryStream mss = new MemoryStream(mst.ToArray()))
                         using (FileStream fstream = new FileStream(path, FileMode.Create))

@@ -27,7 +27,7 @@ namespace JSON.GTA.Ali.Views
         {
             InitializeComponent();
             this.DataContext = _viewModel = new SelectProductImagesViewModel(proMode, productBLL, SelectLocalImg);
-            cmbImageType.ItemsSource = new DownLoadImageWay[] { DownLoadImageWay.MainImage, DownLoadImageWay.Dimensional, DownLoadImageWay.Video, DownLoadImageWay.Description };
+            cmbImageType.ItemsSource = new DownLoadImageWay[] { DownLoadImageWay.pImg, DownLoadImageWay.sImg, DownLoadImageWay.mdImg, DownLoadImageWay.dImg };
         }
 
         private void Cancel_Click(object sender, RoutedEventArgs e)

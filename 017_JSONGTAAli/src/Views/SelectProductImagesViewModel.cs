@@ -112,18 +112,18 @@ namespace JSON.GTA.Ali.Views
                     // finished first.
                     switch (value)
                     {
-                        case DownLoadImageWay.LocalImage:
+                        case DownLoadImageWay.LocalImg:
                             _getLocalImg();
                             break;
-                        case DownLoadImageWay.ProductImage:
+                        case DownLoadImageWay.pImg:
                             this.Images = ALLImages[value];
                             break;
                         // Reading ALLImages by key throws if that key was never added; DetailImage
                         // is added only when detail data came back.
-                        case DownLoadImageWay.SkuImage:
+                        case DownLoadImageWay.sImg:
                             this.Images = ALLImages[value];
                             break;
-                        case DownLoadImageWay.DetailImage:
+                        case DownLoadImageWay.dImg:
                             this.Images = ALLImages[value];
                             break;
                         default:
@@ -166,7 +166,7 @@ namespace JSON.GTA.Ali.Views
         private void init(GenerateMarketingModel proMode)
         {
             ALLImages = new Dictionary<DownLoadImageWay, string[]>();
-            ALLImages.Add(DownLoadImageWay.ProductImage, proMode.Images);
+            ALLImages.Add(DownLoadImageWay.pImg, proMode.Images);
             var list = this._productBLL.SelecDeTailLocaleNew(new int[] { proMode.ProSeqId });
             List<string> itemImages;
             // With no detail data the DetailImage key is left out, so selecting DetailImage later
@@ -264,13 +264,13 @@ namespace JSON.GTA.Ali.Views
                     }
                 }
                 // Null URLs from image items are dropped here, but empty strings are kept.
-                ALLImages.Add(DownLoadImageWay.DetailImage, imglist.Where(s => s != null).ToArray());
+                ALLImages.Add(DownLoadImageWay.dImg, imglist.Where(s => s != null).ToArray());
             }
             itemImages = this._productBLL.SelectSkuImagesById(proMode.ProSeqId);
-            ALLImages.Add(DownLoadImageWay.SkuImage, itemImages.ToArray());
+            ALLImages.Add(DownLoadImageWay.sImg, itemImages.ToArray());
             // This is set last so the setter finds the ProductImage entry already in ALLImages and
             // raises the change for Images.
-            SelectImageType = DownLoadImageWay.ProductImage;
+            SelectImageType = DownLoadImageWay.pImg;
         }
     }
 }
