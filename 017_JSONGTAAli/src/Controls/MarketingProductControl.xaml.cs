@@ -120,7 +120,7 @@ namespace JSON.GTA.Ali.Controls
                         // Inserting at the same index in reverse order leaves the new products in
                         // their original order. For example, inserting C, then B, then A at index
                         // 2 gives A, B, C.
-                        foreach (var p in insertPros.Reverse())
+                        foreach (var p in Enumerable.Reverse(insertPros))
                         {
                             this.ViewModel.Products.InsertForThread(index, p);
                             this.ViewModel.SetProductImageSource(true);
