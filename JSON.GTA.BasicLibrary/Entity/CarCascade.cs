@@ -39,6 +39,14 @@ namespace JSON.GTA.Entity
             : base((levels ?? new IList<CarCascadeVal>[0]).Select(l => new ReadOnlyCollection<CarCascadeVal>(l ?? new CarCascadeVal[0])).ToList())
         {
         }
+
+        /// <summary>
+        /// 各级已选的车型属性（空的级别略过）
+        /// </summary>
+        public IEnumerable<ReadOnlyCollection<CarCascadeVal>> GetLevels()
+        {
+            return this.Where(level => level != null && level.Count > 0);
+        }
     }
 
     /// <summary>
@@ -122,6 +130,67 @@ namespace JSON.GTA.Entity
         public bool IsLeaf()
         {
             return Length == 0;
+        }
+
+        /// <summary>
+        /// 从第一级到本级的名称（搜索按它匹配）
+        /// </summary>
+        public string FullDisplayName
+        {
+            get
+            {
+                var names = new List<string>();
+                for (var attr = this; attr != null; attr = attr.Parent)
+                {
+                    if (!string.IsNullOrEmpty(attr.Name))
+                        names.Insert(0, attr.Name);
+                }
+                return string.Join(" ", names);
+            }
+        }
+
+        private Predicate<CarCascadeAttr> _filter;
+        /// <summary>
+        /// 子项的显示条件（车型选择控件的搜索）；设置后重算 DisplayChildren
+        /// </summary>
+        public Predicate<CarCascadeAttr> Filter
+        {
+            get { return _filter; }
+            set
+            {
+                _filter = value;
+                OnPropertyChanged("Filter");
+                OnPropertyChanged("DisplayChildren");
+            }
+        }
+
+        /// <summary>
+        /// 按 Filter 显示的子项（没有 Filter 时为全部子项）
+        /// </summary>
+        public CarCascadeAttr[] DisplayChildren
+        {
+            get
+            {
+                if (Children == null)
+                    return null;
+                return _filter == null ? Children.ToArray() : Children.Where(c => _filter(c)).ToArray();
+            }
+        }
+
+        /// <summary>
+        /// 已选的子项数
+        /// </summary>
+        public int SelectedQty
+        {
+            get { return Children == null ? 0 : Children.Count(c => c.IsSelected); }
+        }
+
+        /// <summary>
+        /// 选中状态随上级（与上级相同），而不是单独勾选或取消的
+        /// </summary>
+        public bool OnlySelfSelected()
+        {
+            return Parent == null || IsSelected == Parent.IsSelected;
         }
 
         private void OnSelectStatusChanged(CarCascadeAttr origin)

@@ -210,3 +210,42 @@ namespace Ali.Tests
         }
     }
 }
+
+namespace Ali.Tests
+{
+    using System.Collections.ObjectModel;
+    using JSON.GTA.Entity;
+
+    /// <summary>
+    /// The vehicle-fitment picker (017 CarCascadeWindow/CarCascadeControl over BasicLibrary's cascade
+    /// attributes) and what BatchCarCascadeWindow saves from a fitment template.
+    /// </summary>
+    public class CarCascadeTests
+    {
+        private static CarCascadeAttr Attr(CarCascadeAttr parent, string name, long attrId, long valueId, byte level)
+        {
+            return new CarCascadeAttr(parent, 0, 0, 0, name, attrId + "," + valueId, level);
+        }
+
+        [Fact]
+        public void TheSearchShowsMatchingChildrenByTheirFullNameAndTheTemplateSavesItsFilledLevels()
+        {
+            var make = Attr(null, "Toyota", 1, 10, 2);
+            var corolla = Attr(make, "Corolla", 2, 20, 3);
+            var camry = Attr(make, "Camry", 2, 21, 3);
+            make.Children = new ReadOnlyCollection<CarCascadeAttr>(new[] { corolla, camry });
+            camry.IsSelected = true;
+
+            Assert.Equal("Toyota Corolla", corolla.FullDisplayName);
+            make.Filter = a => a.FullDisplayName.IndexOf("coro", System.StringComparison.OrdinalIgnoreCase) >= 0;
+            Assert.Equal(new[] { corolla }, make.DisplayChildren);
+            Assert.Equal(1, make.SelectedQty);
+            make.Filter = null;
+            Assert.Equal(2, make.DisplayChildren.Length);
+
+            // a template's levels: empty levels are skipped, each value becomes an attribute property
+            var template = new CarCascadeValCollection(new IList<CarCascadeVal>[] { new[] { new CarCascadeVal(1, 10) }, null, new[] { new CarCascadeVal(2, 20), new CarCascadeVal(2, 21) } });
+            Assert.Equal(new[] { 1, 2 }, template.GetLevels().Select(l => l.Count).ToArray());
+        }
+    }
+}

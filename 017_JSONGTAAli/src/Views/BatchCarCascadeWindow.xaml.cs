@@ -142,7 +142,7 @@ namespace JSON.GTA.Ali.Views
                         // A null attribute list counts as "no car-fitment attribute", so products
                         // in that category are filtered out rather than failing.
                         isCar = _categroyBLL.GetProductAttributes(p.CategoryId, false, true)?
-                            .Contains(attr => attr is AliProductAttribute2ForCarCascade) == true;
+                            .Contains(attr => attr is AliProductAttribute2Button) == true;
                         cateCache[p.CategoryId] = isCar;
                     }
                     if (isCar)
@@ -166,7 +166,7 @@ namespace JSON.GTA.Ali.Views
                     {
                         // GetValCollection fills t through the ref argument. That value is then
                         // stored as the product's old properties.
-                        valCollection = CarCascadeBLL.GetValCollection(p1, ref t);
+                        valCollection = CarCascadeBLL.GetValCollection(p1, out t);
                     }
                     else
                     {

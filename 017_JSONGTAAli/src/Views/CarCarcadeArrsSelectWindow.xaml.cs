@@ -17,7 +17,7 @@ namespace JSON.GTA.Ali.Views
     {
         private readonly ViewModel _viewModel;
 
-        public CarCarcadeArrsSelectWindow(CarCascadeBLL cascadeBLL, ReadOnlyCollection<ObservableCollection<Entity.CarCascadeAttr>> selectedAttrs, byte level)
+        public CarCarcadeArrsSelectWindow(CarCascadeBLL cascadeBLL, ReadOnlyCollection<ObservableCollection<JSON.GTA.Entity.CarCascadeAttr>> selectedAttrs, byte level)
         {
             // The view model is set before InitializeComponent so XAML bindings find it while
             // loading. Building it already assigns CurrentLevel, which starts a wait on the
@@ -129,7 +129,7 @@ namespace JSON.GTA.Ali.Views
             private readonly CarCarcadeArrsSelectWindow _owner;
 
             #region 构造函数
-            public ViewModel(CarCarcadeArrsSelectWindow owner, CarCascadeBLL cascadeBLL, ReadOnlyCollection<ObservableCollection<Entity.CarCascadeAttr>> selectedAttrs, byte level)
+            public ViewModel(CarCarcadeArrsSelectWindow owner, CarCascadeBLL cascadeBLL, ReadOnlyCollection<ObservableCollection<JSON.GTA.Entity.CarCascadeAttr>> selectedAttrs, byte level)
             {
                 if (selectedAttrs == null)
                 {
@@ -140,7 +140,7 @@ namespace JSON.GTA.Ali.Views
                 this.CascadeBLL = cascadeBLL ?? throw new ArgumentNullException(nameof(cascadeBLL));
                 // At most the first five level collections are kept, and any further ones are
                 // dropped.
-                this.LevelAttrs = new ReadOnlyCollection<ObservableCollection<Entity.CarCascadeAttr>>(selectedAttrs.Take(5).ToArray());
+                this.LevelAttrs = new ReadOnlyCollection<ObservableCollection<JSON.GTA.Entity.CarCascadeAttr>>(selectedAttrs.Take(5).ToArray());
                 this.Levels = new ReadOnlyCollection<CarCascadeLevelAttr>(CarCascadeLevelAttr.Create(this.LevelAttrs).ToArray());
 
                 // The level must be a valid index into Levels, or the indexer throws.
@@ -149,7 +149,7 @@ namespace JSON.GTA.Ali.Views
             #endregion
             public ReadOnlyCollection<CarCascadeLevelAttr> Levels { get; }
 
-            public ReadOnlyCollection<ObservableCollection<Entity.CarCascadeAttr>> LevelAttrs { get; private set; }
+            public ReadOnlyCollection<ObservableCollection<JSON.GTA.Entity.CarCascadeAttr>> LevelAttrs { get; private set; }
 
             #region PropertyChanged 成员
             [field: NonSerialized]

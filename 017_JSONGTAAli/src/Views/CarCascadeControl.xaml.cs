@@ -29,7 +29,7 @@ namespace JSON.GTA.Ali.Views
 
             if (!string.IsNullOrWhiteSpace(str))
             {
-                this.SearchMulti = str.ToBoolean();
+                this.SearchMulti = str.ToBoolean(false);
             }
         }
 
@@ -103,7 +103,7 @@ namespace JSON.GTA.Ali.Views
         /// </summary>
         private void CollectionViewSource_Filter(object sender, FilterEventArgs e)
         {
-            var attr = e.Item as Entity.CarCascadeAttr;
+            var attr = e.Item as JSON.GTA.Entity.CarCascadeAttr;
 
             e.Accepted = attr?.DisplayChildren?.Length > 0;
         }
@@ -129,7 +129,7 @@ namespace JSON.GTA.Ali.Views
         /// </summary>
         private void SelectAll_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            if (e.Parameter is Entity.CarCascadeAttr attr)
+            if (e.Parameter is JSON.GTA.Entity.CarCascadeAttr attr)
             {
                 this.SetSelectStatus(SelectWay.SelectAll, attr);
             }
@@ -147,7 +147,7 @@ namespace JSON.GTA.Ali.Views
 
         private void Inverse_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            if (e.Parameter is Entity.CarCascadeAttr attr)
+            if (e.Parameter is JSON.GTA.Entity.CarCascadeAttr attr)
             {
                 this.SetSelectStatus(SelectWay.Inverse, attr);
             }
@@ -157,7 +157,7 @@ namespace JSON.GTA.Ali.Views
             }
         }
 
-        private void SetSelectStatus(SelectWay selectWay, params Entity.CarCascadeAttr[] attrs)
+        private void SetSelectStatus(SelectWay selectWay, params JSON.GTA.Entity.CarCascadeAttr[] attrs)
         {
             if (attrs == null)
             {
@@ -258,7 +258,7 @@ namespace JSON.GTA.Ali.Views
                 // property when it runs later.
                 var alwaysShowSelected = this.AlwaysShowSelected;
 
-                Predicate<Entity.CarCascadeAttr> filter = attr1 =>
+                Predicate<JSON.GTA.Entity.CarCascadeAttr> filter = attr1 =>
                 {
                     if (attr1 == null) return false;
 
@@ -285,7 +285,7 @@ namespace JSON.GTA.Ali.Views
                     return true;
                 };
 
-                ThreadProxy.Execute<ObservableCollection<Entity.CarCascadeAttr>, Predicate<Entity.CarCascadeAttr>>
+                ThreadProxy.Execute<ObservableCollection<JSON.GTA.Entity.CarCascadeAttr>, Predicate<JSON.GTA.Entity.CarCascadeAttr>>
                     ((attrs, _filter) =>
                 {
                     if (attrs != null)

@@ -65,7 +65,7 @@ namespace JSON.GTA.Ali.Views
         /// </summary>
         private void Delete_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            (e.Parameter as Entity.CarCascadeAttr).IsSelected = false;
+            (e.Parameter as JSON.GTA.Entity.CarCascadeAttr).IsSelected = false;
         }
     }
 }
