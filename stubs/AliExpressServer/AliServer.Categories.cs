@@ -49,10 +49,11 @@ namespace AliExpressServer
             _routes["api.listFreightTemplate"] = (shop, parameters) =>
                 new JObject { { "success", true }, { "aeopFreightTemplateDTOList", new JArray(shop.FreightTemplates.Select(t => t.DeepClone())) } };
             AddProductEditRoutes();
+            AddCarModelRoutes();
         }
 
         /// <summary>
-        /// shops.json may hold "categories" (as Shop.Categories), "attributes" ({"categoryId":[...]}) "detailModules", "freightTemplates", "announcements", "sizeCharts" and "photoCapacity".
+        /// shops.json may hold "categories" (as Shop.Categories), "attributes" ({"categoryId":[...]}) "detailModules", "freightTemplates", "announcements", "sizeCharts", "carModels" and "photoCapacity".
         /// </summary>
         private static void LoadProductData(Shop shop, JToken item)
         {
@@ -61,6 +62,7 @@ namespace AliExpressServer
             shop.DetailModules.AddRange((item["detailModules"] as JArray ?? new JArray()).OfType<JObject>());
             shop.Categories.AddRange((item["categories"] as JArray ?? new JArray()).OfType<JObject>());
             shop.SizeCharts.AddRange((item["sizeCharts"] as JArray ?? new JArray()).OfType<JObject>());
+            shop.CarModels.AddRange((item["carModels"] as JArray ?? new JArray()).OfType<JObject>());
             if (item["photoCapacity"] != null)
                 shop.PhotoCapacity = (long)item["photoCapacity"];
             foreach (var attributes in (item["attributes"] as JObject ?? new JObject()).Properties())
