@@ -431,6 +431,23 @@ namespace JSON.GTA.Ali.Entity
             }
         }
 
+        private bool _isEnabled = true;
+        /// <summary>
+        /// 可否勾选（SKU 组合数超过上限时，SKU 属性控件停用未勾选的值）
+        /// </summary>
+        public bool IsEnabled
+        {
+            get { return this._isEnabled; }
+            set
+            {
+                if (this._isEnabled != value)
+                {
+                    this._isEnabled = value;
+                    this.OnPropertyChanged("IsEnabled");
+                }
+            }
+        }
+
         /// <summary>
         /// 子属性的校验错误
         /// </summary>
@@ -521,6 +538,18 @@ namespace JSON.GTA.Ali.Entity
         {
             base.OnSelectedItemsChanged();
             this.OnPropertyChanged("SelectedCount");
+        }
+
+        /// <summary>
+        /// 用作采集规格值的匹配列表：首位补"请选择"空值（Id 0，无名称），采集值可不匹配；
+        /// 保存时跳过 Id 0（同列表/复选属性的 AddEmptyValues）。已有空值时不变。
+        /// </summary>
+        public void ConvertValues()
+        {
+            if (!this.Values.Any(v => v != null && v.Id == 0))
+            {
+                this.Values.Insert(0, new AliProductAttributeValue2(0, null) { ParentAttribute = this });
+            }
         }
 
         public override AliProductAttribute2 Clone()
