@@ -19,9 +19,9 @@ namespace JSON.GTA.Ali.Views
     /// </summary>
     public partial class LockLogisticsInfo : JSON.GTA.ControlLibrary.BaseWindow
     {
-        OnlineLogisticsInfo[] ContainOrderIds;
+        Entity.OnlineLogisticsInfo[] ContainOrderIds;
         OrderRemindType Type { get; set; }
-        public LockLogisticsInfo(OnlineLogisticsInfo[] containOrderIds, OrderRemindType type)
+        public LockLogisticsInfo(Entity.OnlineLogisticsInfo[] containOrderIds, OrderRemindType type)
         {
             this.InitializeComponent();
             // The window title is the display name of the alert type, so one window serves every
@@ -38,7 +38,7 @@ namespace JSON.GTA.Ali.Views
         {
             // The clicked hyperlink carries its row's order in Tag; a Tag of another type gives
             // null and the next line throws.
-            var item = ((Hyperlink)sender).Tag as OnlineLogisticsInfo;
+            var item = ((Hyperlink)sender).Tag as Entity.OnlineLogisticsInfo;
             if (JSON.GTA.Utilities.ClipboardUtility.SetText(item.OrderId.ToString()))
             {
                 JSON.GTA.ControlLibrary.MessageBoxHelper.ShowMessage("复制成功");
@@ -64,7 +64,7 @@ namespace JSON.GTA.Ali.Views
             if (this.listView.SelectedItems != null && this.listView.SelectedItems.Count > 0)
             {
                 if (JSON.GTA.Utilities.ClipboardUtility.SetText(string.Join(",",
-                    this.listView.SelectedItems.OfType<OnlineLogisticsInfo>().Select(o => o.OrderId))))
+                    this.listView.SelectedItems.OfType<Entity.OnlineLogisticsInfo>().Select(o => o.OrderId))))
                 {
                     JSON.GTA.ControlLibrary.MessageBoxHelper.ShowMessage("复制成功");
                 }
@@ -78,7 +78,7 @@ namespace JSON.GTA.Ali.Views
 
         private void Open_Click(object sender, RoutedEventArgs e)
         {
-            var item = ((Hyperlink)sender).Tag as OnlineLogisticsInfo;
+            var item = ((Hyperlink)sender).Tag as Entity.OnlineLogisticsInfo;
             // Orders without a tracking number open nothing, since the tracking page needs the
             // number as its query value.
             if (!string.IsNullOrWhiteSpace(item.LpNumber))

@@ -88,15 +88,15 @@ namespace JSON.GTA.Ali.Views
             // Reminder types not listed here open nothing.
             switch (item.Type)
             {
-                case OrderRemindType.WaitClose:
-                case OrderRemindType.WaitConfirm:
+                case OrderRemindType.WaitSendForOneDays:
+                case OrderRemindType.WaitSendForThreeDays:
                     var confirmUnfilledOrder = new ConfirmUnfilledOrders(item.Orders, false) { Title = item.Type.GetDisplayName() };
                     confirmUnfilledOrder.ShowDialog();
                     break;
-                case OrderRemindType.WaitFillInLogisticsNumber:
-                case OrderRemindType.WarningLogisticsNumber:
-                case OrderRemindType.WaitSellerSignIn:
-                case OrderRemindType.ExportException:
+                case OrderRemindType.AllWaitSend:
+                case OrderRemindType.Abnormal:
+                case OrderRemindType.SalesReturn:
+                case OrderRemindType.WaitSendFor24Hours:
                     var lockLogisticsInfo = new LockLogisticsInfo(item.ContainOrderIds, item.Type);
                     lockLogisticsInfo.ShowDialog();
                     break;
