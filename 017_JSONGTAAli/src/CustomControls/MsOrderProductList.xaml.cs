@@ -377,7 +377,7 @@ namespace JSON.GTA.Ali.CustomControls
 
             if (sources == null)
             {
-                sources = Product.EnsureInstance(orderProduct.OwnShop, false).GetProdcutSourceForLocal(orderProduct.ProductID);
+                sources = BLL.Product.EnsureInstance(orderProduct.OwnShop, false).GetProdcutSourceForLocal(orderProduct.ProductID);
             }
             e.Result = sources;
         }
