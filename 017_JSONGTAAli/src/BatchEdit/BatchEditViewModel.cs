@@ -56,7 +56,6 @@ namespace JSON.GTA.Ali.BatchEdit
             this._selectOnlineImage = selectOnlineImage;
             this._productBLL = JSON.GTA.Ali.BLL.Product.EnsureInstance(currentShop);
             this.productBasis = ProductBasisInfoBLL.CreateInstances();
-            this.ModuleBLL = ProductDetailModule.EnsureInstance(currentShop);
             this.ActionItems = new ObservableCollection<ActionItem>();
             InitModels();
         }
@@ -71,9 +70,12 @@ namespace JSON.GTA.Ali.BatchEdit
         public ProductBasisInfoBLL productBasis { get; private set; }
 
         /// <summary>
-        /// 店铺的产品信息模块
+        /// 店铺的产品信息模块（第一次用到时从本地读取）
         /// </summary>
-        public ProductDetailModule ModuleBLL { get; private set; }
+        public ProductDetailModule ModuleBLL
+        {
+            get { return ProductDetailModule.EnsureInstance(CurrentShop); }
+        }
 
         public ObservableCollection<ActionItem> ActionItems { get; private set; }
 
@@ -576,7 +578,7 @@ namespace JSON.GTA.Ali.BatchEdit
                 }
             }
             ImagesInDetail = new ReadOnlyCollection<DetailImageInfo>(images);
-            var known = ModuleBLL.ProductDetailModuleInfos?.ToArray() ?? new ProductDetailModuleInfo[0];
+            var known = moduleIds.Count == 0 ? new ProductDetailModuleInfo[0] : ModuleBLL.ProductDetailModuleInfos?.ToArray() ?? new ProductDetailModuleInfo[0];
             ModulesInDetail = moduleIds.Distinct()
                 .Select(id => known.FirstOrDefault(m => m.Id == id) ?? new ProductDetailModuleInfo { Id = id, Name = id.ToString() })
                 .ToArray();
