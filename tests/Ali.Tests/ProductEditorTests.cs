@@ -25,6 +25,14 @@ namespace Ali.Tests
     [Collection("stand-in")]
     public class ProductEditorTests
     {
+        static ProductEditorTests()
+        {
+            // a SKU row reads its default stock from the local settings store (Data/Setting.db)
+            System.Threading.Tasks.Task.Run(() => JSON.GTA.AppContext.ExecPath).Wait();
+            if (!File.Exists(DatabaseInfo.SettingDB.FullFilePath))
+                new JSON.GTA.DAL.DB.Setting().CreateOrUpgrade();
+        }
+
         [Fact]
         public void LocalPicturesGoIntoThePhotoBankAndAFullBankStopsTheUpload()
         {
