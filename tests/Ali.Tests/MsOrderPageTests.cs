@@ -172,6 +172,7 @@ namespace Ali.Tests
                 finally
                 {
                     typeof(JSON.GTA.BasicLibrary.UserInterfaceFactory).GetField("_message", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+                    JSON.GTA.AppContext.SetAccount(null, null, null);
                 }
             }
         }
@@ -235,6 +236,7 @@ namespace Ali.Tests
                 finally
                 {
                     typeof(JSON.GTA.BasicLibrary.UserInterfaceFactory).GetField("_message", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+                    JSON.GTA.AppContext.SetAccount(null, null, null);
                 }
             }
         }
