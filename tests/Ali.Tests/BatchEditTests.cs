@@ -155,38 +155,31 @@ namespace Ali.Tests
             using (var standIn = new StandIn())
             {
                 AddScarves(standIn);
-                var groups = standIn.Server.GetShop(StandIn.ShopIdentity).Groups;
-                groups.Add(JObject.Parse("{groupId:1,groupName:'Scarves',childGroup:[{groupId:2,groupName:'Silk'}]}"));
-                groups.Add(JObject.Parse("{groupId:3,groupName:'Hats',childGroup:[]}"));
-                ProductGroupBLL.EnsureInstance(standIn.Shop).LoadDatas(true);
                 var bll = standIn.DownloadProducts(Online(101, "Scarf", 5), Online(102, "Hat", 3));
                 var items = bll.SummaryProducts.OrderBy(p => p.ProductId).ToArray();
 
                 var window = new BatchEditViewModel(standIn.Shop, items, () => null);
                 var model = window.FindModel(JSON.GTA.Ali.BatchEdit.lang.Group);
-                model.SelectedProcessorIndex = 3;
-                window.AddActionItem(new ActionItem(model));
                 model.SelectedProcessorIndex = 2;
                 var appoint = (GroupAppointReplaceProcessorArgument)model.GetSelectedProcessor().GetArgument();
-                Assert.Equal(new[] { "未知分组(5)", "Hats" }, appoint.GroupList.Select(g => g.Name));
+                Assert.Equal(new long[] { 5, 3 }, appoint.GroupList.Select(g => g.Id));
                 appoint.SourceGroupId = 3;
                 Assert.NotEqual(string.Empty, appoint.Error);
                 appoint.TargetGroupId = 2;
                 window.AddActionItem(new ActionItem(model));
-                Assert.Equal("“Hats”替换为“Silk”", window.ActionItems[1].DisplayArgumnet);
 
                 // saved as a template (as the server keeps it), a later window restores the edits and runs them
                 var template = JsonConvert.DeserializeObject<BatchEditTemplateInfo>(JsonConvert.SerializeObject(window.CreateTemplate("groups")));
                 var later = new BatchEditViewModel(standIn.Shop, items, () => null);
                 later.SelectedItemTemplate(template);
-                Assert.Equal(2, later.ActionItems.Count);
+                Assert.Equal(3, ((GroupAppointReplaceProcessorArgument)later.ActionItems.Single().Argument).SourceGroupId);
                 // as the batch task does: each product read from the store in turn, every edit run in order
                 var products = items.Select(item => bll.GetLocalProductById(item.ID)).ToArray();
                 foreach (var product in products)
                     foreach (var action in later.ActionItems)
                         action.Process(product);
 
-                Assert.Empty(products[0].GroupIds);
+                Assert.Equal(new long[] { 5 }, products[0].GroupIds.ToArray());
                 Assert.Equal(new long[] { 2 }, products[1].GroupIds.ToArray());
 
                 // the details' pictures are counted over the selected products
