@@ -220,7 +220,7 @@ namespace Ali.Tests
     /// The vehicle-fitment picker (017 CarCascadeWindow/CarCascadeControl over BasicLibrary's cascade
     /// attributes) and what BatchCarCascadeWindow saves from a fitment template.
     /// </summary>
-    public class CarCascadeTests
+    public class CarCascadeWindowTests
     {
         private static CarCascadeAttr Attr(CarCascadeAttr parent, string name, long attrId, long valueId, byte level)
         {
