@@ -46,10 +46,17 @@ namespace JSON.GTA.Ali.DAL
             }
         }
 
+        /// <summary>
+        /// The store's schema is ensured once per process; 044's maintainer upgrade (AliProduct.Upgrade1) drops this table
+        /// from a store that may already be open, so the group methods create it again where it is missing.
+        /// </summary>
+        private const string GroupTableScript = "CREATE TABLE IF NOT EXISTS [ALI_PRODUCT_GROUP] ([ID] INTEGER NOT NULL PRIMARY KEY AUTOINCREMENT, [GROUP_ID] INTEGER, [GROUP_NAME] TEXT, [PARENT_ID] INTEGER)";
+
         public IList<AliProductGroup> ReadAllGroup()
         {
             using (var connection = Db.Open(CurrentShop.ProductConnectionString, Db.ProductScript))
             {
+                Db.Execute(connection, GroupTableScript);
                 var rows = Db.Query(connection, "SELECT [GROUP_ID],[GROUP_NAME],[PARENT_ID] FROM [ALI_PRODUCT_GROUP] ORDER BY [ID]").Rows.Cast<System.Data.DataRow>().ToList();
                 // 一级分组的 PARENT_ID 为 0，子分组挂在其上
                 return rows.Where(r => Db.Long(r, "PARENT_ID") == 0)
@@ -66,6 +73,7 @@ namespace JSON.GTA.Ali.DAL
                 using (var connection = Db.Open(CurrentShop.ProductConnectionString, Db.ProductScript))
                 using (var transaction = connection.BeginTransaction())
                 {
+                    Db.Execute(connection, GroupTableScript, null, transaction);
                     Db.Execute(connection, "DELETE FROM [ALI_PRODUCT_GROUP]", null, transaction);
                     foreach (var group in groups ?? new List<AliProductGroup>())
                     {
