@@ -164,18 +164,7 @@ namespace AliExpressServer
         /// </summary>
         private JObject RenewExpire(Shop shop, Dictionary<string, string> parameters)
         {
-            string ids = Get(parameters, "productIds");
-            if (string.IsNullOrWhiteSpace(ids))
-                throw new ApiError("isv.missing-parameter:productIds", "productIds is required");
-            var products = new List<JObject>();
-            foreach (string id in ids.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                long productId;
-                JObject product = long.TryParse(id, out productId) ? Find(shop.Products, "productId", productId) : null;
-                if (product == null)
-                    throw new ApiError("isv.product-not-found", "product " + id + " not found");
-                products.Add(product);
-            }
+            var products = FindProducts(shop, parameters);
             foreach (JObject product in products)
             {
                 DateTime from = ApiTime(product["wsOfflineDate"]);

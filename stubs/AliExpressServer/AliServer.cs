@@ -514,7 +514,10 @@ namespace AliExpressServer
         /// <summary>
         /// Puts the listed products (productIds, ';'-separated) on sale or takes them offline; an unknown id fails the whole call.
         /// </summary>
-        private JObject SetProductsStatus(Shop shop, Dictionary<string, string> parameters, string status)
+        /// <summary>
+        /// The shop's products named by the semicolon-separated productIds; an unknown one fails the call.
+        /// </summary>
+        private List<JObject> FindProducts(Shop shop, Dictionary<string, string> parameters)
         {
             string ids = Get(parameters, "productIds");
             if (string.IsNullOrWhiteSpace(ids))
@@ -528,6 +531,12 @@ namespace AliExpressServer
                     throw new ApiError("isv.product-not-found", "product " + id + " not found");
                 products.Add(product);
             }
+            return products;
+        }
+
+        private JObject SetProductsStatus(Shop shop, Dictionary<string, string> parameters, string status)
+        {
+            var products = FindProducts(shop, parameters);
             foreach (JObject product in products)
             {
                 product["productStatusType"] = status;
