@@ -94,32 +94,13 @@ namespace JSON.GTA.Ali.Views
             }
             btnSubmit.IsEnabled = false;
             txtMessage.Text = "正在提交，请稍后...";
-            ThreadProxy.Execute(() => NewLogisticsManager.Submit(packages, (LogisticsCompanyEnum)account.LogisticsCompanyId, account.SeqId, ResolveReceiver),
-                (ThreadProxyCallbackResult result) =>
-            {
-                btnSubmit.IsEnabled = true;
-                listView.Items.Refresh();
-                if (result.HasError)
-                {
-                    txtMessage.Text = string.Empty;
-                    MessageBoxHelper.ShowMessage(result.Error.Message);
-                    return;
-                }
-                txtMessage.Text = string.Format("成功 {0} 个，失败 {1} 个", result.Result, packages.Length - (int)result.Result);
-            });
+            NewLogisticsManager.SubmitInBackground(() => NewLogisticsManager.Submit(packages, (LogisticsCompanyEnum)account.LogisticsCompanyId, account.SeqId, ResolveReceiver),
+                packages.Length, btnSubmit, listView, txtMessage);
         }
 
         private void Refresh_Click(object sender, RoutedEventArgs e)
         {
-            if (_refresh == null)
-                return;
-            var packages = Selected;
-            ThreadProxy.Execute(() => _refresh(packages, true), (ThreadProxyCallbackResult result) =>
-            {
-                listView.Items.Refresh();
-                if (result.HasError)
-                    MessageBoxHelper.ShowMessage(result.Error.Message);
-            });
+            NewLogisticsManager.RefreshInBackground(_refresh, Selected, listView);
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
 using JSON.GTA.API.Contract;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Logistics;
@@ -54,7 +55,15 @@ namespace JSON.GTA.Ali.Views
             }
             btnSubmit.IsEnabled = false;
             txtMessage.Text = "正在提交，请稍后...";
-            ThreadProxy.Execute(() => Submit(packages, _company, accountId, null), (ThreadProxyCallbackResult result) =>
+            SubmitInBackground(() => Submit(packages, _company, accountId, null), packages.Length, btnSubmit, listView, txtMessage);
+        }
+
+        /// <summary>
+        /// 在后台提交（submit 返回成功个数），完成后刷新列表并显示成功/失败个数或错误
+        /// </summary>
+        internal static void SubmitInBackground(Func<int> submit, int count, Button btnSubmit, ListView listView, TextBlock txtMessage)
+        {
+            ThreadProxy.Execute(() => submit(), (ThreadProxyCallbackResult result) =>
             {
                 btnSubmit.IsEnabled = true;
                 listView.Items.Refresh();
@@ -64,7 +73,7 @@ namespace JSON.GTA.Ali.Views
                     MessageBoxHelper.ShowMessage(result.Error.Message);
                     return;
                 }
-                txtMessage.Text = string.Format("成功 {0} 个，失败 {1} 个", result.Result, packages.Length - (int)result.Result);
+                txtMessage.Text = string.Format("成功 {0} 个，失败 {1} 个", result.Result, count - (int)result.Result);
             });
         }
 
@@ -94,10 +103,17 @@ namespace JSON.GTA.Ali.Views
 
         private void Refresh_Click(object sender, RoutedEventArgs e)
         {
-            if (_refresh == null)
+            RefreshInBackground(_refresh, Selected, listView);
+        }
+
+        /// <summary>
+        /// 把包裹交回订单页重新优选（refresh 为 null 时不做），完成后刷新列表
+        /// </summary>
+        internal static void RefreshInBackground(Action<LogisticsOrderInfo[], bool> refresh, LogisticsOrderInfo[] packages, ListView listView)
+        {
+            if (refresh == null)
                 return;
-            var packages = Selected;
-            ThreadProxy.Execute(() => _refresh(packages, true), (ThreadProxyCallbackResult result) =>
+            ThreadProxy.Execute(() => refresh(packages, true), (ThreadProxyCallbackResult result) =>
             {
                 listView.Items.Refresh();
                 if (result.HasError)
