@@ -2,8 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using JSON.GTA.Ali.Entity;
-using JSON.GTA.Ali.AliFactory;
-using JSON.GTA.Ali.DALFactory;
+using JSON.GTA.Ali.API;
+using JSON.GTA.Ali.DAL;
+using JSON.GTA.Entity;
 
 namespace JSON.GTA.Ali.BLL
 {
@@ -14,10 +15,10 @@ namespace JSON.GTA.Ali.BLL
     public class MessageBLL
     {
         private readonly IMessageAPI _api = null;
-        private readonly IOrderDAL _orderDAL = null;
+        private readonly IMSOrderDAL _orderDAL = null;
 
-        private static readonly Dictionary<JSON.GTA.Entity.ONLINE_SHOP, MessageBLL> _instances = new Dictionary<JSON.GTA.Entity.ONLINE_SHOP, MessageBLL>();
-        public static MessageBLL EnsureInstance(JSON.GTA.Entity.ONLINE_SHOP currentShop)
+        private static readonly Dictionary<OnlineShop, MessageBLL> _instances = new Dictionary<OnlineShop, MessageBLL>();
+        public static MessageBLL EnsureInstance(OnlineShop currentShop)
         {
             // The lock makes lookup and insert one step, so two threads asking for a new shop at
             // once still get the same instance. Instances are never removed.
@@ -35,14 +36,14 @@ namespace JSON.GTA.Ali.BLL
             }
         }
 
-        private MessageBLL(JSON.GTA.Entity.ONLINE_SHOP currentShop)
+        private MessageBLL(OnlineShop currentShop)
         {
 
-            this._api = APIFactory.CreateMessageAPI(currentShop);
-            this._orderDAL = DALFactory.DALFactory.EnsureInstance().CreateOrderDAL(currentShop);
+            this._api = new MessageApi(currentShop);
+            this._orderDAL = DALFactory.EnsureInstance.CreateMSOrderDAL();
         }
 
-        public JSON.GTA.Entity.ONLINE_SHOP CurrentShop
+        public OnlineShop CurrentShop
         {
             // The shop is read back from the API object rather than stored here, so it is whatever
             // the factory bound to it.
@@ -97,7 +98,7 @@ namespace JSON.GTA.Ali.BLL
 
             // The store is written before the in-memory buyer is updated, so if the store call
             // throws, the object keeps its old counts.
-            _orderDAL.UpdateBuyerMsgCount(buyer.LoginId, count, readCount);
+            _orderDAL.UpdateBuyerMsgCount(CurrentShop, buyer.LoginId, count, readCount);
             buyer.MsgCount = count;
             buyer.MsgReadCount = readCount;
 
@@ -118,7 +119,7 @@ namespace JSON.GTA.Ali.BLL
             int count = orderMsgs.Length;
             int readCount = orderMsgs.Count(m => m.IsRead || string.Compare(m.SenderLoginId, order.BuyerInfo.LoginId, true) != 0);
 
-            _orderDAL.UpdateOrderMsgCount(order.OrderID, count, readCount);
+            _orderDAL.UpdateOrderMsgCount(CurrentShop, order.OrderID, count, readCount);
             order.MsgCount = count;
             order.MsgReadCount = readCount;
 

@@ -1315,5 +1315,13 @@ namespace JSON.GTA
         {
             get { return ResourceManager.GetString("ApplySuccessTitle", Culture); }
         }
+
+        /// <summary>
+        /// 参数无效
+        /// </summary>
+        public static string InvalidParameter
+        {
+            get { return ResourceManager.GetString("InvalidParameter", Culture); }
+        }
     }
 }

@@ -27,6 +27,101 @@ namespace AliExpressServer
             _routes["api.addMessage"] = AddMessage;
             _routes["api.updateMsgProcessed"] = UpdateMsgProcessed;
             _routes["api.updateMsgRead"] = UpdateMsgRead;
+            _routes["api.queryOrderMsgList"] = QueryOrderMsgList;
+            _routes["api.queryMessageList"] = QueryMessageList;
+            _routes["api.addOrderMessage"] = AddOrderMessage;
+            _routes["api.updateReadOrderMessage"] = UpdateReadOrderMessage;
+            _routes["api.updateReadMessage"] = UpdateReadMessage;
+        }
+
+        // The older order/buyer message calls (a page as {total, msgList}): the same messages; a
+        // buyer's relation is the buyer's place among the shop's buyers (from 1); a message is read
+        // once marked so (its "read") or its channel was read; a message without sender_login_id is
+        // the seller's.
+
+        private static bool IsOrderMessage(JObject m, string orderId)
+        {
+            return (string)m["message_type"] == "Order" && ((string)m["type_id"] ?? string.Empty) == orderId;
+        }
+
+        private static long RelationId(Shop shop, string buyerId)
+        {
+            return shop.Messages.Select(m => (string)m["buyer_id"]).Distinct().ToList().IndexOf(buyerId) + 1;
+        }
+
+        private static JObject MessagePage(Shop shop, Dictionary<string, string> parameters, List<JObject> messages)
+        {
+            int page = Math.Max(1, (int)Long(parameters, "currentPage"));
+            int pageSize = Math.Max(1, (int)Long(parameters, "pageSize"));
+            var list = messages.Skip((page - 1) * pageSize).Take(pageSize).Select(m => new JObject
+            {
+                { "id", m["id"] },
+                { "messageType", (string)m["message_type"] ?? "Member" },
+                { "content", m["content"] },
+                { "gmtCreate", m["gmt_create"] },
+                { "haveFile", m["file_url"] != null },
+                { "fileUrl", m["file_url"] },
+                { "senderLoginId", m["sender_login_id"] },
+                { "senderName", m["sender_name"] },
+                { "receiverLoginId", m["sender_login_id"] == null ? m["buyer_id"] : null },
+                { "read", (bool?)m["read"] == true || shop.ReadChannels.ContainsKey((string)m["channel_id"] ?? string.Empty) },
+                { "relationId", RelationId(shop, (string)m["buyer_id"]) },
+                { "typeId", m["type_id"] },
+            });
+            return new JObject { { "total", messages.Count }, { "msgList", new JArray(list) } };
+        }
+
+        private JObject QueryOrderMsgList(Shop shop, Dictionary<string, string> parameters)
+        {
+            string orderId = Get(parameters, "orderId");
+            return MessagePage(shop, parameters, shop.Messages.Where(m => (string)m["message_type"] == "Order" && (orderId == null || IsOrderMessage(m, orderId))).ToList());
+        }
+
+        private JObject QueryMessageList(Shop shop, Dictionary<string, string> parameters)
+        {
+            string buyerId = Get(parameters, "buyerId");
+            return MessagePage(shop, parameters, shop.Messages.Where(m => (string)m["message_type"] != "Order" && (buyerId == null || (string)m["buyer_id"] == buyerId)).ToList());
+        }
+
+        /// <summary>
+        /// A seller's message on an order, to the order's buyer; an unknown order or empty content is refused.
+        /// </summary>
+        private JObject AddOrderMessage(Shop shop, Dictionary<string, string> parameters)
+        {
+            string orderId = Get(parameters, "orderId");
+            JObject order = Find(shop.Orders, "id", Long(parameters, "orderId"));
+            if (order == null)
+                throw new ApiError("isv.order-not-exist", "订单不存在");
+            if (string.IsNullOrWhiteSpace(Get(parameters, "content")))
+                throw new ApiError("isv.missing-parameter:content", "消息内容不能为空");
+            string buyerId = order["buyerInfo"] == null ? null : (string)order["buyerInfo"]["loginId"];
+            shop.Messages.Add(new JObject
+            {
+                { "id", shop.Messages.Count + 1 },
+                { "channel_id", orderId },
+                { "buyer_id", buyerId },
+                { "message_type", "Order" },
+                { "content", Get(parameters, "content") },
+                { "type_id", orderId },
+                { "gmt_create", ApiTime(DateTime.Now) },
+            });
+            return new JObject { { "success", true } };
+        }
+
+        private JObject UpdateReadOrderMessage(Shop shop, Dictionary<string, string> parameters)
+        {
+            string orderId = Get(parameters, "typeId");
+            foreach (var m in shop.Messages.Where(m => IsOrderMessage(m, orderId)))
+                m["read"] = true;
+            return new JObject { { "success", true } };
+        }
+
+        private JObject UpdateReadMessage(Shop shop, Dictionary<string, string> parameters)
+        {
+            long relationId = Long(parameters, "typeId");
+            foreach (var m in shop.Messages.Where(m => (string)m["message_type"] != "Order" && RelationId(shop, (string)m["buyer_id"]) == relationId))
+                m["read"] = true;
+            return new JObject { { "success", true } };
         }
 
         private static void LoadMessageData(Shop shop, JToken data)

@@ -209,17 +209,17 @@ namespace JSON.GTA.Ali.CustomControls
 
                 if (curOrder == null)
                 {
-                    if (GTA.BLL.GTASetting.Current.AliShopModelValue == GTA.BLL.AliShopModelType.Multifunc)
+                    if (GTA.BLL.GTASetting.Current.AliShopModelValue == GTA.BLL.AliShopModelType.Single)
                     {
                         curOrder = BLL.MSOrderBLL.CreateInstance(this.MsgRelationResult.CurrentShop).GetOrderForLocalOrOnline(orderId, this.MsgRelationResult.CurrentShop);
                     }
-                    else if (GTA.BLL.GTASetting.Current.AliShopModelValue == GTA.BLL.AliShopModelType.AccessToken)
+                    else if (GTA.BLL.GTASetting.Current.AliShopModelValue == GTA.BLL.AliShopModelType.Muilt)
                     {
                         curOrder = BLL.MSOrderBLL.CreateInstance(null).GetOrderForLocalOrOnline(orderId, this.MsgRelationResult.CurrentShop);
                     }
-                    else if (GTA.BLL.GTASetting.Current.AliShopModelValue == GTA.BLL.AliShopModelType.Normal)
+                    else if (GTA.BLL.GTASetting.Current.AliShopModelValue == GTA.BLL.AliShopModelType.OldOrder)
                     {
-                        curOrder = BLL.Order.EnsureInstance(this.MsgRelationResult.CurrentShop).GetOrderForLocalOrOnlineDitail(orderId);
+                        curOrder = BLL.Order.EnsureInstance(this.MsgRelationResult.CurrentShop).GetOrderForLocalOrOnline(orderId);
                     }
                 }
 

@@ -20,9 +20,12 @@ using JSON.GTA.Ali.BLL;
 using System.IO;
 using JSON.Translators;
 using SO = JSON.GTA.Ali.Views.SendMessage2;
+using SelectImageType = JSON.GTA.Entity.SelectImageType;
 
 namespace JSON.GTA.Ali.CustomControls
 {
+    using Controls = JSON.GTA.Controls;
+
     /// <summary>
     /// MsgDetailView.xaml 的交互逻辑
     /// </summary>
@@ -572,7 +575,7 @@ namespace JSON.GTA.Ali.CustomControls
                     string content = item.Content;
                     if (content.Length >= 0)
                     {
-                        string translateResult = tblETranslatorBLL.Translate(item.Content, TransloatorLanguages.English, TransloatorLanguages.Chinese);
+                        string translateResult = tblETranslatorBLL.Translate(item.Content, TransloatorLanguages.EN, TransloatorLanguages.CN);
                         item.Content = string.Format("{0}\r\n({1})",content, translateResult);
                     }  
                 }
@@ -879,7 +882,7 @@ namespace JSON.GTA.Ali.CustomControls
         private void SendMsg_Click(object sender, RoutedEventArgs e)
         {
             // Sending is refused when the Ali message-module check fails.
-            if (!VerifyHelper.VerifyAli(API.Contract.Modules.Message, false, true)) return;
+            if (!VerifyHelper.VerifyAli(JSON.GTA.API.Contract.Modules.Message, false, true)) return;
             if (!string.IsNullOrWhiteSpace(txtContent.Text))
             {
                 string message = txtContent.Text;
@@ -1042,7 +1045,7 @@ namespace JSON.GTA.Ali.CustomControls
             if (e.Type == SelectImageType.Local)
             {
                 IEnumerable<Uri> images;
-                e.Cancel = !ControlLibrary.SelectImageHelper.SelectLocalImages(out images);
+                e.Cancel = !SelectImageHelper.SelectLocalImages(out images);
                 if (!e.Cancel)
                 {
                     e.Images = images.Select(item => item.AbsoluteUri);
@@ -1051,7 +1054,7 @@ namespace JSON.GTA.Ali.CustomControls
             else if (e.Type == SelectImageType.Url)
             {
                 IEnumerable<Uri> images;
-                e.Cancel = !ControlLibrary.SelectImageHelper.SelectOnlineImages(out images);
+                e.Cancel = !SelectImageHelper.SelectOnlineImages(out images);
                 if (!e.Cancel)
                 {
                     e.Images = images.Select(item => item.AbsoluteUri);

@@ -103,9 +103,9 @@ namespace JSON.GTA.Ali.CustomControls
             {
                 var order = Order;
 
-                if (order.LocalState == AliOrderLocalState.pack_delivery ||
-                    order.LocalState == AliOrderLocalState.part_pack_delivery ||
-                    order.LocalState == AliOrderLocalState.wait_check)
+                if (order.LocalState == AliOrderLocalState.PackDelivery ||
+                    order.LocalState == AliOrderLocalState.SendOff ||
+                    order.LocalState == AliOrderLocalState.SendFail)
                 {
                     packetTabItem.Visibility = Visibility.Visible;
                 }

@@ -177,7 +177,7 @@ namespace JSON.GTA.Ali.CustomControls
             BackgroundWorker worker = new BackgroundWorker();
             // The shop's source-view setting picks the path. Global opens the combined local and
             // cloud dialog. Any other value, or no current shop, uses the simple local lookup.
-            if (AppContext.CurrentShop != null && ((Entity.AliShopSetting)AppContext.CurrentShop.Setting).ProductSourceViewSetting == Entity.ProductSourceView.Global)
+            if (AppContext.CurrentShop != null && ((Entity.AliShopSetting)AppContext.CurrentShop.Setting).ProductSourceViewSetting == Entity.ProductSourceView.Detail)
             {
                 worker.DoWork += new DoWorkEventHandler(findSourceWorker_DoWork);
                 worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(findSourceWorkerWorker_RunWorkerCompleted);
@@ -238,12 +238,12 @@ namespace JSON.GTA.Ali.CustomControls
                         // Each source gets its own line in the dialog.
                         inlines.Add(new LineBreak());
                     }
-                    ControlLibrary.MessageBoxHelper.ShowDialogWindow(JSON.GTA.Ali.Lang.ProductSourceTitle, inlines.ToArray(), Window.GetWindow(this), new string[] { Lang.OK }, Lang.OK);
+                    ControlLibrary.MessageBoxHelper.ShowDialogWindow(JSON.GTA.Lang.ProductSourceTitle, inlines.ToArray(), Window.GetWindow(this), new string[] { Lang.OK }, Lang.OK);
                 }
             }
             else
             {
-                ControlLibrary.MessageBoxHelper.ShowMessage(JSON.GTA.Ali.Lang.NotFindProductSourceMessage);
+                ControlLibrary.MessageBoxHelper.ShowMessage(JSON.GTA.Lang.NotFindProductSourceMessage);
             }
         }
 

@@ -222,7 +222,7 @@ namespace JSON.GTA.Ali.CustomControls
                     {
                         var selectItems = packageList.GetSelectedItems<OrderPacketInfo>();
 
-                        ThreadProxy.Execute(OrderBLL.SubmitSendOut, selectItems, collection =>
+                        ThreadProxy.Execute(OrderBLL.SubmitSendOut, selectItems, (Dictionary<AliOrder, string> collection) =>
                         {
                             return JSON.GTA.Ali.Views.ConfirmOrders.HandOrderConfirm(collection, this);
                         }, false, SubmitSendOutCallback, selectItems);

@@ -23,6 +23,7 @@ using JSON.GTA.Security;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ListView = JSON.GTA.Controls.MultiFonctionListView;
+using UserInterfaceFactory = JSON.GTA.BasicLibrary.UserInterfaceFactory;
 
 namespace JSON.GTA.Ali.Views
 {
@@ -249,7 +250,7 @@ namespace JSON.GTA.Ali.Views
                             {
                                 var edata = new EvaluationItem(
                                     new AliOrder(CurrentShop) {OrderID = item},
-                                    false);
+                                    false, CurrentShop);
                                 if (IsLoadMark)
                                 {
                                     var localOrder = _bll.GetOrderForLocal(item);
@@ -627,7 +628,7 @@ namespace JSON.GTA.Ali.Views
                             // In selected mode every given item is rated whatever its status,
                             // including Completed and NotEvaluation. In full mode only Waiting
                             // items are rated and the rest are counted as skipped.
-                            if ((datas[i].Status == EvaluationStatus.Waiting) || isSelect)
+                            if ((datas[i].Status == EvaluationStatus.Wait) || isSelect)
                             {
                                 var failureMessage = string.Empty;
                                 bool isSuccess = false;

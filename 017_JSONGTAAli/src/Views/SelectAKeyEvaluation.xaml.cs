@@ -207,6 +207,20 @@ namespace JSON.GTA.Ali.Views
         }
 
 
+        /// <summary>
+        /// The older page's names of the two download choices (017 AKeyEvaluation, OrderManage): the
+        /// view's items DownloadCenterCount and DownloadMsgCount stand for them
+        /// </summary>
+        public bool IsDownloadCenterCount
+        {
+            get { return IsDownloadOrderDetail; }
+        }
+
+        public bool IsDownloadMsgCount
+        {
+            get { return IsDownloadOrderID; }
+        }
+
         public int[] ShopId
         {
             get;

@@ -12,6 +12,7 @@ using JSON.GTA.Tasks;
 using System.Windows.Input;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
+using ArgumentsEnum = JSON.GTA.Ali.Views.Message.ArgumentsEnum;
 
 namespace JSON.GTA.Ali.Views
 {
@@ -295,7 +296,7 @@ namespace JSON.GTA.Ali.Views
             // false.
             if (!_viewModel.CanEdit && !_viewModel.IsTask)
             {
-                JSON.GTA.ControlLibrary.MessageBoxHelper.ShowMessage(JSON.GTA.Ali.Views.Message.lang.IsSendingAMessageCanNotBeClosed);
+                JSON.GTA.ControlLibrary.MessageBoxHelper.ShowMessage(JSON.GTA.Ali.lang.IsSendingAMessageCanNotBeClosed);
                 e.Cancel = true;
             }
             base.OnClosing(e);
@@ -625,7 +626,7 @@ namespace JSON.GTA.Ali.Views
                 IEnumerable<Uri> uris;
                 // A cancelled picker sets e.Cancel. The callers then leave the current image
                 // unchanged.
-                e.Cancel = !JSON.GTA.ControlLibrary.SelectImageHelper.SelectLocalImages(out uris);
+                e.Cancel = !JSON.GTA.SelectImageHelper.SelectLocalImages(out uris);
                 if (!e.Cancel)
                 {
                     e.Images = uris.Select(item => item.AbsoluteUri);
@@ -634,7 +635,7 @@ namespace JSON.GTA.Ali.Views
             else if (e.Type == JSON.GTA.Entity.SelectImageType.WebSite)
             {
                 IEnumerable<Uri> uris;
-                e.Cancel = !JSON.GTA.ControlLibrary.SelectImageHelper.SelectOnlineImages(out uris);
+                e.Cancel = !JSON.GTA.SelectImageHelper.SelectOnlineImages(out uris);
                 if (!e.Cancel)
                 {
                     e.Images = uris.Select(item => item.AbsoluteUri);

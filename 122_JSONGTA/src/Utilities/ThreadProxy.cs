@@ -21,9 +21,13 @@ namespace JSON.GTA.Utilities
             Start(method, new object[0], callback, userState);
         }
 
-        public static void Execute<TResult>(Func<TResult> method, Action<ThreadProxyCallbackResult> callback = null, object userState = null)
+        /// <summary>
+        /// Returns true once the method has been started on its background thread (017 SendMessage2 keeps it).
+        /// </summary>
+        public static bool? Execute<TResult>(Func<TResult> method, Action<ThreadProxyCallbackResult> callback = null, object userState = null)
         {
             Start(method, new object[0], callback, userState);
+            return true;
         }
 
         public static void Execute<TResult>(Func<TResult> method, Action<ThreadProxyCallbackResult<TResult>> callback, object userState = null)

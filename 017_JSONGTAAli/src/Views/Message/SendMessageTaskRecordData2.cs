@@ -10,6 +10,7 @@ using JSON.GTA.Tasks;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.BLL;
 using JSON.GTA.Utilities;
+using Order = JSON.GTA.Ali.BLL.Order;
 
 namespace JSON.GTA.Ali.Views.Message
 {
@@ -537,7 +538,7 @@ namespace JSON.GTA.Ali.Views.Message
                 {
                     foreach (var shop in enables)
                     {
-                        if (shop.ShopType == ShopType.AliInstance)
+                        if (shop.ShopType == ShopType.Ali)
                         {
                             var order2Bll = Order.EnsureInstance(shop);
                             var orders = new List<AliOrder>();

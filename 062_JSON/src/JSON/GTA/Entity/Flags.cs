@@ -328,7 +328,16 @@ namespace JSON.GTA.Entity
         /// <summary>
         /// 店铺的图片银行（017 MatchingProduct 添加主图）
         /// </summary>
-        ImageBank = OnlineBank
+        ImageBank = OnlineBank,
+        /// <summary>
+        /// 网络图片 / 图片银行（017 MsgDetailView 发留言的图片）
+        /// </summary>
+        Url = Online,
+        ImageManage = OnlineBank,
+        /// <summary>
+        /// 网络图片（017 SendMessage2）
+        /// </summary>
+        WebSite = Online
     }
 
 

@@ -1,0 +1,87 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using JSON.GTA.Ali.API;
+using JSON.GTA.Ali.BLL;
+using JSON.GTA.Ali.Entity;
+using JSON.GTA.Ali.Views.Message;
+using JSON.GTA.Exceptions;
+using JSON.GTA.Tasks;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Ali.Tests
+{
+    /// <summary>
+    /// The older order page's windows (017 OrderManage's order pane, its message windows), through
+    /// the logic beneath them against the AliExpress stand-in.
+    /// </summary>
+    [Collection("stand-in")]
+    public class OlderOrderWindowsTests
+    {
+        [Fact]
+        public void OrderPaneMessagesAreCountedReadAndSentThroughTheOlderMessageBll()
+        {
+            // OrderInfoControl's message tab: the older MessageBLL (order messages, counts in the store, read marks)
+            using (var standIn = new StandIn())
+            {
+                standIn.Server.AddOrder(StandIn.ShopIdentity, SampleData.Order(8701, DateTime.Now.AddDays(-1), "oldbuyer", "US", 507, 4.0, 1));
+                standIn.Server.GetShop(StandIn.ShopIdentity).Messages.Add(new JObject
+                {
+                    { "id", 100 }, { "channel_id", "8701" }, { "buyer_id", "oldbuyer" }, { "sender_login_id", "oldbuyer" },
+                    { "sender_name", "Old Buyer" }, { "message_type", "Order" }, { "type_id", "8701" }, { "content", "Where is my parcel?" },
+                });
+                var order = OrderQmApi.Current.GetOrderByOrderId(standIn.Shop, 8701);
+                var dal = JSON.GTA.Ali.DAL.DALFactory.EnsureInstance.CreateMSOrderDAL();
+                Assert.True(dal.AddOrder(standIn.Shop, order));
+                var bll = MessageBLL.EnsureInstance(standIn.Shop);
+
+                Assert.True(bll.AddOrderMsg(8701, "It ships today &amp; arrives soon"));
+                Assert.Throws<ApiException>(() => bll.AddOrderMsg(8799, "no such order"));
+
+                var messages = bll.UpdateOrderMsgCount(order);
+                Assert.Equal(new[] { "Where is my parcel?", "It ships today & arrives soon" }, messages.Select(m => m.Content));
+                Assert.All(messages, m => Assert.Equal(AliCustomMessageType.OrderMessage, m.CustomMessageType));
+                // the buyer's message is unread, the seller's own counts as read
+                Assert.Equal(2, order.MsgCount);
+                Assert.Equal(1, order.MsgReadCount);
+                var stored = dal.GetOrderList(standIn.Shop, new JSON.GTA.API.Contract.MemberMark[0], new JSON.GTA.API.Contract.MemberAliLogisticsWay[0], DateTime.Now.AddDays(-30)).Single(o => o.OrderID == 8701);
+                Assert.Equal(1, stored.MsgReadCount);
+
+                bll.MarkReadOrderMsg(order);
+                Assert.Equal(2, order.MsgReadCount);
+
+                order.MergeFlag = true;
+                Assert.Throws<ArgumentOutOfRangeException>(() => { bll.UpdateOrderMsgCount(order); });
+            }
+        }
+
+        [Fact]
+        public void MessageTaskFillsTheTemplateForEachConversationAndRefusesUnknownArguments()
+        {
+            // SendMessage2 over the message centre's conversations: the task's rows send the template with
+            // the row's arguments through Message2BLL (TaskRecordBase runs them with the record's arguments)
+            using (var standIn = new StandIn())
+            {
+                var relation = new MsgRelationResult(standIn.Shop, MsgSources.User, null, DateTime.Now, 0, null, "chatbuyer", "Chat Buyer", default(MsgRank),
+                    false, false, 0, 0, null, false, null);
+                SendMessageTaskRecord2 record = SendMessageTaskRecordData2.CreateTaskRecord(standIn.Shop, false, new[] { relation }, null);
+                Assert.Equal(MsgSources.MsgCenter, record.MsgSource);
+
+                record.Content = "Hello [买家名称], see [no-such-key]";
+                Assert.Contains("no-such-key", record.Error);
+                record.Content = "Hello [买家名称], thanks for your visit";
+                Assert.True(string.IsNullOrEmpty(record.Error));
+
+                var arguments = (object[])typeof(TaskRecordBase).GetMethod("GetExecuteSingleArguments", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(record, null);
+                var execute = typeof(TaskRecordData).GetMethod("Execute", BindingFlags.Instance | BindingFlags.NonPublic);
+                Assert.True((bool)execute.Invoke(record.Datas.Single(), new object[] { arguments }));
+
+                var sent = standIn.Server.GetShop(StandIn.ShopIdentity).Messages.Single();
+                Assert.Equal("chatbuyer", (string)sent["buyer_id"]);
+                Assert.Equal("Hello Chat Buyer, thanks for your visit", (string)sent["content"]);
+                Assert.Equal("Store", (string)sent["message_type"]);
+            }
+        }
+    }
+}
