@@ -26,6 +26,14 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// Whether the collection holds the value (an empty value is in no collection).
+        /// </summary>
+        public static Boolean Contains<T>(this IEnumerable<T> items, T? value) where T : struct
+        {
+            return value.HasValue && Enumerable.Contains(items, value.Value);
+        }
+
+        /// <summary>
         /// Determines whether a collection contains any items satisfied by the given predicate.
         /// </summary>
         /// <typeparam name="T">Specifies the type of items in the collection.</typeparam>

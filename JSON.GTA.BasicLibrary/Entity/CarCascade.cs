@@ -257,7 +257,27 @@ namespace JSON.GTA.Entity
             Content = content;
         }
 
-        public long? ID { get; set; }
+        /// <summary>
+        /// 按车型逐个选出的模版（CarCascadeConfirm 的车型列表；存为其 JSON，读回时是字符串）
+        /// </summary>
+        public CarCascadeTemp(string title, object[] carModels)
+        {
+            Title = title;
+            Content = carModels;
+        }
+
+        /// <summary>
+        /// 车型列表的模版（不是逐级的 CarCascadeValCollection）：五级、六级的类目都可用
+        /// </summary>
+        public bool IsNew
+        {
+            get { return !(Content is CarCascadeValCollection); }
+        }
+
+        /// <summary>
+        /// 0 for a template not saved yet: the store inserts it then and writes the new row id back
+        /// </summary>
+        public long? ID { get; set; } = 0;
 
         public string Title { get; set; }
 

@@ -12,6 +12,7 @@ using JSON.GTA.Entity;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.BLL;
 using JSON.GTA.Ali.BLL;
+using AliProductAttribute2ForCarCascade = JSON.GTA.Ali.Entity.AliProductAttribute2Button;
 
 namespace JSON.GTA.Ali.Controls
 {

@@ -16,8 +16,8 @@ using System.Windows;
 using System.Windows.Input;
 using JSON.GTA.Ali.Views;
 
-using Binding = JSON.GTA.API.Contract.Binding;
 using System.IO;
+using SelectImageType = JSON.GTA.Entity.SelectImageType;
 
 namespace JSON.GTA.Ali.Controls
 {

@@ -1,0 +1,40 @@
+using System.Linq;
+using JSON.GTA.Ali.BLL;
+using JSON.GTA.Ali.Entity;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Ali.Tests
+{
+    /// <summary>
+    /// 017's product-side leftovers brought into the build, through the logic their views call.
+    /// </summary>
+    [Collection("stand-in")]
+    public class ProductLeftoversTests
+    {
+        /// <summary>
+        /// The editor's attribute list (017 ProductAttributeControl) hosts the car-cascade row
+        /// (ProductAttribute2ForCarCascade) for the category's car_cascade attribute: the category's
+        /// attributes read through ProductCategory2BLL give it as the fitment attribute, whose
+        /// country values leave out the empty value.
+        /// </summary>
+        [Fact]
+        public void ACarCategorysCascadeAttributeIsTheFitmentRowsAttribute()
+        {
+            using (var standIn = new StandIn())
+            {
+                standIn.Server.AddCategory(StandIn.ShopIdentity, JObject.Parse("{id:20,parentId:0,level:1,isleaf:false,names:{zh:'汽车用品',en:'Auto'}}"));
+                standIn.Server.AddCategory(StandIn.ShopIdentity, JObject.Parse("{id:21,parentId:20,level:2,isleaf:true,names:{zh:'脚垫',en:'Floor Mats'}}"));
+                standIn.Server.SetAttributes(StandIn.ShopIdentity, 21, JArray.Parse(@"[
+                    {id:7,names:{zh:'适用车型',en:'Fitment'},attributeShowTypeValue:'car_cascade',values:[{id:0,names:{zh:'请选择',en:'Select'}},{id:71,names:{zh:'美国',en:'US'}},{id:72,names:{zh:'德国',en:'DE'}}]},
+                    {id:3,names:{zh:'材质',en:'Material'},attributeShowTypeValue:'input',inputType:'STRING'}]"));
+
+                var attributes = ProductCategory2BLL.CreateInstance(standIn.Shop).GetProductAttributes(21, true);
+
+                var fitment = Assert.IsType<AliProductAttribute2Button>(attributes.Single(a => a.Id == 7));
+                Assert.Equal(new long[] { 71, 72 }, fitment.CountryValues.Select(v => v.Value.Id));
+                Assert.DoesNotContain(attributes.Where(a => a.Id != 7), a => a is AliProductAttribute2Button);
+            }
+        }
+    }
+}
