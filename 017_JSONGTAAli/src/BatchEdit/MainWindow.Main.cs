@@ -145,25 +145,12 @@ namespace JSON.GTA.Ali.BatchEdit
             AddText();
         }
 
+        // the detail blocks are edited as the mobile detail template window edits its own
+        // (AddMobilePhoneBasisData's block editors), over this window's list
+
         public void AddText(ProductDetailNew detailNew = null)
         {
-            var text = new Views.ProductDetailsNew.DeatilForText(detailNew) { Owner = Window.GetWindow(this) };
-            if (text.ShowDialog() == true)
-            {
-                if (detailNew == null)
-                {
-                    if (_datasNew.Count(o => o is ProductDetailNewForText) < 30)
-                        _datasNew.Add(text.DeatilText);
-                    else
-                        MessageBoxHelper.ShowMessage("添加失败", "文字模块最多只能30个", false);
-                }
-                else
-                {
-                    var data = _datasNew.FirstOrDefault(o => o == detailNew) as ProductDetailNewForText;
-                    data.Content = text.DeatilText.Content;
-                    data.ContentTitle = text.DeatilText.ContentTitle;
-                }
-            }
+            AddMobilePhoneBasisData.AddText(this, _datasNew, detailNew);
         }
 
         private void AddImage_Click(object sender, RoutedEventArgs e)
@@ -173,24 +160,7 @@ namespace JSON.GTA.Ali.BatchEdit
 
         public void AddImage(ProductDetailNew detailNew = null)
         {
-            var image = new Views.ProductDetailsNew.DeatilForImage(detailNew, false) { Owner = Window.GetWindow(this) };
-            image.SelectImage += viewImage_SelectImage;
-            if (image.ShowDialog() == true)
-            {
-                if (detailNew == null)
-                {
-                    if (_datasNew.Count(o => o is ProductDetailNewForImge) < 30)
-                        _datasNew.Add(new ProductDetailNewForImge { Images = image.Images?.ToArray(), IsHasMargin = image.IsHasMargin });
-                    else
-                        MessageBoxHelper.ShowMessage("添加失败", "图片模块最多只能30个", false);
-                }
-                else
-                {
-                    var data = _datasNew.FirstOrDefault(o => o == detailNew) as ProductDetailNewForImge;
-                    data.Images = image.Images?.ToArray();
-                    data.IsHasMargin = image.IsHasMargin;
-                }
-            }
+            AddMobilePhoneBasisData.AddImage(this, _datasNew, detailNew, viewImage_SelectImage);
         }
 
         private void AddTextImage_Click(object sender, RoutedEventArgs e)
@@ -205,14 +175,7 @@ namespace JSON.GTA.Ali.BatchEdit
 
         public void AddMedia(ProductDetailNew detailNew = null)
         {
-            var media = new Views.ProductDetailsNew.DeatilForMedia(detailNew) { Owner = Window.GetWindow(this) };
-            if (media.ShowDialog() == true && detailNew == null)
-            {
-                if (_datasNew.FirstOrDefault(o => o is ProductDetailNewForMedia) == null)
-                    _datasNew.Add(media.Media);
-                else
-                    MessageBoxHelper.ShowMessage("视频模块只能有一个");
-            }
+            AddMobilePhoneBasisData.AddMedia(this, _datasNew, detailNew);
         }
 
         private void AddHtml_Click(object sender, RoutedEventArgs e)
@@ -222,40 +185,12 @@ namespace JSON.GTA.Ali.BatchEdit
 
         public void AddHtml(ProductDetailNew detailNew = null)
         {
-            var html = new Views.ProductDetailsNew.DeatilForHtml(detailNew) { Owner = Window.GetWindow(this) };
-            html.SelectOnlineBankImage += viewImage_SelectImage;
-            if (html.ShowDialog() == true)
-            {
-                if (detailNew == null)
-                {
-                    if (_datasNew.Count(o => o is ProductDetailNewForHtml) < 15)
-                        _datasNew.Add(new ProductDetailNewForHtml { Contents = html.ContentText });
-                    else
-                        MessageBoxHelper.ShowMessage("添加失败", "富文本模块最多只能15个", false);
-                }
-                else
-                {
-                    (_datasNew.FirstOrDefault(o => o == detailNew) as ProductDetailNewForHtml).Contents = html.ContentText;
-                }
-            }
+            AddMobilePhoneBasisData.AddHtml(this, _datasNew, detailNew);
         }
 
         private void AddDynamic_Click(object sender, RoutedEventArgs e)
         {
-            var ideal = new InsertWedget { Owner = Window.GetWindow(this) };
-            if (ideal.ShowDialog() == true)
-            {
-                foreach (var item in ideal.GetSelectionItems())
-                {
-                    var dynamics = _datasNew.OfType<ProductDetailNewForDynamic>().ToList();
-                    if (item.Type == ModuleType.Custom && dynamics.Count(o => o.MarketingType == ModuleType.Custom) >= 2)
-                        MessageBoxHelper.ShowMessage("产品自定义信息模块最多只能添加2个");
-                    else if (item.Type == ModuleType.Relation && dynamics.Count(o => o.MarketingType == ModuleType.Relation) >= 1)
-                        MessageBoxHelper.ShowMessage("产品关联信息模块最多只能添加1个");
-                    else
-                        _datasNew.Add(new ProductDetailNewForDynamic { MarketingType = item.Type, ModuleId = item.Id, ModuleName = item.Name });
-                }
-            }
+            AddMobilePhoneBasisData.AddDynamic(this, _datasNew);
         }
 
         /// <summary>
@@ -263,8 +198,7 @@ namespace JSON.GTA.Ali.BatchEdit
         /// </summary>
         public void EditDynamic(ProductDetailNew productDetailNew)
         {
-            var id = (productDetailNew as ProductDetailNewForDynamic).ModuleId;
-            WebUtility.OpenUrl($"http://posting.aliexpress.com/wsproduct/detailmodule/editRelationProductModule.htm?moduleId={id}");
+            AddMobilePhoneBasisData.EditDynamic(productDetailNew);
         }
 
         private void viewImage_SelectImage(object sender, SelectImageUriEventArgs e)
@@ -275,23 +209,6 @@ namespace JSON.GTA.Ali.BatchEdit
             else
                 e.Cancel = !SelectImageHelper.SelectOnlineImages(out images, true);
             e.Images = images;
-        }
-
-        private void viewImage_SelectImage(object sender, SelectImageEventArgs e)
-        {
-            string[] images;
-            if (e.Type == JSON.GTA.Entity.SelectImageType.OnlineBank)
-            {
-                e.Cancel = !Views.ImageManage.SelectOnlineImages(e.CurrentShop, out images, false);
-                e.Images = images;
-                return;
-            }
-            IEnumerable<Uri> uris;
-            if (e.Type == JSON.GTA.Entity.SelectImageType.Local)
-                e.Cancel = !SelectImageHelper.SelectLocalImages(out uris, true, true, true);
-            else
-                e.Cancel = !SelectImageHelper.SelectOnlineImages(out uris, true);
-            e.Images = uris?.Select(o => o.OriginalString).ToArray();
         }
 
         #endregion

@@ -21,11 +21,12 @@ namespace JSON.GTA.Ali.CaptureData
         /// </summary>
         public List<ImageInfo> SelectImage { get; private set; }
 
+        // the list's choices go through 041's ListBoxExt (in list order)
         private void OK_Click(object sender, RoutedEventArgs e)
         {
-            if (listBox.SelectedItems.Count > 0)
+            if (listBox.IsSelected())
             {
-                SelectImage = listBox.SelectedItems.Cast<ImageInfo>().ToList();
+                SelectImage = listBox.GetSelectedItems<ImageInfo>().ToList();
                 DialogResult = true;
             }
             else
@@ -41,13 +42,7 @@ namespace JSON.GTA.Ali.CaptureData
 
         private void Inverse_Click(object sender, RoutedEventArgs e)
         {
-            foreach (var item in listBox.Items)
-            {
-                if (listBox.SelectedItems.Contains(item))
-                    listBox.SelectedItems.Remove(item);
-                else
-                    listBox.SelectedItems.Add(item);
-            }
+            listBox.Inverse();
         }
     }
 }

@@ -532,7 +532,16 @@ namespace JSON.GTA.Ali.Controls
         }
         public void AddText(ProductDetailNew detailNew = null)
         {
-            var text = new Views.ProductDetailsNew.DeatilForText(detailNew) { Owner = Window.GetWindow(this) };
+            AddText(this, _datas, detailNew);
+        }
+
+        /// <summary>
+        /// The block editors below work on any list of detail blocks: this window's and the batch
+        /// edit's (BatchEdit.MainWindow) both go through them.
+        /// </summary>
+        internal static void AddText(DependencyObject owner, ObservableCollection<ProductDetailNew> _datas, ProductDetailNew detailNew)
+        {
+            var text = new Views.ProductDetailsNew.DeatilForText(detailNew) { Owner = Window.GetWindow(owner) };
 
             if (text.ShowDialog() == true)
             {
@@ -568,7 +577,11 @@ namespace JSON.GTA.Ali.Controls
         }
         public void AddImage(ProductDetailNew detailNew = null)
         {
-            var image = new Views.ProductDetailsNew.DeatilForImage(detailNew, false) { Owner = Window.GetWindow(this) };
+            AddImage(this, _datas, detailNew, viewImage_SelectImage);
+        }
+        internal static void AddImage(DependencyObject owner, ObservableCollection<ProductDetailNew> _datas, ProductDetailNew detailNew, EventHandler<SelectImageUriEventArgs> viewImage_SelectImage)
+        {
+            var image = new Views.ProductDetailsNew.DeatilForImage(detailNew, false) { Owner = Window.GetWindow(owner) };
             image.SelectImage += viewImage_SelectImage;
             if (image.ShowDialog() == true)
             {
@@ -596,7 +609,7 @@ namespace JSON.GTA.Ali.Controls
         {
             AddDynamic();
         }
-        public void EditDynamic(ProductDetailNew productDetailNew)
+        public static void EditDynamic(ProductDetailNew productDetailNew)
         {
             var id = (productDetailNew as ProductDetailNewForDynamic).ModuleId;
             WebUtility.OpenUrl($"http://posting.aliexpress.com/wsproduct/detailmodule/editRelationProductModule.htm?moduleId={id}");
@@ -604,7 +617,11 @@ namespace JSON.GTA.Ali.Controls
         }
         public void AddDynamic()
         {
-            var ideal = new InsertWedget { Owner = Window.GetWindow(this) };
+            AddDynamic(this, _datas);
+        }
+        internal static void AddDynamic(DependencyObject owner, ObservableCollection<ProductDetailNew> _datas)
+        {
+            var ideal = new InsertWedget { Owner = Window.GetWindow(owner) };
             if (ideal.ShowDialog() == true)
             {
                 var idnelist = ideal.GetSelectionItems();
@@ -658,7 +675,11 @@ namespace JSON.GTA.Ali.Controls
         }
         public void AddMedia(ProductDetailNew detailNew = null)
         {
-            var media = new Views.ProductDetailsNew.DeatilForMedia(detailNew) { Owner = Window.GetWindow(this) };
+            AddMedia(this, _datas, detailNew);
+        }
+        internal static void AddMedia(DependencyObject owner, ObservableCollection<ProductDetailNew> _datas, ProductDetailNew detailNew)
+        {
+            var media = new Views.ProductDetailsNew.DeatilForMedia(detailNew) { Owner = Window.GetWindow(owner) };
             if (media.ShowDialog() == true)
             {
                 if (detailNew == null)
@@ -683,7 +704,11 @@ namespace JSON.GTA.Ali.Controls
         }
         public void AddHtml(ProductDetailNew detailNew = null)
         {
-            var html = new Views.ProductDetailsNew.DeatilForHtml(detailNew) { Owner = Window.GetWindow(this) };
+            AddHtml(this, _datas, detailNew);
+        }
+        internal static void AddHtml(DependencyObject owner, ObservableCollection<ProductDetailNew> _datas, ProductDetailNew detailNew)
+        {
+            var html = new Views.ProductDetailsNew.DeatilForHtml(detailNew) { Owner = Window.GetWindow(owner) };
             html.SelectOnlineBankImage += viewImage_SelectImage;
             if (html.ShowDialog() == true)
             {
@@ -718,7 +743,7 @@ namespace JSON.GTA.Ali.Controls
         /// This overload serves DeatilForHtml. Unlike the Uri overload, it handles OnlineBank
         /// selection itself and hands the images back as strings.
         /// </summary>
-        void viewImage_SelectImage(object sender, JSON.GTA.Ali.Entity.SelectImageEventArgs e)
+        internal static void viewImage_SelectImage(object sender, JSON.GTA.Ali.Entity.SelectImageEventArgs e)
         {
             string[] images;
             if (e.Type == JSON.GTA.Entity.SelectImageType.OnlineBank)
@@ -741,7 +766,11 @@ namespace JSON.GTA.Ali.Controls
         }
         public void AddTextImage(ProductDetailNew detailNew = null)
         {
-            var textImg = new Views.ProductDetailsNew.DeatilForImage(detailNew, true) { Owner = Window.GetWindow(this) };
+            AddTextImage(this, _datas, detailNew, viewImage_SelectImage);
+        }
+        internal static void AddTextImage(DependencyObject owner, ObservableCollection<ProductDetailNew> _datas, ProductDetailNew detailNew, EventHandler<SelectImageUriEventArgs> viewImage_SelectImage)
+        {
+            var textImg = new Views.ProductDetailsNew.DeatilForImage(detailNew, true) { Owner = Window.GetWindow(owner) };
             textImg.SelectImage += viewImage_SelectImage;
             if (textImg.ShowDialog() == true)
             {
