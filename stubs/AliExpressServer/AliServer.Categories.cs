@@ -13,7 +13,7 @@ namespace AliExpressServer
         public partial class Shop
         {
             /// <summary>
-            /// Post categories ({id, parentId, level, isleaf, names:{zh,en}, features}); parentId 0 is a first-level category.
+            /// Post categories ({id, parentId, level, isleaf, names:{zh,en}, features, qualifications}); parentId 0 is a first-level category.
             /// </summary>
             public readonly List<JObject> Categories = new List<JObject>();
 
@@ -48,6 +48,9 @@ namespace AliExpressServer
                 new JObject { { "result_success", true }, { "result_list", new JArray(shop.Announcements.Select(a => a.DeepClone())) } };
             _routes["api.listFreightTemplate"] = (shop, parameters) =>
                 new JObject { { "success", true }, { "aeopFreightTemplateDTOList", new JArray(shop.FreightTemplates.Select(t => t.DeepClone())) } };
+            // a category's qualifications: its "qualifications" ({key, label, tips, required, type: image|text})
+            _routes["aliexpress.category.qualifications.list"] = (shop, parameters) =>
+                new JObject { { "qualifications", (Find(shop.Categories, "id", Long(parameters, "category_id"))?["qualifications"] ?? new JArray()).DeepClone() } };
             AddProductEditRoutes();
             AddCarModelRoutes();
         }

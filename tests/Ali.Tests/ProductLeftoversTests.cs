@@ -36,5 +36,35 @@ namespace Ali.Tests
                 Assert.DoesNotContain(attributes.Where(a => a.Id != 7), a => a is AliProductAttribute2Button);
             }
         }
+
+        /// <summary>
+        /// The editor's qualification block (017 ProductCertification, hosted by the editor over
+        /// ProductViewModel.QualificationDatas): the category's qualifications come from the
+        /// platform through ProductCategory2BLL; a required one is in error until it has a value.
+        /// </summary>
+        [Fact]
+        public void ACategorysQualificationsAreReadAndARequiredOneWantsAValue()
+        {
+            using (var standIn = new StandIn())
+            {
+                standIn.Server.AddCategory(StandIn.ShopIdentity, JObject.Parse(@"{id:31,parentId:0,level:1,isleaf:true,names:{zh:'清洁剂',en:'Cleaners'},
+                    qualifications:[{key:'sds',label:'SDS',tips:'safety data sheet',required:true,type:'image'},{key:'brand',label:'Brand licence',required:false,type:'text'}]}"));
+
+                var qualifications = ProductCategory2BLL.CreateInstance(standIn.Shop).CategoryQualificationsList(31);
+
+                Assert.Equal(new[] { "sds", "brand" }, qualifications.Select(q => q.Key));
+                var sds = qualifications[0];
+                Assert.Equal(CategoryQualificationsType.image, sds.Type);
+                Assert.Equal("SDS 属性值必填", sds.Error);
+                Assert.Equal(string.Empty, qualifications[1].Error);
+                int changes = 0;
+                sds.ValueChage = () => changes++;
+                sds.Value = "https://ae01.alicdn.com/kf/sds.pdf";
+                sds.Value = "https://ae01.alicdn.com/kf/sds.pdf";
+                Assert.Equal(string.Empty, sds.Error);
+                Assert.Equal(1, changes);
+                Assert.Empty(ProductCategory2BLL.CreateInstance(standIn.Shop).CategoryQualificationsList(99));
+            }
+        }
     }
 }

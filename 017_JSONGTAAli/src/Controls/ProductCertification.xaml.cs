@@ -7,6 +7,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using SelectImageType = JSON.GTA.Entity.SelectImageType;
 
 namespace JSON.GTA.Ali.Controls
 {

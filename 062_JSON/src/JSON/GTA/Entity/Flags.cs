@@ -328,7 +328,12 @@ namespace JSON.GTA.Entity
         /// <summary>
         /// 店铺的图片银行（017 MatchingProduct 添加主图）
         /// </summary>
-        ImageBank = OnlineBank
+        ImageBank = OnlineBank,
+        /// <summary>
+        /// 类目资质的图片、SDS 资质文件：从店铺的图片银行选（017 ProductCertification；产品编辑的资质同样从图片银行选）
+        /// </summary>
+        图片银行 = OnlineBank,
+        SDS资质文件 = OnlineBank
     }
 
 
