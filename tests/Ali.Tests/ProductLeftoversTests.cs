@@ -66,5 +66,27 @@ namespace Ali.Tests
                 Assert.Empty(ProductCategory2BLL.CreateInstance(standIn.Shop).CategoryQualificationsList(99));
             }
         }
+
+        /// <summary>
+        /// The description block editor (017 MobileDetailControlNew, hosted by the editor for the
+        /// PC and the mobile description): its PC-to-mobile conversion reads the PC rich text into
+        /// mobile text blocks (021 DetailHtmlAnalysis, 027 DeTailLocale.mobileDescribeConvert), the
+        /// first line a block's title when titles are split.
+        /// </summary>
+        [Fact]
+        public void APcRichTextBecomesMobileTextBlocksWithTheFirstLineAsTitle()
+        {
+            var details = DetailHtmlAnalysis.GetMobileDetails("<p>Size guide</p><p>Fits 40 cm</p>", DetailExtractType.Text, 0, 0, true);
+
+            var split = DeTailLocale.mobileDescribeConvert(details, true).Cast<ProductDetailNewForText>().Single();
+            var whole = DeTailLocale.mobileDescribeConvert(details, false).Cast<ProductDetailNewForText>().Single();
+
+            Assert.Equal("Size guide", split.ContentTitle);
+            // the rest after the title's line break (the program's CR LF; Environment.NewLine joins the lines)
+            Assert.EndsWith("its 40 cm", split.Content);
+            Assert.DoesNotContain("Size guide", split.Content);
+            Assert.Equal(string.Empty, whole.ContentTitle);
+            Assert.Contains("Size guide", whole.Content);
+        }
     }
 }

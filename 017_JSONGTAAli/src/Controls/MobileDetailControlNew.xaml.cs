@@ -17,6 +17,8 @@ using JSON.GTA.ControlLibrary.Editor.View;
 using JSON.GTA.ControlLibrary.MelroDex;
 using JSON.GTA.Entity;
 using JSON.GTA.Utilities;
+using MarketingModuleBLL = JSON.GTA.Ali.BLL.MarketingModuleBLL;
+using Preveiw = JSON.GTA.ControlLibrary.DetailsTemplate.Preveiw;
 
 namespace JSON.GTA.Ali.Controls
 {
@@ -123,12 +125,12 @@ namespace JSON.GTA.Ali.Controls
                 var datas = new List<DeTailLocale>(Datas);
                 switch (DetailType)
                 {
-                    case DetailType.Web:
+                    case DetailType.WebDetail:
                         // FirstOrDefault cannot return null here, because InitializeData just
                         // added a DeTailLocale for Locales if one was missing.
                         datas.FirstOrDefault(o => o.LocaleType == Locales).WebDetail = _datas.ToList();
                         break;
-                    case DetailType.Mobile:
+                    case DetailType.MobileDetail:
                         datas.FirstOrDefault(o => o.LocaleType == Locales).MobileDetail = _datas.ToList();
                         break;
                 }
@@ -244,9 +246,9 @@ namespace JSON.GTA.Ali.Controls
             {
                 switch (DetailType)
                 {
-                    case DetailType.Web:
+                    case DetailType.WebDetail:
                         return deTailLocale.WebDetail;
-                    case DetailType.Mobile:
+                    case DetailType.MobileDetail:
                         return deTailLocale.MobileDetail;
 
                 }
@@ -313,7 +315,7 @@ namespace JSON.GTA.Ali.Controls
             // Mobile hides the HTML and dynamic modules and offers PC-to-mobile conversion. Web
             // shows them and offers mobile-to-PC conversion. The two convert button groups are
             // always opposite.
-            if ((DetailType)e.NewValue == DetailType.Mobile)//手机类型
+            if ((DetailType)e.NewValue == DetailType.MobileDetail)//手机类型
             {
                 baseWindow.Dynamic_buttonB.Visibility = Visibility.Collapsed;
                 baseWindow.Html_buttonB.Visibility = Visibility.Collapsed;
@@ -413,7 +415,7 @@ namespace JSON.GTA.Ali.Controls
                 List<DeTailLocale> dt; dt = new List<DeTailLocale>();
                 dt.Add(new DeTailLocale()
                 {
-                    LocaleType = Locale.English,
+                    LocaleType = Locale.en_US,
                 });
                 this.SetCurrentValue(DatasProperty, new ReadOnlyCollection<DeTailLocale>(dt));
             }
@@ -475,7 +477,7 @@ namespace JSON.GTA.Ali.Controls
                     case NewMobileDetailType.Media:
                         AddMedia(data);
                         break;
-                    case NewMobileDetailType.RelatedCustomInformation:
+                    case NewMobileDetailType.Dynamic:
                         EditDynamic(data);
                         break;
                     case NewMobileDetailType.Html:
@@ -552,7 +554,7 @@ namespace JSON.GTA.Ali.Controls
                 case NewMobileDetailType.Media:
                     AddMedia(productDetail);
                     break;
-                case NewMobileDetailType.RelatedCustomInformation:
+                case NewMobileDetailType.Dynamic:
                     EditDynamic(productDetail);
                     break;
                 case NewMobileDetailType.Html:
@@ -587,7 +589,7 @@ namespace JSON.GTA.Ali.Controls
         {
             // Online selection is passed to the host through SelectOnlineBankImage. If no handler
             // is attached, the request is left unanswered and not cancelled.
-            if (e.Type == SelectImageType.Online)//选择在线图片
+            if (e.Type == JSON.GTA.ControlLibrary.SelectImageType.Online)//选择在线图片
             {
                 if (this.SelectOnlineBankImage != null)
                 {
@@ -596,7 +598,7 @@ namespace JSON.GTA.Ali.Controls
                 return;
             }
 
-            if (e.Type == SelectImageType.LocalDisk)//本地图片
+            if (e.Type == JSON.GTA.ControlLibrary.SelectImageType.Local)//本地图片
             {
                 e.Cancel = !SelectImageHelper.SelectLocalImages(out var localImages);
                 e.Images = localImages;
@@ -606,7 +608,7 @@ namespace JSON.GTA.Ali.Controls
                 // The image bank picker loads the product's own images lazily. If Product is null,
                 // the delegate passes null.
                 e.Cancel = !SelectImageHelper.NewSelectOnlineImages(() => { return this.Product?.GetImages(); }, AppContext.CurrentShop, out var selectedImages);
-                e.Images = selectedImages;
+                e.Images = selectedImages?.Select(u => new Uri(u));
             }
         }
         #endregion
@@ -895,7 +897,7 @@ namespace JSON.GTA.Ali.Controls
                 else
                 {
                     var oj = _datas.FirstOrDefault(o => o == detailNew) as ProductDetailNewForMedia;
-                    oj = forMedia.Media;
+                    oj = forMedia.Media as ProductDetailNewForMedia;
                 }
             }
             forMedia = null;
@@ -952,7 +954,7 @@ namespace JSON.GTA.Ali.Controls
         /// </summary>
         private void viewImage_SelectImage(object sender, SelectImageEventArgs e)
         {
-            if (e.Type == SelectImageType.Online)
+            if (e.Type == JSON.GTA.Entity.SelectImageType.Online)
             {
                 // This overload handles SelectImageEventArgs from the HTML and template editors
                 // and returns plain URL strings. The SelectImageUriEventArgs overload serves the
@@ -961,7 +963,7 @@ namespace JSON.GTA.Ali.Controls
                 e.Images = selectedImages;
                 return;
             }
-            if (e.Type == SelectImageType.LocalDisk)
+            if (e.Type == JSON.GTA.Entity.SelectImageType.Local)
             {
                 e.Cancel = !SelectImageHelper.SelectLocalImages(out IEnumerable<Uri> localImages);
                 // Local and online picks come back as Uri. OriginalString keeps the text exactly
@@ -1430,9 +1432,9 @@ namespace JSON.GTA.Ali.Controls
                                             // An image is replaced only when the user checked a
                                             // translation for it. Unchecked or missing entries
                                             // keep the uploaded URL.
-                                            if (!string.IsNullOrWhiteSpace(images.datas.FirstOrDefault(o => o.TargetLang == TargetLang)?.SelectChecked?.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Image)?.TranslatedImagesUrl))
+                                            if (!string.IsNullOrWhiteSpace(images.datas.FirstOrDefault(o => o.TargetLang == TargetLang)?.SelectChecked?.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl))
                                             {
-                                                image.ImgUrl = images.datas.FirstOrDefault(o => o.TargetLang == TargetLang)?.SelectChecked?.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Image)?.TranslatedImagesUrl;
+                                                image.ImgUrl = images.datas.FirstOrDefault(o => o.TargetLang == TargetLang)?.SelectChecked?.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl;
                                             }
                                         }
                                     }
@@ -1447,9 +1449,9 @@ namespace JSON.GTA.Ali.Controls
                                     {
                                         if (image != null && !string.IsNullOrWhiteSpace(image.ImgUrl))
                                         {
-                                            if (!string.IsNullOrWhiteSpace(images.datas.FirstOrDefault(o => o.TargetLang == TargetLang)?.SelectChecked?.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Image)?.TranslatedImagesUrl))
+                                            if (!string.IsNullOrWhiteSpace(images.datas.FirstOrDefault(o => o.TargetLang == TargetLang)?.SelectChecked?.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl))
                                             {
-                                                image.ImgUrl = images.datas.FirstOrDefault(o => o.TargetLang == TargetLang)?.SelectChecked?.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Image)?.TranslatedImagesUrl;
+                                                image.ImgUrl = images.datas.FirstOrDefault(o => o.TargetLang == TargetLang)?.SelectChecked?.FirstOrDefault(o => o.InitialImagesUrl == image.ImgUrl && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl;
                                             }
                                         }
                                     }
@@ -1465,10 +1467,10 @@ namespace JSON.GTA.Ali.Controls
                                     {
                                         if (!string.IsNullOrWhiteSpace(match.Groups[1].Value))
                                         {
-                                            if (!string.IsNullOrWhiteSpace(images.datas.FirstOrDefault(o => o.TargetLang == TargetLang)?.SelectChecked?.FirstOrDefault(o => o.InitialImagesUrl == match.Groups[1].Value && o.Type == ImagesDataType.Image)?.TranslatedImagesUrl))
+                                            if (!string.IsNullOrWhiteSpace(images.datas.FirstOrDefault(o => o.TargetLang == TargetLang)?.SelectChecked?.FirstOrDefault(o => o.InitialImagesUrl == match.Groups[1].Value && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl))
                                             {
                                                 var Urls = match.Groups[1].Value;
-                                                html.Contents = html.Contents.Replace(match.Groups[1].Value, images.datas.FirstOrDefault(o => o.TargetLang == TargetLang)?.SelectChecked?.FirstOrDefault(o => o.InitialImagesUrl == Urls && o.Type == ImagesDataType.Image)?.TranslatedImagesUrl);
+                                                html.Contents = html.Contents.Replace(match.Groups[1].Value, images.datas.FirstOrDefault(o => o.TargetLang == TargetLang)?.SelectChecked?.FirstOrDefault(o => o.InitialImagesUrl == Urls && o.Type == ImagesDataType.Translate)?.TranslatedImagesUrl);
 
                                             }
                                         }
@@ -1531,7 +1533,7 @@ namespace JSON.GTA.Ali.Controls
         /// </summary>
         private void AddSizeTemplate_Click(object sender, RoutedEventArgs e)
         {
-            var sizetemplate = new SelectSizeTemplate(DetailType == DetailType.Mobile);//备注：Web的话，这个参数传false
+            var sizetemplate = new SelectSizeTemplate(DetailType == DetailType.MobileDetail);//备注：Web的话，这个参数传false
             if (sizetemplate.ShowDialog() == true)
             {
                 // A size template becomes one image module with no margin. It goes past the
@@ -1769,7 +1771,7 @@ namespace JSON.GTA.Ali.Controls
             // always returning at least an empty string.
             var dataSource = obj.Result.ToString();
 
-            if (this.DetailType == DetailType.Mobile)//手机类型
+            if (this.DetailType == DetailType.MobileDetail)//手机类型
             {
 
                 // In Mobile mode the marketing HTML is split into mobile modules with titles not
@@ -1802,7 +1804,7 @@ namespace JSON.GTA.Ali.Controls
         public string CreateModuleHtml(MarketingModuleNew selectItems, DetailType detailType)
         {
             // Concatenating with string.Empty turns a null result into an empty string.
-            return string.Empty + _viewModel.moduleBLL.CreateModuleHtmlNew(selectItems, false,detailType == DetailType.Mobile);
+            return string.Empty + _viewModel.moduleBLL.CreateModuleHtmlNew(selectItems, false,detailType == DetailType.MobileDetail);
 
         }
 
