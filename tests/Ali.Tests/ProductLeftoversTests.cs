@@ -88,5 +88,19 @@ namespace Ali.Tests
             Assert.Equal(string.Empty, whole.ContentTitle);
             Assert.Contains("Size guide", whole.Content);
         }
+
+        /// <summary>
+        /// The older mobile description editor (017 MobileDetailControl): 转换为手机详描 reads the
+        /// PC description's pictures and text, in their order, into mobile blocks (no size filter).
+        /// </summary>
+        [Fact]
+        public void APcDescriptionBecomesMobileTextAndPictureBlocksInOrder()
+        {
+            var blocks = DetailHtmlAnalysis.GetMobileDetails("<p>Intro</p><img src=\"https://ae01.alicdn.com/kf/a.jpg\"/><img src=\"https://ae01.alicdn.com/kf/b.jpg\"/><p>Care</p>", DetailExtractType.ImageAndText, 0, 0, false);
+
+            Assert.Equal(new[] { "Text", "Image", "Text" }, blocks.Select(b => b.Type.ToString()));
+            Assert.Equal(new[] { "https://ae01.alicdn.com/kf/a.jpg", "https://ae01.alicdn.com/kf/b.jpg" }, ((MobileDetailForImage)blocks[1]).Images.Select(i => i.ImgUrl));
+            Assert.Equal("Care", ((MobileDetailForText)blocks[2]).Content);
+        }
     }
 }

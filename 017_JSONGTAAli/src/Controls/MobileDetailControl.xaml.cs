@@ -12,6 +12,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using SelectImageType = JSON.GTA.ControlLibrary.SelectImageType;
 
 namespace JSON.GTA.Ali.Controls
 {
@@ -142,19 +143,19 @@ namespace JSON.GTA.Ali.Controls
 
         private void AddImage_Click(object sender, RoutedEventArgs e)
         {
-            JSON.GTA.FunctionRecord.Current.Record(JSON.GTA.GtaFunctions.AliMobileDetailItemAddImage);
+            JSON.GTA.FunctionRecord.Current.Record(JSON.GTA.Entity.GtaFunctions.AliMobileDetailItemAddImage);
             EditImage();
         }
 
         private void AddText_Click(object sender, RoutedEventArgs e)
         {
-            JSON.GTA.FunctionRecord.Current.Record(JSON.GTA.GtaFunctions.AliMobileDetailItemAddText);
+            JSON.GTA.FunctionRecord.Current.Record(JSON.GTA.Entity.GtaFunctions.AliMobileDetailItemAddText);
             EditText();
         }
 
         private void Preview_Click(object sender, RoutedEventArgs e)
         {
-            JSON.GTA.FunctionRecord.Current.Record(JSON.GTA.GtaFunctions.AliMobileDetailPreview);
+            JSON.GTA.FunctionRecord.Current.Record(JSON.GTA.Entity.GtaFunctions.AliMobileDetailPreview);
 
             if (_datas.Count > 0)
             {
@@ -180,7 +181,7 @@ namespace JSON.GTA.Ali.Controls
         {
             if (isConvertTo)
             {
-                JSON.GTA.FunctionRecord.Current.Record(JSON.GTA.GtaFunctions.AliMobileDetailCovertToMobileDetail);
+                JSON.GTA.FunctionRecord.Current.Record(JSON.GTA.Entity.GtaFunctions.AliMobileDetailCovertToMobileDetail);
                 MessageBoxHelper.ShowDialogMessage("正在自动生成中,请等待!");
                 return;
             }
@@ -191,7 +192,7 @@ namespace JSON.GTA.Ali.Controls
                 {
                     isConvertTo = true;
                     productID = this.ProductID;
-                    ThreadProxy.Execute<string, DetailExtractType, int, int, bool, MobileDetail[]>(DetailHtmlAnalysis.GetMobileDetails, this.Detail, DetailExtractType.MobileImgAndText, mobileDetailConvert.imageFilter.MinWidth, mobileDetailConvert.imageFilter.MinHeight, false, CallbackMethod);
+                    ThreadProxy.Execute<string, DetailExtractType, int, int, bool, MobileDetail[]>(DetailHtmlAnalysis.GetMobileDetails, this.Detail, DetailExtractType.ImageAndText, mobileDetailConvert.imageFilter.MinWidth, mobileDetailConvert.imageFilter.MinHeight, false, CallbackMethod);
 
                 }
 
@@ -223,14 +224,14 @@ namespace JSON.GTA.Ali.Controls
         }
         private void SwitchMode_Click(object sender, RoutedEventArgs e)
         {
-            JSON.GTA.FunctionRecord.Current.Record(JSON.GTA.GtaFunctions.AliMobileDetailSwitchMode);
+            JSON.GTA.FunctionRecord.Current.Record(JSON.GTA.Entity.GtaFunctions.AliMobileDetailSwitchMode);
             this.SetCurrentValue(IsPreviewModeProperty, !this.IsPreviewMode);
         }
 
 
         private void MoveToUpItem_Click(object sender, RoutedEventArgs e)
         {
-            JSON.GTA.FunctionRecord.Current.Record(JSON.GTA.GtaFunctions.AliMobileDetailMoveToUpItem);
+            JSON.GTA.FunctionRecord.Current.Record(JSON.GTA.Entity.GtaFunctions.AliMobileDetailMoveToUpItem);
             MobileDetail data = ((Button)sender).CommandParameter as MobileDetail;
             int index = this._datas.IndexOf(data);
             // Index 0 is already at the top, and an item not in the list (-1) also gets the
@@ -247,7 +248,7 @@ namespace JSON.GTA.Ali.Controls
 
         private void MoveToDownItem_Click(object sender, RoutedEventArgs e)
         {
-            JSON.GTA.FunctionRecord.Current.Record(JSON.GTA.GtaFunctions.AliMobileDetailMoveToDownItem);
+            JSON.GTA.FunctionRecord.Current.Record(JSON.GTA.Entity.GtaFunctions.AliMobileDetailMoveToDownItem);
             MobileDetail data = ((Button)sender).CommandParameter as MobileDetail;
             int index = this._datas.IndexOf(data);
             if (index < this._datas.Count - 1)
@@ -262,7 +263,7 @@ namespace JSON.GTA.Ali.Controls
 
         private void EditItem_Click(object sender, RoutedEventArgs e)
         {
-            JSON.GTA.FunctionRecord.Current.Record(JSON.GTA.GtaFunctions.AliMobileDetailItemEditItem);
+            JSON.GTA.FunctionRecord.Current.Record(JSON.GTA.Entity.GtaFunctions.AliMobileDetailItemEditItem);
             Button btn = (Button)sender;
             MobileDetail data = btn.CommandParameter as MobileDetail;
             // Every type other than Text is handled as an image block.
@@ -356,7 +357,7 @@ namespace JSON.GTA.Ali.Controls
 
         private void DeleteItem_Click(object sender, RoutedEventArgs e)
         {
-            JSON.GTA.FunctionRecord.Current.Record(JSON.GTA.GtaFunctions.AliMobileDetailItemDeleteItem);
+            JSON.GTA.FunctionRecord.Current.Record(JSON.GTA.Entity.GtaFunctions.AliMobileDetailItemDeleteItem);
             MobileDetail data = ((Button)sender).CommandParameter as MobileDetail;
             if (MessageBoxHelper.Confirm(string.Format("确定移除“{0}”项？", data.ToString())))
             {
