@@ -58,5 +58,13 @@ namespace JSON.GTA.Ali.BLL
         {
             get { return ResourceManager.GetString("OperatingSchedule", Culture); }
         }
+
+        /// <summary>
+        /// 所选订单中没有可以用 {0} 打印面单的订单
+        /// </summary>
+        public static string NotUsableOrderForPrintLabels
+        {
+            get { return ResourceManager.GetString("NotUsableOrderForPrintLabels", Culture); }
+        }
     }
 }

@@ -57,6 +57,12 @@ namespace JSON.GTA.Ali.BLL
             ExportSheet productsheet = new ExportSheet(ExportDataSource.Store, StoreColumns.ToArray());
             return new ExportSheet[] { productsheet };
         }
+        public void Export(ExportSheet[] sheets, string saveFile, AliOrder[] orders, string[] isConfig)
+        {
+            // The older order page's form: cells not merged, no IOSS tax numbers.
+            Export(sheets, saveFile, orders, false, new Dictionary<OnlineShop, string>(), isConfig);
+        }
+
         /// <summary>
         /// 导出到Excel
         /// </summary>

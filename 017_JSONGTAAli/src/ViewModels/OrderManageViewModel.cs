@@ -1843,11 +1843,89 @@ namespace JSON.GTA.Ali.ViewModels
         }
         #endregion
 
+        #region 线上发货信息与本地状态（页面 OrderManage 调用）
+
+        private MSOrderBLL _msOrderBLL;
+
+        /// <summary>
+        /// 线上发货的物流查询与本地状态设置：新一代订单业务（本店铺），与新订单页同一做法
+        /// </summary>
+        private MSOrderBLL MsOrderBLL
+        {
+            get { return _msOrderBLL ?? (_msOrderBLL = MSOrderBLL.CreateInstance(CurrentShop)); }
+        }
+
+        /// <summary>
+        /// 没有配物流的订单提示（订单业务下载时引发）
+        /// </summary>
+        public event Order.ShowQuickLogisticsMessage ShowQuickLogisticsMessageEvent
+        {
+            add { OrderBLL.ShowQuickLogisticsMessageEvent += value; }
+            remove { OrderBLL.ShowQuickLogisticsMessageEvent -= value; }
+        }
+
+        /// <summary>
+        /// 线上发货订单的包裹与平台生成的物流订单；notFound 不为空时收进没有查到物流订单的订单
+        /// </summary>
+        public Dictionary<OrderPacketInfo, Entity.LogisticsInfo[]> GetLogisticsInfoForOnlieNew(AliOrder[] orders, List<AliOrder> notFound, bool isReturnAll)
+        {
+            int successCount = 0;
+            var result = MsOrderBLL.GetLogisticsInfoForOnlie(orders, isReturnAll, ref successCount);
+            if (notFound != null)
+            {
+                notFound.AddRange(orders.Where(o => !result.Keys.Any(p => o.OrderPacketInfoList.Contains(p))));
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// 同上，每个包裹一行（OnlineLogisticsInfo 窗口的数据）
+        /// </summary>
+        public IList<OnlineLogisticsInfoViewModel.DataInfo> GetLogisticsInfoForOnlie(AliOrder[] orders, List<AliOrder> notFound, bool isReturnAll)
+        {
+            return GetLogisticsInfoForOnlieNew(orders, notFound, isReturnAll)
+                .Select(item => new OnlineLogisticsInfoViewModel.DataInfo(item.Key, item.Value)).ToList();
+        }
+
+        /// <summary>
+        /// 设置订单的本地状态
+        /// </summary>
+        public void SetLocalState(AliOrder[] orders, AliOrderLocalState localState)
+        {
+            IsWaiting = true;
+            ThreadProxy.Execute(MsOrderBLL.SetLocalState, (IEnumerable<AliOrder>)orders, localState, DefaultCallback);
+        }
+
+        /// <summary>
+        /// 按订单号取本地没有的订单：先本地再线上（线上取到的存到本地）
+        /// </summary>
+        public void GetOrdersForLocalOrOnline(long[] orderIds)
+        {
+            IsWaiting = true;
+            ThreadProxy.Execute(() =>
+            {
+                foreach (var orderId in orderIds)
+                {
+                    OrderBLL.GetOrderForLocalOrOnline(orderId);
+                }
+            }, DefaultCallback);
+        }
+
+        /// <summary>
+        /// 线上面单，不报告进度
+        /// </summary>
+        public OrderPacketInfo[] GetOnlinePrintLabels(string saveFileName, PdfGenerationType generationType, OrderPacketInfo[] printPackages)
+        {
+            return GetOnlinePrintLabels((count, numbers) => { }, saveFileName, generationType, printPackages);
+        }
+
+        #endregion
+
         #region 合并
         /// <summary>
         /// 全部合并
         /// </summary>
-        public void MergerAll(bool isSync)
+        public void MergerAll(bool isSync = false)
         {
             if (IsDownloading == false)
             {

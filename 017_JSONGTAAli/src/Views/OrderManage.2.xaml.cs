@@ -35,6 +35,7 @@ using JSON.GTA.API.Contract;
 using JSON.GTA.Controls;
 using JSON.DataTableConverter;
 using JSON.Libraries.ExcelTemplate;
+using Formats = JSON.GTA.Ali.BLL.Formats;
 
 namespace JSON.GTA.Ali.Views
 {
@@ -136,7 +137,7 @@ namespace JSON.GTA.Ali.Views
                                 // availOrders travels as the callback Tag, so the callback marks
                                 // exactly the orders that produced packets, not the current
                                 // selection, which may have changed meanwhile.
-                                ThreadProxy.Execute<ILogistics5, LabelType, LogisticsPacket[], ShopType, bool>(Factory.GetLables, logistis, item.Parameter, packs.ToArray(), ShopType.速卖通, GetLablesCallBack, availOrders);
+                                ThreadProxy.Execute<ILogistics5, LabelType, LogisticsPacket[], ShopType, bool>(Factory.GetLables, logistis, item.Parameter, packs.ToArray(), ShopType.Ali, GetLablesCallBack, availOrders);
                             }
                             else
                                 MessageBoxHelper.ShowMessage(string.Format(Formats.NotUsableOrderForPrintLabels, DisplayHelper.GetDisplayName(lc)));
@@ -181,7 +182,7 @@ namespace JSON.GTA.Ali.Views
 
         private void ThirdPartyLogisticsConfig_Click(object sender, RoutedEventArgs e)
         {
-            JSON.GTA.Ali.FunctionRecord.Current.Record(GtaFunctions.订单第三方物流显示隐藏);
+            JSON.GTA.FunctionRecord.Current.Record(GtaFunctions.订单第三方物流显示隐藏);
             var selectedItem = ShowHideConfig.ShowDialog<LogisticsConfigItem>("显示或隐藏第三方物流", new ObservableCollection<LogisticsConfigItem>(LogisticsConfig.Current.AllItems), new ObservableCollection<LogisticsConfigItem>(LogisticsConfig.Current.DisplayItems), Window.GetWindow(this));
             if (selectedItem != null)
             {
@@ -267,7 +268,7 @@ namespace JSON.GTA.Ali.Views
 
         private void Search_Click(object sender, RoutedEventArgs e)
         {
-            JSON.GTA.Ali.FunctionRecord.Current.Record(GtaFunctions.订单点击搜索);
+            JSON.GTA.FunctionRecord.Current.Record(GtaFunctions.订单点击搜索);
             Search();
         }
 
@@ -311,7 +312,7 @@ namespace JSON.GTA.Ali.Views
 
         private void ResetSearch_Click(object sender, RoutedEventArgs e)
         {
-            JSON.GTA.Ali.FunctionRecord.Current.Record(GtaFunctions.订单重置搜索);
+            JSON.GTA.FunctionRecord.Current.Record(GtaFunctions.订单重置搜索);
             ResetSearch();
         }
 
@@ -345,7 +346,7 @@ namespace JSON.GTA.Ali.Views
         {
             if (e.Key == Key.Return)
             {
-                JSON.GTA.Ali.FunctionRecord.Current.Record(GtaFunctions.订单回车搜索);
+                JSON.GTA.FunctionRecord.Current.Record(GtaFunctions.订单回车搜索);
                 Search();
             }
         }
@@ -398,7 +399,7 @@ namespace JSON.GTA.Ali.Views
 
         private void Print_Click(object sender, RoutedEventArgs e)
         {
-            JSON.GTA.Ali.FunctionRecord.Current.Record(GtaFunctions.订单打印);
+            JSON.GTA.FunctionRecord.Current.Record(GtaFunctions.订单打印);
 
             ReportTemplate template = ((ICommandSource)sender).CommandParameter as ReportTemplate;
             PrintMethod(template);
@@ -417,14 +418,14 @@ namespace JSON.GTA.Ali.Views
                 {
                     if (template.ReportName == "更多模版下载" && template.Location == "more")
                     {
-                        PrintTemplateOnlineView win = new PrintTemplateOnlineView(ShopType.速卖通);
+                        PrintTemplateOnlineView win = new PrintTemplateOnlineView(ShopType.Ali);
                         win.PrintPreview += PrintTemplates_PrintPreview;
                         win.ShowDialog();
                         return;
                     }
                     else
                     {
-                        PrintTemplateView win = new PrintTemplateView(JSON.GTA.API.Contract.ShopType.速卖通, "Orders");
+                        PrintTemplateView win = new PrintTemplateView(JSON.GTA.API.Contract.ShopType.Ali, "Orders");
                         win.Owner = Window.GetWindow(this);
                         win.PrintPreview += PrintTemplates_PrintPreview;
                         win.ShowDialog();
@@ -507,7 +508,7 @@ namespace JSON.GTA.Ali.Views
 
         private void ExportExcel_Click(object sender, RoutedEventArgs e)
         {
-            JSON.GTA.Ali.FunctionRecord.Current.Record(GtaFunctions.订单导出Excel);
+            JSON.GTA.FunctionRecord.Current.Record(GtaFunctions.订单导出Excel);
 
             ExcelTemplateInfo execlTemplate = ((ICommandSource)sender).CommandParameter as ExcelTemplateInfo;
             ExportExcel(execlTemplate);
@@ -522,7 +523,7 @@ namespace JSON.GTA.Ali.Views
             {
                 string folder = Path.Combine(AppContext.CurrentShop.PlatformPath, "ExcelTemplates");
 
-                ExprotExcelTemplateView win = new ExprotExcelTemplateView(ShopType.速卖通, folder, "*.xls")
+                ExprotExcelTemplateView win = new ExprotExcelTemplateView(ShopType.Ali, folder, "*.xls")
                 {
                     Owner = Window.GetWindow(this)
                 };
@@ -598,7 +599,7 @@ namespace JSON.GTA.Ali.Views
             {
                 var items2 = new JSON.GTA.Ali.BLL.OrderExportBLL().GetSheets();
                 string folder2 = Path.Combine(AppContext.CurrentShop.PlatformPath, "ExcelTemplates");
-                var win2 = new ExprotExcelTemplateView(ShopType.速卖通, folder2, "*.xml", items2);
+                var win2 = new ExprotExcelTemplateView(ShopType.Ali, folder2, "*.xml", items2);
                 win2.Owner = Window.GetWindow(this);
                 win2.ShowDialog();
                 if (CheckIsSelectOrders() && win2.btSelect == "SaveAndExport")
@@ -614,7 +615,7 @@ namespace JSON.GTA.Ali.Views
             else if (MenuHeaderString == "更多Excel")
             {
                 var items2 = new JSON.GTA.Ali.BLL.OrderExportBLL().GetSheets();
-                var win2 = new ExportExcelDialog(ShopType.速卖通, items2, null, folder);
+                var win2 = new ExportExcelDialog(ShopType.Ali, items2, null, folder);
                 win2.ShowDialog();
                 GetExcelTemplate();
                 if (CheckIsSelectOrders() && win2.btSelect == "SaveAndExport")
@@ -717,7 +718,7 @@ namespace JSON.GTA.Ali.Views
 
         private void SubmitSendOut_Click(object sender, RoutedEventArgs e)
         {
-            JSON.GTA.Ali.FunctionRecord.Current.Record(GtaFunctions.订单批量提交速卖通);
+            JSON.GTA.FunctionRecord.Current.Record(GtaFunctions.订单批量提交速卖通);
             if (CheckIsSelectOrders())
             {
                 var items = GetSelectedItems();
@@ -732,7 +733,7 @@ namespace JSON.GTA.Ali.Views
 
         private void SubmitSendOutAndMeesage_Click(object sender, RoutedEventArgs e)
         {
-            JSON.GTA.Ali.FunctionRecord.Current.Record(GtaFunctions.订单批量提交速卖通并留言);
+            JSON.GTA.FunctionRecord.Current.Record(GtaFunctions.订单批量提交速卖通并留言);
             if (CheckIsSelectOrders())
             {
                 var items = GetSelectedItems();
@@ -744,7 +745,7 @@ namespace JSON.GTA.Ali.Views
         }
         private void MutiFuncSubmitSmt_Click(object sender, RoutedEventArgs e)
         {
-            JSON.GTA.Ali.FunctionRecord.Current.Record(GtaFunctions.订单通用功能设置出库);
+            JSON.GTA.FunctionRecord.Current.Record(GtaFunctions.订单通用功能设置出库);
             if (CheckIsSelectOrders())
             {
                 var items = GetSelectedItems();

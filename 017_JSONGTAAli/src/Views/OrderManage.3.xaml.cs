@@ -15,6 +15,9 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using LogisticsInfo = JSON.GTA.Ali.ViewModels.LogisticsInfo;
 using JSON.GTA.Entity.CaiNiao;
+using Formats = JSON.GTA.Ali.BLL.Formats;
+using LogisticsBLL = JSON.GTA.Ali.BLL.LogisticsBLL;
+using LogisticsHelper = JSON.GTA.Logistics.LogisticsHelper;
 
 namespace JSON.GTA.Ali.Views
 {
@@ -28,7 +31,7 @@ namespace JSON.GTA.Ali.Views
 		/// </summary>
 		public void SendMessage(AliOrder[] aliOrder)
 		{
-			SendMessage2.ShowMessage(_viewModel.CurrentShop, true, Window.GetWindow(this), aliOrder, MsgSources.AliExpress);
+			SendMessage2.ShowMessage(_viewModel.CurrentShop, true, Window.GetWindow(this), aliOrder, MsgSources.OrderMsg);
 		}
 
 		/// <summary>
@@ -541,19 +544,19 @@ namespace JSON.GTA.Ali.Views
 				{
 					switch (localState)
 					{
-						case AliOrderLocalState.Waiting:
+						case AliOrderLocalState.WaitSend:
 							FunctionRecord.Current.Record(GtaFunctions.AliOrderMarkPending, null);
 							break;
-						case AliOrderLocalState.Processing:
+						case AliOrderLocalState.PackDelivery:
 							FunctionRecord.Current.Record(GtaFunctions.AliOrderMarkProcessed, null);
 							break;
-						case AliOrderLocalState.AlreadySent:
+						case AliOrderLocalState.SendOff:
 							FunctionRecord.Current.Record(GtaFunctions.AliOrderMarkSend, null);
 							break;
-						case AliOrderLocalState.Questionable:
+						case AliOrderLocalState.None:
 							FunctionRecord.Current.Record(GtaFunctions.AliOrderMarkDoubt, null);
 							break;
-						case AliOrderLocalState.WarehouseComplete:
+						case AliOrderLocalState.Finish:
 							FunctionRecord.Current.Record(GtaFunctions.AliOrderMarkEnteredWarehouse, null);
 							break;
 					}

@@ -20,6 +20,7 @@ using System.Windows.Threading;
 using JSON.Trackers.Entity;
 using JSON.GTA.Ali.Views.Message;
 using System.ComponentModel;
+using Order = JSON.GTA.Ali.BLL.Order;
 
 namespace JSON.GTA.Ali.Views
 {
@@ -101,7 +102,7 @@ namespace JSON.GTA.Ali.Views
         private void ExceptionMark_Click(object sender, RoutedEventArgs e)
         {
             FunctionRecord.Current.Record(GtaFunctions.ExceptionMark1);
-            OnMark(e.OriginalSource, true, MarkType.UserException);
+            OnMark(e.OriginalSource, true, MarkType.Exception);
         }
 
         /// <summary>
@@ -112,7 +113,7 @@ namespace JSON.GTA.Ali.Views
         private void NormalMark_Click(object sender, RoutedEventArgs e)
         {
             FunctionRecord.Current.Record(GtaFunctions.NormalMark1);
-            OnMark(e.OriginalSource, false, MarkType.User);
+            OnMark(e.OriginalSource, false, MarkType.Normal);
         }
 
 
@@ -121,7 +122,7 @@ namespace JSON.GTA.Ali.Views
             // The clicked element's Tag must hold a MarkItem. CustomMark only opens the mark
             // editor and needs no selection.
             MarkItem mark = (originalSource as FrameworkElement).Tag as MarkItem;
-            if (mark.Type == MarkItemType.CustomMark)
+            if (mark.Type == MarkItemType.Customisation)
             {
                 MarkView.ShowDialog(Window.GetWindow(this), markType);
                 return;
@@ -140,11 +141,11 @@ namespace JSON.GTA.Ali.Views
                      {
                          switch (_mark.Type)
                          {
-                             case MarkItemType.AddMark:
+                             case MarkItemType.Mark:
                                  return new object[] { _viewModel.OrderBLL.AddMark(_items, new[] { _mark.Parent.Value }), _items };
-                             case MarkItemType.RemoveMarkItem:
+                             case MarkItemType.Cancel:
                                  return new object[] { _viewModel.OrderBLL.RemoveMark(_items, _mark.Parent.Value), _items };
-                             case MarkItemType.RemoveAllMark:
+                             case MarkItemType.CancelAll:
                                  return new object[] { _viewModel.OrderBLL.RemoveAllMark(_items, _isException), _items };
                              default:
                                  return new object[] { false, _items };
@@ -308,7 +309,7 @@ namespace JSON.GTA.Ali.Views
             AKeyEvaluation akey = null;
             // A rating window already open for the current shop is reused. Windows for other shops
             // are skipped, and the selection dialog appears only when none matches.
-            foreach (var window in App.Current.Windows)
+            foreach (var window in Application.Current.Windows)
             {
                 if (window is AKeyEvaluation)
                 {
@@ -459,7 +460,7 @@ namespace JSON.GTA.Ali.Views
             {
                 // shopSetting is read here even when the cast above produced null, because only
                 // the warning block checks it.
-                if (shopSetting.SelectedArchiveTime != SeparateOrderTime.NoArchive)
+                if (shopSetting.SelectedArchiveTime != SeparateOrderTime.Not)
                 {
                     Archive(SelectDateTime, new OnlineShop[] { _viewModel.CurrentShop });
                 }
@@ -502,12 +503,12 @@ namespace JSON.GTA.Ali.Views
 
         private bool ConfirmOnlineState(AliOrderState state)
         {
-            return state == AliOrderState.PaySuccess || state == AliOrderState.WaitSellerSendGoods;
+            return state == AliOrderState.RISK_CONTROL || state == AliOrderState.WAIT_SELLER_SEND_GOODS;
         }
 
         private bool ConfirmLocalState(AliOrderLocalState state)
         {
-            return state == AliOrderLocalState.NotConfirm || state == AliOrderLocalState.WaitConfirm;
+            return state == AliOrderLocalState.None || state == AliOrderLocalState.WaitSend;
         }
 
         #endregion
@@ -558,7 +559,7 @@ namespace JSON.GTA.Ali.Views
             FunctionRecord.Current.Record(GtaFunctions.LeaveMessageOrders);
             if (CheckIsSelectOrders())
             {
-                SendMessage2.ShowMessage(_viewModel.CurrentShop, true, Window.GetWindow(this), GetSelectedItems(), MsgSources.WW_ORDER);
+                SendMessage2.ShowMessage(_viewModel.CurrentShop, true, Window.GetWindow(this), GetSelectedItems(), MsgSources.OrderMsg);
             }
         }
 
@@ -581,7 +582,7 @@ namespace JSON.GTA.Ali.Views
                     data.Add(order.ToArray()[0]);
                 }
 
-                SendMessage2.ShowMessage(_viewModel.CurrentShop, true, Window.GetWindow(this), data.ToArray(), MsgSources.WW_ORDER);
+                SendMessage2.ShowMessage(_viewModel.CurrentShop, true, Window.GetWindow(this), data.ToArray(), MsgSources.OrderMsg);
             }
         }
 
@@ -606,7 +607,7 @@ namespace JSON.GTA.Ali.Views
             FunctionRecord.Current.Record(GtaFunctions.LeaveMessageOrders1);
             if (CheckIsSelectOrders())
             {
-                SendMessage2.ShowMessage(_viewModel.CurrentShop, true, Window.GetWindow(this), GetSelectedItems(), MsgSources.WW_MEMBER);
+                SendMessage2.ShowMessage(_viewModel.CurrentShop, true, Window.GetWindow(this), GetSelectedItems(), MsgSources.MsgCenter);
             }
         }
 

@@ -21,6 +21,8 @@ using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.API;
 using JSON.GTA.Ali.DAL;
 using JSON.GTA.Caching;
+using Product = JSON.GTA.Ali.BLL.Product;
+using DownloadOrderSetting = JSON.GTA.Ali.Views.MSDownloadOrderSetting;
 
 namespace JSON.GTA.Ali.Views
 {
@@ -275,7 +277,7 @@ namespace JSON.GTA.Ali.Views
                                     // pair is never overwritten.
                                     if (itemProduct.CategoryId > 0 && string.IsNullOrWhiteSpace(itemProduct.CHDeclareName) && string.IsNullOrWhiteSpace(itemProduct.ENDeclareName))
                                     {
-                                        AliProductCategory category = DALFactory.EnsureInstance.CreateProductCategoryDAL(item.CurrentShop).GetCategoryCacheList().FirstOrDefault(c => c.ID == itemProduct.CategoryId);
+                                        AliProductCategory category = JSON.GTA.Ali.DAL.DALFactory.EnsureInstance.CreateProductCategoryDAL(item.CurrentShop).GetCategoryCacheList().FirstOrDefault(c => c.ID == itemProduct.CategoryId);
                                         // With no cached category the continue skips
                                         // UpdateOrderProduct for this line, so the CategoryId, SKU
                                         // code, weight and size set above are not saved for it.
@@ -436,7 +438,7 @@ namespace JSON.GTA.Ali.Views
         {
             // The date-range loader is shown only for the completed or shipped categories, and
             // only when month choices exist.
-            if ((_viewModel.SelectedCategory.CategoryName == Ali.Entity.CategoryName.Completed || _viewModel.SelectedCategory.CategoryName == Ali.Entity.CategoryName.WaitsellersendBuyerConfirmed)
+            if ((_viewModel.SelectedCategory.CategoryName == Ali.Entity.CategoryName.Finish || _viewModel.SelectedCategory.CategoryName == Ali.Entity.CategoryName.SendOff)
                 && _viewModel.OrderBLL.MonthItems.Count > 0)
             {
                 sendOffAndFinish.Visibility = Visibility.Visible;
@@ -496,7 +498,7 @@ namespace JSON.GTA.Ali.Views
                     }
                     // High-speed download always uses these two fixed states, whatever the dialog
                     // offers.
-                    AliOrderState[] status = new AliOrderState[] { AliOrderState.PlaceOrderSuccess, AliOrderState.WaitBuyerAcceptGoods };
+                    AliOrderState[] status = new AliOrderState[] { AliOrderState.PLACE_ORDER_SUCCESS, AliOrderState.WAIT_BUYER_ACCEPT_GOODS };
                     _viewModel.Download(win.StartCreateDate, win.EndCreateDate, status, win.IsSyncMsgCount, win.IsLogistics, win.IsInventory, true);
                 };
                 win = null;
@@ -588,7 +590,7 @@ namespace JSON.GTA.Ali.Views
             FunctionRecord.Current.Record(GtaFunctions.FetchPendingOrder);
             if (!_viewModel.IsDownloading)
             {
-                AliOrderState[] status = new AliOrderState[] { AliOrderState.BuyerPaid, AliOrderState.SellerAlreadySent };
+                AliOrderState[] status = new AliOrderState[] { AliOrderState.WAIT_SELLER_SEND_GOODS, AliOrderState.WAIT_BUYER_ACCEPT_GOODS };
                 // Null dates download by state alone, using the saved download settings.
                 _viewModel.Download(null, null, status, DownloadOrderSetting.Current.IsSyncMsgCount, DownloadOrderSetting.Current.IsLogistics, DownloadOrderSetting.Current.IsInventory, false);
             }
@@ -605,7 +607,7 @@ namespace JSON.GTA.Ali.Views
             FunctionRecord.Current.Record(GtaFunctions.FetchAllOrders);
             if (!_viewModel.IsDownloading)
             {
-                AliOrderState[] status = new AliOrderState[] { AliOrderState.BuyerPaidTimeOut, AliOrderState.SellerPartSendGoods, AliOrderState.BuyerConfirmedTimeOut, AliOrderState.BuyerPaid, AliOrderState.SellerAlreadySent, AliOrderState.RequestRefunding, AliOrderState.RequestHelpRefunding, AliOrderState.BuyerMakeInvoiceTimeOut };
+                AliOrderState[] status = new AliOrderState[] { AliOrderState.RISK_CONTROL, AliOrderState.SELLER_PART_SEND_GOODS, AliOrderState.FUND_PROCESSING, AliOrderState.WAIT_SELLER_SEND_GOODS, AliOrderState.WAIT_BUYER_ACCEPT_GOODS, AliOrderState.IN_ISSUE, AliOrderState.IN_FROZEN, AliOrderState.WAIT_SELLER_EXAMINE_MONEY };
                 _viewModel.Download(null, null, status, DownloadOrderSetting.Current.IsSyncMsgCount, DownloadOrderSetting.Current.IsLogistics, DownloadOrderSetting.Current.IsInventory, false);
             }
             else
@@ -621,7 +623,7 @@ namespace JSON.GTA.Ali.Views
             FunctionRecord.Current.Record(GtaFunctions.DownloadException);
             if (!_viewModel.IsDownloading)
             {
-                AliOrderState[] status = new AliOrderState[] { AliOrderState.RequestRefunding, AliOrderState.RequestHelpRefunding };
+                AliOrderState[] status = new AliOrderState[] { AliOrderState.IN_ISSUE, AliOrderState.IN_FROZEN };
                 _viewModel.Download(null, null, status, DownloadOrderSetting.Current.IsSyncMsgCount, DownloadOrderSetting.Current.IsLogistics, DownloadOrderSetting.Current.IsInventory, false);
             }
             else

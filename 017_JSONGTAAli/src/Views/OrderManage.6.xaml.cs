@@ -16,6 +16,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
+using LogisticsBLL = JSON.GTA.Ali.BLL.LogisticsBLL;
+using Order = JSON.GTA.Ali.BLL.Order;
 
 namespace JSON.GTA.Ali.Views
 {

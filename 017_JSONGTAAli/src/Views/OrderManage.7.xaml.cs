@@ -17,6 +17,8 @@ using JSON.GTA.Entity.CaiNiao;
 using JSON.GTA.Logistics;
 using JSON.GTA.Tasks;
 using JSON.GTA.Utilities;
+using GtaFunctions = JSON.GTA.Entity.GtaFunctions;
+using UserInterfaceFactory = JSON.GTA.BasicLibrary.UserInterfaceFactory;
 namespace JSON.GTA.Ali.Views
 {
     /// <summary>
@@ -61,12 +63,12 @@ namespace JSON.GTA.Ali.Views
                                 {
                                     logisticsBLL.Account = ApiClient.GetLogisticsClient().GetAccount(orderPacketInfo.LogisticsClientAccountId);
                                 }
-                                Logistics.LogisitcsQueryCondition qm = new Logistics.LogisitcsQueryCondition();
+                                JSON.GTA.Logistics.LogisitcsQueryCondition qm = new JSON.GTA.Logistics.LogisitcsQueryCondition();
                                 // The carrier is queried by order id, not by tracking number, with
                                 // the post account id passed as Other1.
                                 qm.Number = aOrder.OrderID.ToString();
                                 qm.Other1 = orderPacketInfo.PostAccountId;
-                                Logistics.LogisticsSubmitReslut result = logisticsBLL.Query(qm);
+                                JSON.GTA.Logistics.LogisticsSubmitReslut result = logisticsBLL.Query(qm);
 
                                 // A null result leaves the old tracking number in place instead of
                                 // clearing it.
@@ -111,7 +113,7 @@ namespace JSON.GTA.Ali.Views
                     MessageBoxHelper.ShowMessage("请选择要打印标签的订单！");
                     return;
                 }
-                Dictionary<GTA.API.Contract.LogisticsClientAccount, List<Logistics.LogisticsOrder>> data = new Dictionary<GTA.API.Contract.LogisticsClientAccount, List<Logistics.LogisticsOrder>>();
+                Dictionary<GTA.API.Contract.LogisticsClientAccount, List<JSON.GTA.Logistics.LogisticsOrder>> data = new Dictionary<GTA.API.Contract.LogisticsClientAccount, List<JSON.GTA.Logistics.LogisticsOrder>>();
                 AliOrder[] arrOrder = aliOrders.ToArray();
                 // Only the first packet of each order is used for the label; orders with several
                 // packets print one label.
@@ -131,7 +133,7 @@ namespace JSON.GTA.Ali.Views
                         la = ApiClient.GetLogisticsClient().GetAccount(aOrder.OrderPacketInfoList[0].LogisticsClientAccountId);
                     }
                     catch { continue; }
-                    Logistics.LogisticsOrder logisticsOrder = new Logistics.LogisticsOrder(aOrder.OrderID.ToString(), aOrder.CurrentShop, aOrder.OrderPacketInfoList[0].LogisticsCompany);
+                    JSON.GTA.Logistics.LogisticsOrder logisticsOrder = new JSON.GTA.Logistics.LogisticsOrder(aOrder.OrderID.ToString(), aOrder.CurrentShop, aOrder.OrderPacketInfoList[0].LogisticsCompany);
                     logisticsOrder.TrackingNumber = aOrder.OrderPacketInfoList[0].TrackingNumber;
                     logisticsOrder.Other1 = aOrder.OrderPacketInfoList[0].PostAccountId;
                     logisticsOrder.Country = aOrder.Country;
@@ -143,13 +145,13 @@ namespace JSON.GTA.Ali.Views
                     // when the keys compare equal.
                     if (data.ContainsKey(la))
                     {
-                        List<Logistics.LogisticsOrder> lOrder;
+                        List<JSON.GTA.Logistics.LogisticsOrder> lOrder;
                         data.TryGetValue(la, out lOrder);
                         lOrder.Add(logisticsOrder);
                     }
                     else
                     {
-                        List<Logistics.LogisticsOrder> logisticsOrderList = new List<Logistics.LogisticsOrder>();
+                        List<JSON.GTA.Logistics.LogisticsOrder> logisticsOrderList = new List<JSON.GTA.Logistics.LogisticsOrder>();
                         logisticsOrderList.Add(logisticsOrder);
                         data.Add(la, logisticsOrderList);
                     }
@@ -161,7 +163,7 @@ namespace JSON.GTA.Ali.Views
                     MessageBoxHelper.ShowMessage("没有符合打印标签条件的订单！");
                     return;
                 }
-                Logistics.View.FrmLogisticsOrderPrintView frmLP = new Logistics.View.FrmLogisticsOrderPrintView(data);
+                JSON.GTA.Logistics.View.FrmLogisticsOrderPrintView frmLP = new JSON.GTA.Logistics.View.FrmLogisticsOrderPrintView(data);
                 frmLP.ShowDialog();
             }
             catch (Exception ex)
@@ -319,7 +321,7 @@ namespace JSON.GTA.Ali.Views
         private void RequestEvaluation_Click(object sender, RoutedEventArgs e)
         {
             FunctionRecord.Current.Record(GtaFunctions.AliExpress订单管理_留评管理);
-            SendMessage2 evaluateposting = new SendMessage2(MsgSources.OrderManager, this._viewModel.OrderBLL);
+            SendMessage2 evaluateposting = new SendMessage2(MsgSources.OrderMsg, this._viewModel.OrderBLL);
             evaluateposting.Show();
             // Marked handled so the click does not bubble further once the non-modal window has
             // opened.
@@ -417,14 +419,14 @@ namespace JSON.GTA.Ali.Views
                     /*
                      检查电子面单已经提交的订单 设置已提交
                      */
-                    if (_viewModel.CurrentShop.Setting.AutoPrintMarkForm)
+                    if (_viewModel.ShopSetting.AutoPrintMarkForm)
                     {
                         var aliOrders = new List<AliOrder>();
                         foreach (var s in result)
                         {
                             // Each result entry starts with the order id, taken before the first
                             // comma; a merged order contributes only its first child id.
-                            var order = _viewModel.OrderBLL.GetOrderForLocal(s.Split(',')[0].ToInt64());
+                            var order = _viewModel.OrderBLL.GetOrderForLocal(s.Split(',')[0].ToInt64(0));
                             if (order != null)
                                 aliOrders.Add(order);
                         }
@@ -462,7 +464,7 @@ namespace JSON.GTA.Ali.Views
                 // list them next to the count that can.
                 List<CaiNiaoPrintOrder> orders = getPrintOrder(this.NotArchiveOrder, orderIds);
                 List<string> selectOrderIds = orders.Select(s => s.OrderId).Distinct().ToList();
-                var frmPrint = new CaiNiaoPrint(NotArchiveOrder.Count(), selectOrderIds.Count(), orderIds.ToArray());
+                var frmPrint = new CaiNiaoPrintManage(NotArchiveOrder.Count(), selectOrderIds.Count(), orderIds.ToArray(), orders);
 
                 if (frmPrint.ShowDialog() == true)
                 {

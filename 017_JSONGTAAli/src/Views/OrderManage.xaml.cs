@@ -34,7 +34,8 @@ using TextBox = System.Windows.Controls.TextBox;
 using JSON.GTA.API.Contract;
 using JSON.GTA.BLL;
 using JSON.Translators;
-using LogisticsCompanyHelper = JSON.GTA.Ali.Service.LogisticsCompanyHelper;
+using LogisticsCompanyHelper = JSON.GTA.Logistics.LogisticsHelper;
+using OrderList = JSON.GTA.Ali.CustomControls.MsOrderList;
 
 namespace JSON.GTA.Ali.Views
 {
@@ -167,18 +168,18 @@ namespace JSON.GTA.Ali.Views
                 rightTools.AddKeyList();
 
                 //初始化键盘
-                KeyHookBLL.Current.Addkey(GTAWindowTab.AliOrder, "Categoryleft", "订单状态向左", "Category+");
-                KeyHookBLL.Current.Addkey(GTAWindowTab.AliOrder, "CategoryRight", "订单状态向右", "Category-");
+                KeyHookBLL.Current.Addkey(GTAWindowTab.Order, "Categoryleft", "订单状态向左", "Category+");
+                KeyHookBLL.Current.Addkey(GTAWindowTab.Order, "CategoryRight", "订单状态向右", "Category-");
                 foreach (var cate in _viewModel.Categories)
                 {
-                    KeyHookBLL.Current.Addkey(GTAWindowTab.AliOrder, cate, "切换订单状态->" + cate.Title, "Category" + cate.CategoryName);
+                    KeyHookBLL.Current.Addkey(GTAWindowTab.Order, cate, "切换订单状态->" + cate.Title, "Category" + cate.CategoryName);
                 }
                 foreach (var item in this._viewModel.FilterBLL.Filters)
                 {
                     // Empty filters get no shortcut key.
                     if (!item.IsEmpty)
                     {
-                        KeyHookBLL.Current.Addkey(GTAWindowTab.AliOrder, item, "自定义快捷搜索->" + item.FileName, item.Id.ToString());
+                        KeyHookBLL.Current.Addkey(GTAWindowTab.Order, item, "自定义快捷搜索->" + item.FileName, item.Id.ToString());
                     }
                 }
                 KeyHookBLL.Current.KeyHookSpecialEvent += this.Current_KeyHookSpecialEvent;
@@ -225,14 +226,14 @@ namespace JSON.GTA.Ali.Views
         /// <param name="e"></param>
         void Current_KeyHookSpecialEvent(GTAKeyHookNode sender, KeyEventArgs e)
         {
-            if (sender.GTATab != GTAWindowTab.AliOrder)
+            if (sender.GTATab != GTAWindowTab.Order)
             {
                 return;
             }
             if (sender.Sender is MarkItem)
             {
                 var mark = sender.Sender as MarkItem;
-                if (mark.Type == MarkItemType.Img)
+                if (mark.Type == MarkItemType.Value)
                 {
                     OnMark(mark.Value);
                 }
@@ -342,13 +343,13 @@ namespace JSON.GTA.Ali.Views
                 // value not listed, gives null, meaning no cut-off.
                 switch (((AliShopSetting)AppContext.CurrentShop.Setting).SelectedArchiveTime)
                 {
-                    case SeparateOrderTime.Now:
+                    case SeparateOrderTime.Not:
                         return null;
-                    case SeparateOrderTime.ThreeMonth:
+                    case SeparateOrderTime.Month3:
                         return new DateTime(dateTime.Year, dateTime.Month, 1).AddMonths(-3);
-                    case SeparateOrderTime.HalfYear:
+                    case SeparateOrderTime.Month6:
                         return new DateTime(dateTime.Year, dateTime.Month, 1).AddMonths(-6);
-                    case SeparateOrderTime.YearAgo:
+                    case SeparateOrderTime.Year1:
                         return new DateTime(dateTime.Year, dateTime.Month, 1).AddMonths(-12);
                 }
                 return null;

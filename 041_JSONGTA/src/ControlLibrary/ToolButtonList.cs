@@ -22,15 +22,15 @@ namespace JSON.GTA.ControlLibrary
         /// <summary>
         /// 工具按键
         /// </summary>
-        public ItemCollection Tools
+        public System.Collections.Generic.IEnumerable<FrameworkElement> Tools
         {
-            get { return Items; }
+            get { return System.Linq.Enumerable.OfType<FrameworkElement>(Items); }
         }
 
         /// <summary>
         /// 按键的可用与显示改变后重排工具栏（017 ProductsManage 切换定时发布视图后）；keepNew 为假时去掉按键的“新”标记
         /// </summary>
-        public void RefreshItems(bool keepNew)
+        public void RefreshItems(bool keepNew = false)
         {
             if (!keepNew)
             {

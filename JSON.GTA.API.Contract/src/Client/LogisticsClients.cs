@@ -16,7 +16,7 @@ namespace JSON.GTA.API.Contract.Client
 
         #region 物流账号与发件地址
 
-        public LogisticsClientAccount GetAccount(int seqId)
+        public LogisticsClientAccount GetAccount(long seqId)
         {
             return Invoke<LogisticsClientAccount>("GetAccount", new { seqId });
         }
