@@ -263,9 +263,6 @@ namespace JSON.GTA.DAL
         {
             using (var command = new SQLiteCommand("", transaction.Connection, transaction))
             {
-                // Executes the empty command text before the real SQL is assigned.
-                command.ExecuteNonQuery();
-
                 #region 保存单据包裹信息
                 if (packageRecords.IsEmptyAndGreaterThanZero())
                 {

@@ -240,5 +240,42 @@ namespace Ali.Tests
                 }
             }
         }
-    }
+            [Fact]
+        public void FourPXHandoverRefusesAScanWithItsReasonAndListsTheSavedBag()
+        {
+            // ReceiptCreate's 4PX form: a scanned record the page marked (no LP number) is refused
+            // with that reason, a package already in a bag as a repeat; a submitted bag is saved in
+            // the FourPXBig store, which ReceiptRecordManage's 4PX list reads.
+            using (var standIn = new StandIn())
+            {
+                SetAccount(standIn.Shop);
+                UseMessages();
+                try
+                {
+                    new JSON.GTA.DAL.DB.FourPXBig().CreateOrUpgrade();
+                    var bll = ReceiptRecordBLL.CreateInstance();
+                    var marked = new JSON.GTA.Entity.FourPXBig.FourPXPackageRecord { PackagerID = "8381101", CurrentShop = standIn.Shop, Reason = "LP单号为空" };
+                    Assert.Equal("包裹“8381101”不能组包：LP单号为空", bll.CheckFourPXPackage(marked, 1, "8381101", id => false));
+                    var ready = new JSON.GTA.Entity.FourPXBig.FourPXPackageRecord { PackagerID = "8381201", OrderNumber = "TN8381201", Weight = 0.25, CurrentShop = standIn.Shop, LogisticsMode = new JSON.GTA.Entity.FourPXBig.LogisticsMode("4PX", "7") };
+                    Assert.Null(bll.CheckFourPXPackage(ready, 0, "TN8381201", id => false));
+                    Assert.Equal("运单号“TN8381201”已添加，请勿重复添加。", bll.CheckFourPXPackage(ready, 0, "TN8381201", id => id == "8381201"));
+
+                    string bag = "SF" + DateTime.Now.Ticks;
+                    var saved = bll.SaveFourPXReceipt(bag, new[] { ready });
+                    var listed = Assert.Single(bll.GetFourPXReceipts(), r => r.BagCollectNo == bag);
+                    Assert.Equal(saved.Id, listed.Id);
+                    Assert.Equal("4PX", listed.LogisticsProviders);
+                    var package = Assert.Single(listed.PackageRecords);
+                    Assert.Equal("TN8381201", package.OrderNumber);
+                    Assert.Equal(0.25, package.Weight);
+                    Assert.Equal(standIn.Shop.ShopId, package.CurrentShop.ShopId);
+                }
+                finally
+                {
+                    typeof(JSON.GTA.BasicLibrary.UserInterfaceFactory).GetField("_message", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+                    JSON.GTA.AppContext.SetAccount(null, null, null);
+                }
+            }
+        }
+}
 }

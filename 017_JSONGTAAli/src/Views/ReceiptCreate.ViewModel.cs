@@ -30,7 +30,7 @@ namespace JSON.GTA.Ali.Views
                 this.flag = SpeechLib.SpeechVoiceSpeakFlags.SVSFlagsAsync;
                 // 未提交的交接单存于此（WriteAllText），批次预约与普通交接分开存
                 this.path = Path.Combine(AppUtility.SettingsPath, isBatchSubscribe ? "AliReceiptBatchRecords.json" : "AliReceiptRecords.json");
-                this.Receipts = new ObservableCollection<ReceiptRecord>();
+                this.Addresses = new Dictionary<string, WarehouseAddressInfo>();
                 // 批次预约不收快递运输到仓库的包裹（见扫描时的 SELF_POST 分支）
                 this.CaiNiaoHandoverTypes = isBatchSubscribe
                     ? new[] { CaiNiaoHandoverType.cainiao_pickup, CaiNiaoHandoverType.self_send }
@@ -46,6 +46,8 @@ namespace JSON.GTA.Ali.Views
                 }
                 else
                 {
+                    // 扫描：包裹随扫描加入已有的交接单（载入所给订单时 Receipts 为空，PackageGrouping 按每单包裹数与每包重量分单）
+                    this.Receipts = new ObservableCollection<ReceiptRecord>();
                     var shops = AppContext.AssociatedShops == null ? new OnlineShop[0]
                         : AppContext.AssociatedShops.Where(s => s.ShopType == JSON.GTA.API.Contract.ShopType.Ali && s.Authrized).ToArray();
                     ThreadProxy.Execute<Dictionary<string, WarehouseAddressInfo>>(() => this.GetWarehouseAddresses(shops), this.LoadAddressesCallback);

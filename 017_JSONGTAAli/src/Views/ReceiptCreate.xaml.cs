@@ -1386,6 +1386,11 @@ namespace JSON.GTA.Ali.Views
                     MessageBoxHelper.ShowMessage("输入值为空");
                     return;
                 }
+                if (this._fourPXFunc != null)
+                {
+                    this.FindAndAddFourPXPackage(scanInput);
+                    return;
+                }
                 AliOrder order;
                 OrderPacketInfo package;
                 switch (this.ScanType)
@@ -1563,6 +1568,10 @@ namespace JSON.GTA.Ali.Views
                         {
                             record.Status = SubmitStatus.Error;
                             record.Message = error;
+                        }
+                        else if (this._fourPXFunc != null)
+                        {
+                            this.SubmitFourPX(record);
                         }
                         else
                         {

@@ -35,7 +35,7 @@ namespace JSON.GTA.Ali.Views
 
         public ReceiptRecordManage()
         {
-			this.DataContext = ViewModels = new ReceiptRecordManageViewModels();
+			this.DataContext = ViewModels = new ReceiptRecordManageViewModels(true);
 
 			InitializeComponent();
         }

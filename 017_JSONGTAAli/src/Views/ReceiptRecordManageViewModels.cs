@@ -6,6 +6,7 @@ using JSON.GTA.BasicLibrary;
 using JSON.GTA.Caching;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
+using JSON.GTA.Entity.FourPXBig;
 using JSON.GTA.Entity.Warehouse;
 using JSON.GTA.Excel;
 using JSON.GTA.Logistics;
@@ -45,6 +46,47 @@ namespace JSON.GTA.Ali.Views
         public ReceiptRecordManageViewModels()
         {
             Loads();
+        }
+
+        /// <summary>
+        /// isFourPX: 列出 4PX 大包交接（FourPXBig 库），不是菜鸟交接单。
+        /// </summary>
+        public ReceiptRecordManageViewModels(bool isFourPX)
+        {
+            IsFourPX = isFourPX;
+            Loads();
+        }
+
+        public bool IsFourPX { get; private set; }
+
+        private FourPXReceiptRecord[] _fourPXReceiptRecords;
+
+        /// <summary>
+        /// 4PX 大包交接记录
+        /// </summary>
+        public FourPXReceiptRecord[] FourPXReceiptRecords
+        {
+            get { return _fourPXReceiptRecords; }
+            set
+            {
+                if (_fourPXReceiptRecords != value)
+                {
+                    _fourPXReceiptRecords = value;
+                    OnPropertyChanged(nameof(FourPXReceiptRecords));
+                }
+            }
+        }
+
+        private void LoadFourPXCallback(ThreadProxyCallbackResult obj)
+        {
+            IsWaiting = false;
+            WaitMessage = "";
+            if (obj.HasError)
+            {
+                MessageBoxHelper.ShowMessage(obj.Error.Message);
+                return;
+            }
+            FourPXReceiptRecords = (FourPXReceiptRecord[])obj.Result;
         }
 
         /// <summary>
@@ -121,6 +163,11 @@ namespace JSON.GTA.Ali.Views
         {
             IsWaiting = true;
             WaitMessage = "正在加载数据.....";
+            if (IsFourPX)
+            {
+                ThreadProxy.Execute<FourPXReceiptRecord[]>(ReceiptRecordBLL.CreateInstance().GetFourPXReceipts, new Action<ThreadProxyCallbackResult>(LoadFourPXCallback));
+                return;
+            }
             // The load runs on a worker thread with the current page, size and filter.
             // CallbackMethod receives the result, and the wait indicator stays on until it runs.
             ThreadProxy.Execute(load, PageIndex, PageSize, Filter, CallbackMethod);
