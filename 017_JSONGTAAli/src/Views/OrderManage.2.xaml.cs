@@ -238,7 +238,7 @@ namespace JSON.GTA.Ali.Views
             {
                 if (_viewModel.SelectedCategory != null)
                 {
-                    foreach(var tb in leftTools.Tools)
+                    foreach(FrameworkElement tb in leftTools.Tools)
                     {
                         // A tool is enabled when it has no Tag, or when its Tag text contains the
                         // category name. This is a substring test, so one category name inside

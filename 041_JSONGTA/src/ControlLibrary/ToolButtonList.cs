@@ -22,9 +22,9 @@ namespace JSON.GTA.ControlLibrary
         /// <summary>
         /// 工具按键
         /// </summary>
-        public System.Collections.Generic.IEnumerable<FrameworkElement> Tools
+        public ItemCollection Tools
         {
-            get { return System.Linq.Enumerable.OfType<FrameworkElement>(Items); }
+            get { return Items; }
         }
 
         /// <summary>
