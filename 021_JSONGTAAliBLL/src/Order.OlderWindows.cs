@@ -42,5 +42,27 @@ namespace JSON.GTA.Ali.BLL
                 result.MsgCenterCount = Message2BLL.Current.QueryBuyerMsgList(CurrentShop, result.BuyerLoginId).Length;
             return result;
         }
+
+        /// <summary>
+        /// 多功能提交的“提交速卖通”一步（017 OutInventory）：交给本店铺的 MSOrderBLL（同一条发货路）
+        /// </summary>
+        public Tuple<MultifunctionSubmitOrder[], int> SubmitSendOut(MultifunctionSubmitOrder[] orders, MultifunctionSubmitOrderResult submitResult, bool isMessage, bool isMark)
+        {
+            return MSOrderBLL.CreateInstance(CurrentShop).SubmitSendOut(orders, submitResult, isMessage, isMark);
+        }
+
+        /// <summary>
+        /// 多功能提交的“标记虚假发货”一步：前面有一步成功的订单加上虚假发货标记
+        /// </summary>
+        public void MarkSham(MultifunctionSubmitOrder[] orders, MultifunctionSubmitOrderResult submitResult, bool isMark)
+        {
+            if (!isMark)
+                return;
+            var marked = MSOrderBLL.ShamMarkOrders(orders, submitResult);
+            var mark = MSOrderBLL.ShamMark;
+            if (marked.Length > 0 && mark != null)
+                OrderAddOrRemoveMark(true, marked.Select(o => o.AliOrder).ToList(), mark);
+            MSOrderBLL.SetShamMarkResults(marked, submitResult, mark != null);
+        }
     }
 }

@@ -41,6 +41,7 @@ namespace JSON.GTA.Ali.Entity
         Product = OrderMsg,
         givePackEvalue = OrderMsg,
         wxGivePackEvalue = OrderMsg,
-        WXIssueOrder = OrderMsg
+        WXIssueOrder = OrderMsg,
+        SpecOrder = OrderMsg
     }
 }

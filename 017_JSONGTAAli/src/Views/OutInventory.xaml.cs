@@ -113,7 +113,7 @@ namespace JSON.GTA.Ali.Views
             {
                 // An order is kept only when every step result is Sucess. An order with no results
                 // counts as fully successful.
-                if (!order.Results.Contains(t => t.Status != SubmitStatus.Sucess))
+                if (!order.Results.Contains(t => t.Status != SubmitStatus.Success))
                 {
                     aliOrders.Add(order.AliOrder);
                 }
@@ -253,7 +253,7 @@ namespace JSON.GTA.Ali.Views
                             case MutilFunctionFieldType.Delivery:
                                 Delivery(orders, submitResult);
                                 break;
-                            case MutilFunctionFieldType.OutInventory:
+                            case MutilFunctionFieldType.SubmitSmt:
                                 if (OrderBLL != null)
                                     returns = OrderBLL.SubmitSendOut(orders, submitResult, IsMessage, IsMark);
                                 else
@@ -269,7 +269,7 @@ namespace JSON.GTA.Ali.Views
                                 else
                                     _msOrderBLL.MarkSham(returns.Item1, submitResult, IsMark);
                                 break;
-                            case MutilFunctionFieldType.Message:
+                            case MutilFunctionFieldType.SendMessage:
                                 var i = 1;
                                 // This loops over the orders returned by the stock-out step, not
                                 // over the orders passed in. The progress text uses Item2 as the
@@ -286,19 +286,19 @@ namespace JSON.GTA.Ali.Views
                                         // A message is sent only if at least one earlier step for
                                         // this order succeeded. Otherwise the Message result keeps
                                         // its initial status.
-                                        if (msOrder.Results.Contains(t => t.Status == SubmitStatus.Sucess))
+                                        if (msOrder.Results.Contains(t => t.Status == SubmitStatus.Success))
                                         {
                                             if (Message2BLL.Current.AddMsg(msOrder.AliOrder.CurrentShop, msOrder.AliOrder.OrderID.ToString(),
                                                 msOrder.AliOrder.BuyerInfo.LoginId, TemplateInfo.Content, MsgSources.SpecOrder,
                                                 TemplateInfo.ImageURL, msOrder.AliOrder.OrderID.ToString()))
-                                                SetSubmitResultStatus(msOrder, submitResult, SubmitStatus.Sucess);
+                                                SetSubmitResultStatus(msOrder, submitResult, SubmitStatus.Success);
                                             else
-                                                SetSubmitResultStatus(msOrder, submitResult, SubmitStatus.Faild);
+                                                SetSubmitResultStatus(msOrder, submitResult, SubmitStatus.Fail);
                                         }
                                     }
-                                    catch (Exceptions.AliApiException aliAPiExc)
+                                    catch (JSON.GTA.Exceptions.AliApiException aliAPiExc)
                                     {
-                                        SetSubmitResultStatus(msOrder, submitResult, SubmitStatus.Faild, string.Format("{0}:{1}", aliAPiExc.ErrorCode, aliAPiExc.ErrorMessage));
+                                        SetSubmitResultStatus(msOrder, submitResult, SubmitStatus.Fail, string.Format("{0}:{1}", aliAPiExc.ErrorCode, aliAPiExc.ErrorMessage));
                                     }
                                    
                                 }
@@ -340,7 +340,7 @@ namespace JSON.GTA.Ali.Views
                     // Excluded orders get NoExcute for this step, so the list shows that they were
                     // deliberately not dispatched.
                     if (t.AliOrder.Marks.Contains(c => c.SeqId == 104))
-                        SetSubmitResultStatus(t, submitResult, SubmitStatus.NoExcute);
+                        SetSubmitResultStatus(t, submitResult, SubmitStatus.Wait);
                     }
                 });
                 if (tradeIds != null && tradeIds.Count() > 0)
@@ -478,7 +478,7 @@ namespace JSON.GTA.Ali.Views
                 // Delivery is added before OutInventory, so a reversal of this one- or two-item
                 // list puts stock-out first. When IsDelivery is false, only OutInventory is
                 // present and nothing is reversed.
-                if (sendExpress && submitSort == SubmitSort.SendExpress)
+                if (sendExpress && submitSort == SubmitSort.DeliveryFirsCheck)
                 {
                     IsCheckDelivery = true;
                 }
@@ -487,8 +487,8 @@ namespace JSON.GTA.Ali.Views
                 {
                     fields.Add(new MutilFunctionField(MutilFunctionFieldType.Delivery, IsCheckDelivery));
                 }
-                fields.Add(new MutilFunctionField(MutilFunctionFieldType.OutInventory));
-                if (sendExpress && submitSort == SubmitSort.OutInventory)
+                fields.Add(new MutilFunctionField(MutilFunctionFieldType.SubmitSmt));
+                if (sendExpress && submitSort == SubmitSort.SubmitSmtFirst)
                 {
                     // Only the Delivery/OutInventory pair is reordered. Mark and Message are
                     // appended afterwards, so they always stay last.
@@ -505,7 +505,7 @@ namespace JSON.GTA.Ali.Views
                 IsMessage = configObj.Value<bool>("IsMessage");
                 if (IsMessage)
                 {
-                    fields.Add(new MutilFunctionField(MutilFunctionFieldType.Message));
+                    fields.Add(new MutilFunctionField(MutilFunctionFieldType.SendMessage));
                 }
 
                 // If CrrTemplateInfo is missing or not an object, TemplateInfo keeps its previous

@@ -20,7 +20,7 @@ namespace JSON.GTA.Ali.Views
             this.isArchiveEndOrder.IsChecked = AppUtility.ReadForSetting("IsArchiveEndOrder").ToBoolean(true);
             // The item order sets the meaning of SelectedIndex; the fallback index 1 in GetSetting
             // selects LastSixMonths.
-            this.cbxDateTime.ItemsSource = new SeparateOrderTime[] { SeparateOrderTime.Last12Months, SeparateOrderTime.LastSixMonths, SeparateOrderTime.LastThreeMonths, SeparateOrderTime.ThisMonth, SeparateOrderTime.Last10Day, SeparateOrderTime.All };
+            this.cbxDateTime.ItemsSource = new SeparateOrderTime[] { SeparateOrderTime.Year1, SeparateOrderTime.Month6, SeparateOrderTime.Month3, SeparateOrderTime.Month1, SeparateOrderTime.Day10, SeparateOrderTime.All };
             this.GetSetting();
         }
 
@@ -38,30 +38,30 @@ namespace JSON.GTA.Ali.Views
                 switch (((SeparateOrderTime)this.cbxDateTime.SelectedItem))
                 {
                     case SeparateOrderTime.All: return null;
-                    case SeparateOrderTime.Last10Day:
+                    case SeparateOrderTime.Day10:
                         {
                             // Starts at midnight, so a call at 15:00 on the 20th returns 00:00 on
                             // the 10th.
                             return new DateTime(dateTimeNow.Year, dateTimeNow.Month, dateTimeNow.Day).AddDays(-10);
                         }
-                    case SeparateOrderTime.ThisMonth:
+                    case SeparateOrderTime.Month1:
                         {
                             // ThisMonth reaches back to the first day of the previous month; on 2
                             // March it returns 1 February.
                             return new DateTime(dateTimeNow.Year, dateTimeNow.Month, 1).AddMonths(-1);
                         }
-                    case SeparateOrderTime.LastThreeMonths:
+                    case SeparateOrderTime.Month3:
                         {
                             // Counted from the first of the current month, so the current partial
                             // month is covered in addition to the three whole months.
                             return new DateTime(dateTimeNow.Year, dateTimeNow.Month, 1).AddMonths(-3);
                         }
-                    case SeparateOrderTime.LastSixMonths:
+                    case SeparateOrderTime.Month6:
                         {
                             return new DateTime(dateTimeNow.Year, dateTimeNow.Month, 1).AddMonths(-6);
                         }
 
-                    case SeparateOrderTime.Last12Months:
+                    case SeparateOrderTime.Year1:
                         {
                             return new DateTime(dateTimeNow.Year, dateTimeNow.Month, 1).AddMonths(-12);
                         }
