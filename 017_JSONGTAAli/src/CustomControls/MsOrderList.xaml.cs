@@ -39,7 +39,7 @@ namespace JSON.GTA.Ali.CustomControls
         public object SelectedItem
         {
             get { return GetValue(SelectedItemProperty); }
-            private set { SetValue(SelectedItemProperty, value); }
+            set { SetValue(SelectedItemProperty, value); }
         }
 
         /// <summary>批量更新（sender 为操作名：CN、EN、Weigth、CKG、DeclareInfo、DeclareInfoCost）</summary>
