@@ -440,6 +440,23 @@ namespace JSON.GTA.Ali.Entity
         }
 
         /// <summary>
+        /// 重新派送的地址可以选（只开地址窗口、不带订单时）
+        /// </summary>
+        private bool _isReShip;
+        public bool IsReShip
+        {
+            get { return _isReShip; }
+            set
+            {
+                if (_isReShip != value)
+                {
+                    _isReShip = value;
+                    OnPropertyChanged("IsReShip");
+                }
+            }
+        }
+
+        /// <summary>
         /// Decides whether PickUpAddressId must have a value in the validation below.
         /// </summary>
         private bool _isPickup;

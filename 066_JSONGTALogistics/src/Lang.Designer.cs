@@ -20,6 +20,22 @@ namespace JSON.GTA.Logistics
         public static global::System.Globalization.CultureInfo Culture { get; set; }
 
         /// <summary>
+        /// 正在提交物流，请稍后...
+        /// </summary>
+        public static string SubmittingLogistics
+        {
+            get { return ResourceManager.GetString("SubmittingLogistics", Culture); }
+        }
+
+        /// <summary>
+        /// 线上发货
+        /// </summary>
+        public static string CreateOnlineTrack
+        {
+            get { return ResourceManager.GetString("CreateOnlineTrack", Culture); }
+        }
+
+        /// <summary>
         /// 城市不能超过60个字符
         /// </summary>
         public static string CityLength

@@ -100,6 +100,30 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// 全部包裹已提交线上发货，是否关闭窗口？
+        /// </summary>
+        public static string AllSubmittedIsCloseWindowForOnlineDelivery
+        {
+            get { return ResourceManager.GetString("AllSubmittedIsCloseWindowForOnlineDelivery", Culture); }
+        }
+
+        /// <summary>
+        /// 是否从列表中移除已提交成功的包裹？
+        /// </summary>
+        public static string IsRemoveSubmittedForOnlineDelivery
+        {
+            get { return ResourceManager.GetString("IsRemoveSubmittedForOnlineDelivery", Culture); }
+        }
+
+        /// <summary>
+        /// 正在生成速卖通线上发货数据（{0:0}%）...
+        /// </summary>
+        public static string AliWarehouseOrderBuildingDatas
+        {
+            get { return ResourceManager.GetString("AliWarehouseOrderBuildingDatas", Culture); }
+        }
+
+        /// <summary>
         /// 只能输入英文字符
         /// </summary>
         public static string OnlyEnglishCharactersMessage

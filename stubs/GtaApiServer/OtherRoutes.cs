@@ -19,6 +19,7 @@ namespace GtaApiServer
             Route("Logistics/InsertAddress", (s, a) => Insert(s.Table("addresses"), a["address"], "SeqId"));
             Route("Logistics/UpdateAddress", (s, a) => Update(s.Table("addresses"), a["address"], "SeqId"));
             Route("Logistics/DeleteAddress", (s, a) => Delete(s.Table("addresses"), "SeqId", a["seqId"]));
+            Public("Logistics/GetInsureConfigurations", (s, a) => new JArray(Global("insureConfigurations")));
             Route("Logistics/GetAllLogisticsChannel", (s, a) => All(s.Table("channels")));
             Route("Logistics/InsertOrUpdateChannel", (s, a) => a["channels"].All(c => { Delete(s.Table("channels"), "LogisticsServiceId", c["LogisticsServiceId"]); return Add(s.Table("channels"), c); }));
             Route("Logistics/GetList", (s, a) => All(s.Table("logisticsManagers")));

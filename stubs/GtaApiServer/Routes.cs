@@ -108,6 +108,7 @@ namespace GtaApiServer
             // Set by tests or an operator only: notices, licences and purchases stay absent otherwise
             Public("Admin/AddNotice", (s, a) => Insert(Global("notices"), Stamp(a["notice"], null), "Id"));
             Public("Admin/AddChinaPostNumbers", (s, a) => a["numbers"].All(n => Add(Global("chinaPostNumbers"), new JObject { ["AccountId"] = a["accountId"], ["NumberType"] = a["numberType"], ["Number"] = n, ["IsUsed"] = false, ["CreateTime"] = DateTime.Now })));
+            Public("Admin/AddInsureConfigurations", (s, a) => a["configurations"].All(c => Add(Global("insureConfigurations"), c)));
             Public("Admin/AddTrendingWords", (s, a) => a["words"].All(w => Add(Global((string)a["kind"]), w)));
             Public("Admin/SetLicense", (s, a) => SetLicense(a));
             Public("Admin/SetPurchase", (s, a) => { Global("purchases").RemoveAll(p => Same(p["ShopIdentity"], a["shopIdentity"])); return Add(Global("purchases"), new JObject { ["ShopIdentity"] = a["shopIdentity"], ["Purchased"] = a["purchased"] }); });

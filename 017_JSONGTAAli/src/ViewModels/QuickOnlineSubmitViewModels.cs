@@ -84,6 +84,50 @@ namespace JSON.GTA.Ali.ViewModels
         /// </summary>
         public bool IsInitDatasIng = false;
 
+        /// <summary>
+        /// 线上发货窗口（Warehouse.LogisticsSubmit）的数据：读出本窗口的设置后，在后台取线上物流服务、国内快递
+        /// 并由订单生成发货单（Init），完成后 DefaultCallback 收尾。
+        /// </summary>
+        /// <param name="orderBLL">订单页的订单业务</param>
+        /// <param name="orders">要提交的订单（合并订单在内）</param>
+        /// <param name="owner">线上发货窗口（地址出错取消时关闭它）</param>
+        /// <param name="isMerge">包裹设置里选的合并申报："true"、"false"，空为按店铺设置</param>
+        public QuickOnlineSubmitViewModels(MSOrderBLL orderBLL, AliOrder[] orders, Window owner, string isMerge = null)
+        {
+            this.OrderBLL = orderBLL;
+            this._owner = owner;
+            this.IsMerge = isMerge;
+            this._quickOnlineSubmitBll = QuickOnlineSubmitBLL.Current;
+            this.Orders = GetOrders(orders);
+            this.Datas = new ObservableCollection<WarehouseOrder>();
+            this.PickupTypes = Enum.GetValues(typeof(PickupType)).Cast<PickupType>().Distinct().ToArray();
+            this._fileName = Path.Combine(OnlineShop.GetPlatformSettingPath(ShopType.Ali), "OnlineLogisticsService.txt");
+            this._saveMergeConfigPath = GetDatasFile("AutoMergeProduct", "txt");
+            this._configlogisticsAddress = GetDatasFile("ConfigLogisticsAddress", "txt");
+            this.configUrl = GetDatasFile("RemindWeight", "txt");
+            this.pathSku = GetDatasFile("PrintSku", "txt");
+            this.ReadConfig();
+            this.ReadPrintSku();
+            this.IsAutoMergeProduct = GetMergeProductProConfig();
+            if (File.Exists(IsFilePath()))
+            {
+                bool isOld;
+                this.IsTheOldCersion = bool.TryParse(File.ReadAllText(IsFilePath()), out isOld) && isOld;
+            }
+            if (File.Exists(FilePath()))
+            {
+                this.LogisticsServiceOld = File.ReadAllLines(FilePath());
+            }
+            this.IsInitDatasIng = true;
+            this.IsWaiting = true;
+            this.WaitMessage = "正在加载线上物流服务...";
+            ThreadProxy.Execute(() =>
+            {
+                GetWarehouseHidden();
+                return Init(orders);
+            }, DefaultCallback);
+        }
+
 
 
 
@@ -910,7 +954,7 @@ namespace JSON.GTA.Ali.ViewModels
                     {
                         // By default only parcels handled by CAINIAO or Local are listed. A shop
                         // with IsOpenWarehouse takes every parcel not sent by Self.
-                        var orders = orderItem.OrderPacketInfoList.Where(t => t.SendGoodsOperator == SendGoodsOperator.CAINIAO || t.SendGoodsOperator == SendGoodsOperator.Local).
+                        var orders = orderItem.OrderPacketInfoList.Where(t => t.SendGoodsOperator == SendGoodsOperator.SELLER_SEND_GOODS || t.SendGoodsOperator == SendGoodsOperator.Default).
                             ToList();
                         if (orderItem.CurrentShop.Setting != null)
                         {
@@ -919,7 +963,7 @@ namespace JSON.GTA.Ali.ViewModels
                             {
                                 if (setting.IsOpenWarehouse)//账户中是否打开了无忧仓
                                 {
-                                    orders = orderItem.OrderPacketInfoList.Where(t => t.SendGoodsOperator != SendGoodsOperator.Self).ToList();
+                                    orders = orderItem.OrderPacketInfoList.Where(t => t.SendGoodsOperator != SendGoodsOperator.WAREHOUSE_SEND_GOODS).ToList();
                                 }
                             }
                         }
@@ -970,8 +1014,8 @@ namespace JSON.GTA.Ali.ViewModels
 
                                 // A parcel whose order is already waiting for the buyer to receive
                                 // keeps its earlier tracking number as OldTrackNumber.
-                                if (data.OrderState == AliOrderState.OrderState_wait_seller_waitbuyerreceive
-                                || data.NewOrderOnlineState == AliOrderState.OrderState_wait_seller_waitbuyerreceive)
+                                if (data.OrderState == AliOrderState.WAIT_BUYER_ACCEPT_GOODS
+                                || data.NewOrderOnlineState == AliOrderState.WAIT_BUYER_ACCEPT_GOODS)
                                 {
                                     order.OldTrackNumber = packetItem.TrackingNumber;
                                 }
@@ -1292,11 +1336,11 @@ namespace JSON.GTA.Ali.ViewModels
             this._declareSetterInfo = SettingBLL.CreateInstance().GetDeclareSetter(shop);
             bool isNotEmptyValue = false;
 
-            if (this._declareSetterInfo?.DecalreEUWay == DeclareSetterInfo.DecalreTexedType.OnlyGlobal)
+            if (this._declareSetterInfo?.DecalreEUWay == DeclareSetterInfo.DecalreTexedType.SBSNoEU)
             {
                 isNotEmptyValue = true;
             }
-            else if (this._declareSetterInfo?.DecalreEUWay == DeclareSetterInfo.DecalreTexedType.OnlyEU && AppContext.EUCountryCode.Contains(s => s == package.ShipOrder.CountryCode))
+            else if (this._declareSetterInfo?.DecalreEUWay == DeclareSetterInfo.DecalreTexedType.SBSEU && AppContext.EUCountryCode.Contains(s => s == package.ShipOrder.CountryCode))
             {
                 isNotEmptyValue = true;
             }
@@ -1377,7 +1421,7 @@ namespace JSON.GTA.Ali.ViewModels
                 if (string.IsNullOrWhiteSpace(model.CategoryCnDesc) || string.IsNullOrWhiteSpace(model.CategoryEnDesc))
                 {
                     isRefresh = true;
-                    AliProductRefrence productDeclareRef = Product.GetRefrence(pro.ProductID, item.Parameter.OwnPacket.ShipOrder.CurrentShop, true);
+                    AliProductRefrence productDeclareRef = JSON.GTA.Ali.BLL.Product.GetRefrence(pro.ProductID, item.Parameter.OwnPacket.ShipOrder.CurrentShop, true);
                     if (productDeclareRef != null)
                     {
                         model.CategoryEnDesc = this._declareSetterInfo.GetTradeName(productDeclareRef.TradeName);
@@ -1428,7 +1472,7 @@ namespace JSON.GTA.Ali.ViewModels
             // other non-empty IsMerge value turns merging off whatever the shop says. Within a
             // group, count, declared amount and weight are summed and every other field comes from
             // the first item.
-            if (IsMerge == "true" || (((AliShopSetting)shop.Setting).MergeProduct != MergeProductEnum.Cancel && string.IsNullOrWhiteSpace(IsMerge)))
+            if (IsMerge == "true" || (((AliShopSetting)shop.Setting).MergeProduct != MergeProductEnum.Nonjoinder && string.IsNullOrWhiteSpace(IsMerge)))
             {
                 // Grouping by CategoryEnDesc means that with IsPrintSku on, items carrying
                 // different store codes get different descriptions such as "Toy(A1)" and "Toy(B2)"
@@ -1608,7 +1652,7 @@ namespace JSON.GTA.Ali.ViewModels
             var serviceName = BasicDataBLL.GetServiceName(logisticsService, countryCode);
             if (string.IsNullOrWhiteSpace(serviceName))
                 return null;
-            var result = LogisticsBLL.EnsureInstance().AllLogisticses.FirstOrDefault(o => o.IsSystem && o.ServiceName == serviceName);
+            var result = JSON.GTA.Ali.BLL.LogisticsBLL.EnsureInstance().AllLogisticses.FirstOrDefault(o => o.IsSystem && o.ServiceName == serviceName);
             if (result == null)
                 return new MemberAliLogisticsWay() { ServiceName = serviceName, IsSystem = true, DisplayName = serviceName };
             return result;

@@ -17,6 +17,7 @@ using System.IO;
 using System.CodeDom.Compiler;
 using JSON.GTA.Controls;
 using JSON.GTA.API.Contract;
+using OnlineLogisticsService = JSON.GTA.Entity.Warehouse.OnlineLogisticsService;
 
 namespace JSON.GTA.Ali.Views
 {
@@ -55,7 +56,7 @@ namespace JSON.GTA.Ali.Views
         {
             // Only Physical needs a non-empty channel list, and this is checked before the wait
             // state is shown.
-            if (_viewModel.SelectMappingType == MappingType.Physical)
+            if (_viewModel.SelectMappingType == MappingType.Auto)
             {
                 if (_viewModel.Channels == null || !_viewModel.Channels.Any())
                 {
@@ -69,7 +70,7 @@ namespace JSON.GTA.Ali.Views
         }
         private void save()
         {
-            if (_viewModel.SelectMappingType == MappingType.Instead)
+            if (_viewModel.SelectMappingType == MappingType.Manual)
             {
                 // In Instead mode any row with an Error message stops the save. All messages are
                 // joined one per line into a single exception.
@@ -218,12 +219,12 @@ namespace JSON.GTA.Ali.Views
 
         private void cmbType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            ComboBox cb = (ComboBox)sender;
+            System.Windows.Controls.ComboBox cb = (System.Windows.Controls.ComboBox)sender;
             // SelectedItem must be a MappingType, as filled from Enum.GetValues in the
             // constructor.
             MappingType type = (MappingType)cb.SelectedItem;
 
-            if (type == MappingType.Instead)
+            if (type == MappingType.Manual)
             {
                 txtMapping.Text = "渠道对应：";
                 manualMapping.Visibility = Visibility.Visible;
@@ -277,7 +278,7 @@ namespace JSON.GTA.Ali.Views
 
         private void Delete_Click(object sender, RoutedEventArgs e)
         {
-            var obj = (Hyperlink)sender;
+            var obj = (System.Windows.Documents.Hyperlink)sender;
 
             // The Tag holds the channel id string bound to that row.
             _viewModel.Channels.RemoveForThread(obj.Tag.ToString());

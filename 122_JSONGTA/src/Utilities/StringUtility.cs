@@ -11,6 +11,19 @@ namespace JSON.GTA.Utilities
     public static class StringUtility
     {
         /// <summary>
+        /// 线上发货一批数据里记下的错误（键为包裹编号，值为错误）
+        /// </summary>
+        public static readonly System.Collections.Concurrent.ConcurrentDictionary<string, string> SmlErrorDic = new System.Collections.Concurrent.ConcurrentDictionary<string, string>();
+
+        /// <summary>
+        /// 开始生成一批线上发货数据：清掉上一批记下的错误
+        /// </summary>
+        public static void SetSmlErrorDic()
+        {
+            SmlErrorDic.Clear();
+        }
+
+        /// <summary>
         /// string.IsNullOrWhiteSpace 的扩展方法形式
         /// </summary>
         public static bool IsNullOrWhiteSpace(this string value)

@@ -58,6 +58,14 @@ namespace JSON.GTA.API.Contract.Client
             return Invoke<List<LogisticsChannelInfo>>("GetAllLogisticsChannel");
         }
 
+        /// <summary>
+        /// 线上发货的投保配置（各种保险可投保的国家、渠道与金额）
+        /// </summary>
+        public List<JSON.GTA.API.Contract.Entity.Filter.AliInsureData> GetInsureConfigurations()
+        {
+            return Invoke<List<JSON.GTA.API.Contract.Entity.Filter.AliInsureData>>("GetInsureConfigurations");
+        }
+
         public bool InsertOrUpdateChannel(List<LogisticsChannelInfo> channels)
         {
             return Invoke<bool>("InsertOrUpdateChannel", new { channels });

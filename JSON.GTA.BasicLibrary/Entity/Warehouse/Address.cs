@@ -45,6 +45,21 @@ namespace JSON.GTA.Entity.Warehouse
         public bool IsNeedToUpdate { get; set; }
 
         /// <summary>
+        /// 国家名称（收件人）
+        /// </summary>
+        public string CountryName { get; set; }
+
+        /// <summary>
+        /// 手机的国家区号（收件人）
+        /// </summary>
+        public string PhoneCountry { get; set; }
+
+        /// <summary>
+        /// 平台加密的收件人信息的标识；解密后清空
+        /// </summary>
+        public string Oaid { get; set; }
+
+        /// <summary>
         /// 电话，没有电话时手机
         /// </summary>
         public string GetPhoneOrMobile()

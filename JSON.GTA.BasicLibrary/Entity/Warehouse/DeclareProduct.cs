@@ -241,6 +241,18 @@ namespace JSON.GTA.Entity.Warehouse
         [DataMember]
         public bool IsBreakable { get; set; }
 
+        /// <summary>
+        /// 含特货
+        /// </summary>
+        [DataMember]
+        public bool ContainsSpecialGoods { get; set; }
+
+        /// <summary>
+        /// 订单商品原来的商品ID（商品被重新发布前的ID）
+        /// </summary>
+        [DataMember]
+        public long OldProductId { get; set; }
+
         public event PropertyChangedEventHandler PropertyChanged
         {
             add { this._propertyChanged += value; }

@@ -5,7 +5,7 @@ namespace JSON.GTA.Entity.Warehouse
     /// <summary>
     /// 平台线上发货的一个物流服务（渠道），值在创建时确定
     /// </summary>
-    public class OnlineLogisticsService
+    public class OnlineLogisticsService : System.IComparable
     {
         public OnlineLogisticsService(string logisticsServiceId, string logisticsServiceName, string trialResult, string logisticsTimeliness,
             string deliveryAddress, string warehouse, bool isExpressLogisticsService)
@@ -59,6 +59,15 @@ namespace JSON.GTA.Entity.Warehouse
         public override string ToString()
         {
             return ChannelName;
+        }
+
+        /// <summary>
+        /// 按显示名排序（对应物流的下拉列表）
+        /// </summary>
+        public int CompareTo(object obj)
+        {
+            var other = obj as OnlineLogisticsService;
+            return other == null ? 1 : string.CompareOrdinal(ChannelName, other.ChannelName);
         }
     }
 

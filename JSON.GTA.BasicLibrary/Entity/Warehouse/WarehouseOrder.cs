@@ -2,16 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using JSON.GTA.API.Contract.Entity.Filter;
+using JSON.GTA.Verification;
 
 namespace JSON.GTA.Entity.Warehouse
 {
     /// <summary>
     /// 线上发货（菜鸟仓）提交单：一个订单包裹，选定线上物流服务、国内段、发货/揽收/退货地址、收件人与申报商品后
     /// 提交为平台的线上物流订单。
+    /// 与 027 第一次提交的 JSON.GTA.Ali.Entity.Warehouse.WarehouseOrder（上一代海外仓发货单）是同一个东西：
+    /// 这一份是发货链用的，按那一份自动验证（VerifyObject 的 Error）并带它的验证规则。
     /// </summary>
-    public class WarehouseOrder : INotifyPropertyChanged
+    public class WarehouseOrder : VerifyObject<WarehouseOrder>
     {
         /// <param name="tradeOrderId">投保的那笔订单（合并订单取金额最高的一笔）</param>
         /// <param name="packageId">包裹的本地编号</param>
@@ -36,6 +40,7 @@ namespace JSON.GTA.Entity.Warehouse
             this.BuyerSelectLogistics = buyerSelectLogistics ?? new List<string>();
             this.DeclareProducts = new ObservableCollection<DeclareProduct>();
             this.IsRefund = UndeliverableDecision.Return;
+            this.Insurance = packetAmount;
         }
 
         #region 包裹
@@ -78,6 +83,7 @@ namespace JSON.GTA.Entity.Warehouse
         /// <summary>
         /// 选定的线上物流服务代码
         /// </summary>
+        [Required(ErrorMessage = "请选择物流服务")]
         public string WarehouseCarrierService
         {
             get { return _warehouseCarrierService; }
@@ -92,7 +98,11 @@ namespace JSON.GTA.Entity.Warehouse
         public OnlineLogisticsService SelectWarehouseService
         {
             get { return _selectWarehouseService; }
-            set { Set(ref _selectWarehouseService, value, "SelectWarehouseService"); }
+            set
+            {
+                Set(ref _selectWarehouseService, value, "SelectWarehouseService");
+                OnPropertyChanged("IsCanInsure");
+            }
         }
 
         private PickupType _pickupType;
@@ -138,6 +148,7 @@ namespace JSON.GTA.Entity.Warehouse
 
         private string _domesticLogisticsCompany;
 
+        [CustomValidation(typeof(WarehouseOrder), "ValidationDomesticLogisticsCompany")]
         public string DomesticLogisticsCompany
         {
             get { return _domesticLogisticsCompany; }
@@ -146,6 +157,8 @@ namespace JSON.GTA.Entity.Warehouse
 
         private string _domesticTrackingNo;
 
+        [StringLength(32, ErrorMessage = "国内运单号长度应在1到32个字符之间")]
+        [CustomValidation(typeof(WarehouseOrder), "ValidationDomesticTrackingNo")]
         public string DomesticTrackingNo
         {
             get { return _domesticTrackingNo; }
@@ -195,7 +208,16 @@ namespace JSON.GTA.Entity.Warehouse
         /// <summary>
         /// 收件人
         /// </summary>
-        public Address Receiver { get { return _receiver; } set { Set(ref _receiver, value, "Receiver"); } }
+        [Required(ErrorMessage = "收货人不能为空")]
+        public Address Receiver
+        {
+            get { return _receiver; }
+            set
+            {
+                Set(ref _receiver, value, "Receiver");
+                OnPropertyChanged("IsCanInsure");
+            }
+        }
 
         /// <summary>
         /// 收件人可以修改
@@ -213,6 +235,7 @@ namespace JSON.GTA.Entity.Warehouse
         #region 申报
         private ObservableCollection<DeclareProduct> _declareProducts;
 
+        [CollectionCountRange(1, 9999, ErrorMessage = "请至少申报一种商品")]
         public ObservableCollection<DeclareProduct> DeclareProducts
         {
             get { return _declareProducts; }
@@ -309,13 +332,82 @@ namespace JSON.GTA.Entity.Warehouse
         public bool NoChinaPost { get; set; }
         #endregion
 
-        public event PropertyChangedEventHandler PropertyChanged;
+        #region 投保
+        private double _insurance;
 
-        protected void OnPropertyChanged(string propertyName)
+        /// <summary>
+        /// 投保金额（默认为包裹金额；合并订单为金额最高的一笔订单的金额）
+        /// </summary>
+        public double Insurance { get { return _insurance; } set { Set(ref _insurance, value, "Insurance"); } }
+
+        private bool _isInsure;
+
+        /// <summary>
+        /// 投保
+        /// </summary>
+        public bool IsInsure { get { return _isInsure; } set { Set(ref _isInsure, value, "IsInsure"); } }
+
+        private bool _isEdit;
+
+        /// <summary>
+        /// 投保金额在编辑中（编辑完才能提交）
+        /// </summary>
+        public bool IsEdit { get { return _isEdit; } set { Set(ref _isEdit, value, "IsEdit"); } }
+
+        /// <summary>
+        /// 选定的物流渠道发往收货国家可以投保（投保配置 AliInsureConfiguration 里有这一渠道和国家）
+        /// </summary>
+        public bool IsCanInsure
         {
-            var handler = this.PropertyChanged;
-            if (handler != null)
-                handler(this, new PropertyChangedEventArgs(propertyName));
+            get
+            {
+                return this.SelectWarehouseService != null && this.Receiver != null
+                    && AliInsureConfiguration.GetInsure(this.SelectWarehouseService.LogisticsServiceName, this.Receiver.Country) != null;
+            }
+        }
+
+        /// <summary>
+        /// 投保金额改过之后：可以投保且金额不低于投保下限时投保，否则不投保
+        /// </summary>
+        public void IsInsureConvert()
+        {
+            this.IsInsure = this.IsCanInsure && this.Insurance >= AliInsureConfiguration.MinInsureAmount;
+        }
+        #endregion
+
+        /// <summary>
+        /// 包裹可选的优选渠道
+        /// </summary>
+        public List<LogisticsChannels> Channels { get; set; }
+
+        /// <summary>
+        /// 无法投递时退回（要用退货地址）
+        /// </summary>
+        public bool IsSupportRefund
+        {
+            get { return this.IsRefund == UndeliverableDecision.Return; }
+        }
+
+        /// <summary>
+        /// 自送、快递交货时要填国内快递公司（选了公司或写了名字）
+        /// </summary>
+        public static ValidationResult ValidationDomesticLogisticsCompany(string value, ValidationContext context)
+        {
+            var order = (WarehouseOrder)context.ObjectInstance;
+            if (!order.GetIsPickup() && order.DomesticLogisticsCompanyId == -1 && string.IsNullOrWhiteSpace(value))
+                return new ValidationResult("请选择国内快递公司");
+            return ValidationResult.Success;
+        }
+
+        /// <summary>
+        /// 自送、快递交货时要填国内运单号
+        /// </summary>
+        public static ValidationResult ValidationDomesticTrackingNo(string value, ValidationContext context)
+        {
+            var order = (WarehouseOrder)context.ObjectInstance;
+            if (!order.GetIsPickup() && string.IsNullOrWhiteSpace(value))
+                return new ValidationResult("国内运单号不能为空");
+            return ValidationResult.Success;
         }
 
         private void Set<T>(ref T field, T value, string propertyName)

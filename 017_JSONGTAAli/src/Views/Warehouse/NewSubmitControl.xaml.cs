@@ -366,7 +366,7 @@ namespace JSON.GTA.Ali.Views.Warehouse
                 foreach (WarehouseOrder warehouseOrder in this.listView.GetSelectedItems<WarehouseOrder>())
                 {
                     foreach (DeclareProduct declareProduct in warehouseOrder.DeclareProducts)
-                        declareProduct.ProductDeclareAmount = AdjustHelper.Calc(declareProduct.ProductDeclareAmount, adjustWay, item, 2);
+                        declareProduct.ProductDeclareAmount = AdjustHelper.Calc(declareProduct.ProductDeclareAmount, adjustWay, item, 2).Value;
                 }
             }
         }
@@ -382,7 +382,7 @@ namespace JSON.GTA.Ali.Views.Warehouse
                 foreach (WarehouseOrder warehouseOrder in this.listView.GetSelectedItems<WarehouseOrder>())
                 {
                     foreach (DeclareProduct declareProduct in warehouseOrder.DeclareProducts)
-                        declareProduct.ProductWeight = AdjustHelper.Calc(declareProduct.ProductWeight, adjustWay, item, 2);
+                        declareProduct.ProductWeight = AdjustHelper.Calc(declareProduct.ProductWeight, adjustWay, item, 2).Value;
                 }
             }
         }

@@ -6,6 +6,7 @@ using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 using JSON.GTA.Entity.Warehouse;
 using OnlineLogisticsService = JSON.GTA.Entity.Warehouse.OnlineLogisticsService;
+using UserInterfaceFactory = JSON.GTA.BasicLibrary.UserInterfaceFactory;
 using JSON.GTA.Utilities;
 using System;
 using System.Collections.Generic;
@@ -37,8 +38,8 @@ namespace JSON.GTA.Ali.Views.Warehouse
         /// Both settings files sit under the WSH platform's Setting folder. They hold the ids or
         /// names chosen in the show or hide dialogs.
         /// </summary>
-        private string _fileName = Path.Combine(Path.Combine(JSON.GTA.Entity.OnlineShop.GetPlatformPath(JSON.GTA.API.Contract.ShopType.WSH), "Setting", "OnlineLogisticsService.txt"));
-        private string _fileDomesticLogisticsName = Path.Combine(Path.Combine(JSON.GTA.Entity.OnlineShop.GetPlatformPath(JSON.GTA.API.Contract.ShopType.WSH), "Setting", "OnlineDomesticLogistics.txt"));
+        private string _fileName = Path.Combine(Path.Combine(JSON.GTA.Entity.OnlineShop.GetPlatformPath(JSON.GTA.API.Contract.ShopType.Ali), "Setting", "OnlineLogisticsService.txt"));
+        private string _fileDomesticLogisticsName = Path.Combine(Path.Combine(JSON.GTA.Entity.OnlineShop.GetPlatformPath(JSON.GTA.API.Contract.ShopType.Ali), "Setting", "OnlineDomesticLogistics.txt"));
         private static void OnPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             (d as OldSubmitControl).Init(e.NewValue);
@@ -173,7 +174,7 @@ namespace JSON.GTA.Ali.Views.Warehouse
             this.ViewModels.IsWaiting = true;
             this.ViewModels.WaitMessage = "正在更新渠道...";
             var obj = GetCurrentItem(sender);
-            ThreadProxy.Execute(LogisticsBLL.EnsureInstance().RefreshOnlineLogisticsService, obj.CurrentShop, obj.TradeOrderId, obj.DeclareProducts.Select(o => o.ChildId).ToArray(), ProductSaveCallback);
+            ThreadProxy.Execute(JSON.GTA.Ali.BLL.LogisticsBLL.EnsureInstance().RefreshOnlineLogisticsService, obj.CurrentShop, obj.TradeOrderId, obj.DeclareProducts.Select(o => o.ChildId).ToArray(), ProductSaveCallback);
         }
         /// <summary>
         /// Clears the waiting state first, so the overlay is dismissed whatever the result. The
@@ -575,7 +576,7 @@ namespace JSON.GTA.Ali.Views.Warehouse
                     {
                         if (item.CanSubmit)
                         {
-                            product.ProductNum = (int)AdjustHelper.Calc(product.ProductNum, adjustWay, value).Value;
+                            product.ProductNum = (int)AdjustHelper.Calc((double?)product.ProductNum, adjustWay, value).Value;
                         }
                     }
                 }

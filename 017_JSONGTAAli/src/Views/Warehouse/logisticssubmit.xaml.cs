@@ -69,7 +69,7 @@ namespace JSON.GTA.Ali.Views.Warehouse
             if (cmb.SelectedItem != null)
             {
                 var type = (LogisticsSubmitType)cmb.SelectedItem;
-                if (type == LogisticsSubmitType.Ali)
+                if (type == LogisticsSubmitType.NEW)
                 {
                     newControl.Visibility = Visibility.Visible;
                     oldControl.Visibility = Visibility.Collapsed;
@@ -84,7 +84,7 @@ namespace JSON.GTA.Ali.Views.Warehouse
                 // wait on settings storage.
                 ThreadProxy.Execute(() =>
                {
-                   SettingBLL.CreateInstance().SaveSetting(SettingKeys.OnlineShippingLogisticsType, type.ToString());
+                   JSON.GTA.BLL.SettingBLL.CreateInstance().SaveSetting(SettingKeys.OnlineShippingLogisticsType, type.ToString());
                });
             }
         }
@@ -224,7 +224,7 @@ namespace JSON.GTA.Ali.Views.Warehouse
             {
                 // Any order with declared weight above 2 shows the confirm dialog, and its static
                 // IsSubmit decides whether to go on.
-                int cnt = infos.Count(x => x.DeclareWeigth > 2);
+                int cnt = infos.Count(x => x.TotalWeight > 2);
                 if (cnt > 0)
                 {
                     var submit = new SubmitValidation();
