@@ -6,6 +6,8 @@ using JSON.GTA.Ali.DAL;
 using JSON.GTA.Ali.Entity;
 using JSON.GTA.Ali.Entity.SubmitRecord;
 using JSON.GTA.Exceptions;
+using JSON.GTA.Entity.Warehouse;
+using OnlineLogisticsService = JSON.GTA.Entity.Warehouse.OnlineLogisticsService;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -119,6 +121,81 @@ namespace Ali.Tests
             Assert.NotNull(dal.GetByPackCode(packet, 7));
             Assert.True(dal.Delete(read));
             Assert.False(dal.Exist(packet, 7));
+        }
+
+        /// <summary>
+        /// A call of the program server stand-in's Admin service (tests only).
+        /// </summary>
+        private static void Admin(int port, string method, object args)
+        {
+            using (var client = new System.Net.WebClient { Encoding = System.Text.Encoding.UTF8 })
+            {
+                client.Headers[System.Net.HttpRequestHeader.ContentType] = "application/json";
+                var reply = JObject.Parse(client.UploadString(string.Format("http://127.0.0.1:{0}/api/Admin/{1}", port, method), Newtonsoft.Json.JsonConvert.SerializeObject(args)));
+                Assert.Equal(0, (int)reply["Code"]);
+            }
+        }
+
+        /// <summary>
+        /// The warehouse submit chain (Warehouse.LogisticsSubmit's check before it submits, the insurance box of
+        /// its lists): the insurance rules the program server serves, and a package's own rules (VerifyObject).
+        /// </summary>
+        [Fact]
+        public void InsuranceIsRefusedOutsideTheServedRulesAndAPackageIsCheckedBeforeItIsSubmitted()
+        {
+            int port = Api.Tests.ApiServerFixture.FreePort();
+            using (var server = new GtaApiServer.ApiServer(port))
+            {
+                server.Start();
+                try
+                {
+                    Admin(port, "AddInsureConfigurations", new
+                    {
+                        configurations = new[]
+                        {
+                            new { InsureName = "货值保障", NoteText = "丢件赔付", MinAmount = 0, MaxAmount = 2000, Country = new[] { new { CountryCode = "US", ValueGuarantee = new[] { "Cainiao Standard" }, IsTheReverse = new string[0] } } },
+                        },
+                    });
+                    AliInsureConfiguration.Load(new JSON.GTA.API.Contract.Client.LogisticsClient(string.Format("http://127.0.0.1:{0}/", port), null));
+                    var service = new OnlineLogisticsService("CAINIAO_STANDARD", "Cainiao Standard", "", "", "Yiwu", "", false);
+
+                    // logisticssubmit passes the channel's display name, the submit lists the service name
+                    Assert.Equal(string.Empty, AliInsureConfiguration.IsInsureError(service.ChannelName, 100, "US", "USD"));
+                    Assert.Equal(string.Empty, AliInsureConfiguration.IsInsureError(service.LogisticsServiceName, 2000, "US", "USD"));
+                    Assert.Contains("45", AliInsureConfiguration.IsInsureError(service.ChannelName, 30, "US", "USD"));
+                    Assert.Contains("2000", AliInsureConfiguration.IsInsureError(service.ChannelName, 2500, "US", "USD"));
+                    Assert.NotEmpty(AliInsureConfiguration.IsInsureError(service.ChannelName, 100, "BR", "USD"));
+                    Assert.NotEmpty(AliInsureConfiguration.IsInsureError("Other Line", 100, "US", "USD"));
+                    Assert.NotEmpty(AliInsureConfiguration.IsInsureError(null, 100, "US", "USD"));
+
+                    // the package's insurance follows the rules: insurable to the US, insured once the amount reaches the floor
+                    var package = new WarehouseOrder(8401, 1, null, "Cainiao Standard", "8401-1", 30, null, "USD", null)
+                    {
+                        SelectWarehouseService = service,
+                        Receiver = new Address { Name = "John", Country = "US" },
+                    };
+                    Assert.True(package.IsCanInsure);
+                    package.IsInsureConvert();
+                    Assert.False(package.IsInsure);
+                    package.Insurance = 100;
+                    package.IsInsureConvert();
+                    Assert.True(package.IsInsure);
+                    package.Receiver = new Address { Name = "Joao", Country = "BR" };
+                    Assert.False(package.IsCanInsure);
+
+                    // VerifyObject: a carrier and declared goods are needed; a drop-off needs its domestic tracking number, a pickup not
+                    Assert.NotEmpty(package.Error);
+                    package.WarehouseCarrierService = "CAINIAO_STANDARD";
+                    package.DeclareProducts.Add(new DeclareProduct(501, true) { CategoryCnDesc = "玩具", CategoryEnDesc = "toy", ProductNum = 1, ProductDeclareAmount = 5, ProductWeight = 0.2 });
+                    Assert.Contains("国内运单号", package.Error);
+                    package.PickupType = PickupType.PickUp;
+                    Assert.Equal(string.Empty, package.Error);
+                }
+                finally
+                {
+                    AliInsureConfiguration.Refresh();
+                }
+            }
         }
     }
 }

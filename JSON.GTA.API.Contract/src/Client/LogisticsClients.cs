@@ -14,6 +14,10 @@ namespace JSON.GTA.API.Contract.Client
             : base("Logistics", member)
         { }
 
+        public LogisticsClient(string baseUri, MemberInfo member)
+            : base(baseUri, "Logistics", member)
+        { }
+
         #region 物流账号与发件地址
 
         public LogisticsClientAccount GetAccount(long seqId)

@@ -28,9 +28,17 @@ namespace JSON.GTA.Entity.Warehouse
             get
             {
                 if (_datas == null)
-                    _datas = (ApiClient.GetLogisticsClient().GetInsureConfigurations() ?? new List<AliInsureData>()).ToArray();
+                    Load(ApiClient.GetLogisticsClient());
                 return _datas;
             }
+        }
+
+        /// <summary>
+        /// 从程序服务器读取保险列表
+        /// </summary>
+        public static void Load(JSON.GTA.API.Contract.Client.LogisticsClient client)
+        {
+            _datas = (client.GetInsureConfigurations() ?? new List<AliInsureData>()).ToArray();
         }
 
         /// <summary>
