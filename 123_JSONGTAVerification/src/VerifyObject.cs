@@ -77,7 +77,9 @@ namespace JSON.GTA.Verification
         private static string GetTypeId(Type type)
         {
             // Each Type gets its Id once. The "B" format gives a braced GUID string.
-            return _typeIds.GetOrAdd(type, (_) => type.GUID.ToString("B"));
+            // Mono gives every type without a GuidAttribute the empty GUID: the type's full name keeps
+            // the types apart there.
+            return _typeIds.GetOrAdd(type, (_) => type.GUID == Guid.Empty ? type.AssemblyQualifiedName : type.GUID.ToString("B"));
         }
 
         private static Dictionary<string, Func<T, object>> GetPropertyGetters()
