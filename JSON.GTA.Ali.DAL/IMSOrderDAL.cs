@@ -10,7 +10,7 @@ namespace JSON.GTA.Ali.DAL
     /// 速卖通订单数据访问：每个店铺一个订单库（OnlineShop.OrderConnectionString），
     /// 所有方法都以店铺为第一个参数。
     /// </summary>
-    public interface IMSOrderDAL
+    public partial interface IMSOrderDAL
     {
         #region 订单
         bool AddOrder(OnlineShop shop, AliOrder order);
@@ -69,6 +69,8 @@ namespace JSON.GTA.Ali.DAL
         bool UpdateOrderMsgCount(OnlineShop shop, long orderId, int msgCount, int msgReadCount);
         bool UpdateBuyer(OnlineShop shop, BuyerPersonInfo buyer);
         bool SetBuyerGroup(OnlineShop shop, string loginId, long groupId);
+        /// <summary>店铺的买家（买家管理），各自带上所在的分组（不在分组里的为“未分组”）</summary>
+        IList<BuyerPersonInfo> GetBuyers(OnlineShop shop);
         #endregion
 
         #region 删除记录、归档

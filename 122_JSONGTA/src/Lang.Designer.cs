@@ -20,6 +20,14 @@ namespace JSON.GTA
         public static global::System.Globalization.CultureInfo Culture { get; set; }
 
         /// <summary>
+        /// 请至少选择一个分组
+        /// </summary>
+        public static string MustSelectAGroup
+        {
+            get { return ResourceManager.GetString("MustSelectAGroup", Culture); }
+        }
+
+        /// <summary>
         /// 将清除店铺的授权信息，清除后需要重新授权。
         /// </summary>
         public static string ClearTokenInfo
@@ -428,6 +436,30 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// 站内信
+        /// </summary>
+        public static string AliMsgSourcesMsgCenter
+        {
+            get { return ResourceManager.GetString("AliMsgSourcesMsgCenter", Culture); }
+        }
+
+        /// <summary>
+        /// 正在同步{0}，第{1}/{2}个…
+        /// </summary>
+        public static string SynchronizeProgress
+        {
+            get { return ResourceManager.GetString("SynchronizeProgress", Culture); }
+        }
+
+        /// <summary>
+        /// 正在标记{0}，第{1}/{2}个…
+        /// </summary>
+        public static string MarkProgress
+        {
+            get { return ResourceManager.GetString("MarkProgress", Culture); }
+        }
+
+        /// <summary>
         /// 结束时间必须大于开始时间
         /// </summary>
         public static string EndTimeMustBeGreaterThanStartTime
@@ -665,6 +697,14 @@ namespace JSON.GTA
         public static string EmptyValueErrorMessage
         {
             get { return ResourceManager.GetString("EmptyValueErrorMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 同步所有产品{0}
+        /// </summary>
+        public static string SyncAllProducts
+        {
+            get { return ResourceManager.GetString("SyncAllProducts", Culture); }
         }
     }
 }

@@ -16,6 +16,16 @@ namespace AliExpressServer
         {
             public readonly List<JObject> Carriers = new List<JObject>();
             public readonly List<JObject> LogisticsServices = new List<JObject>();
+            public readonly Dictionary<string, string> BuyerLevels = new Dictionary<string, string>();
+        }
+
+        /// <summary>
+        /// A buyer's account level at the platform (shops.json: "buyerLevels" as {loginId: level}).
+        /// </summary>
+        public void SetBuyerLevel(string session, string loginId, string level)
+        {
+            lock (_sync)
+                GetShop(session).BuyerLevels[loginId] = level;
         }
 
         private void AddOrderRoutes()
@@ -26,12 +36,18 @@ namespace AliExpressServer
             _routes["api.saveOrderRemark"] = SaveOrderRemark;
             _routes["api.batchQueryLogisticsOrderDetail"] = QueryLogisticsOrders;
             _routes["api.queryOaidReceiveInfo"] = QueryOaidReceiveInfo;
+            _routes["api.queryAccountLevel"] = QueryAccountLevel;
+            _routes["api.sellerModifiedShipment"] = SellerModifiedShipment;
+            AddMessageRoutes();
         }
 
         private static void LoadOrderData(Shop shop, JToken data)
         {
             shop.Carriers.AddRange((data["carriers"] as JArray ?? new JArray()).OfType<JObject>());
             shop.LogisticsServices.AddRange((data["logisticsServices"] as JArray ?? new JArray()).OfType<JObject>());
+            foreach (var level in (data["buyerLevels"] as JObject ?? new JObject()).Properties())
+                shop.BuyerLevels[level.Name] = (string)level.Value;
+            LoadMessageData(shop, data);
         }
 
         /// <summary>
@@ -112,6 +128,44 @@ namespace AliExpressServer
             if (string.IsNullOrEmpty(oaid) || oaid != Get(parameters, "oaid"))
                 throw new ApiError("isv.invalid-oaid", "oaid does not belong to order " + orderId);
             return new JObject { { "receiptAddress", (order["receiptAddress"] ?? new JObject()).DeepClone() } };
+        }
+
+        /// <summary>
+        /// Changes a declared shipment: the order's delivery with the old service and number gets
+        /// the new ones; an unknown order, or an old shipment the order doesn't have, is refused.
+        /// </summary>
+        private JObject SellerModifiedShipment(Shop shop, Dictionary<string, string> parameters)
+        {
+            long orderId = Long(parameters, "outRef");
+            if (Find(shop.Orders, "id", orderId) == null)
+                throw new ApiError("isv.order-not-found", "order " + orderId + " not found");
+            string newServiceName = Get(parameters, "newServiceName");
+            string newLogisticsNo = Get(parameters, "newLogisticsNo");
+            if (string.IsNullOrWhiteSpace(newServiceName) || string.IsNullOrWhiteSpace(newLogisticsNo))
+                throw new ApiError("isv.missing-parameter:newLogisticsNo", "新的物流服务与运单号不能为空");
+            JObject delivery = shop.Deliveries.FirstOrDefault(d => (long)d["orderId"] == orderId
+                && (string)d["serviceName"] == Get(parameters, "oldServiceName") && (string)d["logisticsNo"] == Get(parameters, "oldLogisticsNo"));
+            if (delivery == null)
+                throw new ApiError("isv.shipment-not-found", "原发货信息不存在");
+            delivery["serviceName"] = newServiceName;
+            delivery["logisticsNo"] = newLogisticsNo;
+            delivery["description"] = Get(parameters, "description");
+            return new JObject { { "success", true } };
+        }
+
+        /// <summary>
+        /// The account level of each buyer named (loginIds, comma separated), in their order; a
+        /// buyer without one gets none.
+        /// </summary>
+        private JObject QueryAccountLevel(Shop shop, Dictionary<string, string> parameters)
+        {
+            var ids = (Get(parameters, "loginIds") ?? string.Empty).Split(',').Where(t => t.Length > 0);
+            var list = ids.Select(id =>
+            {
+                string level;
+                return new JObject { { "loginId", id }, { "accountLevel", shop.BuyerLevels.TryGetValue(id, out level) ? level : null } };
+            });
+            return new JObject { { "result", new JArray(list) } };
         }
 }
 }

@@ -72,7 +72,9 @@ namespace AliExpressServer
             AddProductRoutes();
             AddOrderRoutes();
             AddMarketingRoutes();
+            AddIssueRoutes();
             AddQimenProductRoutes();
+            AddLogisticsRoutes();
         }
 
         /// <summary>
@@ -135,6 +137,7 @@ namespace AliExpressServer
                     LoadProductData(GetShop(item.Name), item.Value);
                     LoadOrderData(GetShop(item.Name), item.Value);
                     LoadMarketingData(GetShop(item.Name), item.Value);
+                    LoadIssueData(GetShop(item.Name), item.Value);
                 }
             }
         }

@@ -15,11 +15,10 @@ namespace EbayServer
     /// <summary>
     /// The eBay trading API and PayPal NVP stand-in, holding the seller's orders and listings in memory.
     /// </summary>
-    public class TradingServer : IDisposable
+    public class TradingServer : CarrierServers.StandInServer
     {
         public static readonly XNamespace Ns = "urn:ebay:apis:eBLBaseComponents";
 
-        readonly HttpListener _listener = new HttpListener();
         readonly string _token;
         readonly List<XElement> _orders = new List<XElement>();
         readonly Dictionary<string, XElement> _items = new Dictionary<string, XElement>();
@@ -29,29 +28,15 @@ namespace EbayServer
         int _nextPicture = 1;
 
         public TradingServer(int port, string token)
+            : base(port)
         {
-            Port = port;
             _token = token;
-            _listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", port));
         }
-
-        public int Port { get; private set; }
 
         /// <summary>
         /// The seller token the server accepts.
         /// </summary>
         public string Token { get { return _token; } }
-
-        public void Start()
-        {
-            _listener.Start();
-            new Thread(Listen) { IsBackground = true }.Start();
-        }
-
-        public void Dispose()
-        {
-            try { _listener.Close(); } catch (ObjectDisposedException) { }
-        }
 
         /// <summary>
         /// Holds an order (a GetOrders &lt;Order&gt; element, with or without the eBay namespace).
@@ -105,22 +90,9 @@ namespace EbayServer
             }
         }
 
-        void Listen()
+        protected override void Handle(HttpListenerContext context)
         {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = _listener.GetContext(); }
-                catch (Exception) { return; }
-                ThreadPool.QueueUserWorkItem(_ => Answer(context));
-            }
-        }
-
-        void Answer(HttpListenerContext context)
-        {
-            string body;
-            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-                body = reader.ReadToEnd();
+            string body = ReadBody(context);
             string reply, type = "text/xml";
             try
             {
@@ -144,11 +116,7 @@ namespace EbayServer
             {
                 reply = Failure("Request", "10007", ex.Message).ToString();
             }
-            byte[] bytes = Encoding.UTF8.GetBytes(reply);
-            context.Response.ContentType = type;
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
+            Reply(context, reply, type);
         }
 
         XElement Trading(string call, XElement request)
@@ -183,6 +151,8 @@ namespace EbayServer
                     return Success(call, _shippingServices.Select(s => new XElement(s)));
                 case "GetSellerList":
                     return GetSellerList(request);
+                case "GetMyeBaySelling":
+                    return GetMyeBaySelling(request);
                 case "UploadSiteHostedPictures":
                     return Success(call, new XElement("SiteHostedPictureDetails",
                         new XElement("PictureName", (string)request.Element("PictureName")),
@@ -297,6 +267,22 @@ namespace EbayServer
             return Success("GetSellerList",
                 new XElement("PaginationResult", new XElement("TotalNumberOfPages", (list.Count + perPage - 1) / perPage), new XElement("TotalNumberOfEntries", list.Count)),
                 new XElement("ItemArray", list.Skip((pageNumber - 1) * perPage).Take(perPage).Select(i => new XElement(i))));
+        }
+
+        /// <summary>
+        /// My eBay selling: the active listings, a page at a time, with what is left of each.
+        /// </summary>
+        XElement GetMyeBaySelling(XElement request)
+        {
+            var page = request.Element("ActiveList")?.Element("Pagination");
+            int perPage = Math.Max(1, (int?)page?.Element("EntriesPerPage") ?? 100);
+            int pageNumber = Math.Max(1, (int?)page?.Element("PageNumber") ?? 1);
+            var list = _items.Values.Where(i => (string)i.Element("SellingStatus")?.Element("ListingStatus") == "Active").ToList();
+            return Success("GetMyeBaySelling", new XElement("ActiveList",
+                new XElement("ItemArray", list.Skip((pageNumber - 1) * perPage).Take(perPage).Select(i => new XElement("Item",
+                    i.Element("ItemID"), i.Element("Title"), i.Element("SKU"),
+                    new XElement("QuantityAvailable", ((int?)i.Element("Quantity") ?? 0) - ((int?)i.Element("SellingStatus")?.Element("QuantitySold") ?? 0))))),
+                new XElement("PaginationResult", new XElement("TotalNumberOfPages", (list.Count + perPage - 1) / perPage), new XElement("TotalNumberOfEntries", list.Count))));
         }
 
         /// <summary>
