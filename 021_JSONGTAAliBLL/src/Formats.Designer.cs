@@ -36,6 +36,14 @@ namespace JSON.GTA.Ali.BLL
         }
 
         /// <summary>
+        /// 以下包裹保存失败：{0}
+        /// </summary>
+        public static string UpdatePackagesFail
+        {
+            get { return ResourceManager.GetString("UpdatePackagesFail", Culture); }
+        }
+
+        /// <summary>
         /// 正在刷新产品类目……
         /// </summary>
         public static string RefreshProductCategory

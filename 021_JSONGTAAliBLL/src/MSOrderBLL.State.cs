@@ -83,6 +83,30 @@ namespace JSON.GTA.Ali.BLL
             _logisticsApi = LogisticsQmApi.Current;
         }
 
+        /// <summary>
+        /// The shipment's tracking events at the platform (MSCaiNiaoTrackLogistics, TrackLogistics).
+        /// </summary>
+        public LogisticsTrackingResult[] QueryTrackingResult(OnlineShop shop, string serviceName, string trackingNumber, string countryCode, long orderId)
+        {
+            return _logisticsApi.QueryTrackingResult(shop, serviceName, trackingNumber, countryCode, orderId);
+        }
+
+        /// <summary>
+        /// An order in the exception tab (it carries an exception mark).
+        /// </summary>
+        public static bool IsException(AliOrder order)
+        {
+            return order != null && order.IsMarksContaiException;
+        }
+
+        /// <summary>
+        /// Over every associated AliExpress shop.
+        /// </summary>
+        public static MSOrderBLL CreateInstance()
+        {
+            return new MSOrderBLL(null, null);
+        }
+
         public static MSOrderBLL CreateInstance(OnlineShop shop)
         {
             return new MSOrderBLL(shop, null);

@@ -28,6 +28,62 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// 正在下载订单...
+        /// </summary>
+        public static string DownloadOrderMessage
+        {
+            get { return ResourceManager.GetString("DownloadOrderMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 正在自动合并订单...
+        /// </summary>
+        public static string AuotMergerOrderWaitMessage
+        {
+            get { return ResourceManager.GetString("AuotMergerOrderWaitMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 正在刷新线上物流方式，请稍后...
+        /// </summary>
+        public static string RefreshOnlineLogisticsMessage
+        {
+            get { return ResourceManager.GetString("RefreshOnlineLogisticsMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 请选择物流方式
+        /// </summary>
+        public static string ErrorMessageForShippingWayEmptyValue
+        {
+            get { return ResourceManager.GetString("ErrorMessageForShippingWayEmptyValue", Culture); }
+        }
+
+        /// <summary>
+        /// 追踪网址格式不正确
+        /// </summary>
+        public static string ErrorUriMessage
+        {
+            get { return ResourceManager.GetString("ErrorUriMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 数据已修改，是否保存？
+        /// </summary>
+        public static string WhetherToSaveTheDatas
+        {
+            get { return ResourceManager.GetString("WhetherToSaveTheDatas", Culture); }
+        }
+
+        /// <summary>
+        /// 正在保存订单的物流信息...{0:0}%
+        /// </summary>
+        public static string AliUpdateOrderShippingInfoProcess
+        {
+            get { return ResourceManager.GetString("AliUpdateOrderShippingInfoProcess", Culture); }
+        }
+
+        /// <summary>
         /// 将清除店铺的授权信息，清除后需要重新授权。
         /// </summary>
         public static string ClearTokenInfo
@@ -706,7 +762,238 @@ namespace JSON.GTA
         {
             get { return ResourceManager.GetString("SyncAllProducts", Culture); }
         }
-    
+
+        /// <summary>
+        /// 保存产品
+        /// </summary>
+        public static string ProductSaveTitle
+        {
+            get { return ResourceManager.GetString("ProductSaveTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 正在保存产品，请稍候...
+        /// </summary>
+        public static string ProductSaveMessage
+        {
+            get { return ResourceManager.GetString("ProductSaveMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 产品已保存。
+        /// </summary>
+        public static string ProductSaveSuccessMessage
+        {
+            get { return ResourceManager.GetString("ProductSaveSuccessMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 保存产品失败：{0}
+        /// </summary>
+        public static string ProductSaveFailFormat
+        {
+            get { return ResourceManager.GetString("ProductSaveFailFormat", Culture); }
+        }
+
+        /// <summary>
+        /// 保存草稿
+        /// </summary>
+        public static string ProductSaveDraftTitle
+        {
+            get { return ResourceManager.GetString("ProductSaveDraftTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 正在保存草稿，请稍候...
+        /// </summary>
+        public static string ProductSaveDraftMessage
+        {
+            get { return ResourceManager.GetString("ProductSaveDraftMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 草稿已保存。
+        /// </summary>
+        public static string ProductSaveDraftSuccessMessage
+        {
+            get { return ResourceManager.GetString("ProductSaveDraftSuccessMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 保存草稿失败：{0}
+        /// </summary>
+        public static string ProductSaveDraftFailFormat
+        {
+            get { return ResourceManager.GetString("ProductSaveDraftFailFormat", Culture); }
+        }
+
+        /// <summary>
+        /// 另存为新产品
+        /// </summary>
+        public static string ProductSaveAsTitle
+        {
+            get { return ResourceManager.GetString("ProductSaveAsTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 正在另存为新产品，请稍候...
+        /// </summary>
+        public static string ProductSaveAsMessage
+        {
+            get { return ResourceManager.GetString("ProductSaveAsMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 已另存为新产品。
+        /// </summary>
+        public static string ProductSaveAsSuccessMessage
+        {
+            get { return ResourceManager.GetString("ProductSaveAsSuccessMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 另存为新产品失败。
+        /// </summary>
+        public static string ProductSaveAsFailMessage
+        {
+            get { return ResourceManager.GetString("ProductSaveAsFailMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 另存为新产品失败：{0}
+        /// </summary>
+        public static string ProductSaveAsFailFormat
+        {
+            get { return ResourceManager.GetString("ProductSaveAsFailFormat", Culture); }
+        }
+
+        /// <summary>
+        /// 保存并发布产品
+        /// </summary>
+        public static string ProductSaveAndPublishTitle
+        {
+            get { return ResourceManager.GetString("ProductSaveAndPublishTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 产品已保存并发布。
+        /// </summary>
+        public static string ProductSaveAndPublishSuccessMessage
+        {
+            get { return ResourceManager.GetString("ProductSaveAndPublishSuccessMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 产品保存并发布失败。
+        /// </summary>
+        public static string ProductSaveAndPublishFailMessage
+        {
+            get { return ResourceManager.GetString("ProductSaveAndPublishFailMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 产品保存并发布失败：{0}
+        /// </summary>
+        public static string ProductSaveAndPublishFailFormat
+        {
+            get { return ResourceManager.GetString("ProductSaveAndPublishFailFormat", Culture); }
+        }
+
+        /// <summary>
+        /// 同步产品
+        /// </summary>
+        public static string ProductSynchronizationTitle
+        {
+            get { return ResourceManager.GetString("ProductSynchronizationTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 同步产品失败。
+        /// </summary>
+        public static string ProductSynchronizationFailMessage
+        {
+            get { return ResourceManager.GetString("ProductSynchronizationFailMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 读取产品失败：{0}
+        /// </summary>
+        public static string LoadProductFailFormat
+        {
+            get { return ResourceManager.GetString("LoadProductFailFormat", Culture); }
+        }
+
+        /// <summary>
+        /// 请输入大于0的价格。
+        /// </summary>
+        public static string SkuPriceInvalid
+        {
+            get { return ResourceManager.GetString("SkuPriceInvalid", Culture); }
+        }
+
+        /// <summary>
+        /// 请输入有效的整数。
+        /// </summary>
+        public static string InvalidInt64
+        {
+            get { return ResourceManager.GetString("InvalidInt64", Culture); }
+        }
+
+        /// <summary>
+        /// 只有已发布的产品才能下载自定义信息。
+        /// </summary>
+        public static string OnlyOnlineProductsToDownloadCustomInfo
+        {
+            get { return ResourceManager.GetString("OnlyOnlineProductsToDownloadCustomInfo", Culture); }
+        }
+
+        /// <summary>
+        /// 只有已发布的产品才能上传自定义信息。
+        /// </summary>
+        public static string OnlyOnlineProductsToUploadCustomInfo
+        {
+            get { return ResourceManager.GetString("OnlyOnlineProductsToUploadCustomInfo", Culture); }
+        }
+
+        /// <summary>
+        /// 自定义信息已下载。
+        /// </summary>
+        public static string DownloadCustomInfoSuccess
+        {
+            get { return ResourceManager.GetString("DownloadCustomInfoSuccess", Culture); }
+        }
+
+        /// <summary>
+        /// 下载自定义信息失败。
+        /// </summary>
+        public static string DownloadCustomInfoFail
+        {
+            get { return ResourceManager.GetString("DownloadCustomInfoFail", Culture); }
+        }
+
+        /// <summary>
+        /// 自定义信息已上传。
+        /// </summary>
+        public static string UploadCustomInfoSuccess
+        {
+            get { return ResourceManager.GetString("UploadCustomInfoSuccess", Culture); }
+        }
+
+        /// <summary>
+        /// 自定义信息已保存。
+        /// </summary>
+        public static string SaveCustomInfoSuccess
+        {
+            get { return ResourceManager.GetString("SaveCustomInfoSuccess", Culture); }
+        }
+
+        /// <summary>
+        /// 上传到服务器失败。
+        /// </summary>
+        public static string UploadServerFailMessage
+        {
+            get { return ResourceManager.GetString("UploadServerFailMessage", Culture); }
+        }
 
         /// <summary>
         /// 全部纠纷
@@ -778,6 +1065,103 @@ namespace JSON.GTA
         public static string InitializingIssueMessageFormat
         {
             get { return ResourceManager.GetString("InitializingIssueMessageFormat", Culture); }
+        }
+    
+
+        /// <summary>
+        /// 全部订单
+        /// </summary>
+        public static string OrderCategoryForAllTitle
+        {
+            get { return ResourceManager.GetString("OrderCategoryForAllTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 其它订单
+        /// </summary>
+        public static string OrderCategoryForNoneTitle
+        {
+            get { return ResourceManager.GetString("OrderCategoryForNoneTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 菜鸟海外仓
+        /// </summary>
+        public static string CaiNiaoTitle
+        {
+            get { return ResourceManager.GetString("CaiNiaoTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 等待发货
+        /// </summary>
+        public static string OrderCategoryForWaitSendTitle
+        {
+            get { return ResourceManager.GetString("OrderCategoryForWaitSendTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 打包发货
+        /// </summary>
+        public static string OrderCategoryForPackDeliveryTitle
+        {
+            get { return ResourceManager.GetString("OrderCategoryForPackDeliveryTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 已发货
+        /// </summary>
+        public static string OrderCategoryForSendOffTitle
+        {
+            get { return ResourceManager.GetString("OrderCategoryForSendOffTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 已完成
+        /// </summary>
+        public static string OrderCategoryForFinishTitle
+        {
+            get { return ResourceManager.GetString("OrderCategoryForFinishTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 异常订单
+        /// </summary>
+        public static string OrderCategoryForExceptionTitle
+        {
+            get { return ResourceManager.GetString("OrderCategoryForExceptionTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 发货失败
+        /// </summary>
+        public static string SendFailTitle
+        {
+            get { return ResourceManager.GetString("SendFailTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 等待申请运单号
+        /// </summary>
+        public static string WaitApplyTitle
+        {
+            get { return ResourceManager.GetString("WaitApplyTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 等待分配运单号
+        /// </summary>
+        public static string WaitAllotTitle
+        {
+            get { return ResourceManager.GetString("WaitAllotTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 申请成功
+        /// </summary>
+        public static string ApplySuccessTitle
+        {
+            get { return ResourceManager.GetString("ApplySuccessTitle", Culture); }
         }
     }
 }

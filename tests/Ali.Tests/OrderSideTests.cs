@@ -203,5 +203,71 @@ namespace Ali.Tests
                 Assert.Equal(5.0, issue.SellerSolutionList.Single().RefundMoney.Amount);
             }
         }
+    
+
+        [Fact]
+        public void DisputesOrderIsReadFromThePlatformAndItsShipmentsTrackingEventsComeInOrder()
+        {
+            // IssueManageViewModels.GetConnectionAliOrder (Order.GetOnlineOrderForIssue) and "追踪信息" (MSOrderBLL.QueryTrackingResult over ILogisticsApi)
+            using (var standIn = new StandIn())
+            {
+                var online = SampleData.Order(8401, DateTime.Now.AddDays(-3), "buyer1", "US", 501, 12.5, 1);
+                online["logisticsOrders"] = new Newtonsoft.Json.Linq.JArray
+                {
+                    new Newtonsoft.Json.Linq.JObject { { "logistics_order_id", 7101 }, { "international_logistics_type", "Cainiao Standard" }, { "international_logistics_num", "LP777" },
+                        { "tracking_events", Newtonsoft.Json.Linq.JArray.Parse("[{event_date:'2026-12-05 10:00:00',event_desc:'arrived',signed:true},{event_date:'2026-12-01 08:00:00',event_desc:'accepted'}]") } },
+                };
+                standIn.Server.AddOrder(StandIn.ShopIdentity, online);
+                new JSON.GTA.DAL.DB.Maintainer().CreateOrUpgrade();
+                JSON.GTA.DAL.DB.Maintainer.UserDBCreateOrUpgrade();
+                new JSON.GTA.DAL.DB.AliCommon().CreateOrUpgrade();
+                JSON.GTA.AppContext.SetAccount(new JSON.GTA.API.Contract.MemberInfo(1, "seller", "password", new System.Collections.Generic.List<JSON.GTA.API.Contract.ShopInfo>()) { Marks = new System.Collections.ObjectModel.ReadOnlyCollection<JSON.GTA.API.Contract.MemberMark>(new JSON.GTA.API.Contract.MemberMark[0]), AliLogisticsWays = new System.Collections.ObjectModel.ReadOnlyCollection<JSON.GTA.API.Contract.MemberAliLogisticsWay>(new JSON.GTA.API.Contract.MemberAliLogisticsWay[0]) }, null, new[] { standIn.Shop });
+                try
+                {
+                var order = Order.EnsureInstance(standIn.Shop).GetOnlineOrderForIssue(8401);
+                Assert.Equal(8401, order.OrderID);
+                Assert.Equal("buyer1", order.BuyerInfo.LoginId);
+                Assert.Throws<ApiException>(() => Order.EnsureInstance(standIn.Shop).GetOnlineOrderForIssue(8499));
+
+                var events = LogisticsQmApi.Current.QueryTrackingResult(standIn.Shop, "CAINIAO_STANDARD", "LP777", "US", 8401);
+                Assert.Equal(new[] { "accepted", "arrived" }, events.Select(e => e.EventDesc).ToArray());
+                Assert.Equal(JSON.GTA.Entity.LogisticsTrackingStatus.Delivery, events.Last().Status);
+                Assert.Empty(LogisticsQmApi.Current.QueryTrackingResult(standIn.Shop, "CAINIAO_STANDARD", "LP000", "US", 8401));
+                }
+                finally
+                {
+                    JSON.GTA.AppContext.SetAccount(null, null, null);
+                }
+            }
+        }
+    
+
+        [Fact]
+        public void OrderPageTabsSortOrdersByLocalStateExceptionMarkAndTrackingNumber()
+        {
+            // MSOrderManage's tabs (MSOrderBLL.Categories, Category.Filter): an exception order leaves its state's tab for the
+            // exception tab; a packed order is waiting for a number, waiting for allocation (LP number) or applied
+            var tabs = Category.CreateCategories();
+            Func<CategoryName, Category> tab = name => tabs.Single(c => c.CategoryName == name);
+            var waiting = new AliOrder(null) { LocalState = AliOrderLocalState.WaitSend };
+            Assert.True(tab(CategoryName.WaitSend).Filter(waiting, false, false, false));
+            Assert.False(tab(CategoryName.Exception).Filter(waiting, false, false, false));
+            waiting.Marks = new JSON.GTA.API.Contract.MarkCollection(new[] { new JSON.GTA.API.Contract.MemberMark { SeqId = 40, MType = JSON.GTA.API.Contract.MarkType.Exception } });
+            Assert.False(tab(CategoryName.WaitSend).Filter(waiting, false, false, false));
+            Assert.True(tab(CategoryName.Exception).Filter(waiting, false, false, false));
+            Assert.True(tab(CategoryName.All).Filter(waiting, false, false, false));
+
+            var packed = new AliOrder(null) { LocalState = AliOrderLocalState.PackDelivery };
+            var package = new OrderPacketInfo(packed);
+            packed.OrderPacketInfoList = new[] { package };
+            Assert.True(tab(CategoryName.WaitApply).Filter(packed, false, false, false));
+            Assert.False(tab(CategoryName.WaitAllot).Filter(packed, false, false, false));
+            package.TrackingNumber = "LP00012345";
+            Assert.True(tab(CategoryName.WaitAllot).Filter(packed, false, false, false));
+            Assert.False(tab(CategoryName.ApplySuccess).Filter(packed, false, false, false));
+            package.TrackingNumber = "RB123456789CN";
+            Assert.True(tab(CategoryName.ApplySuccess).Filter(packed, false, false, false));
+            Assert.False(tab(CategoryName.WaitApply).Filter(packed, false, false, false));
+        }
     }
 }
