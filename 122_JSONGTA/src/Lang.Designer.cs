@@ -20,6 +20,30 @@ namespace JSON.GTA
         public static global::System.Globalization.CultureInfo Culture { get; set; }
 
         /// <summary>
+        /// 定时发布：产品管理页搜索树中定时发布的分区（017 ProductsManage 按它切换到定时任务列表）
+        /// </summary>
+        public static string TimerPush
+        {
+            get { return ResourceManager.GetString("TimerPush", Culture); }
+        }
+
+        /// <summary>
+        /// 产品导入完成：产品导入任务结束时的消息（017 ProductsManage）
+        /// </summary>
+        public static string ProductPmsTaskOver
+        {
+            get { return ResourceManager.GetString("ProductPmsTaskOver", Culture); }
+        }
+
+        /// <summary>
+        /// 正在加载产品详情……：加载产品详情时的进度消息（017 ProductsManage）
+        /// </summary>
+        public static string ProductDetailLoadingMessage
+        {
+            get { return ResourceManager.GetString("ProductDetailLoadingMessage", Culture); }
+        }
+
+        /// <summary>
         /// 请至少选择一个分组
         /// </summary>
         public static string MustSelectAGroup
@@ -65,6 +89,38 @@ namespace JSON.GTA
         public static string ErrorUriMessage
         {
             get { return ResourceManager.GetString("ErrorUriMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 只能输入英文字符
+        /// </summary>
+        public static string OnlyEnglishCharactersMessage
+        {
+            get { return ResourceManager.GetString("OnlyEnglishCharactersMessage", Culture); }
+        }
+
+        /// <summary>
+        /// 货源
+        /// </summary>
+        public static string ProductSourceTitle
+        {
+            get { return ResourceManager.GetString("ProductSourceTitle", Culture); }
+        }
+
+        /// <summary>
+        /// 确定
+        /// </summary>
+        public static string OK
+        {
+            get { return ResourceManager.GetString("OK", Culture); }
+        }
+
+        /// <summary>
+        /// 没有找到该产品的货源
+        /// </summary>
+        public static string NotFindProductSourceMessage
+        {
+            get { return ResourceManager.GetString("NotFindProductSourceMessage", Culture); }
         }
 
         /// <summary>
