@@ -261,6 +261,14 @@ namespace JSON.GTA.ControlLibrary
             this.InitLoad();
         }
 
+        /// <summary>
+        /// The order marks' manager (the tracking windows' mark menu names no type).
+        /// </summary>
+        public static bool ShowDialog(Window owner)
+        {
+            return ShowDialog(owner, MarkType.Normal);
+        }
+
         public static bool ShowDialog(Window owner, MarkType markType)
         {
             MarkView frm = new MarkView(markType);

@@ -139,7 +139,11 @@ namespace JSON.GTA.API.Contract
         /// <summary>
         /// 打开标记管理（126 OrderManage 的标记菜单项）
         /// </summary>
-        Sort = 6
+        Sort = 6,
+        /// <summary>
+        /// 打开标记管理（126 TrackLogistics 的名字，同编辑）
+        /// </summary>
+        ClearMark = Edit
 
     }
 
