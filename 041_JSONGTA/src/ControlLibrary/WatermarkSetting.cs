@@ -12,12 +12,13 @@ namespace JSON.GTA.ControlLibrary
     {
         /// <summary>
         /// 图片标上“加水印”时调用：上传时用的是店铺的默认水印（WatermarkTemplateDefaultBLL），
-        /// 没有设置就问用户是否现在设置
+        /// 没有设置就问用户是否现在设置（owner：窗口或窗口里的控件）
         /// </summary>
-        public static void CheckIsSetting(OnlineShop shop, Window owner = null)
+        public static void CheckIsSetting(OnlineShop shop, DependencyObject ownerElement = null)
         {
             if (shop == null)
                 return;
+            Window owner = ownerElement == null ? null : ownerElement as Window ?? Window.GetWindow(ownerElement);
             var settingDefault = WatermarkTemplateDefaultBLL.EnsureInstance(shop).SettingDefault;
             if (settingDefault != null && settingDefault.WatermarkTemplateId > 0)
                 return;
