@@ -1,8 +1,6 @@
-using System;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 using JSON.GTA.Wish.Entity;
 using JSON.GTA.Wish.ViewModels;
@@ -13,7 +11,8 @@ namespace Wish.Tests
 {
     /// <summary>
     /// The order page's tracking window (126 Views/TrackLogistics): the selected invoices with a
-    /// tracking number are queried and sorted into the window's categories.
+    /// tracking number are queried; a query that fails files the package under the exceptions.
+    /// (Sorting by the tracking page's answer: Ebay.Tests' TrackLogisticsJobTests, same base.)
     /// </summary>
     public class TrackLogisticsTests
     {
@@ -24,51 +23,30 @@ namespace Wish.Tests
         }
 
         [Fact]
-        public void ShippedInvoicesAreTrackedAndSortedByTheirState()
+        public void InvoicesWithATrackingNumberAreQueriedAndAFailedQueryIsAnException()
         {
-            // the tracking page as the CaiNiao site gives it: LP00123 delivered, LP00999 unknown
-            const string json = "{\"data\":[{\"mailNo\":\"LP00123\",\"destCountry\":\"United States\",\"success\":true,\"status\":\"SIGNIN\","
-                + "\"latestTrackingInfo\":{\"time\":\"2026-12-10 10:00:00\",\"desc\":\"Delivered to buyer\"}}]}";
+            // a tracking site that refuses the connection
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            string uri = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
+            string uri = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/detail.htm";
             listener.Stop();
-            var site = new HttpListener();
-            site.Prefixes.Add(uri);
-            site.Start();
-            new Thread(() =>
-            {
-                try
-                {
-                    while (true)
-                    {
-                        var context = site.GetContext();
-                        var page = Encoding.UTF8.GetBytes("<html><body><textarea id=\"waybill_list_val_box\">" + WebUtility.HtmlEncode(json) + "</textarea></body></html>");
-                        context.Response.OutputStream.Write(page, 0, page.Length);
-                        context.Response.Close();
-                    }
-                }
-                catch (Exception) { }
-            }) { IsBackground = true }.Start();
             string before = Tracker.CaiNiaoTrackUri;
             try
             {
-                Tracker.CaiNiaoTrackUri = uri + "detail.htm";
-                var model = new TrackLogisticsViewModel(null, null, new[] { Invoice("o-1", "LP00123"), Invoice("o-2", "LP00999"), Invoice("o-3", null) });
+                Tracker.CaiNiaoTrackUri = uri;
+                var model = new TrackLogisticsViewModel(null, null, new[] { Invoice("o-1", "LP00123"), Invoice("o-2", null), Invoice("o-3", " ") });
                 for (int i = 0; i < 200 && model.IsLoading; i++)
                     Thread.Sleep(50);
 
                 Assert.False(model.IsLoading);
-                Assert.Equal(2, model.Items.Count);
-                var delivered = model.Items.Single(d => d.Packet.TrackingNumber == "LP00123");
-                Assert.Equal(TrackLogisticsViewModel.CategoryKey.Delivered, delivered.CategoryKeys);
-                Assert.Equal("Delivered to buyer", delivered.Result.LatestEvent.Message);
-                Assert.Equal(TrackLogisticsViewModel.CategoryKey.NotQuery, model.Items.Single(d => d.Packet.TrackingNumber == "LP00999").CategoryKeys);
+                var item = Assert.Single(model.Items);
+                Assert.Equal("o-1", item.Packet.OrderList[0].OrderID);
+                Assert.Equal(TrackLogisticsViewModel.CategoryKey.Exception, item.CategoryKeys);
+                Assert.False(string.IsNullOrEmpty(item.Result.Message));
             }
             finally
             {
                 Tracker.CaiNiaoTrackUri = before;
-                site.Close();
             }
         }
     }
