@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using JSON.GTA.Excel;
 using JSON.GTA.Wish.Entity;
@@ -46,28 +44,20 @@ namespace JSON.GTA.Wish.BLL
         /// </summary>
         public void Export(ExportSheet[] sheets, string saveFile, WishInvoice[] invoices)
         {
-            using (var fileStream = new FileStream(saveFile, FileMode.Create))
+            ExportSheet.ExportBook(sheets, saveFile, (sheet, book, sheetNames) =>
             {
-                var book = ExcelUtility.CreateWorkbook(Path.GetExtension(saveFile));
-                var nameCounts = new Dictionary<string, int>();
-                foreach (var sheet in sheets)
+                switch (sheet.DataSouece)
                 {
-                    if (sheet.SelectedColumns == null || sheet.SelectedColumns.Length <= 0) continue;
-                    switch (sheet.DataSouece)
-                    {
-                        case ExportDataSource.OrderInvoice:
-                            sheet.Export(book, invoices, ref nameCounts, GetColumnForInvoice, false);
-                            break;
-                        case ExportDataSource.OrderProduct:
-                            sheet.Export(book, invoices.SelectMany(i => i.OrderList ?? new WishOrder[0]).ToArray(), ref nameCounts, GetColumnForOrder, false);
-                            break;
-                        default:
-                            throw new ArgumentOutOfRangeException("DataSouece");
-                    }
+                    case ExportDataSource.OrderInvoice:
+                        sheet.Export(book, invoices, ref sheetNames, GetColumnForInvoice, false);
+                        break;
+                    case ExportDataSource.OrderProduct:
+                        sheet.Export(book, invoices.SelectMany(i => i.OrderList ?? new WishOrder[0]).ToArray(), ref sheetNames, GetColumnForOrder, false);
+                        break;
+                    default:
+                        throw new ArgumentOutOfRangeException("DataSouece");
                 }
-                book.Write(fileStream);
-                book.Close();
-            }
+            });
         }
 
         private static ExcelColumn<WishInvoice> GetColumnForInvoice(ExportColumn column)

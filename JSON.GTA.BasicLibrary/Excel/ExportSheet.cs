@@ -74,6 +74,25 @@ namespace JSON.GTA.Excel
         }
 
         /// <summary>
+        /// 把选了列的工作表写进新文件 saveFile（格式按扩展名）：writeSheet 写一张表（数据源由它按 DataSouece 取，
+        /// 同一工作簿已用的表名随之传下）。
+        /// </summary>
+        public static void ExportBook(ExportSheet[] sheets, string saveFile, Action<ExportSheet, IWorkbook, Dictionary<string, int>> writeSheet)
+        {
+            using (var fileStream = new FileStream(saveFile, FileMode.Create))
+            {
+                var book = ExcelUtility.CreateWorkbook(Path.GetExtension(saveFile));
+                var sheetNames = new Dictionary<string, int>();
+                foreach (var sheet in sheets.Where(s => s.SelectedColumns != null && s.SelectedColumns.Length > 0))
+                {
+                    writeSheet(sheet, book, sheetNames);
+                }
+                book.Write(fileStream);
+                book.Close();
+            }
+        }
+
+        /// <summary>
         /// 把数据写成一张表：首行为列标题，每个数据占一行或（有子项列时）子项数那么多行；
         /// mergeCells 时非子项列在这几行中合并。
         /// </summary>
