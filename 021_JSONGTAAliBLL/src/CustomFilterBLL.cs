@@ -405,6 +405,10 @@ namespace JSON.GTA.Ali.BLL
             {
                 return false;
             }
+            if (FilterConditionsChanged != null)
+            {
+                FilterConditionsChanged(this, new FilterConditionsChangedEventArgs(data.Id));
+            }
             return true;
         }
 

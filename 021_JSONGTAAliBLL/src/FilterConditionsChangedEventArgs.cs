@@ -23,5 +23,19 @@ namespace JSON.GTA.Ali.BLL
             // Id is set only here and cannot change after construction.
             this.Id = id;
         }
+
+        /// <summary>
+        /// 旧的本地筛选条件（文件保存，按 Guid 标识）发生变化时的参数
+        /// </summary>
+        public FilterConditionsChangedEventArgs(Guid filterId)
+            : base()
+        {
+            this.FilterId = filterId;
+        }
+
+        /// <summary>
+        /// 旧的本地筛选条件的标识（新筛选条件变化时为 Guid.Empty）
+        /// </summary>
+        public Guid FilterId { get; private set; }
     }
 }

@@ -19,7 +19,7 @@ namespace JSON.GTA.Ali.BLL
     /// Singleton that moves finished orders from the working order store into the archive, reads
     /// archived orders back and maintains the archive tables. All access goes through Current.
     /// </summary>
-    public class OrderArchiveBLL
+    public partial class OrderArchiveBLL
     {
         private static readonly OrderArchiveBLL orderArchiveBLL = new OrderArchiveBLL();
 

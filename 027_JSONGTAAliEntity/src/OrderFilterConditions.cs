@@ -35,6 +35,15 @@ namespace JSON.GTA.Ali.Entity
         public bool? Isoftened { get; set; }
 
         /// <summary>
+        /// 空的筛选（"不筛选"，没有保存过，没有标识）
+        /// </summary>
+        [XmlIgnore]
+        public bool IsEmpty
+        {
+            get { return Id == Guid.Empty; }
+        }
+
+        /// <summary>
         /// 是否已上传到服务器
         /// </summary>
         public bool IsOnline { get; set; }

@@ -60,4 +60,50 @@ namespace Ali.Tests
             Assert.True(search.Filter(plain) && search.Filter(disputed));
         }
     }
+
+    /// <summary>
+    /// The older order page's archive jobs through 021 OrderArchiveBLL: the warning asks only while a
+    /// shop holds orders to archive, the page's archive run, and "取消归档" putting an archived order
+    /// back into the order store.
+    /// </summary>
+    [Collection("stand-in")]
+    public class OrderManageArchiveTests
+    {
+        [Fact]
+        public void ArchiveRunEmptiesTheShopsArchivableOrdersAndUnarchivingPutsAnOrderBack()
+        {
+            using (var standIn = new StandIn())
+            {
+                var orderId = 8400000000L + DateTime.Now.Ticks % 100000;
+                standIn.Server.AddOrder(StandIn.ShopIdentity, SampleData.Order(orderId, new DateTime(2025, 5, 6), "finished buyer", "FR", 504, 8.0, 1));
+                var order = JSON.GTA.Ali.API.OrderQmApi.Current.GetOrderByOrderId(standIn.Shop, orderId);
+                order.LocalState = AliOrderLocalState.Finish;
+                var dal = JSON.GTA.Ali.DAL.DALFactory.EnsureInstance.CreateMSOrderDAL();
+                Assert.True(dal.AddOrder(standIn.Shop, order));
+                JSON.GTA.DAL.DB.Maintainer.UserDBCreateOrUpgrade();
+                new JSON.GTA.DAL.DB.AliCommon().CreateOrUpgrade();
+                JSON.GTA.AppContext.SetAccount(new JSON.GTA.API.Contract.MemberInfo(1, "seller", "password", new System.Collections.Generic.List<JSON.GTA.API.Contract.ShopInfo>()) { Marks = new System.Collections.ObjectModel.ReadOnlyCollection<JSON.GTA.API.Contract.MemberMark>(new JSON.GTA.API.Contract.MemberMark[0]), AliLogisticsWays = new System.Collections.ObjectModel.ReadOnlyCollection<JSON.GTA.API.Contract.MemberAliLogisticsWay>(new JSON.GTA.API.Contract.MemberAliLogisticsWay[0]) }, null, new[] { standIn.Shop });
+                try
+                {
+                    var archive = JSON.GTA.Ali.BLL.OrderArchiveBLL.Current;
+                    Assert.Contains(standIn.Shop, archive.GetArchiveShops(new[] { standIn.Shop }));
+
+                    archive.OrderArchive(new[] { standIn.Shop }, DateTime.Now, null);
+                    Assert.Empty(archive.GetArchiveShops(new[] { standIn.Shop }));
+                    int total;
+                    var found = archive.QueryArchiveOrders(new AliOrderArchiveSeach { OrderIds = new[] { orderId } }, 1, 10, out total).Single();
+                    var archived = archive.GetOrderByOrderId(2025, found);
+
+                    archive.OrderInsert(new[] { archived });
+                    Assert.False(archived.IsArchive);
+                    Assert.Single(dal.GetOrderList(standIn.Shop, new JSON.GTA.API.Contract.MemberMark[0], new JSON.GTA.API.Contract.MemberAliLogisticsWay[0], new DateTime(2000, 1, 1)).Where(o => o.OrderID == orderId));
+                    Assert.Empty(archive.QueryArchiveOrders(new AliOrderArchiveSeach { OrderIds = new[] { orderId } }, 1, 10, out total));
+                }
+                finally
+                {
+                    JSON.GTA.AppContext.SetAccount(null, null, null);
+                }
+            }
+        }
+    }
 }

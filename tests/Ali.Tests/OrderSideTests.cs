@@ -56,6 +56,8 @@ namespace Ali.Tests
                 var dal = JSON.GTA.Ali.DAL.DALFactory.EnsureInstance.CreateMSOrderDAL();
                 Assert.True(dal.AddOrder(standIn.Shop, order));
                 // the common store (built-in logistics ways) as the program's start makes it
+                // the user store (marks) as the program's login makes it
+                JSON.GTA.DAL.DB.Maintainer.UserDBCreateOrUpgrade();
                 new JSON.GTA.DAL.DB.AliCommon().CreateOrUpgrade();
                 JSON.GTA.AppContext.SetAccount(new JSON.GTA.API.Contract.MemberInfo(1, "seller", "password", new System.Collections.Generic.List<JSON.GTA.API.Contract.ShopInfo>()) { Marks = new System.Collections.ObjectModel.ReadOnlyCollection<JSON.GTA.API.Contract.MemberMark>(new JSON.GTA.API.Contract.MemberMark[0]), AliLogisticsWays = new System.Collections.ObjectModel.ReadOnlyCollection<JSON.GTA.API.Contract.MemberAliLogisticsWay>(new JSON.GTA.API.Contract.MemberAliLogisticsWay[0]) }, null, new[] { standIn.Shop });
                 try

@@ -1912,6 +1912,20 @@ namespace JSON.GTA.Ali.ViewModels
         }
 
         /// <summary>
+        /// 把订单的包裹作为发货通知提交到速卖通（新订单页的发货管理同一做法）；isMessage 时按发货设置的模板给买家留言，isSham 时标记为虚假发货
+        /// </summary>
+        public void SubmitSendOut(AliOrder[] orders, bool isMessage = false, bool isSham = false)
+        {
+            var setting = SettingBLL.CreateInstance().GetSetting(SettingKeys.AliSellerDeliveryConfig);
+            var config = string.IsNullOrWhiteSpace(setting) ? new DeliveryConfig() : JsonConvert.DeserializeObject<DeliveryConfig>(setting);
+            config.LeaveAmessage = isMessage;
+            config.IsMarkSham = isSham;
+            IsWaiting = true;
+            WaitMessage = "正在提交发货通知……";
+            ThreadProxy.Execute(() => JSON.GTA.Ali.BLL.DeliveryEvent.DeliveryManager.CreateInstance(MsOrderBLL).Delivery(MsOrderBLL.SubmitSendOut(orders), config, true), DefaultCallback);
+        }
+
+        /// <summary>
         /// 线上面单，不报告进度
         /// </summary>
         public OrderPacketInfo[] GetOnlinePrintLabels(string saveFileName, PdfGenerationType generationType, OrderPacketInfo[] printPackages)

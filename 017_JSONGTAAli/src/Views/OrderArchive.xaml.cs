@@ -32,6 +32,10 @@ namespace JSON.GTA.Ali.Views
             [NonSerialized]
             private PropertyChangedEventHandler _propertyChanged;
             public readonly MSOrderBLL OrderBLL;
+            /// <summary>
+            /// 一个订单还原到订单库后引发
+            /// </summary>
+            public event Action<AliOrder> Restored;
             private readonly OrderArchiveBLL archiveBLL;
             protected virtual void OnPropertyChanged(string propertyName)
             {
@@ -505,6 +509,7 @@ namespace JSON.GTA.Ali.Views
                             // GetOrder runs on a ThreadProxy worker, so rows leave the bound Items
                             // collection through RemoveForThread rather than a plain Remove.
                             this.Items.RemoveForThread(item);
+                            if (Restored != null) Restored(order);
                         }
                     }
                     else

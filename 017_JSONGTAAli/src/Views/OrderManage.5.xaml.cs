@@ -401,7 +401,7 @@ namespace JSON.GTA.Ali.Views
                     inputWin.ShowDialog();
                 }
             }
-            _viewModel.SelectFilterItem = _viewModel.FilterBLL.Filters.FirstOrDefault(m => m.Id == tempOldGuid);
+            _viewModel.SelectFilterItem = _viewModel.FilterBLL.OldGetFilterDatas().FirstOrDefault(m => m.Id == tempOldGuid);
         }
 
 

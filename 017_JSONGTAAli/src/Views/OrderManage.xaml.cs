@@ -174,7 +174,7 @@ namespace JSON.GTA.Ali.Views
                 {
                     KeyHookBLL.Current.Addkey(GTAWindowTab.Order, cate, "切换订单状态->" + cate.Title, "Category" + cate.CategoryName);
                 }
-                foreach (var item in this._viewModel.FilterBLL.Filters)
+                foreach (var item in this._viewModel.FilterBLL.OldGetFilterDatas())
                 {
                     // Empty filters get no shortcut key.
                     if (!item.IsEmpty)
@@ -365,7 +365,7 @@ namespace JSON.GTA.Ali.Views
             // it falls back to OrderFilterConditions.Empty, so the selection is never left null.
             if (_viewModel.SelectFilterItem == null)
             {
-                _viewModel.SelectFilterItem = CustomFilterBLL.CreateInstances().Filters.FirstOrDefault(i => i.Id == e.Id);
+                _viewModel.SelectFilterItem = CustomFilterBLL.CreateInstances().OldGetFilterDatas().FirstOrDefault(i => i.Id == e.FilterId);
                 if (_viewModel.SelectFilterItem == null)
                 {
                     _viewModel.SelectFilterItem = OrderFilterConditions.Empty;

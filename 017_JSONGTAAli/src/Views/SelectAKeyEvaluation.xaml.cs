@@ -207,6 +207,22 @@ namespace JSON.GTA.Ali.Views
         }
 
 
+        /// <summary>
+        /// 列表项 DownloadCenterCount 的选择（它绑定 IsDownloadOrderDetail）：AKeyEvaluation 与旧订单页按此名读
+        /// </summary>
+        public bool IsDownloadCenterCount
+        {
+            get { return IsDownloadOrderDetail; }
+        }
+
+        /// <summary>
+        /// 列表项 DownloadMsgCount 的选择（它绑定 IsDownloadOrderID）
+        /// </summary>
+        public bool IsDownloadMsgCount
+        {
+            get { return IsDownloadOrderID; }
+        }
+
         public int[] ShopId
         {
             get;
