@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using JSON.GTA.Ali.Entity;
@@ -54,6 +56,47 @@ namespace JSON.GTA.Ali.BLL
             packet.LogisticsClientAccountId = old.LogisticsClientAccountId;
             packet.LogisticsChannel = old.LogisticsChannel;
             return false;
+        }
+
+        /// <summary>
+        /// 分销系统返回的物流写回订单的包裹：已发货且有运单号的记录按分销订单号（包裹号）找到包裹（只有一个包裹的订单就是它），
+        /// 写入运单号与渠道对应的物流方式；运单号没有变化的包裹不动。返回有包裹改动的订单。
+        /// </summary>
+        public IEnumerable<AliOrder> UpdateDRPPacket(List<KeyValuePair<AliOrder, DRPLogisics[]>> orderLogistics, Dictionary<string, MemberAliLogisticsWay> mappingData, Action<string> setMessage)
+        {
+            var updated = new List<AliOrder>();
+            int index = 0;
+            foreach (var pair in orderLogistics)
+            {
+                index++;
+                setMessage(string.Format("正在修改订单({0}/{1}).....", index, orderLogistics.Count));
+                var packets = pair.Key.OrderPacketInfoList ?? new OrderPacketInfo[0];
+                bool changed = false;
+                foreach (var drp in pair.Value.Where(d => d.DeliveryStatus == DeliveryStatu.Shipped && !string.IsNullOrWhiteSpace(d.TrackingNumber)))
+                {
+                    var packet = packets.FirstOrDefault(p => p.PackageCode == drp.OrderNumber) ?? (packets.Length == 1 ? packets[0] : null);
+                    if (packet == null || packet.TrackingNumber == drp.TrackingNumber)
+                    {
+                        continue;
+                    }
+                    MemberAliLogisticsWay way = null;
+                    if (mappingData != null && !string.IsNullOrWhiteSpace(drp.ChannelCode))
+                    {
+                        mappingData.TryGetValue(drp.ChannelCode, out way);
+                    }
+                    if (UpdatePackageInfo(packet, drp.TrackingNumber, drp.LogisticsName, way ?? packet.Logistics, packet.Memo, packet.TrackingWebsite))
+                    {
+                        packet.TrackingNumber = drp.TrackingNumber;
+                        packet.DRPErrorMessage = null;
+                        changed = true;
+                    }
+                }
+                if (changed)
+                {
+                    updated.Add(pair.Key);
+                }
+            }
+            return updated;
         }
     }
 }
