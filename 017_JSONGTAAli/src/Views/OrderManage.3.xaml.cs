@@ -240,7 +240,7 @@ namespace JSON.GTA.Ali.Views
 			var result = dialog.ShowDialog();
 			if (result != null && result == true)
 			{
-				var submitOrders = new WarehouseOrder(NotArchiveOrder, dialog.ReturnValue, _viewModel.CurrentShop)
+				var submitOrders = new Warehouse.LogisticsSubmit(MSOrderBLL.CreateInstance(_viewModel.CurrentShop), NotArchiveOrder, dialog.IsMerge)
 				{
 					Owner = dialog.Owner
 				};
