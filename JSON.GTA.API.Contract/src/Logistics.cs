@@ -83,10 +83,20 @@ namespace JSON.GTA.API.Contract
     }
 
     /// <summary>
-    /// 物流规则：满足条件（OrderFilterRule，JSON）的订单按规则提交到物流商并回填平台物流
+    /// 物流规则：满足条件（OrderFilterRule，JSON）的订单按规则提交到物流商并回填平台物流；
+    /// 编辑规则的窗口（017 FrmLogisticsRuleDetailViewModel）由它派生，经 OnPropertyChanged 通知界面
     /// </summary>
-    public class LogisticsRule
+    public class LogisticsRule : System.ComponentModel.INotifyPropertyChanged
     {
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+        protected void OnPropertyChanged(string propertyName)
+        {
+            var handler = PropertyChanged;
+            if (handler != null)
+                handler(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+        }
+
         public int SeqId { get; set; }
 
         public string Name { get; set; }

@@ -19,6 +19,14 @@ namespace Ali.Tests
     [Collection("stand-in")]
     public class OlderOrderWindowsTests
     {
+        static OlderOrderWindowsTests()
+        {
+            // the older order BLL reads its settings from the local settings store (Data/Setting.db)
+            System.Threading.Tasks.Task.Run(() => JSON.GTA.AppContext.ExecPath).Wait();
+            if (!System.IO.File.Exists(JSON.GTA.Entity.DatabaseInfo.SettingDB.FullFilePath))
+                new JSON.GTA.DAL.DB.Setting().CreateOrUpgrade();
+        }
+
         [Fact]
         public void OrderPaneMessagesAreCountedReadAndSentThroughTheOlderMessageBll()
         {
@@ -81,6 +89,52 @@ namespace Ali.Tests
                 Assert.Equal("chatbuyer", (string)sent["buyer_id"]);
                 Assert.Equal("Hello Chat Buyer, thanks for your visit", (string)sent["content"]);
                 Assert.Equal("Store", (string)sent["message_type"]);
+            }
+        }
+
+        [Fact]
+        public void EvaluationWindowsReadTheOrdersStillWaitingForTheBuyerAndTheirMessageCounts()
+        {
+            // AKeyEvaluation's rows (Order.GetEvaluationOrder) and SendMessage2's evaluation urging
+            // (SendMessageTaskRecord2.CaptureEvaluationOrders) over the shop's finished orders
+            using (var standIn = new StandIn())
+            {
+                var waiting = SampleData.Order(8711, DateTime.Now.AddDays(-20), "evalbuyer", "US", 508, 6.0, 2);
+                waiting["orderStatus"] = "FINISH";
+                var evaluated = SampleData.Order(8712, DateTime.Now.AddDays(-20), "happybuyer", "DE", 509, 3.0, 1);
+                evaluated["orderStatus"] = "FINISH";
+                evaluated["buyerEvaluation"] = "5";
+                standIn.Server.AddOrder(StandIn.ShopIdentity, waiting);
+                standIn.Server.AddOrder(StandIn.ShopIdentity, evaluated);
+                Assert.True(Message2BLL.Current.AddMsg(standIn.Shop, null, "evalbuyer", "Did it arrive?", MsgSources.OrderMsg, null, "8711"));
+                Assert.True(Message2BLL.Current.AddMsg(standIn.Shop, null, "evalbuyer", "Enjoy!", MsgSources.MsgCenter, null, null));
+                // the order page has the waiting order in its store already
+                Assert.True(JSON.GTA.Ali.DAL.DALFactory.EnsureInstance.CreateMSOrderDAL().AddOrder(standIn.Shop, OrderQmApi.Current.GetOrderByOrderId(standIn.Shop, 8711)));
+                var bll = Order.EnsureInstance(standIn.Shop);
+
+                var row = bll.GetEvaluationOrder(8711, true, true);
+                Assert.Equal("evalbuyer", row.BuyerLoginId);
+                Assert.Equal(12.0, row.OrderAmout, 3);
+                Assert.Equal(1, row.OrderMsgCount);
+                Assert.Equal(2, row.MsgCenterCount);
+                Assert.Equal(0, bll.GetEvaluationOrder(8711, false, false).OrderMsgCount);
+
+                // the order BLL reads local orders with the program's marks: the program's stores and an account
+                new JSON.GTA.DAL.DB.Maintainer().CreateOrUpgrade();
+                JSON.GTA.DAL.DB.Maintainer.UserDBCreateOrUpgrade();
+                new JSON.GTA.DAL.DB.AliCommon().CreateOrUpgrade();
+                JSON.GTA.AppContext.SetAccount(new JSON.GTA.API.Contract.MemberInfo(1, "seller", "password", new System.Collections.Generic.List<JSON.GTA.API.Contract.ShopInfo>()) { Marks = new System.Collections.ObjectModel.ReadOnlyCollection<JSON.GTA.API.Contract.MemberMark>(new JSON.GTA.API.Contract.MemberMark[0]), AliLogisticsWays = new System.Collections.ObjectModel.ReadOnlyCollection<JSON.GTA.API.Contract.MemberAliLogisticsWay>(new JSON.GTA.API.Contract.MemberAliLogisticsWay[0]) }, null, new[] { standIn.Shop });
+                try
+                {
+                    var urging = new SendMessageTaskRecord2(bll, MsgSources.OrderManager);
+                    var orders = urging.CaptureEvaluationOrders(null);
+                    Assert.Equal(new long[] { 8711 }, orders.Select(o => o.OrderID));
+                    Assert.Equal(MsgSources.OrderMsg, urging.MsgSource);
+                }
+                finally
+                {
+                    JSON.GTA.AppContext.SetAccount(null, null, null);
+                }
             }
         }
     }

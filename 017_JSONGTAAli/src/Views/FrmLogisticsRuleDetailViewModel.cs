@@ -17,6 +17,7 @@ using JSON.GTA.Logistics;
 using JSON.GTA.Utilities;
 using JSON.GTA.Ali.BLL;
 using System.Windows.Controls;
+using LogisticsBLL = JSON.GTA.Ali.BLL.LogisticsBLL;
 
 namespace JSON.GTA.Ali.Views
 {
@@ -718,7 +719,7 @@ namespace JSON.GTA.Ali.Views
                     return ApiClient.GetLogisticsClient().UpdateRule(rule);
                 }
 
-                rule.ShopType = ShopType.AliExpess;
+                rule.ShopType = ShopType.Ali;
                 rule.CreateTime = DateTime.Now;
 
                 // Insert counts as success only when the service returns exactly 1.
@@ -759,7 +760,7 @@ namespace JSON.GTA.Ali.Views
             // it would match orders to any country. Other carriers are not checked.
             switch (company)
             {
-                case LogisticsCompany.CPacket:
+                case JSON.GTA.Logistics.LogisticsCompany.CPacket:
                     if (aliOrderFilterRule.Country == null || AliOrderFilterRule.Country.Items.Length < 1)
                     {
                         MessageBoxHelper.ShowDialogMessage(string.Format("{0}仅支持俄罗斯的订单", DisplayHelper.GetDisplayName(company)));
@@ -775,7 +776,7 @@ namespace JSON.GTA.Ali.Views
                         }
                     }
                     break;
-                case LogisticsCompany.CPacketSubmit:
+                case JSON.GTA.Logistics.LogisticsCompany.CPacketSubmit:
                     if (aliOrderFilterRule.Country == null || AliOrderFilterRule.Country.Items.Length < 1)
                     {
                         MessageBoxHelper.ShowDialogMessage("俄速通仅支持俄罗斯、白俄罗斯和乌克兰的订单！");
@@ -793,7 +794,7 @@ namespace JSON.GTA.Ali.Views
                         }
                     }
                     break;
-                case LogisticsCompany.DutchWebsterChange:
+                case JSON.GTA.Logistics.LogisticsCompany.DutchWebsterChange:
                     if (aliOrderFilterRule.Country == null || AliOrderFilterRule.Country.Items.Length < 1)
                     {
                         MessageBoxHelper.ShowDialogMessage(string.Format("{0}仅支持俄罗斯的订单", DisplayHelper.GetDisplayName(company)));
