@@ -42,6 +42,7 @@ namespace JSON.GTA.Ali.Entity
         givePackEvalue = OrderMsg,
         wxGivePackEvalue = OrderMsg,
         WXIssueOrder = OrderMsg,
-        SpecOrder = OrderMsg
+        SpecOrder = OrderMsg,
+        BuyerView = MsgCenter
     }
 }

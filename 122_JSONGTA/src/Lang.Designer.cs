@@ -1347,5 +1347,13 @@ namespace JSON.GTA
         {
             get { return ResourceManager.GetString("InvalidParameter", Culture); }
         }
+
+        /// <summary>
+        /// 您没有操作该店铺的权限
+        /// </summary>
+        public static string YouAreNotAuthorizedToOperateTheShop
+        {
+            get { return ResourceManager.GetString("YouAreNotAuthorizedToOperateTheShop", Culture); }
+        }
     }
 }

@@ -140,13 +140,13 @@ namespace JSON.GTA.Ali.CustomControls
         }
 
         public static readonly DependencyProperty CurrentShopProperty =
-            DependencyProperty.Register("CurrentShop", typeof(ONLINE_SHOP), typeof(MessageList),
-                new PropertyMetadata((ONLINE_SHOP)null,
+            DependencyProperty.Register("CurrentShop", typeof(OnlineShop), typeof(MessageList),
+                new PropertyMetadata((OnlineShop)null,
                     new PropertyChangedCallback(OnCurrentShopChanged)));
 
-        public ONLINE_SHOP CurrentShop
+        public OnlineShop CurrentShop
         {
-            get { return (ONLINE_SHOP)GetValue(CurrentShopProperty); }
+            get { return (OnlineShop)GetValue(CurrentShopProperty); }
             set { SetValue(CurrentShopProperty, value); }
         }
 
@@ -304,7 +304,7 @@ namespace JSON.GTA.Ali.CustomControls
         /// <summary>
         /// Builds one block per message. An empty or null array yields a single "no message" block.
         /// </summary>
-        public static IEnumerable<Block> CreateMessageList(AliMessage[] items, ONLINE_SHOP currentShop)
+        public static IEnumerable<Block> CreateMessageList(AliMessage[] items, OnlineShop currentShop)
         {
             if (items != null && items.Length > 0)
             {
@@ -312,7 +312,7 @@ namespace JSON.GTA.Ali.CustomControls
                 // Messages whose sender matches the shop identity, ignoring case, are drawn as the
                 // shop's own. With no shop the identity is null, and string.Compare treats two
                 // nulls as equal, so a message with a null sender also counts as own.
-                var loginId = currentShop == null ? null : currentShop.SHOP_IDENTITY;
+                var loginId = currentShop == null ? null : currentShop.ShopIdentity;
                 for (int i = 0; i < blocks.Length; i++)
                 {
                     blocks[i] = CreateMessageContent(items[i], string.Compare(items[i].SenderLoginId, loginId, true) == 0);

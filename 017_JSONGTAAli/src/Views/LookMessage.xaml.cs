@@ -20,7 +20,7 @@ namespace JSON.GTA.Ali.Views
         /// The type list is filled with every MsgSources value. The view model's constructor starts
         /// loading the first page right away.
         /// </summary>
-        public LookMessage(ONLINE_SHOP currentShop)
+        public LookMessage(OnlineShop currentShop)
         {
             this.InitializeComponent();
             this.messageTypeList.ItemsSource = Enum.GetValues(typeof(MsgSources));

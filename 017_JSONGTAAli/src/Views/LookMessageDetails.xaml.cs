@@ -35,11 +35,11 @@ namespace JSON.GTA.Ali.Views
             // shop, compared case-insensitively; only this source uses _buyerId.
             if (_msgType== MsgSources.嘉立德买家留言)
             {
-                if (string.Compare(_msg.SenderLoginId, _messageBLL.CurrentShop.SHOP_IDENTITY, true) == 0)
+                if (string.Compare(_msg.SenderLoginId, _messageBLL.CurrentShop.ShopIdentity, true) == 0)
                 {
                     _buyerId = _msg.ReceiverLoginId;
                 }
-                else if (string.Compare(_msg.ReceiverLoginId, _messageBLL.CurrentShop.SHOP_IDENTITY, true) == 0)
+                else if (string.Compare(_msg.ReceiverLoginId, _messageBLL.CurrentShop.ShopIdentity, true) == 0)
                 {
                     _buyerId = _msg.SenderLoginId;
                 }
@@ -105,9 +105,9 @@ namespace JSON.GTA.Ali.Views
             switch (_msgType)
             {
                 case MsgSources.嘉立德买家留言:
-                return _messageBLL.QueryBuyerMsgList(PageIndex, PageSize, out totalCount, _buyerId: _buyerId);
+                return _messageBLL.QueryBuyerMsgList(PageIndex, PageSize, out totalCount, buyerId: _buyerId);
                 case MsgSources.嘉立德订单留言:
-                return _messageBLL.QueryOrderMsgList(PageIndex, PageSize, out totalCount, _orderId: _msg.TypeId);
+                return _messageBLL.QueryOrderMsgList(PageIndex, PageSize, out totalCount, orderId: _msg.TypeId);
                 // Only the buyer and order sources can be shown; any other source fails the load
                 // and closes the window.
                 default: throw new ArgumentOutOfRangeException("_msgType");
@@ -160,7 +160,7 @@ namespace JSON.GTA.Ali.Views
                 // Builds a local copy of the sent reply so it shows without a reload; sender and
                 // receiver are both the shop and the id is 0, so a later refresh swaps it for the
                 // server copy.
-                var msg = new AliMessage(0, DateTime.Now, _messageBLL.CurrentShop.SHOP_IDENTITY, _messageBLL.CurrentShop.SHOP_IDENTITY, string.Empty, string.Empty, this.message.Text, string.Empty, false, _msg.RelationId, _msg.Type, _msg.TypeId);
+                var msg = new AliMessage(0, DateTime.Now, _messageBLL.CurrentShop.ShopIdentity, _messageBLL.CurrentShop.ShopIdentity, string.Empty, string.Empty, this.message.Text, string.Empty, false, _msg.RelationId, _msg.Type, _msg.TypeId, null, _msgType);
                 var block = MessageList.CreateMessageContent(msg, true);
                 // New messages go on top, matching the newest-first order of the list.
                 if (document.Blocks.Count > 0)

@@ -26,9 +26,9 @@ namespace JSON.GTA.Ali.Views
         ///<param name="isTask">是否作为后台任务执行。</param>
         ///<param name="owner">父窗口。</param>
         ///<param name="orders">需要发送留言的订单列表。</param>
-        public static void ShowOrderMessage(ONLINE_SHOP currentShop, bool isTask, System.Windows.Window owner, params AliOrder[] orders)
+        public static void ShowOrderMessage(OnlineShop currentShop, bool isTask, System.Windows.Window owner, params AliOrder[] orders)
         {
-            ShowMessage(SendOrderMessageTaskRecordData.CreateTaskRecord(currentShop, isTask, orders.GetNotMergeOrders()), owner);
+            ShowMessage(SendOrderMessageTaskRecordData.CreateTaskRecord(currentShop, isTask, Order.GetNotMergeOrders(orders)), owner);
         }
 
         ///<summary>创建买家发送留言的窗口。</summary>
@@ -36,7 +36,7 @@ namespace JSON.GTA.Ali.Views
         ///<param name="isTask">是否作为后台任务执行。</param>
         ///<param name="owner">父窗口。</param>
         ///<param name="buyers">需要发送留言的买家列表。</param>
-        public static void ShowBuyerMessage(ONLINE_SHOP currentShop, bool isTask, System.Windows.Window owner, params BuyerPersonInfo[] buyers)
+        public static void ShowBuyerMessage(OnlineShop currentShop, bool isTask, System.Windows.Window owner, params BuyerPersonInfo[] buyers)
         {
             ShowMessage(SendBuyerMessageTaskRecordData.CreateTaskRecord(currentShop, isTask, buyers), owner);
         }
@@ -47,9 +47,9 @@ namespace JSON.GTA.Ali.Views
         ///<param name="owner">父窗口。</param>
         ///<param name="isMergeByBuyer">是否根据买家合并。</param>
         ///<param name="orders">需要发送留言的订单列表。</param>
-        public static void ShowBuyerMessage(ONLINE_SHOP currentShop, bool isTask, System.Windows.Window owner, bool isMergeByBuyer, params AliOrder[] orders)
+        public static void ShowBuyerMessage(OnlineShop currentShop, bool isTask, System.Windows.Window owner, bool isMergeByBuyer, params AliOrder[] orders)
         {
-            ShowMessage(SendBuyerMessageTaskRecordData.CreateTaskRecord(currentShop, isTask, isMergeByBuyer, orders.GetNotMergeOrders()), owner);
+            ShowMessage(SendBuyerMessageTaskRecordData.CreateTaskRecord(currentShop, isTask, isMergeByBuyer, Order.GetNotMergeOrders(orders)), owner);
         }
 
         ///<summary>显示留言发送的发送窗口。</summary>
@@ -171,7 +171,7 @@ namespace JSON.GTA.Ali.Views
 
         private void ConfigTemplate_Click(object sender, RoutedEventArgs e)
         {
-            var dialog = new MessageTemplate() { Owner = this };
+            var dialog = new MessageTemplate(result => { }) { Owner = this };
             dialog.ShowDialog();
             // Reloading shows template edits made in the dialog.
             LoadTemplates();
@@ -179,7 +179,7 @@ namespace JSON.GTA.Ali.Views
 
         private void LoadTemplates()
         {
-            var list = new List<TemplateInfo>(TemplateEdit.LoadItemsSource(MessageTemplate.GetSavePath(AppContext.CurrentShop), typeof(TemplateInfo)).Select(tmp => (TemplateInfo)tmp.Value));
+            var list = new List<TemplateInfo>(TemplateEdit.LoadItemsSource(MessageTemplate.GetSavePath(JSON.GTA.AppContext.CurrentShop), typeof(TemplateInfo)).Select(tmp => (TemplateInfo)tmp.Value));
             // TemplateInfo.Empty is always appended last, after the saved templates.
             list.Add(TemplateInfo.Empty);
             var items = list.ToArray();

@@ -45,7 +45,7 @@ namespace JSON.GTA.Ali.Views.Message
         /// With isMergeByBuyer one message goes to each buyer covering all their orders; otherwise
         /// one per order, so a buyer may get several.
         /// </summary>
-        public static SendMessageTaskRecord CreateTaskRecord(ONLINE_SHOP currentShop, bool isTask,bool isMergeByBuyer, AliOrder[] orders)
+        public static SendMessageTaskRecord CreateTaskRecord(OnlineShop currentShop, bool isTask,bool isMergeByBuyer, AliOrder[] orders)
         {
             if (orders == null)
             {
@@ -86,7 +86,7 @@ namespace JSON.GTA.Ali.Views.Message
         /// <summary>
         /// One row per buyer, duplicates included; only login id and name placeholders are allowed.
         /// </summary>
-        public static SendMessageTaskRecord CreateTaskRecord(ONLINE_SHOP currentShop, bool isTask, BuyerPersonInfo[] buyers)
+        public static SendMessageTaskRecord CreateTaskRecord(OnlineShop currentShop, bool isTask, BuyerPersonInfo[] buyers)
         {
             if (buyers == null)
             {

@@ -8,6 +8,7 @@ using System.Linq;
 using JSON.GTA.Infrastructure;
 using System.Windows;
 using System.Text.RegularExpressions;
+using JSON.GTA.Renterix.BLL;
 
 namespace JSON.GTA.Ali.Views.Message
 {
@@ -20,7 +21,7 @@ namespace JSON.GTA.Ali.Views.Message
     {
         string _content;
         [NonSerialized]
-        private ONLINE_SHOP _currentShop = null;
+        private OnlineShop _currentShop = null;
 
         /// <summary>
         /// 阿里BLL逻辑层
@@ -32,7 +33,7 @@ namespace JSON.GTA.Ali.Views.Message
         /// Every data row must carry one argument per key, in key order, because execution pairs
         /// ArgumentKeys[i] with Arguments[i]; only the first row's count is checked here.
         /// </summary>
-        public SendMessageTaskRecord(ONLINE_SHOP currentShop, bool isTask, MsgSources msgSource, string[] argumentKeys, SendMessageTaskRecordData[] datas)
+        public SendMessageTaskRecord(OnlineShop currentShop, bool isTask, MsgSources msgSource, string[] argumentKeys, SendMessageTaskRecordData[] datas)
             : base(CreateTitle(currentShop, msgSource, datas.Length), isTask, datas)
         {
             if (argumentKeys == null)
@@ -61,7 +62,7 @@ namespace JSON.GTA.Ali.Views.Message
             _currentShop = currentShop;
             // Kept because _currentShop is not serialized; CurrentShop uses this identity to find
             // the shop again.
-            this.ShopIdentity = _currentShop.SHOP_IDENTITY;
+            this.ShopIdentity = _currentShop.ShopIdentity;
             _messageBLL = MessageBLL.EnsureInstance(_currentShop);
             this.MsgSource = msgSource;
             // The message center allows 3000 characters and any other source 1500.
@@ -138,13 +139,13 @@ namespace JSON.GTA.Ali.Views.Message
         /// After deserialization the field is null, so the shop is found by identity among
         /// AppContext.AssociatedShops; stays null if this user no longer has that shop.
         /// </summary>
-        public ONLINE_SHOP CurrentShop
+        public OnlineShop CurrentShop
         {
             get
             {
                 if (_currentShop == null)
                 {
-                    _currentShop = AppContext.AssociatedShops.FirstOrDefault(tmp => string.Compare(tmp.SHOP_IDENTITY, this.ShopIdentity) == 0);
+                    _currentShop = AppContext.AssociatedShops.FirstOrDefault(tmp => string.Compare(tmp.ShopIdentity, this.ShopIdentity) == 0);
                 }
                 return _currentShop;
             }
@@ -235,13 +236,13 @@ namespace JSON.GTA.Ali.Views.Message
             return new object[] { MessageBLL, this.Content, ArgumentKeys };
         }
 
-        private static string CreateTitle(ONLINE_SHOP currentShop, MsgSources msgSource, int count)
+        private static string CreateTitle(OnlineShop currentShop, MsgSources msgSource, int count)
         {
             if (currentShop == null)
             {
                 throw new ArgumentNullException("currentShop");
             }
-            return String.Format(lang.SendMessageTaskRecordTitle, currentShop.SHOP_NAME, count, GetMsgSourceTitle(msgSource));
+            return String.Format(lang.SendMessageTaskRecordTitle, currentShop.Nickname, count, GetMsgSourceTitle(msgSource));
         }
 
         /// <summary>

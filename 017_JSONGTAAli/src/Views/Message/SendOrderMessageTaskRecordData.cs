@@ -47,7 +47,7 @@ namespace JSON.GTA.Ali.Views.Message
         /// <summary>
         /// isTask is not used; the record is always created with true.
         /// </summary>
-        public static SendMessageTaskRecord CreateTaskRecord(ONLINE_SHOP currentShop, bool isTask, AliOrder[] items)
+        public static SendMessageTaskRecord CreateTaskRecord(OnlineShop currentShop, bool isTask, AliOrder[] items)
         {
             if (items == null)
             {
@@ -76,7 +76,7 @@ namespace JSON.GTA.Ali.Views.Message
                         // Several packets are joined with commas, keeping tracking numbers and
                         // logistics names in the same order.
                         arguments[2] = string.Join(",", opi.Select(tmp => tmp.TrackingNumber));
-                        arguments[3] = string.Join(",", opi.Select(tmp => tmp.Logistics.Display_Name));
+                        arguments[3] = string.Join(",", opi.Select(tmp => tmp.Logistics.DisplayName));
                     }
                 }
                 datas[i] = new SendOrderMessageTaskRecordData(arguments);
