@@ -12,18 +12,18 @@ namespace JSON.GTA.Ali.Views
 {
     /// <summary>
     /// The logistics part of a shipping rule (FrmLogisticsRuleDetailView): the rule's name, priority
-    /// and state, the logistics company the matching orders are submitted to with its submit
-    /// parameters (the company's account and shipping channel) and print parameters (the label
-    /// template), and the platform shipping method the rule writes back. The parameters travel as
-    /// JSON name/value objects (LogisticsRule.LogisticsSubmitParameter / LogisticsPrintParameter).
+    /// and state, the logistics company the matching orders are submitted to with the company's own
+    /// submit and print parameters (066 LogisticsBLL.CreateSubmitParameters/CreatePrintParameters of
+    /// that company; they travel as JSON in LogisticsRule.LogisticsSubmitParameter /
+    /// LogisticsPrintParameter, read back the same way), and the platform shipping method the rule
+    /// writes back.
     /// </summary>
     public class UcLogisticParmAndWayViewModel : INotifyPropertyChanged, IDataErrorInfo
     {
         private readonly LogisticsRule _rule;
         private LogisticsCompany _company;
-        private string _account;
-        private string _channel;
-        private string _printTemplate;
+        private SubmitParameterBase _logisticsParameter;
+        private PrintParameterBase _printParameter;
 
         public UcLogisticParmAndWayViewModel(Dispatcher dispatcher, ShopType shopType, LogisticsRule rule)
         {
@@ -35,10 +35,8 @@ namespace JSON.GTA.Ali.Views
             PriorityLevel = _rule.PriorityLevel;
             IsEnabled = _rule.IsEnabled;
             _company = (LogisticsCompany)_rule.LogisticsCompany;
-            var submit = ReadParameters(_rule.LogisticsSubmitParameter);
-            _account = Value(submit, "Account");
-            _channel = Value(submit, "Channel");
-            _printTemplate = Value(ReadParameters(_rule.LogisticsPrintParameter), "PrintTemplate");
+            if (_company != LogisticsCompany.None)
+                CreateParameters(_rule.LogisticsSubmitParameter, _rule.LogisticsPrintParameter);
             PlatformLogisticsWay = _rule.PlatformLogisticsWay;
             PlatformLogisticsRemark = _rule.PlatformLogisticsRemark;
             PlatformTrackingWebsite = _rule.PlatformTrackingWebsite;
@@ -58,34 +56,40 @@ namespace JSON.GTA.Ali.Views
 
         public bool IsEnabled { get; set; }
 
+        /// <summary>
+        /// A new company starts from its own empty parameters
+        /// </summary>
         public LogisticsCompany Company
         {
             get { return _company; }
-            set { _company = value; OnPropertyChanged("Company"); }
+            set
+            {
+                if (_company == value)
+                    return;
+                _company = value;
+                if (value == LogisticsCompany.None)
+                {
+                    LogisticsParameter = null;
+                    PrintParameter = null;
+                }
+                else
+                {
+                    CreateParameters(null, null);
+                }
+                OnPropertyChanged("Company");
+            }
         }
 
-        /// <summary>
-        /// The member's customer account at the logistics company
-        /// </summary>
-        public string Account
+        public SubmitParameterBase LogisticsParameter
         {
-            get { return _account; }
-            set { _account = value; OnPropertyChanged("Account"); }
+            get { return _logisticsParameter; }
+            private set { _logisticsParameter = value; OnPropertyChanged("LogisticsParameter"); }
         }
 
-        /// <summary>
-        /// The company's shipping channel the orders are submitted with
-        /// </summary>
-        public string Channel
+        public PrintParameterBase PrintParameter
         {
-            get { return _channel; }
-            set { _channel = value; OnPropertyChanged("Channel"); }
-        }
-
-        public string PrintTemplate
-        {
-            get { return _printTemplate; }
-            set { _printTemplate = value; OnPropertyChanged("PrintTemplate"); }
+            get { return _printParameter; }
+            private set { _printParameter = value; OnPropertyChanged("PrintParameter"); }
         }
 
         public string PlatformLogisticsWay { get; private set; }
@@ -93,16 +97,6 @@ namespace JSON.GTA.Ali.Views
         public string PlatformLogisticsRemark { get; private set; }
 
         public string PlatformTrackingWebsite { get; private set; }
-
-        public Dictionary<string, string> LogisticsParameter
-        {
-            get { return new Dictionary<string, string> { { "Account", Account ?? string.Empty }, { "Channel", Channel ?? string.Empty } }; }
-        }
-
-        public Dictionary<string, string> PrintParameter
-        {
-            get { return new Dictionary<string, string> { { "PrintTemplate", PrintTemplate ?? string.Empty } }; }
-        }
 
         /// <summary>
         /// The edited rule (the same one when editing): name, priority, state and the company; the
@@ -121,7 +115,7 @@ namespace JSON.GTA.Ali.Views
         {
             get
             {
-                var errors = new[] { this["Name"], this["Company"], this["Channel"] };
+                var errors = new[] { this["Name"], this["Company"] };
                 return string.Join(Environment.NewLine, errors.Where(e => !string.IsNullOrWhiteSpace(e)));
             }
         }
@@ -140,26 +134,19 @@ namespace JSON.GTA.Ali.Views
                         if (Company == LogisticsCompany.None)
                             return "请选择物流公司";
                         break;
-                    case "Channel":
-                        if (string.IsNullOrWhiteSpace(Channel))
-                            return "物流渠道不能为空";
-                        break;
                 }
                 return string.Empty;
             }
         }
 
-        private static Dictionary<string, string> ReadParameters(string json)
+        private void CreateParameters(string submitJson, string printJson)
         {
-            if (string.IsNullOrWhiteSpace(json))
-                return new Dictionary<string, string>();
-            return JsonConvert.DeserializeObject<Dictionary<string, string>>(json) ?? new Dictionary<string, string>();
-        }
-
-        private static string Value(Dictionary<string, string> parameters, string name)
-        {
-            string value;
-            return parameters.TryGetValue(name, out value) ? value : null;
+            var bll = JSON.GTA.Logistics.LogisticsBLL.CreateInstance(_company);
+            LogisticsParameter = string.IsNullOrWhiteSpace(submitJson) ? bll.CreateSubmitParameters() : bll.CreateSubmitParameters(submitJson);
+            var print = bll.CreatePrintParameters();
+            if (print != null && !string.IsNullOrWhiteSpace(printJson))
+                JsonConvert.PopulateObject(printJson, print);
+            PrintParameter = print;
         }
 
         private void OnPropertyChanged(string propertyName)
