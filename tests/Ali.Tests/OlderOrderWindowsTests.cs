@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using JSON.GTA.Ali.API;
@@ -135,6 +136,27 @@ namespace Ali.Tests
                 {
                     JSON.GTA.AppContext.SetAccount(null, null, null);
                 }
+            }
+        }
+
+        [Fact]
+        public void PackageSubmitAsksAboutUnpaidOrdersAndSendsNothingTheUserDeclines()
+        {
+            // PackageInfo's 提交发货 (Order.SubmitSendOut): orders not paid yet are handed to the
+            // confirmation first; the declined ones' packages are not submitted
+            using (var standIn = new StandIn())
+            {
+                var order = new AliOrder(standIn.Shop) { OrderID = 8721, OrderPayTime = null };
+                var package = new OrderPacketInfo(order) { PackageCode = "P8721", TrackingNumber = "LP8721" };
+                order.OrderPacketInfoList = new[] { package };
+                Dictionary<AliOrder, string> asked = null;
+
+                Order.EnsureInstance(standIn.Shop).SubmitSendOut(new[] { package }, warnings => { asked = warnings; return new AliOrder[0]; }, false);
+
+                Assert.Equal(new[] { order }, asked.Keys);
+                Assert.False(string.IsNullOrWhiteSpace(asked[order]));
+                Assert.False(package.IsSubmit);
+                Assert.Empty(standIn.Server.GetShop(StandIn.ShopIdentity).Deliveries);
             }
         }
     }
