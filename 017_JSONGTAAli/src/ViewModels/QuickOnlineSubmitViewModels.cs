@@ -120,10 +120,13 @@ namespace JSON.GTA.Ali.ViewModels
             }
             this.IsInitDatasIng = true;
             this.IsWaiting = true;
-            this.WaitMessage = "正在加载线上物流服务...";
+            this.WaitMessage = "正在加载线上物流服务与投保配置...";
             ThreadProxy.Execute(() =>
             {
                 GetWarehouseHidden();
+                // the insurance rules (the lists' insurance boxes read them) come from the program server too
+                AliInsureConfiguration.Refresh();
+                var insures = AliInsureConfiguration.Datas;
                 return Init(orders);
             }, DefaultCallback);
         }
