@@ -183,12 +183,26 @@ namespace Ali.Tests
                     package.Receiver = new Address { Name = "Joao", Country = "BR" };
                     Assert.False(package.IsCanInsure);
 
-                    // VerifyObject: a carrier and declared goods are needed; a drop-off needs its domestic tracking number, a pickup not
+                    // VerifyObject: a carrier, declared goods and the shop's addresses are needed; a drop-off needs its domestic
+                    // tracking number, a pickup not, but then its pickup address (VerifyAddress fills the configured ones on these errors)
                     Assert.NotEmpty(package.Error);
                     package.WarehouseCarrierService = "CAINIAO_STANDARD";
                     package.DeclareProducts.Add(new DeclareProduct(501, true) { CategoryCnDesc = "玩具", CategoryEnDesc = "toy", ProductNum = 1, ProductDeclareAmount = 5, ProductWeight = 0.2 });
                     Assert.Contains("国内运单号", package.Error);
                     package.PickupType = PickupType.PickUp;
+                    Assert.DoesNotContain("国内运单号", package.Error);
+                    Assert.Contains("揽件地址", package.Error);
+                    Assert.Contains("寄件地址", package.Error);
+                    package.WarehouseAddress = new WarehouseAddressInfo
+                    {
+                        SenderAddreaa = new[] { new Address { AddressId = 11, Name = "Seller" } },
+                        PickUpAddress = new[] { new Address { AddressId = 12, Name = "Pickup" } },
+                        RefundAddress = new[] { new Address { AddressId = 13, Name = "Refund" } },
+                    };
+                    Assert.Equal(string.Empty, package.Error);
+                    package.RefundAddress = null;
+                    Assert.Contains("退件地址", package.Error);
+                    package.IsRefund = UndeliverableDecision.Abandon;
                     Assert.Equal(string.Empty, package.Error);
                 }
                 finally

@@ -195,12 +195,15 @@ namespace JSON.GTA.Entity.Warehouse
         }
 
         private Address _sendAddress;
+        [Required(ErrorMessage = "寄件地址不能为空")]
         public Address SendAddress { get { return _sendAddress; } set { Set(ref _sendAddress, value, "SendAddress"); } }
 
         private Address _pickupAddress;
+        [CustomValidation(typeof(WarehouseOrder), "ValidationPickupAddress")]
         public Address PickupAddress { get { return _pickupAddress; } set { Set(ref _pickupAddress, value, "PickupAddress"); } }
 
         private Address _refundAddress;
+        [CustomValidation(typeof(WarehouseOrder), "ValidationRefundAddress")]
         public Address RefundAddress { get { return _refundAddress; } set { Set(ref _refundAddress, value, "RefundAddress"); } }
 
         private Address _receiver;
@@ -396,6 +399,28 @@ namespace JSON.GTA.Entity.Warehouse
             var order = (WarehouseOrder)context.ObjectInstance;
             if (!order.GetIsPickup() && order.DomesticLogisticsCompanyId == -1 && string.IsNullOrWhiteSpace(value))
                 return new ValidationResult("请选择国内快递公司");
+            return ValidationResult.Success;
+        }
+
+        /// <summary>
+        /// 上门揽收要有揽件地址（VerifyAddress 按这些错误补上配置的地址）
+        /// </summary>
+        public static ValidationResult ValidationPickupAddress(Address value, ValidationContext context)
+        {
+            var order = (WarehouseOrder)context.ObjectInstance;
+            if (order.GetIsPickup() && value == null)
+                return new ValidationResult("揽件地址不能为空");
+            return ValidationResult.Success;
+        }
+
+        /// <summary>
+        /// 无法投递时退回要有退件地址
+        /// </summary>
+        public static ValidationResult ValidationRefundAddress(Address value, ValidationContext context)
+        {
+            var order = (WarehouseOrder)context.ObjectInstance;
+            if (order.IsSupportRefund && value == null)
+                return new ValidationResult("退件地址不能为空");
             return ValidationResult.Success;
         }
 
