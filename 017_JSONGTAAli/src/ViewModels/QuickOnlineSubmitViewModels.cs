@@ -103,7 +103,8 @@ namespace JSON.GTA.Ali.ViewModels
             this.PickupTypes = Enum.GetValues(typeof(PickupType)).Cast<PickupType>().Distinct().ToArray();
             this._fileName = Path.Combine(OnlineShop.GetPlatformSettingPath(ShopType.Ali), "OnlineLogisticsService.txt");
             this._saveMergeConfigPath = GetDatasFile("AutoMergeProduct", "txt");
-            this._configlogisticsAddress = GetDatasFile("ConfigLogisticsAddress", "txt");
+            // the addresses chosen per shop in WarehouseLogisticsSetter (its saved setter's "addressList")
+            this._configlogisticsAddress = Path.Combine(AppUtility.SettingsPath, "Ali.OnlineDeliveryLigisticsSetter.txt");
             this.configUrl = GetDatasFile("RemindWeight", "txt");
             this.pathSku = GetDatasFile("PrintSku", "txt");
             this.ReadConfig();
