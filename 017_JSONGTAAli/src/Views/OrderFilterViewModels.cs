@@ -10,6 +10,7 @@ using JSON.GTA.BLL;
 using JSON.GTA.ControlLibrary;
 using JSON.GTA.Entity;
 using JSON.GTA.Entity.Filter;
+using LogisticsBLL = JSON.GTA.Ali.BLL.LogisticsBLL;
 
 namespace JSON.GTA.Ali.Views
 {
@@ -667,10 +668,10 @@ namespace JSON.GTA.Ali.Views
                 // Shipping cost and receiver counts stay nullable through both save and load. For
                 // these fields an entered 0 survives the round trip and stays distinct from an
                 // empty field.
-                filter.MaxShippingCost = this.MaxShippingCost;
-                filter.MinShippingCost = this.MinShippingCost;
-                filter.ReceiverCharCount = this.ReceiverCharCount;
-                filter.ReceiverWordCount = this.ReceiverWordCount;
+                filter.MaxShippingCost = this.MaxShippingCost ?? 0;
+                filter.MinShippingCost = this.MinShippingCost ?? 0;
+                filter.ReceiverCharCount = (int)(this.ReceiverCharCount ?? 0);
+                filter.ReceiverWordCount = (int)(this.ReceiverWordCount ?? 0);
                 filter.Sort = Sort;
                 filter.MinOrderFinishDay = this.MinOrderFinishDay.HasValue ? this.MinOrderFinishDay.Value : 0;
                 filter.MaxOrderFinishDay = this.MaxOrderFinishDay.HasValue ? this.MaxOrderFinishDay.Value : 0;
