@@ -56,6 +56,14 @@ namespace JSON.GTA
         }
 
         /// <summary>
+        /// 服务市场上为店铺订购本软件的页面（配置 ServiceMarketBuyUrl；店铺未购买时 017 ShopPurchaseHint 打开它）
+        /// </summary>
+        public static string ServiceMarketBuyUrl
+        {
+            get { return ConfigurationManager.AppSettings["ServiceMarketBuyUrl"]; }
+        }
+
+        /// <summary>
         /// 程序目录
         /// </summary>
         public static string ExecPath

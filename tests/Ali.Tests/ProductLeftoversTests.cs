@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
@@ -101,6 +102,32 @@ namespace Ali.Tests
             Assert.Equal(new[] { "Text", "Image", "Text" }, blocks.Select(b => b.Type.ToString()));
             Assert.Equal(new[] { "https://ae01.alicdn.com/kf/a.jpg", "https://ae01.alicdn.com/kf/b.jpg" }, ((MobileDetailForImage)blocks[1]).Images.Select(i => i.ImgUrl));
             Assert.Equal("Care", ((MobileDetailForText)blocks[2]).Content);
+        }
+
+        /// <summary>
+        /// The purchase hint (017 ShopPurchaseHint) stays over the page unless the current shop is
+        /// one the account bought: a free-trial shop or a shop the account does not hold keeps it.
+        /// </summary>
+        [Fact]
+        public void ThePurchaseHintHidesOnlyForAShopTheAccountBought()
+        {
+            try
+            {
+                JSON.GTA.AppContext.SetAccount(new JSON.GTA.API.Contract.MemberInfo(1, "seller", "password", new List<JSON.GTA.API.Contract.ShopInfo>
+                {
+                    new JSON.GTA.API.Contract.ShopInfo { Identity = "cn1", ShopSource = JSON.GTA.API.Contract.Enum.ShopSource.Purchase },
+                    new JSON.GTA.API.Contract.ShopInfo { Identity = "cn2", ShopSource = JSON.GTA.API.Contract.Enum.ShopSource.FreeTrail },
+                }), null, null);
+
+                Assert.True(JSON.GTA.AppContext.CheckUpShopIsPurchase("cn1"));
+                Assert.False(JSON.GTA.AppContext.CheckUpShopIsPurchase("cn2"));
+                Assert.False(JSON.GTA.AppContext.CheckUpShopIsPurchase("cn3"));
+            }
+            finally
+            {
+                JSON.GTA.AppContext.SetAccount(null, null, null);
+            }
+            Assert.False(JSON.GTA.AppContext.CheckUpShopIsPurchase("cn1"));
         }
     }
 }

@@ -5,6 +5,7 @@ namespace JSON.GTA.Ali.CustomControls
     using System;
     using System.Windows;
     using System.Windows.Controls;
+    using AppContext = JSON.GTA.AppContext;
 
     /// <summary>
     /// ShopPurchaseHint.xaml 的交互逻辑
