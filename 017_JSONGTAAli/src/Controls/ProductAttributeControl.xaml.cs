@@ -71,6 +71,15 @@ namespace JSON.GTA.Ali.Controls
         }
 
         /// <summary>
+        /// 车型层叠行按类目定层数（摩托车类目 5 层，其余 6 层）
+        /// </summary>
+        private void CarCascade_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (this.CategoryId > 0)
+                ((ProductAttribute2ForCarCascade)sender).GetIndex(this.CategoryId);
+        }
+
+        /// <summary>
         /// 加载选中属性值的子属性
         /// </summary>
         public void LoadChildAttributes(AliProductAttributeValue2 value)
