@@ -129,5 +129,36 @@ namespace Ali.Tests
             }
             Assert.False(JSON.GTA.AppContext.CheckUpShopIsPurchase("cn1"));
         }
+
+        /// <summary>
+        /// The automatic delivery message setting (017 SettingDeliveryMessage, opened from the
+        /// order page): what the window saves (one "Template" entry: the chosen template's place,
+        /// the picture, on or off) is what it restores next time; the XML form refuses the dictionary.
+        /// </summary>
+        [Fact]
+        public void TheDeliveryMessageSettingIsSavedAndRestored()
+        {
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "AliTests_" + System.Guid.NewGuid().ToString("N") + ".xml");
+            var saved = new Dictionary<string, JSON.GTA.Ali.Views.Message.TemplateInfo>
+            {
+                { "Template", new JSON.GTA.Ali.Views.Message.TemplateInfo { SqlId = 12, Title = "Shipped", Content = "Your order [订单号] is on its way", TheIndex = 2, ImageURL = "https://ae01.alicdn.com/kf/box.jpg", Open = true } },
+            };
+            try
+            {
+                JSON.GTA.Utilities.SerializeHelper.Serialize(saved, path, JSON.GTA.Utilities.SerializeType.Binary);
+
+                var restored = JSON.GTA.Utilities.SerializeHelper.Deserialize<Dictionary<string, JSON.GTA.Ali.Views.Message.TemplateInfo>>(path, JSON.GTA.Utilities.SerializeType.Binary).Values.Single();
+                Assert.True(restored.Open);
+                Assert.Equal(2, restored.TheIndex);
+                Assert.Equal("https://ae01.alicdn.com/kf/box.jpg", restored.ImageURL);
+                Assert.Equal("Shipped", restored.Title);
+                Assert.ThrowsAny<System.Exception>(() => JSON.GTA.Utilities.SerializeHelper.Serialize(saved, path + ".x", JSON.GTA.Utilities.SerializeType.Xml));
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
+                System.IO.File.Delete(path + ".x");
+            }
+        }
     }
 }

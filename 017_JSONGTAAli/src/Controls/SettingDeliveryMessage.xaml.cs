@@ -41,7 +41,8 @@ namespace JSON.GTA.Ali.Controls
             {
                 // Save writes a single "Template" entry, so this loop normally runs once; if the
                 // file held several entries, the last one read would win.
-                var templates = SerializeHelper.Deserialize<Dictionary<string, TemplateInfo>>(PATH, SerializeType.Xml);
+                // binary, as TemplateInfo is marked for it: the XML serializer takes no dictionary
+                var templates = SerializeHelper.Deserialize<Dictionary<string, TemplateInfo>>(PATH, SerializeType.Binary);
                 foreach (var template in templates.Values)
                 {
                     open.IsChecked = template.Open;
@@ -221,7 +222,7 @@ namespace JSON.GTA.Ali.Controls
                 {
                     System.IO.File.Create(path);
                 }
-                SerializeHelper.Serialize(de, path, SerializeType.Xml);
+                SerializeHelper.Serialize(de, path, SerializeType.Binary);
             }
             this.Close();
         }
