@@ -126,7 +126,7 @@ namespace JSON.GTA.Ali
                 var filter = ((Hyperlink)sender).Tag as OrderFilterConditionsMulti;
                 if (filter != null)
                 {
-                    var o = new JSON.GTA.Ali.Views.OrderFilterCombined(filter);
+                    var o = new JSON.GTA.Ali.Views.OrderFilterCombined(null);
                     o.ShowDialog();
                 }
             }
@@ -226,7 +226,7 @@ namespace JSON.GTA.Ali
                     var filter = ((ListBoxItem)sender).Content as OrderFilterConditionsMulti;
                     if (filter != null)
                     {
-                        var o = new JSON.GTA.Ali.Views.OrderFilterCombined(filter);
+                        var o = new JSON.GTA.Ali.Views.OrderFilterCombined(null);
                         o.ShowDialog();
                     }
                 }

@@ -405,6 +405,10 @@ namespace JSON.GTA.Ali.BLL
             {
                 return false;
             }
+            if (FilterConditionsChanged != null)
+            {
+                FilterConditionsChanged(this, new FilterConditionsChangedEventArgs(data.Id));
+            }
             return true;
         }
 
@@ -441,6 +445,25 @@ namespace JSON.GTA.Ali.BLL
                 }
             }
             return result;
+        }
+
+        /// <summary>
+        /// 删除保存在本地的筛选条件（SaveData 写的文件，按 Id；017 OrderFilterManager、OrderQuickSearchManage）
+        /// </summary>
+        public bool DeleteFilterFile(Guid id)
+        {
+            InitDirectory();
+            bool deleted = false;
+            foreach (var directory in new[] { _orderFilterDirectoryPath, _orderFilterMultiDirectoryPath })
+            {
+                var filePath = Path.Combine(directory, id.ToString() + ".xml");
+                if (File.Exists(filePath))
+                {
+                    File.Delete(filePath);
+                    deleted = true;
+                }
+            }
+            return deleted;
         }
 
         /// <summary>

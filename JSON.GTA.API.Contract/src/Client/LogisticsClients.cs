@@ -14,6 +14,10 @@ namespace JSON.GTA.API.Contract.Client
             : base("Logistics", member)
         { }
 
+        public LogisticsClient(string baseUri, MemberInfo member)
+            : base(baseUri, "Logistics", member)
+        { }
+
         #region 物流账号与发件地址
 
         public LogisticsClientAccount GetAccount(long seqId)
@@ -56,6 +60,14 @@ namespace JSON.GTA.API.Contract.Client
         public List<LogisticsChannelInfo> GetAllLogisticsChannel()
         {
             return Invoke<List<LogisticsChannelInfo>>("GetAllLogisticsChannel");
+        }
+
+        /// <summary>
+        /// 线上发货的投保配置（各种保险可投保的国家、渠道与金额）
+        /// </summary>
+        public List<JSON.GTA.API.Contract.Entity.Filter.AliInsureData> GetInsureConfigurations()
+        {
+            return Invoke<List<JSON.GTA.API.Contract.Entity.Filter.AliInsureData>>("GetInsureConfigurations");
         }
 
         public bool InsertOrUpdateChannel(List<LogisticsChannelInfo> channels)
