@@ -448,6 +448,25 @@ namespace JSON.GTA.Ali.BLL
         }
 
         /// <summary>
+        /// 删除保存在本地的筛选条件（SaveData 写的文件，按 Id；017 OrderFilterManager、OrderQuickSearchManage）
+        /// </summary>
+        public bool DeleteFilterFile(Guid id)
+        {
+            InitDirectory();
+            bool deleted = false;
+            foreach (var directory in new[] { _orderFilterDirectoryPath, _orderFilterMultiDirectoryPath })
+            {
+                var filePath = Path.Combine(directory, id.ToString() + ".xml");
+                if (File.Exists(filePath))
+                {
+                    File.Delete(filePath);
+                    deleted = true;
+                }
+            }
+            return deleted;
+        }
+
+        /// <summary>
         /// 检索所有筛选条件数据
         /// </summary>
         public List<JSON.GTA.Ali.Entity.OrderFilter> OldGetFilterDatas()

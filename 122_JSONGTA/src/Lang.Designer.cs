@@ -1339,5 +1339,21 @@ namespace JSON.GTA
         {
             get { return ResourceManager.GetString("ApplySuccessTitle", Culture); }
         }
+
+        /// <summary>
+        /// 参数无效
+        /// </summary>
+        public static string InvalidParameter
+        {
+            get { return ResourceManager.GetString("InvalidParameter", Culture); }
+        }
+
+        /// <summary>
+        /// 您没有操作该店铺的权限
+        /// </summary>
+        public static string YouAreNotAuthorizedToOperateTheShop
+        {
+            get { return ResourceManager.GetString("YouAreNotAuthorizedToOperateTheShop", Culture); }
+        }
     }
 }

@@ -27,22 +27,22 @@ namespace JSON.GTA.Ali.Views
         {
             InitializeComponent();
             listBox.ItemsSource = new AliOrderState[] { 
-            AliOrderState.PAYING,
-            AliOrderState.CANCELED,
-            AliOrderState.TIMEOUT_CANCELED,
-            AliOrderState.WAIT_BUYER_CONFIRM_GOODS,
+            AliOrderState.PLACE_ORDER_SUCCESS,
+            AliOrderState.IN_CANCEL,
+            AliOrderState.FINISH,
+            AliOrderState.WAIT_BUYER_ACCEPT_GOODS,
             AliOrderState.WAIT_SELLER_SEND_GOODS,
             AliOrderState.SELLER_PART_SEND_GOODS,
             AliOrderState.IN_ISSUE,
-            AliOrderState.MESSAGE_CARRIER_FAIL,
-            AliOrderState.SUCCESS,
-            AliOrderState.REFUND_SUCCESS,
-            AliOrderState.TERMINATED,
+            AliOrderState.SendFailed,
+            AliOrderState.FINISH,
+            AliOrderState.FINISH,
+            AliOrderState.FINISH,
              };
             sendGoodsListBox.ItemsSource = new SendGoodsOperator[] { 
             
-            SendGoodsOperator.BUYER_VERIFY,
-             SendGoodsOperator.SYSTEM_AUTO_AGREE,
+            SendGoodsOperator.SELLER_SEND_GOODS,
+             SendGoodsOperator.WAREHOUSE_SEND_GOODS,
              };
             listBoxLogisticsStatus.ItemsSource = Enum.GetValues(typeof(LogisticsState));
             // All the condition-kind combo boxes share one enum-value array as their source. No
