@@ -27,5 +27,13 @@ namespace JSON.GTA.ControlLibrary
         /// 新加入的功能（订单页第三方物流按键由配置项的 IsNew 设置）
         /// </summary>
         public bool IsNew { get; set; }
+
+        /// <summary>
+        /// 由 ItemsSource 生成的子项也是 ToolButton（订单页的导出、打印菜单按 ToolButton 取子项）
+        /// </summary>
+        protected override DependencyObject GetContainerForItemOverride()
+        {
+            return new ToolButton();
+        }
     }
 }
