@@ -102,6 +102,11 @@ namespace JSON.GTA.API.Contract
 
         public int LogisticsCompany { get; set; }
 
+        /// <summary>
+        /// 提交用的物流账号（LogisticsClient.GetAccount）；物流商不需要账号时为 0
+        /// </summary>
+        public long AccountSeqId { get; set; }
+
         public string OrderFilterRule { get; set; }
 
         /// <summary>
