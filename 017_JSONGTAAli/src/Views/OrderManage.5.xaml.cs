@@ -397,7 +397,7 @@ namespace JSON.GTA.Ali.Views
                 var filter = ((Hyperlink)sender).Tag as OrderFilterConditionsMulti;
                 if (filter != null)
                 {
-                    var inputWin = new OrderFilterCombined(filter);
+                    var inputWin = new OrderFilterCombined(new Entity.Filter.OrderFilter { Name = filter.FileName, Sort = filter.Sort, IsOftened = filter.Isoftened == true, IsCombination = true });
                     inputWin.ShowDialog();
                 }
             }
