@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using JSON.GTA.Ali.BLL;
 using JSON.GTA.Ali.Entity;
@@ -101,6 +102,63 @@ namespace Ali.Tests
             Assert.Equal(new[] { "Text", "Image", "Text" }, blocks.Select(b => b.Type.ToString()));
             Assert.Equal(new[] { "https://ae01.alicdn.com/kf/a.jpg", "https://ae01.alicdn.com/kf/b.jpg" }, ((MobileDetailForImage)blocks[1]).Images.Select(i => i.ImgUrl));
             Assert.Equal("Care", ((MobileDetailForText)blocks[2]).Content);
+        }
+
+        /// <summary>
+        /// The purchase hint (017 ShopPurchaseHint) stays over the page unless the current shop is
+        /// one the account bought: a free-trial shop or a shop the account does not hold keeps it.
+        /// </summary>
+        [Fact]
+        public void ThePurchaseHintHidesOnlyForAShopTheAccountBought()
+        {
+            try
+            {
+                JSON.GTA.AppContext.SetAccount(new JSON.GTA.API.Contract.MemberInfo(1, "seller", "password", new List<JSON.GTA.API.Contract.ShopInfo>
+                {
+                    new JSON.GTA.API.Contract.ShopInfo { Identity = "cn1", ShopSource = JSON.GTA.API.Contract.Enum.ShopSource.Purchase },
+                    new JSON.GTA.API.Contract.ShopInfo { Identity = "cn2", ShopSource = JSON.GTA.API.Contract.Enum.ShopSource.FreeTrail },
+                }), null, null);
+
+                Assert.True(JSON.GTA.AppContext.CheckUpShopIsPurchase("cn1"));
+                Assert.False(JSON.GTA.AppContext.CheckUpShopIsPurchase("cn2"));
+                Assert.False(JSON.GTA.AppContext.CheckUpShopIsPurchase("cn3"));
+            }
+            finally
+            {
+                JSON.GTA.AppContext.SetAccount(null, null, null);
+            }
+            Assert.False(JSON.GTA.AppContext.CheckUpShopIsPurchase("cn1"));
+        }
+
+        /// <summary>
+        /// The automatic delivery message setting (017 SettingDeliveryMessage, opened from the
+        /// order page): what the window saves (one "Template" entry: the chosen template's place,
+        /// the picture, on or off) is what it restores next time; the XML form refuses the dictionary.
+        /// </summary>
+        [Fact]
+        public void TheDeliveryMessageSettingIsSavedAndRestored()
+        {
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "AliTests_" + System.Guid.NewGuid().ToString("N") + ".xml");
+            var saved = new Dictionary<string, JSON.GTA.Ali.Views.Message.TemplateInfo>
+            {
+                { "Template", new JSON.GTA.Ali.Views.Message.TemplateInfo { SqlId = 12, Title = "Shipped", Content = "Your order [订单号] is on its way", TheIndex = 2, ImageURL = "https://ae01.alicdn.com/kf/box.jpg", Open = true } },
+            };
+            try
+            {
+                JSON.GTA.Utilities.SerializeHelper.Serialize(saved, path, JSON.GTA.Utilities.SerializeType.Binary);
+
+                var restored = JSON.GTA.Utilities.SerializeHelper.Deserialize<Dictionary<string, JSON.GTA.Ali.Views.Message.TemplateInfo>>(path, JSON.GTA.Utilities.SerializeType.Binary).Values.Single();
+                Assert.True(restored.Open);
+                Assert.Equal(2, restored.TheIndex);
+                Assert.Equal("https://ae01.alicdn.com/kf/box.jpg", restored.ImageURL);
+                Assert.Equal("Shipped", restored.Title);
+                Assert.ThrowsAny<System.Exception>(() => JSON.GTA.Utilities.SerializeHelper.Serialize(saved, path + ".x", JSON.GTA.Utilities.SerializeType.Xml));
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
+                System.IO.File.Delete(path + ".x");
+            }
         }
     }
 }
