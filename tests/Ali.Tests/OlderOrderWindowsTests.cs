@@ -159,5 +159,31 @@ namespace Ali.Tests
                 Assert.Empty(standIn.Server.GetShop(StandIn.ShopIdentity).Deliveries);
             }
         }
+
+        [Fact]
+        public void ShippingRuleKeepsItsAccountAndTheCompanysOwnParametersThroughItsJson()
+        {
+            // FrmLogisticsRuleDetailView's logistics part: the rule is saved with the company, its
+            // account and the company's own submit parameters as JSON (as the view model's SaveRule
+            // writes them), and an edited rule reads them back
+            var editor = new JSON.GTA.Ali.Views.UcLogisticParmAndWayViewModel(null, JSON.GTA.API.Contract.ShopType.Ali, null) { Name = "Russia by Flytex" };
+            Assert.Contains("请选择物流公司", editor.Error);
+            editor.Company = JSON.GTA.Logistics.LogisticsCompany.Flytexpress;
+            Assert.Contains("请填写物流账号", editor.Error);
+            editor.AccountSeqId = 12;
+            ((JSON.GTA.Logistics.FlytexSubmitParameter)editor.LogisticsParameter).SelecPackType = (JSON.GTA.Logistics.PackType)1;
+            Assert.True(string.IsNullOrEmpty(editor.Error));
+
+            var rule = editor.ConvertToLogisticsRule();
+            rule.LogisticsSubmitParameter = Newtonsoft.Json.JsonConvert.SerializeObject(editor.LogisticsParameter);
+            rule.LogisticsPrintParameter = Newtonsoft.Json.JsonConvert.SerializeObject(editor.PrintParameter);
+            Assert.Equal(12, rule.AccountSeqId);
+            Assert.Equal((int)JSON.GTA.Logistics.LogisticsCompany.Flytexpress, rule.LogisticsCompany);
+
+            var edited = new JSON.GTA.Ali.Views.UcLogisticParmAndWayViewModel(null, JSON.GTA.API.Contract.ShopType.Ali, rule);
+            Assert.Equal("Russia by Flytex", edited.Name);
+            Assert.Equal(12, edited.AccountSeqId);
+            Assert.Equal((JSON.GTA.Logistics.PackType)1, ((JSON.GTA.Logistics.FlytexSubmitParameter)edited.LogisticsParameter).SelecPackType);
+        }
     }
 }

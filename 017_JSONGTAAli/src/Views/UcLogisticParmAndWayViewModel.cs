@@ -12,7 +12,8 @@ namespace JSON.GTA.Ali.Views
 {
     /// <summary>
     /// The logistics part of a shipping rule (FrmLogisticsRuleDetailView): the rule's name, priority
-    /// and state, the logistics company the matching orders are submitted to with the company's own
+    /// and state, the logistics company the matching orders are submitted to, the member's account
+    /// there (AccountSeqId, LogisticsClient.GetAccount; 0 when the company needs none), the company's own
     /// submit and print parameters (066 LogisticsBLL.CreateSubmitParameters/CreatePrintParameters of
     /// that company; they travel as JSON in LogisticsRule.LogisticsSubmitParameter /
     /// LogisticsPrintParameter, read back the same way), and the platform shipping method the rule
@@ -22,6 +23,8 @@ namespace JSON.GTA.Ali.Views
     {
         private readonly LogisticsRule _rule;
         private LogisticsCompany _company;
+        private long _accountSeqId;
+        private bool _hasAccount;
         private SubmitParameterBase _logisticsParameter;
         private PrintParameterBase _printParameter;
 
@@ -35,6 +38,7 @@ namespace JSON.GTA.Ali.Views
             PriorityLevel = _rule.PriorityLevel;
             IsEnabled = _rule.IsEnabled;
             _company = (LogisticsCompany)_rule.LogisticsCompany;
+            _accountSeqId = _rule.AccountSeqId;
             if (_company != LogisticsCompany.None)
                 CreateParameters(_rule.LogisticsSubmitParameter, _rule.LogisticsPrintParameter);
             PlatformLogisticsWay = _rule.PlatformLogisticsWay;
@@ -69,6 +73,7 @@ namespace JSON.GTA.Ali.Views
                 _company = value;
                 if (value == LogisticsCompany.None)
                 {
+                    _hasAccount = false;
                     LogisticsParameter = null;
                     PrintParameter = null;
                 }
@@ -78,6 +83,15 @@ namespace JSON.GTA.Ali.Views
                 }
                 OnPropertyChanged("Company");
             }
+        }
+
+        /// <summary>
+        /// The member's account at the company the rule submits with
+        /// </summary>
+        public long AccountSeqId
+        {
+            get { return _accountSeqId; }
+            set { _accountSeqId = value; OnPropertyChanged("AccountSeqId"); }
         }
 
         public SubmitParameterBase LogisticsParameter
@@ -108,6 +122,7 @@ namespace JSON.GTA.Ali.Views
             _rule.PriorityLevel = PriorityLevel;
             _rule.IsEnabled = IsEnabled;
             _rule.LogisticsCompany = (int)Company;
+            _rule.AccountSeqId = _hasAccount ? AccountSeqId : 0;
             return _rule;
         }
 
@@ -115,7 +130,7 @@ namespace JSON.GTA.Ali.Views
         {
             get
             {
-                var errors = new[] { this["Name"], this["Company"] };
+                var errors = new[] { this["Name"], this["Company"], this["AccountSeqId"] };
                 return string.Join(Environment.NewLine, errors.Where(e => !string.IsNullOrWhiteSpace(e)));
             }
         }
@@ -134,6 +149,10 @@ namespace JSON.GTA.Ali.Views
                         if (Company == LogisticsCompany.None)
                             return "请选择物流公司";
                         break;
+                    case "AccountSeqId":
+                        if (_hasAccount && AccountSeqId <= 0)
+                            return "请填写物流账号";
+                        break;
                 }
                 return string.Empty;
             }
@@ -142,6 +161,7 @@ namespace JSON.GTA.Ali.Views
         private void CreateParameters(string submitJson, string printJson)
         {
             var bll = JSON.GTA.Logistics.LogisticsBLL.CreateInstance(_company);
+            _hasAccount = bll.HasAccount;
             LogisticsParameter = string.IsNullOrWhiteSpace(submitJson) ? bll.CreateSubmitParameters() : bll.CreateSubmitParameters(submitJson);
             var print = bll.CreatePrintParameters();
             if (print != null && !string.IsNullOrWhiteSpace(printJson))
