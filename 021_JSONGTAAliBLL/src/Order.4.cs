@@ -212,12 +212,33 @@ namespace JSON.GTA.Ali.BLL
         /// <remarks>theShopIndex</remarks>
         internal bool UpdatePackageInfoForSingle(OrderPacketInfo package, string trackingNumber, string logisticsCompany, MemberAliLogisticsWay logisticsWay, string logisticsMemo, string trackingWebsite, double? weight, double? freight, double declareValue, string postAccountId, string postAccountName, string postAccountAddress, string returnPostOffice)
         {
+            string type = null, name = null;
             if (logisticsWay != null)
             {
-                var type = logisticsWay.ServiceName;
-                var name = logisticsWay.DisplayName;
+                type = logisticsWay.ServiceName;
+                name = logisticsWay.DisplayName;
             }
-
+            // written to the order store as MSOrderBLL's copy does (a tracking number changed gets
+            // a new expiry)
+            DateTime trackingExpirationTime = package.TrackingNumber == trackingNumber ? package.TrackingExpirationTime : DateTime.Now.AddDays(5);
+            if (_orderDAL.UpdatePackageInfo(package.ShipOrder.CurrentShop, package.PackageID, package.PackageCode, trackingNumber, logisticsCompany, name, type,
+                logisticsMemo, trackingWebsite, weight, freight, declareValue, postAccountId, postAccountName, postAccountAddress, returnPostOffice, package.DRPErrorMessage, package.FreightCurrency, package.LogisticsCarrier, trackingExpirationTime, package.ActualCarrier))
+            {
+                package.TrackingExpirationTime = trackingExpirationTime;
+                package.TrackingNumber = trackingNumber;
+                package.ThirdpartyLogistics = logisticsCompany;
+                package.Logistics = logisticsWay;
+                package.Memo = logisticsMemo;
+                package.TrackingWebsite = trackingWebsite;
+                package.Weight = weight;
+                package.Freight = freight;
+                package.PostAccountId = postAccountId;
+                package.PostAccountName = postAccountName;
+                package.PostAccountAddress = postAccountAddress;
+                package.ReturnPostOffice = returnPostOffice;
+                package.DeclareValue = declareValue;
+                return true;
+            }
             return false;
 
         }

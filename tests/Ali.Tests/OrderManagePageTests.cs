@@ -62,12 +62,12 @@ namespace Ali.Tests
     }
 
     /// <summary>
-    /// The older order page's archive jobs through 021 OrderArchiveBLL: the warning asks only while a
-    /// shop holds orders to archive, the page's archive run, and "取消归档" putting an archived order
-    /// back into the order store.
+    /// The older order page's jobs through 021 against the stand-in's store: archiving (021
+    /// OrderArchiveBLL: the warning asks only while a shop holds orders to archive, the archive run,
+    /// "取消归档" putting an order back) and the distributor's logistics written to packages (021 Order).
     /// </summary>
     [Collection("stand-in")]
-    public class OrderManageArchiveTests
+    public class OrderManageJobTests
     {
         [Fact]
         public void ArchiveRunEmptiesTheShopsArchivableOrdersAndUnarchivingPutsAnOrderBack()
@@ -98,6 +98,46 @@ namespace Ali.Tests
                     Assert.False(archived.IsArchive);
                     Assert.Single(dal.GetOrderList(standIn.Shop, new JSON.GTA.API.Contract.MemberMark[0], new JSON.GTA.API.Contract.MemberAliLogisticsWay[0], new DateTime(2000, 1, 1)).Where(o => o.OrderID == orderId));
                     Assert.Empty(archive.QueryArchiveOrders(new AliOrderArchiveSeach { OrderIds = new[] { orderId } }, 1, 10, out total));
+                }
+                finally
+                {
+                    JSON.GTA.AppContext.SetAccount(null, null, null);
+                }
+            }
+        }
+
+        [Fact]
+        public void DistributorsShippedLogisticsIsWrittenToItsPackageAndAnUnpaidOneIsNot()
+        {
+            // "更新分销物流": the records the distribution system returns for an order's packages
+            using (var standIn = new StandIn())
+            {
+                var orderId = 8500000000L + DateTime.Now.Ticks % 100000;
+                standIn.Server.AddOrder(StandIn.ShopIdentity, SampleData.Order(orderId, DateTime.Now.AddDays(-2), "drp buyer", "US", 505, 9.0, 1));
+                var dal = JSON.GTA.Ali.DAL.DALFactory.EnsureInstance.CreateMSOrderDAL();
+                var online = JSON.GTA.Ali.API.OrderQmApi.Current.GetOrderByOrderId(standIn.Shop, orderId);
+                online.OrderPacketInfoList = new[] { new OrderPacketInfo(online) { PackageCode = "DRP-" + orderId } };
+                Assert.True(dal.AddOrder(standIn.Shop, online));
+                JSON.GTA.DAL.DB.Maintainer.UserDBCreateOrUpgrade();
+                new JSON.GTA.DAL.DB.AliCommon().CreateOrUpgrade();
+                JSON.GTA.AppContext.SetAccount(new JSON.GTA.API.Contract.MemberInfo(1, "seller", "password", new System.Collections.Generic.List<JSON.GTA.API.Contract.ShopInfo>()) { Marks = new System.Collections.ObjectModel.ReadOnlyCollection<JSON.GTA.API.Contract.MemberMark>(new JSON.GTA.API.Contract.MemberMark[0]), AliLogisticsWays = new System.Collections.ObjectModel.ReadOnlyCollection<JSON.GTA.API.Contract.MemberAliLogisticsWay>(new JSON.GTA.API.Contract.MemberAliLogisticsWay[0]) }, null, new[] { standIn.Shop });
+                try
+                {
+                    Func<AliOrder> read = () => dal.GetOrderList(standIn.Shop, new JSON.GTA.API.Contract.MemberMark[0], new JSON.GTA.API.Contract.MemberAliLogisticsWay[0], new DateTime(2000, 1, 1)).Single(o => o.OrderID == orderId);
+                    var order = read();
+                    var packet = order.OrderPacketInfoList.Single();
+                    // the settings store the order BLL reads its options from
+                    new JSON.GTA.DAL.DB.Setting().CreateOrUpgrade();
+                    var bll = JSON.GTA.Ali.BLL.Order.EnsureInstance(standIn.Shop);
+
+                    var unpaid = new JSON.GTA.Entity.DRPLogisics { OrderNumber = packet.PackageCode, DeliveryStatus = JSON.GTA.Entity.DeliveryStatu.NotPayment, TrackingNumber = "DRP-0" };
+                    Assert.Empty(bll.UpdateDRPPacket(new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<AliOrder, JSON.GTA.Entity.DRPLogisics[]>> { new System.Collections.Generic.KeyValuePair<AliOrder, JSON.GTA.Entity.DRPLogisics[]>(order, new[] { unpaid }) }, null, m => { }));
+
+                    var shipped = new JSON.GTA.Entity.DRPLogisics { OrderNumber = packet.PackageCode, DeliveryStatus = JSON.GTA.Entity.DeliveryStatu.Shipped, TrackingNumber = "DRP-1", LogisticsName = "yanwen" };
+                    var updated = bll.UpdateDRPPacket(new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<AliOrder, JSON.GTA.Entity.DRPLogisics[]>> { new System.Collections.Generic.KeyValuePair<AliOrder, JSON.GTA.Entity.DRPLogisics[]>(order, new[] { unpaid, shipped }) }, null, m => { });
+                    Assert.Same(order, updated.Single());
+                    Assert.Equal("DRP-1", packet.TrackingNumber);
+                    Assert.Equal("DRP-1", read().OrderPacketInfoList.Single().TrackingNumber);
                 }
                 finally
                 {
