@@ -10,7 +10,7 @@ namespace JSON.GTA.Ali.CustomControls
     {
         public SelectProductGroup()
         {
-            _bll = new BLL.ProductGroup(AppContext.CurrentShop);
+            _bll = BLL.ProductGroupBLL.EnsureInstance(AppContext.CurrentShop);
             _backgroundWorker = new System.ComponentModel.BackgroundWorker();
             _backgroundWorker.DoWork += this._backgroundWorker_DoWork;
             _backgroundWorker.RunWorkerCompleted += this._backgroundWorker_RunWorkerCompleted;
@@ -51,13 +51,15 @@ namespace JSON.GTA.Ali.CustomControls
         {
             // True reloads from the online store, false reads the locally stored groups; the
             // constructor passes false.
+            // the shop's group store (021 ProductGroupBLL): a refresh downloads and stores the groups
             if ((bool)e.Argument)
             {
-                e.Result = this._bll.GetAllOnlineProductGroups(true);
+                this._bll.LoadDatas(true);
+                e.Result = this._bll.Datas;
             }
             else
             {
-                e.Result = this._bll.GetLocalProductGroups();
+                e.Result = this._bll.Datas;
             }
         }
 
@@ -98,7 +100,7 @@ namespace JSON.GTA.Ali.CustomControls
             if (!_isSelfChange && this._groups != null)
             {
                 _isSelfChange = true;
-                this.SelectedGroup = this._groups.FirstOrDefault(g => g.ID == newValue);
+                this.SelectedGroup = this._groups.FirstOrDefault(g => g.Id == newValue);
                 _isSelfChange = false;
             }
         }
@@ -127,11 +129,11 @@ namespace JSON.GTA.Ali.CustomControls
                 // the id of the Empty group instead of keeping the stale id.
                 if (newValue != null)
                 {
-                    SelectedGroupId = newValue.ID;
+                    SelectedGroupId = newValue.Id;
                 }
                 else
                 {
-                    this.SelectedGroupId = Entity.AliProductGroup.Empty.ID;
+                    this.SelectedGroupId = Entity.AliProductGroup.Empty.Id;
                 }
                 _isSelfChange = false;
             }
@@ -145,7 +147,7 @@ namespace JSON.GTA.Ali.CustomControls
 
         #region References
 
-        private BLL.ProductGroup _bll;
+        private BLL.ProductGroupBLL _bll;
         private System.ComponentModel.BackgroundWorker _backgroundWorker;
         private IList<Entity.AliProductGroup> _groups;
         private bool _isSelfChange = false;
