@@ -103,7 +103,8 @@ namespace JSON.GTA.Ali.ViewModels
             this.PickupTypes = Enum.GetValues(typeof(PickupType)).Cast<PickupType>().Distinct().ToArray();
             this._fileName = Path.Combine(OnlineShop.GetPlatformSettingPath(ShopType.Ali), "OnlineLogisticsService.txt");
             this._saveMergeConfigPath = GetDatasFile("AutoMergeProduct", "txt");
-            this._configlogisticsAddress = GetDatasFile("ConfigLogisticsAddress", "txt");
+            // the addresses chosen per shop in WarehouseLogisticsSetter (its saved setter's "addressList")
+            this._configlogisticsAddress = Path.Combine(AppUtility.SettingsPath, "Ali.OnlineDeliveryLigisticsSetter.txt");
             this.configUrl = GetDatasFile("RemindWeight", "txt");
             this.pathSku = GetDatasFile("PrintSku", "txt");
             this.ReadConfig();
@@ -120,10 +121,13 @@ namespace JSON.GTA.Ali.ViewModels
             }
             this.IsInitDatasIng = true;
             this.IsWaiting = true;
-            this.WaitMessage = "正在加载线上物流服务...";
+            this.WaitMessage = "正在加载线上物流服务与投保配置...";
             ThreadProxy.Execute(() =>
             {
                 GetWarehouseHidden();
+                // the insurance rules (the lists' insurance boxes read them) come from the program server too
+                AliInsureConfiguration.Refresh();
+                var insures = AliInsureConfiguration.Datas;
                 return Init(orders);
             }, DefaultCallback);
         }

@@ -337,7 +337,16 @@ namespace JSON.GTA.Entity
         /// 类目资质的图片、SDS 资质文件：从店铺的图片银行选（017 ProductCertification；产品编辑的资质同样从图片银行选）
         /// </summary>
         图片银行 = OnlineBank,
-        SDS资质文件 = OnlineBank
+        SDS资质文件 = OnlineBank,
+        /// <summary>
+        /// 网络图片 / 图片银行（017 MsgDetailView 发留言的图片）
+        /// </summary>
+        Url = Online,
+        ImageManage = OnlineBank,
+        /// <summary>
+        /// 网络图片（017 SendMessage2）
+        /// </summary>
+        WebSite = Online
     }
 
 
