@@ -72,7 +72,7 @@ namespace Ali.Tests
             // the row's arguments through Message2BLL (TaskRecordBase runs them with the record's arguments)
             using (var standIn = new StandIn())
             {
-                var relation = new MsgRelationResult(standIn.Shop, MsgSources.User, null, DateTime.Now, 0, null, "chatbuyer", "Chat Buyer", default(MsgRank),
+                var relation = new MsgRelationResult(standIn.Shop, MsgSources.MsgCenter, null, DateTime.Now, 0, null, "chatbuyer", "Chat Buyer", default(MsgRank),
                     false, false, 0, 0, null, false, null);
                 SendMessageTaskRecord2 record = SendMessageTaskRecordData2.CreateTaskRecord(standIn.Shop, false, new[] { relation }, null);
                 Assert.Equal(MsgSources.MsgCenter, record.MsgSource);
@@ -127,7 +127,7 @@ namespace Ali.Tests
                 JSON.GTA.AppContext.SetAccount(new JSON.GTA.API.Contract.MemberInfo(1, "seller", "password", new System.Collections.Generic.List<JSON.GTA.API.Contract.ShopInfo>()) { Marks = new System.Collections.ObjectModel.ReadOnlyCollection<JSON.GTA.API.Contract.MemberMark>(new JSON.GTA.API.Contract.MemberMark[0]), AliLogisticsWays = new System.Collections.ObjectModel.ReadOnlyCollection<JSON.GTA.API.Contract.MemberAliLogisticsWay>(new JSON.GTA.API.Contract.MemberAliLogisticsWay[0]) }, null, new[] { standIn.Shop });
                 try
                 {
-                    var urging = new SendMessageTaskRecord2(bll, MsgSources.OrderManager);
+                    var urging = new SendMessageTaskRecord2(bll, MsgSources.OrderMsg);
                     var orders = urging.CaptureEvaluationOrders(null);
                     Assert.Equal(new long[] { 8711 }, orders.Select(o => o.OrderID));
                     Assert.Equal(MsgSources.OrderMsg, urging.MsgSource);

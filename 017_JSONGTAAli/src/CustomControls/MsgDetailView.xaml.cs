@@ -550,7 +550,7 @@ namespace JSON.GTA.Ali.CustomControls
         {
             try
             {
-                Message2BLL.Current.UpdateMsgRead(CurrentShop, _currentItems[0].ChannelId, MsgSources.User);
+                Message2BLL.Current.UpdateMsgRead(CurrentShop, _currentItems[0].ChannelId, MsgSources.MsgCenter);
                 return true;
             }
             catch (Exception ex)
@@ -957,11 +957,11 @@ namespace JSON.GTA.Ali.CustomControls
                 // site mail. Otherwise it is attached to the order shown by GetDispalyOrder.
                 if (selectItem != null && selectItem.MsgType != MsgType.CurrentMsg)
                 {
-                    Message2BLL.Current.AddMsg(currentShop, "", order.BuyerInfo.LoginId, content, MsgSources.User, imageUrl, null);
+                    Message2BLL.Current.AddMsg(currentShop, "", order.BuyerInfo.LoginId, content, MsgSources.MsgCenter, imageUrl, null);
                 }
                 else
                 {
-                    Message2BLL.Current.AddMsg(currentShop, order.OrderID.ToString(), order.BuyerInfo.LoginId, content, MsgSources.Order, imageUrl, order.OrderID.ToString());
+                    Message2BLL.Current.AddMsg(currentShop, order.OrderID.ToString(), order.BuyerInfo.LoginId, content, MsgSources.OrderMsg, imageUrl, order.OrderID.ToString());
                 }
             }
             else if (!string.IsNullOrWhiteSpace(_buyerId))
@@ -970,11 +970,11 @@ namespace JSON.GTA.Ali.CustomControls
                 // order message; any other string is used as the buyer's login id for site mail.
                 if (_orderId.HasValue && _buyerId == _orderId.ToString() && _buyerLoginId != null)
                 {
-                    Message2BLL.Current.AddMsg(currentShop, _buyerId, _buyerLoginId, content, MsgSources.Order, imageUrl, _orderId.ToString());
+                    Message2BLL.Current.AddMsg(currentShop, _buyerId, _buyerLoginId, content, MsgSources.OrderMsg, imageUrl, _orderId.ToString());
                 }
                 else
                 {
-                    Message2BLL.Current.AddMsg(currentShop, null, _buyerId, content, MsgSources.User, imageUrl, null);
+                    Message2BLL.Current.AddMsg(currentShop, null, _buyerId, content, MsgSources.MsgCenter, imageUrl, null);
                 }
             }
             else if (value is MsgRelationResult)

@@ -1113,7 +1113,7 @@ namespace JSON.GTA.Ali.Views
             {
                 var items = listView.GetSelectedItems<EvaluationItem>();
 
-                SendMessage2.ShowMessage(_viewModel.CurrentShop, true, GetWindow(this), items, MsgSources.Evaluation);
+                SendMessage2.ShowMessage(_viewModel.CurrentShop, true, GetWindow(this), items, MsgSources.OrderMsg);
             }
         }
 

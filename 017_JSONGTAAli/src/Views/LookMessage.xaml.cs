@@ -97,7 +97,7 @@ namespace JSON.GTA.Ali.Views
             /// Default type. Loading starts before the combo box binds, so this value decides the
             /// first query.
             /// </summary>
-            private MsgSources _messageType = MsgSources.TradeMessage;
+            private MsgSources _messageType = MsgSources.MsgCenter;
             /// <summary>
             /// 消息类型
             /// </summary>
@@ -218,10 +218,10 @@ namespace JSON.GTA.Ali.Views
                     int recordCount;
                     switch (this.MessageType)
                     {
-                        case MsgSources.TradeMessage:
+                        case MsgSources.MsgCenter:
                             this.Datas = this.MessageBLL.QueryBuyerMsgList(this.PageIndex, this.PageSize, out recordCount, null, null, null);
                             break;
-                        case MsgSources.OrderMessage:
+                        case MsgSources.OrderMsg:
                             this.Datas = this.MessageBLL.QueryOrderMsgList(this.PageIndex, this.PageSize, out recordCount, null, null, null);
                             break;
                         default:

@@ -33,7 +33,7 @@ namespace JSON.GTA.Ali.Views
 
             // For buyer threads the buyer is whichever side of the message is not the current
             // shop, compared case-insensitively; only this source uses _buyerId.
-            if (_msgType== MsgSources.嘉立德买家留言)
+            if (_msgType== MsgSources.MsgCenter)
             {
                 if (string.Compare(_msg.SenderLoginId, _messageBLL.CurrentShop.ShopIdentity, true) == 0)
                 {
@@ -104,9 +104,9 @@ namespace JSON.GTA.Ali.Views
 
             switch (_msgType)
             {
-                case MsgSources.嘉立德买家留言:
+                case MsgSources.MsgCenter:
                 return _messageBLL.QueryBuyerMsgList(PageIndex, PageSize, out totalCount, buyerId: _buyerId);
-                case MsgSources.嘉立德订单留言:
+                case MsgSources.OrderMsg:
                 return _messageBLL.QueryOrderMsgList(PageIndex, PageSize, out totalCount, orderId: _msg.TypeId);
                 // Only the buyer and order sources can be shown; any other source fails the load
                 // and closes the window.
@@ -135,10 +135,10 @@ namespace JSON.GTA.Ali.Views
 
             switch (_msgType)
             {
-                case MsgSources.嘉立德买家留言:
+                case MsgSources.MsgCenter:
                   return _messageBLL.AddBuyerMsg(_buyerId, content); 
                 
-                case MsgSources.嘉立德订单留言:
+                case MsgSources.OrderMsg:
                     return _messageBLL.AddOrderMsg(_msg.TypeId, content);
                 default: throw new ArgumentOutOfRangeException("_msgType");
 
@@ -197,7 +197,7 @@ namespace JSON.GTA.Ali.Views
         {
             switch (_msgType)
             {
-                case MsgSources.嘉立德买家留言:
+                case MsgSources.MsgCenter:
                     if (MessageBoxHelper.Confirm(Confirms.MarkReadSelectForBurerMsg))
                     {
                         IsShowProgressBar = true;
@@ -206,7 +206,7 @@ namespace JSON.GTA.Ali.Views
                         ThreadProxy.Execute<long, AliMessage[]>(MarkReadAndQueryBuyerMsg, _msg.RelationId, LoadDatasCallback);
                     }
                     break;
-                case MsgSources.嘉立德订单留言:
+                case MsgSources.OrderMsg:
                     if (MessageBoxHelper.Confirm(Confirms.MarkReadSelectForOrderMsg))
                     {
                         IsShowProgressBar = true;

@@ -346,7 +346,7 @@ namespace JSON.GTA.Ali.Views
                     data.Add(new Message.SendOrderMessageTaskRecordData(args));
                 }
             }
-            SendMessage.ShowMessage(new Message.SendMessageTaskRecord(_viewModel.OrderBLL.CurrentShop, true, MsgSources.OrderMessage, Message.SendOrderMessageTaskRecordData.ArgumentKeysByTrackLogistics, data.ToArray()), this);
+            SendMessage.ShowMessage(new Message.SendMessageTaskRecord(_viewModel.OrderBLL.CurrentShop, true, MsgSources.OrderMsg, Message.SendOrderMessageTaskRecordData.ArgumentKeysByTrackLogistics, data.ToArray()), this);
         }
 
         #region 查看详情

@@ -289,7 +289,7 @@ namespace JSON.GTA.Ali.Views
                                         if (msOrder.Results.Contains(t => t.Status == SubmitStatus.Success))
                                         {
                                             if (Message2BLL.Current.AddMsg(msOrder.AliOrder.CurrentShop, msOrder.AliOrder.OrderID.ToString(),
-                                                msOrder.AliOrder.BuyerInfo.LoginId, TemplateInfo.Content, MsgSources.SpecOrder,
+                                                msOrder.AliOrder.BuyerInfo.LoginId, TemplateInfo.Content, MsgSources.OrderMsg,
                                                 TemplateInfo.ImageURL, msOrder.AliOrder.OrderID.ToString()))
                                                 SetSubmitResultStatus(msOrder, submitResult, SubmitStatus.Success);
                                             else

@@ -78,7 +78,7 @@ namespace JSON.GTA.Ali.Views
                 this.DataContext = _viewModel = data;
 
                 GridView view;
-                if (_viewModel.MsgSource == MsgSources.BuyerView)
+                if (_viewModel.MsgSource == MsgSources.MsgCenter)
                 {
                     view = this.FindResource("BuyerMessageView") as GridView;
                 }

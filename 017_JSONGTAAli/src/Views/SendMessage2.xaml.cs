@@ -104,7 +104,7 @@ namespace JSON.GTA.Ali.Views
             {
                 // A record is built only when at least one order came back. Otherwise Item2 is
                 // null and the current view model stays in place.
-                record = SendMessageTaskRecordData2.CreateTaskRecord(true, waitEvaluationOrders, MsgSources.Product, false);
+                record = SendMessageTaskRecordData2.CreateTaskRecord(true, waitEvaluationOrders, MsgSources.OrderMsg, false);
             }
             // The raw orders travel with the record so the completion handler can tell "nothing
             // fetched" (null) apart from "too few orders".
@@ -468,7 +468,7 @@ namespace JSON.GTA.Ali.Views
         public static void ShowBuyerMessage(JSON.GTA.Entity.OnlineShop currentShop, bool isTask, System.Windows.Window owner, bool isMergeByBuyer, params AliOrder[] orders)
         {
             var _orders = JSON.GTA.Ali.BLL.Order.GetNotMergeOrders(orders);
-            ShowMessage(SendMessageTaskRecordData2.CreateTaskRecord(currentShop, isTask, _orders, MsgSources.Order, isMergeByBuyer), owner);
+            ShowMessage(SendMessageTaskRecordData2.CreateTaskRecord(currentShop, isTask, _orders, MsgSources.OrderMsg, isMergeByBuyer), owner);
         }
 
         /// <summary>
@@ -492,7 +492,7 @@ namespace JSON.GTA.Ali.Views
         public static void ShowBuyerMessage(bool isTask, Window owner,bool isMergeByBuyer ,params  AliOrder[] orders)
         {
             var _orders = JSON.GTA.Ali.BLL.Order.GetNotMergeOrders(orders);
-            ShowMessage(SendMessageTaskRecordData2.CreateTaskRecord(isTask, _orders, MsgSources.Order, isMergeByBuyer), owner);
+            ShowMessage(SendMessageTaskRecordData2.CreateTaskRecord(isTask, _orders, MsgSources.OrderMsg, isMergeByBuyer), owner);
         }
 
 

@@ -179,7 +179,7 @@ namespace JSON.GTA.Ali.Views.Message
                     var argument = new MessageArguments();                   
                     argument.ChannelId = results[i].ChannelId;
                     // For WXIssueOrder contacts, the channel id doubles as the order id.
-                    if(results[i].MsgSources == MsgSources.WXIssueOrder)
+                    if(results[i].MsgSources == MsgSources.OrderMsg)
                     {
                         argument.OrderIds = results[i].ChannelId;
                     }
@@ -210,11 +210,11 @@ namespace JSON.GTA.Ali.Views.Message
                     argument.BuyerLoginId = infos[i].LoginId;
                     argument.NickName = infos[i].CurrentShop.Nickname;
                     argument.DisplayName = infos[i].CurrentShop.DisplayName;
-                    argument.Sources = MsgSources.WW;
+                    argument.Sources = MsgSources.MsgCenter;
                     taskRecordDatas.Add(new SendMessageTaskRecordData2(argument));
                 }
 
-                return new SendMessageTaskRecord2(currentShop, isTask, MsgSources.WW, taskRecordDatas.ToArray());
+                return new SendMessageTaskRecord2(currentShop, isTask, MsgSources.MsgCenter, taskRecordDatas.ToArray());
             }
             else if (items is EvaluationItem[])
             {
@@ -222,7 +222,7 @@ namespace JSON.GTA.Ali.Views.Message
 
                 // For any msgSource other than givePackEvalue, no records are added. A task with
                 // givePackEvalue and an empty record list is still returned.
-                if (msgSource == MsgSources.givePackEvalue)
+                if (msgSource == MsgSources.OrderMsg)
                 {
                     foreach (var item in evaluationItems)
                     {
@@ -236,12 +236,12 @@ namespace JSON.GTA.Ali.Views.Message
                         setArguments(argument, item.EvaluationOrder.OrderId.ToString(), item.EvaluationOrder.OrderId.ToString(), buyerName, buyerLoginId, CountryCodeBll.EnsureInstance()[order.BuyerInfo?.CountryCode]?.CnName, order);
                         argument.NickName = item.CurrentShop.Nickname;
                         argument.DisplayName = item.CurrentShop.DisplayName;
-                        argument.Sources = MsgSources.givePackEvalue;
+                        argument.Sources = MsgSources.OrderMsg;
                         taskRecordDatas.Add(new SendMessageTaskRecordData2(argument));
                     }
                 }
 
-                return new SendMessageTaskRecord2(currentShop, isTask, MsgSources.givePackEvalue, taskRecordDatas.ToArray());
+                return new SendMessageTaskRecord2(currentShop, isTask, MsgSources.OrderMsg, taskRecordDatas.ToArray());
             }
             else if (items is AliOrder || items is AliOrder[])
             {
@@ -274,7 +274,7 @@ namespace JSON.GTA.Ali.Views.Message
                                         , tmpOrders);
                         argument.NickName = tmpOrders[0].CurrentShop.Nickname;
                         argument.DisplayName = tmpOrders[0].CurrentShop.DisplayName;
-                        argument.Sources = MsgSources.WW;
+                        argument.Sources = MsgSources.MsgCenter;
                         // Name, shop and issue flag all come from the group's first order only.
                         argument.IsIssueOrder = tmpOrders[0].InIssue ? "是" : "否";
 
@@ -283,11 +283,11 @@ namespace JSON.GTA.Ali.Views.Message
 
 
 
-                    return new SendMessageTaskRecord2(currentShop, isTask, MsgSources.WW, taskRecordDatas.ToArray());
+                    return new SendMessageTaskRecord2(currentShop, isTask, MsgSources.MsgCenter, taskRecordDatas.ToArray());
                 }
                 else
                 {
-                    if (msgSource == MsgSources.WW)
+                    if (msgSource == MsgSources.MsgCenter)
                     {
                         foreach (var item in orders)
                         {
@@ -300,10 +300,10 @@ namespace JSON.GTA.Ali.Views.Message
                             argument.NickName = item.CurrentShop.Nickname;
                             argument.DisplayName = item.CurrentShop.DisplayName;
                             argument.IsIssueOrder = item.InIssue ? "是" : "否";
-                            argument.Sources = MsgSources.WW;
+                            argument.Sources = MsgSources.MsgCenter;
                             taskRecordDatas.Add(new SendMessageTaskRecordData2(argument));
                         }
-                        return new SendMessageTaskRecord2(currentShop, isTask, MsgSources.WW, taskRecordDatas.ToArray());
+                        return new SendMessageTaskRecord2(currentShop, isTask, MsgSources.MsgCenter, taskRecordDatas.ToArray());
                     }
                     else
                     {
@@ -322,11 +322,11 @@ namespace JSON.GTA.Ali.Views.Message
                             argument.NickName = item.CurrentShop.Nickname;
                             argument.DisplayName = item.CurrentShop.DisplayName;
                             argument.IsIssueOrder = item.InIssue ? "是" : "否";
-                            argument.Sources = MsgSources.wxGivePackEvalue;
+                            argument.Sources = MsgSources.OrderMsg;
                             taskRecordDatas.Add(new SendMessageTaskRecordData2(argument));
                         }
 
-                        return new SendMessageTaskRecord2(currentShop, isTask, MsgSources.wxGivePackEvalue, taskRecordDatas.ToArray());
+                        return new SendMessageTaskRecord2(currentShop, isTask, MsgSources.OrderMsg, taskRecordDatas.ToArray());
 
                     }
 
@@ -413,11 +413,11 @@ namespace JSON.GTA.Ali.Views.Message
                     argument.AliShopId = infos[i].CurrentShop.ShopId;
                     argument.NickName = infos[i].CurrentShop.Nickname;
                     argument.DisplayName = infos[i].CurrentShop.DisplayName;
-                    argument.Sources = MsgSources.WW;
+                    argument.Sources = MsgSources.MsgCenter;
                     taskRecordDatas.Add(new SendMessageTaskRecordData2(argument));
                 }
 
-                return new SendMessageTaskRecord2(isTask, MsgSources.WW, taskRecordDatas.ToArray());
+                return new SendMessageTaskRecord2(isTask, MsgSources.MsgCenter, taskRecordDatas.ToArray());
             }
             else if (items is AliOrder || items is AliOrder[])
             {
@@ -443,16 +443,16 @@ namespace JSON.GTA.Ali.Views.Message
                         setArguments(argument, string.Empty, string.Join(",", tmpOrders.Select(o => o.OrderID)), tmpOrders[0].BuyerInfo.Name, tmp.Key, CountryCodeBll.EnsureInstance()[tmpOrders[0].BuyerInfo?.CountryCode]?.CnName, tmpOrders);
                         argument.NickName = tmpOrders[0].CurrentShop.Nickname;
                         argument.DisplayName = tmpOrders[0].CurrentShop.DisplayName;
-                        argument.Sources = MsgSources.WW;
+                        argument.Sources = MsgSources.MsgCenter;
                         argument.IsIssueOrder = tmpOrders[0].InIssue ? "是" : "否";
                         taskRecordDatas.Add(new SendMessageTaskRecordData2(argument));
                     }
 
-                    return new SendMessageTaskRecord2(isTask, MsgSources.WW, taskRecordDatas.ToArray());
+                    return new SendMessageTaskRecord2(isTask, MsgSources.MsgCenter, taskRecordDatas.ToArray());
                 }
                 else
                 {
-                    if(msgSource== MsgSources.WW)
+                    if(msgSource== MsgSources.MsgCenter)
                     {
                         foreach (var item in orders)
                         {
@@ -464,11 +464,11 @@ namespace JSON.GTA.Ali.Views.Message
                             argument.NickName = item.CurrentShop.Nickname;
                             argument.DisplayName = item.CurrentShop.DisplayName;
                             argument.IsIssueOrder = item.InIssue ? "是" : "否";
-                            argument.Sources = MsgSources.WW;
+                            argument.Sources = MsgSources.MsgCenter;
                             taskRecordDatas.Add(new SendMessageTaskRecordData2(argument));
                         }
 
-                        return new SendMessageTaskRecord2(isTask, MsgSources.WW, taskRecordDatas.ToArray());
+                        return new SendMessageTaskRecord2(isTask, MsgSources.MsgCenter, taskRecordDatas.ToArray());
                     }
                     else
                     {
@@ -487,10 +487,10 @@ namespace JSON.GTA.Ali.Views.Message
                             argument.NickName = item.CurrentShop.Nickname;
                             argument.DisplayName = item.CurrentShop.DisplayName;
                             argument.IsIssueOrder = item.InIssue ? "是" : "否";
-                            argument.Sources = MsgSources.wxGivePackEvalue;
+                            argument.Sources = MsgSources.OrderMsg;
                             taskRecordDatas.Add(new SendMessageTaskRecordData2(argument));                         
                         }
-                        return new SendMessageTaskRecord2(isTask, MsgSources.wxGivePackEvalue, taskRecordDatas.ToArray());
+                        return new SendMessageTaskRecord2(isTask, MsgSources.OrderMsg, taskRecordDatas.ToArray());
                     }
                 }
             }
@@ -498,7 +498,7 @@ namespace JSON.GTA.Ali.Views.Message
             {
                 var evaluationItems = items as EvaluationItem[];
 
-                if (msgSource == MsgSources.givePackEvalue)
+                if (msgSource == MsgSources.OrderMsg)
                 {
                     foreach (var item in evaluationItems)
                     {
@@ -514,12 +514,12 @@ namespace JSON.GTA.Ali.Views.Message
                         argument.AliShopId = item.CurrentShop.ShopId;
                         argument.NickName = item.CurrentShop.Nickname;
                         argument.DisplayName = item.CurrentShop.DisplayName;
-                        argument.Sources = MsgSources.givePackEvalue;
+                        argument.Sources = MsgSources.OrderMsg;
                         taskRecordDatas.Add(new SendMessageTaskRecordData2(argument));
                     }
                 }
 
-                return new SendMessageTaskRecord2(isTask, MsgSources.givePackEvalue, taskRecordDatas.ToArray());
+                return new SendMessageTaskRecord2(isTask, MsgSources.OrderMsg, taskRecordDatas.ToArray());
             }
             else if (items is long || items is long[])
             {
