@@ -40,10 +40,9 @@ namespace JSON.GTA.View
             }
             // The main window is created before this window closes and is then made the
             // application's MainWindow, so there is always another window to take over.
-            MainWindow mainWindow = new MainWindow();
+            // The Bootstrapper creates and shows it, then loads the platform modules of the configuration.
+            new Bootstrapper().Run();
             Close();
-            Application.Current.MainWindow = mainWindow;
-            mainWindow.Show();
         }
 
         protected override void OnClosing(CancelEventArgs e)

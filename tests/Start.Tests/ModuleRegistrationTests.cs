@@ -1,3 +1,7 @@
+using System;
+using System.Configuration;
+using System.IO;
+using System.Linq;
 using Data.Tests;
 using ShopType = JSON.GTA.API.Contract.ShopType;
 using JSON.GTA.Entity;
@@ -5,6 +9,7 @@ using JSON.GTA.Infrastructure;
 using JSON.GTA.Infrastructure.ViewModels;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Modularity;
+using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.UnityExtensions;
 using Microsoft.Practices.ServiceLocation;
 using Microsoft.Practices.Unity;
@@ -13,18 +18,18 @@ using Xunit;
 namespace Start.Tests
 {
     /// <summary>
-    /// The start's module step as the Bootstrapper runs it after the login: the container with the
-    /// program's services behind the locator, a platform module initialized (ModuleManager finds it
-    /// through MEF, which can't read the WPF module assemblies under Mono, so it is built here), and
-    /// the loaded module reported to the main window's platform list. Each shop's settings then come
-    /// from the module of its platform.
+    /// The start's module step: UpgradeDBProgress runs the Bootstrapper, which puts the program's
+    /// services behind the locator, creates the main window and then initializes each module the
+    /// program's configuration lists (its ModuleManager finds them through MEF, which can't read the
+    /// WPF module assemblies under Mono, so they are built here), reporting each to the platform
+    /// list. Each shop's settings then come from the module of its platform.
     /// </summary>
     public class ModuleRegistrationTests
     {
         [Fact]
-        public void TheWishModuleRegistersItsPlatformAndGivesWishShopsTheirSettings()
+        public void TheConfiguredModulesRegisterTheirPlatformsAndGiveShopsTheirSettings()
         {
-            ProgramHost.Run(LoadWish);
+            ProgramHost.Run(LoadModules);
         }
 
         internal static IUnityContainer Container()
@@ -36,15 +41,26 @@ namespace Start.Tests
             return container;
         }
 
-        private static void LoadWish()
+        private static void LoadModules()
         {
             var container = Container();
-            new JSON.GTA.Wish.WishModule(null, null, container.Resolve<IServiceLocator>()).Initialize();
-            PlatformViewModel.EnsureInstance().GetAddedPlatForm(new ModuleInfo("WishModule", "JSON.GTA.Wish.WishModule, JSON.GTA.Wish"));
+            container.RegisterType<IRegionViewRegistry, RegionViewRegistry>(new ContainerControlledLifetimeManager());
+            container.RegisterType<IRegionManager, RegionManager>(new ContainerControlledLifetimeManager());
+            var map = new ExeConfigurationFileMap { ExeConfigFilename = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "JSON.GTA.View.exe.config") };
+            var modules = (ModulesConfigurationSection)ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None).GetSection("modules");
+            Assert.Equal(new[] { "AliModule", "EbayModule", "DHGateModule", "WishModule", "TaoBaoModule" }, modules.Modules.Cast<ModuleConfigurationElement>().Select(m => m.ModuleName));
+            foreach (ModuleConfigurationElement element in modules.Modules)
+            {
+                // AliModule's platform commands hold WPF pages, which Mono can't load
+                if (element.ModuleName == "AliModule") continue;
+                ((IModule)container.Resolve(Type.GetType(element.ModuleType, true), null)).Initialize();
+                PlatformViewModel.EnsureInstance().GetAddedPlatForm(new ModuleInfo(element.ModuleName, element.ModuleType));
+            }
 
-            var platform = Assert.Single(PlatformViewModel.EnsureInstance().Platforms);
+            Assert.Equal(new[] { ShopType.Ebay, ShopType.TaoBao, ShopType.DhGate, ShopType.Wish }.Select(t => (byte)t),
+                PlatformViewModel.EnsureInstance().Platforms.Select(p => (byte)p.ShopType).OrderBy(t => t));
+            var platform = Assert.Single(PlatformViewModel.EnsureInstance().Platforms, p => p.ShopType == ShopType.Wish);
             Assert.Same(container.Resolve(typeof(Platform), "Wish"), platform);
-            Assert.Equal(ShopType.Wish, platform.ShopType);
             Assert.IsType<JSON.GTA.Wish.WishLoginController>(platform.LoginController);
             Assert.NotNull(platform.IntoPlatform);
 
@@ -56,8 +72,8 @@ namespace Start.Tests
             Assert.True(setting.IsMergeableMark);
             Assert.Equal(1, Assert.IsType<JSON.GTA.Wish.Entity.ShopSetting>(new ONLINE_SHOP((byte)ShopType.Wish, "other").Setting).OrderDefaultLoadValue);
 
-            // a shop of a platform whose module is not loaded gets none from Wish
-            Assert.Null(new ONLINE_SHOP((byte)ShopType.Ebay, "seller").Setting);
+            // an eBay shop gets its settings from the eBay module
+            Assert.IsType<JSON.GTA.Ebay.Entity.ShopSetting>(new ONLINE_SHOP((byte)ShopType.Ebay, "seller").Setting);
         }
     }
 }
