@@ -288,19 +288,11 @@ namespace JSON.GTA.Ali.Views.Message
         }
 
         /// <summary>
-        /// Any source other than the two gives an empty title.
+        /// The source's title, as the first message task gives it.
         /// </summary>
         public static object GetMsgSourceTitle(MsgSources msgSource)
         {
-            switch (msgSource)
-            {
-                case MsgSources.MsgCenter:
-                    return Lang.AliMsgSourcesMsgCenter;
-                case MsgSources.OrderMsg:
-                    return Lang.AliMsgSourcesOrderMsg;
-                default:
-                    return string.Empty;
-            }
+            return SendMessageTaskRecord.GetMsgSourceTitle(msgSource);
         }
     }
 }
