@@ -81,9 +81,13 @@ namespace JSON.GTA.CaptureData
         }
 
         
+        /// <summary>
+        /// The capture box's form (ICaptureData): the page is read by the form below, with the
+        /// program's current shop for the category's attributes.
+        /// </summary>
         public CaptureProduct Capture(string url, CaptureProduct platform)
         {
-            return new CaptureProduct();
+            return Capture(url, (ONLINE_SHOP)AppContext.CurrentShop, platform);
         }
 
         public CaptureProduct Capture(string url, ONLINE_SHOP currentShop, CaptureProduct platform)
