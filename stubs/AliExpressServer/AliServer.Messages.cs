@@ -1,3 +1,4 @@
+// Part of the stand-in for the AliExpress open API gateway, which can't be had (see AliServer.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;

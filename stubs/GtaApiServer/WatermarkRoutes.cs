@@ -1,3 +1,4 @@
+// Part of GtaApiServer, the stand-in for the program's own API server, which can't be had (see Program.cs).
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
